@@ -1,0 +1,12 @@
+namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels
+{
+    /// <summary>
+    /// Kind of device configured on a remote server.
+    /// </summary>
+    public enum RemoteServerDeviceType
+    {
+        GenericDevice,
+        DriveDevice,
+        PredefinedDevice
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.CrossReferences
+{
+    /// <summary>
+    /// Contains cross reference search options
+    /// </summary>
+    [Flags]
+    public enum SearchOptions
+    {
+        /// <summary>
+        /// Search in Program
+        /// </summary>
+        Program = 1,
+        /// <summary>
+        /// Search in comments
+        /// </summary>
+        Comments = 2,
+        /// <summary>
+        /// Search for ranges
+        /// </summary>
+        IncludeRanges = 4,
+    }
+}

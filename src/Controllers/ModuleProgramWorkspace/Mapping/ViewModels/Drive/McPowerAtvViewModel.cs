@@ -1,0 +1,21 @@
+using JaldeMex.Automation.SoMachineBasic.Business.Interfaces.Mapping;
+using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Motif;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels.Drive
+{
+    /// <summary>
+    /// Power block editor. The only field edited is the Axis inherited from the base class.
+    /// </summary>
+    public class McPowerAtvViewModel: DriveFbViewModelBase
+    {
+        
+        public McPowerAtvViewModel(DriveFunctionBlockBase driveFunctionBlock)
+            : base(driveFunctionBlock)
+        {
+        }     
+
+    }
+ }

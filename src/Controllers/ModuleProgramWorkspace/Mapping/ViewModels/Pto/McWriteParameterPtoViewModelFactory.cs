@@ -1,0 +1,41 @@
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels.Pto
+{
+    /// <summary>
+    /// Returns the settings view model for write-parameter function blocks.
+    /// </summary>
+    public class McWriteParameterPtoViewModelFactory : IFbConfigurationViewModelFactory
+    {
+        #region Properties
+
+        public ProgramTreeItemType AssociatedProgramType
+        {
+            get { return ProgramTreeItemType.McWriteParameterPto; }
+        }
+
+        #endregion // Properties
+        #region Public methods
+
+        public bool GetMatch(IFunctionBlock functionBlock)
+        {
+            return functionBlock.ProgramElementType == ProgramElementTypes.Fb_McWriteParameterPto;
+        }
+
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        {
+            // The type is checked again because callers may skip GetMatch. Any other block gives
+            // null rather than throwing.
+            if (functionBlock.ProgramElementType == ProgramElementTypes.Fb_McWriteParameterPto)
+            {
+                return new McWriteParameterPtoViewModel(functionBlock as McWriteParameterPto);
+            }
+
+            return null;
+        }
+
+        #endregion // Public methods
+    }
+}

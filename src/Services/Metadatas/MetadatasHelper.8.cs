@@ -1,0 +1,6 @@
+namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
+{
+   public partial class MetadatasHelper 
+    {
+    }
+}
