@@ -192,7 +192,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             {
                 // The template receives the name as {0} and "*" as {1} only while the project is
                 // dirty, for example "Project*" for an unsaved change.
-                return String.Format(CultureInfo.CurrentCulture, Common.CommonResources.LocalizationResources.ApplicationTitleTemplate, CurrentProject.Name, CurrentProject.IsDirty ? "*" : String.Empty);
+                return String.Format(CultureInfo.CurrentCulture, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.ApplicationTitleTemplate, CurrentProject.Name, CurrentProject.IsDirty ? "*" : String.Empty);
             }
         }
 
@@ -511,7 +511,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 // externally launched project is replaced without asking.
                 if (SaveAsCanExecute(null))
                 {
-                    QuestionResponses questionResponse = AskCloseProjectConfirmation(Common.CommonResources.LocalizationResources.CreateDirtyProjectMsg, false);
+                    QuestionResponses questionResponse = AskCloseProjectConfirmation(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.CreateDirtyProjectMsg, false);
                     if (questionResponse == QuestionResponses.No)
                     {
                         cancelNewProject = true;
@@ -548,7 +548,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             if (!doNothing)
             {
                 AsyncHelper.LockOperation();
-                Entities.ProjectDescriptor newProject = new Entities.ProjectDescriptor(Common.CommonResources.LocalizationResources.DefaultProjectName, true);
+                Entities.ProjectDescriptor newProject = new Entities.ProjectDescriptor(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.DefaultProjectName, true);
                 newProject.ManagementLevel = _managementLevelService.GetManagementLevelMax();
                 _managementLevelService.Load(newProject.ManagementLevel);
 
@@ -627,7 +627,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             ApplicationContext.IsLaunchedByExternalApplication = isLaunchedByExternalApplication;
             // The project is flagged as the default project only when the application is not
             // launched by a host application.
-            Entities.ProjectDescriptor newProject = new Entities.ProjectDescriptor(Common.CommonResources.LocalizationResources.DefaultProjectName, !isLaunchedByExternalApplication);
+            Entities.ProjectDescriptor newProject = new Entities.ProjectDescriptor(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.DefaultProjectName, !isLaunchedByExternalApplication);
             newProject.ManagementLevel = _managementLevelService.GetManagementLevelMax();
             _managementLevelService.Load(newProject.ManagementLevel);
             string error = ModuleEditor.PlcHelper.SetCpu(deviceReference, newProject, false, true);
@@ -761,12 +761,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 
             if (CurrentProject.IsDirty)
             {
-                questionResponse = AttachedView.ExecuteAndReturn(m => m.Ask(messageString, Common.CommonResources.LocalizationResources.WarningDialogTitle, NotificationInformationLevel.Information, QuestionResponses.YesNo));
+                questionResponse = AttachedView.ExecuteAndReturn(m => m.Ask(messageString, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.WarningDialogTitle, NotificationInformationLevel.Information, QuestionResponses.YesNo));
                 AttachedView.Focus();
             }
             else if (closeApplication && !ApplicationContext.IsLaunchedByExternalApplication)
             {
-                questionResponse = AttachedView.ExecuteAndReturn(m => m.Ask(Common.CommonResources.LocalizationResources.CloseCleanApplicationMsg, Common.CommonResources.LocalizationResources.WarningDialogTitle, NotificationInformationLevel.Information, QuestionResponses.YesNoCancel));
+                questionResponse = AttachedView.ExecuteAndReturn(m => m.Ask(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.CloseCleanApplicationMsg, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.WarningDialogTitle, NotificationInformationLevel.Information, QuestionResponses.YesNoCancel));
                 AttachedView.Focus();
 
                 // Cancel on the clean-close question is mapped to No, so callers see only Yes or
@@ -823,7 +823,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             {
                 if (SaveAsCanExecute(null))
                 {
-                    QuestionResponses questionResponse = AskCloseProjectConfirmation(Common.CommonResources.LocalizationResources.OpenDirtyProjectMsg, false);
+                    QuestionResponses questionResponse = AskCloseProjectConfirmation(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.OpenDirtyProjectMsg, false);
                     if (questionResponse == QuestionResponses.No)
                     {
                         this.LogInfo("< OpenExecute: Cancel");
@@ -1335,7 +1335,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                     CurrentProject.IsTemplateProject = false;
                     // A project still carrying the default ASCII project name has that information
                     // name cleared, so the saved example does not keep the placeholder name.
-                    if (CurrentProject.GlobalProperties.ProjectInformations.Name == Common.CommonResources.LocalizationResources.DefaultProjectNameASCII)
+                    if (CurrentProject.GlobalProperties.ProjectInformations.Name == JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.DefaultProjectNameASCII)
                     {
                         CurrentProject.GlobalProperties.ProjectInformations.Name = string.Empty;
                     }
@@ -1601,7 +1601,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 
             if (policyValidated)
             {
-                closeConfirmed = AskCloseProjectConfirmation(Common.CommonResources.LocalizationResources.CloseApplicationMsg);
+                closeConfirmed = AskCloseProjectConfirmation(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.CloseApplicationMsg);
                 if (closeConfirmed == QuestionResponses.Yes && CurrentProject.IsDirty)
                 {
                     // Template and read-only projects go to Save As. Other projects save in place,
@@ -1638,8 +1638,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                         string.Format(
                             CultureInfo.CurrentCulture,
                             dialogMessage,
-                            Common.CommonResources.LocalizationResources.lblOk,
-                            Common.CommonResources.LocalizationResources.lblCancel),
+                            JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.lblOk,
+                            JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.lblCancel),
                         LocalizationResources.SavingForbiddenInSpecificCase,
                         NotificationInformationLevel.Question,
                         QuestionResponses.OkCancel);
@@ -1647,7 +1647,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 else
                 {
                     closeConfirmed = AttachedView.Ask(
-                        Common.CommonResources.LocalizationResources.CloseCleanApplicationMsg,
+                        JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.CloseCleanApplicationMsg,
                         LocalizationResources.AdviceTitle,
                         NotificationInformationLevel.Question, QuestionResponses.OkCancel);
                 }

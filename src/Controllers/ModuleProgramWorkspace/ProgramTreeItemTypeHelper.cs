@@ -29,7 +29,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // The business resources are searched first, then the common ones.
             string strResult = LocalizationResources.ResourceManager.GetString(key,
                                                  System.Globalization.CultureInfo.CurrentUICulture) 
-                                ?? Common.CommonResources.LocalizationResources.ResourceManager.GetString(key, System.Globalization.CultureInfo.CurrentUICulture);
+                                ?? JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.ResourceManager.GetString(key, System.Globalization.CultureInfo.CurrentUICulture);
             // With no translation found, the key itself is shown as the title.
             if (string.IsNullOrEmpty(strResult))
                 return key;

@@ -54,7 +54,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using CommonCore.DataContractSecured;
     using CodeGeneratorService;
     
-    using Common.CommonResources;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
     using DeviceUtilities;
     using DeviceUtilities.USB;
     using Projects.ProjectSettings;

@@ -156,7 +156,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         private void AskSaveCurrentProject()
         {
             // The current project is saved only if it has changes and the user confirms
-            if (this.AskCloseProjectConfirmation(Common.CommonResources.LocalizationResources.OpenDirtyProjectMsg))
+            if (this.AskCloseProjectConfirmation(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.OpenDirtyProjectMsg))
             {
                 this.ConnectionController.MainController.SaveExecute(null, false, false);
             }
@@ -171,7 +171,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             if (this.CurrentProject.IsDeepDirty())
             {
                 var userResponse = this.AttachedView.ExecuteAndReturn(
-                    m => m.Ask(messageString, Common.CommonResources.LocalizationResources.WarningDialogTitle));
+                    m => m.Ask(messageString, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.WarningDialogTitle));
 
                 // Focus returns to the view after the dialog closes.
                 this.AttachedView.Focus();

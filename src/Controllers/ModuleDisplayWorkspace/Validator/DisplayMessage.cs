@@ -42,7 +42,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 {
                     case ApplicationOwnerType.Items:
                         if (Page != null)
-                            return string.Format("{0} - {1}", Page.LocalizedPageName, Common.CommonResources.LocalizationResources.DisplayTreeElements);
+                            return string.Format("{0} - {1}", Page.LocalizedPageName, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.DisplayTreeElements);
                         break;
                     case ApplicationOwnerType.F1Events:
                         return Resources.LocalizationResources.Display_F1_Button;
@@ -54,7 +54,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                             FooterViewModel footer = Page.Elements.FirstOrDefault(e => e is FooterViewModel) as FooterViewModel;
                             // Uses the footer's custom R2 label when it is present and not empty,
                             // otherwise the default resource text.
-                            string r2Name = footer != null && footer.R2TextProperty != null && !String.IsNullOrEmpty(footer.R2TextProperty.Value) ? footer.R2TextProperty.Value : Common.CommonResources.LocalizationResources.Display_R2_Button;
+                            string r2Name = footer != null && footer.R2TextProperty != null && !String.IsNullOrEmpty(footer.R2TextProperty.Value) ? footer.R2TextProperty.Value : JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.Display_R2_Button;
                             return string.Format("{0} - {1}", Page.LocalizedPageName, r2Name);
                         }
                         break;
@@ -63,7 +63,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                         {
                             FooterViewModel footer = Page.Elements.FirstOrDefault(e => e is FooterViewModel) as FooterViewModel;
                             // Same rule as R2, using the R3 label and default.
-                            string r2Name = footer != null && footer.R3TextProperty != null && !String.IsNullOrEmpty(footer.R3TextProperty.Value) ? footer.R3TextProperty.Value : Common.CommonResources.LocalizationResources.Display_R3_Button;
+                            string r2Name = footer != null && footer.R3TextProperty != null && !String.IsNullOrEmpty(footer.R3TextProperty.Value) ? footer.R3TextProperty.Value : JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.Display_R3_Button;
                             return string.Format("{0} - {1}", Page.LocalizedPageName, r2Name);
                         }
                         break;
@@ -72,7 +72,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                         {
                             FooterViewModel footer = Page.Elements.FirstOrDefault(e => e is FooterViewModel) as FooterViewModel;
                             // Same rule as R2, using the R4 label and default.
-                            string r2Name = footer != null && footer.R4TextProperty != null && !String.IsNullOrEmpty(footer.R4TextProperty.Value) ? footer.R4TextProperty.Value : Common.CommonResources.LocalizationResources.Display_R4_Button;
+                            string r2Name = footer != null && footer.R4TextProperty != null && !String.IsNullOrEmpty(footer.R4TextProperty.Value) ? footer.R4TextProperty.Value : JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.Display_R4_Button;
                             return string.Format("{0} - {1}", Page.LocalizedPageName, r2Name);
                         }
                         break;

@@ -552,7 +552,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             int idx;
             if (string.IsNullOrEmpty(seed))
             {
-                seed = LocalizationResources.AnimationTable;
+                seed = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.AnimationTable;
                 idx = WatchLists.Count;
             }
             else

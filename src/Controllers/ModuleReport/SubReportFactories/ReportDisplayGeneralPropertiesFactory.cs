@@ -2,7 +2,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 {
     using System.Drawing.Printing;
     using Business.Controllers.ModuleReport.Utils;
-    using Common.CommonResources;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
     using DevExpress.XtraReports.UI;
     using Entities;
     using Entities.Report;

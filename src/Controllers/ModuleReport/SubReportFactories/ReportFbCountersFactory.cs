@@ -10,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
     using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 
-    using Common.CommonResources;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
     using ReportTool;
     using Services.Report;

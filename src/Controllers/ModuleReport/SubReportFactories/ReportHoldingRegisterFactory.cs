@@ -28,7 +28,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 		{
 			internal HoldingRegisterReport(IReportRepository reportRepository, SubReport subReport, XRControl tocParent, float width, int level, out XRControl tocTitle)
 			{
-				var titleOptions = new Utils.TitleOptions(Common.CommonResources.LocalizationResources.lblHoldingRegisterTree, level, tocParent, true, true) { WidthF = width };
+				var titleOptions = new Utils.TitleOptions(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.lblHoldingRegisterTree, level, tocParent, true, true) { WidthF = width };
 				var titleBandOptions = new Utils.TitleBandOptions(titleOptions);
 				var titleBand = titleBandOptions.CreateBand(out tocTitle);
 				Bands.AddRange(new[] { titleBand });

@@ -30,7 +30,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 			{
 				// The title uses the output assembly tree label, and the rows below are read with
 				// GetOutputAssembly.
-				var titleOptions = new Utils.TitleOptions(Common.CommonResources.LocalizationResources.lblOutputAssemblyTree, level, tocParent, true, true) { WidthF = width };
+				var titleOptions = new Utils.TitleOptions(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.lblOutputAssemblyTree, level, tocParent, true, true) { WidthF = width };
 				var titleBandOptions = new Utils.TitleBandOptions(titleOptions);
 				var titleBand = titleBandOptions.CreateBand(out tocTitle);
 				Bands.AddRange(new[] { titleBand });

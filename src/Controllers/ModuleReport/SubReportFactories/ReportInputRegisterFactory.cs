@@ -30,7 +30,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 			{
 				// The title is added before the table is built, so it comes first in the band
 				// order.
-				var titleOptions = new Utils.TitleOptions(Common.CommonResources.LocalizationResources.lblInputRegisterTree, level, tocParent, true, true) { WidthF = width };
+				var titleOptions = new Utils.TitleOptions(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.lblInputRegisterTree, level, tocParent, true, true) { WidthF = width };
 				var titleBandOptions = new Utils.TitleBandOptions(titleOptions);
 				var titleBand = titleBandOptions.CreateBand(out tocTitle);
 				Bands.AddRange(new[] { titleBand });

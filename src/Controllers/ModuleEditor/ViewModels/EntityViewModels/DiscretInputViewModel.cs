@@ -15,7 +15,7 @@ using System.Linq;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels.EntityViewModels
 {
-    using Common.CommonResources;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
     /// <summary>
     /// Edits one digital input on a working copy of its settings and usage list; nothing reaches

@@ -10,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using Helpers;
     using Common.CommonCore;
     using Common.CommonHelper.Exceptions;
-    using Common.CommonResources;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
     using Entities;
     using Entities.PLCObjects.IOObjects;
 

@@ -595,7 +595,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                 if ((_validationState & DeviceBasedLadderElementValidationStates.NonAllocatedDescriptor) == DeviceBasedLadderElementValidationStates.NonAllocatedDescriptor)
                 {
-                    return string.Format(CultureInfo.CurrentCulture, Common.CommonResources.LocalizationResources.LadderOperatorNonAllocatedDescriptor, _descriptor);
+                    return string.Format(CultureInfo.CurrentCulture, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.LadderOperatorNonAllocatedDescriptor, _descriptor);
                 }
 
                 if ((_validationState & DeviceBasedLadderElementValidationStates.NotConfiguredFuctionBlock) 
@@ -631,7 +631,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if ((_validationState & DeviceBasedLadderElementValidationStates.InexistantGrafcetStep)
                     == DeviceBasedLadderElementValidationStates.InexistantGrafcetStep)
                 {
-                    return string.Format(CultureInfo.CurrentCulture, Common.CommonResources.LocalizationResources.GrafcetStepUndefined, _descriptor);
+                    return string.Format(CultureInfo.CurrentCulture, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetStepUndefined, _descriptor);
                 }
 
                 if ((_validationState & DeviceBasedLadderElementValidationStates.IoAlreadyUsed)
@@ -640,7 +640,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     // Picks the first usage that is not the user-logic usage, so the message names
                     // the other place that uses the I/O. This reads _baseObject, so it expects the
                     // base object to be set whenever this flag is set.
-                    var usage = _baseObject.Usages.FirstOrDefault(u => !u.Equals(Common.CommonResources.LocalizationResources.UserLogicUsage));
+                    var usage = _baseObject.Usages.FirstOrDefault(u => !u.Equals(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.UserLogicUsage));
                     return string.Format(CultureInfo.CurrentCulture, LocalizationResources.LadderInvalidDescriptor_IoAlreadyUsed, _descriptor, usage);
                 }
 
@@ -689,7 +689,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if ((_validationState & DeviceBasedLadderElementValidationStates.MemoryWordMultiOperandOnlineNotAllocatedError)
                    == DeviceBasedLadderElementValidationStates.MemoryWordMultiOperandOnlineNotAllocatedError)
                 {
-                    return string.Format(CultureInfo.CurrentCulture, Common.CommonResources.LocalizationResources.LadderOperatorNonAllocatedDescriptor, _descriptor);
+                    return string.Format(CultureInfo.CurrentCulture, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.LadderOperatorNonAllocatedDescriptor, _descriptor);
                 }
 
                 if ((_validationState & DeviceBasedLadderElementValidationStates.TooMuchUdfbInstanceError)

@@ -51,7 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // The description is chosen by count: more than one transition gets the plural text,
             // one or zero gets the singular. The element list is snapshotted before and after so
             // the whole batch undoes as one step.
-            GrafcetControllerChanges.BeginGrafcetTransaction(Pou.Elements.ToList(), Pou.Id, transitions.Count > 1 ? Common.CommonResources.LocalizationResources.GrafcetControllerChangesMoveTransitions : Common.CommonResources.LocalizationResources.GrafcetControllerChangesMoveTransition);
+            GrafcetControllerChanges.BeginGrafcetTransaction(Pou.Elements.ToList(), Pou.Id, transitions.Count > 1 ? JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesMoveTransitions : JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesMoveTransition);
             // Indexes newPositions with the same i, so newPositions must hold at least as many
             // points as transitions; a shorter list throws partway through, after the transaction
             // has begun and before it is ended.
@@ -93,7 +93,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 // Copy and remove happen inside one transaction so undoing the cut restores every
                 // removed element together.
-                GrafcetControllerChanges.BeginGrafcetTransaction(Pou.Elements.ToList(), Pou.Id, elementsToCut.Count() > 1 ? Common.CommonResources.LocalizationResources.GrafcetControllerChangesCutSteps : Common.CommonResources.LocalizationResources.GrafcetControllerChangesCutStep);
+                GrafcetControllerChanges.BeginGrafcetTransaction(Pou.Elements.ToList(), Pou.Id, elementsToCut.Count() > 1 ? JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesCutSteps : JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesCutStep);
                 // Copying must come before removal so the clipboard receives the elements while
                 // they are still intact in the grafcet.
                 CopyElements(elementsToCut);
