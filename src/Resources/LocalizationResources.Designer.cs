@@ -60,7 +60,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Access denied: {0}.
+        ///   Looks up a localized string similar to Access to the file "{0}" is denied..
         /// </summary>
         internal static string AccessDenied {
             get {
@@ -69,7 +69,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Action item not in last column..
+        ///   Looks up a localized string similar to Action items must be placed in the last column..
         /// </summary>
         internal static string ActionItemNotInLastColumn {
             get {
@@ -78,7 +78,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Adjustable not supported: {0}, {1}.
+        ///   Looks up a localized string similar to The adjustable option of {0} {1} is not supported and has been removed..
         /// </summary>
         internal static string AdjustableNotSupported {
             get {
@@ -96,7 +96,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Allocated template: {0}, {1}.
+        ///   Looks up a localized string similar to {0} allocated, {1} remaining.
         /// </summary>
         internal static string AllocatedTemplate {
             get {
@@ -105,7 +105,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alone in its rung error: {0}..
+        ///   Looks up a localized string similar to The instruction {0} must be alone in its rung..
         /// </summary>
         internal static string AloneInItsRungError {
             get {
@@ -114,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alt key.
+        ///   Looks up a localized string similar to Alt.
         /// </summary>
         internal static string AltKey {
             get {
@@ -123,7 +123,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application too many pages..
+        ///   Looks up a localized string similar to Analog input.
+        /// </summary>
+        internal static string AnalogInput {
+            get {
+                return ResourceManager.GetString("AnalogInput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Analog output.
+        /// </summary>
+        internal static string AnalogOutput {
+            get {
+                return ResourceManager.GetString("AnalogOutput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ANSI.
+        /// </summary>
+        internal static string AnsiCodepage {
+            get {
+                return ResourceManager.GetString("AnsiCodepage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The application has too many pages..
         /// </summary>
         internal static string ApplicationTooManyPages {
             get {
@@ -132,7 +159,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to ASCII no meaning string..
+        ///   Looks up a localized string similar to &lt;no meaning&gt;.
         /// </summary>
         internal static string AsciiNoMeaningString {
             get {
@@ -141,7 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to ASI detected.
+        ///   Looks up a localized string similar to An AS-Interface module has been detected; it cannot be converted..
         /// </summary>
         internal static string ASIDetected {
             get {
@@ -150,7 +177,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ask for backup.
+        ///   Looks up a localized string similar to Do you want to save the project first?.
         /// </summary>
         internal static string AskForBackup {
             get {
@@ -159,7 +186,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ask for backup disconnect..
+        ///   Looks up a localized string similar to The controller will be disconnected. Do you want to save the project first?.
         /// </summary>
         internal static string AskForBackupDisconnect {
             get {
@@ -168,7 +195,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ask remove TCP IO scanner..
+        ///   Looks up a localized string similar to Do you want to remove the Modbus TCP IO scanner?.
         /// </summary>
         internal static string AskRemoveTcpIoScanner {
             get {
@@ -177,7 +204,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to At init command error..
+        ///   Looks up a localized string similar to The AT initialization command is invalid..
         /// </summary>
         internal static string AtInitCommandErrorMsg {
             get {
@@ -195,7 +222,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bus coupler channel toolarge error..
+        ///   Looks up a localized string similar to The bus coupler has too many channels..
         /// </summary>
         internal static string BusCouplerChannelToolargeErrorMsg {
             get {
@@ -204,7 +231,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bus coupler FL required..
+        ///   Looks up a localized string similar to Bus couplers require a higher functional level..
         /// </summary>
         internal static string BusCouplerFlRequired {
             get {
@@ -213,7 +240,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bus coupler maximum bus coupler reached: {0}..
+        ///   Looks up a localized string similar to The maximum number of bus couplers ({0}) is reached..
         /// </summary>
         internal static string BusCouplerMaxBusCouplerReached {
             get {
@@ -222,7 +249,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bus coupler not supported..
+        ///   Looks up a localized string similar to Bus couplers are not supported by this controller..
         /// </summary>
         internal static string BusCouplerNotSupported {
             get {
@@ -231,7 +258,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot allocate indexed function block: {0}, {1}..
+        ///   Looks up a localized string similar to The indexed function block {0} cannot be allocated for {1}: no free instance is left..
         /// </summary>
         internal static string CannotAllocateIndexedFunctionBlock {
             get {
@@ -240,7 +267,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot create symbol online..
+        ///   Looks up a localized string similar to A symbol cannot be created in online mode..
         /// </summary>
         internal static string CannotCreateSymbolOnline {
             get {
@@ -249,7 +276,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot validate instruction validation service not found..
+        ///   Looks up a localized string similar to The instruction cannot be validated: the validation service was not found..
         /// </summary>
         internal static string CannotValidateInstruction_ValidationServiceNotFound {
             get {
@@ -258,7 +285,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CAN open detected.
+        ///   Looks up a localized string similar to A CANopen module has been detected; it cannot be converted..
         /// </summary>
         internal static string CANOpenDetected {
             get {
@@ -267,7 +294,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CAN open macro detected..
+        ///   Looks up a localized string similar to A CANopen macro has been detected; it cannot be converted..
         /// </summary>
         internal static string CANOpenMacroDetected {
             get {
@@ -276,7 +303,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cant remove last global instance..
+        ///   Looks up a localized string similar to The last global instance cannot be removed..
         /// </summary>
         internal static string CantRemoveLastGlobalInstance {
             get {
@@ -285,7 +312,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cant remove last udfb instance..
+        ///   Looks up a localized string similar to The last instance of a user-defined function block cannot be removed..
         /// </summary>
         internal static string CantRemoveLastUdfbInstance {
             get {
@@ -294,7 +321,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Can update fw main: {0}..
+        ///   Looks up a localized string similar to A new firmware version ({0}) is available for the controller. Do you want to update it?.
         /// </summary>
         internal static string CanUpdateFwMainMessage {
             get {
@@ -303,7 +330,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cartridge index name: {0}.
+        ///   Looks up a localized string similar to Cartridge {0}.
         /// </summary>
         internal static string CartridgeIndexName {
             get {
@@ -312,7 +339,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cartridge not found.
+        ///   Looks up a localized string similar to Cartridge not found..
         /// </summary>
         internal static string CartridgeNotFound {
             get {
@@ -321,7 +348,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Catalog not existing: {0}.
+        ///   Looks up a localized string similar to The catalog of functional level {0} does not exist..
         /// </summary>
         internal static string CatalogNotExisting {
             get {
@@ -339,7 +366,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Close app protection not set..
+        ///   Looks up a localized string similar to The application protection is not set. Do you want to close anyway?.
         /// </summary>
         internal static string CloseAppProtectionNotSet {
             get {
@@ -348,7 +375,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Close operation in progress..
+        ///   Looks up a localized string similar to An operation is in progress. Wait until it ends before closing..
         /// </summary>
         internal static string CloseOperationInProgress {
             get {
@@ -357,7 +384,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Close password protected.
+        ///   Looks up a localized string similar to The project is password protected..
         /// </summary>
         internal static string ClosePasswordProtected {
             get {
@@ -366,7 +393,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compare warning message disconnect..
+        ///   Looks up a localized string similar to Comma.
+        /// </summary>
+        internal static string CommaSeparator {
+            get {
+                return ResourceManager.GetString("CommaSeparator", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The comparison will disconnect the controller. Do you want to continue?.
         /// </summary>
         internal static string CompareWarningMessageDisconnect {
             get {
@@ -384,7 +420,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compilation error template: {0}, {1}.
+        ///   Looks up a localized string similar to Line {0}: {1}.
         /// </summary>
         internal static string CompilationErrorTemplate {
             get {
@@ -393,7 +429,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compiler message.
+        ///   Looks up a localized string similar to Compiler.
         /// </summary>
         internal static string CompilerMessageHeader {
             get {
@@ -402,7 +438,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compiler message sub.
+        ///   Looks up a localized string similar to Compiler messages.
         /// </summary>
         internal static string CompilerMessageSubHeader {
             get {
@@ -420,7 +456,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Configuration not compatible error..
+        ///   Looks up a localized string similar to The configuration is not compatible..
         /// </summary>
         internal static string ConfigurationNotCompatibleErrorMsg {
             get {
@@ -429,7 +465,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Conflict: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Conflict: the reflex output {0} of {1} is already used by {2}..
         /// </summary>
         internal static string ConflictMessage {
             get {
@@ -438,7 +474,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Connection failed..
+        ///   Looks up a localized string similar to The connection failed..
         /// </summary>
         internal static string connectionFailedMsg {
             get {
@@ -447,7 +483,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant export directory rules..
+        ///   Looks up a localized string similar to Constant double word.
+        /// </summary>
+        internal static string ConstantDoubleWord {
+            get {
+                return ResourceManager.GetString("ConstantDoubleWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select an existing folder..
         /// </summary>
         internal static string ConstantExportDirectoryRules {
             get {
@@ -456,7 +501,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant export file rules..
+        ///   Looks up a localized string similar to Enter a valid file name..
         /// </summary>
         internal static string ConstantExportFileRules {
             get {
@@ -465,7 +510,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant export indexes values..
+        ///   Looks up a localized string similar to Enter valid index values..
         /// </summary>
         internal static string ConstantExportIndexesValues {
             get {
@@ -474,7 +519,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant export mandatory positive range..
+        ///   Looks up a localized string similar to The range must be positive..
         /// </summary>
         internal static string ConstantExportMandatoryPositiveRange {
             get {
@@ -483,7 +528,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant import duplicated symbol warning..
+        ///   Looks up a localized string similar to Some symbols are duplicated and have been ignored..
         /// </summary>
         internal static string ConstantImportDuplicatedSymbolWarning {
             get {
@@ -492,7 +537,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant import file invalid..
+        ///   Looks up a localized string similar to The file is not valid..
         /// </summary>
         internal static string ConstantImportFileInvalid {
             get {
@@ -501,7 +546,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant import invalid values warning..
+        ///   Looks up a localized string similar to Some values are invalid and have been ignored..
         /// </summary>
         internal static string ConstantImportInvalidValuesWarning {
             get {
@@ -510,7 +555,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Constant import no correct entry: {0}..
+        ///   Looks up a localized string similar to The file {0} contains no valid entry..
         /// </summary>
         internal static string ConstantImportNoCorrectEntry {
             get {
@@ -519,7 +564,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Control key.
+        ///   Looks up a localized string similar to Constant memory float.
+        /// </summary>
+        internal static string ConstantMemoryFloat {
+            get {
+                return ResourceManager.GetString("ConstantMemoryFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Constant word.
+        /// </summary>
+        internal static string ConstantWord {
+            get {
+                return ResourceManager.GetString("ConstantWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ctrl.
         /// </summary>
         internal static string ControlKey {
             get {
@@ -537,7 +600,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Conversion report title 2..
+        ///   Looks up a localized string similar to  - Conversion report.
         /// </summary>
         internal static string ConversionReportTitle2 {
             get {
@@ -546,7 +609,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Convert imported udfb POU: {0}, {1}..
+        ///   Looks up a localized string similar to Rename the imported user-defined function block {1} (the existing {0} is kept)..
         /// </summary>
         internal static string ConvertImportedUdfbPouMessage {
             get {
@@ -555,7 +618,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Convert imported UDF POU: {0}, {1}..
+        ///   Looks up a localized string similar to Rename the imported user-defined function {1} (the existing {0} is kept)..
         /// </summary>
         internal static string ConvertImportedUdfPouMessage {
             get {
@@ -573,6 +636,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Controller behavior.
+        /// </summary>
+        internal static string CpuBehavior {
+            get {
+                return ResourceManager.GetString("CpuBehavior", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to CPU behavior.
         /// </summary>
         internal static string cpuBehaviorHeader {
@@ -582,7 +654,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CPU not found.
+        ///   Looks up a localized string similar to Controller not found..
         /// </summary>
         internal static string CpuNotFound {
             get {
@@ -591,7 +663,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV address label.
+        ///   Looks up a localized string similar to Creation.
+        /// </summary>
+        internal static string Creation {
+            get {
+                return ResourceManager.GetString("Creation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cross references.
+        /// </summary>
+        internal static string CrossReferences {
+            get {
+                return ResourceManager.GetString("CrossReferences", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Address.
         /// </summary>
         internal static string CsvAddressLabel {
             get {
@@ -600,7 +690,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV already assigned: {0}, {1}.
+        ///   Looks up a localized string similar to The address {0} is already assigned; the {1} is ignored..
         /// </summary>
         internal static string CsvAlreadyAssigned {
             get {
@@ -609,7 +699,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV backup failed: {0}.
+        ///   Looks up a localized string similar to The backup of the symbol list to {0} failed..
         /// </summary>
         internal static string CsvBackupFailed {
             get {
@@ -618,7 +708,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV backup succeeded: {0}.
+        ///   Looks up a localized string similar to The symbol list has been backed up to {0}..
         /// </summary>
         internal static string CsvBackupSucceeded {
             get {
@@ -627,7 +717,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV comment label.
+        ///   Looks up a localized string similar to Comment.
         /// </summary>
         internal static string CsvCommentLabel {
             get {
@@ -636,7 +726,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV creation: {0}, {1}, {2}.
+        ///   Looks up a localized string similar to {0}: {1} "{2}" created..
         /// </summary>
         internal static string CsvCreation {
             get {
@@ -645,7 +735,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV deletion: {0}, {1}, {2}.
+        ///   Looks up a localized string similar to {0}: {1} "{2}" deleted..
         /// </summary>
         internal static string CsvDeletion {
             get {
@@ -654,7 +744,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV descriptor label.
+        ///   Looks up a localized string similar to address.
         /// </summary>
         internal static string CsvDescriptorLabel {
             get {
@@ -663,7 +753,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV import failed.
+        ///   Looks up a localized string similar to The import failed..
         /// </summary>
         internal static string CsvImportFailed {
             get {
@@ -672,7 +762,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV import succeeded.
+        ///   Looks up a localized string similar to The import succeeded..
         /// </summary>
         internal static string CsvImportSucceeded {
             get {
@@ -681,7 +771,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV invalid descriptor: {0}.
+        ///   Looks up a localized string similar to Invalid address: {0}.
         /// </summary>
         internal static string CsvInvalidDescriptor {
             get {
@@ -690,7 +780,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV invalid number of fields..
+        ///   Looks up a localized string similar to Invalid number of fields..
         /// </summary>
         internal static string CsvInvalidNumberOfFields {
             get {
@@ -699,7 +789,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV invalid symbol: {0}.
+        ///   Looks up a localized string similar to Invalid symbol: {0}.
         /// </summary>
         internal static string CsvInvalidSymbol {
             get {
@@ -708,7 +798,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV replacement: {0}, {1}, {2}, {3}.
+        ///   Looks up a localized string similar to {0}: {1} "{2}" replaced by "{3}"..
         /// </summary>
         internal static string CsvReplacement {
             get {
@@ -717,7 +807,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV report at column: {0}..
+        ///   Looks up a localized string similar to column {0}.
         /// </summary>
         internal static string CsvReportAtColumn {
             get {
@@ -726,7 +816,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV report at line: {0}..
+        ///   Looks up a localized string similar to Line {0}.
         /// </summary>
         internal static string CsvReportAtLine {
             get {
@@ -735,7 +825,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV symbol label.
+        ///   Looks up a localized string similar to Symbol.
         /// </summary>
         internal static string CsvSymbolLabel {
             get {
@@ -744,7 +834,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV symbol size too big: {0}..
+        ///   Looks up a localized string similar to The symbol {0} is too long and has been truncated..
         /// </summary>
         internal static string CsvSymbolSizeTooBig {
             get {
@@ -753,7 +843,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV unknown descriptor: {0}.
+        ///   Looks up a localized string similar to Unknown address: {0}.
         /// </summary>
         internal static string CsvUnknownDescriptor {
             get {
@@ -762,7 +852,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV value label.
+        ///   Looks up a localized string similar to Value.
         /// </summary>
         internal static string CsvValueLabel {
             get {
@@ -771,7 +861,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cycle time current tooltip..
+        ///   Looks up a localized string similar to Current cycle time.
         /// </summary>
         internal static string CycleTimeCurrentTooltip {
             get {
@@ -780,7 +870,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Datalog CSV file name format: {0}..
+        ///   Looks up a localized string similar to {0}.csv.
         /// </summary>
         internal static string DatalogCsvFileNameFormat {
             get {
@@ -789,11 +879,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Datalog event log error..
+        ///   Looks up a localized string similar to The event log of the data logging is invalid..
         /// </summary>
         internal static string DatalogEventLogError {
             get {
                 return ResourceManager.GetString("DatalogEventLogError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Data logging block.
+        /// </summary>
+        internal static string DataLoggingBlock {
+            get {
+                return ResourceManager.GetString("DataLoggingBlock", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Debug.
+        /// </summary>
+        internal static string Debug {
+            get {
+                return ResourceManager.GetString("Debug", resourceCulture);
             }
         }
         
@@ -807,7 +915,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default grafcet name.
+        ///   Looks up a localized string similar to Grafcet.
         /// </summary>
         internal static string DefaultGrafcetName {
             get {
@@ -825,7 +933,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default POU name.
+        ///   Looks up a localized string similar to POU.
         /// </summary>
         internal static string DefaultPouName {
             get {
@@ -834,11 +942,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default subroutine name.
+        ///   Looks up a localized string similar to SR_{0}.
         /// </summary>
         internal static string DefaultSubroutineName {
             get {
                 return ResourceManager.GetString("DefaultSubroutineName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Deletion.
+        /// </summary>
+        internal static string Deletion {
+            get {
+                return ResourceManager.GetString("Deletion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delta mode.
+        /// </summary>
+        internal static string DeltaMode {
+            get {
+                return ResourceManager.GetString("DeltaMode", resourceCulture);
             }
         }
         
@@ -852,7 +978,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Different bit string lengths: {0}..
+        ///   Looks up a localized string similar to The bit strings {0} and {1} do not have the same length..
         /// </summary>
         internal static string DifferentBitStringLengths {
             get {
@@ -861,7 +987,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Different range lengths: {0}.
+        ///   Looks up a localized string similar to The ranges {0} and {1} do not have the same length..
         /// </summary>
         internal static string DifferentRangeLengths {
             get {
@@ -870,7 +996,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Digital input IO scanner..
+        ///   Looks up a localized string similar to Digital input.
+        /// </summary>
+        internal static string DigitalInput {
+            get {
+                return ResourceManager.GetString("DigitalInput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Digital inputs (IO scanner).
         /// </summary>
         internal static string DigitalInputIoScanner {
             get {
@@ -879,7 +1014,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Digital output IO scanner..
+        ///   Looks up a localized string similar to Digital output.
+        /// </summary>
+        internal static string DigitalOutput {
+            get {
+                return ResourceManager.GetString("DigitalOutput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Digital outputs (IO scanner).
         /// </summary>
         internal static string DigitalOutputIoScanner {
             get {
@@ -888,7 +1032,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Direct infinite loop risk..
+        ///   Looks up a localized string similar to Risk of infinite loop..
         /// </summary>
         internal static string DirectInfiniteLoopRisk {
             get {
@@ -897,7 +1041,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display f 1 button..
+        ///   Looks up a localized string similar to F1.
         /// </summary>
         internal static string Display_F1_Button {
             get {
@@ -906,7 +1050,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display f 2 button..
+        ///   Looks up a localized string similar to F2.
         /// </summary>
         internal static string Display_F2_Button {
             get {
@@ -915,7 +1059,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display info scr 1..
+        ///   Looks up a localized string similar to The unit cannot be empty..
+        /// </summary>
+        internal static string DisplayGraphUnitEmpty {
+            get {
+                return ResourceManager.GetString("DisplayGraphUnitEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Information 1.
         /// </summary>
         internal static string DisplayInfoScr1 {
             get {
@@ -924,7 +1077,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display info scr 2..
+        ///   Looks up a localized string similar to Information 2.
         /// </summary>
         internal static string DisplayInfoScr2 {
             get {
@@ -933,7 +1086,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display invalid value: {0}.
+        ///   Looks up a localized string similar to Invalid value: {0}.
         /// </summary>
         internal static string DisplayInvalidValue {
             get {
@@ -942,7 +1095,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display navigation: {0}, {1}.
+        ///   Looks up a localized string similar to Go to {0} {1}.
         /// </summary>
         internal static string DisplayNavigation {
             get {
@@ -951,7 +1104,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display navigation empty.
+        ///   Looks up a localized string similar to No navigation.
         /// </summary>
         internal static string DisplayNavigationEmpty {
             get {
@@ -960,7 +1113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display not supported func level..
+        ///   Looks up a localized string similar to The display is not supported at this functional level..
         /// </summary>
         internal static string DisplayNotSupportedFuncLevel {
             get {
@@ -969,7 +1122,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display not supported SL 1..
+        ///   Looks up a localized string similar to The display is not supported on serial line 1..
         /// </summary>
         internal static string DisplayNotSupportedSL1 {
             get {
@@ -978,7 +1131,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display not supported xintu..
+        ///   Looks up a localized string similar to The display is not supported by this controller..
         /// </summary>
         internal static string DisplayNotSupportedXintu {
             get {
@@ -987,7 +1140,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display system page already exist: {0}..
+        ///   Looks up a localized string similar to The system page {0} already exists..
         /// </summary>
         internal static string DisplaySystemPageAlreadyExist {
             get {
@@ -996,7 +1149,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cartridge consumption..
+        ///   Looks up a localized string similar to The cartridge consumption exceeds the power supply..
         /// </summary>
         internal static string dlgCartridgeConsumptionMessage {
             get {
@@ -1005,7 +1158,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Device count: {0}, {1}..
+        ///   Looks up a localized string similar to The device {0} cannot be added: the maximum of {1} expansion modules is reached..
         /// </summary>
         internal static string dlgDeviceCountMessage {
             get {
@@ -1014,7 +1167,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Device not found..
+        ///   Looks up a localized string similar to The device was not found..
         /// </summary>
         internal static string dlgDeviceNotFoundMessage {
             get {
@@ -1023,7 +1176,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Expander already used..
+        ///   Looks up a localized string similar to An expander is already used..
         /// </summary>
         internal static string dlgExpanderAlreadyUsed {
             get {
@@ -1032,7 +1185,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid cartridge: {0}, {1}..
+        ///   Looks up a localized string similar to The controller {0} does not accept the cartridge {1}..
         /// </summary>
         internal static string dlgInvalidCartridge {
             get {
@@ -1050,7 +1203,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mangement level not existing: {0}..
+        ///   Looks up a localized string similar to The functional level of {0} does not exist..
         /// </summary>
         internal static string dlgMangementLevelNotExisting {
             get {
@@ -1059,7 +1212,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Message cant reserve project..
+        ///   Looks up a localized string similar to The project cannot be reserved: it is already open..
         /// </summary>
         internal static string dlgMsgCantReserveProject {
             get {
@@ -1068,7 +1221,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not enough column for conversion..
+        ///   Looks up a localized string similar to There are not enough columns for the conversion..
         /// </summary>
         internal static string dlgNotEnoughColumnForConversion {
             get {
@@ -1077,7 +1230,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not open directly..
+        ///   Looks up a localized string similar to This file cannot be opened directly..
         /// </summary>
         internal static string dlgNotOpenDirectly {
             get {
@@ -1095,7 +1248,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Does not exist: {0}.
+        ///   Looks up a localized string similar to {0} does not exist..
         /// </summary>
         internal static string DoesNotExist {
             get {
@@ -1104,7 +1257,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Downgrade application functional level: {0}, {1}..
+        ///   Looks up a localized string similar to The device {0} requires the functional level to be lowered to {1}. Do you want to continue?.
         /// </summary>
         internal static string DowngradeApplicationFunctionnalLevel {
             get {
@@ -1113,7 +1266,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Download only mode anymore available..
+        ///   Looks up a localized string similar to The download-only mode is no longer available..
         /// </summary>
         internal static string DownloadOnlyModeAnymoreAvailableMessage {
             get {
@@ -1122,7 +1275,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Drag and drop configuration..
+        ///   Looks up a localized string similar to Drag and drop the configuration here..
         /// </summary>
         internal static string DragAndDropConfiguration {
             get {
@@ -1131,11 +1284,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Drag and drop function block configuration..
+        ///   Looks up a localized string similar to Drag and drop a function block here to configure it..
         /// </summary>
         internal static string DragAndDropFunctionBlockConfiguration {
             get {
                 return ResourceManager.GetString("DragAndDropFunctionBlockConfiguration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drive.
+        /// </summary>
+        internal static string Drive {
+            get {
+                return ResourceManager.GetString("Drive", resourceCulture);
             }
         }
         
@@ -1149,7 +1311,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dtd prohibited error..
+        ///   Looks up a localized string similar to Drums.
+        /// </summary>
+        internal static string DrumTrreItem {
+            get {
+                return ResourceManager.GetString("DrumTrreItem", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file contains a DTD, which is not allowed..
         /// </summary>
         internal static string DtdProhibitedErrorMessage {
             get {
@@ -1158,7 +1329,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Duplicate freepou assignation: {0}, {1}, {2}.
+        ///   Looks up a localized string similar to The subroutine {0} is already assigned to {1}; it is not assigned to {2}..
         /// </summary>
         internal static string DuplicateFreepouAssignation {
             get {
@@ -1167,7 +1338,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Else must be first error..
+        ///   Looks up a localized string similar to Element properties reference.
+        /// </summary>
+        internal static string ElementPropertiesReference {
+            get {
+                return ResourceManager.GetString("ElementPropertiesReference", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ELSE must be the first instruction of the rung..
         /// </summary>
         internal static string ElseMustBeFirstError {
             get {
@@ -1176,7 +1356,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Empty mast error..
+        ///   Looks up a localized string similar to The master task is empty..
         /// </summary>
         internal static string EmptyMastError {
             get {
@@ -1185,7 +1365,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Empty POU error: {0}..
+        ///   Looks up a localized string similar to The POU {0} is empty..
         /// </summary>
         internal static string EmptyPouError {
             get {
@@ -1194,7 +1374,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Empty value.
+        ///   Looks up a localized string similar to The value is empty..
         /// </summary>
         internal static string EmptyValue {
             get {
@@ -1203,7 +1383,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error..
+        ///   Looks up a localized string similar to Error.
         /// </summary>
         internal static string Error {
             get {
@@ -1212,7 +1392,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error caused by equal SR number..
+        ///   Looks up a localized string similar to Two subroutines have the same number..
         /// </summary>
         internal static string ErrorCausedByEqualSrNumberMessage {
             get {
@@ -1221,7 +1401,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error in program.
+        ///   Looks up a localized string similar to Error in the program.
         /// </summary>
         internal static string ErrorInProgram {
             get {
@@ -1230,7 +1410,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error message.
+        ///   Looks up a localized string similar to Error.
         /// </summary>
         internal static string ErrorMessageTitle {
             get {
@@ -1239,7 +1419,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error open project invalid device: {0}..
+        ///   Looks up a localized string similar to The controller {0} is not supported..
         /// </summary>
         internal static string ErrorOpenProjectInvalidDevice {
             get {
@@ -1248,7 +1428,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error open project invalid format: {0}..
+        ///   Looks up a localized string similar to The file {0} has an invalid format and cannot be opened..
         /// </summary>
         internal static string ErrorOpenProjectInvalidFormat {
             get {
@@ -1257,7 +1437,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error sample already exist: {0}..
+        ///   Looks up a localized string similar to The file {0} already exists..
         /// </summary>
         internal static string ErrorSampleAlreadyExist {
             get {
@@ -1266,7 +1446,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error simulator already running..
+        ///   Looks up a localized string similar to The simulator is already running..
         /// </summary>
         internal static string ErrorSimulatorAlreadyRunning {
             get {
@@ -1275,7 +1455,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error unknown device: {0}.
+        ///   Looks up a localized string similar to Unknown device: {0}.
         /// </summary>
         internal static string ErrorUnknownDevice {
             get {
@@ -1284,7 +1464,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error unknown device position: {0}, {1}..
+        ///   Looks up a localized string similar to Unknown device {0} at position {1}..
         /// </summary>
         internal static string ErrorUnknownDevicePosition {
             get {
@@ -1293,7 +1473,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ethernet configuration bad device name: {0}..
+        ///   Looks up a localized string similar to The device name {0} is invalid..
         /// </summary>
         internal static string EthernetConfBadDeviceName {
             get {
@@ -1302,7 +1482,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ethernet configuration device name empty..
+        ///   Looks up a localized string similar to The device name cannot be empty..
         /// </summary>
         internal static string EthernetConfDeviceNameEmpty {
             get {
@@ -1311,7 +1491,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Eth module found.
+        ///   Looks up a localized string similar to An Ethernet module has been found..
         /// </summary>
         internal static string EthModuleFound {
             get {
@@ -1320,7 +1500,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Eth module found on eth ref..
+        ///   Looks up a localized string similar to An Ethernet module has been found on a controller with Ethernet; it has been removed..
         /// </summary>
         internal static string EthModuleFoundOnEthRef {
             get {
@@ -1329,7 +1509,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Extention with indexed function block not allowed: {0}..
+        ///   Looks up a localized string similar to Event.
+        /// </summary>
+        internal static string Event {
+            get {
+                return ResourceManager.GetString("Event", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An extension cannot be used with the indexed function block {0}..
         /// </summary>
         internal static string ExtentionWithIndexedFunctionBlockNotAllowed {
             get {
@@ -1338,7 +1527,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fallback invalid range.
+        ///   Looks up a localized string similar to The fallback value is out of range..
         /// </summary>
         internal static string FallbackInvalidRange {
             get {
@@ -1365,7 +1554,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fatal error message.
+        ///   Looks up a localized string similar to Fatal error.
         /// </summary>
         internal static string FatalErrorMessageTitle {
             get {
@@ -1374,7 +1563,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to FB output written several times: {0}..
+        ///   Looks up a localized string similar to The function block output {0} is written several times..
         /// </summary>
         internal static string FbOutputWrittenSeveralTimes {
             get {
@@ -1383,7 +1572,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Field cannot exceed maximum value: {0}..
+        ///   Looks up a localized string similar to This field cannot exceed {0}..
         /// </summary>
         internal static string FieldCannotExceedMaxValue {
             get {
@@ -1392,7 +1581,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Field should be a memory bit..
+        ///   Looks up a localized string similar to This field must be a memory bit (%M)..
         /// </summary>
         internal static string FieldShouldBeAMemoryBit {
             get {
@@ -1401,7 +1590,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Field should be a memory word..
+        ///   Looks up a localized string similar to This field must be a memory word (%MW)..
         /// </summary>
         internal static string FieldShouldBeAMemoryWord {
             get {
@@ -1410,7 +1599,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fill source path.
+        ///   Looks up a localized string similar to Enter the source path..
         /// </summary>
         internal static string FillSourcePath {
             get {
@@ -1419,7 +1608,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Firmware update controller not found..
+        ///   Looks up a localized string similar to No controller was found for the firmware update..
         /// </summary>
         internal static string FirmwareUpdateControllerNotFoundMessage {
             get {
@@ -1428,7 +1617,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Firmware update controller not found.
+        ///   Looks up a localized string similar to Controller not found.
         /// </summary>
         internal static string FirmwareUpdateControllerNotFoundTitle {
             get {
@@ -1437,7 +1626,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to First bit must be lower than last bit..
+        ///   Looks up a localized string similar to The first bit must be lower than the last bit..
         /// </summary>
         internal static string FirstBitMustBeLowerThanLastBit {
             get {
@@ -1446,7 +1635,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to First word must be lower than last word..
+        ///   Looks up a localized string similar to The first word must be lower than the last word..
         /// </summary>
         internal static string FirstWordMustBeLowerThanLastWord {
             get {
@@ -1455,7 +1644,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to For block restriction in first rung of subroutine or UDF..
+        ///   Looks up a localized string similar to A FOR block is not allowed in the first rung of a subroutine or user-defined function..
         /// </summary>
         internal static string ForBlockRestrictionInFirstRungOfSubroutineOrUdf {
             get {
@@ -1464,7 +1653,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to For must be first error..
+        ///   Looks up a localized string similar to FOR must be the first instruction of the rung..
         /// </summary>
         internal static string ForMustBeFirstError {
             get {
@@ -1482,7 +1671,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function block in input not connected..
+        ///   Looks up a localized string similar to Full mode.
+        /// </summary>
+        internal static string FullMode {
+            get {
+                return ResourceManager.GetString("FullMode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An input of the function block is not connected..
         /// </summary>
         internal static string FunctionBlockInInputNotConnected {
             get {
@@ -1491,7 +1689,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function block used by motion table: {0}..
+        ///   Looks up a localized string similar to {0} is used by a motion task table and is read-only..
         /// </summary>
         internal static string FunctionBlockUsedByMotionTable {
             get {
@@ -1518,7 +1716,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function parameter is null: {0}, {1}..
+        ///   Looks up a localized string similar to Parameter {0} of {1} is empty..
         /// </summary>
         internal static string FunctionParameterIsNull {
             get {
@@ -1554,7 +1752,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Gateway service not running..
+        ///   Looks up a localized string similar to The gateway service is not running..
         /// </summary>
         internal static string GatewayServiceNotRunningMessage {
             get {
@@ -1563,7 +1761,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Global configuration message.
+        ///   Looks up a localized string similar to Global configuration.
         /// </summary>
         internal static string GlobalConfigurationMessageHeader {
             get {
@@ -1572,7 +1770,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Global programming message.
+        ///   Looks up a localized string similar to Global programming.
         /// </summary>
         internal static string GlobalProgrammingMessageHeader {
             get {
@@ -1581,7 +1779,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet is empty.
+        ///   Looks up a localized string similar to The Grafcet is empty..
         /// </summary>
         internal static string Grafcet_IsEmpty {
             get {
@@ -1590,7 +1788,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet non connected step: {0}..
+        ///   Looks up a localized string similar to The step {0} is not connected..
         /// </summary>
         internal static string Grafcet_NonConnectedStep {
             get {
@@ -1599,7 +1797,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet instruction forbidden: {0}.
+        ///   Looks up a localized string similar to The Grafcet instruction {0} is not allowed here..
         /// </summary>
         internal static string GrafcetInstructionForbidden {
             get {
@@ -1608,7 +1806,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet list no init step warning..
+        ///   Looks up a localized string similar to The Grafcet list has no initial step..
         /// </summary>
         internal static string GrafcetListNoInitStepWarningMessage {
             get {
@@ -1617,7 +1815,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet message.
+        ///   Looks up a localized string similar to Grafcet.
         /// </summary>
         internal static string GrafcetMessageHeader {
             get {
@@ -1626,7 +1824,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet no init step warning..
+        ///   Looks up a localized string similar to The Grafcet has no initial step..
         /// </summary>
         internal static string GrafcetNoInitStepWarningMessage {
             get {
@@ -1635,7 +1833,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step activation deactivation forbidden step POU..
+        ///   Looks up a localized string similar to Grafcet POU.
+        /// </summary>
+        internal static string GrafcetPou {
+            get {
+                return ResourceManager.GetString("GrafcetPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Grafcet steps.
+        /// </summary>
+        internal static string GrafcetStep {
+            get {
+                return ResourceManager.GetString("GrafcetStep", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Step activation and deactivation are not allowed in a step POU..
         /// </summary>
         internal static string GrafcetStepActivationDeactivationForbiddenStepPou {
             get {
@@ -1644,7 +1860,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step activation deactivation forbidden transition rung..
+        ///   Looks up a localized string similar to Step activation and deactivation are not allowed in a transition rung..
         /// </summary>
         internal static string GrafcetStepActivationDeactivationForbiddenTransitionRung {
             get {
@@ -1653,7 +1869,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step declaration forbidden step POU..
+        ///   Looks up a localized string similar to A step declaration is not allowed in a step POU..
         /// </summary>
         internal static string GrafcetStepDeclarationForbiddenStepPou {
             get {
@@ -1662,7 +1878,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step declaration forbidden transition rung..
+        ///   Looks up a localized string similar to A step declaration is not allowed in a transition rung..
         /// </summary>
         internal static string GrafcetStepDeclarationForbiddenTransitionRung {
             get {
@@ -1671,7 +1887,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step POU invalid..
+        ///   Looks up a localized string similar to Grafcet step POU.
+        /// </summary>
+        internal static string GrafcetStepPou {
+            get {
+                return ResourceManager.GetString("GrafcetStepPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The step POU is invalid..
         /// </summary>
         internal static string GrafcetStepPouInvalid {
             get {
@@ -1680,7 +1905,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet too much init steps warning..
+        ///   Looks up a localized string similar to The Grafcet has too many initial steps..
         /// </summary>
         internal static string GrafcetTooMuchInitStepsWarningMessage {
             get {
@@ -1689,7 +1914,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet transition POU invalid..
+        ///   Looks up a localized string similar to The transition POU is invalid..
         /// </summary>
         internal static string GrafcetTransitionPouInvalid {
             get {
@@ -1698,7 +1923,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Graphset forbiden in subroutine..
+        ///   Looks up a localized string similar to Grafcet transition rung.
+        /// </summary>
+        internal static string GrafcetTransitionRung {
+            get {
+                return ResourceManager.GetString("GrafcetTransitionRung", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Grafcet transitions.
+        /// </summary>
+        internal static string GrafcetTransitions {
+            get {
+                return ResourceManager.GetString("GrafcetTransitions", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Grafcet instructions are not allowed in a subroutine..
         /// </summary>
         internal static string GraphsetForbidenInSubroutine {
             get {
@@ -1707,7 +1950,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header cross ref.
+        ///   Looks up a localized string similar to Cross reference.
         /// </summary>
         internal static string headerCrossRef {
             get {
@@ -1716,7 +1959,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header element properties reference..
+        ///   Looks up a localized string similar to Element properties reference.
         /// </summary>
         internal static string headerElementPropertiesReference {
             get {
@@ -1725,7 +1968,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header memory consumption.
+        ///   Looks up a localized string similar to Memory consumption.
         /// </summary>
         internal static string headerMemoryConsumption {
             get {
@@ -1734,7 +1977,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header symbol list.
+        ///   Looks up a localized string similar to Symbol list.
         /// </summary>
         internal static string headerSymbolList {
             get {
@@ -1743,7 +1986,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header user function.
+        ///   Looks up a localized string similar to User function.
         /// </summary>
         internal static string headerUserFunction {
             get {
@@ -1752,7 +1995,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header user function block..
+        ///   Looks up a localized string similar to User function block.
         /// </summary>
         internal static string headerUserFunctionBlock {
             get {
@@ -1761,7 +2004,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Help text too many lines: {0}..
+        ///   Looks up a localized string similar to The help text of the page {0} has too many lines..
         /// </summary>
         internal static string HelpTextTooManyLines {
             get {
@@ -1779,7 +2022,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HSC configuration missing.
+        ///   Looks up a localized string similar to Holding register.
+        /// </summary>
+        internal static string HoldingRegister {
+            get {
+                return ResourceManager.GetString("HoldingRegister", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The HSC configuration is missing..
         /// </summary>
         internal static string HscConfigurationMissing {
             get {
@@ -1788,7 +2040,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HSC down counter converted: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to {0}: the {1} has been converted to a {2}..
         /// </summary>
         internal static string HscDownCounterConverted {
             get {
@@ -1797,7 +2049,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to If must be first error..
+        ///   Looks up a localized string similar to IF must be the first instruction of the rung..
         /// </summary>
         internal static string IfMustBeFirstError {
             get {
@@ -1806,7 +2058,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IL language.
+        ///   Looks up a localized string similar to POU.
+        /// </summary>
+        internal static string IlLadderPou {
+            get {
+                return ResourceManager.GetString("IlLadderPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rung.
+        /// </summary>
+        internal static string IlLadderRung {
+            get {
+                return ResourceManager.GetString("IlLadderRung", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to IL.
         /// </summary>
         internal static string ILLanguage {
             get {
@@ -1815,7 +2085,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error conversion failed with extra column..
+        ///   Looks up a localized string similar to IL to ladder conversion: conversion failed with extra column..
         /// </summary>
         internal static string ILtoLadderConversionError_ConversionFailedWithExtraColumn {
             get {
@@ -1824,7 +2094,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error end block not preceded by action..
+        ///   Looks up a localized string similar to IL to ladder conversion: end block not preceded by action..
         /// </summary>
         internal static string ILtoLadderConversionError_EndBlockNotPrecededByAction {
             get {
@@ -1833,7 +2103,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error FB direct access not reversible..
+        ///   Looks up a localized string similar to IL to ladder conversion: FB direct access not reversible..
         /// </summary>
         internal static string ILtoLadderConversionError_FbDirectAccessNotReversible {
             get {
@@ -1842,7 +2112,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error ladder exceeds maximum height: {0}, {1}..
+        ///   Looks up a localized string similar to The ladder would be {0} rows high; the maximum is {1}..
         /// </summary>
         internal static string ILtoLadderConversionError_LadderExceedsMaxHeight {
             get {
@@ -1851,7 +2121,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error ladder logic too long..
+        ///   Looks up a localized string similar to IL to ladder conversion: ladder logic too long..
         /// </summary>
         internal static string ILtoLadderConversionError_LadderLogicTooLong {
             get {
@@ -1860,7 +2130,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error no action before mrd or mpp..
+        ///   Looks up a localized string similar to IL to ladder conversion: no action before MRD or MPP..
         /// </summary>
         internal static string ILtoLadderConversionError_NoActionBeforeMrdOrMpp {
             get {
@@ -1869,7 +2139,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error NOP..
+        ///   Looks up a localized string similar to IL to ladder conversion: NOP..
         /// </summary>
         internal static string ILtoLadderConversionError_NOP {
             get {
@@ -1878,7 +2148,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error only assignment blocks..
+        ///   Looks up a localized string similar to IL to ladder conversion: only assignment blocks..
         /// </summary>
         internal static string ILtoLadderConversionError_OnlyAssignmentBlocks {
             get {
@@ -1887,7 +2157,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error or between mps and mpp..
+        ///   Looks up a localized string similar to IL to ladder conversion: or between MPS and MPP..
         /// </summary>
         internal static string ILtoLadderConversionError_OrBetweenMpsAndMpp {
             get {
@@ -1896,7 +2166,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error or directly after action..
+        ///   Looks up a localized string similar to IL to ladder conversion: or directly after action..
         /// </summary>
         internal static string ILtoLadderConversionError_OrDirectlyAfterAction {
             get {
@@ -1905,7 +2175,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error or directly after MPP..
+        ///   Looks up a localized string similar to IL to ladder conversion: or directly after MPP..
         /// </summary>
         internal static string ILtoLadderConversionError_OrDirectlyAfterMPP {
             get {
@@ -1914,7 +2184,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error or outside parenthesis in FB output..
+        ///   Looks up a localized string similar to IL to ladder conversion: or outside parenthesis in FB output..
         /// </summary>
         internal static string ILtoLadderConversionError_OrOutsideParenthesisInFbOutput {
             get {
@@ -1923,7 +2193,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I lto ladder conversion error useless parenthesis..
+        ///   Looks up a localized string similar to IL to ladder conversion: useless parenthesis..
         /// </summary>
         internal static string ILtoLadderConversionError_UselessParenthesis {
             get {
@@ -1932,7 +2202,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IL validation rule 38 FB cannot be nested..
+        ///   Looks up a localized string similar to Function blocks cannot be nested..
         /// </summary>
         internal static string IlValidation_Rule38_FbCannotBeNested {
             get {
@@ -1941,7 +2211,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Import POU error..
+        ///   Looks up a localized string similar to The POU cannot be imported..
         /// </summary>
         internal static string ImportPouErrorMessage {
             get {
@@ -1950,7 +2220,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Import udfb POU: {0}..
+        ///   Looks up a localized string similar to Import the user-defined function block {0}..
         /// </summary>
         internal static string ImportUdfbPouMessage {
             get {
@@ -1959,7 +2229,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Import UDF POU: {0}..
+        ///   Looks up a localized string similar to Import the user-defined function {0}..
         /// </summary>
         internal static string ImportUdfPouMessage {
             get {
@@ -1968,7 +2238,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Impossible parameter value validation: {0}, {1}..
+        ///   Looks up a localized string similar to {0} must not be greater than {1}..
         /// </summary>
         internal static string ImpossibleParameterValueValidation {
             get {
@@ -1977,7 +2247,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Incoherent blk endblk number..
+        ///   Looks up a localized string similar to The numbers of BLK and END_BLK instructions do not match..
         /// </summary>
         internal static string IncoherentBlkEndblkNumber {
             get {
@@ -1986,7 +2256,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Incompatible configuration for exch instruction: {0}..
+        ///   Looks up a localized string similar to The configuration of {0} is not compatible with the EXCH instruction..
         /// </summary>
         internal static string IncompatibleConfigurationForExchInstruction {
             get {
@@ -1995,7 +2265,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Indirect infinite loop risk: {0}..
+        ///   Looks up a localized string similar to Risk of infinite loop: {0}.
         /// </summary>
         internal static string IndirectInfiniteLoopRisk {
             get {
@@ -2004,7 +2274,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to In error status.
+        ///   Looks up a localized string similar to In error.
         /// </summary>
         internal static string InErrorStatus {
             get {
@@ -2013,7 +2283,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Nonexistent output bit format..
+        ///   Looks up a localized string similar to The output bit does not exist..
         /// </summary>
         internal static string InexistantOutputBitFormat {
             get {
@@ -2022,7 +2292,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Information..
+        ///   Looks up a localized string similar to Information.
         /// </summary>
         internal static string Information {
             get {
@@ -2031,7 +2301,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Information message.
+        ///   Looks up a localized string similar to Information.
         /// </summary>
         internal static string InformationMessageTitle {
             get {
@@ -2040,7 +2310,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Input already used by: {0}, {1}..
+        ///   Looks up a localized string similar to The input {0} is already used by {1}..
         /// </summary>
         internal static string InputAlreadyUsedBy {
             get {
@@ -2049,11 +2319,38 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Input output instance equals..
+        ///   Looks up a localized string similar to Input assembly.
+        /// </summary>
+        internal static string InputAssembly {
+            get {
+                return ResourceManager.GetString("InputAssembly", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The input and the output cannot be the same instance..
         /// </summary>
         internal static string InputOutputInstanceEquals {
             get {
                 return ResourceManager.GetString("InputOutputInstanceEquals", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Input register.
+        /// </summary>
+        internal static string InputRegister {
+            get {
+                return ResourceManager.GetString("InputRegister", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Input status.
+        /// </summary>
+        internal static string InputStatus {
+            get {
+                return ResourceManager.GetString("InputStatus", resourceCulture);
             }
         }
         
@@ -2067,7 +2364,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Integer range error: {0}, {1}..
+        ///   Looks up a localized string similar to Enter an integer between {0} and {1}..
         /// </summary>
         internal static string IntegerRangeErrorMsg {
             get {
@@ -2076,7 +2373,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid action inside parenthesis..
+        ///   Looks up a localized string similar to An action is not allowed inside parentheses..
         /// </summary>
         internal static string InvalidActionInsideParenthesis {
             get {
@@ -2094,7 +2391,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid address already assigned: {0}..
+        ///   Looks up a localized string similar to The address {0} is already assigned..
         /// </summary>
         internal static string InvalidAddressAlreadyAssigned {
             get {
@@ -2103,7 +2400,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid alarm value for PID..
+        ///   Looks up a localized string similar to Invalid alarm value..
         /// </summary>
         internal static string InvalidAlarmValueForPid {
             get {
@@ -2112,7 +2409,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid analog output for PID..
+        ///   Looks up a localized string similar to Invalid analog output..
         /// </summary>
         internal static string InvalidAnalogOutputForPid {
             get {
@@ -2121,7 +2418,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid analog output syntax for PID..
+        ///   Looks up a localized string similar to Invalid analog output syntax..
         /// </summary>
         internal static string InvalidAnalogOutputSyntaxForPid {
             get {
@@ -2130,7 +2427,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid array length.
+        ///   Looks up a localized string similar to Invalid array length..
         /// </summary>
         internal static string InvalidArrayLength {
             get {
@@ -2139,7 +2436,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid bit value.
+        ///   Looks up a localized string similar to Invalid bit value..
         /// </summary>
         internal static string InvalidBitValue {
             get {
@@ -2148,7 +2445,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid block content.
+        ///   Looks up a localized string similar to Invalid block content..
         /// </summary>
         internal static string InvalidBlockContent {
             get {
@@ -2157,7 +2454,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid block first instruction..
+        ///   Looks up a localized string similar to Invalid first instruction of the block..
         /// </summary>
         internal static string InvalidBlockFirstInstructionText {
             get {
@@ -2166,7 +2463,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid block following load..
+        ///   Looks up a localized string similar to A block cannot follow a load instruction..
         /// </summary>
         internal static string InvalidBlockFollowingLoad {
             get {
@@ -2175,7 +2472,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid block inputs order..
+        ///   Looks up a localized string similar to The block inputs are not in the right order..
         /// </summary>
         internal static string InvalidBlockInputsOrder {
             get {
@@ -2193,7 +2490,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid block last instruction..
+        ///   Looks up a localized string similar to Invalid last instruction of the block..
         /// </summary>
         internal static string InvalidBlockLastInstructionText {
             get {
@@ -2202,7 +2499,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid block outputs order..
+        ///   Looks up a localized string similar to The block outputs are not in the right order..
         /// </summary>
         internal static string InvalidBlockOutputsOrder {
             get {
@@ -2211,7 +2508,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid closing parenthesis.
+        ///   Looks up a localized string similar to Invalid closing parenthesis..
         /// </summary>
         internal static string InvalidClosingParenthesis {
             get {
@@ -2220,7 +2517,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid closing parenthesis missing..
+        ///   Looks up a localized string similar to A closing parenthesis is missing..
         /// </summary>
         internal static string InvalidClosingParenthesisMissing {
             get {
@@ -2229,7 +2526,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid conditional end.
+        ///   Looks up a localized string similar to Invalid conditional END..
         /// </summary>
         internal static string InvalidConditionalEnd {
             get {
@@ -2238,7 +2535,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid conditional jump.
+        ///   Looks up a localized string similar to Invalid conditional jump..
         /// </summary>
         internal static string InvalidConditionalJump {
             get {
@@ -2247,7 +2544,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid conversion value for PID..
+        ///   Looks up a localized string similar to Invalid conversion value..
         /// </summary>
         internal static string InvalidConversionValueForPid {
             get {
@@ -2256,7 +2553,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid end.
+        ///   Looks up a localized string similar to Invalid END..
         /// </summary>
         internal static string InvalidEnd {
             get {
@@ -2265,7 +2562,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid end date combination..
+        ///   Looks up a localized string similar to Invalid end date..
         /// </summary>
         internal static string InvalidEndDateCombination {
             get {
@@ -2274,7 +2571,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid end stack instruction..
+        ///   Looks up a localized string similar to Invalid end of stack instruction..
         /// </summary>
         internal static string InvalidEndStackInstruction {
             get {
@@ -2283,7 +2580,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid end stack instruction missing..
+        ///   Looks up a localized string similar to An end of stack instruction (MPP) is missing..
         /// </summary>
         internal static string InvalidEndStackInstructionMissing {
             get {
@@ -2292,7 +2589,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid file path.
+        ///   Looks up a localized string similar to Invalid file path..
         /// </summary>
         internal static string InvalidFilePath {
             get {
@@ -2301,7 +2598,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid filter value for PID..
+        ///   Looks up a localized string similar to Invalid filter value..
         /// </summary>
         internal static string InvalidFilterValueForPid {
             get {
@@ -2310,7 +2607,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid first instruction.
+        ///   Looks up a localized string similar to Invalid first instruction..
         /// </summary>
         internal static string InvalidFirstInstruction {
             get {
@@ -2319,7 +2616,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid function block input without load..
+        ///   Looks up a localized string similar to A function block input needs a load instruction..
         /// </summary>
         internal static string InvalidFunctionBlockInputWithoutLoad {
             get {
@@ -2337,7 +2634,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid grafcet endt transition usage..
+        ///   Looks up a localized string similar to Invalid use of the END transition in a Grafcet..
         /// </summary>
         internal static string InvalidGrafcetEndtTransitionUsage {
             get {
@@ -2346,7 +2643,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid grafcet step declaration in last instruction..
+        ///   Looks up a localized string similar to A step declaration cannot be the last instruction..
         /// </summary>
         internal static string InvalidGrafcetStepDeclarationInLastInstruction {
             get {
@@ -2355,7 +2652,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid HSC threshold: {0}, {1}.
+        ///   Looks up a localized string similar to Threshold {0} must be between 0 and {1}..
         /// </summary>
         internal static string InvalidHscThreshold {
             get {
@@ -2364,7 +2661,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid HSC threshold equals..
+        ///   Looks up a localized string similar to The thresholds must be different..
         /// </summary>
         internal static string InvalidHscThresholdEquals {
             get {
@@ -2373,7 +2670,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid HSC threshold s 0 greater than s 1..
+        ///   Looks up a localized string similar to Threshold S0 must be lower than threshold S1..
         /// </summary>
         internal static string InvalidHscThresholdS0GreaterThanS1 {
             get {
@@ -2391,7 +2688,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid instruction before first block output..
+        ///   Looks up a localized string similar to Invalid instruction before the first block output..
         /// </summary>
         internal static string InvalidInstructionBeforeFirstBlockOutput {
             get {
@@ -2400,7 +2697,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid IO maximum: {0}.
+        ///   Looks up a localized string similar to Invalid maximum: {0}.
         /// </summary>
         internal static string InvalidIoMaximum {
             get {
@@ -2409,7 +2706,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid IO maximum lower than minimum..
+        ///   Looks up a localized string similar to The maximum must be greater than the minimum..
         /// </summary>
         internal static string InvalidIoMaxLowerThanMin {
             get {
@@ -2418,7 +2715,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid IO minimum greater than maximum..
+        ///   Looks up a localized string similar to The minimum must be lower than the maximum..
         /// </summary>
         internal static string InvalidIoMinGreaterThanMax {
             get {
@@ -2427,7 +2724,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid IO minimum: {0}.
+        ///   Looks up a localized string similar to Invalid minimum: {0}.
         /// </summary>
         internal static string InvalidIoMinimum {
             get {
@@ -2436,7 +2733,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid IO using: {0}.
+        ///   Looks up a localized string similar to Invalid use of the input/output {0}..
         /// </summary>
         internal static string InvalidIOUsing {
             get {
@@ -2445,7 +2742,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid jump.
+        ///   Looks up a localized string similar to Invalid jump..
         /// </summary>
         internal static string InvalidJump {
             get {
@@ -2463,7 +2760,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid label next instruction..
+        ///   Looks up a localized string similar to Invalid instruction after the label..
         /// </summary>
         internal static string InvalidLabelNextInstruction {
             get {
@@ -2472,7 +2769,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid label not unique..
+        ///   Looks up a localized string similar to The label is not unique..
         /// </summary>
         internal static string InvalidLabelNotUnique {
             get {
@@ -2481,7 +2778,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid last non storage instruction..
+        ///   Looks up a localized string similar to The last instruction must be a storage instruction..
         /// </summary>
         internal static string InvalidLastNonStorageInstruction {
             get {
@@ -2490,7 +2787,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid measurement for PID..
+        ///   Looks up a localized string similar to Invalid measurement..
         /// </summary>
         internal static string InvalidMeasurementForPid {
             get {
@@ -2499,7 +2796,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid measure range for PID..
+        ///   Looks up a localized string similar to Invalid measure range..
         /// </summary>
         internal static string InvalidMeasureRangeForPid {
             get {
@@ -2508,7 +2805,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid middle stack instruction..
+        ///   Looks up a localized string similar to Invalid stack instruction (MRD)..
         /// </summary>
         internal static string InvalidMiddleStackInstruction {
             get {
@@ -2517,7 +2814,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid minimum maximum alarms for PID..
+        ///   Looks up a localized string similar to The low alarm must be lower than the high alarm..
         /// </summary>
         internal static string InvalidMinMaxAlarmsForPid {
             get {
@@ -2526,7 +2823,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid modulation period for PID..
+        ///   Looks up a localized string similar to Invalid modulation period..
         /// </summary>
         internal static string InvalidModulationPeriodForPid {
             get {
@@ -2535,7 +2832,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid multiple block exist..
+        ///   Looks up a localized string similar to Only one block is allowed..
         /// </summary>
         internal static string InvalidMultipleBlockExist {
             get {
@@ -2544,7 +2841,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid nested loop cond: {0}, {1}..
+        ///   Looks up a localized string similar to {0} and {1} are not correctly nested..
         /// </summary>
         internal static string InvalidNestedLoopCond {
             get {
@@ -2553,7 +2850,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid non unique endt instruction..
+        ///   Looks up a localized string similar to Only one END instruction is allowed..
         /// </summary>
         internal static string InvalidNonUniqueEndtInstruction {
             get {
@@ -2562,7 +2859,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid online modification.
+        ///   Looks up a localized string similar to This modification is not allowed online..
         /// </summary>
         internal static string InvalidOnlineModification {
             get {
@@ -2571,7 +2868,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid only one load possible..
+        ///   Looks up a localized string similar to Only one load instruction is allowed..
         /// </summary>
         internal static string InvalidOnlyOneLoadPossible {
             get {
@@ -2580,7 +2877,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid opening parenthesis.
+        ///   Looks up a localized string similar to Invalid opening parenthesis..
         /// </summary>
         internal static string InvalidOpeningParenthesis {
             get {
@@ -2589,7 +2886,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid operand address over maximum bound: {0}, {1}..
+        ///   Looks up a localized string similar to The address {0} exceeds the maximum {1}..
         /// </summary>
         internal static string InvalidOperandAddressOverMaxBound {
             get {
@@ -2598,7 +2895,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid operate inside parenthesis..
+        ///   Looks up a localized string similar to An operation is not allowed inside parentheses..
         /// </summary>
         internal static string InvalidOperateInsideParenthesis {
             get {
@@ -2607,7 +2904,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid other final instruction..
+        ///   Looks up a localized string similar to Invalid final instruction..
         /// </summary>
         internal static string InvalidOtherFinalInstruction {
             get {
@@ -2616,7 +2913,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid out or end blk without blk..
+        ///   Looks up a localized string similar to OUT_BLK or END_BLK without BLK..
         /// </summary>
         internal static string InvalidOutOrEndBlkWithoutBlk {
             get {
@@ -2625,7 +2922,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid output alarm for PID..
+        ///   Looks up a localized string similar to Invalid output alarm..
         /// </summary>
         internal static string InvalidOutputAlarmForPid {
             get {
@@ -2643,7 +2940,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid PID states for PID..
+        ///   Looks up a localized string similar to Invalid PID states word..
         /// </summary>
         internal static string InvalidPidStatesForPid {
             get {
@@ -2652,7 +2949,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid preset: {0}.
+        ///   Looks up a localized string similar to The preset must be between 0 and {0}..
         /// </summary>
         internal static string InvalidPreset {
             get {
@@ -2661,7 +2958,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid priority range: {0}, {1}.
+        ///   Looks up a localized string similar to The priority must be between {0} and {1}..
         /// </summary>
         internal static string InvalidPriorityRange {
             get {
@@ -2670,7 +2967,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid PTO preset: {0}.
+        ///   Looks up a localized string similar to The preset must be between 0 and {0}..
         /// </summary>
         internal static string InvalidPtoPreset {
             get {
@@ -2679,7 +2976,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid PWM output bit for PID..
+        ///   Looks up a localized string similar to Invalid PWM output bit..
         /// </summary>
         internal static string InvalidPwmOutputBitForPid {
             get {
@@ -2688,7 +2985,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid rising falling inside parenthesis..
+        ///   Looks up a localized string similar to A rising or falling edge is not allowed inside parentheses..
         /// </summary>
         internal static string InvalidRisingFallingInsideParenthesis {
             get {
@@ -2697,7 +2994,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid stack inside parenthesis..
+        ///   Looks up a localized string similar to A stack instruction is not allowed inside parentheses..
         /// </summary>
         internal static string InvalidStackInsideParenthesis {
             get {
@@ -2706,7 +3003,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid start date combination..
+        ///   Looks up a localized string similar to Invalid start date..
         /// </summary>
         internal static string InvalidStartDateCombination {
             get {
@@ -2715,7 +3012,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid statement inside parenthesis..
+        ///   Looks up a localized string similar to This statement is not allowed inside parentheses..
         /// </summary>
         internal static string InvalidStatementInsideParenthesis {
             get {
@@ -2724,7 +3021,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid subroutine nested call..
+        ///   Looks up a localized string similar to Invalid nested subroutine call..
         /// </summary>
         internal static string InvalidSubroutineNestedCall {
             get {
@@ -2733,7 +3030,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid syntax error..
+        ///   Looks up a localized string similar to Syntax error..
         /// </summary>
         internal static string InvalidSyntaxError {
             get {
@@ -2742,7 +3039,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid used input: {0}, {1}.
+        ///   Looks up a localized string similar to The input {0} is already used by {1}..
         /// </summary>
         internal static string InvalidUsedInput {
             get {
@@ -2751,7 +3048,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid used output: {0}, {1}.
+        ///   Looks up a localized string similar to The output {0} cannot be used: {1}.
         /// </summary>
         internal static string InvalidUsedOutput {
             get {
@@ -2760,7 +3057,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid used output bit: {0}, {1}..
+        ///   Looks up a localized string similar to The output {0} is used by {1}..
         /// </summary>
         internal static string InvalidUsedOutputBit {
             get {
@@ -2769,7 +3066,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid value.
+        ///   Looks up a localized string similar to Invalid value..
         /// </summary>
         internal static string InvalidValue {
             get {
@@ -2778,7 +3075,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid word address for PID..
+        ///   Looks up a localized string similar to Invalid word address..
         /// </summary>
         internal static string InvalidWordAddressForPid {
             get {
@@ -2787,7 +3084,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner address read only: {0}..
+        ///   Looks up a localized string similar to The IO scanner object {0} is read-only..
         /// </summary>
         internal static string IoScannerAddressReadOnly {
             get {
@@ -2796,7 +3093,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner already exists..
+        ///   Looks up a localized string similar to An IO scanner already exists..
         /// </summary>
         internal static string IoScannerAlreadyExists {
             get {
@@ -2805,7 +3102,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner device ID format: {0}..
+        ///   Looks up a localized string similar to IO scanner device {0}.
         /// </summary>
         internal static string IoScannerDeviceIdFormat {
             get {
@@ -2814,7 +3111,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner maximum device..
+        ///   Looks up a localized string similar to IO scanner devices.
+        /// </summary>
+        internal static string IoScannerDevices {
+            get {
+                return ResourceManager.GetString("IoScannerDevices", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The maximum number of IO scanner devices is reached..
         /// </summary>
         internal static string IoScannerMaxDevice {
             get {
@@ -2823,11 +3129,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner not supported func level..
+        ///   Looks up a localized string similar to The IO scanner is not supported at this functional level..
         /// </summary>
         internal static string IoScannerNotSupportedFuncLevel {
             get {
                 return ResourceManager.GetString("IoScannerNotSupportedFuncLevel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to IO scanner status.
+        /// </summary>
+        internal static string IoScannerStatus {
+            get {
+                return ResourceManager.GetString("IoScannerStatus", resourceCulture);
             }
         }
         
@@ -2841,7 +3156,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Jump not last instruction..
+        ///   Looks up a localized string similar to A jump must be the last instruction of the rung..
         /// </summary>
         internal static string JumpNotLastInstruction {
             get {
@@ -2850,7 +3165,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Label definition forbidden first rung step POU..
+        ///   Looks up a localized string similar to A label is not allowed in the first rung of a step POU..
         /// </summary>
         internal static string LabelDefinitionForbiddenFirstRungStepPou {
             get {
@@ -2859,7 +3174,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Label definition forbidden transition rung..
+        ///   Looks up a localized string similar to A label is not allowed in a transition rung..
         /// </summary>
         internal static string LabelDefinitionForbiddenTransitionRung {
             get {
@@ -2868,7 +3183,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Label definition must be first instruction..
+        ///   Looks up a localized string similar to A label must be the first instruction of the rung..
         /// </summary>
         internal static string LabelDefinitionMustBeFirstInstruction {
             get {
@@ -2877,7 +3192,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder blk extension not found: {0}..
+        ///   Looks up a localized string similar to Extension not found: {0}.
         /// </summary>
         internal static string LadderBlkExtensionNotFound {
             get {
@@ -2886,7 +3201,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder blk extensio not allowed: {0}..
+        ///   Looks up a localized string similar to Extension not allowed: {0}.
         /// </summary>
         internal static string LadderBlkExtensioNotAllowed {
             get {
@@ -2895,7 +3210,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder blk incompatible extensions: {0}..
+        ///   Looks up a localized string similar to Incompatible extensions: {0}.
         /// </summary>
         internal static string LadderBlkIncompatibleExtensions {
             get {
@@ -2904,7 +3219,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder coil invalid descriptor: {0}, {1}..
+        ///   Looks up a localized string similar to Invalid address {0} for a {1}..
         /// </summary>
         internal static string LadderCoilInvalidDescriptor {
             get {
@@ -2913,7 +3228,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder comment missing.
+        ///   Looks up a localized string similar to Comment missing..
         /// </summary>
         internal static string LadderCommentMissing {
             get {
@@ -2922,7 +3237,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder comparator invalid comparison expression: {0}..
+        ///   Looks up a localized string similar to Invalid comparison expression: {0}.
         /// </summary>
         internal static string LadderComparatorInvalidComparisonExpression {
             get {
@@ -2931,7 +3246,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder comparison formats.
+        ///   Looks up a localized string similar to Comparison formats.
         /// </summary>
         internal static string LadderComparisonFormats {
             get {
@@ -2940,7 +3255,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder comparison invalid descriptor: {0}..
+        ///   Looks up a localized string similar to Invalid address in the comparison {0}..
         /// </summary>
         internal static string LadderComparisonInvalidDescriptor {
             get {
@@ -2949,7 +3264,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder contact invalid descriptor: {0}, {1}..
+        ///   Looks up a localized string similar to Invalid address {0} for a {1}..
         /// </summary>
         internal static string LadderContactInvalidDescriptor {
             get {
@@ -2958,7 +3273,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder div rem by zero: {0}..
+        ///   Looks up a localized string similar to Division by zero: {0}.
         /// </summary>
         internal static string LadderDivRemByZero {
             get {
@@ -2967,7 +3282,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder element invalid connection: {0}..
+        ///   Looks up a localized string similar to Invalid connection of the {0}..
         /// </summary>
         internal static string LadderElementInvalidConnection {
             get {
@@ -2976,7 +3291,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder empty rung.
+        ///   Looks up a localized string similar to The rung is empty..
         /// </summary>
         internal static string LadderEmptyRung {
             get {
@@ -2985,7 +3300,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block entry input not connected: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The input {0} of the {1} {2} is not connected..
         /// </summary>
         internal static string LadderFunctionBlockEntryInputNotConnected {
             get {
@@ -2994,7 +3309,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block input invalid..
+        ///   Looks up a localized string similar to Invalid function block input..
         /// </summary>
         internal static string LadderFunctionBlockInputInvalid {
             get {
@@ -3003,7 +3318,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block invalid descriptor: {0}, {1}..
+        ///   Looks up a localized string similar to Invalid address {0} for a {1}..
         /// </summary>
         internal static string LadderFunctionBlockInvalidDescriptor {
             get {
@@ -3012,7 +3327,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block missing descriptor..
+        ///   Looks up a localized string similar to The function block address is missing..
         /// </summary>
         internal static string LadderFunctionBlockMissingDescriptor {
             get {
@@ -3021,7 +3336,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block no input: {0}..
+        ///   Looks up a localized string similar to The function block {0} has no input..
         /// </summary>
         internal static string LadderFunctionBlockNoInput {
             get {
@@ -3030,7 +3345,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block output invalid: {0}..
+        ///   Looks up a localized string similar to Invalid function block output: {0}.
         /// </summary>
         internal static string LadderFunctionBlockOutputInvalid {
             get {
@@ -3039,7 +3354,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block outputs connected together..
+        ///   Looks up a localized string similar to Function block outputs cannot be connected together..
         /// </summary>
         internal static string LadderFunctionBlockOutputsConnectedTogether {
             get {
@@ -3048,7 +3363,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder function block used as local FB instance: {0}, {1}..
+        ///   Looks up a localized string similar to The function block {0} is already used as a local instance..
         /// </summary>
         internal static string LadderFunctionBlockUsedAsLocalFbInstance {
             get {
@@ -3057,7 +3372,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder IL conversion rung cannot be converted..
+        ///   Looks up a localized string similar to The rung cannot be converted..
         /// </summary>
         internal static string LadderIlConversionRungCannotBeConverted {
             get {
@@ -3066,7 +3381,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder IL conversion rungs cannot be converted..
+        ///   Looks up a localized string similar to Some rungs cannot be converted..
         /// </summary>
         internal static string LadderIlConversionRungsCannotBeConverted {
             get {
@@ -3075,7 +3390,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder incompatible left right operands: {0}..
+        ///   Looks up a localized string similar to The left and right operands are not compatible: {0}.
         /// </summary>
         internal static string LadderIncompatibleLeftRightOperands {
             get {
@@ -3084,7 +3399,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder incompatible right right operands: {0}..
+        ///   Looks up a localized string similar to The right operands are not compatible: {0}.
         /// </summary>
         internal static string LadderIncompatibleRightRightOperands {
             get {
@@ -3093,7 +3408,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder nonexistent label or subroutine: {0}..
+        ///   Looks up a localized string similar to The label or subroutine {0} does not exist..
         /// </summary>
         internal static string LadderInexistantLabelOrSubroutine {
             get {
@@ -3102,7 +3417,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder nonexistent symbol: {0}.
+        ///   Looks up a localized string similar to The symbol {0} does not exist..
         /// </summary>
         internal static string LadderInexistantSymbol {
             get {
@@ -3111,7 +3426,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid bit string range length: {0}..
+        ///   Looks up a localized string similar to Invalid bit string length: {0}.
         /// </summary>
         internal static string LadderInvalidBitStringRangeLength {
             get {
@@ -3120,7 +3435,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid bit string with two char strings index: {0}..
+        ///   Looks up a localized string similar to Invalid bit string index: {0}.
         /// </summary>
         internal static string LadderInvalidBitStringWithTwoCharStringsIndex {
             get {
@@ -3129,7 +3444,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid boolean: {0}.
+        ///   Looks up a localized string similar to Invalid boolean value: {0}.
         /// </summary>
         internal static string LadderInvalidBoolean {
             get {
@@ -3138,7 +3453,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid descriptor: {0}.
+        ///   Looks up a localized string similar to Invalid address: {0}.
         /// </summary>
         internal static string LadderInvalidDescriptor {
             get {
@@ -3147,7 +3462,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid descriptor can not use IO module in subroutine: {0}..
+        ///   Looks up a localized string similar to The IO module object {0} cannot be used in a subroutine..
         /// </summary>
         internal static string LadderInvalidDescriptor_CanNotUseIoModuleInSubroutine {
             get {
@@ -3156,7 +3471,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid descriptor IO already used: {0}, {1}..
+        ///   Looks up a localized string similar to The object {0} is already used by {1}..
         /// </summary>
         internal static string LadderInvalidDescriptor_IoAlreadyUsed {
             get {
@@ -3165,7 +3480,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid descriptor not configured function block: {0}..
+        ///   Looks up a localized string similar to The function block {0} is not configured..
         /// </summary>
         internal static string LadderInvalidDescriptor_NotConfiguredFunctionBlock {
             get {
@@ -3174,7 +3489,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid descriptor not configured reflex output: {0}..
+        ///   Looks up a localized string similar to The reflex output {0} is not configured..
         /// </summary>
         internal static string LadderInvalidDescriptor_NotConfiguredReflexOutput {
             get {
@@ -3183,7 +3498,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid descriptor only for frequency meter: {0}..
+        ///   Looks up a localized string similar to {0} can only be used with a frequency meter..
         /// </summary>
         internal static string LadderInvalidDescriptor_OnlyForFrequencyMeter {
             get {
@@ -3192,7 +3507,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid double word descriptor: {0}..
+        ///   Looks up a localized string similar to Invalid double word: {0}.
         /// </summary>
         internal static string LadderInvalidDoubleWordDescriptor {
             get {
@@ -3201,7 +3516,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid equal arr length ranges: {0}..
+        ///   Looks up a localized string similar to The arrays {0} and {1} must have the same length..
         /// </summary>
         internal static string LadderInvalidEqualArrLengthRanges {
             get {
@@ -3210,7 +3525,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid exchange: {0}.
+        ///   Looks up a localized string similar to Invalid exchange: {0} {1} {2}.
         /// </summary>
         internal static string LadderInvalidExchange {
             get {
@@ -3219,7 +3534,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid format: {0}.
+        ///   Looks up a localized string similar to Invalid format: {0}.
         /// </summary>
         internal static string LadderInvalidFormat {
             get {
@@ -3228,7 +3543,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid index: {0}.
+        ///   Looks up a localized string similar to Invalid index: {0}.
         /// </summary>
         internal static string LadderInvalidIndex {
             get {
@@ -3237,7 +3552,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid items below function block: {0}, {1}..
+        ///   Looks up a localized string similar to The {0} {1} is not allowed below a function block..
         /// </summary>
         internal static string LadderInvalidItemsBelowFunctionBlock {
             get {
@@ -3246,7 +3561,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid left operand: {0}..
+        ///   Looks up a localized string similar to Invalid left operand: {0}.
         /// </summary>
         internal static string LadderInvalidLeftOperand {
             get {
@@ -3255,7 +3570,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid number: {0}.
+        ///   Looks up a localized string similar to Invalid number: {0}.
         /// </summary>
         internal static string LadderInvalidNumber {
             get {
@@ -3264,7 +3579,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid op 2 right operand: {0}..
+        ///   Looks up a localized string similar to Invalid second right operand: {0}.
         /// </summary>
         internal static string LadderInvalidOp2RightOperand {
             get {
@@ -3273,7 +3588,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid op 3 right operand: {0}..
+        ///   Looks up a localized string similar to Invalid third right operand: {0}.
         /// </summary>
         internal static string LadderInvalidOp3RightOperand {
             get {
@@ -3282,7 +3597,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid operand: {0}.
+        ///   Looks up a localized string similar to Invalid operand: {0}.
         /// </summary>
         internal static string LadderInvalidOperand {
             get {
@@ -3291,7 +3606,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid range: {0}.
+        ///   Looks up a localized string similar to Invalid range: {0}.
         /// </summary>
         internal static string LadderInvalidRange {
             get {
@@ -3300,7 +3615,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid reverse flow..
+        ///   Looks up a localized string similar to Invalid reverse flow..
         /// </summary>
         internal static string LadderInvalidReverseFlow {
             get {
@@ -3309,7 +3624,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid reverse or: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Invalid reverse OR at column {0}, between rows {1} and {2}..
         /// </summary>
         internal static string LadderInvalidReverseOr {
             get {
@@ -3318,7 +3633,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid right operand: {0}..
+        ///   Looks up a localized string similar to Invalid right operand: {0}.
         /// </summary>
         internal static string LadderInvalidRightOperand {
             get {
@@ -3327,7 +3642,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid single word descriptor: {0}..
+        ///   Looks up a localized string similar to Invalid word: {0}.
         /// </summary>
         internal static string LadderInvalidSingleWordDescriptor {
             get {
@@ -3336,7 +3651,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid sub descriptor: {0}..
+        ///   Looks up a localized string similar to Invalid sub-address: {0}.
         /// </summary>
         internal static string LadderInvalidSubDescriptor {
             get {
@@ -3345,7 +3660,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid symbol: {0}.
+        ///   Looks up a localized string similar to Invalid symbol: {0}.
         /// </summary>
         internal static string LadderInvalidSymbol {
             get {
@@ -3354,7 +3669,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid syntax element: {0}..
+        ///   Looks up a localized string similar to Syntax error: {0}.
         /// </summary>
         internal static string LadderInvalidSyntaxElement {
             get {
@@ -3363,7 +3678,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid syntax expression: {0}..
+        ///   Looks up a localized string similar to Syntax error in the expression {0}..
         /// </summary>
         internal static string LadderInvalidSyntaxExpression {
             get {
@@ -3372,7 +3687,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid table len for string: {0}..
+        ///   Looks up a localized string similar to The table {0} is too short for the string {1}..
         /// </summary>
         internal static string LadderInvalidTableLenForString {
             get {
@@ -3381,7 +3696,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid type left operand: {0}..
+        ///   Looks up a localized string similar to Invalid type of the left operand: {0}.
         /// </summary>
         internal static string LadderInvalidTypeLeftOperand {
             get {
@@ -3390,7 +3705,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid type op 2 right operand: {0}..
+        ///   Looks up a localized string similar to Invalid type of the second right operand: {0}.
         /// </summary>
         internal static string LadderInvalidTypeOp2RightOperand {
             get {
@@ -3399,7 +3714,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid type op 3 right operand: {0}..
+        ///   Looks up a localized string similar to Invalid type of the third right operand: {0}.
         /// </summary>
         internal static string LadderInvalidTypeOp3RightOperand {
             get {
@@ -3408,7 +3723,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid type operand: {0}..
+        ///   Looks up a localized string similar to Invalid operand type: {0}.
         /// </summary>
         internal static string LadderInvalidTypeOperand {
             get {
@@ -3417,7 +3732,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid type right operand: {0}..
+        ///   Looks up a localized string similar to Invalid type of the right operand: {0}.
         /// </summary>
         internal static string LadderInvalidTypeRightOperand {
             get {
@@ -3426,7 +3741,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder invalid word table length for instruction: {0}..
+        ///   Looks up a localized string similar to Invalid word table length {0} for {1}; expected {2}..
         /// </summary>
         internal static string LadderInvalidWordTableLengthForInstruction {
             get {
@@ -3435,7 +3750,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder jump or call missing label or subroutine..
+        ///   Looks up a localized string similar to The label or subroutine is missing..
         /// </summary>
         internal static string LadderJumpOrCallMissingLabelOrSubroutine {
             get {
@@ -3444,7 +3759,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder language.
+        ///   Looks up a localized string similar to Ladder.
         /// </summary>
         internal static string LadderLanguage {
             get {
@@ -3453,7 +3768,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder malformed value: {0}.
+        ///   Looks up a localized string similar to Malformed value: {0}.
         /// </summary>
         internal static string LadderMalformedValue {
             get {
@@ -3462,7 +3777,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder missing left operand..
+        ///   Looks up a localized string similar to The left operand is missing..
         /// </summary>
         internal static string LadderMissingLeftOperand {
             get {
@@ -3471,7 +3786,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder missing op 2 right operand..
+        ///   Looks up a localized string similar to The second right operand is missing..
         /// </summary>
         internal static string LadderMissingOp2RightOperand {
             get {
@@ -3480,7 +3795,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder missing op 3 right operand..
+        ///   Looks up a localized string similar to The third right operand is missing..
         /// </summary>
         internal static string LadderMissingOp3RightOperand {
             get {
@@ -3489,7 +3804,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder missing operand.
+        ///   Looks up a localized string similar to The operand is missing..
         /// </summary>
         internal static string LadderMissingOperand {
             get {
@@ -3498,7 +3813,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder missing operator.
+        ///   Looks up a localized string similar to The operator is missing..
         /// </summary>
         internal static string LadderMissingOperator {
             get {
@@ -3507,7 +3822,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder missing right operand..
+        ///   Looks up a localized string similar to The right operand is missing..
         /// </summary>
         internal static string LadderMissingRightOperand {
             get {
@@ -3516,7 +3831,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder multi operand comparison block not allowed..
+        ///   Looks up a localized string similar to A multi-operand comparison block is not allowed here..
         /// </summary>
         internal static string LadderMultiOperandComparisonBlockNotAllowed {
             get {
@@ -3525,7 +3840,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder multi operand operation block not allowed..
+        ///   Looks up a localized string similar to A multi-operand operation block is not allowed here..
         /// </summary>
         internal static string LadderMultiOperandOperationBlockNotAllowed {
             get {
@@ -3534,7 +3849,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder multi operand operation everywhere not allowed: {0}..
+        ///   Looks up a localized string similar to A multi-operand operation is not allowed here: {0}.
         /// </summary>
         internal static string LadderMultiOperandOperationEverywhereNotAllowed {
             get {
@@ -3543,7 +3858,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder multiple function blocks..
+        ///   Looks up a localized string similar to Several function blocks are not allowed in this rung..
         /// </summary>
         internal static string LadderMultipleFunctionBlocks {
             get {
@@ -3552,7 +3867,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder nested rung: {0}..
+        ///   Looks up a localized string similar to Nested rungs are not allowed (row {0})..
         /// </summary>
         internal static string LadderNestedRungMessage {
             get {
@@ -3561,7 +3876,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder network incomplete: {0}.
+        ///   Looks up a localized string similar to The network is incomplete at column {0}..
         /// </summary>
         internal static string LadderNetworkIncomplete {
             get {
@@ -3570,7 +3885,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder network invalid.
+        ///   Looks up a localized string similar to The network is invalid..
         /// </summary>
         internal static string LadderNetworkInvalid {
             get {
@@ -3579,7 +3894,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder not the same type: {0}..
+        ///   Looks up a localized string similar to The operands {0} and {1} are not of the same type..
         /// </summary>
         internal static string LadderNotTheSameType {
             get {
@@ -3588,7 +3903,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder object index not multiple of 16: {0}..
+        ///   Looks up a localized string similar to The object index must be a multiple of 16: {0}.
         /// </summary>
         internal static string LadderObjectIndexNotMultipleOf16 {
             get {
@@ -3597,7 +3912,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder object index not multiple of 8: {0}..
+        ///   Looks up a localized string similar to The object index must be a multiple of 8: {0}.
         /// </summary>
         internal static string LadderObjectIndexNotMultipleOf8 {
             get {
@@ -3606,7 +3921,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder obsolete descriptor: {0}.
+        ///   Looks up a localized string similar to The object {0} is obsolete..
         /// </summary>
         internal static string LadderObsoleteDescriptor {
             get {
@@ -3615,7 +3930,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder online change cannot compute diff..
+        ///   Looks up a localized string similar to The online changes cannot be computed..
         /// </summary>
         internal static string LadderOnlineChange_CannotComputeDiff {
             get {
@@ -3624,7 +3939,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder online change cannot modify jump or end..
+        ///   Looks up a localized string similar to A jump or an END cannot be modified online..
         /// </summary>
         internal static string LadderOnlineChange_CannotModifyJumpOrEnd {
             get {
@@ -3633,7 +3948,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder online change maximum lines exceeded..
+        ///   Looks up a localized string similar to The maximum number of lines modified online is exceeded..
         /// </summary>
         internal static string LadderOnlineChange_MaxLinesExceeded {
             get {
@@ -3642,7 +3957,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder only action items in last column..
+        ///   Looks up a localized string similar to Only action items are allowed in the last column..
         /// </summary>
         internal static string LadderOnlyActionItemsInLastColumn {
             get {
@@ -3651,7 +3966,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operation formats.
+        ///   Looks up a localized string similar to Operation formats.
         /// </summary>
         internal static string LadderOperationFormats {
             get {
@@ -3660,7 +3975,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operation invalid descriptor: {0}..
+        ///   Looks up a localized string similar to Invalid address in the operation {0}..
         /// </summary>
         internal static string LadderOperationInvalidDescriptor {
             get {
@@ -3669,7 +3984,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator incorrect descriptor symbol association: {0}, {1}..
+        ///   Looks up a localized string similar to The address {0} does not match the symbol {1}..
         /// </summary>
         internal static string LadderOperatorIncorrectDescriptorSymbolAssociation {
             get {
@@ -3678,7 +3993,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator incorrect symbol: {0}..
+        ///   Looks up a localized string similar to Incorrect symbol: {0}.
         /// </summary>
         internal static string LadderOperatorIncorrectSymbol {
             get {
@@ -3687,7 +4002,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator nonexistent descriptor: {0}..
+        ///   Looks up a localized string similar to The address {0} does not exist..
         /// </summary>
         internal static string LadderOperatorInexistantDescriptor {
             get {
@@ -3696,7 +4011,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator nonexistent symbol: {0}..
+        ///   Looks up a localized string similar to The symbol {0} does not exist..
         /// </summary>
         internal static string LadderOperatorInexistantSymbol {
             get {
@@ -3705,7 +4020,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator invalid operation expression: {0}..
+        ///   Looks up a localized string similar to Invalid operation expression: {0}.
         /// </summary>
         internal static string LadderOperatorInvalidOperationExpression {
             get {
@@ -3714,7 +4029,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator missing descriptor..
+        ///   Looks up a localized string similar to The address is missing..
         /// </summary>
         internal static string LadderOperatorMissingDescriptor {
             get {
@@ -3723,7 +4038,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator missing symbol: {0}..
+        ///   Looks up a localized string similar to The symbol {0} is missing..
         /// </summary>
         internal static string LadderOperatorMissingSymbol {
             get {
@@ -3732,7 +4047,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder rung invalid endt only one final item..
+        ///   Looks up a localized string similar to A rung with END can contain only one final item..
         /// </summary>
         internal static string LadderRungInvalidEndtOnlyOneFinalItem {
             get {
@@ -3741,7 +4056,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder rung invalid grafcet instruction: {0}..
+        ///   Looks up a localized string similar to Invalid Grafcet instruction: {0}.
         /// </summary>
         internal static string LadderRungInvalidGrafcetInstruction {
             get {
@@ -3750,7 +4065,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder rung invalid only final item: {0}..
+        ///   Looks up a localized string similar to The rung cannot contain only a {0}..
         /// </summary>
         internal static string LadderRungInvalidOnlyFinalItem {
             get {
@@ -3759,7 +4074,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder rung label already used: {0}..
+        ///   Looks up a localized string similar to The label {0} is already used..
         /// </summary>
         internal static string LadderRungLabelAlreayUsed {
             get {
@@ -3768,7 +4083,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder rung no final item..
+        ///   Looks up a localized string similar to The rung has no final item..
         /// </summary>
         internal static string LadderRungNoFinalItem {
             get {
@@ -3777,7 +4092,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add application instruction shortcut..
+        ///   Looks up a localized string similar to Add application instruction.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddApplicationInstructionShortcut {
             get {
@@ -3786,7 +4101,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add close branch shortcut..
+        ///   Looks up a localized string similar to Add close branch.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddCloseBranchShortcut {
             get {
@@ -3795,7 +4110,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add close contact shortcut..
+        ///   Looks up a localized string similar to Add close contact.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddCloseContactShortcut {
             get {
@@ -3804,7 +4119,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add falling pulse open branch shortcut..
+        ///   Looks up a localized string similar to Add falling pulse open branch.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddFallingPulseOpenBranchShortcut {
             get {
@@ -3813,7 +4128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add falling pulse open contact shortcut..
+        ///   Looks up a localized string similar to Add falling pulse open contact.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddFallingPulseOpenContactShortcut {
             get {
@@ -3822,7 +4137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add open branch shortcut..
+        ///   Looks up a localized string similar to Add open branch.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddOpenBranchShortcut {
             get {
@@ -3831,7 +4146,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add open contact shortcut..
+        ///   Looks up a localized string similar to Add open contact.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddOpenContactShortcut {
             get {
@@ -3840,7 +4155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add rising pulse open branch shortcut..
+        ///   Looks up a localized string similar to Add rising pulse open branch.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddRisingPulseOpenBranchShortcut {
             get {
@@ -3849,7 +4164,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 add rising pulse open contact shortcut..
+        ///   Looks up a localized string similar to Add rising pulse open contact.
         /// </summary>
         internal static string LadderSettings_AsianSet1_AddRisingPulseOpenContactShortcut {
             get {
@@ -3858,7 +4173,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 delete free draw line shortcut..
+        ///   Looks up a localized string similar to Delete free draw line.
         /// </summary>
         internal static string LadderSettings_AsianSet1_DeleteFreeDrawLineShortcut {
             get {
@@ -3867,7 +4182,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 delete horizontal line shortcut..
+        ///   Looks up a localized string similar to Delete horizontal line.
         /// </summary>
         internal static string LadderSettings_AsianSet1_DeleteHorizontalLineShortcut {
             get {
@@ -3876,7 +4191,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 delete vertical line shortcut..
+        ///   Looks up a localized string similar to Delete vertical line.
         /// </summary>
         internal static string LadderSettings_AsianSet1_DeleteVerticalLineShortcut {
             get {
@@ -3885,7 +4200,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 draw horizontal line shortcut..
+        ///   Looks up a localized string similar to Draw horizontal line.
         /// </summary>
         internal static string LadderSettings_AsianSet1_DrawHorizontalLineShortcut {
             get {
@@ -3894,7 +4209,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 draw vertical line shortcut..
+        ///   Looks up a localized string similar to Draw vertical line.
         /// </summary>
         internal static string LadderSettings_AsianSet1_DrawVerticalLineShortcut {
             get {
@@ -3903,7 +4218,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 free draw line shortcut..
+        ///   Looks up a localized string similar to Free draw line.
         /// </summary>
         internal static string LadderSettings_AsianSet1_FreeDrawLineShortcut {
             get {
@@ -3912,7 +4227,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 1 reverse operation results shortcut..
+        ///   Looks up a localized string similar to Reverse operation results.
         /// </summary>
         internal static string LadderSettings_AsianSet1_ReverseOperationResultsShortcut {
             get {
@@ -3921,7 +4236,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add close coil shortcut..
+        ///   Looks up a localized string similar to Add close coil.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddCloseCoilShortcut {
             get {
@@ -3930,7 +4245,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add close contact or shortcut..
+        ///   Looks up a localized string similar to Add close contact or.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddCloseContactOrShortcut {
             get {
@@ -3939,7 +4254,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add close contact shortcut..
+        ///   Looks up a localized string similar to Add close contact.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddCloseContactShortcut {
             get {
@@ -3948,7 +4263,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add coil shortcut..
+        ///   Looks up a localized string similar to Add coil.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddCoilShortcut {
             get {
@@ -3957,7 +4272,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add contact or shortcut..
+        ///   Looks up a localized string similar to Add contact or.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddContactOrShortcut {
             get {
@@ -3966,7 +4281,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add contact shortcut..
+        ///   Looks up a localized string similar to Add contact.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddContactShortcut {
             get {
@@ -3975,7 +4290,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 add instruction shortcut..
+        ///   Looks up a localized string similar to Add instruction.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddInstructionShortcut {
             get {
@@ -3984,7 +4299,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 draw horizontal line shortcut..
+        ///   Looks up a localized string similar to Draw horizontal line.
         /// </summary>
         internal static string LadderSettings_AsianSet2_DrawHorizontalLineShortcut {
             get {
@@ -3993,7 +4308,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 draw vertical line shortcut..
+        ///   Looks up a localized string similar to Draw vertical line.
         /// </summary>
         internal static string LadderSettings_AsianSet2_DrawVerticalLineShortcut {
             get {
@@ -4002,7 +4317,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings asian set 2 open function blocks menu..
+        ///   Looks up a localized string similar to Open function blocks menu.
         /// </summary>
         internal static string LadderSettings_AsianSet2_OpenFunctionBlocksMenu {
             get {
@@ -4011,7 +4326,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings european set add assignment shortcut..
+        ///   Looks up a localized string similar to Add assignment.
         /// </summary>
         internal static string LadderSettings_EuropeanSet_AddAssignmentShortcut {
             get {
@@ -4020,7 +4335,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings european set add normally close contact shortcut..
+        ///   Looks up a localized string similar to Add normally close contact.
         /// </summary>
         internal static string LadderSettings_EuropeanSet_AddNormallyCloseContactShortcut {
             get {
@@ -4029,7 +4344,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings european set add normally open contact shortcut..
+        ///   Looks up a localized string similar to Add normally open contact.
         /// </summary>
         internal static string LadderSettings_EuropeanSet_AddNormallyOpenContactShortcut {
             get {
@@ -4038,7 +4353,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add coil shortcut..
+        ///   Looks up a localized string similar to Add coil.
         /// </summary>
         internal static string LadderSettingsAddCoilShortcut {
             get {
@@ -4047,7 +4362,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add comparison block shortcut..
+        ///   Looks up a localized string similar to Add comparison block.
         /// </summary>
         internal static string LadderSettingsAddComparisonBlockShortcut {
             get {
@@ -4056,7 +4371,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add contact shortcut..
+        ///   Looks up a localized string similar to Add contact.
         /// </summary>
         internal static string LadderSettingsAddContactShortcut {
             get {
@@ -4065,7 +4380,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add falling edge shortcut..
+        ///   Looks up a localized string similar to Add falling edge.
         /// </summary>
         internal static string LadderSettingsAddFallingEdgeShortcut {
             get {
@@ -4074,7 +4389,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add grafcet activation coil shortcut..
+        ///   Looks up a localized string similar to Add Grafcet activation coil.
         /// </summary>
         internal static string LadderSettingsAddGrafcetActivationCoilShortcut {
             get {
@@ -4083,7 +4398,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add grafcet deactivation coil shortcut..
+        ///   Looks up a localized string similar to Add Grafcet deactivation coil.
         /// </summary>
         internal static string LadderSettingsAddGrafcetDeactivationCoilShortcut {
             get {
@@ -4092,7 +4407,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add negated contact shortcut..
+        ///   Looks up a localized string similar to Add negated contact.
         /// </summary>
         internal static string LadderSettingsAddNegatedContactShortcut {
             get {
@@ -4101,7 +4416,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add negative coil shortcut..
+        ///   Looks up a localized string similar to Add negative coil.
         /// </summary>
         internal static string LadderSettingsAddNegativeCoilShortcut {
             get {
@@ -4110,7 +4425,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add operation block shortcut..
+        ///   Looks up a localized string similar to Add operation block.
         /// </summary>
         internal static string LadderSettingsAddOperationBlockShortcut {
             get {
@@ -4119,7 +4434,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add reset coil shortcut..
+        ///   Looks up a localized string similar to Add reset coil.
         /// </summary>
         internal static string LadderSettingsAddResetCoilShortcut {
             get {
@@ -4128,7 +4443,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add rising edge shortcut..
+        ///   Looks up a localized string similar to Add rising edge.
         /// </summary>
         internal static string LadderSettingsAddRisingEdgeShortcut {
             get {
@@ -4137,7 +4452,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add rung shortcut..
+        ///   Looks up a localized string similar to Add rung.
         /// </summary>
         internal static string LadderSettingsAddRungShortcut {
             get {
@@ -4146,7 +4461,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings add set coil shortcut..
+        ///   Looks up a localized string similar to Add set coil.
         /// </summary>
         internal static string LadderSettingsAddSetCoilShortcut {
             get {
@@ -4155,7 +4470,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings basic lite shortcut set..
+        ///   Looks up a localized string similar to Basic lite shortcut set.
         /// </summary>
         internal static string LadderSettingsBasicLiteShortcutSet {
             get {
@@ -4164,7 +4479,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings branching mode off shortcut..
+        ///   Looks up a localized string similar to Branching mode off.
         /// </summary>
         internal static string LadderSettingsBranchingModeOffShortcut {
             get {
@@ -4173,7 +4488,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings branching mode on shortcut..
+        ///   Looks up a localized string similar to Branching mode on.
         /// </summary>
         internal static string LadderSettingsBranchingModeOnShortcut {
             get {
@@ -4182,7 +4497,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings delete rung shortcut..
+        ///   Looks up a localized string similar to Delete rung.
         /// </summary>
         internal static string LadderSettingsDeleteRungShortcut {
             get {
@@ -4191,7 +4506,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings draw wire shortcut..
+        ///   Looks up a localized string similar to Draw wire.
         /// </summary>
         internal static string LadderSettingsDrawWireShortcut {
             get {
@@ -4200,7 +4515,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings erase wire shortcut..
+        ///   Looks up a localized string similar to Erase wire.
         /// </summary>
         internal static string LadderSettingsEraseWireShortcut {
             get {
@@ -4209,7 +4524,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings gppa shortcut set..
+        ///   Looks up a localized string similar to Gppa shortcut set.
         /// </summary>
         internal static string LadderSettingsGppaShortcutSet {
             get {
@@ -4218,7 +4533,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings insert rung shortcut..
+        ///   Looks up a localized string similar to Insert rung.
         /// </summary>
         internal static string LadderSettingsInsertRungShortcut {
             get {
@@ -4227,7 +4542,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings open function blocks menu..
+        ///   Looks up a localized string similar to Open function blocks menu.
         /// </summary>
         internal static string LadderSettingsOpenFunctionBlocksMenu {
             get {
@@ -4236,7 +4551,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings open other items menu..
+        ///   Looks up a localized string similar to Open other items menu.
         /// </summary>
         internal static string LadderSettingsOpenOtherItemsMenu {
             get {
@@ -4245,7 +4560,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings open xor menu..
+        ///   Looks up a localized string similar to Open xor menu.
         /// </summary>
         internal static string LadderSettingsOpenXorMenu {
             get {
@@ -4254,7 +4569,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings rockwell shortcut set..
+        ///   Looks up a localized string similar to Rockwell shortcut set.
         /// </summary>
         internal static string LadderSettingsRockwellShortcutSet {
             get {
@@ -4263,7 +4578,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings selection mode shortcut..
+        ///   Looks up a localized string similar to Selection mode.
         /// </summary>
         internal static string LadderSettingsSelectionModeShortcut {
             get {
@@ -4272,7 +4587,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings so machine shortcut set..
+        ///   Looks up a localized string similar to So machine shortcut set.
         /// </summary>
         internal static string LadderSettingsSoMachineShortcutSet {
             get {
@@ -4281,7 +4596,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder settings sysmac shortcut set..
+        ///   Looks up a localized string similar to Sysmac shortcut set.
         /// </summary>
         internal static string LadderSettingsSysmacShortcutSet {
             get {
@@ -4290,7 +4605,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder step counter internal bit only for first contact: {0}, {1}..
+        ///   Looks up a localized string similar to The {0} {1} can only be the first contact of the rung..
         /// </summary>
         internal static string LadderStepCounterInternalBitOnlyForFirstContact {
             get {
@@ -4299,7 +4614,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder string not allowed..
+        ///   Looks up a localized string similar to A string is not allowed here..
         /// </summary>
         internal static string LadderStringNotAllowed {
             get {
@@ -4308,7 +4623,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder subroutine already used: {0}..
+        ///   Looks up a localized string similar to The subroutine {0} is already used..
         /// </summary>
         internal static string LadderSubroutineAlreadyUsed {
             get {
@@ -4317,7 +4632,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder subroutine in jumpcn..
+        ///   Looks up a localized string similar to A subroutine cannot be used with JMPCN..
         /// </summary>
         internal static string LadderSubroutineInJumpcn {
             get {
@@ -4326,7 +4641,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder temporary loading..
+        ///   Looks up a localized string similar to Loading....
         /// </summary>
         internal static string LadderTemporaryLoadingMessage {
             get {
@@ -4335,7 +4650,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error empty block..
+        ///   Looks up a localized string similar to Ladder to IL conversion: empty block..
         /// </summary>
         internal static string LadderToIlConversionError_EmptyBlock {
             get {
@@ -4344,7 +4659,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error invalid if else for position: {0}, {1}..
+        ///   Looks up a localized string similar to The {0} {1} is not at a valid position for an IF/ELSE/FOR..
         /// </summary>
         internal static string LadderToIlConversionError_InvalidIfElseForPosition {
             get {
@@ -4353,7 +4668,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error invalid not xor rising falling position: {0}, {1}..
+        ///   Looks up a localized string similar to The {0} {1} is not at a valid position..
         /// </summary>
         internal static string LadderToIlConversionError_InvalidNotXorRisingFallingPosition {
             get {
@@ -4362,7 +4677,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error invalid open or short position..
+        ///   Looks up a localized string similar to Ladder to IL conversion: invalid open or short position..
         /// </summary>
         internal static string LadderToIlConversionError_InvalidOpenOrShortPosition {
             get {
@@ -4371,7 +4686,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error invalid output with OR in parallel: {0}..
+        ///   Looks up a localized string similar to The output of the function block {0} cannot be in parallel with an OR..
         /// </summary>
         internal static string LadderToIlConversionError_InvalidOutputWithORInParallel {
             get {
@@ -4380,7 +4695,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error not reversible..
+        ///   Looks up a localized string similar to Ladder to IL conversion: not reversible..
         /// </summary>
         internal static string LadderToIlConversionError_NotReversible {
             get {
@@ -4389,7 +4704,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error short circuit: {0}..
+        ///   Looks up a localized string similar to Short circuit at row {0}..
         /// </summary>
         internal static string LadderToIlConversionError_ShortCircuit {
             get {
@@ -4398,7 +4713,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error too complex function block input..
+        ///   Looks up a localized string similar to Ladder to IL conversion: too complex function block input..
         /// </summary>
         internal static string LadderToIlConversionError_TooComplexFunctionBlockInput {
             get {
@@ -4407,7 +4722,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion error too complex ladder..
+        ///   Looks up a localized string similar to Ladder to IL conversion: too complex ladder..
         /// </summary>
         internal static string LadderToIlConversionError_TooComplexLadder {
             get {
@@ -4416,7 +4731,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder to IL conversion warning logic too long..
+        ///   Looks up a localized string similar to Ladder to IL conversion: logic too long..
         /// </summary>
         internal static string LadderToIlConversionWarning_LogicTooLong {
             get {
@@ -4425,7 +4740,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder too long arithmetic expression: {0}..
+        ///   Looks up a localized string similar to The arithmetic expression is too long: {0}.
         /// </summary>
         internal static string LadderTooLongArithmeticExpression {
             get {
@@ -4434,7 +4749,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder unexpected enumeration value: {0}..
+        ///   Looks up a localized string similar to Unexpected value {0} for {1}..
         /// </summary>
         internal static string LadderUnexpectedEnumerationValue {
             get {
@@ -4443,7 +4758,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder value not allowed: {0}..
+        ///   Looks up a localized string similar to Value not allowed: {0}.
         /// </summary>
         internal static string LadderValueNotAllowed {
             get {
@@ -4452,7 +4767,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder value not even: {0}..
+        ///   Looks up a localized string similar to The value must be even: {0}.
         /// </summary>
         internal static string LadderValueNotEven {
             get {
@@ -4461,7 +4776,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder value out of bounds: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The value {0} is out of bounds..
         /// </summary>
         internal static string LadderValueOutOfBounds {
             get {
@@ -4470,7 +4785,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder value out of bounds conversion: {0}..
+        ///   Looks up a localized string similar to The value {0} is out of bounds after conversion..
         /// </summary>
         internal static string LadderValueOutOfBoundsConversion {
             get {
@@ -4479,7 +4794,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder value out of minimum bound: {0}..
+        ///   Looks up a localized string similar to The value {0} is below the minimum..
         /// </summary>
         internal static string LadderValueOutOfMinBound {
             get {
@@ -4488,7 +4803,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder write into blk readonly: {0}..
+        ///   Looks up a localized string similar to Cannot write into the read-only object {0}..
         /// </summary>
         internal static string LadderWriteIntoBlkReadonly {
             get {
@@ -4497,7 +4812,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder write into blk readonly extension: {0}..
+        ///   Looks up a localized string similar to Cannot write into the read-only extension {0}..
         /// </summary>
         internal static string LadderWriteIntoBlkReadonlyExtension {
             get {
@@ -4506,7 +4821,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Can not add comment online.
+        ///   Looks up a localized string similar to A comment cannot be added online..
         /// </summary>
         internal static string lblCanNotAddCommentOnline {
             get {
@@ -4515,7 +4830,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Can not modify comment online.
+        ///   Looks up a localized string similar to A comment cannot be modified online..
         /// </summary>
         internal static string lblCanNotModifyCommentOnline {
             get {
@@ -4524,7 +4839,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fast task period: {0}, {1}.
+        ///   Looks up a localized string similar to Period (between {0} and {1} ms).
         /// </summary>
         internal static string lblFastTaskPeriod {
             get {
@@ -4533,7 +4848,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HSC forbidden type: {0}.
+        ///   Looks up a localized string similar to The type of {0} is not allowed and has been changed..
         /// </summary>
         internal static string lblHscForbiddenType {
             get {
@@ -4542,7 +4857,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HSC forbidden type in this FL: {0}.
+        ///   Looks up a localized string similar to The type of {0} is not allowed at this functional level and has been changed..
         /// </summary>
         internal static string lblHscForbiddenTypeInThisFL {
             get {
@@ -4560,7 +4875,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to License key invalid.
+        ///   Looks up a localized string similar to The license key is invalid..
         /// </summary>
         internal static string lblLicenseKeyInvalid {
             get {
@@ -4578,7 +4893,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to M 221 offer.
+        ///   Looks up a localized string similar to Logic controller offer.
         /// </summary>
         internal static string lblM221Offer {
             get {
@@ -4587,7 +4902,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Only alpha numeric character.
+        ///   Looks up a localized string similar to Only alphanumeric characters are allowed..
         /// </summary>
         internal static string lblOnlyAlphaNumericCharacter {
             get {
@@ -4605,7 +4920,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Xintu offer.
+        ///   Looks up a localized string similar to Compact controller offer.
         /// </summary>
         internal static string lblXintuOffer {
             get {
@@ -4614,7 +4929,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ld or blk must follow label or subroutine definition..
+        ///   Looks up a localized string similar to A label or subroutine definition must be followed by LD or BLK..
         /// </summary>
         internal static string LdOrBlkMustFollowLabelOrSubroutineDefinition {
             get {
@@ -4623,7 +4938,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Loop cond functional level error..
+        ///   Looks up a localized string similar to Loops and conditions are not supported at this functional level..
         /// </summary>
         internal static string LoopCondFunctionnalLevelError {
             get {
@@ -4632,7 +4947,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Loop cond index unicity error..
+        ///   Looks up a localized string similar to The loop or condition index is not unique..
         /// </summary>
         internal static string LoopCondIndexUnicityError {
             get {
@@ -4641,7 +4956,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Loop cond in transition rung..
+        ///   Looks up a localized string similar to Loops and conditions are not allowed in a transition rung..
         /// </summary>
         internal static string LoopCondInTransitionRung {
             get {
@@ -4650,7 +4965,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Loop cond rung type error..
+        ///   Looks up a localized string similar to Loops and conditions are not allowed in this type of rung..
         /// </summary>
         internal static string LoopCondRungTypeError {
             get {
@@ -4659,7 +4974,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to M 221 single counter..
+        ///   Looks up a localized string similar to single counter.
         /// </summary>
         internal static string M221SingleCounter {
             get {
@@ -4830,7 +5145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level no description..
+        ///   Looks up a localized string similar to No description..
         /// </summary>
         internal static string ManagementLevelNoDescription {
             get {
@@ -4839,7 +5154,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level unknown.
+        ///   Looks up a localized string similar to Unknown.
         /// </summary>
         internal static string ManagementLevelUnknown {
             get {
@@ -4848,7 +5163,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mapping: {0}.
+        ///   Looks up a localized string similar to {0} properties.
         /// </summary>
         internal static string mappingHeader {
             get {
@@ -4857,7 +5172,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mast task.
+        ///   Looks up a localized string similar to Master task.
         /// </summary>
         internal static string MastTask {
             get {
@@ -4866,7 +5181,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Maximum nested parentheses count exceeded..
+        ///   Looks up a localized string similar to Too many nested parentheses..
         /// </summary>
         internal static string MaximumNestedParenthesesCountExceeded {
             get {
@@ -4875,7 +5190,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Maximum nested stack count exceeded..
+        ///   Looks up a localized string similar to Too many nested stack instructions..
         /// </summary>
         internal static string MaximumNestedStackCountExceeded {
             get {
@@ -4884,7 +5199,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory bit index using error: {0}..
+        ///   Looks up a localized string similar to Memory bit.
+        /// </summary>
+        internal static string MemoryBit {
+            get {
+                return ResourceManager.GetString("MemoryBit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The memory bit {0} cannot be indexed..
         /// </summary>
         internal static string MemoryBitIndexUsingError {
             get {
@@ -4893,7 +5217,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory objects out of range: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Memory consumption.
+        /// </summary>
+        internal static string MemoryConsumption {
+            get {
+                return ResourceManager.GetString("MemoryConsumption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Memory double word.
+        /// </summary>
+        internal static string MemoryDoubleWord {
+            get {
+                return ResourceManager.GetString("MemoryDoubleWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Memory float.
+        /// </summary>
+        internal static string MemoryFloat {
+            get {
+                return ResourceManager.GetString("MemoryFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Only {0} {1} are allowed; {2} are configured and the others will be removed..
         /// </summary>
         internal static string MemoryObjectsOutOfRange {
             get {
@@ -4902,7 +5253,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory word with user define function block index not allowed: {0}..
+        ///   Looks up a localized string similar to Memory word.
+        /// </summary>
+        internal static string MemoryWord {
+            get {
+                return ResourceManager.GetString("MemoryWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A memory word cannot be indexed in a user-defined function block: {0}.
         /// </summary>
         internal static string MemoryWordWithUserDefineFunctionBlockIndexNotAllowed {
             get {
@@ -4911,7 +5271,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Message..
+        ///   Looks up a localized string similar to Message.
         /// </summary>
         internal static string Message {
             get {
@@ -4920,7 +5280,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Message priority already used: {0}, {1}..
+        ///   Looks up a localized string similar to The priority is already used by {0}: {1}.
         /// </summary>
         internal static string MessagePriorityAlreadyUsed {
             get {
@@ -4929,7 +5289,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Missing action after block output..
+        ///   Looks up a localized string similar to Messages.
+        /// </summary>
+        internal static string MessageTrreItemType {
+            get {
+                return ResourceManager.GetString("MessageTrreItemType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An action is missing after the block output..
         /// </summary>
         internal static string MissingActionAfterBlockOutput {
             get {
@@ -4938,7 +5307,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Missing loop cond element: {0}..
+        ///   Looks up a localized string similar to {0} is missing..
         /// </summary>
         internal static string MissingLoopCondElement {
             get {
@@ -4947,7 +5316,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Missing output before action: {0}..
+        ///   Looks up a localized string similar to An output is missing before the action {0}..
         /// </summary>
         internal static string MissingOutputBeforeAction {
             get {
@@ -4956,7 +5325,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Modem changed to generic: {0}..
+        ///   Looks up a localized string similar to The modem {0} has been replaced by a generic modem..
         /// </summary>
         internal static string ModemChangedToGeneric {
             get {
@@ -4965,7 +5334,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Modem port error..
+        ///   Looks up a localized string similar to The modem port is invalid..
         /// </summary>
         internal static string ModemPortErrorMsg {
             get {
@@ -4974,7 +5343,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Modem SL 2 configuration removed: {0}..
+        ///   Looks up a localized string similar to The modem configuration of serial line 2 ({0}) has been removed..
         /// </summary>
         internal static string ModemSL2ConfRemoved {
             get {
@@ -4983,7 +5352,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Modifications cancelled..
+        ///   Looks up a localized string similar to The modifications have been cancelled..
         /// </summary>
         internal static string ModificationsCancelledMessage {
             get {
@@ -5001,7 +5370,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Module configuration tocheck: {0}, {1}.
+        ///   Looks up a localized string similar to Check the configuration of the module {1} (converted from {0})..
         /// </summary>
         internal static string ModuleConfTocheck {
             get {
@@ -5010,7 +5379,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Module index name: {0}.
+        ///   Looks up a localized string similar to Module {0}.
         /// </summary>
         internal static string ModuleIndexName {
             get {
@@ -5019,7 +5388,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion table replace step..
+        ///   Looks up a localized string similar to Replace the existing step?.
         /// </summary>
         internal static string motionTableReplaceStep {
             get {
@@ -5028,7 +5397,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multiple expander error..
+        ///   Looks up a localized string similar to Only one expander is allowed..
         /// </summary>
         internal static string MultipleExpanderError {
             get {
@@ -5037,7 +5406,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multiple FB bad functional level..
+        ///   Looks up a localized string similar to Several function blocks in a rung are not supported at this functional level..
         /// </summary>
         internal static string MultipleFbBadFunctionalLevel {
             get {
@@ -5046,7 +5415,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multiple for or condition error..
+        ///   Looks up a localized string similar to Only one FOR or condition is allowed in a rung..
         /// </summary>
         internal static string MultipleForOrConditionError {
             get {
@@ -5055,7 +5424,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multiple function blocks columns overflow: {0}..
+        ///   Looks up a localized string similar to The function blocks do not fit in {0} columns..
         /// </summary>
         internal static string MultipleFunctionBlocksColumnsOverflow {
             get {
@@ -5064,7 +5433,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to NAC module found.
+        ///   Looks up a localized string similar to A NAC module has been found; it has been removed..
         /// </summary>
         internal static string NACModuleFound {
             get {
@@ -5073,7 +5442,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Name already existing error..
+        ///   Looks up a localized string similar to This name already exists..
         /// </summary>
         internal static string NameAlreadyExistingError {
             get {
@@ -5082,7 +5451,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No cartridge on CPU..
+        ///   Looks up a localized string similar to This controller does not accept a cartridge..
         /// </summary>
         internal static string NoCartridgeOnCpu {
             get {
@@ -5091,7 +5460,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No element allowed in first column: {0}..
+        ///   Looks up a localized string similar to {0} is not allowed in the first column..
         /// </summary>
         internal static string NoElementAllowedInFirstColumn {
             get {
@@ -5100,7 +5469,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No element allowed in last column..
+        ///   Looks up a localized string similar to No element is allowed in the last column..
         /// </summary>
         internal static string NoElementAllowedInLastColumn {
             get {
@@ -5118,7 +5487,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No error status.
+        ///   Looks up a localized string similar to No error.
         /// </summary>
         internal static string NoErrorStatus {
             get {
@@ -5127,7 +5496,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No file found: {0}.
+        ///   Looks up a localized string similar to No {0} file found..
         /// </summary>
         internal static string NoFileFound {
             get {
@@ -5136,7 +5505,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No firmware found: {0}.
+        ///   Looks up a localized string similar to No firmware found in {0}..
         /// </summary>
         internal static string NoFirmwareFound {
             get {
@@ -5145,7 +5514,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No folder found: {0}.
+        ///   Looks up a localized string similar to The folder {0} was not found..
         /// </summary>
         internal static string NoFolderFound {
             get {
@@ -5154,7 +5523,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No modem installed error..
+        ///   Looks up a localized string similar to No modem is installed..
         /// </summary>
         internal static string NoModemInstalledErrorMsg {
             get {
@@ -5163,7 +5532,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No more than 2 serials..
+        ///   Looks up a localized string similar to No more than two serial lines are allowed..
         /// </summary>
         internal static string NoMoreThan2Serials {
             get {
@@ -5172,7 +5541,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No more than one serial cartridge..
+        ///   Looks up a localized string similar to No more than one serial cartridge is allowed..
         /// </summary>
         internal static string NoMoreThanOneSerialCartridge {
             get {
@@ -5181,7 +5550,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to None executable program.
+        ///   Looks up a localized string similar to None.
+        /// </summary>
+        internal static string None {
+            get {
+                return ResourceManager.GetString("None", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The program cannot be executed..
         /// </summary>
         internal static string NoneExecutableProgram {
             get {
@@ -5190,7 +5568,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No PLC version firmware found..
+        ///   Looks up a localized string similar to No firmware was found for this controller version..
         /// </summary>
         internal static string NoPlcVersionFirmwareFound {
             get {
@@ -5199,7 +5577,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No selected subroutine error..
+        ///   Looks up a localized string similar to No subroutine is selected..
         /// </summary>
         internal static string NoSelectedSubroutineErrorMsg {
             get {
@@ -5208,7 +5586,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not enough UDF udfb memory..
+        ///   Looks up a localized string similar to Not enough memory for the user-defined functions and function blocks..
         /// </summary>
         internal static string NotEnoughUdfUdfbMemory {
             get {
@@ -5217,7 +5595,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to NOZ module found.
+        ///   Looks up a localized string similar to A NOZ module has been found; it has been removed..
         /// </summary>
         internal static string NOZModuleFound {
             get {
@@ -5226,7 +5604,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No z phase available: {0}..
+        ///   Looks up a localized string similar to No Z phase available: {0}.
         /// </summary>
         internal static string NoZPhaseAvailableMessage {
             get {
@@ -5235,7 +5613,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Obsolete firmware version.
+        ///   Looks up a localized string similar to The firmware version is obsolete..
         /// </summary>
         internal static string ObsoleteFirmwareVersion {
             get {
@@ -5244,7 +5622,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Offline status.
+        ///   Looks up a localized string similar to Offline.
         /// </summary>
         internal static string OfflineStatus {
             get {
@@ -5253,7 +5631,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Online change loop or conditionnal instruction..
+        ///   Looks up a localized string similar to Loops and conditional instructions cannot be modified online..
         /// </summary>
         internal static string OnlineChange_LoopOrConditionnalInstruction {
             get {
@@ -5262,7 +5640,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Online change PLC not ready to run..
+        ///   Looks up a localized string similar to The controller is not ready to run the online changes..
         /// </summary>
         internal static string OnlineChange_PlcNotReadyToRun {
             get {
@@ -5271,7 +5649,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Online compilation message sub.
+        ///   Looks up a localized string similar to Online compilation messages.
         /// </summary>
         internal static string OnlineCompilationMessageSubHeader {
             get {
@@ -5280,7 +5658,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Online modification confirm message unable to send..
+        ///   Looks up a localized string similar to The online modification cannot be sent..
         /// </summary>
         internal static string OnlineModification_ConfirmMessage_UnableToSend {
             get {
@@ -5289,7 +5667,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Online status.
+        ///   Looks up a localized string similar to Online.
         /// </summary>
         internal static string OnlineStatus {
             get {
@@ -5298,7 +5676,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Operation everywhere invalid using: {0}..
+        ///   Looks up a localized string similar to This operation cannot be used here: {0}.
         /// </summary>
         internal static string OperationEverywhereInvalidUsingMessage {
             get {
@@ -5307,7 +5685,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Out of bound index error: {0}..
+        ///   Looks up a localized string similar to The index must be less than {0}..
         /// </summary>
         internal static string OutOfBoundIndexError {
             get {
@@ -5316,7 +5694,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output already used by: {0}, {1}..
+        ///   Looks up a localized string similar to The output {0} is already used by {1}..
         /// </summary>
         internal static string OutputAlreadyUsedBy {
             get {
@@ -5325,7 +5703,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output already used template: {0}..
+        ///   Looks up a localized string similar to The output {0} is already used..
         /// </summary>
         internal static string OutputAlreadyUsedTemplate {
             get {
@@ -5334,7 +5712,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Page already exist: {0}.
+        ///   Looks up a localized string similar to Output assembly.
+        /// </summary>
+        internal static string OutputAssembly {
+            get {
+                return ResourceManager.GetString("OutputAssembly", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Output status.
+        /// </summary>
+        internal static string OutputStatus {
+            get {
+                return ResourceManager.GetString("OutputStatus", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The page {0} already exists..
         /// </summary>
         internal static string PageAlreadyExist {
             get {
@@ -5352,7 +5748,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Parallel multiple function blocks..
+        ///   Looks up a localized string similar to Function blocks cannot be placed in parallel..
         /// </summary>
         internal static string ParallelMultipleFunctionBlocks {
             get {
@@ -5361,7 +5757,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste impossible too much subroutines: {0}..
+        ///   Looks up a localized string similar to Paste impossible: the maximum number of subroutines ({0}) would be exceeded..
         /// </summary>
         internal static string PasteImpossibleTooMuchSubroutines {
             get {
@@ -5370,7 +5766,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste impossible too much user function blocks: {0}..
+        ///   Looks up a localized string similar to Paste impossible: the maximum number of user-defined function blocks ({0}) would be exceeded..
         /// </summary>
         internal static string PasteImpossibleTooMuchUserFunctionBlocks {
             get {
@@ -5379,7 +5775,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste impossible too much user functions: {0}..
+        ///   Looks up a localized string similar to Paste impossible: the maximum number of user-defined functions ({0}) would be exceeded..
         /// </summary>
         internal static string PasteImpossibleTooMuchUserFunctions {
             get {
@@ -5388,7 +5784,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste incompatible address index: {0}..
+        ///   Looks up a localized string similar to Paste impossible: the address index of {0} is not compatible..
         /// </summary>
         internal static string PasteIncompatibleAddressIndexMessage {
             get {
@@ -5397,7 +5793,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste incompatible double display..
+        ///   Looks up a localized string similar to Paste impossible: only one display is allowed..
         /// </summary>
         internal static string PasteIncompatibleDoubleDisplay {
             get {
@@ -5406,7 +5802,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste incompatible double modem..
+        ///   Looks up a localized string similar to Paste impossible: only one modem is allowed..
         /// </summary>
         internal static string PasteIncompatibleDoubleModem {
             get {
@@ -5415,7 +5811,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Periodic time milli seconds: {0}..
+        ///   Looks up a localized string similar to {0} ms.
         /// </summary>
         internal static string PeriodicTimeMilliSeconds {
             get {
@@ -5424,7 +5820,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Phone number error..
+        ///   Looks up a localized string similar to The phone number is invalid..
         /// </summary>
         internal static string PhoneNumberErrorMsg {
             get {
@@ -5433,7 +5829,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PI dat warning: {0}..
+        ///   Looks up a localized string similar to PID.
+        /// </summary>
+        internal static string PID {
+            get {
+                return ResourceManager.GetString("PID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The auto-tuning of {0} must be checked after conversion..
         /// </summary>
         internal static string PIDatWarning {
             get {
@@ -5442,7 +5847,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PID bad configured.
+        ///   Looks up a localized string similar to The PID is not correctly configured..
         /// </summary>
         internal static string PidBadConfigured {
             get {
@@ -5451,7 +5856,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PID bit error..
+        ///   Looks up a localized string similar to Enter a bit..
         /// </summary>
         internal static string PidBitError {
             get {
@@ -5460,7 +5865,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PID m wx error..
+        ///   Looks up a localized string similar to Enter a memory word (%MW)..
         /// </summary>
         internal static string PidMWxError {
             get {
@@ -5469,7 +5874,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PID mx error..
+        ///   Looks up a localized string similar to Enter a memory bit (%M)..
         /// </summary>
         internal static string PidMxError {
             get {
@@ -5478,7 +5883,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PID mx kw or const error: {0}, {1}..
+        ///   Looks up a localized string similar to Enter a %MW, a %KW or a constant between {0} and {1}..
         /// </summary>
         internal static string PidMxKwOrConstError {
             get {
@@ -5487,7 +5892,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PID output already used in configuration..
+        ///   Looks up a localized string similar to The PID output is already used in the configuration..
         /// </summary>
         internal static string PidOutputAlreadyUsedInConfiguration {
             get {
@@ -5496,7 +5901,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PL cconversion: {0}, {1}.
+        ///   Looks up a localized string similar to The controller {0} has been converted to {1}..
         /// </summary>
         internal static string PLCconversion {
             get {
@@ -5505,7 +5910,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PLSPW mconversion: {0}.
+        ///   Looks up a localized string similar to The PLS/PWM configuration of {0} has been converted..
         /// </summary>
         internal static string PLSPWMconversion {
             get {
@@ -5514,7 +5919,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Post configuration image impossible error..
+        ///   Looks up a localized string similar to The post configuration image cannot be created..
         /// </summary>
         internal static string PostConfImageImpossibleError {
             get {
@@ -5523,7 +5928,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Previous operation failed.
+        ///   Looks up a localized string similar to The previous operation failed..
         /// </summary>
         internal static string PreviousOperationFailed {
             get {
@@ -5532,7 +5937,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Priority conversion report error..
+        ///   Looks up a localized string similar to The priorities cannot be converted..
         /// </summary>
         internal static string PriorityConversionReportError {
             get {
@@ -5541,7 +5946,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Priority conversion report: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The priority of {0} has been changed from {1} to {2}..
         /// </summary>
         internal static string PriorityConversionReportMessage {
             get {
@@ -5550,7 +5955,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes add rung..
+        ///   Looks up a localized string similar to Add rung.
         /// </summary>
         internal static string ProgramControllerChangesAddRung {
             get {
@@ -5559,7 +5964,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes change free POU comment..
+        ///   Looks up a localized string similar to Change free POU comment.
         /// </summary>
         internal static string ProgramControllerChangesChangeFreePouComment {
             get {
@@ -5568,7 +5973,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes change POU comment..
+        ///   Looks up a localized string similar to Change POU comment.
         /// </summary>
         internal static string ProgramControllerChangesChangePouComment {
             get {
@@ -5577,7 +5982,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes change rung comment..
+        ///   Looks up a localized string similar to Change rung comment.
         /// </summary>
         internal static string ProgramControllerChangesChangeRungComment {
             get {
@@ -5586,7 +5991,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes change rung label index..
+        ///   Looks up a localized string similar to Change rung label index.
         /// </summary>
         internal static string ProgramControllerChangesChangeRungLabelIndex {
             get {
@@ -5595,7 +6000,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes change rung label type..
+        ///   Looks up a localized string similar to Change rung label type.
         /// </summary>
         internal static string ProgramControllerChangesChangeRungLabelType {
             get {
@@ -5604,7 +6009,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes change subroutine number..
+        ///   Looks up a localized string similar to Change subroutine number.
         /// </summary>
         internal static string ProgramControllerChangesChangeSubroutineNumber {
             get {
@@ -5613,7 +6018,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes insert rung..
+        ///   Looks up a localized string similar to Insert rung.
         /// </summary>
         internal static string ProgramControllerChangesInsertRung {
             get {
@@ -5622,7 +6027,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes move POU..
+        ///   Looks up a localized string similar to Move POU.
         /// </summary>
         internal static string ProgramControllerChangesMovePou {
             get {
@@ -5631,7 +6036,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes move rung..
+        ///   Looks up a localized string similar to Move rung.
         /// </summary>
         internal static string ProgramControllerChangesMoveRung {
             get {
@@ -5640,7 +6045,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes remove rung..
+        ///   Looks up a localized string similar to Remove rung.
         /// </summary>
         internal static string ProgramControllerChangesRemoveRung {
             get {
@@ -5649,7 +6054,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes rename free POU..
+        ///   Looks up a localized string similar to Rename free POU.
         /// </summary>
         internal static string ProgramControllerChangesRenameFreePou {
             get {
@@ -5658,7 +6063,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes rename grafcet step POU..
+        ///   Looks up a localized string similar to Rename Grafcet step POU.
         /// </summary>
         internal static string ProgramControllerChangesRenameGrafcetStepPou {
             get {
@@ -5667,7 +6072,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes rename POU..
+        ///   Looks up a localized string similar to Rename POU.
         /// </summary>
         internal static string ProgramControllerChangesRenamePou {
             get {
@@ -5676,7 +6081,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes rename rung..
+        ///   Looks up a localized string similar to Rename rung.
         /// </summary>
         internal static string ProgramControllerChangesRenameRung {
             get {
@@ -5685,7 +6090,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes rename transition..
+        ///   Looks up a localized string similar to Rename transition.
         /// </summary>
         internal static string ProgramControllerChangesRenameTransition {
             get {
@@ -5694,7 +6099,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program controller changes rename user function POU..
+        ///   Looks up a localized string similar to Rename user function POU.
         /// </summary>
         internal static string ProgramControllerChangesRenameUserFunctionPou {
             get {
@@ -5703,7 +6108,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program image impossible error..
+        ///   Looks up a localized string similar to The program image cannot be created..
         /// </summary>
         internal static string ProgramImageImpossibleError {
             get {
@@ -5712,7 +6117,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add free POU..
+        ///   Looks up a localized string similar to Add free POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddFreePou {
             get {
@@ -5721,7 +6126,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add free POU to event..
+        ///   Looks up a localized string similar to Add free POU to event.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddFreePouToEvent {
             get {
@@ -5730,7 +6135,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add free POU to fast task..
+        ///   Looks up a localized string similar to Add free POU to fast task.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddFreePouToFastTask {
             get {
@@ -5739,7 +6144,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add grafcet POU..
+        ///   Looks up a localized string similar to Add Grafcet POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddGrafcetPou {
             get {
@@ -5748,7 +6153,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add POU..
+        ///   Looks up a localized string similar to Add POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddPou {
             get {
@@ -5757,7 +6162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add user function block..
+        ///   Looks up a localized string similar to Add user function block.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddUserFunctionBlock {
             get {
@@ -5766,7 +6171,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add user function POU..
+        ///   Looks up a localized string similar to Add user function POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddUserFunctionPou {
             get {
@@ -5775,7 +6180,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes add watch list..
+        ///   Looks up a localized string similar to Add watch list.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddWatchList {
             get {
@@ -5784,7 +6189,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes assign free POU..
+        ///   Looks up a localized string similar to Assign free POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesAssignFreePou {
             get {
@@ -5793,7 +6198,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes import free pous..
+        ///   Looks up a localized string similar to Import free POUs.
         /// </summary>
         internal static string ProgramTreeControllerChangesImportFreePous {
             get {
@@ -5802,7 +6207,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes import pous..
+        ///   Looks up a localized string similar to Import POUs.
         /// </summary>
         internal static string ProgramTreeControllerChangesImportPous {
             get {
@@ -5811,7 +6216,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes import watch lists..
+        ///   Looks up a localized string similar to Import watch lists.
         /// </summary>
         internal static string ProgramTreeControllerChangesImportWatchLists {
             get {
@@ -5820,7 +6225,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes paste free pous..
+        ///   Looks up a localized string similar to Paste free POUs.
         /// </summary>
         internal static string ProgramTreeControllerChangesPasteFreePous {
             get {
@@ -5829,7 +6234,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes paste pous..
+        ///   Looks up a localized string similar to Paste POUs.
         /// </summary>
         internal static string ProgramTreeControllerChangesPastePous {
             get {
@@ -5838,7 +6243,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes paste rung..
+        ///   Looks up a localized string similar to Paste rung.
         /// </summary>
         internal static string ProgramTreeControllerChangesPasteRung {
             get {
@@ -5847,7 +6252,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes paste rungs..
+        ///   Looks up a localized string similar to Paste rungs.
         /// </summary>
         internal static string ProgramTreeControllerChangesPasteRungs {
             get {
@@ -5856,7 +6261,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes paste watch lists..
+        ///   Looks up a localized string similar to Paste watch lists.
         /// </summary>
         internal static string ProgramTreeControllerChangesPasteWatchLists {
             get {
@@ -5865,7 +6270,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove free POU..
+        ///   Looks up a localized string similar to Remove free POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveFreePou {
             get {
@@ -5874,7 +6279,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove free POU to event..
+        ///   Looks up a localized string similar to Remove free POU to event.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveFreePouToEvent {
             get {
@@ -5883,7 +6288,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove free POU to fast task..
+        ///   Looks up a localized string similar to Remove free POU to fast task.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveFreePouToFastTask {
             get {
@@ -5892,7 +6297,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove grafcet POU..
+        ///   Looks up a localized string similar to Remove Grafcet POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveGrafcetPou {
             get {
@@ -5901,7 +6306,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove POU..
+        ///   Looks up a localized string similar to Remove POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemovePou {
             get {
@@ -5910,7 +6315,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove rungs..
+        ///   Looks up a localized string similar to Remove rungs.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveRungs {
             get {
@@ -5919,7 +6324,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove user function block..
+        ///   Looks up a localized string similar to Remove user function block.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveUserFunctionBlock {
             get {
@@ -5928,7 +6333,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove user function POU..
+        ///   Looks up a localized string similar to Remove user function POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveUserFunctionPou {
             get {
@@ -5937,7 +6342,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes remove watch list..
+        ///   Looks up a localized string similar to Remove watch list.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveWatchList {
             get {
@@ -5946,7 +6351,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program tree controller changes unassign free POU..
+        ///   Looks up a localized string similar to Unassign free POU.
         /// </summary>
         internal static string ProgramTreeControllerChangesUnassignFreePou {
             get {
@@ -5955,7 +6360,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program workspace controller changes decrease column: {0}..
+        ///   Looks up a localized string similar to Decrease the number of columns of {0}.
         /// </summary>
         internal static string ProgramWorkspaceControllerChangesDecreaseColumn {
             get {
@@ -5964,7 +6369,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program workspace controller changes decrease columns all pous: {0}, {1}..
+        ///   Looks up a localized string similar to Decrease the number of columns from {0} to {1}.
         /// </summary>
         internal static string ProgramWorkspaceControllerChangesDecreaseColumnsAllPous {
             get {
@@ -5973,7 +6378,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program workspace controller changes increase column: {0}..
+        ///   Looks up a localized string similar to Increase the number of columns of {0}.
         /// </summary>
         internal static string ProgramWorkspaceControllerChangesIncreaseColumn {
             get {
@@ -5982,7 +6387,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Program workspace controller changes increase columns all pous: {0}, {1}..
+        ///   Looks up a localized string similar to Increase the number of columns from {0} to {1}.
         /// </summary>
         internal static string ProgramWorkspaceControllerChangesIncreaseColumnsAllPous {
             get {
@@ -5991,7 +6396,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Project not oppened.
+        ///   Looks up a localized string similar to No project is open..
         /// </summary>
         internal static string ProjectNotOppened {
             get {
@@ -6000,7 +6405,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Project vulnerable..
+        ///   Looks up a localized string similar to The project is not protected..
         /// </summary>
         internal static string ProjectVulnerableMessage {
             get {
@@ -6009,7 +6414,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Project vulnerable popup..
+        ///   Looks up a localized string similar to The project is not protected by a password. Do you want to continue?.
         /// </summary>
         internal static string ProjectVulnerablePopupMessage {
             get {
@@ -6027,7 +6432,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to QA not supported.
+        ///   Looks up a localized string similar to Pulse train output.
+        /// </summary>
+        internal static string PulseTrainOutput {
+            get {
+                return ResourceManager.GetString("PulseTrainOutput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not supported..
         /// </summary>
         internal static string QANotSupported {
             get {
@@ -6036,7 +6450,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Question message.
+        ///   Looks up a localized string similar to Question.
         /// </summary>
         internal static string QuestionMessageTitle {
             get {
@@ -6045,7 +6459,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Reactivation greater than activation..
+        ///   Looks up a localized string similar to The reactivation value must be lower than the activation value..
         /// </summary>
         internal static string ReactivationGreaterThanActivation {
             get {
@@ -6063,7 +6477,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Register input IO scanner..
+        ///   Looks up a localized string similar to Input registers (IO scanner).
         /// </summary>
         internal static string RegisterInputIoScanner {
             get {
@@ -6072,7 +6486,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Register output IO scanner..
+        ///   Looks up a localized string similar to Output registers (IO scanner).
         /// </summary>
         internal static string RegisterOutputIoScanner {
             get {
@@ -6081,7 +6495,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remote address invalid format..
+        ///   Looks up a localized string similar to The remote address has an invalid format..
         /// </summary>
         internal static string RemoteAddressInvalidFormat {
             get {
@@ -6090,7 +6504,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remote link not supported..
+        ///   Looks up a localized string similar to The remote link is not supported..
         /// </summary>
         internal static string RemoteLinkNotSupported {
             get {
@@ -6099,7 +6513,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove all udfb POU instance in program: {0}..
+        ///   Looks up a localized string similar to Remove all the instances of the user-defined function block {0} from the program..
         /// </summary>
         internal static string RemoveAllUdfbPouInstanceInProgramMessage {
             get {
@@ -6108,7 +6522,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove all UDF POU call in program: {0}..
+        ///   Looks up a localized string similar to Remove all the calls of the user-defined function {0} from the program..
         /// </summary>
         internal static string RemoveAllUdfPouCallInProgramMessage {
             get {
@@ -6117,7 +6531,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Removing display protocol..
+        ///   Looks up a localized string similar to The display protocol will be removed..
         /// </summary>
         internal static string RemovingDisplayProtocolMessage {
             get {
@@ -6126,7 +6540,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Removing IO scanner protocol..
+        ///   Looks up a localized string similar to The IO scanner protocol will be removed..
         /// </summary>
         internal static string RemovingIoScannerProtocolMessage {
             get {
@@ -6144,7 +6558,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Replace TM.
+        ///   Looks up a localized string similar to Replace the module.
         /// </summary>
         internal static string ReplaceTM {
             get {
@@ -6153,7 +6567,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Report: {0}.
+        ///   Looks up a localized string similar to Report of the conversion of {0}.
         /// </summary>
         internal static string ReportHeader {
             get {
@@ -6162,7 +6576,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Required: {0}.
+        ///   Looks up a localized string similar to {0} is required..
         /// </summary>
         internal static string Required {
             get {
@@ -6171,7 +6585,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Required field empty.
+        ///   Looks up a localized string similar to This field is required..
         /// </summary>
         internal static string RequiredFieldEmpty {
             get {
@@ -6180,7 +6594,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rising falling functional level error..
+        ///   Looks up a localized string similar to Rising and falling edges are not supported at this functional level..
         /// </summary>
         internal static string RisingFallingFunctionnalLevelError {
             get {
@@ -6189,7 +6603,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes add IL..
+        ///   Looks up a localized string similar to Add IL.
         /// </summary>
         internal static string RungControllerChangesAddIL {
             get {
@@ -6198,7 +6612,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes add ladder element: {0}..
+        ///   Looks up a localized string similar to Add {0}.
         /// </summary>
         internal static string RungControllerChangesAddLadderElement {
             get {
@@ -6207,7 +6621,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes add ladder elements..
+        ///   Looks up a localized string similar to Add ladder elements.
         /// </summary>
         internal static string RungControllerChangesAddLadderElements {
             get {
@@ -6216,7 +6630,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes add row..
+        ///   Looks up a localized string similar to Add row.
         /// </summary>
         internal static string RungControllerChangesAddRow {
             get {
@@ -6225,7 +6639,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes change descriptor: {0}..
+        ///   Looks up a localized string similar to Change the address of {0}.
         /// </summary>
         internal static string RungControllerChangesChangeDescriptor {
             get {
@@ -6234,7 +6648,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes coil..
+        ///   Looks up a localized string similar to Coil.
         /// </summary>
         internal static string RungControllerChangesCoil {
             get {
@@ -6243,7 +6657,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes comparator..
+        ///   Looks up a localized string similar to Comparator.
         /// </summary>
         internal static string RungControllerChangesComparator {
             get {
@@ -6252,7 +6666,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes connector..
+        ///   Looks up a localized string similar to Connector.
         /// </summary>
         internal static string RungControllerChangesConnector {
             get {
@@ -6261,7 +6675,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes constant block..
+        ///   Looks up a localized string similar to Constant block.
         /// </summary>
         internal static string RungControllerChangesConstantBlock {
             get {
@@ -6270,7 +6684,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes contact..
+        ///   Looks up a localized string similar to Contact.
         /// </summary>
         internal static string RungControllerChangesContact {
             get {
@@ -6279,7 +6693,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes cut IL..
+        ///   Looks up a localized string similar to Cut IL.
         /// </summary>
         internal static string RungControllerChangesCutIL {
             get {
@@ -6288,7 +6702,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes cut ladder elements..
+        ///   Looks up a localized string similar to Cut ladder elements.
         /// </summary>
         internal static string RungControllerChangesCutLadderElements {
             get {
@@ -6297,7 +6711,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes draw line..
+        ///   Looks up a localized string similar to Draw line.
         /// </summary>
         internal static string RungControllerChangesDrawLine {
             get {
@@ -6306,7 +6720,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes else..
+        ///   Looks up a localized string similar to Else.
         /// </summary>
         internal static string RungControllerChangesElse {
             get {
@@ -6315,7 +6729,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes end block..
+        ///   Looks up a localized string similar to End block.
         /// </summary>
         internal static string RungControllerChangesEndBlock {
             get {
@@ -6324,7 +6738,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes end for..
+        ///   Looks up a localized string similar to End for.
         /// </summary>
         internal static string RungControllerChangesEndFor {
             get {
@@ -6333,7 +6747,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes end if..
+        ///   Looks up a localized string similar to End if.
         /// </summary>
         internal static string RungControllerChangesEndIf {
             get {
@@ -6342,7 +6756,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes erase line..
+        ///   Looks up a localized string similar to Erase line.
         /// </summary>
         internal static string RungControllerChangesEraseLine {
             get {
@@ -6351,7 +6765,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes for..
+        ///   Looks up a localized string similar to For.
         /// </summary>
         internal static string RungControllerChangesFor {
             get {
@@ -6360,7 +6774,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes function block..
+        ///   Looks up a localized string similar to Function block.
         /// </summary>
         internal static string RungControllerChangesFunctionBlock {
             get {
@@ -6369,7 +6783,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes grafcet..
+        ///   Looks up a localized string similar to Grafcet.
         /// </summary>
         internal static string RungControllerChangesGrafcet {
             get {
@@ -6378,7 +6792,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes if..
+        ///   Looks up a localized string similar to If.
         /// </summary>
         internal static string RungControllerChangesIf {
             get {
@@ -6387,7 +6801,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes insert column..
+        ///   Looks up a localized string similar to Insert column.
         /// </summary>
         internal static string RungControllerChangesInsertColumn {
             get {
@@ -6396,7 +6810,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes jump or call..
+        ///   Looks up a localized string similar to Jump or call.
         /// </summary>
         internal static string RungControllerChangesJumpOrCall {
             get {
@@ -6405,7 +6819,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes modify IL..
+        ///   Looks up a localized string similar to Modify IL.
         /// </summary>
         internal static string RungControllerChangesModifyIL {
             get {
@@ -6414,7 +6828,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes modify instruction comment..
+        ///   Looks up a localized string similar to Modify instruction comment.
         /// </summary>
         internal static string RungControllerChangesModifyInstructionComment {
             get {
@@ -6423,7 +6837,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes move ladder element: {0}..
+        ///   Looks up a localized string similar to Move {0}.
         /// </summary>
         internal static string RungControllerChangesMoveLadderElement {
             get {
@@ -6432,7 +6846,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes move ladder element from rung..
+        ///   Looks up a localized string similar to Move ladder element from rung.
         /// </summary>
         internal static string RungControllerChangesMoveLadderElementFromRung {
             get {
@@ -6441,7 +6855,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes move ladder elements..
+        ///   Looks up a localized string similar to Move ladder elements.
         /// </summary>
         internal static string RungControllerChangesMoveLadderElements {
             get {
@@ -6450,7 +6864,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes operator..
+        ///   Looks up a localized string similar to Operator.
         /// </summary>
         internal static string RungControllerChangesOperator {
             get {
@@ -6459,7 +6873,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes paste IL..
+        ///   Looks up a localized string similar to Paste IL.
         /// </summary>
         internal static string RungControllerChangesPasteIL {
             get {
@@ -6468,7 +6882,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes paste ladder element: {0}..
+        ///   Looks up a localized string similar to Paste {0}.
         /// </summary>
         internal static string RungControllerChangesPasteLadderElement {
             get {
@@ -6477,7 +6891,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes paste ladder elements..
+        ///   Looks up a localized string similar to Paste ladder elements.
         /// </summary>
         internal static string RungControllerChangesPasteLadderElements {
             get {
@@ -6486,7 +6900,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes remove column..
+        ///   Looks up a localized string similar to Remove column.
         /// </summary>
         internal static string RungControllerChangesRemoveColumn {
             get {
@@ -6495,7 +6909,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes remove IL..
+        ///   Looks up a localized string similar to Remove IL.
         /// </summary>
         internal static string RungControllerChangesRemoveIL {
             get {
@@ -6504,7 +6918,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes remove ladder element: {0}..
+        ///   Looks up a localized string similar to Remove {0}.
         /// </summary>
         internal static string RungControllerChangesRemoveLadderElement {
             get {
@@ -6513,7 +6927,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes remove ladder elements..
+        ///   Looks up a localized string similar to Remove ladder elements.
         /// </summary>
         internal static string RungControllerChangesRemoveLadderElements {
             get {
@@ -6522,7 +6936,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes remove row..
+        ///   Looks up a localized string similar to Remove row.
         /// </summary>
         internal static string RungControllerChangesRemoveRow {
             get {
@@ -6531,7 +6945,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes then..
+        ///   Looks up a localized string similar to Then.
         /// </summary>
         internal static string RungControllerChangesThen {
             get {
@@ -6540,7 +6954,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung controller changes xor..
+        ///   Looks up a localized string similar to Xor.
         /// </summary>
         internal static string RungControllerChangesXor {
             get {
@@ -6549,7 +6963,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Saving forbidden in specific case..
+        ///   Looks up a localized string similar to The project cannot be saved now..
         /// </summary>
         internal static string SavingForbiddenInSpecificCase {
             get {
@@ -6558,7 +6972,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Scan time current tooltip..
+        ///   Looks up a localized string similar to Current scan time.
         /// </summary>
         internal static string ScanTimeCurrentTooltip {
             get {
@@ -6567,7 +6981,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Scan time micro seconds: {0}..
+        ///   Looks up a localized string similar to {0} µs.
         /// </summary>
         internal static string ScanTimeMicroSeconds {
             get {
@@ -6576,7 +6990,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Schedule block extensions functional level error..
+        ///   Looks up a localized string similar to Schedule block.
+        /// </summary>
+        internal static string ScheduleBlock {
+            get {
+                return ResourceManager.GetString("ScheduleBlock", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Schedule block extensions are not supported at this functional level..
         /// </summary>
         internal static string ScheduleBlockExtensionsFunctionnalLevelError {
             get {
@@ -6585,7 +7008,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Search replace no result found..
+        ///   Looks up a localized string similar to No result found..
         /// </summary>
         internal static string SearchReplaceNoResultFound {
             get {
@@ -6594,7 +7017,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Search replace no search results..
+        ///   Looks up a localized string similar to No search results..
         /// </summary>
         internal static string SearchReplaceNoSearchResults {
             get {
@@ -6603,7 +7026,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Serial line conversion: {0}..
+        ///   Looks up a localized string similar to Semicolon.
+        /// </summary>
+        internal static string SemicolonSeparator {
+            get {
+                return ResourceManager.GetString("SemicolonSeparator", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The serial line configuration of {0} has been converted..
         /// </summary>
         internal static string SerialLineConversionMessage {
             get {
@@ -6612,7 +7044,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Set point range error: {0}, {1}..
+        ///   Looks up a localized string similar to The set point must be between {0} and {1}..
         /// </summary>
         internal static string SetPointRangeError {
             get {
@@ -6621,7 +7053,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app alarm vizu..
+        ///   Looks up a localized string similar to Alarms.
         /// </summary>
         internal static string SetupAppAlarmVizu {
             get {
@@ -6630,7 +7062,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app ctrl info..
+        ///   Looks up a localized string similar to Controller information.
         /// </summary>
         internal static string SetupAppCtrlInfo {
             get {
@@ -6639,7 +7071,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app ctrl setup..
+        ///   Looks up a localized string similar to Controller setup.
         /// </summary>
         internal static string SetupAppCtrlSetup {
             get {
@@ -6648,7 +7080,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app ctrl state..
+        ///   Looks up a localized string similar to Controller state.
         /// </summary>
         internal static string SetupAppCtrlState {
             get {
@@ -6657,7 +7089,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app ctrl status..
+        ///   Looks up a localized string similar to Controller status.
         /// </summary>
         internal static string SetupAppCtrlStatus {
             get {
@@ -6666,7 +7098,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app display setup..
+        ///   Looks up a localized string similar to Display setup.
         /// </summary>
         internal static string SetupAppDisplaySetup {
             get {
@@ -6675,7 +7107,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app setup app..
+        ///   Looks up a localized string similar to Setup.
         /// </summary>
         internal static string SetupAppSetupApp {
             get {
@@ -6684,7 +7116,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Several FB nested in rung..
+        ///   Looks up a localized string similar to Several function blocks are nested in the rung..
         /// </summary>
         internal static string SeveralFbNestedInRungMessage {
             get {
@@ -6693,7 +7125,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Several FB nested rung: {0}..
+        ///   Looks up a localized string similar to The function block {0} cannot be nested with other function blocks..
         /// </summary>
         internal static string SeveralFbNestedRungMessage {
             get {
@@ -6702,7 +7134,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Several files found: {0}.
+        ///   Looks up a localized string similar to Several {0} files found..
         /// </summary>
         internal static string SeveralFilesFound {
             get {
@@ -6720,7 +7152,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Shift key.
+        ///   Looks up a localized string similar to Shift.
         /// </summary>
         internal static string ShiftKey {
             get {
@@ -6729,7 +7161,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Simulator does not respond..
+        ///   Looks up a localized string similar to The simulator does not respond..
         /// </summary>
         internal static string SimulatorDoesNotRespond {
             get {
@@ -6738,7 +7170,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Simulator hardware error..
+        ///   Looks up a localized string similar to Hardware error in the simulator..
         /// </summary>
         internal static string SimulatorHardwareError {
             get {
@@ -6747,7 +7179,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Source filepath not valid..
+        ///   Looks up a localized string similar to The source file path is not valid..
         /// </summary>
         internal static string SourceFilepathNotValid {
             get {
@@ -6765,7 +7197,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Subroutine using in UDF POU..
+        ///   Looks up a localized string similar to A subroutine cannot be used in a user-defined function..
         /// </summary>
         internal static string SubroutineUsingInUdfPouMessage {
             get {
@@ -6774,7 +7206,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Symbol already existing error..
+        ///   Looks up a localized string similar to This symbol already exists..
         /// </summary>
         internal static string SymbolAlreadyExistingError {
             get {
@@ -6783,7 +7215,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Symbol invalid syntax error: {0}..
+        ///   Looks up a localized string similar to The symbol {0} has an invalid syntax..
         /// </summary>
         internal static string SymbolInvalidSyntaxError {
             get {
@@ -6792,7 +7224,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Symbol key word error: {0}..
+        ///   Looks up a localized string similar to The symbol {0} is a reserved keyword..
         /// </summary>
         internal static string SymbolKeyWordError {
             get {
@@ -6801,7 +7233,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to System object modified: {0}.
+        ///   Looks up a localized string similar to Symbols.
+        /// </summary>
+        internal static string Symbols {
+            get {
+                return ResourceManager.GetString("Symbols", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to System bit.
+        /// </summary>
+        internal static string SystemBit {
+            get {
+                return ResourceManager.GetString("SystemBit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The system object {0} has been modified..
         /// </summary>
         internal static string SystemObjectModified {
             get {
@@ -6810,7 +7260,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to System object moved: {0}, {1}.
+        ///   Looks up a localized string similar to The system object {0} has been moved to {1}..
         /// </summary>
         internal static string SystemObjectMoved {
             get {
@@ -6819,7 +7269,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to System object read only: {0}..
+        ///   Looks up a localized string similar to The system object {0} is read-only..
         /// </summary>
         internal static string SystemObjectReadOnly {
             get {
@@ -6828,7 +7278,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to System object removed: {0}.
+        ///   Looks up a localized string similar to The system object {0} has been removed..
         /// </summary>
         internal static string SystemObjectRemoved {
             get {
@@ -6837,7 +7287,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task fast.
+        ///   Looks up a localized string similar to System word.
+        /// </summary>
+        internal static string SystemWord {
+            get {
+                return ResourceManager.GetString("SystemWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Events.
+        /// </summary>
+        internal static string TaskEvent {
+            get {
+                return ResourceManager.GetString("TaskEvent", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fast task.
+        /// </summary>
+        internal static string TaskFast {
+            get {
+                return ResourceManager.GetString("TaskFast", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fast task.
         /// </summary>
         internal static string taskFastHeader {
             get {
@@ -6846,7 +7323,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task mast.
+        ///   Looks up a localized string similar to Free POUs.
+        /// </summary>
+        internal static string TaskFree {
+            get {
+                return ResourceManager.GetString("TaskFree", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Master task.
+        /// </summary>
+        internal static string TaskMast {
+            get {
+                return ResourceManager.GetString("TaskMast", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Master task.
         /// </summary>
         internal static string taskMastHeader {
             get {
@@ -6855,7 +7350,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to TCP IO scanner func level..
+        ///   Looks up a localized string similar to Task user function block POU.
+        /// </summary>
+        internal static string TaskUserFunctionBlockPou {
+            get {
+                return ResourceManager.GetString("TaskUserFunctionBlockPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Task user function POU.
+        /// </summary>
+        internal static string TaskUserFunctionPou {
+            get {
+                return ResourceManager.GetString("TaskUserFunctionPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The Modbus TCP IO scanner is not supported at this functional level..
         /// </summary>
         internal static string TcpIoScannerFuncLevel {
             get {
@@ -6864,7 +7377,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Then must be last error..
+        ///   Looks up a localized string similar to THEN must be the last instruction of the rung..
         /// </summary>
         internal static string ThenMustBeLastError {
             get {
@@ -6882,7 +7395,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Title can not launch simulator..
+        ///   Looks up a localized string similar to The simulator cannot be launched.
         /// </summary>
         internal static string TitleCanNotLaunchSimulator {
             get {
@@ -6891,7 +7404,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tm 2 and expander error..
+        ///   Looks up a localized string similar to TM2 modules cannot be used with an expander..
         /// </summary>
         internal static string Tm2AndExpanderError {
             get {
@@ -6900,7 +7413,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tm 3 after tm 2 global error template: {0}..
+        ///   Looks up a localized string similar to A TM3 module cannot be placed after a TM2 module: {0}.
         /// </summary>
         internal static string Tm3AfterTm2GlobalErrorTemplate {
             get {
@@ -6909,7 +7422,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tm 3 after tm 2 simple error..
+        ///   Looks up a localized string similar to A TM3 module cannot be placed after a TM2 module..
         /// </summary>
         internal static string Tm3AfterTm2SimpleError {
             get {
@@ -6918,7 +7431,304 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many function blocks: {0}..
+        ///   Looks up a localized string similar to Abort trigger PTO.
+        /// </summary>
+        internal static string tooltipAbortTriggerPto {
+            get {
+                return ResourceManager.GetString("tooltipAbortTriggerPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Halt PTO.
+        /// </summary>
+        internal static string tooltipHaltPto {
+            get {
+                return ResourceManager.GetString("tooltipHaltPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Home PTO.
+        /// </summary>
+        internal static string tooltipHomePto {
+            get {
+                return ResourceManager.GetString("tooltipHomePto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Jog ATV.
+        /// </summary>
+        internal static string tooltipJogAtv {
+            get {
+                return ResourceManager.GetString("tooltipJogAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Motion task PTO.
+        /// </summary>
+        internal static string tooltipMotionTaskPto {
+            get {
+                return ResourceManager.GetString("tooltipMotionTaskPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Motion task tables.
+        /// </summary>
+        internal static string tooltipMotionTaskTables {
+            get {
+                return ResourceManager.GetString("tooltipMotionTaskTables", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Move absolute PTO.
+        /// </summary>
+        internal static string tooltipMoveAbsolutePto {
+            get {
+                return ResourceManager.GetString("tooltipMoveAbsolutePto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Move relative PTO.
+        /// </summary>
+        internal static string tooltipMoveRelativePto {
+            get {
+                return ResourceManager.GetString("tooltipMoveRelativePto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Move velocity ATV.
+        /// </summary>
+        internal static string tooltipMoveVelAtv {
+            get {
+                return ResourceManager.GetString("tooltipMoveVelAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Move velocity PTO.
+        /// </summary>
+        internal static string tooltipMoveVelocityPto {
+            get {
+                return ResourceManager.GetString("tooltipMoveVelocityPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Power ATV.
+        /// </summary>
+        internal static string tooltipPowerAtv {
+            get {
+                return ResourceManager.GetString("tooltipPowerAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Power PTO.
+        /// </summary>
+        internal static string tooltipPowerPto {
+            get {
+                return ResourceManager.GetString("tooltipPowerPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read actual position PTO.
+        /// </summary>
+        internal static string tooltipReadActualPositionPto {
+            get {
+                return ResourceManager.GetString("tooltipReadActualPositionPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read actual velocity PTO.
+        /// </summary>
+        internal static string tooltipReadActualVelocityPto {
+            get {
+                return ResourceManager.GetString("tooltipReadActualVelocityPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read axis error PTO.
+        /// </summary>
+        internal static string tooltipReadAxisErrorPto {
+            get {
+                return ResourceManager.GetString("tooltipReadAxisErrorPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read motion state ATV.
+        /// </summary>
+        internal static string tooltipReadMotionStateAtv {
+            get {
+                return ResourceManager.GetString("tooltipReadMotionStateAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read motion state PTO.
+        /// </summary>
+        internal static string tooltipReadMotionStatePto {
+            get {
+                return ResourceManager.GetString("tooltipReadMotionStatePto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read parameter PTO.
+        /// </summary>
+        internal static string tooltipReadParameterPto {
+            get {
+                return ResourceManager.GetString("tooltipReadParameterPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read status ATV.
+        /// </summary>
+        internal static string tooltipReadStatusAtv {
+            get {
+                return ResourceManager.GetString("tooltipReadStatusAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read status PTO.
+        /// </summary>
+        internal static string tooltipReadStsPto {
+            get {
+                return ResourceManager.GetString("tooltipReadStsPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read variable basic.
+        /// </summary>
+        internal static string tooltipReadVarBasic {
+            get {
+                return ResourceManager.GetString("tooltipReadVarBasic", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reset ATV.
+        /// </summary>
+        internal static string tooltipResetAtv {
+            get {
+                return ResourceManager.GetString("tooltipResetAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reset PTO.
+        /// </summary>
+        internal static string tooltipResetPto {
+            get {
+                return ResourceManager.GetString("tooltipResetPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to RTC function block.
+        /// </summary>
+        internal static string tooltipRtcFunctionBlock {
+            get {
+                return ResourceManager.GetString("tooltipRtcFunctionBlock", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Send receive message basic.
+        /// </summary>
+        internal static string tooltipSendRecvMsgBasic {
+            get {
+                return ResourceManager.GetString("tooltipSendRecvMsgBasic", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Send receive SMS.
+        /// </summary>
+        internal static string tooltipSendRecvSMS {
+            get {
+                return ResourceManager.GetString("tooltipSendRecvSMS", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Set position PTO.
+        /// </summary>
+        internal static string tooltipSetPositionPto {
+            get {
+                return ResourceManager.GetString("tooltipSetPositionPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Stop ATV.
+        /// </summary>
+        internal static string tooltipStopAtv {
+            get {
+                return ResourceManager.GetString("tooltipStopAtv", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Stop PTO.
+        /// </summary>
+        internal static string tooltipStopPto {
+            get {
+                return ResourceManager.GetString("tooltipStopPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Touch probe PTO.
+        /// </summary>
+        internal static string tooltipTouchProbePto {
+            get {
+                return ResourceManager.GetString("tooltipTouchProbePto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Write parameter PTO.
+        /// </summary>
+        internal static string tooltipWriteParameterPto {
+            get {
+                return ResourceManager.GetString("tooltipWriteParameterPto", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Write read variable basic.
+        /// </summary>
+        internal static string tooltipWriteReadVarBasic {
+            get {
+                return ResourceManager.GetString("tooltipWriteReadVarBasic", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Write variable basic.
+        /// </summary>
+        internal static string tooltipWriteVarBasic {
+            get {
+                return ResourceManager.GetString("tooltipWriteVarBasic", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Too many function blocks in the rung (maximum {0})..
         /// </summary>
         internal static string TooManyFunctionBlocks {
             get {
@@ -6927,7 +7737,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many labels error: {0}..
+        ///   Looks up a localized string similar to Too many labels (maximum {0})..
         /// </summary>
         internal static string TooManyLabelsError {
             get {
@@ -6936,7 +7746,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many local FB global..
+        ///   Looks up a localized string similar to Too many local function block instances..
         /// </summary>
         internal static string TooManyLocalFbGlobal {
             get {
@@ -6945,7 +7755,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many local FB same type..
+        ///   Looks up a localized string similar to Too many local function block instances of the same type..
         /// </summary>
         internal static string TooManyLocalFbSameType {
             get {
@@ -6954,7 +7764,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many rising falling error: {0}..
+        ///   Looks up a localized string similar to Too many rising/falling edges (maximum {0})..
         /// </summary>
         internal static string TooManyRisingFallingError {
             get {
@@ -6963,7 +7773,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many udfb parameter var: {0}..
+        ///   Looks up a localized string similar to Too many parameters or variables (maximum {0})..
         /// </summary>
         internal static string TooManyUdfbParamVar {
             get {
@@ -6972,7 +7782,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too many UDF parameter var: {0}, {1}..
+        ///   Looks up a localized string similar to Too many parameters or variables (maximum {0} parameters and {1} variables)..
         /// </summary>
         internal static string TooManyUdfParamVar {
             get {
@@ -6981,7 +7791,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Too much udfb instance error: {0}..
+        ///   Looks up a localized string similar to Too many user-defined function block instances (maximum {0})..
         /// </summary>
         internal static string TooMuchUdfbInstanceErrorMessage {
             get {
@@ -6990,7 +7800,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to TWDXCPODC module found.
+        ///   Looks up a localized string similar to A TWDXCPODC module has been found; it has been removed..
         /// </summary>
         internal static string TWDXCPODCModuleFound {
             get {
@@ -6999,7 +7809,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to TWDXCPODM module found.
+        ///   Looks up a localized string similar to A TWDXCPODM module has been found; it has been removed..
         /// </summary>
         internal static string TWDXCPODMModuleFound {
             get {
@@ -7008,7 +7818,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido converted to maximum functional level: {0}..
+        ///   Looks up a localized string similar to The project has been converted to the functional level {0}..
         /// </summary>
         internal static string TwidoConvertedToMaxFunctionalLevel {
             get {
@@ -7017,7 +7827,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido macro conversion in one rung: {0}, {1}, {2}, {3}, {4}..
+        ///   Looks up a localized string similar to The macro {0} of POU {1}, rung {2} has been converted in POU {3}, rung {4}..
         /// </summary>
         internal static string TwidoMacroConversionInOneRung {
             get {
@@ -7026,7 +7836,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido macro conversion in several rungs: {0}, {1}, {2}, {3}..
+        ///   Looks up a localized string similar to The macro {0} of POU {1}, rung {2} has been converted in the POU {3}..
         /// </summary>
         internal static string TwidoMacroConversionInSeveralRungs {
             get {
@@ -7035,7 +7845,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido macro conversion no available subroutine: {0}..
+        ///   Looks up a localized string similar to The macro {0} cannot be converted: no subroutine is available..
         /// </summary>
         internal static string TwidoMacroConversionNoAvailableSubroutine {
             get {
@@ -7044,7 +7854,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido macro in subroutine: {0}, {1}..
+        ///   Looks up a localized string similar to Macro found in subroutine {0}, rung {1}..
         /// </summary>
         internal static string TwidoMacroInSubroutine {
             get {
@@ -7053,7 +7863,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido multiple configuration input: {0}..
+        ///   Looks up a localized string similar to The input {0} is configured several times..
         /// </summary>
         internal static string TwidoMultipleConfigInput {
             get {
@@ -7062,7 +7872,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido password uppercase.
+        ///   Looks up a localized string similar to The password has been converted to uppercase..
         /// </summary>
         internal static string TwidoPasswordUppercase {
             get {
@@ -7071,7 +7881,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido PLC warning output changed: {0}, {1}..
+        ///   Looks up a localized string similar to The outputs of {0} have changed in {1}..
         /// </summary>
         internal static string TwidoPlcWarningOutputChanged {
             get {
@@ -7080,7 +7890,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido PLC warning power supply: {0}..
+        ///   Looks up a localized string similar to Check the power supply of {0}..
         /// </summary>
         internal static string TwidoPlcWarningPowerSupply {
             get {
@@ -7089,7 +7899,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido project name conversion: {0}..
+        ///   Looks up a localized string similar to Conversion of the project {0}.
         /// </summary>
         internal static string TwidoProjectNameConversion {
             get {
@@ -7098,7 +7908,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido single down counter..
+        ///   Looks up a localized string similar to single down counter.
         /// </summary>
         internal static string TwidoSingleDownCounter {
             get {
@@ -7107,7 +7917,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido symbol invalid syntax error: {0}, {1}..
+        ///   Looks up a localized string similar to The symbol {0} of {1} has an invalid syntax and has been removed..
         /// </summary>
         internal static string TwidoSymbolInvalidSyntaxError {
             get {
@@ -7116,7 +7926,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido symbol key word error: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The symbol {0} of {1} is a reserved keyword and has been renamed {2}..
         /// </summary>
         internal static string TwidoSymbolKeyWordError {
             get {
@@ -7125,7 +7935,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido thesholds changed: {0}.
+        ///   Looks up a localized string similar to The thresholds of {0} have changed..
         /// </summary>
         internal static string TwidoThesholdsChanged {
             get {
@@ -7134,7 +7944,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Twido thesholds error: {0}..
+        ///   Looks up a localized string similar to The thresholds of {0} cannot be converted..
         /// </summary>
         internal static string TwidoThesholdsError {
             get {
@@ -7143,7 +7953,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Two chars invalid using: {0}..
+        ///   Looks up a localized string similar to Invalid use of two-character string: {0}.
         /// </summary>
         internal static string TwoCharsInvalidUsing {
             get {
@@ -7152,7 +7962,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UDF address external using forbiden: {0}..
+        ///   Looks up a localized string similar to The object {0} cannot be used outside its user-defined function..
         /// </summary>
         internal static string UdfAddressExternalUsingForbiden {
             get {
@@ -7161,7 +7971,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Udfb input already used: {0}..
+        ///   Looks up a localized string similar to The input {0} is already used..
         /// </summary>
         internal static string UdfbInputAlreadyUsed {
             get {
@@ -7170,7 +7980,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Udfb input or output name maximum length error: {0}..
+        ///   Looks up a localized string similar to The name cannot exceed {0} characters..
         /// </summary>
         internal static string UdfbInputOrOutputNameMaxLengthError {
             get {
@@ -7179,7 +7989,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Udfb input or output name syntax error..
+        ///   Looks up a localized string similar to The name has an invalid syntax..
         /// </summary>
         internal static string UdfbInputOrOutputNameSyntaxError {
             get {
@@ -7188,7 +7998,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Udfb output already used: {0}..
+        ///   Looks up a localized string similar to The output {0} is already used..
         /// </summary>
         internal static string UdfbOutputAlreadyUsed {
             get {
@@ -7197,7 +8007,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Udfb POU import impossible: {0}..
+        ///   Looks up a localized string similar to The user-defined function block {0} cannot be imported..
         /// </summary>
         internal static string UdfbPouImportImpossibleMessage {
             get {
@@ -7206,7 +8016,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UDF call maximum depth reached: {0}..
+        ///   Looks up a localized string similar to The maximum depth of nested user-defined function calls ({0}) is reached..
         /// </summary>
         internal static string UdfCallMaxDepthReached {
             get {
@@ -7215,7 +8025,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UDF object name already used: {0}..
+        ///   Looks up a localized string similar to The name {0} is already used..
         /// </summary>
         internal static string UdfObjectNameAlreadyUsed {
             get {
@@ -7224,7 +8034,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UDF POU import impossible: {0}..
+        ///   Looks up a localized string similar to The user-defined function {0} cannot be imported..
         /// </summary>
         internal static string UdfPouImportImpossibleMessage {
             get {
@@ -7233,7 +8043,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unassigned event: {0}.
+        ///   Looks up a localized string similar to The event of {0} is not assigned to a subroutine..
         /// </summary>
         internal static string UnassignedEvent {
             get {
@@ -7242,7 +8052,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Undefined monitored value for enum: {0}..
+        ///   Looks up a localized string similar to Undefined value: {0}.
         /// </summary>
         internal static string UndefinedMonitoredValueForEnum {
             get {
@@ -7251,11 +8061,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unexpected instruction: {0}.
+        ///   Looks up a localized string similar to Unexpected instruction at line {0}..
         /// </summary>
         internal static string UnexpectedInstruction {
             get {
                 return ResourceManager.GetString("UnexpectedInstruction", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unicode.
+        /// </summary>
+        internal static string UnicodeCodepage {
+            get {
+                return ResourceManager.GetString("UnicodeCodepage", resourceCulture);
             }
         }
         
@@ -7278,7 +8097,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unsupported instruction with actual functional level: {0}..
+        ///   Looks up a localized string similar to The instruction {0} is not supported with the functional level {1}..
         /// </summary>
         internal static string UnsupportedInstructionWithActualFunctionalLevel {
             get {
@@ -7287,7 +8106,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unsupported object with actual functional level: {0}..
+        ///   Looks up a localized string similar to The object {0} is not supported with the functional level {1}..
         /// </summary>
         internal static string UnsupportedObjectWithActualFunctionalLevel {
             get {
@@ -7296,7 +8115,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Upgrade application functional level: {0}, {1}..
+        ///   Looks up a localized string similar to The device {0} requires the functional level to be raised to {1}. Do you want to continue?.
         /// </summary>
         internal static string UpgradeApplicationFunctionnalLevel {
             get {
@@ -7305,7 +8124,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to USB name template: {0}.
+        ///   Looks up a localized string similar to USB {0}.
         /// </summary>
         internal static string UsbNameTemplate {
             get {
@@ -7314,7 +8133,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Use the existing udfb POU configuration: {0}..
+        ///   Looks up a localized string similar to User define function block.
+        /// </summary>
+        internal static string UserDefineFunctionBlock {
+            get {
+                return ResourceManager.GetString("UserDefineFunctionBlock", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to User function block POU.
+        /// </summary>
+        internal static string UserFunctionBlockPou {
+            get {
+                return ResourceManager.GetString("UserFunctionBlockPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to User function POU.
+        /// </summary>
+        internal static string UserFunctionPou {
+            get {
+                return ResourceManager.GetString("UserFunctionPou", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Use the existing user-defined function block {0}..
         /// </summary>
         internal static string UseTheExistingUdfbPouConfigurationMessage {
             get {
@@ -7323,7 +8169,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Use the existing UDF POU configuration: {0}..
+        ///   Looks up a localized string similar to Use the existing user-defined function {0}..
         /// </summary>
         internal static string UseTheExistingUdfPouConfigurationMessage {
             get {
@@ -7332,7 +8178,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Validation error template: {0}, {1}.
+        ///   Looks up a localized string similar to {0}: {1}.
         /// </summary>
         internal static string ValidationErrorTemplate {
             get {
@@ -7341,7 +8187,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Validator memory automatic allocation..
+        ///   Looks up a localized string similar to The memory objects are allocated automatically..
         /// </summary>
         internal static string ValidatorMemoryAutomaticAllocationMessage {
             get {
@@ -7350,7 +8196,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to VFC input used changed: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The input used by %VFC{0} has changed from {1} to {2}..
         /// </summary>
         internal static string VFCInputUsedChanged {
             get {
@@ -7359,7 +8205,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to VFC input used inverted: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The inputs used by %VFC{0} have been swapped: {1} and {2}..
         /// </summary>
         internal static string VFCInputUsedInverted {
             get {
@@ -7368,7 +8214,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning..
+        ///   Looks up a localized string similar to Warning.
         /// </summary>
         internal static string Warning {
             get {
@@ -7377,7 +8223,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning erase display configuration..
+        ///   Looks up a localized string similar to The display configuration will be erased..
         /// </summary>
         internal static string WarningEraseDisplayConfiguration {
             get {
@@ -7386,7 +8232,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning erase IO scanner configuration..
+        ///   Looks up a localized string similar to The IO scanner configuration will be erased..
         /// </summary>
         internal static string WarningEraseIoScannerConfiguration {
             get {
@@ -7395,7 +8241,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning erase modem configuration: {0}..
+        ///   Looks up a localized string similar to The modem configuration of serial line {0} will be erased..
         /// </summary>
         internal static string WarningEraseModemConfiguration {
             get {
@@ -7404,7 +8250,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning erase nework objects..
+        ///   Looks up a localized string similar to The network objects will be erased..
         /// </summary>
         internal static string WarningEraseNeworkObjects {
             get {
@@ -7413,7 +8259,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning message.
+        ///   Looks up a localized string similar to Warning.
         /// </summary>
         internal static string WarningMessageTitle {
             get {
@@ -7422,7 +8268,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning start in run CPU behavior: {0}..
+        ///   Looks up a localized string similar to The controller will start in RUN ({0}). Do you want to continue?.
         /// </summary>
         internal static string WarningStartInRunCpuBehavior {
             get {
@@ -7431,7 +8277,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning status.
+        ///   Looks up a localized string similar to Warning.
         /// </summary>
         internal static string WarningStatus {
             get {
@@ -7440,7 +8286,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning udfb IO changed..
+        ///   Looks up a localized string similar to The inputs/outputs of the user-defined function block have changed..
         /// </summary>
         internal static string WarningUdfbIoChanged {
             get {
@@ -7449,7 +8295,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warn i os are forced..
+        ///   Looks up a localized string similar to Some inputs/outputs are forced..
         /// </summary>
         internal static string WarnIOsAreForced {
             get {
@@ -7458,7 +8304,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Watchlist import maximum objects error: {0}, {1}..
+        ///   Looks up a localized string similar to Animation table.
+        /// </summary>
+        internal static string WatchList {
+            get {
+                return ResourceManager.GetString("WatchList", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An animation table can hold at most {0} objects; {1} cannot be imported..
         /// </summary>
         internal static string WatchlistImportMaxObjectsError {
             get {
@@ -7467,7 +8322,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Windows key.
+        ///   Looks up a localized string similar to Animation tables.
+        /// </summary>
+        internal static string WatchLists {
+            get {
+                return ResourceManager.GetString("WatchLists", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Windows.
         /// </summary>
         internal static string WindowsKey {
             get {
@@ -7476,7 +8340,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to XML twido file bad format: {0}..
+        ///   Looks up a localized string similar to The file {0} has a bad format..
         /// </summary>
         internal static string XmlTwidoFileBadFormat {
             get {
@@ -7485,7 +8349,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to XML twido file unexpected format: {0}..
+        ///   Looks up a localized string similar to The file {0} has an unexpected format..
         /// </summary>
         internal static string XmlTwidoFileUnexpectedFormat {
             get {
@@ -7494,7 +8358,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Xtwd not found.
+        ///   Looks up a localized string similar to The .xtwd file was not found..
         /// </summary>
         internal static string XtwdNotFound {
             get {
@@ -7503,7 +8367,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Z phase tooltip..
+        ///   Looks up a localized string similar to Z phase.
         /// </summary>
         internal static string ZPhaseTooltip {
             get {

@@ -69,7 +69,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alarm usage.
+        ///   Looks up a localized string similar to Alarm.
         /// </summary>
         public static string AlarmUsage {
             get {
@@ -132,7 +132,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application read protection choice mandatory..
+        ///   Looks up a localized string similar to Choose whether the application is read-protected..
         /// </summary>
         public static string ApplicationReadProtectionChoiceMandatory {
             get {
@@ -150,7 +150,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application title template: {0}, {1}.
+        ///   Looks up a localized string similar to {0}{1}.
         /// </summary>
         public static string ApplicationTitleTemplate {
             get {
@@ -159,7 +159,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application write protection choice mandatory..
+        ///   Looks up a localized string similar to Choose whether the application is write-protected..
         /// </summary>
         public static string ApplicationWriteProtectionChoiceMandatory {
             get {
@@ -168,7 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Apply configuration to all instances..
+        ///   Looks up a localized string similar to Apply this configuration to all the instances?.
         /// </summary>
         public static string ApplyConfigurationToAllInstances {
             get {
@@ -177,7 +177,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to ASCII no meaning string..
+        ///   Looks up a localized string similar to &lt;no meaning&gt;.
         /// </summary>
         public static string AsciiNoMeaningString {
             get {
@@ -186,7 +186,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Auto configuration usage.
+        ///   Looks up a localized string similar to Configuration.
         /// </summary>
         public static string AutoConfigurationUsage {
             get {
@@ -195,7 +195,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Avail amps.
+        ///   Looks up a localized string similar to Available current (mA).
         /// </summary>
         public static string AvailAmpsHeader {
             get {
@@ -213,7 +213,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bom power consumption.
+        ///   Looks up a localized string similar to Power consumption.
         /// </summary>
         public static string BomPowerConsumption {
             get {
@@ -222,7 +222,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bom power supply.
+        ///   Looks up a localized string similar to Power supply.
         /// </summary>
         public static string BomPowerSupply {
             get {
@@ -231,7 +231,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot be used with multiop: {0}..
+        ///   Looks up a localized string similar to The operator {0} cannot be used in a multi-operand operation..
         /// </summary>
         public static string CannotBeUsedWithMultiop {
             get {
@@ -240,7 +240,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot multi FB in same rung online..
+        ///   Looks up a localized string similar to Several function blocks cannot be added in the same rung in online mode..
         /// </summary>
         public static string CannotMultiFbInSameRungOnline {
             get {
@@ -267,7 +267,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Close application..
+        ///   Looks up a localized string similar to The project has been modified. Do you want to save it before closing?.
         /// </summary>
         public static string CloseApplicationMsg {
             get {
@@ -276,7 +276,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Close clean application..
+        ///   Looks up a localized string similar to Do you want to close the application?.
         /// </summary>
         public static string CloseCleanApplicationMsg {
             get {
@@ -294,7 +294,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Colon.
+        ///   Looks up a localized string similar to :.
         /// </summary>
         public static string Colon {
             get {
@@ -312,7 +312,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compare channel ID format: {0}..
+        ///   Looks up a localized string similar to Channel {0}.
         /// </summary>
         public static string compareChannelIdFormat {
             get {
@@ -321,7 +321,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compare device ID format: {0}..
+        ///   Looks up a localized string similar to Device {0}.
         /// </summary>
         public static string compareDeviceIdFormat {
             get {
@@ -330,7 +330,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Compare init request ID format: {0}..
+        ///   Looks up a localized string similar to Initialization request {0}.
         /// </summary>
         public static string compareInitRequestIdFormat {
             get {
@@ -339,7 +339,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Configuration error following FL: {0}, {1}..
+        ///   Looks up a localized string similar to The {0} configuration requires the functional level {1} or later..
         /// </summary>
         public static string ConfigurationErrorFllowingFL {
             get {
@@ -348,7 +348,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Connection lost.
+        ///   Looks up a localized string similar to The connection is lost..
         /// </summary>
         public static string ConnectionLost {
             get {
@@ -366,7 +366,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Consumptions description: {0}, {1}..
+        ///   Looks up a localized string similar to 5 V: {0} mA, 24 V: {1} mA.
         /// </summary>
         public static string ConsumptionsDescription {
             get {
@@ -384,7 +384,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Create dirty project..
+        ///   Looks up a localized string similar to The current project has been modified. Do you want to save it before creating a new project?.
         /// </summary>
         public static string CreateDirtyProjectMsg {
             get {
@@ -402,7 +402,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV invalid extension: {0}.
+        ///   Looks up a localized string similar to The file extension must be .{0}..
         /// </summary>
         public static string CsvInvalidExtension {
             get {
@@ -411,7 +411,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV invalid filename.
+        ///   Looks up a localized string similar to The file name is invalid..
         /// </summary>
         public static string CsvInvalidFilename {
             get {
@@ -420,7 +420,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV invalid filepath.
+        ///   Looks up a localized string similar to The file path is invalid..
         /// </summary>
         public static string CsvInvalidFilepath {
             get {
@@ -429,7 +429,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV missing filename.
+        ///   Looks up a localized string similar to Enter a file name..
         /// </summary>
         public static string CsvMissingFilename {
             get {
@@ -438,7 +438,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV missing filepath.
+        ///   Looks up a localized string similar to Enter a file path..
         /// </summary>
         public static string CsvMissingFilepath {
             get {
@@ -447,7 +447,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV too long filepath: {0}..
+        ///   Looks up a localized string similar to The file path cannot exceed {0} characters..
         /// </summary>
         public static string CsvTooLongFilepath {
             get {
@@ -456,7 +456,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV too long path: {0}..
+        ///   Looks up a localized string similar to The folder path cannot exceed {0} characters..
         /// </summary>
         public static string CsvTooLongPath {
             get {
@@ -465,7 +465,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV unknown filepath.
+        ///   Looks up a localized string similar to The file does not exist..
         /// </summary>
         public static string CsvUnknownFilepath {
             get {
@@ -474,7 +474,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CSV unknown path.
+        ///   Looks up a localized string similar to The folder does not exist..
         /// </summary>
         public static string CsvUnknownPath {
             get {
@@ -483,7 +483,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Data selection default name..
+        ///   Looks up a localized string similar to Selection.
         /// </summary>
         public static string DataSelectionDefaultName {
             get {
@@ -501,7 +501,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default grafcet name.
+        ///   Looks up a localized string similar to Grafcet.
         /// </summary>
         public static string DefaultGrafcetName {
             get {
@@ -510,7 +510,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default grafcet step name: {0}..
+        ///   Looks up a localized string similar to Step {0}.
         /// </summary>
         public static string DefaultGrafcetStepName {
             get {
@@ -519,7 +519,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default POU name.
+        ///   Looks up a localized string similar to POU.
         /// </summary>
         public static string DefaultPouName {
             get {
@@ -528,7 +528,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default project name.
+        ///   Looks up a localized string similar to Project.
         /// </summary>
         public static string DefaultProjectName {
             get {
@@ -537,7 +537,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default project name ASCII..
+        ///   Looks up a localized string similar to Project.
         /// </summary>
         public static string DefaultProjectNameASCII {
             get {
@@ -546,7 +546,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Default subroutine name: {0}.
+        ///   Looks up a localized string similar to SR_{0}.
         /// </summary>
         public static string DefaultSubroutineName {
             get {
@@ -555,7 +555,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Delete rung online confirmation: {0}..
+        ///   Looks up a localized string similar to Do you want to delete the rung {0} online?.
         /// </summary>
         public static string DeleteRungOnlineConfirmationMessage {
             get {
@@ -564,7 +564,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Delete rung online confirmation.
+        ///   Looks up a localized string similar to Delete rung online.
         /// </summary>
         public static string DeleteRungOnlineConfirmationTitle {
             get {
@@ -573,7 +573,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Description..
+        ///   Looks up a localized string similar to Description.
         /// </summary>
         public static string Description {
             get {
@@ -627,7 +627,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display f 1 button..
+        ///   Looks up a localized string similar to F1.
         /// </summary>
         public static string Display_F1_Button {
             get {
@@ -636,7 +636,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display f 2 button..
+        ///   Looks up a localized string similar to F2.
         /// </summary>
         public static string Display_F2_Button {
             get {
@@ -645,7 +645,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display r 2 button..
+        ///   Looks up a localized string similar to R2.
         /// </summary>
         public static string Display_R2_Button {
             get {
@@ -654,7 +654,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display r 3 button..
+        ///   Looks up a localized string similar to R3.
         /// </summary>
         public static string Display_R3_Button {
             get {
@@ -663,7 +663,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display r 4 button..
+        ///   Looks up a localized string similar to R4.
         /// </summary>
         public static string Display_R4_Button {
             get {
@@ -672,7 +672,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display button text with non ASCII chars: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The text of the button {0} on the page {1} contains the non-ASCII character "{2}"..
         /// </summary>
         public static string DisplayButtonTextWithNonAsciiChars {
             get {
@@ -681,7 +681,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Displayed name template: {0}, {1}, {2}.
+        ///   Looks up a localized string similar to {0}{1}{2}.
         /// </summary>
         public static string DisplayedNameTemplate {
             get {
@@ -690,7 +690,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display page help text with non ASCII chars: {0}, {1}..
+        ///   Looks up a localized string similar to The help text of the page {0} contains the non-ASCII character "{1}"..
         /// </summary>
         public static string DisplayPageHelpTextWithNonAsciiChars {
             get {
@@ -699,7 +699,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display page title with non ASCII chars: {0}, {1}..
+        ///   Looks up a localized string similar to The title of the page {0} contains the non-ASCII character "{1}"..
         /// </summary>
         public static string DisplayPageTitleWithNonAsciiChars {
             get {
@@ -717,7 +717,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Display tree item languages support..
+        ///   Looks up a localized string similar to Languages.
         /// </summary>
         public static string DisplayTreeItemLanguagesSupport {
             get {
@@ -726,7 +726,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bad confirmation password..
+        ///   Looks up a localized string similar to The confirmation does not match the password..
         /// </summary>
         public static string dlgBadConfirmationPassword {
             get {
@@ -735,7 +735,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bad expression password: {0}, {1}..
+        ///   Looks up a localized string similar to The password must contain between {0} and {1} characters..
         /// </summary>
         public static string dlgBadExpressionPassword {
             get {
@@ -771,6 +771,51 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to FL3.
+        /// </summary>
+        public static string enumFL3 {
+            get {
+                return ResourceManager.GetString("enumFL3", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FL4.
+        /// </summary>
+        public static string enumFL4 {
+            get {
+                return ResourceManager.GetString("enumFL4", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FL5.
+        /// </summary>
+        public static string enumFL5 {
+            get {
+                return ResourceManager.GetString("enumFL5", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FL6.
+        /// </summary>
+        public static string enumFL6 {
+            get {
+                return ResourceManager.GetString("enumFL6", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FL7.
+        /// </summary>
+        public static string enumFL7 {
+            get {
+                return ResourceManager.GetString("enumFL7", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Float.
         /// </summary>
         public static string enumFloat {
@@ -780,11 +825,146 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to FREQGEN.
+        ///   Looks up a localized string similar to Frequency generator.
         /// </summary>
         public static string enumFREQGEN {
             get {
                 return ResourceManager.GetString("enumFREQGEN", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 10.
+        /// </summary>
+        public static string enumLevel10 {
+            get {
+                return ResourceManager.GetString("enumLevel10", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 100.
+        /// </summary>
+        public static string enumLevel100 {
+            get {
+                return ResourceManager.GetString("enumLevel100", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 17.
+        /// </summary>
+        public static string enumLevel17 {
+            get {
+                return ResourceManager.GetString("enumLevel17", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 2.
+        /// </summary>
+        public static string enumLevel2 {
+            get {
+                return ResourceManager.GetString("enumLevel2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 3.
+        /// </summary>
+        public static string enumLevel3 {
+            get {
+                return ResourceManager.GetString("enumLevel3", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 3 FBD.
+        /// </summary>
+        public static string enumLevel3Fbd {
+            get {
+                return ResourceManager.GetString("enumLevel3Fbd", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 3 Plus.
+        /// </summary>
+        public static string enumLevel3Plus {
+            get {
+                return ResourceManager.GetString("enumLevel3Plus", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 4.
+        /// </summary>
+        public static string enumLevel4 {
+            get {
+                return ResourceManager.GetString("enumLevel4", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 4 Plus.
+        /// </summary>
+        public static string enumLevel4Plus {
+            get {
+                return ResourceManager.GetString("enumLevel4Plus", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 4 Plus 1.
+        /// </summary>
+        public static string enumLevel4Plus1 {
+            get {
+                return ResourceManager.GetString("enumLevel4Plus1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 5.
+        /// </summary>
+        public static string enumLevel5 {
+            get {
+                return ResourceManager.GetString("enumLevel5", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 5 SC.
+        /// </summary>
+        public static string enumLevel5SC {
+            get {
+                return ResourceManager.GetString("enumLevel5SC", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 5 SC FBD.
+        /// </summary>
+        public static string enumLevel5SCFbd {
+            get {
+                return ResourceManager.GetString("enumLevel5SCFbd", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 600.
+        /// </summary>
+        public static string enumLevel600 {
+            get {
+                return ResourceManager.GetString("enumLevel600", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level A.
+        /// </summary>
+        public static string enumLevelA {
+            get {
+                return ResourceManager.GetString("enumLevelA", resourceCulture);
             }
         }
         
@@ -825,6 +1005,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to V230.
+        /// </summary>
+        public static string enumV230 {
+            get {
+                return ResourceManager.GetString("enumV230", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to V30.
+        /// </summary>
+        public static string enumV30 {
+            get {
+                return ResourceManager.GetString("enumV30", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Word.
         /// </summary>
         public static string enumWord {
@@ -834,7 +1032,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error data logging functional level change..
+        ///   Looks up a localized string similar to Data logging is not supported by the selected functional level..
         /// </summary>
         public static string ErrorDataLoggingFunctionalLevelChange {
             get {
@@ -843,7 +1041,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error grafcet functional level change..
+        ///   Looks up a localized string similar to Grafcet is not supported by the selected functional level..
         /// </summary>
         public static string ErrorGrafcetFunctionalLevelChange {
             get {
@@ -852,7 +1050,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error grafcet step above 96 functional level change..
+        ///   Looks up a localized string similar to Grafcet steps above 96 are not supported by the selected functional level..
         /// </summary>
         public static string ErrorGrafcetStepAbove96FunctionalLevelChange {
             get {
@@ -861,7 +1059,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error loops conditions functional level change..
+        ///   Looks up a localized string similar to Loops and conditions are not supported by the selected functional level..
         /// </summary>
         public static string ErrorLoopsConditionsFunctionalLevelChange {
             get {
@@ -870,7 +1068,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error motion task table functional level change..
+        ///   Looks up a localized string similar to Motion task tables are not supported by the selected functional level..
         /// </summary>
         public static string ErrorMotionTaskTableFunctionalLevelChange {
             get {
@@ -879,7 +1077,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error rising falling FL..
+        ///   Looks up a localized string similar to Rising and falling edges are not supported at this functional level..
         /// </summary>
         public static string ErrorRisingFallingFL {
             get {
@@ -888,7 +1086,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error rising falling functional level change..
+        ///   Looks up a localized string similar to Rising and falling edges are not supported by the selected functional level..
         /// </summary>
         public static string ErrorRisingFallingFunctionalLevelChange {
             get {
@@ -897,7 +1095,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error user defined function block 32 functional level change..
+        ///   Looks up a localized string similar to More than 32 user-defined function blocks are not supported by the selected functional level..
         /// </summary>
         public static string ErrorUserDefinedFunctionBlock32FunctionalLevelChange {
             get {
@@ -906,7 +1104,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error user defined function functional level change..
+        ///   Looks up a localized string similar to User-defined functions are not supported by the selected functional level..
         /// </summary>
         public static string ErrorUserDefinedFunctionFunctionalLevelChange {
             get {
@@ -933,7 +1131,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Event usage.
+        ///   Looks up a localized string similar to Event.
         /// </summary>
         public static string EventUsage {
             get {
@@ -942,7 +1140,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Export udfb default file name..
+        ///   Looks up a localized string similar to UserFunctionBlock.
         /// </summary>
         public static string ExportUdfbDefaultFileName {
             get {
@@ -951,7 +1149,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Export UDF default file name..
+        ///   Looks up a localized string similar to UserFunction.
         /// </summary>
         public static string ExportUdfDefaultFileName {
             get {
@@ -987,7 +1185,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Filtering usage.
+        ///   Looks up a localized string similar to Filtering.
         /// </summary>
         public static string FilteringUsage {
             get {
@@ -996,7 +1194,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Filtering value unit.
+        ///   Looks up a localized string similar to ms.
         /// </summary>
         public static string FilteringValueUnit {
             get {
@@ -1005,7 +1203,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Free pous.
+        ///   Looks up a localized string similar to Free POUs.
         /// </summary>
         public static string FreePous {
             get {
@@ -1023,7 +1221,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Global error template: {0}, {1}, {2}.
+        ///   Looks up a localized string similar to {0} - {1}: {2}.
         /// </summary>
         public static string GlobalErrorTemplate {
             get {
@@ -1041,7 +1239,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes add link..
+        ///   Looks up a localized string similar to Add link.
         /// </summary>
         public static string GrafcetControllerChangesAddLink {
             get {
@@ -1050,7 +1248,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes add step..
+        ///   Looks up a localized string similar to Add step.
         /// </summary>
         public static string GrafcetControllerChangesAddStep {
             get {
@@ -1059,7 +1257,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes cut step..
+        ///   Looks up a localized string similar to Cut step.
         /// </summary>
         public static string GrafcetControllerChangesCutStep {
             get {
@@ -1068,7 +1266,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes cut steps..
+        ///   Looks up a localized string similar to Cut steps.
         /// </summary>
         public static string GrafcetControllerChangesCutSteps {
             get {
@@ -1077,7 +1275,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes delete column..
+        ///   Looks up a localized string similar to Delete column.
         /// </summary>
         public static string GrafcetControllerChangesDeleteColumn {
             get {
@@ -1086,7 +1284,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes delete link..
+        ///   Looks up a localized string similar to Delete link.
         /// </summary>
         public static string GrafcetControllerChangesDeleteLink {
             get {
@@ -1095,7 +1293,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes delete row..
+        ///   Looks up a localized string similar to Delete row.
         /// </summary>
         public static string GrafcetControllerChangesDeleteRow {
             get {
@@ -1104,7 +1302,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes init step..
+        ///   Looks up a localized string similar to Init step.
         /// </summary>
         public static string GrafcetControllerChangesInitStep {
             get {
@@ -1113,7 +1311,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes insert column..
+        ///   Looks up a localized string similar to Insert column.
         /// </summary>
         public static string GrafcetControllerChangesInsertColumn {
             get {
@@ -1122,7 +1320,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes insert row..
+        ///   Looks up a localized string similar to Insert row.
         /// </summary>
         public static string GrafcetControllerChangesInsertRow {
             get {
@@ -1131,7 +1329,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes insert step..
+        ///   Looks up a localized string similar to Insert step.
         /// </summary>
         public static string GrafcetControllerChangesInsertStep {
             get {
@@ -1140,7 +1338,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes insert step above..
+        ///   Looks up a localized string similar to Insert step above.
         /// </summary>
         public static string GrafcetControllerChangesInsertStepAbove {
             get {
@@ -1149,7 +1347,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes insert step bellow..
+        ///   Looks up a localized string similar to Insert step below.
         /// </summary>
         public static string GrafcetControllerChangesInsertStepBellow {
             get {
@@ -1158,7 +1356,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes move step..
+        ///   Looks up a localized string similar to Move step.
         /// </summary>
         public static string GrafcetControllerChangesMoveStep {
             get {
@@ -1167,7 +1365,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes move steps..
+        ///   Looks up a localized string similar to Move steps.
         /// </summary>
         public static string GrafcetControllerChangesMoveSteps {
             get {
@@ -1176,7 +1374,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes move transition..
+        ///   Looks up a localized string similar to Move transition.
         /// </summary>
         public static string GrafcetControllerChangesMoveTransition {
             get {
@@ -1185,7 +1383,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes move transitions..
+        ///   Looks up a localized string similar to Move transitions.
         /// </summary>
         public static string GrafcetControllerChangesMoveTransitions {
             get {
@@ -1194,7 +1392,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes past step..
+        ///   Looks up a localized string similar to Past step.
         /// </summary>
         public static string GrafcetControllerChangesPastStep {
             get {
@@ -1203,7 +1401,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes past steps..
+        ///   Looks up a localized string similar to Past steps.
         /// </summary>
         public static string GrafcetControllerChangesPastSteps {
             get {
@@ -1212,7 +1410,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes remove elements..
+        ///   Looks up a localized string similar to Remove elements.
         /// </summary>
         public static string GrafcetControllerChangesRemoveElements {
             get {
@@ -1221,7 +1419,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes remove link..
+        ///   Looks up a localized string similar to Remove link.
         /// </summary>
         public static string GrafcetControllerChangesRemoveLink {
             get {
@@ -1230,7 +1428,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller changes remove step..
+        ///   Looks up a localized string similar to Remove step.
         /// </summary>
         public static string GrafcetControllerChangesRemoveStep {
             get {
@@ -1239,7 +1437,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet controller change step number..
+        ///   Looks up a localized string similar to Step number.
         /// </summary>
         public static string GrafcetControllerChangeStepNumber {
             get {
@@ -1248,7 +1446,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step already defined: {0}..
+        ///   Looks up a localized string similar to The step {0} is already defined..
         /// </summary>
         public static string GrafcetStepAlreadyDefined {
             get {
@@ -1257,7 +1455,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step index template: {0}..
+        ///   Looks up a localized string similar to Step {0}.
         /// </summary>
         public static string GrafcetStepIndexTemplate {
             get {
@@ -1266,7 +1464,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step out of range: {0}, {1}..
+        ///   Looks up a localized string similar to The step {0} is out of range (maximum {1})..
         /// </summary>
         public static string GrafcetStepOutOfRange {
             get {
@@ -1275,7 +1473,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet step undefined: {0}.
+        ///   Looks up a localized string similar to The step {0} is not defined..
         /// </summary>
         public static string GrafcetStepUndefined {
             get {
@@ -1284,7 +1482,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Grafcet transition default name: {0}..
+        ///   Looks up a localized string similar to Transition {0}.
         /// </summary>
         public static string GrafcetTransitionDefaultName {
             get {
@@ -1293,7 +1491,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header access type.
+        ///   Looks up a localized string similar to Access type.
         /// </summary>
         public static string headerAccessType {
             get {
@@ -1302,7 +1500,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header address.
+        ///   Looks up a localized string similar to Address.
         /// </summary>
         public static string headerAddress {
             get {
@@ -1311,7 +1509,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header channel ID.
+        ///   Looks up a localized string similar to Channel ID.
         /// </summary>
         public static string headerChannelId {
             get {
@@ -1320,7 +1518,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header configured.
+        ///   Looks up a localized string similar to Configured.
         /// </summary>
         public static string headerConfigured {
             get {
@@ -1329,7 +1527,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header delay.
+        ///   Looks up a localized string similar to Delay.
         /// </summary>
         public static string headerDelay {
             get {
@@ -1338,7 +1536,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header display general properties..
+        ///   Looks up a localized string similar to Display general properties.
         /// </summary>
         public static string headerDisplayGeneralProperties {
             get {
@@ -1347,7 +1545,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header end time.
+        ///   Looks up a localized string similar to End time.
         /// </summary>
         public static string headerEndTime {
             get {
@@ -1356,7 +1554,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header equ used.
+        ///   Looks up a localized string similar to Used.
         /// </summary>
         public static string headerEquUsed {
             get {
@@ -1365,7 +1563,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header error handling.
+        ///   Looks up a localized string similar to Error handling.
         /// </summary>
         public static string headerErrorHandling {
             get {
@@ -1374,7 +1572,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header event.
+        ///   Looks up a localized string similar to Event.
         /// </summary>
         public static string headerEvent {
             get {
@@ -1383,7 +1581,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header FB com ID..
+        ///   Looks up a localized string similar to ID.
         /// </summary>
         public static string headerFBComId {
             get {
@@ -1392,7 +1590,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header FB com timeout..
+        ///   Looks up a localized string similar to Timeout.
         /// </summary>
         public static string headerFBComTimeout {
             get {
@@ -1401,7 +1599,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header friday.
+        ///   Looks up a localized string similar to Friday.
         /// </summary>
         public static string headerFriday {
             get {
@@ -1410,7 +1608,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header initialization value.
+        ///   Looks up a localized string similar to Initialization value.
         /// </summary>
         public static string headerInitializationValue {
             get {
@@ -1419,7 +1617,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header inputs.
+        ///   Looks up a localized string similar to Inputs.
         /// </summary>
         public static string headerInputs {
             get {
@@ -1428,7 +1626,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header is dynamic preset..
+        ///   Looks up a localized string similar to Is dynamic preset.
         /// </summary>
         public static string headerIsDynamicPreset {
             get {
@@ -1437,7 +1635,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header is retentive.
+        ///   Looks up a localized string similar to Is retentive.
         /// </summary>
         public static string headerIsRetentive {
             get {
@@ -1446,7 +1644,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header is scanned.
+        ///   Looks up a localized string similar to Is scanned.
         /// </summary>
         public static string headerIsScanned {
             get {
@@ -1455,7 +1653,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header latch.
+        ///   Looks up a localized string similar to Latch.
         /// </summary>
         public static string headerLatch {
             get {
@@ -1464,7 +1662,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header length.
+        ///   Looks up a localized string similar to Length.
         /// </summary>
         public static string headerLength {
             get {
@@ -1473,7 +1671,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header length read.
+        ///   Looks up a localized string similar to Length read.
         /// </summary>
         public static string headerLengthRead {
             get {
@@ -1482,7 +1680,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header length write.
+        ///   Looks up a localized string similar to Length write.
         /// </summary>
         public static string headerLengthWrite {
             get {
@@ -1491,7 +1689,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header monday.
+        ///   Looks up a localized string similar to Monday.
         /// </summary>
         public static string headerMonday {
             get {
@@ -1500,7 +1698,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header name.
+        ///   Looks up a localized string similar to Name.
         /// </summary>
         public static string headerName {
             get {
@@ -1509,7 +1707,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header next step.
+        ///   Looks up a localized string similar to Next step.
         /// </summary>
         public static string headerNextStep {
             get {
@@ -1518,7 +1716,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header offset.
+        ///   Looks up a localized string similar to Offset.
         /// </summary>
         public static string headerOffset {
             get {
@@ -1527,7 +1725,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header offset read.
+        ///   Looks up a localized string similar to Offset read.
         /// </summary>
         public static string headerOffsetRead {
             get {
@@ -1536,7 +1734,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header offset write.
+        ///   Looks up a localized string similar to Offset write.
         /// </summary>
         public static string headerOffsetWrite {
             get {
@@ -1545,7 +1743,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header output bit.
+        ///   Looks up a localized string similar to Output bit.
         /// </summary>
         public static string headerOutputBit {
             get {
@@ -1554,7 +1752,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header preset.
+        ///   Looks up a localized string similar to Preset.
         /// </summary>
         public static string headerPreset {
             get {
@@ -1563,7 +1761,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header PTO type.
+        ///   Looks up a localized string similar to PTO type.
         /// </summary>
         public static string headerPtoType {
             get {
@@ -1572,7 +1770,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header request ID.
+        ///   Looks up a localized string similar to Request ID.
         /// </summary>
         public static string headerRequestId {
             get {
@@ -1581,7 +1779,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header reset variable.
+        ///   Looks up a localized string similar to Reset variable.
         /// </summary>
         public static string headerResetVariable {
             get {
@@ -1590,7 +1788,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header saturday.
+        ///   Looks up a localized string similar to Saturday.
         /// </summary>
         public static string headerSaturday {
             get {
@@ -1599,7 +1797,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header serial line physical settings..
+        ///   Looks up a localized string similar to Serial line physical settings.
         /// </summary>
         public static string headerSerialLinePhysicalSettings {
             get {
@@ -1608,7 +1806,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header serial line protocol settings..
+        ///   Looks up a localized string similar to Serial line protocol settings.
         /// </summary>
         public static string headerSerialLineProtocolSettings {
             get {
@@ -1617,7 +1815,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header slave address.
+        ///   Looks up a localized string similar to Slave address.
         /// </summary>
         public static string headerSlaveAddress {
             get {
@@ -1626,7 +1824,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header SMS index.
+        ///   Looks up a localized string similar to Index.
         /// </summary>
         public static string headerSMSIndex {
             get {
@@ -1635,7 +1833,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header SMS mask phone..
+        ///   Looks up a localized string similar to Phone mask.
         /// </summary>
         public static string headerSMSMaskPhone {
             get {
@@ -1644,7 +1842,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header SMSVAD.
+        ///   Looks up a localized string similar to Authorized write variable.
         /// </summary>
         public static string headerSMSVAD {
             get {
@@ -1653,7 +1851,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header SMSVBD.
+        ///   Looks up a localized string similar to Authorized read variable.
         /// </summary>
         public static string headerSMSVBD {
             get {
@@ -1662,7 +1860,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header software object.
+        ///   Looks up a localized string similar to Software object.
         /// </summary>
         public static string headerSoftwareObject {
             get {
@@ -1671,7 +1869,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header start time.
+        ///   Looks up a localized string similar to Start time.
         /// </summary>
         public static string headerStartTime {
             get {
@@ -1680,7 +1878,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header status.
+        ///   Looks up a localized string similar to Status.
         /// </summary>
         public static string headerStatus {
             get {
@@ -1689,7 +1887,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header step number.
+        ///   Looks up a localized string similar to Step number.
         /// </summary>
         public static string headerStepNumber {
             get {
@@ -1698,7 +1896,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header sunday.
+        ///   Looks up a localized string similar to Sunday.
         /// </summary>
         public static string headerSunday {
             get {
@@ -1707,7 +1905,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header thursday.
+        ///   Looks up a localized string similar to Thursday.
         /// </summary>
         public static string headerThursday {
             get {
@@ -1716,7 +1914,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header tuesday.
+        ///   Looks up a localized string similar to Tuesday.
         /// </summary>
         public static string headerTuesday {
             get {
@@ -1725,7 +1923,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header type.
+        ///   Looks up a localized string similar to Type.
         /// </summary>
         public static string headerType {
             get {
@@ -1734,7 +1932,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header used.
+        ///   Looks up a localized string similar to Used.
         /// </summary>
         public static string headerUsed {
             get {
@@ -1743,7 +1941,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header used by.
+        ///   Looks up a localized string similar to Used by.
         /// </summary>
         public static string headerUsedBy {
             get {
@@ -1752,7 +1950,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header use double word..
+        ///   Looks up a localized string similar to Use double word.
         /// </summary>
         public static string headerUseDoubleWord {
             get {
@@ -1761,7 +1959,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Header wednesday.
+        ///   Looks up a localized string similar to Wednesday.
         /// </summary>
         public static string headerWednesday {
             get {
@@ -1770,7 +1968,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hex flag.
+        ///   Looks up a localized string similar to Hexadecimal.
         /// </summary>
         public static string HexFlag {
             get {
@@ -1797,7 +1995,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Impossible save file..
+        ///   Looks up a localized string similar to The file cannot be saved..
         /// </summary>
         public static string ImpossibleSaveFileMessage {
             get {
@@ -1806,7 +2004,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Impossible save file.
+        ///   Looks up a localized string similar to Save impossible.
         /// </summary>
         public static string ImpossibleSaveFileTitle {
             get {
@@ -1824,7 +2022,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to In error status.
+        ///   Looks up a localized string similar to In error.
         /// </summary>
         public static string InErrorStatus {
             get {
@@ -1833,7 +2031,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Init request unit ID..
+        ///   Looks up a localized string similar to Initialization request unit ID.
         /// </summary>
         public static string InitRequestUnitID {
             get {
@@ -1842,7 +2040,1510 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalide date.
+        ///   Looks up a localized string similar to Absolute value.
+        /// </summary>
+        public static string IntelliSenseABSDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseABSDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ABS(%MDi).
+        /// </summary>
+        public static string IntelliSenseABSUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseABSUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ABS(%MFi).
+        /// </summary>
+        public static string IntelliSenseABSUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseABSUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Arc cosine.
+        /// </summary>
+        public static string IntelliSenseACOSDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseACOSDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ACOS(%MFi).
+        /// </summary>
+        public static string IntelliSenseACOSUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseACOSUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts an ASCII string to a double integer.
+        /// </summary>
+        public static string IntelliSenseASCII_TO_DINTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseASCII_TO_DINTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASCII_TO_DINT(%MWi).
+        /// </summary>
+        public static string IntelliSenseASCII_TO_DINTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseASCII_TO_DINTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts an ASCII string to a floating point value.
+        /// </summary>
+        public static string IntelliSenseASCII_TO_FLOATDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseASCII_TO_FLOATDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASCII_TO_FLOAT(%MWi).
+        /// </summary>
+        public static string IntelliSenseASCII_TO_FLOATUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseASCII_TO_FLOATUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts an ASCII string to an integer.
+        /// </summary>
+        public static string IntelliSenseASCII_TO_INTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseASCII_TO_INTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASCII_TO_INT(%MWi).
+        /// </summary>
+        public static string IntelliSenseASCII_TO_INTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseASCII_TO_INTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Arc sine.
+        /// </summary>
+        public static string IntelliSenseASINDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseASINDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASIN(%MFi).
+        /// </summary>
+        public static string IntelliSenseASINUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseASINUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Arc tangent.
+        /// </summary>
+        public static string IntelliSenseATANDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseATANDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ATAN(%MFi).
+        /// </summary>
+        public static string IntelliSenseATANUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseATANUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to BCD to integer conversion.
+        /// </summary>
+        public static string IntelliSenseBTIDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseBTIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to BTI(%MDi).
+        /// </summary>
+        public static string IntelliSenseBTIUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseBTIUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to BTI(%MWi).
+        /// </summary>
+        public static string IntelliSenseBTIUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseBTIUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Concatenates two strings.
+        /// </summary>
+        public static string IntelliSenseCONCATDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CONCAT(%MWi, %MWi).
+        /// </summary>
+        public static string IntelliSenseCONCATUsageWordWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATUsageWordWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Concatenates two words into a double word.
+        /// </summary>
+        public static string IntelliSenseCONCATWDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATWDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CONCATW(value, value).
+        /// </summary>
+        public static string IntelliSenseCONCATWUsageImmediateImmediate {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATWUsageImmediateImmediate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CONCATW(value, %MWi).
+        /// </summary>
+        public static string IntelliSenseCONCATWUsageImmediateWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATWUsageImmediateWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CONCATW(%MWi, value).
+        /// </summary>
+        public static string IntelliSenseCONCATWUsageWordImmediate {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATWUsageWordImmediate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CONCATW(%MWi, %MWi).
+        /// </summary>
+        public static string IntelliSenseCONCATWUsageWordWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseCONCATWUsageWordWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cosine.
+        /// </summary>
+        public static string IntelliSenseCOSDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseCOSDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to COS(%MFi).
+        /// </summary>
+        public static string IntelliSenseCOSUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseCOSUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Decrements a value by one.
+        /// </summary>
+        public static string IntelliSenseDECDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseDECDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DEC(%MDi).
+        /// </summary>
+        public static string IntelliSenseDECUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseDECUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DEC(%MWi).
+        /// </summary>
+        public static string IntelliSenseDECUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseDECUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts degrees to radians.
+        /// </summary>
+        public static string IntelliSenseDEG_TO_RADDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseDEG_TO_RADDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DEG_TO_RAD(%MFi).
+        /// </summary>
+        public static string IntelliSenseDEG_TO_RADUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseDEG_TO_RADUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts a double integer to an ASCII string.
+        /// </summary>
+        public static string IntelliSenseDINT_TO_ASCIIDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseDINT_TO_ASCIIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DINT_TO_ASCII(%MDi).
+        /// </summary>
+        public static string IntelliSenseDINT_TO_ASCIIUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseDINT_TO_ASCIIUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts a double integer to a floating point value.
+        /// </summary>
+        public static string IntelliSenseDINT_TO_REALDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseDINT_TO_REALDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DINT_TO_REAL(%MDi).
+        /// </summary>
+        public static string IntelliSenseDINT_TO_REALUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseDINT_TO_REALUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts a word to a double word.
+        /// </summary>
+        public static string IntelliSenseDWORDDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseDWORDDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DWORD(%MWi).
+        /// </summary>
+        public static string IntelliSenseDWORDUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseDWORDUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compares two tables.
+        /// </summary>
+        public static string IntelliSenseEQUAL_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseEQUAL_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EQUAL_ARR(%MDi).
+        /// </summary>
+        public static string IntelliSenseEQUAL_ARRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseEQUAL_ARRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EQUAL_ARR(%MFi).
+        /// </summary>
+        public static string IntelliSenseEQUAL_ARRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseEQUAL_ARRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Compares two strings.
+        /// </summary>
+        public static string IntelliSenseEQUAL_STRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseEQUAL_STRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EQUAL_STR(%MWi).
+        /// </summary>
+        public static string IntelliSenseEQUAL_STRUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseEQUAL_STRUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Exchanges data on a serial line.
+        /// </summary>
+        public static string IntelliSenseEXCHDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXCHDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EXCH(%MWi:L).
+        /// </summary>
+        public static string IntelliSenseEXCHUsageWord1 {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXCHUsageWord1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EXCH(%MWi:L).
+        /// </summary>
+        public static string IntelliSenseEXCHUsageWord2 {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXCHUsageWord2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EXCH(%MWi:L).
+        /// </summary>
+        public static string IntelliSenseEXCHUsageWord3 {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXCHUsageWord3", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Natural exponential.
+        /// </summary>
+        public static string IntelliSenseEXPDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXPDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Power of a floating point value.
+        /// </summary>
+        public static string IntelliSenseEXPTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXPTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EXPT(value).
+        /// </summary>
+        public static string IntelliSenseEXPTUsageImmediate {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXPTUsageImmediate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EXPT(%MWi).
+        /// </summary>
+        public static string IntelliSenseEXPTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXPTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to EXP(%MFi).
+        /// </summary>
+        public static string IntelliSenseEXPUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseEXPUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Position of the first element equal to a value.
+        /// </summary>
+        public static string IntelliSenseFIND_EQRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_EQRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FIND_EQR(%MDi).
+        /// </summary>
+        public static string IntelliSenseFIND_EQRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_EQRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FIND_EQR(%MFi).
+        /// </summary>
+        public static string IntelliSenseFIND_EQRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_EQRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Position of the first element greater than a value.
+        /// </summary>
+        public static string IntelliSenseFIND_GTRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_GTRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FIND_GTR(%MDi).
+        /// </summary>
+        public static string IntelliSenseFIND_GTRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_GTRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FIND_GTR(%MFi).
+        /// </summary>
+        public static string IntelliSenseFIND_GTRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_GTRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Position of the first element lower than a value.
+        /// </summary>
+        public static string IntelliSenseFIND_LTRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_LTRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FIND_LTR(%MDi).
+        /// </summary>
+        public static string IntelliSenseFIND_LTRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_LTRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FIND_LTR(%MFi).
+        /// </summary>
+        public static string IntelliSenseFIND_LTRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseFIND_LTRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts a floating point value to an ASCII string.
+        /// </summary>
+        public static string IntelliSenseFLOAT_TO_ASCIIDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseFLOAT_TO_ASCIIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FLOAT_TO_ASCII(%MFi).
+        /// </summary>
+        public static string IntelliSenseFLOAT_TO_ASCIIUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseFLOAT_TO_ASCIIUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to High word of a double word.
+        /// </summary>
+        public static string IntelliSenseHWDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseHWDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to HW(%MDi).
+        /// </summary>
+        public static string IntelliSenseHWUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseHWUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Increments a value by one.
+        /// </summary>
+        public static string IntelliSenseINCDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseINCDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to INC(%MDi).
+        /// </summary>
+        public static string IntelliSenseINCUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseINCUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to INC(%MWi).
+        /// </summary>
+        public static string IntelliSenseINCUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseINCUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts an integer to an ASCII string.
+        /// </summary>
+        public static string IntelliSenseINT_TO_ASCIIDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseINT_TO_ASCIIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to INT_TO_ASCII(%MWi).
+        /// </summary>
+        public static string IntelliSenseINT_TO_ASCIIUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseINT_TO_ASCIIUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts an integer to a floating point value.
+        /// </summary>
+        public static string IntelliSenseINT_TO_REALDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseINT_TO_REALDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to INT_TO_REAL(%MWi).
+        /// </summary>
+        public static string IntelliSenseINT_TO_REALUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseINT_TO_REALUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Integer to BCD conversion.
+        /// </summary>
+        public static string IntelliSenseITBDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseITBDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ITB(%MDi).
+        /// </summary>
+        public static string IntelliSenseITBUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseITBUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ITB(%MWi).
+        /// </summary>
+        public static string IntelliSenseITBUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseITBUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Length of a string.
+        /// </summary>
+        public static string IntelliSenseLENGTHDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseLENGTHDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LENGTH(%MWi).
+        /// </summary>
+        public static string IntelliSenseLENGTHUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseLENGTHUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Interpolation in a table.
+        /// </summary>
+        public static string IntelliSenseLKUPDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseLKUPDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LKUP(value).
+        /// </summary>
+        public static string IntelliSenseLKUPUsageImmediate {
+            get {
+                return ResourceManager.GetString("IntelliSenseLKUPUsageImmediate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LKUP(%MWi).
+        /// </summary>
+        public static string IntelliSenseLKUPUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseLKUPUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Natural logarithm.
+        /// </summary>
+        public static string IntelliSenseLNDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseLNDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LN(%MFi).
+        /// </summary>
+        public static string IntelliSenseLNUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseLNUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Base 10 logarithm.
+        /// </summary>
+        public static string IntelliSenseLOGDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseLOGDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LOG(%MFi).
+        /// </summary>
+        public static string IntelliSenseLOGUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseLOGUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Low word of a double word.
+        /// </summary>
+        public static string IntelliSenseLWDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseLWDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to LW(%MDi).
+        /// </summary>
+        public static string IntelliSenseLWUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseLWUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Maximum value of a table.
+        /// </summary>
+        public static string IntelliSenseMAX_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseMAX_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to MAX_ARR(%MDi).
+        /// </summary>
+        public static string IntelliSenseMAX_ARRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseMAX_ARRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to MAX_ARR(%MFi).
+        /// </summary>
+        public static string IntelliSenseMAX_ARRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseMAX_ARRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mean value of a table.
+        /// </summary>
+        public static string IntelliSenseMEANDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseMEANDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to MEAN(%MFi).
+        /// </summary>
+        public static string IntelliSenseMEANUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseMEANUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Minimum value of a table.
+        /// </summary>
+        public static string IntelliSenseMIN_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseMIN_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to MIN_ARR(%MDi).
+        /// </summary>
+        public static string IntelliSenseMIN_ARRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseMIN_ARRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to MIN_ARR(%MFi).
+        /// </summary>
+        public static string IntelliSenseMIN_ARRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseMIN_ARRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Bitwise complement.
+        /// </summary>
+        public static string IntelliSenseNOTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseNOTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to NOT(%MWi).
+        /// </summary>
+        public static string IntelliSenseNOTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseNOTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Number of occurrences of a value in a table.
+        /// </summary>
+        public static string IntelliSenseOCCUR_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseOCCUR_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OCCUR_ARR(%MDi).
+        /// </summary>
+        public static string IntelliSenseOCCUR_ARRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseOCCUR_ARRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OCCUR_ARR(%MFi).
+        /// </summary>
+        public static string IntelliSenseOCCUR_ARRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseOCCUR_ARRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PID controller.
+        /// </summary>
+        public static string IntelliSensePIDDescription {
+            get {
+                return ResourceManager.GetString("IntelliSensePIDDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PID(%MWi).
+        /// </summary>
+        public static string IntelliSensePIDUsageInteger {
+            get {
+                return ResourceManager.GetString("IntelliSensePIDUsageInteger", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts radians to degrees.
+        /// </summary>
+        public static string IntelliSenseRAD_TO_DEGDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseRAD_TO_DEGDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to RAD_TO_DEG(%MFi).
+        /// </summary>
+        public static string IntelliSenseRAD_TO_DEGUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseRAD_TO_DEGUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Immediate read of an input.
+        /// </summary>
+        public static string IntelliSenseREAD_IMM_INDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAD_IMM_INDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to READ_IMM_IN(value).
+        /// </summary>
+        public static string IntelliSenseREAD_IMM_INUsageImmediate {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAD_IMM_INUsageImmediate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to READ_IMM_IN(%MWi).
+        /// </summary>
+        public static string IntelliSenseREAD_IMM_INUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAD_IMM_INUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Immediate read of a fast counter.
+        /// </summary>
+        public static string IntelliSenseREAD_IMMDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAD_IMMDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to READ_IMM(%HSC.Pi).
+        /// </summary>
+        public static string IntelliSenseREAD_IMMUsageHSC_P {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAD_IMMUsageHSC_P", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to READ_IMM(%HSC.Vi).
+        /// </summary>
+        public static string IntelliSenseREAD_IMMUsageHSC_V {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAD_IMMUsageHSC_V", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts a floating point value to a double integer.
+        /// </summary>
+        public static string IntelliSenseREAL_TO_DINTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAL_TO_DINTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to REAL_TO_DINT(%MDi).
+        /// </summary>
+        public static string IntelliSenseREAL_TO_DINTUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAL_TO_DINTUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Converts a floating point value to an integer.
+        /// </summary>
+        public static string IntelliSenseREAL_TO_INTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAL_TO_INTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to REAL_TO_INT(%MWi).
+        /// </summary>
+        public static string IntelliSenseREAL_TO_INTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseREAL_TO_INTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remainder of a division.
+        /// </summary>
+        public static string IntelliSenseREMDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseREMDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to REM(%MDi).
+        /// </summary>
+        public static string IntelliSenseREMUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseREMUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to REM(%MWi).
+        /// </summary>
+        public static string IntelliSenseREMUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseREMUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotates a table to the left.
+        /// </summary>
+        public static string IntelliSenseROL_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseROL_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROL_ARR(value, %MDi).
+        /// </summary>
+        public static string IntelliSenseROL_ARRUsageImmediateDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseROL_ARRUsageImmediateDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROL_ARR(value, %MFi).
+        /// </summary>
+        public static string IntelliSenseROL_ARRUsageImmediateFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseROL_ARRUsageImmediateFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROL_ARR(%MWi, %MDi).
+        /// </summary>
+        public static string IntelliSenseROL_ARRUsageWordDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseROL_ARRUsageWordDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROL_ARR(%MWi, %MFi).
+        /// </summary>
+        public static string IntelliSenseROL_ARRUsageWordFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseROL_ARRUsageWordFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate to the left.
+        /// </summary>
+        public static string IntelliSenseROLDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseROLDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROL(%MDi).
+        /// </summary>
+        public static string IntelliSenseROLUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseROLUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROL(%MWi).
+        /// </summary>
+        public static string IntelliSenseROLUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseROLUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotates a table to the right.
+        /// </summary>
+        public static string IntelliSenseROR_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseROR_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROR_ARR(value, %MDi).
+        /// </summary>
+        public static string IntelliSenseROR_ARRUsageImmediateDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseROR_ARRUsageImmediateDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROR_ARR(value, %MFi).
+        /// </summary>
+        public static string IntelliSenseROR_ARRUsageImmediateFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseROR_ARRUsageImmediateFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROR_ARR(%MWi, %MDi).
+        /// </summary>
+        public static string IntelliSenseROR_ARRUsageWordDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseROR_ARRUsageWordDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROR_ARR(%MWi, %MFi).
+        /// </summary>
+        public static string IntelliSenseROR_ARRUsageWordFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseROR_ARRUsageWordFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate to the right.
+        /// </summary>
+        public static string IntelliSenseRORDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseRORDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROR(%MDi).
+        /// </summary>
+        public static string IntelliSenseRORUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseRORUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROR(%MWi).
+        /// </summary>
+        public static string IntelliSenseRORUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseRORUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rounds a value represented by an ASCII string.
+        /// </summary>
+        public static string IntelliSenseROUNDDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseROUNDDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ROUND(%MWi).
+        /// </summary>
+        public static string IntelliSenseROUNDUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseROUNDUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Logical shift to the left.
+        /// </summary>
+        public static string IntelliSenseSHLDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSHLDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SHL(%MDi).
+        /// </summary>
+        public static string IntelliSenseSHLUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseSHLUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SHL(%MWi).
+        /// </summary>
+        public static string IntelliSenseSHLUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseSHLUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Logical shift to the right.
+        /// </summary>
+        public static string IntelliSenseSHRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSHRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SHR(%MDi).
+        /// </summary>
+        public static string IntelliSenseSHRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseSHRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SHR(%MWi).
+        /// </summary>
+        public static string IntelliSenseSHRUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseSHRUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sine.
+        /// </summary>
+        public static string IntelliSenseSINDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSINDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SIN(%MFi).
+        /// </summary>
+        public static string IntelliSenseSINUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseSINUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sorts a table.
+        /// </summary>
+        public static string IntelliSenseSORT_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSORT_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SORT_ARR(value, %MDi).
+        /// </summary>
+        public static string IntelliSenseSORT_ARRUsageImmediateDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseSORT_ARRUsageImmediateDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SORT_ARR(value, %MFi).
+        /// </summary>
+        public static string IntelliSenseSORT_ARRUsageImmediateFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseSORT_ARRUsageImmediateFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SORT_ARR(%MWi, %MDi).
+        /// </summary>
+        public static string IntelliSenseSORT_ARRUsageWordDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseSORT_ARRUsageWordDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SORT_ARR(%MWi, %MFi).
+        /// </summary>
+        public static string IntelliSenseSORT_ARRUsageWordFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseSORT_ARRUsageWordFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Square root.
+        /// </summary>
+        public static string IntelliSenseSQRTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSQRTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SQRT(%MDi).
+        /// </summary>
+        public static string IntelliSenseSQRTUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseSQRTUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SQRT(%MFi).
+        /// </summary>
+        public static string IntelliSenseSQRTUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseSQRTUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SQRT(%MWi).
+        /// </summary>
+        public static string IntelliSenseSQRTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseSQRTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sum of the elements of a table.
+        /// </summary>
+        public static string IntelliSenseSUM_ARRDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSUM_ARRDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SUM_ARR(%MDi).
+        /// </summary>
+        public static string IntelliSenseSUM_ARRUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseSUM_ARRUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SUM_ARR(%MFi).
+        /// </summary>
+        public static string IntelliSenseSUM_ARRUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseSUM_ARRUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Swaps the bytes of a word.
+        /// </summary>
+        public static string IntelliSenseSWAPDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseSWAPDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to SWAP(%MWi).
+        /// </summary>
+        public static string IntelliSenseSWAPUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseSWAPUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Tangent.
+        /// </summary>
+        public static string IntelliSenseTANDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseTANDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to TAN(%MFi).
+        /// </summary>
+        public static string IntelliSenseTANUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseTANUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Truncates a floating point value.
+        /// </summary>
+        public static string IntelliSenseTRUNCDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseTRUNCDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to TRUNC(%MDi).
+        /// </summary>
+        public static string IntelliSenseTRUNCUsageDouble {
+            get {
+                return ResourceManager.GetString("IntelliSenseTRUNCUsageDouble", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to TRUNC(%MFi).
+        /// </summary>
+        public static string IntelliSenseTRUNCUsageFloat {
+            get {
+                return ResourceManager.GetString("IntelliSenseTRUNCUsageFloat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Immediate write of an output.
+        /// </summary>
+        public static string IntelliSenseWRITE_IMM_OUTDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseWRITE_IMM_OUTDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to WRITE_IMM_OUT(value).
+        /// </summary>
+        public static string IntelliSenseWRITE_IMM_OUTUsageImmediate {
+            get {
+                return ResourceManager.GetString("IntelliSenseWRITE_IMM_OUTUsageImmediate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to WRITE_IMM_OUT(%MWi).
+        /// </summary>
+        public static string IntelliSenseWRITE_IMM_OUTUsageWord {
+            get {
+                return ResourceManager.GetString("IntelliSenseWRITE_IMM_OUTUsageWord", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Immediate write of a fast counter.
+        /// </summary>
+        public static string IntelliSenseWRITE_IMMDescription {
+            get {
+                return ResourceManager.GetString("IntelliSenseWRITE_IMMDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to WRITE_IMM(%HSC.Pi).
+        /// </summary>
+        public static string IntelliSenseWRITE_IMMUsageHSC_P {
+            get {
+                return ResourceManager.GetString("IntelliSenseWRITE_IMMUsageHSC_P", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to WRITE_IMM(%HSC.Vi).
+        /// </summary>
+        public static string IntelliSenseWRITE_IMMUsageHSC_V {
+            get {
+                return ResourceManager.GetString("IntelliSenseWRITE_IMMUsageHSC_V", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid date..
         /// </summary>
         public static string InvalideDate {
             get {
@@ -1851,7 +3552,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid signal frequency empty..
+        ///   Looks up a localized string similar to Enter a frequency..
         /// </summary>
         public static string InvalidSignalFrequencyEmpty {
             get {
@@ -1860,7 +3561,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid signal frequency not a number..
+        ///   Looks up a localized string similar to The frequency must be a number..
         /// </summary>
         public static string InvalidSignalFrequencyNotANumber {
             get {
@@ -1869,7 +3570,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid signal frequency out of range: {0}, {1}..
+        ///   Looks up a localized string similar to The frequency must be between {0} and {1} Hz..
         /// </summary>
         public static string InvalidSignalFrequencyOutOfRange {
             get {
@@ -1878,7 +3579,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO object badly configured: {0}..
+        ///   Looks up a localized string similar to The object {0} is badly configured..
         /// </summary>
         public static string IoObjectBadlyConfigured {
             get {
@@ -1887,7 +3588,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner maximum addresses: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Too many {0} objects: {1} used, {2} at most..
         /// </summary>
         public static string IoScannerMaxAddresses {
             get {
@@ -1905,7 +3606,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Key value template: {0}, {1}.
+        ///   Looks up a localized string similar to {0}: {1}.
         /// </summary>
         public static string KeyValueTemplate {
             get {
@@ -1923,7 +3624,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Label response time.
+        ///   Looks up a localized string similar to Response time.
         /// </summary>
         public static string labelResponseTime {
             get {
@@ -1941,7 +3642,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ladder operator non allocated descriptor: {0}..
+        ///   Looks up a localized string similar to The object {0} is not allocated..
         /// </summary>
         public static string LadderOperatorNonAllocatedDescriptor {
             get {
@@ -1950,7 +3651,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Latched usage.
+        ///   Looks up a localized string similar to Latch.
         /// </summary>
         public static string LatchedUsage {
             get {
@@ -2085,7 +3786,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input cw ccw 1.
+        ///   Looks up a localized string similar to CW/CCW input 1.
         /// </summary>
         public static string lblDedicatedInputCwCcw1 {
             get {
@@ -2094,7 +3795,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input cw ccw 2.
+        ///   Looks up a localized string similar to CW/CCW input 2.
         /// </summary>
         public static string lblDedicatedInputCwCcw2 {
             get {
@@ -2139,7 +3840,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input pulse phase a.
+        ///   Looks up a localized string similar to Pulse input phase A.
         /// </summary>
         public static string lblDedicatedInputPulsePhaseA {
             get {
@@ -2148,7 +3849,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input pulse phase b.
+        ///   Looks up a localized string similar to Pulse input phase B.
         /// </summary>
         public static string lblDedicatedInputPulsePhaseB {
             get {
@@ -2247,7 +3948,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Greater or equal than s 0.
+        ///   Looks up a localized string similar to Greater than or equal to S0.
         /// </summary>
         public static string lblGreaterOrEqualThanS0 {
             get {
@@ -2256,7 +3957,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Greater or equal than s 0 lower than s 1.
+        ///   Looks up a localized string similar to Greater than or equal to S0 and lower than S1.
         /// </summary>
         public static string lblGreaterOrEqualThanS0LowerThanS1 {
             get {
@@ -2265,7 +3966,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Greater or equal than s 1.
+        ///   Looks up a localized string similar to Greater than or equal to S1.
         /// </summary>
         public static string lblGreaterOrEqualThanS1 {
             get {
@@ -2364,7 +4065,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Less than s 0.
+        ///   Looks up a localized string similar to Lower than S0.
         /// </summary>
         public static string lblLessThanS0 {
             get {
@@ -2418,7 +4119,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc jog atv.
+        ///   Looks up a localized string similar to MC_Jog_ATV.
         /// </summary>
         public static string lblMcJogAtv {
             get {
@@ -2427,7 +4128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc move velocity atv.
+        ///   Looks up a localized string similar to MC_MoveVel_ATV.
         /// </summary>
         public static string lblMcMoveVelocityAtv {
             get {
@@ -2436,7 +4137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc power atv.
+        ///   Looks up a localized string similar to MC_Power_ATV.
         /// </summary>
         public static string lblMcPowerAtv {
             get {
@@ -2445,7 +4146,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc read motion state atv.
+        ///   Looks up a localized string similar to MC_ReadMotionState_ATV.
         /// </summary>
         public static string lblMcReadMotionStateAtv {
             get {
@@ -2454,7 +4155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc read status.
+        ///   Looks up a localized string similar to MC_ReadStatus.
         /// </summary>
         public static string lblMcReadStatus {
             get {
@@ -2463,7 +4164,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc reset atv.
+        ///   Looks up a localized string similar to MC_Reset_ATV.
         /// </summary>
         public static string lblMcResetAtv {
             get {
@@ -2472,7 +4173,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mc stop atv.
+        ///   Looks up a localized string similar to MC_Stop_ATV.
         /// </summary>
         public static string lblMcStopAtv {
             get {
@@ -2553,7 +4254,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Msgs.
+        ///   Looks up a localized string similar to Messages.
         /// </summary>
         public static string lblMsgs {
             get {
@@ -2625,7 +4326,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Period 01s.
+        ///   Looks up a localized string similar to Period (0.1 s).
         /// </summary>
         public static string lblPeriod01s {
             get {
@@ -2760,7 +4461,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Read sts PTO.
+        ///   Looks up a localized string similar to Read status PTO.
         /// </summary>
         public static string lblReadStsPto {
             get {
@@ -2769,7 +4470,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Read var basic.
+        ///   Looks up a localized string similar to Read variables.
         /// </summary>
         public static string lblReadVarBasic {
             get {
@@ -2778,7 +4479,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ref input.
+        ///   Looks up a localized string similar to Reference input.
         /// </summary>
         public static string lblRefInput {
             get {
@@ -2850,7 +4551,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Send recv message basic.
+        ///   Looks up a localized string similar to Send and receive messages.
         /// </summary>
         public static string lblSendRecvMsgBasic {
             get {
@@ -2859,7 +4560,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Send recv message SMS.
+        ///   Looks up a localized string similar to Send and receive SMS.
         /// </summary>
         public static string lblSendRecvMsgSMS {
             get {
@@ -2886,7 +4587,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SR number.
+        ///   Looks up a localized string similar to Subroutine number.
         /// </summary>
         public static string lblSRNumber {
             get {
@@ -2976,7 +4677,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Write read var basic.
+        ///   Looks up a localized string similar to Write and read variables.
         /// </summary>
         public static string lblWriteReadVarBasic {
             get {
@@ -2985,7 +4686,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Write var basic.
+        ///   Looks up a localized string similar to Write variables.
         /// </summary>
         public static string lblWriteVarBasic {
             get {
@@ -3003,7 +4704,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to ZP hase input.
+        ///   Looks up a localized string similar to Z phase input.
         /// </summary>
         public static string lblZPHaseInput {
             get {
@@ -3012,7 +4713,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Main application name.
+        ///   Looks up a localized string similar to Programming software.
         /// </summary>
         public static string MainApplicationName {
             get {
@@ -3066,7 +4767,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption bytes.
+        ///   Looks up a localized string similar to Bytes.
         /// </summary>
         public static string MemoryConsumptionBytes {
             get {
@@ -3075,7 +4776,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption data mem avail..
+        ///   Looks up a localized string similar to Data mem avail.
         /// </summary>
         public static string MemoryConsumptionDataMemAvail {
             get {
@@ -3084,7 +4785,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption display.
+        ///   Looks up a localized string similar to Display.
         /// </summary>
         public static string MemoryConsumptionDisplay {
             get {
@@ -3093,7 +4794,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption errors or need compilation..
+        ///   Looks up a localized string similar to Errors or need compilation.
         /// </summary>
         public static string MemoryConsumptionErrorsOrNeedCompilation {
             get {
@@ -3102,7 +4803,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption fast memory..
+        ///   Looks up a localized string similar to Fast memory.
         /// </summary>
         public static string MemoryConsumptionFastMemory {
             get {
@@ -3111,7 +4812,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption fast program data..
+        ///   Looks up a localized string similar to Fast program data.
         /// </summary>
         public static string MemoryConsumptionFastProgramData {
             get {
@@ -3120,7 +4821,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption fast system data..
+        ///   Looks up a localized string similar to Fast system data.
         /// </summary>
         public static string MemoryConsumptionFastSystemData {
             get {
@@ -3129,7 +4830,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption lines.
+        ///   Looks up a localized string similar to Lines.
         /// </summary>
         public static string MemoryConsumptionLines {
             get {
@@ -3138,7 +4839,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption main memory..
+        ///   Looks up a localized string similar to Main memory.
         /// </summary>
         public static string MemoryConsumptionMainMemory {
             get {
@@ -3147,7 +4848,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption metadata.
+        ///   Looks up a localized string similar to Metadata.
         /// </summary>
         public static string MemoryConsumptionMetadata {
             get {
@@ -3156,7 +4857,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption metadata available..
+        ///   Looks up a localized string similar to Metadata available.
         /// </summary>
         public static string MemoryConsumptionMetadataAvailable {
             get {
@@ -3165,7 +4866,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption metadata used..
+        ///   Looks up a localized string similar to Metadata used.
         /// </summary>
         public static string MemoryConsumptionMetadataUsed {
             get {
@@ -3174,7 +4875,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption not up to date: {0}..
+        ///   Looks up a localized string similar to Memory consumption of the last build ({0}); it may not be up to date..
         /// </summary>
         public static string MemoryConsumptionNotUpToDate {
             get {
@@ -3183,7 +4884,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption number lines..
+        ///   Looks up a localized string similar to Number lines.
         /// </summary>
         public static string MemoryConsumptionNumberLines {
             get {
@@ -3192,7 +4893,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption number lines available..
+        ///   Looks up a localized string similar to Number lines available.
         /// </summary>
         public static string MemoryConsumptionNumberLinesAvailable {
             get {
@@ -3201,7 +4902,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption number lines used..
+        ///   Looks up a localized string similar to Number lines used.
         /// </summary>
         public static string MemoryConsumptionNumberLinesUsed {
             get {
@@ -3210,7 +4911,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption objects configuration..
+        ///   Looks up a localized string similar to Objects configuration.
         /// </summary>
         public static string MemoryConsumptionObjectsConfiguration {
             get {
@@ -3219,7 +4920,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption program data..
+        ///   Looks up a localized string similar to Program data.
         /// </summary>
         public static string MemoryConsumptionProgramData {
             get {
@@ -3228,7 +4929,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Memory consumption simple objects..
+        ///   Looks up a localized string similar to Simple objects.
         /// </summary>
         public static string MemoryConsumptionSimpleObjects {
             get {
@@ -3255,7 +4956,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Module channel: {0}, {1}.
+        ///   Looks up a localized string similar to Module {0}, channel {1}.
         /// </summary>
         public static string ModuleChannel {
             get {
@@ -3273,7 +4974,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion task start step should be lower than end step..
+        ///   Looks up a localized string similar to The start step must be lower than the end step..
         /// </summary>
         public static string motionTaskStartStepShouldBeLowerThanEndStep {
             get {
@@ -3282,7 +4983,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion task step usage: {0}..
+        ///   Looks up a localized string similar to Motion task table {0}.
         /// </summary>
         public static string MotionTaskStepUsage {
             get {
@@ -3291,7 +4992,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion task table first position must be integer or memory double word..
+        ///   Looks up a localized string similar to The first position must be an integer or a memory double word..
         /// </summary>
         public static string motionTaskTableFirstPositionMustBeIntegerOrMemoryDoubleWord {
             get {
@@ -3300,7 +5001,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion task table first position should be lower than last position..
+        ///   Looks up a localized string similar to The first position must be lower than the last position..
         /// </summary>
         public static string motionTaskTableFirstPositionShouldBeLowerThanLastPosition {
             get {
@@ -3309,7 +5010,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion task table last position must be integer or memory double word..
+        ///   Looks up a localized string similar to The last position must be an integer or a memory double word..
         /// </summary>
         public static string motionTaskTableLastPositionMustBeIntegerOrMemoryDoubleWord {
             get {
@@ -3318,7 +5019,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion task tables bad configured..
+        ///   Looks up a localized string similar to The motion task tables are not correctly configured..
         /// </summary>
         public static string MotionTaskTablesBadConfigured {
             get {
@@ -3327,7 +5028,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand binary operator argument issue..
+        ///   Looks up a localized string similar to Invalid argument of a binary operator..
         /// </summary>
         public static string MultiOperandBinaryOperatorArgumentIssue {
             get {
@@ -3336,7 +5037,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand binary operator bracket issue..
+        ///   Looks up a localized string similar to Invalid parentheses around a binary operator..
         /// </summary>
         public static string MultiOperandBinaryOperatorBracketIssue {
             get {
@@ -3345,7 +5046,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand cannot compute decomposition: {0}..
+        ///   Looks up a localized string similar to The operation {0} cannot be decomposed..
         /// </summary>
         public static string MultiOperandCannotComputeDecomposition {
             get {
@@ -3354,7 +5055,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand comparison instruction IL exception..
+        ///   Looks up a localized string similar to A multi-operand comparison cannot be converted to IL..
         /// </summary>
         public static string MultiOperandComparisonInstructionIlException {
             get {
@@ -3363,7 +5064,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand event POU exception..
+        ///   Looks up a localized string similar to Multi-operand operations are not allowed in an event POU..
         /// </summary>
         public static string MultiOperandEventPouException {
             get {
@@ -3372,7 +5073,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand maximum operands exceeded: {0}..
+        ///   Looks up a localized string similar to An operation can have at most {0} operands..
         /// </summary>
         public static string MultiOperandMaxOperandsExceeded {
             get {
@@ -3381,7 +5082,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand missing function parenthesis: {0}..
+        ///   Looks up a localized string similar to A parenthesis is missing after the function {0}..
         /// </summary>
         public static string MultiOperandMissingFunctionParenthesis {
             get {
@@ -3390,7 +5091,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand no temp address registered for fast POU..
+        ///   Looks up a localized string similar to No temporary address is registered for the fast task..
         /// </summary>
         public static string MultiOperandNoTempAddressRegisteredForFastPou {
             get {
@@ -3399,7 +5100,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand no temp address registered for mast and free POU..
+        ///   Looks up a localized string similar to No temporary address is registered for the master task and free POUs..
         /// </summary>
         public static string MultiOperandNoTempAddressRegisteredForMastAndFreePou {
             get {
@@ -3408,7 +5109,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand not enough memory word FL 5..
+        ///   Looks up a localized string similar to Not enough memory words for the multi-operand operations..
         /// </summary>
         public static string MultiOperandNotEnoughMemoryWordFL5 {
             get {
@@ -3417,7 +5118,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand not enough memory word FL 6..
+        ///   Looks up a localized string similar to Not enough memory words for the multi-operand operations..
         /// </summary>
         public static string MultiOperandNotEnoughMemoryWordFL6 {
             get {
@@ -3426,7 +5127,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand too much brackets..
+        ///   Looks up a localized string similar to Too many parentheses..
         /// </summary>
         public static string MultiOperandTooMuchBrackets {
             get {
@@ -3435,7 +5136,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand too much result..
+        ///   Looks up a localized string similar to Too many results..
         /// </summary>
         public static string MultiOperandTooMuchResult {
             get {
@@ -3444,7 +5145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand unary operator argument issue..
+        ///   Looks up a localized string similar to Invalid argument of a unary operator..
         /// </summary>
         public static string MultiOperandUnaryOperatorArgumentIssue {
             get {
@@ -3453,7 +5154,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand unary operator bracket issue..
+        ///   Looks up a localized string similar to Invalid parentheses around a unary operator..
         /// </summary>
         public static string MultiOperandUnaryOperatorBracketIssue {
             get {
@@ -3462,7 +5163,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multi operand unexpected token: {0}..
+        ///   Looks up a localized string similar to Unexpected token: {0}.
         /// </summary>
         public static string MultiOperandUnexpectedToken {
             get {
@@ -3471,7 +5172,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Multiop functional level error..
+        ///   Looks up a localized string similar to Multi-operand operations are not supported at this functional level..
         /// </summary>
         public static string MultiopFunctionnalLevelError {
             get {
@@ -3480,7 +5181,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Negative temperature: {0}.
+        ///   Looks up a localized string similar to The temperature of {0} is negative..
         /// </summary>
         public static string NegativeTemperature {
             get {
@@ -3498,7 +5199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No data define.
+        ///   Looks up a localized string similar to No data defined.
         /// </summary>
         public static string NoDataDefine {
             get {
@@ -3507,7 +5208,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No data define in the project: {0}..
+        ///   Looks up a localized string similar to No {0} defined in the project..
         /// </summary>
         public static string NoDataDefineInTheProject {
             get {
@@ -3516,7 +5217,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not greater parameter value error: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to {0} must not be greater than {1} {2}..
         /// </summary>
         public static string NotGreaterParameterValueError {
             get {
@@ -3525,7 +5226,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No user function description..
+        ///   Looks up a localized string similar to No description..
         /// </summary>
         public static string NoUserFunctionDescription {
             get {
@@ -3543,7 +5244,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to NTC assistant Celsius unit..
+        ///   Looks up a localized string similar to °C.
         /// </summary>
         public static string NtcAssistantCelciusUnit {
             get {
@@ -3552,7 +5253,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to NTC assistant fahrenheit unit..
+        ///   Looks up a localized string similar to °F.
         /// </summary>
         public static string NtcAssistantFahrenheitUnit {
             get {
@@ -3561,7 +5262,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to NTC assistant kelvin unit..
+        ///   Looks up a localized string similar to K.
         /// </summary>
         public static string NtcAssistantKelvinUnit {
             get {
@@ -3579,7 +5280,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Open dirty project..
+        ///   Looks up a localized string similar to The current project has been modified. Do you want to save it before opening another project?.
         /// </summary>
         public static string OpenDirtyProjectMsg {
             get {
@@ -3588,7 +5289,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Out of range parameter value error 1: {0}, {1}, {2}, {3}, {4}..
+        ///   Looks up a localized string similar to {0} must be between {1}{2} and {3}{4}..
         /// </summary>
         public static string OutOfRangeParameterValueError1 {
             get {
@@ -3606,7 +5307,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Par number functional level restriction..
+        ///   Looks up a localized string similar to This number of parameters is not supported at this functional level..
         /// </summary>
         public static string ParNumberFunctionnalLevelRestrictionMessage {
             get {
@@ -3642,7 +5343,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Popup confirmation title..
+        ///   Looks up a localized string similar to Confirmation.
         /// </summary>
         public static string PopupConfirmationTitleMessage {
             get {
@@ -3651,7 +5352,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Popup metadata desynchronized..
+        ///   Looks up a localized string similar to The application in the controller is not synchronized with its metadata..
         /// </summary>
         public static string PopupMetadataDesynchronizedMessage {
             get {
@@ -3660,7 +5361,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Popup metadata desynchronized upload..
+        ///   Looks up a localized string similar to The application in the controller is not synchronized with its metadata. Upload it anyway?.
         /// </summary>
         public static string PopupMetadataDesynchronizedUploadMessage {
             get {
@@ -3678,7 +5379,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to POU index template: {0}.
+        ///   Looks up a localized string similar to {0} - .
         /// </summary>
         public static string PouIndexTemplate {
             get {
@@ -3687,7 +5388,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to POU index without name template: {0}..
+        ///   Looks up a localized string similar to POU {0}.
         /// </summary>
         public static string PouIndexWithoutNameTemplate {
             get {
@@ -3714,7 +5415,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Project description..
+        ///   Looks up a localized string similar to Project description.
         /// </summary>
         public static string ProjectDescription {
             get {
@@ -3741,7 +5442,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Protect download.
+        ///   Looks up a localized string similar to Download protection.
         /// </summary>
         public static string ProtectDownloadTitle {
             get {
@@ -3750,7 +5451,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Protected diff comparison..
+        ///   Looks up a localized string similar to protected.
         /// </summary>
         public static string ProtectedDiffComparisonLbl {
             get {
@@ -3759,7 +5460,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Protected UDF info label..
+        ///   Looks up a localized string similar to Protected UDF info.
         /// </summary>
         public static string ProtectedUdfInfoLabel {
             get {
@@ -3768,7 +5469,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO fast stop deceleration..
+        ///   Looks up a localized string similar to Fast stop deceleration.
         /// </summary>
         public static string PtoFastStopDeceleration {
             get {
@@ -3777,7 +5478,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO first assigned output clock wise..
+        ///   Looks up a localized string similar to CW output.
         /// </summary>
         public static string PtoFirstAssignedOutputClockWise {
             get {
@@ -3786,7 +5487,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO first assigned output pulse direction..
+        ///   Looks up a localized string similar to Pulse output.
         /// </summary>
         public static string PtoFirstAssignedOutputPulseDirection {
             get {
@@ -3795,7 +5496,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO mapping conversion: {0}, {1}, {2}, {3}..
+        ///   Looks up a localized string similar to {0}: {1} has been moved from {2} to {3}..
         /// </summary>
         public static string PtoMappingConversionMessage {
             get {
@@ -3804,7 +5505,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO mapping error conversion: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to {0}: {1} cannot be moved to {2}..
         /// </summary>
         public static string PtoMappingErrorConversionMessage {
             get {
@@ -3813,7 +5514,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO maximum acceleration.
+        ///   Looks up a localized string similar to Maximum acceleration.
         /// </summary>
         public static string PtoMaxAcceleration {
             get {
@@ -3822,7 +5523,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO maximum deceleration.
+        ///   Looks up a localized string similar to Maximum deceleration.
         /// </summary>
         public static string PtoMaxDeceleration {
             get {
@@ -3831,7 +5532,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO maximum velocity.
+        ///   Looks up a localized string similar to Maximum velocity.
         /// </summary>
         public static string PtoMaxVelocity {
             get {
@@ -3840,7 +5541,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO output mode clock wise counter clock wise..
+        ///   Looks up a localized string similar to CW/CCW.
         /// </summary>
         public static string PtoOutputModeClockWiseCounterClockWise {
             get {
@@ -3849,7 +5550,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO output mode pulse direction..
+        ///   Looks up a localized string similar to Pulse/Direction.
         /// </summary>
         public static string PtoOutputModePulseDirection {
             get {
@@ -3858,7 +5559,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO ref input normally closed..
+        ///   Looks up a localized string similar to Normally closed.
         /// </summary>
         public static string PtoRefInputNormallyClosed {
             get {
@@ -3867,7 +5568,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO ref input normally open..
+        ///   Looks up a localized string similar to Normally open.
         /// </summary>
         public static string PtoRefInputNormallyOpen {
             get {
@@ -3876,7 +5577,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO second assigned output clock wise..
+        ///   Looks up a localized string similar to CCW output.
         /// </summary>
         public static string PtoSecondAssignedOutputClockWise {
             get {
@@ -3885,7 +5586,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO second assigned output pulse direction..
+        ///   Looks up a localized string similar to Direction output.
         /// </summary>
         public static string PtoSecondAssignedOutputPulseDirection {
             get {
@@ -3894,7 +5595,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO start velocity.
+        ///   Looks up a localized string similar to Start velocity.
         /// </summary>
         public static string PtoStartVelocity {
             get {
@@ -3903,7 +5604,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO stop velocity.
+        ///   Looks up a localized string similar to Stop velocity.
         /// </summary>
         public static string PtoStopVelocity {
             get {
@@ -3912,7 +5613,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO sw high limit..
+        ///   Looks up a localized string similar to Software high limit.
         /// </summary>
         public static string PtoSwHighLimit {
             get {
@@ -3921,7 +5622,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO sw low limit..
+        ///   Looks up a localized string similar to Software low limit.
         /// </summary>
         public static string PtoSwLowLimit {
             get {
@@ -3930,7 +5631,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PTO use and functional level incompatible..
+        ///   Looks up a localized string similar to The PTO use is not compatible with the functional level..
         /// </summary>
         public static string PtoUseAndFunctionalLevelIncompatible {
             get {
@@ -3948,7 +5649,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Pulse train output must be unconfigured: {0}..
+        ///   Looks up a localized string similar to The pulse train output must be unconfigured: {0}.
         /// </summary>
         public static string PulseTrainOutputMustBeUnconfigured {
             get {
@@ -3957,7 +5658,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to R 1 greater than r 2 NTC assistant..
+        ///   Looks up a localized string similar to R1 must be greater than R2..
         /// </summary>
         public static string R1GreaterThanR2NTCAssistant {
             get {
@@ -4011,7 +5712,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Replace transition rung content..
+        ///   Looks up a localized string similar to Replace the content of the transition rung?.
         /// </summary>
         public static string ReplaceTransitionRungContent {
             get {
@@ -4029,7 +5730,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Report ladder variable list..
+        ///   Looks up a localized string similar to Variables.
         /// </summary>
         public static string ReportLadderVariableList {
             get {
@@ -4056,7 +5757,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rung index template short: {0}..
+        ///   Looks up a localized string similar to Rung {0}.
         /// </summary>
         public static string RungIndexTemplateShort {
             get {
@@ -4065,7 +5766,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Run stop.
+        ///   Looks up a localized string similar to Run/Stop.
         /// </summary>
         public static string RunStop {
             get {
@@ -4074,7 +5775,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Run stop usage.
+        ///   Looks up a localized string similar to Run/Stop input.
         /// </summary>
         public static string RunStopUsage {
             get {
@@ -4092,7 +5793,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SBR.
+        ///   Looks up a localized string similar to Shift bit registers.
         /// </summary>
         public static string SBR {
             get {
@@ -4137,7 +5838,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Setup app alarm vizu..
+        ///   Looks up a localized string similar to Alarms.
         /// </summary>
         public static string SetupAppAlarmVizu {
             get {
@@ -4146,7 +5847,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Shadow cartridge name.
+        ///   Looks up a localized string similar to empty.
         /// </summary>
         public static string ShadowCartridgeName {
             get {
@@ -4155,7 +5856,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Shadow module name.
+        ///   Looks up a localized string similar to empty.
         /// </summary>
         public static string ShadowModuleName {
             get {
@@ -4164,7 +5865,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS command only keyword..
+        ///   Looks up a localized string similar to The command must be a keyword only..
         /// </summary>
         public static string smsCommandOnlyKeyword {
             get {
@@ -4173,7 +5874,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS encoding GSM maximum length: {0}..
+        ///   Looks up a localized string similar to A GSM message can contain at most {0} characters..
         /// </summary>
         public static string smsEncodingGsmMaxLength {
             get {
@@ -4182,7 +5883,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS encoding not GSM..
+        ///   Looks up a localized string similar to The text contains characters that are not GSM..
         /// </summary>
         public static string smsEncodingNotGsm {
             get {
@@ -4191,7 +5892,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS encoding not unicode..
+        ///   Looks up a localized string similar to The text contains characters that are not Unicode..
         /// </summary>
         public static string smsEncodingNotUnicode {
             get {
@@ -4200,7 +5901,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS encoding phone number maximum length: {0}..
+        ///   Looks up a localized string similar to A phone number can contain at most {0} characters..
         /// </summary>
         public static string smsEncodingPhoneNumberMaxLength {
             get {
@@ -4209,7 +5910,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS encoding unicode maximum length: {0}..
+        ///   Looks up a localized string similar to A Unicode message can contain at most {0} characters..
         /// </summary>
         public static string smsEncodingUnicodeMaxLength {
             get {
@@ -4218,7 +5919,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SMS keyword not recognized..
+        ///   Looks up a localized string similar to Keyword not recognized..
         /// </summary>
         public static string smsKeywordNotRecognized {
             get {
@@ -4227,7 +5928,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SR number template: {0}.
+        ///   Looks up a localized string similar to SR{0}.
         /// </summary>
         public static string SrNumberTemplate {
             get {
@@ -4263,7 +5964,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Supplied amps.
+        ///   Looks up a localized string similar to Supplied current (mA).
         /// </summary>
         public static string SuppliedAmpsHeader {
             get {
@@ -4290,7 +5991,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to T 2 greater than t 1 NTC assistant..
+        ///   Looks up a localized string similar to T2 must be greater than T1..
         /// </summary>
         public static string T2GreaterThanT1NTCAssistant {
             get {
@@ -4299,7 +6000,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tab at.
+        ///   Looks up a localized string similar to AT commands.
         /// </summary>
         public static string tabAt {
             get {
@@ -4308,7 +6009,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tab commands.
+        ///   Looks up a localized string similar to Commands.
         /// </summary>
         public static string tabCommands {
             get {
@@ -4317,7 +6018,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tab general.
+        ///   Looks up a localized string similar to General.
         /// </summary>
         public static string tabGeneral {
             get {
@@ -4326,7 +6027,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tab messages.
+        ///   Looks up a localized string similar to Messages.
         /// </summary>
         public static string tabMessages {
             get {
@@ -4335,7 +6036,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tab phone numbers.
+        ///   Looks up a localized string similar to Phone numbers.
         /// </summary>
         public static string tabPhoneNumbers {
             get {
@@ -4353,7 +6054,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Text..
+        ///   Looks up a localized string similar to Text.
         /// </summary>
         public static string Text {
             get {
@@ -4380,7 +6081,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Text on with colon..
+        ///   Looks up a localized string similar to Text on:.
         /// </summary>
         public static string TextOnWithColon {
             get {
@@ -4389,7 +6090,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Text with non ASCII chars: {0}..
+        ///   Looks up a localized string similar to The text contains the non-ASCII character "{0}"..
         /// </summary>
         public static string TextWithNonAsciiChars {
             get {
@@ -4398,7 +6099,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This watch list is empty..
+        ///   Looks up a localized string similar to This animation table is empty..
         /// </summary>
         public static string ThisWatchListIsEmpty {
             get {
@@ -4416,7 +6117,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tm 3 dio downgrade FL: {0}..
+        ///   Looks up a localized string similar to The configuration of the TM3 module {0} is not supported at this functional level..
         /// </summary>
         public static string Tm3DioDowngradeFl {
             get {
@@ -4452,7 +6153,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Transition index template short: {0}..
+        ///   Looks up a localized string similar to Transition {0}.
         /// </summary>
         public static string TransitionIndexTemplateShort {
             get {
@@ -4479,7 +6180,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name analog inputs..
+        ///   Looks up a localized string similar to Analog inputs.
         /// </summary>
         public static string TreeItemNameAnalogInputs {
             get {
@@ -4488,7 +6189,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name analog outputs..
+        ///   Looks up a localized string similar to Analog outputs.
         /// </summary>
         public static string TreeItemNameAnalogOutputs {
             get {
@@ -4497,7 +6198,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name cartridge template: {0}..
+        ///   Looks up a localized string similar to Cartridge {0}.
         /// </summary>
         public static string TreeItemNameCartridgeTemplate {
             get {
@@ -4506,7 +6207,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name configuration messages..
+        ///   Looks up a localized string similar to Configuration messages.
         /// </summary>
         public static string TreeItemNameConfigurationMessages {
             get {
@@ -4515,7 +6216,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name digital inputs..
+        ///   Looks up a localized string similar to Digital inputs.
         /// </summary>
         public static string TreeItemNameDigitalInputs {
             get {
@@ -4524,7 +6225,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name digital outputs..
+        ///   Looks up a localized string similar to Digital outputs.
         /// </summary>
         public static string TreeItemNameDigitalOutputs {
             get {
@@ -4533,7 +6234,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name ethernet..
+        ///   Looks up a localized string similar to Ethernet.
         /// </summary>
         public static string TreeItemNameEthernet {
             get {
@@ -4542,7 +6243,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name ethernet IP..
+        ///   Looks up a localized string similar to Ethernet IP.
         /// </summary>
         public static string TreeItemNameEthernetIp {
             get {
@@ -4551,7 +6252,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name expander template..
+        ///   Looks up a localized string similar to Expander template.
         /// </summary>
         public static string TreeItemNameExpanderTemplate {
             get {
@@ -4560,7 +6261,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name expansions..
+        ///   Looks up a localized string similar to Expansions.
         /// </summary>
         public static string TreeItemNameExpansions {
             get {
@@ -4569,7 +6270,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name extension template: {0}..
+        ///   Looks up a localized string similar to Module {0}.
         /// </summary>
         public static string TreeItemNameExtensionTemplate {
             get {
@@ -4578,7 +6279,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name high speed counters..
+        ///   Looks up a localized string similar to High speed counters.
         /// </summary>
         public static string TreeItemNameHighSpeedCounters {
             get {
@@ -4587,7 +6288,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name modbus..
+        ///   Looks up a localized string similar to Modbus.
         /// </summary>
         public static string TreeItemNameModbus {
             get {
@@ -4596,7 +6297,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name modbus IO scanner..
+        ///   Looks up a localized string similar to Modbus IO scanner.
         /// </summary>
         public static string TreeItemNameModbusIoScanner {
             get {
@@ -4605,7 +6306,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name PLC..
+        ///   Looks up a localized string similar to PLC.
         /// </summary>
         public static string TreeItemNamePlc {
             get {
@@ -4614,7 +6315,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name pulse train outputs..
+        ///   Looks up a localized string similar to Pulse train outputs.
         /// </summary>
         public static string TreeItemNamePulseTrainOutputs {
             get {
@@ -4623,7 +6324,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name serial line: {0}..
+        ///   Looks up a localized string similar to Serial line {0}.
         /// </summary>
         public static string TreeItemNameSerialLine {
             get {
@@ -4632,7 +6333,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name serial line ASCII..
+        ///   Looks up a localized string similar to Serial line ASCII.
         /// </summary>
         public static string TreeItemNameSerialLineAscii {
             get {
@@ -4641,7 +6342,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name serial line display..
+        ///   Looks up a localized string similar to Serial line display.
         /// </summary>
         public static string TreeItemNameSerialLineDisplay {
             get {
@@ -4650,7 +6351,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name serial line IO scanner..
+        ///   Looks up a localized string similar to Serial line IO scanner.
         /// </summary>
         public static string TreeItemNameSerialLineIoScanner {
             get {
@@ -4659,7 +6360,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Tree item name serial line modbus..
+        ///   Looks up a localized string similar to Serial line Modbus.
         /// </summary>
         public static string TreeItemNameSerialLineModbus {
             get {
@@ -4677,7 +6378,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UDF objects not used in program error: {0}..
+        ///   Looks up a localized string similar to These objects are not used in the program: {0}.
         /// </summary>
         public static string UdfObjectsNotUsedInProgramError {
             get {
@@ -4686,7 +6387,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unit milliseconds.
+        ///   Looks up a localized string similar to ms.
         /// </summary>
         public static string UnitMilliseconds {
             get {
@@ -4704,7 +6405,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Upload question..
+        ///   Looks up a localized string similar to Do you want to upload the application from the controller?.
         /// </summary>
         public static string UploadQuestionMsg {
             get {
@@ -4713,7 +6414,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Usage loss report: {0}, {1}..
+        ///   Looks up a localized string similar to The input {0} is no longer used as {1}..
         /// </summary>
         public static string UsageLossReportMessage {
             get {
@@ -4731,7 +6432,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Used amps.
+        ///   Looks up a localized string similar to Used current (mA).
         /// </summary>
         public static string UsedAmpsHeader {
             get {
@@ -4740,7 +6441,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Used default symbol warning: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to The symbol of {0} is already used by {2} ({1})..
         /// </summary>
         public static string UsedDefaultSymbolWarning {
             get {
@@ -4749,7 +6450,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function block inputs..
+        ///   Looks up a localized string similar to Inputs.
         /// </summary>
         public static string UserFunctionBlockInputs {
             get {
@@ -4758,7 +6459,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function block inputs outputs..
+        ///   Looks up a localized string similar to Inputs/outputs.
         /// </summary>
         public static string UserFunctionBlockInputsOutputs {
             get {
@@ -4767,7 +6468,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function block outputs..
+        ///   Looks up a localized string similar to Outputs.
         /// </summary>
         public static string UserFunctionBlockOutputs {
             get {
@@ -4776,7 +6477,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function block pous..
+        ///   Looks up a localized string similar to User-defined function blocks.
         /// </summary>
         public static string UserFunctionBlockPous {
             get {
@@ -4794,7 +6495,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function object local variables..
+        ///   Looks up a localized string similar to Local variables.
         /// </summary>
         public static string UserFunctionObjectLocalVariables {
             get {
@@ -4803,7 +6504,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function object parameters..
+        ///   Looks up a localized string similar to Parameters.
         /// </summary>
         public static string UserFunctionObjectParameters {
             get {
@@ -4812,7 +6513,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function object return value..
+        ///   Looks up a localized string similar to Return value.
         /// </summary>
         public static string UserFunctionObjectReturnValue {
             get {
@@ -4821,7 +6522,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User function pous.
+        ///   Looks up a localized string similar to User-defined functions.
         /// </summary>
         public static string UserFunctionPous {
             get {
@@ -4839,7 +6540,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User logic usage.
+        ///   Looks up a localized string similar to User logic.
         /// </summary>
         public static string UserLogicUsage {
             get {
@@ -4857,7 +6558,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Vel.
+        ///   Looks up a localized string similar to Velocity.
         /// </summary>
         public static string Vel {
             get {
@@ -4866,7 +6567,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning choosing level delete display: {0}..
+        ///   Looks up a localized string similar to The display configuration of the functional level {0} will be deleted..
         /// </summary>
         public static string WarningChoosingLevelDeleteDisplay {
             get {
@@ -4875,7 +6576,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning dialog.
+        ///   Looks up a localized string similar to Warning.
         /// </summary>
         public static string WarningDialogTitle {
             get {
@@ -4884,7 +6585,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning downgrade FL download protection: {0}..
+        ///   Looks up a localized string similar to The download protection is not supported by the functional level {0} and will be removed..
         /// </summary>
         public static string WarningDowngradeFlDownloadProtection {
             get {
@@ -4893,7 +6594,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning downgrade FL read password protected: {0}..
+        ///   Looks up a localized string similar to The read password protection is not supported by the functional level {0} and will be removed..
         /// </summary>
         public static string WarningDowngradeFlReadPasswordProtected {
             get {
@@ -4902,7 +6603,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning downgrade to FL 2 FB com: {0}, {1}..
+        ///   Looks up a localized string similar to Changing the functional level from {0} to {1} removes the communication function blocks..
         /// </summary>
         public static string WarningDowngradeToFL2FbCom {
             get {
@@ -4911,7 +6612,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning downgrade to FL 5 FB send receive SMS: {0}, {1}..
+        ///   Looks up a localized string similar to Changing the functional level from {0} to {1} removes the SMS send/receive function blocks..
         /// </summary>
         public static string WarningDowngradeToFL5FbSendReceiveSms {
             get {
@@ -4920,7 +6621,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning downgrade to FL 9 FB RTC: {0}, {1}..
+        ///   Looks up a localized string similar to Changing the functional level from {0} to {1} removes the RTC function blocks..
         /// </summary>
         public static string WarningDowngradeToFL9FbRTC {
             get {
@@ -4929,7 +6630,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 12 to 11 remove user function object names: {0}, {1}..
+        ///   Looks up a localized string similar to Changing the functional level from {0} to {1} removes the names of the user-defined function objects ....
         /// </summary>
         public static string WarningFl12To11RemoveUserFunctionObjectNames {
             get {
@@ -4938,7 +6639,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 3 to 5 home page display details 1..
+        ///   Looks up a localized string similar to The home page is now the first page..
         /// </summary>
         public static string WarningFl3To5HomePageDisplayDetails1 {
             get {
@@ -4947,7 +6648,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 3 to 5 home page display details 2: {0}..
+        ///   Looks up a localized string similar to Home page: {0}.
         /// </summary>
         public static string WarningFl3To5HomePageDisplayDetails2 {
             get {
@@ -4956,7 +6657,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 3 to 5 home page display main: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Changing the functional level to {0} (from {1}) changes the home page of the display. {2}.
         /// </summary>
         public static string WarningFl3To5HomePageDisplayMain {
             get {
@@ -4965,7 +6666,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 5 to 3 home page display details 1..
+        ///   Looks up a localized string similar to The home page is now the default page..
         /// </summary>
         public static string WarningFl5To3HomePageDisplayDetails1 {
             get {
@@ -4974,7 +6675,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 5 to 3 home page display details 2: {0}..
+        ///   Looks up a localized string similar to Home page: {0}.
         /// </summary>
         public static string WarningFl5To3HomePageDisplayDetails2 {
             get {
@@ -4983,7 +6684,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 5 to 3 home page display main: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Changing the functional level to {0} (from {1}) changes the home page of the display. {2}.
         /// </summary>
         public static string WarningFl5To3HomePageDisplayMain {
             get {
@@ -4992,7 +6693,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 7 to 6 remove free buttons display main: {0}, {1}..
+        ///   Looks up a localized string similar to Changing the functional level to {0} (from {1}) removes the free buttons of the display..
         /// </summary>
         public static string WarningFl7To6RemoveFreeButtonsDisplayMain {
             get {
@@ -5001,7 +6702,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning FL 7 to 6 remove page types display main: {0}, {1}, {2}..
+        ///   Looks up a localized string similar to Changing the functional level to {0} (from {1}) removes these display pages: {2}.
         /// </summary>
         public static string WarningFl7To6RemovePageTypesDisplayMain {
             get {
@@ -5010,7 +6711,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning message.
+        ///   Looks up a localized string similar to Warning.
         /// </summary>
         public static string warningMessageTitle {
             get {
@@ -5019,7 +6720,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning periodic task cycle change: {0}..
+        ///   Looks up a localized string similar to The periodic task period has been changed to {0} ms..
         /// </summary>
         public static string WarningPerdiodicTaskCycleChange {
             get {
@@ -5028,7 +6729,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning remove indexed function blocks: {0}, {1}..
+        ///   Looks up a localized string similar to Changing the functional level from {0} to {1} removes the indexed function blocks..
         /// </summary>
         public static string WarningRemoveIndexedFunctionBlocks {
             get {
@@ -5037,7 +6738,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning starting mode change..
+        ///   Looks up a localized string similar to The starting mode has been changed..
         /// </summary>
         public static string WarningStartingModeChange {
             get {
@@ -5046,7 +6747,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning string end char change..
+        ///   Looks up a localized string similar to The end of string character has been changed..
         /// </summary>
         public static string WarningStringEndCharChange {
             get {
@@ -5055,7 +6756,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning timer dynamic preset change..
+        ///   Looks up a localized string similar to The dynamic preset of the timers has been changed..
         /// </summary>
         public static string WarningTimerDynamicPresetChange {
             get {
@@ -5064,7 +6765,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning timer retentive change..
+        ///   Looks up a localized string similar to The retentive option of the timers has been changed..
         /// </summary>
         public static string WarningTimerRetentiveChange {
             get {
@@ -5073,7 +6774,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning upgrade FL read password protected: {0}..
+        ///   Looks up a localized string similar to The read password protection of the functional level {0} is kept..
         /// </summary>
         public static string WarningUpgradeFlReadPasswordProtected {
             get {
