@@ -3714,6 +3714,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Authorize.
+        /// </summary>
+        public static string lblAuthorize {
+            get {
+                return ResourceManager.GetString("lblAuthorize", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Bit.
         /// </summary>
         public static string lblBit {
@@ -4313,6 +4322,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         public static string lblOutputPwm {
             get {
                 return ResourceManager.GetString("lblOutputPwm", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Output ({0}).
+        /// </summary>
+        public static string lblOutputWithParam {
+            get {
+                return ResourceManager.GetString("lblOutputWithParam", resourceCulture);
             }
         }
         
@@ -6027,6 +6045,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Input.
+        /// </summary>
+        public static string tabInput {
+            get {
+                return ResourceManager.GetString("tabInput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Messages.
         /// </summary>
         public static string tabMessages {
@@ -6036,11 +6063,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Output.
+        /// </summary>
+        public static string tabOutput {
+            get {
+                return ResourceManager.GetString("tabOutput", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Phone numbers.
         /// </summary>
         public static string tabPhoneNumbers {
             get {
                 return ResourceManager.GetString("tabPhoneNumbers", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PID.
+        /// </summary>
+        public static string tabPid {
+            get {
+                return ResourceManager.GetString("tabPid", resourceCulture);
             }
         }
         
