@@ -213,7 +213,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Axis unsupported multiop.
+        ///   Looks up a localized string similar to An axis cannot be used in a multi-operand operation..
         /// </summary>
         internal static string AxisUnsupportedMultiop {
             get {
@@ -1698,7 +1698,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function force.
+        ///   Looks up a localized string similar to Force.
         /// </summary>
         internal static string FunctionForce {
             get {
@@ -1707,7 +1707,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function increment.
+        ///   Looks up a localized string similar to Increment.
         /// </summary>
         internal static string FunctionIncrement {
             get {
@@ -1725,7 +1725,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function toggle.
+        ///   Looks up a localized string similar to Toggle.
         /// </summary>
         internal static string FunctionToggle {
             get {
@@ -1734,7 +1734,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function un force.
+        ///   Looks up a localized string similar to Unforce.
         /// </summary>
         internal static string FunctionUnForce {
             get {
@@ -1743,7 +1743,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Function write value.
+        ///   Looks up a localized string similar to Write value.
         /// </summary>
         internal static string FunctionWriteValue {
             get {
@@ -4245,7 +4245,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add close contact or.
+        ///   Looks up a localized string similar to Add closed contact in parallel.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddCloseContactOrShortcut {
             get {
@@ -4272,7 +4272,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add contact or.
+        ///   Looks up a localized string similar to Add contact in parallel.
         /// </summary>
         internal static string LadderSettings_AsianSet2_AddContactOrShortcut {
             get {
@@ -4335,7 +4335,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add normally close contact.
+        ///   Looks up a localized string similar to Add normally closed contact.
         /// </summary>
         internal static string LadderSettings_EuropeanSet_AddNormallyCloseContactShortcut {
             get {
@@ -4524,7 +4524,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Gppa shortcut set.
+        ///   Looks up a localized string similar to GPPA shortcut set.
         /// </summary>
         internal static string LadderSettingsGppaShortcutSet {
             get {
@@ -4560,7 +4560,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Open xor menu.
+        ///   Looks up a localized string similar to Open XOR menu.
         /// </summary>
         internal static string LadderSettingsOpenXorMenu {
             get {
@@ -4587,7 +4587,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to So machine shortcut set.
+        ///   Looks up a localized string similar to Default shortcut set.
         /// </summary>
         internal static string LadderSettingsSoMachineShortcutSet {
             get {
@@ -4983,7 +4983,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 10..
+        ///   Looks up a localized string similar to Functional level 1.0.
         /// </summary>
         internal static string ManagementLevelDescription10 {
             get {
@@ -4992,7 +4992,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 100..
+        ///   Looks up a localized string similar to Functional level 5.1.
         /// </summary>
         internal static string ManagementLevelDescription100 {
             get {
@@ -5001,7 +5001,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 110..
+        ///   Looks up a localized string similar to Functional level 6.0.
         /// </summary>
         internal static string ManagementLevelDescription110 {
             get {
@@ -5010,7 +5010,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 120..
+        ///   Looks up a localized string similar to Functional level 6.1.
         /// </summary>
         internal static string ManagementLevelDescription120 {
             get {
@@ -5019,7 +5019,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 130..
+        ///   Looks up a localized string similar to Functional level 6.2.
         /// </summary>
         internal static string ManagementLevelDescription130 {
             get {
@@ -5028,7 +5028,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 140..
+        ///   Looks up a localized string similar to Functional level 10.0.
         /// </summary>
         internal static string ManagementLevelDescription140 {
             get {
@@ -5037,7 +5037,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 150..
+        ///   Looks up a localized string similar to Functional level 10.1.
         /// </summary>
         internal static string ManagementLevelDescription150 {
             get {
@@ -5046,7 +5046,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 160..
+        ///   Looks up a localized string similar to Functional level 10.2.
         /// </summary>
         internal static string ManagementLevelDescription160 {
             get {
@@ -5055,7 +5055,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 170..
+        ///   Looks up a localized string similar to Functional level 11.0.
         /// </summary>
         internal static string ManagementLevelDescription170 {
             get {
@@ -5064,7 +5064,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 180..
+        ///   Looks up a localized string similar to Functional level 12.0.
         /// </summary>
         internal static string ManagementLevelDescription180 {
             get {
@@ -5073,7 +5073,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 20..
+        ///   Looks up a localized string similar to Functional level 2.0.
         /// </summary>
         internal static string ManagementLevelDescription20 {
             get {
@@ -5082,7 +5082,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 30..
+        ///   Looks up a localized string similar to Functional level 3.0.
         /// </summary>
         internal static string ManagementLevelDescription30 {
             get {
@@ -5091,7 +5091,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 40..
+        ///   Looks up a localized string similar to Functional level 3.1.
         /// </summary>
         internal static string ManagementLevelDescription40 {
             get {
@@ -5100,7 +5100,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 50..
+        ///   Looks up a localized string similar to Functional level 3.2.
         /// </summary>
         internal static string ManagementLevelDescription50 {
             get {
@@ -5109,7 +5109,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 60..
+        ///   Looks up a localized string similar to Functional level 3.3.
         /// </summary>
         internal static string ManagementLevelDescription60 {
             get {
@@ -5118,7 +5118,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 70..
+        ///   Looks up a localized string similar to Functional level 4.0.
         /// </summary>
         internal static string ManagementLevelDescription70 {
             get {
@@ -5127,7 +5127,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 80..
+        ///   Looks up a localized string similar to Functional level 4.1.
         /// </summary>
         internal static string ManagementLevelDescription80 {
             get {
@@ -5136,7 +5136,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management level description 90..
+        ///   Looks up a localized string similar to Functional level 5.0.
         /// </summary>
         internal static string ManagementLevelDescription90 {
             get {
@@ -5433,7 +5433,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A NAC module has been found; it has been removed..
+        ///   Looks up a localized string similar to An unsupported communication module has been found; it has been removed..
         /// </summary>
         internal static string NACModuleFound {
             get {
@@ -5595,7 +5595,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A NOZ module has been found; it has been removed..
+        ///   Looks up a localized string similar to An unsupported communication module has been found; it has been removed..
         /// </summary>
         internal static string NOZModuleFound {
             get {
@@ -6099,7 +6099,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rename user function POU.
+        ///   Looks up a localized string similar to Rename user-defined function.
         /// </summary>
         internal static string ProgramControllerChangesRenameUserFunctionPou {
             get {
@@ -6162,7 +6162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add user function block.
+        ///   Looks up a localized string similar to Add user-defined function block.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddUserFunctionBlock {
             get {
@@ -6171,7 +6171,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add user function POU.
+        ///   Looks up a localized string similar to Add user-defined function.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddUserFunctionPou {
             get {
@@ -6180,7 +6180,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add watch list.
+        ///   Looks up a localized string similar to Add animation table.
         /// </summary>
         internal static string ProgramTreeControllerChangesAddWatchList {
             get {
@@ -6216,7 +6216,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Import watch lists.
+        ///   Looks up a localized string similar to Import animation tables.
         /// </summary>
         internal static string ProgramTreeControllerChangesImportWatchLists {
             get {
@@ -6261,7 +6261,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Paste watch lists.
+        ///   Looks up a localized string similar to Paste animation tables.
         /// </summary>
         internal static string ProgramTreeControllerChangesPasteWatchLists {
             get {
@@ -6279,7 +6279,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove free POU to event.
+        ///   Looks up a localized string similar to Remove free POU from event.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveFreePouToEvent {
             get {
@@ -6288,7 +6288,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove free POU to fast task.
+        ///   Looks up a localized string similar to Remove free POU from fast task.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveFreePouToFastTask {
             get {
@@ -6324,7 +6324,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove user function block.
+        ///   Looks up a localized string similar to Remove user-defined function block.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveUserFunctionBlock {
             get {
@@ -6333,7 +6333,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove user function POU.
+        ///   Looks up a localized string similar to Remove user-defined function.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveUserFunctionPou {
             get {
@@ -6342,7 +6342,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove watch list.
+        ///   Looks up a localized string similar to Remove animation table.
         /// </summary>
         internal static string ProgramTreeControllerChangesRemoveWatchList {
             get {
@@ -6720,7 +6720,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Else.
+        ///   Looks up a localized string similar to ELSE.
         /// </summary>
         internal static string RungControllerChangesElse {
             get {
@@ -6738,7 +6738,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to End for.
+        ///   Looks up a localized string similar to END_FOR.
         /// </summary>
         internal static string RungControllerChangesEndFor {
             get {
@@ -6747,7 +6747,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to End if.
+        ///   Looks up a localized string similar to END_IF.
         /// </summary>
         internal static string RungControllerChangesEndIf {
             get {
@@ -6765,7 +6765,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to For.
+        ///   Looks up a localized string similar to FOR.
         /// </summary>
         internal static string RungControllerChangesFor {
             get {
@@ -6792,7 +6792,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to If.
+        ///   Looks up a localized string similar to IF.
         /// </summary>
         internal static string RungControllerChangesIf {
             get {
@@ -6945,7 +6945,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Then.
+        ///   Looks up a localized string similar to THEN.
         /// </summary>
         internal static string RungControllerChangesThen {
             get {
@@ -6954,7 +6954,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Xor.
+        ///   Looks up a localized string similar to XOR.
         /// </summary>
         internal static string RungControllerChangesXor {
             get {
@@ -7458,7 +7458,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Jog ATV.
+        ///   Looks up a localized string similar to Jog (drive).
         /// </summary>
         internal static string tooltipJogAtv {
             get {
@@ -7503,7 +7503,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Move velocity ATV.
+        ///   Looks up a localized string similar to Move velocity (drive).
         /// </summary>
         internal static string tooltipMoveVelAtv {
             get {
@@ -7521,7 +7521,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Power ATV.
+        ///   Looks up a localized string similar to Power (drive).
         /// </summary>
         internal static string tooltipPowerAtv {
             get {
@@ -7566,7 +7566,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Read motion state ATV.
+        ///   Looks up a localized string similar to Read motion state (drive).
         /// </summary>
         internal static string tooltipReadMotionStateAtv {
             get {
@@ -7593,7 +7593,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Read status ATV.
+        ///   Looks up a localized string similar to Read status (drive).
         /// </summary>
         internal static string tooltipReadStatusAtv {
             get {
@@ -7620,7 +7620,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Reset ATV.
+        ///   Looks up a localized string similar to Reset (drive).
         /// </summary>
         internal static string tooltipResetAtv {
             get {
@@ -7674,7 +7674,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Stop ATV.
+        ///   Looks up a localized string similar to Stop (drive).
         /// </summary>
         internal static string tooltipStopAtv {
             get {
@@ -7800,7 +7800,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A TWDXCPODC module has been found; it has been removed..
+        ///   Looks up a localized string similar to An unsupported operator display module has been found; it has been removed..
         /// </summary>
         internal static string TWDXCPODCModuleFound {
             get {
@@ -7809,7 +7809,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A TWDXCPODM module has been found; it has been removed..
+        ///   Looks up a localized string similar to An unsupported operator display module has been found; it has been removed..
         /// </summary>
         internal static string TWDXCPODMModuleFound {
             get {

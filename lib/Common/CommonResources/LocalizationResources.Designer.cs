@@ -258,7 +258,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Channels unit ID.
+        ///   Looks up a localized string similar to Unit ID.
         /// </summary>
         public static string ChannelsUnitID {
             get {
@@ -771,51 +771,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to FL3.
-        /// </summary>
-        public static string enumFL3 {
-            get {
-                return ResourceManager.GetString("enumFL3", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to FL4.
-        /// </summary>
-        public static string enumFL4 {
-            get {
-                return ResourceManager.GetString("enumFL4", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to FL5.
-        /// </summary>
-        public static string enumFL5 {
-            get {
-                return ResourceManager.GetString("enumFL5", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to FL6.
-        /// </summary>
-        public static string enumFL6 {
-            get {
-                return ResourceManager.GetString("enumFL6", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to FL7.
-        /// </summary>
-        public static string enumFL7 {
-            get {
-                return ResourceManager.GetString("enumFL7", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Float.
         /// </summary>
         public static string enumFloat {
@@ -834,137 +789,182 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 10.
+        ///   Looks up a localized string similar to Level 1.0.
         /// </summary>
-        public static string enumLevel10 {
+        public static string enumManagementLevel10 {
             get {
-                return ResourceManager.GetString("enumLevel10", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel10", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 100.
+        ///   Looks up a localized string similar to Level 10.0.
         /// </summary>
-        public static string enumLevel100 {
+        public static string enumManagementLevel100 {
             get {
-                return ResourceManager.GetString("enumLevel100", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel100", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 17.
+        ///   Looks up a localized string similar to Level 10.1.
         /// </summary>
-        public static string enumLevel17 {
+        public static string enumManagementLevel101 {
             get {
-                return ResourceManager.GetString("enumLevel17", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel101", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 2.
+        ///   Looks up a localized string similar to Level 10.2.
         /// </summary>
-        public static string enumLevel2 {
+        public static string enumManagementLevel102 {
             get {
-                return ResourceManager.GetString("enumLevel2", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel102", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 3.
+        ///   Looks up a localized string similar to Level 11.0.
         /// </summary>
-        public static string enumLevel3 {
+        public static string enumManagementLevel110 {
             get {
-                return ResourceManager.GetString("enumLevel3", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel110", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 3 FBD.
+        ///   Looks up a localized string similar to Level 12.0.
         /// </summary>
-        public static string enumLevel3Fbd {
+        public static string enumManagementLevel120 {
             get {
-                return ResourceManager.GetString("enumLevel3Fbd", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel120", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 3 Plus.
+        ///   Looks up a localized string similar to Level 17.10.
         /// </summary>
-        public static string enumLevel3Plus {
+        public static string enumManagementLevel1710 {
             get {
-                return ResourceManager.GetString("enumLevel3Plus", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel1710", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 4.
+        ///   Looks up a localized string similar to Level 2.0.
         /// </summary>
-        public static string enumLevel4 {
+        public static string enumManagementLevel20 {
             get {
-                return ResourceManager.GetString("enumLevel4", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel20", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 4 Plus.
+        ///   Looks up a localized string similar to Level 3.0.
         /// </summary>
-        public static string enumLevel4Plus {
+        public static string enumManagementLevel30 {
             get {
-                return ResourceManager.GetString("enumLevel4Plus", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel30", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 4 Plus 1.
+        ///   Looks up a localized string similar to Level 3.1.
         /// </summary>
-        public static string enumLevel4Plus1 {
+        public static string enumManagementLevel31 {
             get {
-                return ResourceManager.GetString("enumLevel4Plus1", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel31", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 5.
+        ///   Looks up a localized string similar to Level 3.2.
         /// </summary>
-        public static string enumLevel5 {
+        public static string enumManagementLevel32 {
             get {
-                return ResourceManager.GetString("enumLevel5", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel32", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 5 SC.
+        ///   Looks up a localized string similar to Level 3.3.
         /// </summary>
-        public static string enumLevel5SC {
+        public static string enumManagementLevel33 {
             get {
-                return ResourceManager.GetString("enumLevel5SC", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel33", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 5 SC FBD.
+        ///   Looks up a localized string similar to Level 4.0.
         /// </summary>
-        public static string enumLevel5SCFbd {
+        public static string enumManagementLevel40 {
             get {
-                return ResourceManager.GetString("enumLevel5SCFbd", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel40", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level 600.
+        ///   Looks up a localized string similar to Level 4.1.
         /// </summary>
-        public static string enumLevel600 {
+        public static string enumManagementLevel41 {
             get {
-                return ResourceManager.GetString("enumLevel600", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel41", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Level A.
+        ///   Looks up a localized string similar to Level 5.0.
         /// </summary>
-        public static string enumLevelA {
+        public static string enumManagementLevel50 {
             get {
-                return ResourceManager.GetString("enumLevelA", resourceCulture);
+                return ResourceManager.GetString("enumManagementLevel50", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 5.1.
+        /// </summary>
+        public static string enumManagementLevel51 {
+            get {
+                return ResourceManager.GetString("enumManagementLevel51", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 6.0.
+        /// </summary>
+        public static string enumManagementLevel60 {
+            get {
+                return ResourceManager.GetString("enumManagementLevel60", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 6.1.
+        /// </summary>
+        public static string enumManagementLevel61 {
+            get {
+                return ResourceManager.GetString("enumManagementLevel61", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level 6.2.
+        /// </summary>
+        public static string enumManagementLevel62 {
+            get {
+                return ResourceManager.GetString("enumManagementLevel62", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unknown.
+        /// </summary>
+        public static string enumManagementLevelUnkwown {
+            get {
+                return ResourceManager.GetString("enumManagementLevelUnkwown", resourceCulture);
             }
         }
         
@@ -1001,24 +1001,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         public static string enumUpCounter {
             get {
                 return ResourceManager.GetString("enumUpCounter", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to V230.
-        /// </summary>
-        public static string enumV230 {
-            get {
-                return ResourceManager.GetString("enumV230", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to V30.
-        /// </summary>
-        public static string enumV30 {
-            get {
-                return ResourceManager.GetString("enumV30", resourceCulture);
             }
         }
         
@@ -1113,7 +1095,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ethernet IP protocol.
+        ///   Looks up a localized string similar to EtherNet/IP.
         /// </summary>
         public static string EthernetIpProtocol {
             get {
@@ -1302,7 +1284,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Init step.
+        ///   Looks up a localized string similar to Set initial step.
         /// </summary>
         public static string GrafcetControllerChangesInitStep {
             get {
@@ -1392,7 +1374,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Past step.
+        ///   Looks up a localized string similar to Paste step.
         /// </summary>
         public static string GrafcetControllerChangesPastStep {
             get {
@@ -1401,7 +1383,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Past steps.
+        ///   Looks up a localized string similar to Paste steps.
         /// </summary>
         public static string GrafcetControllerChangesPastSteps {
             get {
@@ -1437,7 +1419,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Step number.
+        ///   Looks up a localized string similar to Change step number.
         /// </summary>
         public static string GrafcetControllerChangeStepNumber {
             get {
@@ -1626,7 +1608,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Is dynamic preset.
+        ///   Looks up a localized string similar to Dynamic preset.
         /// </summary>
         public static string headerIsDynamicPreset {
             get {
@@ -1635,7 +1617,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Is retentive.
+        ///   Looks up a localized string similar to Retentive.
         /// </summary>
         public static string headerIsRetentive {
             get {
@@ -1644,7 +1626,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Is scanned.
+        ///   Looks up a localized string similar to Scanned.
         /// </summary>
         public static string headerIsScanned {
             get {
@@ -3741,7 +3723,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Change calculation mode.
+        ///   Looks up a localized string similar to Calculation mode.
         /// </summary>
         public static string lblChangeCalculationMode {
             get {
@@ -3786,7 +3768,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input catch.
+        ///   Looks up a localized string similar to Catch input.
         /// </summary>
         public static string lblDedicatedInputCatch {
             get {
@@ -3813,7 +3795,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input modulo.
+        ///   Looks up a localized string similar to Modulo input.
         /// </summary>
         public static string lblDedicatedInputModulo {
             get {
@@ -3822,7 +3804,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input normal.
+        ///   Looks up a localized string similar to Normal input.
         /// </summary>
         public static string lblDedicatedInputNormal {
             get {
@@ -3831,7 +3813,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input preset.
+        ///   Looks up a localized string similar to Preset input.
         /// </summary>
         public static string lblDedicatedInputPreset {
             get {
@@ -3840,7 +3822,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input pulse.
+        ///   Looks up a localized string similar to Pulse input.
         /// </summary>
         public static string lblDedicatedInputPulse {
             get {
@@ -3867,7 +3849,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Dedicated input up down.
+        ///   Looks up a localized string similar to Up/down input.
         /// </summary>
         public static string lblDedicatedInputUpDown {
             get {
@@ -3885,7 +3867,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Digital input IO scanner tree.
+        ///   Looks up a localized string similar to Digital inputs.
         /// </summary>
         public static string lblDigitalInputIoScannerTree {
             get {
@@ -3894,7 +3876,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Digital output IO scanner tree.
+        ///   Looks up a localized string similar to Digital outputs.
         /// </summary>
         public static string lblDigitalOutputIoScannerTree {
             get {
@@ -4002,7 +3984,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Holding register tree.
+        ///   Looks up a localized string similar to Holding registers.
         /// </summary>
         public static string lblHoldingRegisterTree {
             get {
@@ -4029,7 +4011,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Input assembly tree.
+        ///   Looks up a localized string similar to Input assemblies.
         /// </summary>
         public static string lblInputAssemblyTree {
             get {
@@ -4038,7 +4020,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Input register tree.
+        ///   Looks up a localized string similar to Input registers.
         /// </summary>
         public static string lblInputRegisterTree {
             get {
@@ -4065,7 +4047,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to IO scanner status tree.
+        ///   Looks up a localized string similar to IO scanner status.
         /// </summary>
         public static string lblIoScannerStatusTree {
             get {
@@ -4128,7 +4110,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_Jog_ATV.
+        ///   Looks up a localized string similar to Jog (drive).
         /// </summary>
         public static string lblMcJogAtv {
             get {
@@ -4137,7 +4119,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_MoveVel_ATV.
+        ///   Looks up a localized string similar to Move velocity (drive).
         /// </summary>
         public static string lblMcMoveVelocityAtv {
             get {
@@ -4146,7 +4128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_Power_ATV.
+        ///   Looks up a localized string similar to Power (drive).
         /// </summary>
         public static string lblMcPowerAtv {
             get {
@@ -4155,7 +4137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_ReadMotionState_ATV.
+        ///   Looks up a localized string similar to Read motion state (drive).
         /// </summary>
         public static string lblMcReadMotionStateAtv {
             get {
@@ -4164,7 +4146,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_ReadStatus.
+        ///   Looks up a localized string similar to Read status (drive).
         /// </summary>
         public static string lblMcReadStatus {
             get {
@@ -4173,7 +4155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_Reset_ATV.
+        ///   Looks up a localized string similar to Reset (drive).
         /// </summary>
         public static string lblMcResetAtv {
             get {
@@ -4182,7 +4164,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MC_Stop_ATV.
+        ///   Looks up a localized string similar to Stop (drive).
         /// </summary>
         public static string lblMcStopAtv {
             get {
@@ -4299,7 +4281,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output analog.
+        ///   Looks up a localized string similar to Analog output.
         /// </summary>
         public static string lblOutputAnalog {
             get {
@@ -4308,7 +4290,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output assembly tree.
+        ///   Looks up a localized string similar to Output assemblies.
         /// </summary>
         public static string lblOutputAssemblyTree {
             get {
@@ -4317,7 +4299,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output PWM.
+        ///   Looks up a localized string similar to PWM output.
         /// </summary>
         public static string lblOutputPwm {
             get {
@@ -4506,7 +4488,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Register input IO scanner tree.
+        ///   Looks up a localized string similar to Input registers.
         /// </summary>
         public static string lblRegisterInputIoScannerTree {
             get {
@@ -4515,7 +4497,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Register output IO scanner tree.
+        ///   Looks up a localized string similar to Output registers.
         /// </summary>
         public static string lblRegisterOutputIoScannerTree {
             get {
@@ -4794,7 +4776,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Data mem avail.
+        ///   Looks up a localized string similar to Data memory available.
         /// </summary>
         public static string MemoryConsumptionDataMemAvail {
             get {
@@ -4812,7 +4794,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Errors or need compilation.
+        ///   Looks up a localized string similar to The program has errors or must be compiled..
         /// </summary>
         public static string MemoryConsumptionErrorsOrNeedCompilation {
             get {
@@ -4902,7 +4884,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Number lines.
+        ///   Looks up a localized string similar to Number of lines.
         /// </summary>
         public static string MemoryConsumptionNumberLines {
             get {
@@ -4911,7 +4893,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Number lines available.
+        ///   Looks up a localized string similar to Number of lines available.
         /// </summary>
         public static string MemoryConsumptionNumberLinesAvailable {
             get {
@@ -4920,7 +4902,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Number lines used.
+        ///   Looks up a localized string similar to Number of lines used.
         /// </summary>
         public static string MemoryConsumptionNumberLinesUsed {
             get {
@@ -5478,7 +5460,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Protected UDF info.
+        ///   Looks up a localized string similar to This user-defined function is protected..
         /// </summary>
         public static string ProtectedUdfInfoLabel {
             get {
@@ -5739,7 +5721,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Report ladder footnote.
+        ///   Looks up a localized string similar to Ladder diagram.
         /// </summary>
         public static string ReportLadderFootnote {
             get {
@@ -6090,7 +6072,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task display.
+        ///   Looks up a localized string similar to Display.
         /// </summary>
         public static string taskDisplay {
             get {
@@ -6207,7 +6189,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Transition node name.
+        ///   Looks up a localized string similar to Transition.
         /// </summary>
         public static string TransitionNodeName {
             get {
@@ -6288,7 +6270,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ethernet IP.
+        ///   Looks up a localized string similar to EtherNet/IP.
         /// </summary>
         public static string TreeItemNameEthernetIp {
             get {
