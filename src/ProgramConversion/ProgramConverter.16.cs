@@ -13,6 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+    using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
     #endregion
 

@@ -13,6 +13,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
+using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReportFactories
 {

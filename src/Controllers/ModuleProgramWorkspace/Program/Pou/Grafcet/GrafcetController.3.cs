@@ -25,6 +25,7 @@ using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet.LogicProvider;
 using System.Windows;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Exceptions.Il;
+using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 #endregion
 

@@ -6,6 +6,7 @@ using JaldeMex.Automation.SoMachineBasic.Common;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
+using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction
 {

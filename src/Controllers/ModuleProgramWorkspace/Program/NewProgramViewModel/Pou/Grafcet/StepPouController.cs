@@ -15,6 +15,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.NewProgramViewModel.Pou.Grafcet
 {
