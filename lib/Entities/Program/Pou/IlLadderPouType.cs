@@ -1,0 +1,55 @@
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
+{
+    /// <summary>
+    /// Place of an IL/ladder POU in the program.
+    /// </summary>
+    public enum IlLadderPouType
+    {
+        /// <summary>None.</summary>
+        None = 0,
+        /// <summary>Mast.</summary>
+        Mast = 1,
+        /// <summary>Same as Mast.</summary>
+        Program = Mast,
+        /// <summary>Free.</summary>
+        Free = 2,
+        /// <summary>Same as Free.</summary>
+        FreeIlLadderPou = Free,
+        /// <summary>MastAndFree.</summary>
+        MastAndFree = 3,
+        /// <summary>Event.</summary>
+        Event = 4,
+        /// <summary>Fast.</summary>
+        Fast = 5,
+        /// <summary>Same as Fast.</summary>
+        FastPou = Fast,
+        /// <summary>Same as Fast.</summary>
+        MainTaskFastPou = Fast,
+        /// <summary>Function.</summary>
+        Function = 6,
+        /// <summary>Same as Function.</summary>
+        PouFunction = Function,
+        /// <summary>Same as Function.</summary>
+        Udf = Function,
+        /// <summary>Same as Function.</summary>
+        UserFunction = Function,
+        /// <summary>FunctionBlock.</summary>
+        FunctionBlock = 7,
+        /// <summary>Same as FunctionBlock.</summary>
+        PouFunctionBlock = FunctionBlock,
+        /// <summary>Same as FunctionBlock.</summary>
+        Udfb = FunctionBlock,
+        /// <summary>Same as FunctionBlock.</summary>
+        UserFunctionBlock = FunctionBlock,
+        /// <summary>Sfc.</summary>
+        Sfc = 8,
+        /// <summary>Module.</summary>
+        Module = 9,
+        /// <summary>RungInProgram.</summary>
+        RungInProgram = 10,
+        /// <summary>Other.</summary>
+        Other = 11,
+        /// <summary>Same as Other.</summary>
+        Unknown = Other
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
+{
+    /// <summary>
+    /// The POU of the periodic (fast) task.
+    /// </summary>
+    [Serializable]
+    public class PeriodicPou : Subroutine
+    {
+        /// <summary>Creates an empty POU.</summary>
+        public PeriodicPou()
+        {
+        }
+
+        /// <summary>Creates an empty POU with a name.</summary>
+        public PeriodicPou(string name)
+            : base(name)
+        {
+        }
+
+        /// <summary>Creates an empty POU for subroutine number <paramref name="number"/>.</summary>
+        public PeriodicPou(int number)
+            : base(number)
+        {
+        }
+
+        /// <summary>Deep copy of another POU (of any kind) as this kind, with a new identity.</summary>
+        public PeriodicPou(IlLadderPou source)
+            : base(source)
+        {
+        }
+
+        /// <summary>Deep copy of <paramref name="source"/> that carries the identity <paramref name="id"/>.</summary>
+        public PeriodicPou(PeriodicPou source, Guid id)
+            : base(source, id)
+        {
+        }
+
+        /// <summary>Deep copy with a new identity.</summary>
+        public override IlLadderPou Clone()
+        {
+            return new PeriodicPou(this);
+        }
+    }
+}
