@@ -13,6 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
     public class InstructionLineEntity : EntityId
     {
         private string _instructionLine;
+        private string _comment;
         private List<string> _multiOperandDecomposition;
         private List<string> _loopOrCondDecomposition;
         private List<string> _initUdfbInstancesDecomposition;
@@ -32,6 +33,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         {
             get { return _instructionLine; }
             set { SetProperty(ref _instructionLine, value, "InstructionLine"); }
+        }
+
+        /// <summary>
+        /// Comment of the line.
+        /// </summary>
+        public string Comment
+        {
+            get { return _comment; }
+            set { SetProperty(ref _comment, value, "Comment"); }
         }
 
         #region Decompositions
@@ -145,7 +155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         /// </summary>
         public InstructionLineEntity Clone()
         {
-            var clone = new InstructionLineEntity { InstructionLine = InstructionLine };
+            var clone = new InstructionLineEntity { InstructionLine = InstructionLine, Comment = Comment };
             if (_multiOperandDecomposition != null) clone._multiOperandDecomposition = new List<string>(_multiOperandDecomposition);
             if (_loopOrCondDecomposition != null) clone._loopOrCondDecomposition = new List<string>(_loopOrCondDecomposition);
             if (_initUdfbInstancesDecomposition != null) clone._initUdfbInstancesDecomposition = new List<string>(_initUdfbInstancesDecomposition);

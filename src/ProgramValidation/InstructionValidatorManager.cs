@@ -136,6 +136,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 
             AllOperatorEntities = new List<IBaseOperatorEntity>();
             LadderProgramElements = new List<ILadderProgramElement>();
+            ProgramElementTypeHelper.LadderProgramElementFactory = LadderProgramElementFactory;
 
             // Must run last. Initialize fills the collections created above, and any of them still
             // null at this point would throw.

@@ -3,10 +3,10 @@ using System;
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
 {
     /// <summary>
-    /// Sides of a ladder cell that are wired (flags). Names from the files' several vocabularies that mean one side share its value.
+    /// Sides of a ladder cell that are wired (flags: Up 1, Down 2, Left 4, Right 8), and the other connection marks the files use. Names that mean one side share its value.
     /// </summary>
     [Flags]
-    public enum Connections
+    public enum Connections : long
     {
         /// <summary>None.</summary>
         None = 0,
@@ -56,6 +56,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         LeftConnect = Left,
         /// <summary>Same as Left.</summary>
         West = Left,
+        /// <summary>Same as Left.</summary>
+        Input = Left,
+        /// <summary>Same as Left.</summary>
+        InputConnection = Left,
         /// <summary>Right.</summary>
         Right = 8,
         /// <summary>Same as Right.</summary>
@@ -68,6 +72,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         RightConnect = Right,
         /// <summary>Same as Right.</summary>
         East = Right,
+        /// <summary>Same as Right.</summary>
+        Output = Right,
+        /// <summary>Same as Right.</summary>
+        OutputConnection = Right,
         /// <summary>LeftRight.</summary>
         LeftRight = Left | Right,
         /// <summary>Same as LeftRight.</summary>
@@ -84,11 +92,63 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         NorthEast = Up | Right,
         /// <summary>NorthWest.</summary>
         NorthWest = Up | Left,
+        /// <summary>DownUp.</summary>
+        DownUp = 16,
+        /// <summary>DownwardFlow.</summary>
+        DownwardFlow = 32,
+        /// <summary>Ending.</summary>
+        Ending = 64,
+        /// <summary>ExecutionControlFlow.</summary>
+        ExecutionControlFlow = 128,
         /// <summary>FirstConnectionPresent.</summary>
-        FirstConnectionPresent = 16,
+        FirstConnectionPresent = 256,
+        /// <summary>HybridEmptyNode1.</summary>
+        HybridEmptyNode1 = 512,
+        /// <summary>HybridEmptyNode2.</summary>
+        HybridEmptyNode2 = 1024,
+        /// <summary>HybridEmptyNode3.</summary>
+        HybridEmptyNode3 = 2048,
+        /// <summary>InputOrLowerInput.</summary>
+        InputOrLowerInput = 4096,
+        /// <summary>InputOutput.</summary>
+        InputOutput = 8192,
+        /// <summary>LeftAbove.</summary>
+        LeftAbove = 16384,
+        /// <summary>LeftBelow.</summary>
+        LeftBelow = 32768,
+        /// <summary>LeftHorizontal.</summary>
+        LeftHorizontal = 65536,
+        /// <summary>LeftVertical.</summary>
+        LeftVertical = 131072,
+        /// <summary>LowerInput.</summary>
+        LowerInput = 262144,
+        /// <summary>LowerOutput.</summary>
+        LowerOutput = 524288,
+        /// <summary>MergeNode.</summary>
+        MergeNode = 1048576,
+        /// <summary>OutputLeft.</summary>
+        OutputLeft = 2097152,
+        /// <summary>RightAbove.</summary>
+        RightAbove = 4194304,
+        /// <summary>RightBelow.</summary>
+        RightBelow = 8388608,
+        /// <summary>RightHorizontal.</summary>
+        RightHorizontal = 16777216,
+        /// <summary>RightStype.</summary>
+        RightStype = 33554432,
+        /// <summary>RightVertical.</summary>
+        RightVertical = 67108864,
+        /// <summary>RightVerticalFeedBelow.</summary>
+        RightVerticalFeedBelow = 134217728,
         /// <summary>SecondConnectionPresent.</summary>
-        SecondConnectionPresent = 32,
+        SecondConnectionPresent = 268435456,
+        /// <summary>SignalFlow.</summary>
+        SignalFlow = 536870912,
+        /// <summary>Starting.</summary>
+        Starting = 1073741824,
         /// <summary>ThirdConnectionPresent.</summary>
-        ThirdConnectionPresent = 64
+        ThirdConnectionPresent = 2147483648,
+        /// <summary>UpperOutput.</summary>
+        UpperOutput = 4294967296
     }
 }

@@ -58,6 +58,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as ErrorCritical.</summary>
         FATAL = ErrorCritical,
         /// <summary>Same as ErrorCritical.</summary>
-        Failure = ErrorCritical
+        Failure = ErrorCritical,
+        /// <summary>CheckRequired.</summary>
+        CheckRequired = 8,
+        /// <summary>Compilation.</summary>
+        Compilation = 9,
+        /// <summary>Deprecated.</summary>
+        Deprecated = 10,
+        /// <summary>DisabledCodegen.</summary>
+        DisabledCodegen = 11,
+        /// <summary>Input.</summary>
+        Input = 12,
+        /// <summary>NoInput.</summary>
+        NoInput = 13,
+        /// <summary>Output.</summary>
+        Output = 14,
+        /// <summary>Symbol.</summary>
+        Symbol = 15
     }
 }

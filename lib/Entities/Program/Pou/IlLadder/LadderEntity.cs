@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
@@ -116,6 +117,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         {
             get { return _chosenConnection; }
             set { SetProperty(ref _chosenConnection, value, "ChosenConnection"); }
+        }
+
+        /// <summary>True when the element ends the rung on its right side (coil, operation block, jump …).</summary>
+        [XmlIgnore]
+        public bool IsFinalElement
+        {
+            get { return ProgramElementTypeHelper.IsAction(ElementType); }
         }
 
         /// <summary>Mark left by the IL to ladder conversion.</summary>

@@ -17,6 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         private ObservableCollectionExtended<LadderEntity> _ladderElements;
         private List<InstructionLineEntity> _comments;
         private List<string> _compiledInstructionList;
+        private List<string> _bodyCompiledInstructions;
         private int _rungIndex;
         private string _name;
         private string _label;
@@ -35,6 +36,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
             _ladderElements = new ObservableCollectionExtended<LadderEntity>();
             _comments = new List<InstructionLineEntity>();
             _compiledInstructionList = new List<string>();
+            _bodyCompiledInstructions = new List<string>();
             _name = string.Empty;
             _label = string.Empty;
             _mainComment = string.Empty;
@@ -69,6 +71,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         {
             get { return _compiledInstructionList; }
             set { _compiledInstructionList = value; }
+        }
+
+        /// <summary>Instructions the body of the rung was last compiled into.</summary>
+        public List<string> BodyCompiledInstructions
+        {
+            get { return _bodyCompiledInstructions; }
+            set { _bodyCompiledInstructions = value ?? new List<string>(); }
         }
 
         /// <summary>Position of the rung in its POU.</summary>
@@ -148,6 +157,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
             clone.LadderElements.AddRange(LadderElements.Select(cell => cell.Clone()));
             clone.Comments.AddRange(Comments.Select(line => line.Clone()));
             clone.CompiledInstructionList.AddRange(CompiledInstructionList);
+            clone.BodyCompiledInstructions.AddRange(BodyCompiledInstructions);
             return clone;
         }
     }

@@ -1,7 +1,7 @@
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
 {
     /// <summary>
-    /// Compiled type of an object of a user function or function block.
+    /// Compiled type of an object of a user function or function block, and the kind of unit it is compiled in (POU, UFB, UDFB part).
     /// </summary>
     public enum UserFunctionObjectCompiledType
     {

@@ -69,6 +69,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
             get { return BitOf(UserFunctionObject == null ? null : UserFunctionObject.Address); }
         }
 
+        /// <summary>Business address of the bit inside the block's own code (same bit as <see cref="MainIoName"/>).</summary>
+        [XmlIgnore]
+        public string MinorIoName
+        {
+            get { return MainIoName; }
+        }
+
         /// <summary>Compiled address of the bit (compiled word address:Xn).</summary>
         [XmlIgnore]
         public string MainCompiledIoName
