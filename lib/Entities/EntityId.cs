@@ -13,6 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
     public abstract class EntityId : INotifyPropertyChanged
     {
         private Guid _id;
+        private bool _isDirty;
 
         /// <summary>
         /// Creates an entity with a new identity.
@@ -49,6 +50,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
                     RaisePropertyChanged("Id");
                 }
             }
+        }
+
+        /// <summary>
+        /// True when a property changed since the entity was last marked clean.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsDirty
+        {
+            get { return _isDirty; }
+        }
+
+        /// <summary>
+        /// Marks the entity clean (saved or reloaded).
+        /// </summary>
+        public void SetClean()
+        {
+            _isDirty = false;
         }
 
         /// <summary>
@@ -96,6 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
                 return false;
             }
             field = value;
+            _isDirty = true;
             RaisePropertyChanged(propertyName);
             return true;
         }

@@ -17,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         public ProgramElementTypes ElementType { get; private set; }
 
         /// <summary>Name of the element: its kind in capitals.</summary>
-        public string ElementName
+        public virtual string ElementName
         {
             get { return ElementType.ToString().ToUpperInvariant(); }
         }
@@ -29,7 +29,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         }
 
         /// <summary>Rows the element takes.</summary>
-        public int Height
+        public virtual int Height
         {
             get { return 1; }
         }

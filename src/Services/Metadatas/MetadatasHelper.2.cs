@@ -63,7 +63,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Services.Metadatas;
     using JaldeMex.Automation.SoMachineBasic.Entities.Metadatas.SoftWareConfiguration;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects.MappedWordBlock;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Subroutine;
+    using static JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Subroutine;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.SubroutineSectionDefinition;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionSystem;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionSystem.UserFunctionBlock;

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram
 {
     /// <summary>
     /// A kind of function block in the ladder editor: one row a pin on its longer side, two columns wide.
     /// </summary>
-    public class LadderFunctionBlockProgramElement : ILadderFunctionBlockProgramElement
+    public class LadderFunctionBlockProgramElement : LadderProgramElement, ILadderFunctionBlockProgramElement
     {
         /// <summary>An unknown function block without pins.</summary>
         public LadderFunctionBlockProgramElement()
@@ -16,19 +17,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Ladde
 
         /// <summary>A function block of the given kind, name, base address and pins.</summary>
         public LadderFunctionBlockProgramElement(ProgramElementTypes elementType, string elementName, string baseAddress, IList<string> inputs, IList<string> outputs)
+            : base(elementType)
         {
-            ElementType = elementType;
-            ElementName = elementName;
+            _elementName = elementName;
             BaseAddress = baseAddress;
             Inputs = inputs ?? new List<string>();
             Outputs = outputs ?? new List<string>();
         }
 
-        /// <summary>Kind of the function block.</summary>
-        public ProgramElementTypes ElementType { get; private set; }
+        private readonly string _elementName;
 
         /// <summary>Name of the function block type.</summary>
-        public string ElementName { get; private set; }
+        public override string ElementName
+        {
+            get { return _elementName; }
+        }
 
         /// <summary>Base address of the instances (%TM, …).</summary>
         public string BaseAddress { get; private set; }
@@ -39,14 +42,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Ladde
         /// <summary>Output pins.</summary>
         public IList<string> Outputs { get; private set; }
 
-        /// <summary>Columns the block takes.</summary>
-        public int Width
-        {
-            get { return ProgramElementTypeHelper.GetWidth(ElementType); }
-        }
-
         /// <summary>Rows the block takes: one a pin on its longer side.</summary>
-        public int Height
+        public override int Height
         {
             get { return Math.Max(1, Math.Max(Inputs.Count, Outputs.Count)); }
         }

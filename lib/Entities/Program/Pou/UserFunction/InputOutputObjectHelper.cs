@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 
-namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
 {
     /// <summary>
     /// Maps the n-th input or output of a user function block to its word object and bit:
