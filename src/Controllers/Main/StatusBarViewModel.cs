@@ -169,12 +169,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 
         public bool ProgramError
         {
-            get { return SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == Program.MessageLevel.ErrorUncritical || SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == Program.MessageLevel.ErrorCritical; }
+            get { return SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == JaldeMex.Automation.SoMachineBasic.Entities.Program.MessageLevel.ErrorUncritical || SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == JaldeMex.Automation.SoMachineBasic.Entities.Program.MessageLevel.ErrorCritical; }
         }
 
         public bool ProgramWarning
         {
-            get { return SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == Program.MessageLevel.WarningUncritical || SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == Program.MessageLevel.WarningCritical; }
+            get { return SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == JaldeMex.Automation.SoMachineBasic.Entities.Program.MessageLevel.WarningUncritical || SoMachineBasicContext.Instance.ApplicationContext.ProgramStatus == JaldeMex.Automation.SoMachineBasic.Entities.Program.MessageLevel.WarningCritical; }
         }
 
         public string ProgramStatus

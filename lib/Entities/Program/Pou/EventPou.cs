@@ -26,7 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
         {
         }
 
-        /// <summary>Deep copy of another POU (of any kind) as this kind, with a new identity.</summary>
+        /// <summary>Another POU (of any kind) turned into this kind: same identity, values and rungs.</summary>
         public EventPou(IlLadderPou source)
             : base(source)
         {
@@ -41,7 +41,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
         /// <summary>Deep copy with a new identity.</summary>
         public override IlLadderPou Clone()
         {
-            return new EventPou(this);
+            return new EventPou(this, Guid.NewGuid());
         }
     }
 }

@@ -33,10 +33,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
             _number = number;
         }
 
-        /// <summary>Deep copy of <paramref name="source"/> with a new identity; a subroutine keeps its number and event.</summary>
+        /// <summary>
+        /// <paramref name="source"/> turned into this kind of subroutine: same identity, values and
+        /// rungs; a subroutine keeps its number and linked event.
+        /// </summary>
         protected Subroutine(IlLadderPou source)
-            : base(source)
+            : base(source.Id)
         {
+            CopyValues(source);
+            RungEntities.AddRange(source.RungEntities);
             CopySubroutine(source);
         }
 

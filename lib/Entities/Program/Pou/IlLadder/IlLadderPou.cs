@@ -63,6 +63,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         }
 
         /// <summary>
+        /// Creates an empty POU with the identity <paramref name="id"/>.
+        /// </summary>
+        protected IlLadderPou(Guid id)
+            : base(id)
+        {
+            Initialize();
+        }
+
+        /// <summary>
         /// Creates a deep copy of <paramref name="source"/> with the identity <paramref name="id"/> at <paramref name="pouIndex"/>.
         /// </summary>
         public IlLadderPou(IlLadderPou source, Guid id, int pouIndex)
@@ -143,6 +152,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         /// </summary>
         protected void CopyFrom(IlLadderPou source)
         {
+            CopyValues(source);
+            _rungEntities.AddRange(source.RungEntities.Select(rung => rung.Clone()));
+        }
+
+        /// <summary>
+        /// Copies the values of <paramref name="source"/> (not its rungs).
+        /// </summary>
+        protected void CopyValues(IlLadderPou source)
+        {
             Name = source.Name;
             Comment = source.Comment;
             PouIndex = source.PouIndex;
@@ -151,7 +169,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
             ColumnCount = source.ColumnCount;
             Depth = source.Depth;
             _bodyCompiledInstructions = new List<string>(source.BodyCompiledInstructions);
-            _rungEntities.AddRange(source.RungEntities.Select(rung => rung.Clone()));
         }
 
         private void Initialize()
