@@ -1,0 +1,404 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
+using JaldeMex.Automation.SoMachineBasic.Entities.Events;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
+{
+    /// <summary>
+    /// Base of every addressable object of a controller (%M, %MW, %KW, %I, %Q, %TM, %C, function
+    /// blocks …): address, index, symbol, comment and the list of places that use it.
+    /// </summary>
+    [Serializable]
+    public abstract class BasePlcObject : BaseEntity, ICloneable, IDisposable
+    {
+        #region Fields
+
+        private string _address;
+        private int _index;
+        private string _symbol = string.Empty;
+        private string _comment = string.Empty;
+        private ObservableCollection<string> _usages = new ObservableCollection<string>();
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Raised when the object is disposed (removed from the configuration).
+        /// </summary>
+        public event EventHandler Disposed;
+
+        /// <summary>
+        /// Raised when the PLC reports the monitored value of one of the object's expressions as
+        /// valid or invalid.
+        /// </summary>
+        public event EventHandler<ValueStatusEventArgs> ValueStatusChanged;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the address of the object (e.g. "%MW12").
+        /// </summary>
+        public virtual string Address
+        {
+            get { return _address; }
+            set
+            {
+                if (_address != value)
+                {
+                    _address = value;
+                    RaisePropertyChanged("Address");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the index of the object in its family.
+        /// </summary>
+        public virtual int Index
+        {
+            get { return _index; }
+            set
+            {
+                if (_index != value)
+                {
+                    _index = value;
+                    RaisePropertyChanged("Index");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the symbol of the object.
+        /// </summary>
+        public virtual string Symbol
+        {
+            get { return _symbol; }
+            set
+            {
+                value = value ?? string.Empty;
+                if (_symbol != value)
+                {
+                    _symbol = value;
+                    RaisePropertyChanged("Symbol");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the comment of the object.
+        /// </summary>
+        public virtual string Comment
+        {
+            get { return _comment; }
+            set
+            {
+                value = value ?? string.Empty;
+                if (_comment != value)
+                {
+                    _comment = value;
+                    RaisePropertyChanged("Comment");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the places (program, configuration …) that use the object.
+        /// </summary>
+        [XmlIgnore]
+        public ObservableCollection<string> Usages
+        {
+            get { return _usages; }
+        }
+
+        /// <summary>
+        /// Gets whether the object is used somewhere.
+        /// </summary>
+        [XmlIgnore]
+        public bool Used
+        {
+            get { return _usages.Count > 0; }
+        }
+
+        /// <summary>
+        /// Gets the symbol an untouched object carries.
+        /// </summary>
+        [XmlIgnore]
+        public virtual string DefaultSymbol
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// Gets the comment an untouched object carries.
+        /// </summary>
+        [XmlIgnore]
+        public virtual string DefaultComment
+        {
+            get { return string.Empty; }
+        }
+
+        #endregion
+
+        #region Usages
+
+        /// <summary>
+        /// Records one more use of the object.
+        /// </summary>
+        public void AddUsage(string usage)
+        {
+            bool wasUsed = Used;
+            _usages.Add(usage);
+            if (!wasUsed)
+            {
+                RaisePropertyChanged("Used", false, true);
+            }
+        }
+
+        /// <summary>
+        /// Removes one use of the object.
+        /// </summary>
+        public void RemoveUsage(string usage)
+        {
+            if (_usages.Remove(usage) && !Used)
+            {
+                RaisePropertyChanged("Used", false, true);
+            }
+        }
+
+        /// <summary>
+        /// Removes every use of the object.
+        /// </summary>
+        public void ClearUsages()
+        {
+            if (_usages.Count > 0)
+            {
+                _usages.Clear();
+                RaisePropertyChanged("Used", false, true);
+            }
+        }
+
+        #endregion
+
+        #region Monitoring
+
+        /// <summary>
+        /// Tells the subscribers that the PLC reports a valid value for the expression.
+        /// </summary>
+        public void NotifyValidValue(string value)
+        {
+            OnValueStatusChanged(value, true);
+        }
+
+        /// <summary>
+        /// Tells the subscribers that the PLC reports an invalid value for the expression.
+        /// </summary>
+        public void NotifyInvalidValue(string value)
+        {
+            OnValueStatusChanged(value, false);
+        }
+
+        private void OnValueStatusChanged(string value, bool isValid)
+        {
+            EventHandler<ValueStatusEventArgs> handler = ValueStatusChanged;
+            if (handler != null)
+            {
+                handler(this, new ValueStatusEventArgs(value, isValid));
+            }
+        }
+
+        /// <summary>
+        /// Sets the monitored value of the object from its text (the "Value" property); returns
+        /// whether the value changed.
+        /// </summary>
+        public virtual bool SetMonitorablePropertyValue(string value)
+        {
+            PropertyInfo property = GetType().GetProperty("Value", BindingFlags.Public | BindingFlags.Instance);
+            if (property == null || !property.CanWrite)
+            {
+                return false;
+            }
+
+            Type targetType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            object converted = string.IsNullOrEmpty(value)
+                ? null
+                : targetType == typeof(bool) && (value == "0" || value == "1")
+                    ? value == "1"
+                    : Convert.ChangeType(value, targetType, CultureInfo.InvariantCulture);
+            object current = property.GetValue(this, null);
+            if (Equals(current, converted))
+            {
+                return false;
+            }
+
+            property.SetValue(this, converted, null);
+            RaisePropertyChanged("Value", false, true);
+            return true;
+        }
+
+        #endregion
+
+        #region Default state and metadata
+
+        /// <summary>
+        /// Gets whether symbol and comment are those of an untouched object.
+        /// </summary>
+        public virtual bool AreSymbolAndCommentByDefault()
+        {
+            return string.Equals(Symbol ?? string.Empty, DefaultSymbol ?? string.Empty, StringComparison.Ordinal)
+                   && string.Equals(Comment ?? string.Empty, DefaultComment ?? string.Empty, StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// Gets whether the configuration (everything but symbol and comment) is that of an
+        /// untouched object.
+        /// </summary>
+        public virtual bool IsConfigurationByDefault()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Gets whether the whole object is that of an untouched object.
+        /// </summary>
+        public virtual bool IsObjectByDefault()
+        {
+            return AreSymbolAndCommentByDefault() && IsConfigurationByDefault();
+        }
+
+        /// <summary>
+        /// Gets whether the object must be stored in the controller's metadata.
+        /// </summary>
+        public virtual bool SetObjectInMetadata()
+        {
+            return !IsObjectByDefault();
+        }
+
+        /// <summary>
+        /// Gets whether the object must be stored in metadata of the first project level.
+        /// </summary>
+        public virtual bool SetObjectLevel1InMetadata()
+        {
+            return !IsObjectByDefault();
+        }
+
+        /// <summary>
+        /// Gets whether symbol or comment of the object must be stored in metadata.
+        /// </summary>
+        public virtual bool SetSymbolAndCommentInMetadata()
+        {
+            return !AreSymbolAndCommentByDefault();
+        }
+
+        /// <summary>
+        /// Brings the parts of the configuration that metadata do not carry back to their
+        /// default. Objects whose whole configuration is stored keep it: nothing to do here.
+        /// </summary>
+        public virtual void SetDefaultConfiguration()
+        {
+            if (string.IsNullOrEmpty(Symbol) && !string.IsNullOrEmpty(DefaultSymbol))
+            {
+                Symbol = DefaultSymbol;
+            }
+        }
+
+        /// <summary>
+        /// Takes symbol and comment from a custom symbol.
+        /// </summary>
+        public void LoadSymbolAndComment(CustomSymbol customSymbol)
+        {
+            if (customSymbol == null)
+            {
+                return;
+            }
+
+            Symbol = customSymbol.Symbol;
+            Comment = customSymbol.Comment;
+        }
+
+        /// <summary>
+        /// Takes symbol and comment from another object.
+        /// </summary>
+        public void LoadSymbolAndComment(BasePlcObject source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Symbol = source.Symbol;
+            Comment = source.Comment;
+        }
+
+        /// <summary>
+        /// Takes the stored configuration (every serialized, settable property of the same type
+        /// but the address and the index) from an object read back from metadata.
+        /// </summary>
+        public virtual void RestoreFromMetadatas(BasePlcObject source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0
+                    || property.Name == "Address" || property.Name == "Index"
+                    || property.IsDefined(typeof(XmlIgnoreAttribute), true)
+                    || !property.DeclaringType.IsInstanceOfType(source))
+                {
+                    continue;
+                }
+
+                property.SetValue(this, property.GetValue(source, null), null);
+            }
+        }
+
+        #endregion
+
+        #region Clone and dispose
+
+        /// <summary>
+        /// Copies the object with its usages, without its subscribers.
+        /// </summary>
+        public virtual object Clone()
+        {
+            var clone = (BasePlcObject)MemberwiseClone();
+            clone.ClearPropertyChangedHandlers();
+            clone.Disposed = null;
+            clone.ValueStatusChanged = null;
+            clone._usages = new ObservableCollection<string>(_usages);
+            return clone;
+        }
+
+        /// <summary>
+        /// Tells the subscribers that the object goes away.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            EventHandler handler = Disposed;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Returns the address of the object.
+        /// </summary>
+        public override string ToString()
+        {
+            return Address ?? base.ToString();
+        }
+    }
+}
