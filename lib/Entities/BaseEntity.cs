@@ -206,6 +206,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         }
 
         /// <summary>
+        /// Calls <paramref name="action"/> on this entity and on every entity it holds.
+        /// </summary>
+        public void Visit(Action<BaseEntity> action)
+        {
+            Walk(e =>
+            {
+                action(e);
+                return false;
+            });
+        }
+
+        /// <summary>
         /// Visits this entity and its child entities (the serialized properties holding entities
         /// or lists of entities) until <paramref name="visit"/> returns true.
         /// </summary>
@@ -272,6 +284,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
                             yield return child;
                         }
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the lists this entity holds (its serialized list properties).
+        /// </summary>
+        public IEnumerable<IEnumerable> GetChildCollections()
+        {
+            foreach (PropertyInfo property in ChildProperties.GetOrAdd(GetType(), FindChildProperties))
+            {
+                if (typeof(BaseEntity).IsAssignableFrom(property.PropertyType))
+                {
+                    continue;
+                }
+
+                IEnumerable list;
+                try
+                {
+                    list = property.GetValue(this, null) as IEnumerable;
+                }
+                catch (TargetInvocationException)
+                {
+                    continue;
+                }
+
+                if (list != null && !(list is string))
+                {
+                    yield return list;
                 }
             }
         }

@@ -1,0 +1,98 @@
+using System;
+using System.Security;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
+{
+    /// <summary>
+    /// Password protection of the project file.
+    /// </summary>
+    [Serializable]
+    public class ProjectProtection : BaseEntity
+    {
+        private bool _active;
+        private SecureString _password = new SecureString();
+        private SecureString _encryptionPassword = new SecureString();
+        private bool _canView;
+        private bool _checkCase = true;
+
+        /// <summary>
+        /// Gets or sets whether the project file is protected.
+        /// </summary>
+        public bool Active
+        {
+            get { return _active; }
+            set
+            {
+                if (_active != value)
+                {
+                    _active = value;
+                    RaisePropertyChanged("Active");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the password of the project file.
+        /// </summary>
+        public SecureString Password
+        {
+            get { return _password; }
+            set
+            {
+                if (!Equals(_password, value))
+                {
+                    _password = value;
+                    RaisePropertyChanged("Password");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the password the project file is encrypted with.
+        /// </summary>
+        public SecureString EncryptionPassword
+        {
+            get { return _encryptionPassword; }
+            set
+            {
+                if (!Equals(_encryptionPassword, value))
+                {
+                    _encryptionPassword = value;
+                    RaisePropertyChanged("EncryptionPassword");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the protected project may be viewed without the password.
+        /// </summary>
+        public bool CanView
+        {
+            get { return _canView; }
+            set
+            {
+                if (_canView != value)
+                {
+                    _canView = value;
+                    RaisePropertyChanged("CanView");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the password is case sensitive.
+        /// </summary>
+        public bool CheckCase
+        {
+            get { return _checkCase; }
+            set
+            {
+                if (_checkCase != value)
+                {
+                    _checkCase = value;
+                    RaisePropertyChanged("CheckCase");
+                }
+            }
+        }
+    }
+}
