@@ -162,6 +162,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
 
         #endregion
 
+        #region Copy
+
+        /// <summary>
+        /// Copies the serialized, settable properties that <paramref name="source"/> shares with
+        /// this entity (a shallow copy: lists and child entities are shared).
+        /// </summary>
+        protected void CopySerializedProperties(object source)
+        {
+            if (source == null || ReferenceEquals(source, this))
+            {
+                return;
+            }
+
+            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0
+                    || property.GetSetMethod() == null
+                    || property.IsDefined(typeof(XmlIgnoreAttribute), true)
+                    || !property.DeclaringType.IsInstanceOfType(source))
+                {
+                    continue;
+                }
+
+                property.SetValue(this, property.GetValue(source, null), null);
+            }
+        }
+
+        #endregion
+
         #region Dirty state over the tree
 
         /// <summary>

@@ -16,7 +16,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using Timer = JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Timer;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities
 {
@@ -221,7 +220,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         #region Function blocks
 
         /// <summary>Gets the timers (%TM).</summary>
-        public ObservableCollection<Timer> Timers { get; set; } = new ObservableCollection<Timer>();
+        public ObservableCollection<TimerTM> Timers { get; set; } = new ObservableCollection<TimerTM>();
 
         /// <summary>Gets the counters (%C).</summary>
         public ObservableCollection<Counter> Counters { get; set; } = new ObservableCollection<Counter>();
@@ -254,7 +253,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         public ObservableCollection<MotionTaskTable> MotionTaskTables { get; set; } = new ObservableCollection<MotionTaskTable>();
 
         /// <summary>Gets the other function blocks (PTO, drive, communication, data logging …).</summary>
-        public ObservableCollection<IFunctionBlock> FunctionBlocks { get; set; } = new ObservableCollection<IFunctionBlock>();
+        public FunctionBlockCollection FunctionBlocks { get; set; } = new FunctionBlockCollection();
 
         #endregion
 

@@ -1,0 +1,329 @@
+using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
+{
+    /// <summary>
+    /// An analog input (%IW) or output (%QW) with its range and sensor settings.
+    /// </summary>
+    [Serializable]
+    public class AnalogIO : BasePlcObject
+    {
+        private bool _isInput;
+        private int? _value;
+        private int _minimum;
+        private int _maximum;
+        private int _fallbackValue;
+        private int _inputFilter;
+        private bool _chartCalculation;
+        private int _t;
+        private int _t1;
+        private int _t2;
+        private int _r;
+        private int _r1;
+        private int _r2;
+        private int _b;
+        private int _activation;
+        private int _reactivation;
+
+        /// <summary>
+        /// Gets or sets whether the channel is an input.
+        /// </summary>
+        public bool IsInput
+        {
+            get { return _isInput; }
+            set
+            {
+                if (_isInput != value)
+                {
+                    _isInput = value;
+                    RaisePropertyChanged("IsInput");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the monitored value.
+        /// </summary>
+        public int? Value
+        {
+            get { return _value; }
+            set
+            {
+                if (!Equals(_value, value))
+                {
+                    _value = value;
+                    RaisePropertyChanged("Value");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the minimum of the range.
+        /// </summary>
+        public int Minimum
+        {
+            get { return _minimum; }
+            set
+            {
+                if (_minimum != value)
+                {
+                    _minimum = value;
+                    RaisePropertyChanged("Minimum");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the maximum of the range.
+        /// </summary>
+        public int Maximum
+        {
+            get { return _maximum; }
+            set
+            {
+                if (_maximum != value)
+                {
+                    _maximum = value;
+                    RaisePropertyChanged("Maximum");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the value an output takes when the controller stops.
+        /// </summary>
+        public int FallbackValue
+        {
+            get { return _fallbackValue; }
+            set
+            {
+                if (_fallbackValue != value)
+                {
+                    _fallbackValue = value;
+                    RaisePropertyChanged("FallbackValue");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the filter of an input.
+        /// </summary>
+        public int InputFilter
+        {
+            get { return _inputFilter; }
+            set
+            {
+                if (_inputFilter != value)
+                {
+                    _inputFilter = value;
+                    RaisePropertyChanged("InputFilter");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the thermistor values come from the chart.
+        /// </summary>
+        public bool ChartCalculation
+        {
+            get { return _chartCalculation; }
+            set
+            {
+                if (_chartCalculation != value)
+                {
+                    _chartCalculation = value;
+                    RaisePropertyChanged("ChartCalculation");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the temperature parameter T of a thermistor.
+        /// </summary>
+        public int T
+        {
+            get { return _t; }
+            set
+            {
+                if (_t != value)
+                {
+                    _t = value;
+                    RaisePropertyChanged("T");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the temperature T1 of a thermistor.
+        /// </summary>
+        public int T1
+        {
+            get { return _t1; }
+            set
+            {
+                if (_t1 != value)
+                {
+                    _t1 = value;
+                    RaisePropertyChanged("T1");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the temperature T2 of a thermistor.
+        /// </summary>
+        public int T2
+        {
+            get { return _t2; }
+            set
+            {
+                if (_t2 != value)
+                {
+                    _t2 = value;
+                    RaisePropertyChanged("T2");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the resistance parameter R of a thermistor.
+        /// </summary>
+        public int R
+        {
+            get { return _r; }
+            set
+            {
+                if (_r != value)
+                {
+                    _r = value;
+                    RaisePropertyChanged("R");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the resistance R1 of a thermistor.
+        /// </summary>
+        public int R1
+        {
+            get { return _r1; }
+            set
+            {
+                if (_r1 != value)
+                {
+                    _r1 = value;
+                    RaisePropertyChanged("R1");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the resistance R2 of a thermistor.
+        /// </summary>
+        public int R2
+        {
+            get { return _r2; }
+            set
+            {
+                if (_r2 != value)
+                {
+                    _r2 = value;
+                    RaisePropertyChanged("R2");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the B constant of a thermistor.
+        /// </summary>
+        public int B
+        {
+            get { return _b; }
+            set
+            {
+                if (_b != value)
+                {
+                    _b = value;
+                    RaisePropertyChanged("B");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the activation threshold.
+        /// </summary>
+        public int Activation
+        {
+            get { return _activation; }
+            set
+            {
+                if (_activation != value)
+                {
+                    _activation = value;
+                    RaisePropertyChanged("Activation");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the reactivation threshold.
+        /// </summary>
+        public int Reactivation
+        {
+            get { return _reactivation; }
+            set
+            {
+                if (_reactivation != value)
+                {
+                    _reactivation = value;
+                    RaisePropertyChanged("Reactivation");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes symbol, comment and configuration of another channel.
+        /// </summary>
+        public void Load(AnalogIO source)
+        {
+            LoadSymbolAndComment(source);
+            LoadConfiguration(source);
+        }
+
+        /// <summary>
+        /// Takes the configuration (range, sensor, fallback) of another channel.
+        /// </summary>
+        public void LoadConfiguration(AnalogIO source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Minimum = source.Minimum;
+            Maximum = source.Maximum;
+            FallbackValue = source.FallbackValue;
+            InputFilter = source.InputFilter;
+            ChartCalculation = source.ChartCalculation;
+            T = source.T;
+            T1 = source.T1;
+            T2 = source.T2;
+            R = source.R;
+            R1 = source.R1;
+            R2 = source.R2;
+            B = source.B;
+            Activation = source.Activation;
+            Reactivation = source.Reactivation;
+        }
+
+        /// <summary>
+        /// A channel with a range, filter or fallback set is a configured channel.
+        /// </summary>
+        public override bool IsConfigurationByDefault()
+        {
+            return Minimum == 0 && Maximum == 0 && FallbackValue == 0 && InputFilter == 0;
+        }
+
+    }
+}

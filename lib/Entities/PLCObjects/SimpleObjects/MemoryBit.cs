@@ -1,0 +1,29 @@
+using System;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
+{
+    /// <summary>
+    /// A memory bit (%M); its value is known while monitoring.
+    /// </summary>
+    [Serializable]
+    public class MemoryBit : MemoryObject
+    {
+        private bool? _value;
+
+        /// <summary>
+        /// Gets or sets the value.
+        /// </summary>
+        public bool? Value
+        {
+            get { return _value; }
+            set
+            {
+                if (!Equals(_value, value))
+                {
+                    _value = value;
+                    RaisePropertyChanged("Value");
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
+{
+    /// <summary>
+    /// A system bit (%S); its value is known while monitoring.
+    /// </summary>
+    [Serializable]
+    public class SystemBit : BasePlcObject
+    {
+        private bool? _value;
+
+        /// <summary>
+        /// Gets or sets the value.
+        /// </summary>
+        public bool? Value
+        {
+            get { return _value; }
+            set
+            {
+                if (!Equals(_value, value))
+                {
+                    _value = value;
+                    RaisePropertyChanged("Value");
+                }
+            }
+        }
+    }
+}
