@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
     {
         private bool? _value;
         private bool _status;
-        private int _fallbackValue;
+        private bool _fallbackValue;
 
         /// <summary>
         /// Gets or sets the monitored value.
@@ -51,7 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the value the output takes when the controller stops.
         /// </summary>
-        public int FallbackValue
+        public bool FallbackValue
         {
             get { return _fallbackValue; }
             set
@@ -82,7 +82,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// </summary>
         public override bool IsConfigurationByDefault()
         {
-            return !Status && FallbackValue == 0;
+            return !Status && !FallbackValue;
         }
 
     }
