@@ -9,13 +9,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
     /// The controller of the configuration: its own I/O, serial lines, Ethernet port and Ethernet objects.
     /// </summary>
     [Serializable]
-    public class CpuDeviceObject : DeviceObject
+    public class CpuDeviceObject : ControllerBaseObject
     {
         private int _maxCartridge;
         private int _maxSerialLine;
         private bool _hasEthernet;
-        private EthernetEntity _ethernetConfiguration = new EthernetEntity();
-        private SerialLineEntity _additionalSerialLineConfiguration;
         private int _c1TranslationX;
         private int _c1TranslationY;
         private int _c1SizeX;
@@ -77,38 +75,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
                 {
                     _hasEthernet = value;
                     RaisePropertyChanged("HasEthernet");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the Ethernet port configuration.
-        /// </summary>
-        public EthernetEntity EthernetConfiguration
-        {
-            get { return _ethernetConfiguration; }
-            set
-            {
-                if (!Equals(_ethernetConfiguration, value))
-                {
-                    _ethernetConfiguration = value;
-                    RaisePropertyChanged("EthernetConfiguration");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the configuration of the second embedded serial line.
-        /// </summary>
-        public SerialLineEntity AdditionalSerialLineConfiguration
-        {
-            get { return _additionalSerialLineConfiguration; }
-            set
-            {
-                if (!Equals(_additionalSerialLineConfiguration, value))
-                {
-                    _additionalSerialLineConfiguration = value;
-                    RaisePropertyChanged("AdditionalSerialLineConfiguration");
                 }
             }
         }

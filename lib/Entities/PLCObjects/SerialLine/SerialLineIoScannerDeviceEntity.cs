@@ -45,6 +45,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         public ObservableCollection<ModuleExtensionObject> ModulesExtensionObject { get; set; }
 
         /// <summary>
+        /// Gets or sets the channels (requests) of the device.
+        /// </summary>
+        public ObservableCollection<SerialLineIoScannerChannelEntity> Channels { get; set; } = new ObservableCollection<SerialLineIoScannerChannelEntity>();
+
+        /// <summary>
+        /// Gets or sets the requests sent when the scanner starts.
+        /// </summary>
+        public ObservableCollection<SerialLineIoScannerInitRequestEntity> InitRequests { get; set; } = new ObservableCollection<SerialLineIoScannerInitRequestEntity>();
+
+        /// <summary>
         /// Gets or sets the position of the device in the scanner.
         /// </summary>
         public int DeviceId

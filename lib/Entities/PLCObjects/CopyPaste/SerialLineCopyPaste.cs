@@ -1,0 +1,47 @@
+using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
+{
+    /// <summary>
+    /// A serial line and its I/O scanner on the clipboard.
+    /// </summary>
+    [Serializable]
+    public class SerialLineCopyPaste : BaseEntity
+    {
+        private SerialLineEntity _serialLineEntity;
+        private SerialLineIoScannerEntity _serialLineIoScannerEntity;
+
+        /// <summary>
+        /// Gets or sets the serial line.
+        /// </summary>
+        public SerialLineEntity SerialLineEntity
+        {
+            get { return _serialLineEntity; }
+            set
+            {
+                if (!Equals(_serialLineEntity, value))
+                {
+                    _serialLineEntity = value;
+                    RaisePropertyChanged("SerialLineEntity");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the I/O scanner.
+        /// </summary>
+        public SerialLineIoScannerEntity SerialLineIoScannerEntity
+        {
+            get { return _serialLineIoScannerEntity; }
+            set
+            {
+                if (!Equals(_serialLineIoScannerEntity, value))
+                {
+                    _serialLineIoScannerEntity = value;
+                    RaisePropertyChanged("SerialLineIoScannerEntity");
+                }
+            }
+        }
+    }
+}
