@@ -370,6 +370,77 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
             return true;
         }
 
+        /// <summary>
+        /// Moves a usage: removed from the objects of <paramref name="oldAddresses"/> no longer in
+        /// <paramref name="newAddresses"/>, added to the objects of the new ones.
+        /// </summary>
+        public void UpdateUsageOfUsedObjects(IEnumerable<string> newAddresses, IEnumerable<string> oldAddresses, string usage)
+        {
+            var added = new HashSet<string>((newAddresses ?? Enumerable.Empty<string>()).Where(a => !string.IsNullOrWhiteSpace(a)), StringComparer.OrdinalIgnoreCase);
+            foreach (string address in (oldAddresses ?? Enumerable.Empty<string>()).Where(a => !string.IsNullOrWhiteSpace(a) && !added.Contains(a)).ToList())
+            {
+                UseDescriptor(address, usage, false);
+            }
+
+            foreach (string address in added)
+            {
+                UseDescriptor(address, usage, true);
+            }
+        }
+
+        #endregion
+
+        #region I/O scanner objects
+
+        /// <summary>
+        /// Makes an object an I/O scanner just created findable by its address.
+        /// </summary>
+        public void CreateIoScannerAddress(BasePlcObject ioScannerObject)
+        {
+            Invalidate();
+        }
+
+        /// <summary>
+        /// Forgets an object an I/O scanner no longer exchanges: it goes away (disposed) and the
+        /// index no longer finds it.
+        /// </summary>
+        public void RemoveIoScannerAddress(BasePlcObject ioScannerObject)
+        {
+            if (ioScannerObject != null)
+            {
+                ioScannerObject.Dispose();
+            }
+
+            Invalidate();
+        }
+
+        /// <summary>
+        /// Makes the objects of an I/O scanner findable by their addresses.
+        /// </summary>
+        public void AddIoScannerEntities(IoScannerEntityBase ioScanner)
+        {
+            Invalidate();
+        }
+
+        /// <summary>
+        /// Forgets the objects of an I/O scanner: they go away (disposed).
+        /// </summary>
+        public void RemoveIoScannerEntities(IoScannerEntityBase ioScanner)
+        {
+            if (ioScanner != null)
+            {
+                foreach (BasePlcObject plcObject in ioScanner.DigitalInputsIoScanner.Cast<BasePlcObject>().Concat(ioScanner.DigitalOutputsIoScanner)
+                                                             .Concat(ioScanner.RegisterInputsIoScanner).Concat(ioScanner.RegisterOutputsIoScanner)
+                                                             .Concat(ioScanner.RegisterInputsStatusIoScanner).Concat(ioScanner.RegisterDeviceStatusIoScanner)
+                                                             .Concat(ioScanner.Drives).ToList())
+                {
+                    plcObject.Dispose();
+                }
+            }
+
+            Invalidate();
+        }
+
         #endregion
 
         #region Index

@@ -2,15 +2,17 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
 {
     /// <summary>
-    /// Modbus settings: Modbus TCP server and I/O scanner of the Ethernet port, or Modbus addressing of a serial line.
+    /// Modbus settings: Modbus TCP server and I/O scanner (its devices and objects) of the Ethernet
+    /// port, or Modbus addressing of a serial line.
     /// </summary>
     [Serializable]
-    public class ModbusEntity : BaseEntity
+    public class ModbusEntity : IoScannerEntityBase
     {
         private bool _modbusServerEnabled;
         private bool _isIoScanner;
@@ -216,11 +218,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
                 }
             }
         }
-
-        /// <summary>
-        /// Gets or sets the devices scanned by the Modbus TCP I/O scanner.
-        /// </summary>
-        public ObservableCollection<SerialLineIoScannerDeviceEntity> Devices { get; set; } = new ObservableCollection<SerialLineIoScannerDeviceEntity>();
 
         /// <summary>
         /// Gets whether the settings changed since they were last cleaned.
