@@ -8,7 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
     /// Base of the constants (%KW, %KD, %KF).
     /// </summary>
     [Serializable]
-    public abstract class ConstantObject : BasePlcObject
+    public abstract class ConstantObject : EqUsedSupportObject
     {
         /// <summary>
         /// Gets the value of a property by its name (default when the object has none).

@@ -4,30 +4,11 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
 {
     /// <summary>
-    /// Base of the memory objects (%M, %MW, %MD, %MF): an addressed object whose "used" state
-    /// also counts its use through overlapping words.
+    /// Base of the memory objects (%M, %MW, %MD, %MF), whose use also counts through the
+    /// objects overlapping them.
     /// </summary>
     [Serializable]
-    public abstract class MemoryObject : BasePlcObject
+    public abstract class MemoryObject : EqUsedSupportObject
     {
-        private bool _eqUsed;
-
-        /// <summary>
-        /// Gets or sets whether the object is used through an overlapping object (a %MW inside a
-        /// used %MD or %MF, for instance).
-        /// </summary>
-        [System.Xml.Serialization.XmlIgnore]
-        public bool EqUsed
-        {
-            get { return _eqUsed; }
-            set
-            {
-                if (_eqUsed != value)
-                {
-                    _eqUsed = value;
-                    RaisePropertyChanged("EqUsed", false, true);
-                }
-            }
-        }
     }
 }
