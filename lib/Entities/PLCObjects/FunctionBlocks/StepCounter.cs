@@ -1,0 +1,97 @@
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
+{
+    /// <summary>
+    /// Step counter function block (%SC).
+    /// </summary>
+    [Serializable]
+    public class StepCounter : OtherFunctionBlockBase
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Creates the block of index 0.
+        /// </summary>
+        public StepCounter()
+        {
+            Address = "%SC0";
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Names of the input pins of the block type.
+        /// </summary>
+        public static readonly IList<string> StepCounterInputs = Names("R", "CU", "CD");
+
+        /// <summary>
+        /// Names of the output pins of the block type.
+        /// </summary>
+        public static readonly IList<string> StepCounterOutputs = Names();
+
+        /// <summary>
+        /// Names of the word extensions of the block type.
+        /// </summary>
+        public static readonly IList<string> StepCounterExtensionsWord = Names();
+
+        /// <summary>
+        /// Names of the double word extensions of the block type.
+        /// </summary>
+        public static readonly IList<string> StepCounterExtensionsDoubleWord = Names();
+
+        /// <summary>
+        /// Gets the program element type of the block.
+        /// </summary>
+        [XmlIgnore]
+        public override ProgramElementTypes FunctionBlockType
+        {
+            get { return ProgramElementTypes.StepCounterBlock; }
+        }
+
+        /// <summary>
+        /// Gets or sets the index; the address follows it.
+        /// </summary>
+        public override int Index
+        {
+            get { return base.Index; }
+            set
+            {
+                base.Index = value;
+                Address = "%SC" + value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            }
+        }
+
+        /// <summary>
+        /// Gets the names of the input pins.
+        /// </summary>
+        protected override IList<string> InputNames
+        {
+            get { return StepCounterInputs; }
+        }
+
+        /// <summary>
+        /// Gets the names of the output pins.
+        /// </summary>
+        protected override IList<string> OutputNames
+        {
+            get { return StepCounterOutputs; }
+        }
+
+        /// <summary>
+        /// Gets the names of the extensions.
+        /// </summary>
+        protected override IList<string> ExtensionNames
+        {
+            get { return StepCounterExtensionsWord.Concat(StepCounterExtensionsDoubleWord).ToList(); }
+        }
+
+        #endregion
+    }
+}
