@@ -1,0 +1,249 @@
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using Microsoft.Practices.ServiceLocation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Com
+{
+    /// <summary>
+    /// Writes memory words to a Modbus slave and reads its objects back.
+    /// </summary>
+    [Serializable]
+    public class WriteReadVarBasic : FunctionBlockBase, IComFunctionBlock, IMemoryObjectsConsumer
+    {
+        #region Fields
+
+        private List<IConsumedMemoryObjectDescription> _usedMemoryObjects = new List<IConsumedMemoryObjectDescription>();
+        private FbParameterElementBase<FBComLinkParameterEnums> _link;
+        private FbParameterElementBase<int> _slaveAddress;
+        private FbParameterElementBase<FBComObjTypeParameterEnums> _objType;
+        private FbParameterElementBase<int> _firstReadObj;
+        private FbParameterElementBase<int> _readQuantity;
+        private FbParameterElementBase<int> _indexDataIn;
+        private FbParameterElementBase<int> _firstWriteObj;
+        private FbParameterElementBase<int> _writeQuantity;
+        private FbParameterElementBase<int> _indexDataOut;
+        private FbParameterElementBase<int> _timeout;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates the block with its elements and default values.
+        /// </summary>
+        public WriteReadVarBasic()
+        {
+            AddInput("Execute");
+            AddInput("Abort");
+            AddOutput("Done");
+            AddOutput("Busy");
+            AddOutput("Aborted");
+            AddOutput("Error");
+            _link = AddParameter("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, FBComLinkParameterEnums.SerialLine1);
+            _slaveAddress = AddParameter("SlaveAddress", "SlaveAddress", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _objType = AddParameter("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, FBComObjTypeParameterEnums.Mw);
+            _firstReadObj = AddParameter("FirstReadObj", "FirstReadObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _readQuantity = AddParameter("ReadQuantity", "ReadQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _indexDataIn = AddParameter("IndexDataIn", "IndexDataIn", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _firstWriteObj = AddParameter("FirstWriteObj", "FirstWriteObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _writeQuantity = AddParameter("WriteQuantity", "WriteQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _indexDataOut = AddParameter("IndexDataOut", "IndexDataOut", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the program element type of the block.
+        /// </summary>
+        [XmlIgnore]
+        public override ProgramElementTypes ProgramElementType
+        {
+            get { return ProgramElementTypes.WriteReadVarBasic; }
+        }
+
+        /// <summary>
+        /// Gets the identifier of the block type.
+        /// </summary>
+        [XmlIgnore]
+        public override string FbTypeId
+        {
+            get { return "WRITE_READ_VAR_BASIC"; }
+        }
+
+        /// <summary>
+        /// Gets or sets the link parameter.
+        /// </summary>
+        public FbParameterElementBase<FBComLinkParameterEnums> Link
+        {
+            get { return _link; }
+            set { SetParameter(_link, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the slave address parameter.
+        /// </summary>
+        public FbParameterElementBase<int> SlaveAddress
+        {
+            get { return _slaveAddress; }
+            set { SetParameter(_slaveAddress, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the obj type parameter.
+        /// </summary>
+        public FbParameterElementBase<FBComObjTypeParameterEnums> ObjType
+        {
+            get { return _objType; }
+            set { SetParameter(_objType, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the first read obj parameter.
+        /// </summary>
+        public FbParameterElementBase<int> FirstReadObj
+        {
+            get { return _firstReadObj; }
+            set { SetParameter(_firstReadObj, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the read quantity parameter.
+        /// </summary>
+        public FbParameterElementBase<int> ReadQuantity
+        {
+            get { return _readQuantity; }
+            set { SetParameter(_readQuantity, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the index data in parameter.
+        /// </summary>
+        public FbParameterElementBase<int> IndexDataIn
+        {
+            get { return _indexDataIn; }
+            set { SetParameter(_indexDataIn, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the first write obj parameter.
+        /// </summary>
+        public FbParameterElementBase<int> FirstWriteObj
+        {
+            get { return _firstWriteObj; }
+            set { SetParameter(_firstWriteObj, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the write quantity parameter.
+        /// </summary>
+        public FbParameterElementBase<int> WriteQuantity
+        {
+            get { return _writeQuantity; }
+            set { SetParameter(_writeQuantity, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the index data out parameter.
+        /// </summary>
+        public FbParameterElementBase<int> IndexDataOut
+        {
+            get { return _indexDataOut; }
+            set { SetParameter(_indexDataOut, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the timeout parameter.
+        /// </summary>
+        public FbParameterElementBase<int> Timeout
+        {
+            get { return _timeout; }
+            set { SetParameter(_timeout, value); }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Gets the memory words the configuration uses.
+        /// </summary>
+        [XmlIgnore]
+        public IEnumerable<IConsumedMemoryObjectDescription> UsedMemoryObjects
+        {
+            get { return GetUsedMemoryObjects().ToList(); }
+        }
+
+        private IEnumerable<IConsumedMemoryObjectDescription> GetUsedMemoryObjects()
+        {
+            foreach (var item in Range(_indexDataIn.Value, _readQuantity.Value, "IndexDataIn"))
+            {
+                yield return item;
+            }
+
+            foreach (var item in Range(_indexDataOut.Value, _writeQuantity.Value, "IndexDataOut"))
+            {
+                yield return item;
+            }
+        }
+
+        private static IEnumerable<IConsumedMemoryObjectDescription> Range(int first, int quantity, string detail)
+        {
+            var plcObjects = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().PlcObjects;
+            for (int i = first; i < first + quantity; i++)
+            {
+                var memoryObject = plcObjects.GetPlcObject(string.Format(System.Globalization.CultureInfo.InvariantCulture, "%MW{0}", i), false, true);
+                if (memoryObject != null)
+                {
+                    yield return new ConsumedMemoryObjectDescription(memoryObject, detail);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Removes the usage the block recorded on its memory words.
+        /// </summary>
+        public void CleanMemoryObjectsUsage()
+        {
+            foreach (var item in _usedMemoryObjects)
+            {
+                item.MemoryObject.RemoveUsage(Address);
+            }
+
+            _usedMemoryObjects.Clear();
+        }
+
+        /// <summary>
+        /// Records the block's usage on the memory words its configuration names.
+        /// </summary>
+        public void UpdateMemoryObjectsUsage()
+        {
+            CleanMemoryObjectsUsage();
+            foreach (var item in UsedMemoryObjects)
+            {
+                item.MemoryObject.AddUsage(Address);
+                _usedMemoryObjects.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// Copies the block without the usages it recorded.
+        /// </summary>
+        public override object Clone()
+        {
+            var clone = (WriteReadVarBasic)base.Clone();
+            clone._usedMemoryObjects = new List<IConsumedMemoryObjectDescription>();
+            return clone;
+        }
+
+        #endregion
+    }
+}

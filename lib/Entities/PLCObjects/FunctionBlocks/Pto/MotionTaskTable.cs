@@ -1,0 +1,149 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto
+{
+    /// <summary>
+    /// Motion task table: the steps a motion block plays on pulse output axes.
+    /// </summary>
+    [Serializable]
+    public class MotionTaskTable : BasePlcObject, IMotionTaskTable
+    {
+        #region Fields
+
+        private bool _isConfigured;
+        private bool _probeEventWindowOnly;
+        private int _firstPosition;
+        private int _lastPosition;
+        private ObservableCollection<MotionStep> _motionSteps = new ObservableCollection<MotionStep>();
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates the table of index 0.
+        /// </summary>
+        public MotionTaskTable()
+        {
+            Address = "%MTT0";
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the is configured.
+        /// </summary>
+        public bool IsConfigured
+        {
+            get { return _isConfigured; }
+            set
+            {
+                if (!Equals(_isConfigured, value))
+                {
+                    _isConfigured = value;
+                    RaisePropertyChanged("IsConfigured");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the probe event window only.
+        /// </summary>
+        public bool ProbeEventWindowOnly
+        {
+            get { return _probeEventWindowOnly; }
+            set
+            {
+                if (!Equals(_probeEventWindowOnly, value))
+                {
+                    _probeEventWindowOnly = value;
+                    RaisePropertyChanged("ProbeEventWindowOnly");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the first position.
+        /// </summary>
+        public int FirstPosition
+        {
+            get { return _firstPosition; }
+            set
+            {
+                if (!Equals(_firstPosition, value))
+                {
+                    _firstPosition = value;
+                    RaisePropertyChanged("FirstPosition");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the last position.
+        /// </summary>
+        public int LastPosition
+        {
+            get { return _lastPosition; }
+            set
+            {
+                if (!Equals(_lastPosition, value))
+                {
+                    _lastPosition = value;
+                    RaisePropertyChanged("LastPosition");
+                }
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Gets or sets the index; the address follows it.
+        /// </summary>
+        public override int Index
+        {
+            get { return base.Index; }
+            set
+            {
+                base.Index = value;
+                Address = "%MTT" + value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            }
+        }
+
+        /// <summary>
+        /// Gets the index of the table.
+        /// </summary>
+        [XmlIgnore]
+        public int MotionTaskTableIndex
+        {
+            get { return Index; }
+        }
+
+        /// <summary>
+        /// Gets or sets the steps.
+        /// </summary>
+        public ObservableCollection<MotionStep> MotionSteps
+        {
+            get { return _motionSteps; }
+            set { _motionSteps = value ?? new ObservableCollection<MotionStep>(); }
+        }
+
+        /// <summary>
+        /// Copies the table with copies of its steps.
+        /// </summary>
+        public override object Clone()
+        {
+            var clone = (MotionTaskTable)base.Clone();
+            clone._motionSteps = new ObservableCollection<MotionStep>(_motionSteps.Select(s => new MotionStep { Type = s.Type, Pto = s.Pto }));
+            return clone;
+        }
+
+        #endregion
+    }
+}
