@@ -42,13 +42,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("Aborted");
             AddOutput("Error");
-            _link = AddParameter("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, FBComLinkParameterEnums.SerialLine1);
-            _slaveAddress = AddParameter("SlaveAddress", "SlaveAddress", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _objType = AddParameter("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, FBComObjTypeParameterEnums.Mw);
-            _firstObj = AddParameter("FirstObj", "FirstObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _quantity = AddParameter("Quantity", "Quantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _indexData = AddParameter("IndexData", "IndexData", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _timeout = AddParameter("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
+            _slaveAddress = AddParameter<int>("SlaveAddress", "SlaveAddress", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
+            _firstObj = AddParameter<int>("FirstObj", "FirstObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _quantity = AddParameter<int>("Quantity", "Quantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _indexData = AddParameter<int>("IndexData", "IndexData", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
         }
 
         #endregion

@@ -45,16 +45,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("Aborted");
             AddOutput("Error");
-            _link = AddParameter("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, FBComLinkParameterEnums.SerialLine1);
-            _slaveAddress = AddParameter("SlaveAddress", "SlaveAddress", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _objType = AddParameter("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, FBComObjTypeParameterEnums.Mw);
-            _firstReadObj = AddParameter("FirstReadObj", "FirstReadObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _readQuantity = AddParameter("ReadQuantity", "ReadQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _indexDataIn = AddParameter("IndexDataIn", "IndexDataIn", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _firstWriteObj = AddParameter("FirstWriteObj", "FirstWriteObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _writeQuantity = AddParameter("WriteQuantity", "WriteQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _indexDataOut = AddParameter("IndexDataOut", "IndexDataOut", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _timeout = AddParameter("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
+            _slaveAddress = AddParameter<int>("SlaveAddress", "SlaveAddress", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
+            _firstReadObj = AddParameter<int>("FirstReadObj", "FirstReadObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _readQuantity = AddParameter<int>("ReadQuantity", "ReadQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _indexDataIn = AddParameter<int>("IndexDataIn", "IndexDataIn", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _firstWriteObj = AddParameter<int>("FirstWriteObj", "FirstWriteObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _writeQuantity = AddParameter<int>("WriteQuantity", "WriteQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _indexDataOut = AddParameter<int>("IndexDataOut", "IndexDataOut", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
         }
 
         #endregion

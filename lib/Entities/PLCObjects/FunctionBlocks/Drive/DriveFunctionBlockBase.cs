@@ -26,7 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// </summary>
         protected DriveFunctionBlockBase()
         {
-            _axis = AddParameter("Axis", "Axis", TypeClass.EnumValue, AccessRight.ReadWrite, DriveAxis.None);
+            _axis = AddParameter<DriveAxis>("Axis", "Axis", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive.DriveAxis.None);
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _vel = AddParameter("Vel", "Vel", TypeClass.Int, AccessRight.ReadWrite, 0);
+            _vel = AddParameter<short>("Vel", "Vel", TypeClass.Int, AccessRight.ReadWrite, 0);
         }
 
         #endregion

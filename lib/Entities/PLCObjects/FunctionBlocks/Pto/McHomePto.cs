@@ -40,15 +40,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Active");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _mode = AddParameter("Mode", "Mode", TypeClass.EnumValue, AccessRight.ReadWrite, HomeMode.PositionSetting);
-            _position = AddParameter("Position", "Position", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _direction = AddParameter("Direction", "Direction", TypeClass.EnumValue, AccessRight.ReadWrite, Direction.Positive);
-            _highVelocity = AddParameter("HighVelocity", "HighVelocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _lowVelocity = AddParameter("LowVelocity", "LowVelocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _acceleration = AddParameter("Acceleration", "Acceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _deceleration = AddParameter("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _jerkRatio = AddParameter("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _offset = AddParameter("Offset", "Offset", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _mode = AddParameter<HomeMode>("Mode", "Mode", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.HomeMode.PositionSetting);
+            _position = AddParameter<int>("Position", "Position", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _direction = AddParameter<Direction>("Direction", "Direction", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.Direction.Positive);
+            _highVelocity = AddParameter<int>("HighVelocity", "HighVelocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _lowVelocity = AddParameter<int>("LowVelocity", "LowVelocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _acceleration = AddParameter<int>("Acceleration", "Acceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _offset = AddParameter<int>("Offset", "Offset", TypeClass.DInt, AccessRight.ReadWrite, 0);
         }
 
         #endregion

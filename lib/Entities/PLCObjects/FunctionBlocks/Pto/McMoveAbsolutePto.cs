@@ -38,12 +38,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Active");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _position = AddParameter("Position", "Position", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _velocity = AddParameter("Velocity", "Velocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _acceleration = AddParameter("Acceleration", "Acceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _deceleration = AddParameter("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _jerkRatio = AddParameter("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _bufferMode = AddParameter("BufferMode", "BufferMode", TypeClass.EnumValue, AccessRight.ReadWrite, BufferMode.Aborting);
+            _position = AddParameter<int>("Position", "Position", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _velocity = AddParameter<int>("Velocity", "Velocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _acceleration = AddParameter<int>("Acceleration", "Acceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _bufferMode = AddParameter<BufferMode>("BufferMode", "BufferMode", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.BufferMode.Aborting);
         }
 
         #endregion

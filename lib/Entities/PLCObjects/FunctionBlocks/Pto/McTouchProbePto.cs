@@ -33,8 +33,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _firstPosition = AddParameter("FirstPosition", "FirstPosition", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _lastPosition = AddParameter("LastPosition", "LastPosition", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _firstPosition = AddParameter<int>("FirstPosition", "FirstPosition", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _lastPosition = AddParameter<int>("LastPosition", "LastPosition", TypeClass.DInt, AccessRight.ReadWrite, 0);
         }
 
         #endregion
