@@ -64,8 +64,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             set
             {
                 base.Index = value;
-                Address = BaseAddress + value.ToString(CultureInfo.InvariantCulture);
+                if (AddressFollowsIndex)
+                {
+                    Address = BaseAddress + value.ToString(CultureInfo.InvariantCulture);
+                }
             }
+        }
+
+        /// <summary>
+        /// Gets whether setting the index gives the address (base address followed by the index).
+        /// </summary>
+        [XmlIgnore]
+        protected virtual bool AddressFollowsIndex
+        {
+            get { return true; }
         }
 
         /// <summary>
