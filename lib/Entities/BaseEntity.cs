@@ -162,6 +162,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
 
         #endregion
 
+        #region Copy
+
+        /// <summary>
+        /// Copies the serialized, settable properties that <paramref name="source"/> shares with
+        /// this entity (a shallow copy: lists and child entities are shared).
+        /// </summary>
+        protected void CopySerializedProperties(object source)
+        {
+            if (source == null || ReferenceEquals(source, this))
+            {
+                return;
+            }
+
+            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0
+                    || property.GetSetMethod() == null
+                    || property.IsDefined(typeof(XmlIgnoreAttribute), true)
+                    || !property.DeclaringType.IsInstanceOfType(source))
+                {
+                    continue;
+                }
+
+                property.SetValue(this, property.GetValue(source, null), null);
+            }
+        }
+
+        #endregion
+
         #region Dirty state over the tree
 
         /// <summary>
@@ -201,6 +230,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
             Walk(e =>
             {
                 e._isLocalDirty = false;
+                return false;
+            });
+        }
+
+        /// <summary>
+        /// Calls <paramref name="action"/> on this entity and on every entity it holds.
+        /// </summary>
+        public void Visit(Action<BaseEntity> action)
+        {
+            Walk(e =>
+            {
+                action(e);
                 return false;
             });
         }
@@ -272,6 +313,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
                             yield return child;
                         }
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the lists this entity holds (its serialized list properties).
+        /// </summary>
+        public IEnumerable<IEnumerable> GetChildCollections()
+        {
+            foreach (PropertyInfo property in ChildProperties.GetOrAdd(GetType(), FindChildProperties))
+            {
+                if (typeof(BaseEntity).IsAssignableFrom(property.PropertyType))
+                {
+                    continue;
+                }
+
+                IEnumerable list;
+                try
+                {
+                    list = property.GetValue(this, null) as IEnumerable;
+                }
+                catch (TargetInvocationException)
+                {
+                    continue;
+                }
+
+                if (list != null && !(list is string))
+                {
+                    yield return list;
                 }
             }
         }
