@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// Fast counter function block (%FC): counts pulses of a digital input.
     /// </summary>
     [Serializable]
-    public class FastCounter : OtherFunctionBlockBase, IDoubleWordFunctionBlock
+    public class FastCounter : OtherFunctionBlockBase, IDoubleWordFunctionBlock, IConfigurableObject
     {
         #region Fields
 

@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// High speed counter function block (%HSC) with its dedicated inputs, reflex outputs and thresholds.
     /// </summary>
     [Serializable]
-    public class HighSpeedCounter : OtherFunctionBlockBase, IDoubleWordFunctionBlock
+    public class HighSpeedCounter : OtherFunctionBlockBase, IDoubleWordFunctionBlock, IConfigurableObject
     {
         #region Fields
 
@@ -233,12 +233,48 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         }
 
         /// <summary>
+        /// Gets whether a counting function is chosen for the counter.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsConfigured
+        {
+            get { return Type != HscTypeEnum.None; }
+        }
+
+        /// <summary>
+        /// Takes symbol, comment and configuration (function, preset, reflex outputs, dedicated
+        /// inputs and thresholds) of another counter; address and index stay.
+        /// </summary>
+        public void Load(HighSpeedCounter source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            var copy = (HighSpeedCounter)source.Clone();
+            Symbol = copy.Symbol;
+            Comment = copy.Comment;
+            Type = copy.Type;
+            TimeWindow = copy.TimeWindow;
+            Preset = copy.Preset;
+            Adjustable = copy.Adjustable;
+            UseDoubleWord = copy.UseDoubleWord;
+            ReflexOutputs = copy.ReflexOutputs;
+            DedicatedInputs = copy.DedicatedInputs;
+            Thresholds = copy.Thresholds;
+            RaisePropertyChanged("ReflexOutputs");
+            RaisePropertyChanged("DedicatedInputs");
+            RaisePropertyChanged("Thresholds");
+        }
+
+        /// <summary>
         /// Copies the counter with copies of its reflex outputs and dedicated inputs.
         /// </summary>
         public override object Clone()
         {
             var clone = (HighSpeedCounter)base.Clone();
-            clone._reflexOutputs = new ObservableCollection<ReflexOutput>(_reflexOutputs.Select(r => new ReflexOutput { Index = r.Index, MappingIndex = r.MappingIndex, Activated = r.Activated }));
+            clone._reflexOutputs = new ObservableCollection<ReflexOutput>(_reflexOutputs.Select(r => new ReflexOutput { Index = r.Index, MappingIndex = r.MappingIndex, Activated = r.Activated, LessThanS0 = r.LessThanS0, GreaterOrEqualThanS0 = r.GreaterOrEqualThanS0, GreaterOrEqualThanS1 = r.GreaterOrEqualThanS1 }));
             clone._dedicatedInputs = new ObservableCollection<DedicatedInput>(_dedicatedInputs.Select(d => new DedicatedInput { Index = d.Index, Editable = d.Editable, Activated = d.Activated, IsAvailable = d.IsAvailable }));
             clone._thresholds = new ObservableCollection<Threshold>(_thresholds);
             return clone;

@@ -9,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// PID controller: measurement, setpoint, corrector, limits, alarms and outputs.
     /// </summary>
     [Serializable]
-    public class Pid : BasePlcObject
+    public class Pid : BasePlcObject, IConfigurableObject
     {
         #region Fields
 

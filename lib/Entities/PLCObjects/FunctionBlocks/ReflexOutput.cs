@@ -14,8 +14,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         #region Fields
 
         private uint _index;
-        private int _mappingIndex = -1;
+        private uint _mappingIndex;
         private bool _activated;
+        private bool _lessThanS0;
+        private bool _greaterOrEqualThanS0;
+        private bool _greaterOrEqualThanS1;
 
         #endregion
 
@@ -40,7 +43,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         /// <summary>
         /// Gets or sets the mapping index.
         /// </summary>
-        public int MappingIndex
+        public uint MappingIndex
         {
             get { return _mappingIndex; }
             set
@@ -65,6 +68,54 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
                 {
                     _activated = value;
                     RaisePropertyChanged("Activated");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the less than s0.
+        /// </summary>
+        public bool LessThanS0
+        {
+            get { return _lessThanS0; }
+            set
+            {
+                if (!Equals(_lessThanS0, value))
+                {
+                    _lessThanS0 = value;
+                    RaisePropertyChanged("LessThanS0");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the greater or equal than s0.
+        /// </summary>
+        public bool GreaterOrEqualThanS0
+        {
+            get { return _greaterOrEqualThanS0; }
+            set
+            {
+                if (!Equals(_greaterOrEqualThanS0, value))
+                {
+                    _greaterOrEqualThanS0 = value;
+                    RaisePropertyChanged("GreaterOrEqualThanS0");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the greater or equal than s1.
+        /// </summary>
+        public bool GreaterOrEqualThanS1
+        {
+            get { return _greaterOrEqualThanS1; }
+            set
+            {
+                if (!Equals(_greaterOrEqualThanS1, value))
+                {
+                    _greaterOrEqualThanS1 = value;
+                    RaisePropertyChanged("GreaterOrEqualThanS1");
                 }
             }
         }

@@ -134,7 +134,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Confi
                 return fb => fb.Used;
             }
 
-            return fb => fb.Used || (fb.Axis != null && fb.Axis.Value != -1);
+            return fb => fb.Used || (fb.Axis != null && fb.Axis.Value != (PtoAxis)(-1));
         }
 
         private static Func<BasePlcObject, bool> GetOlFbDelegate(ProjectType projectType, MemoryAllocationEntity memoryAllocationEntity)

@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
     /// Data logging block: writes the values of its records to a file of the controller.
     /// </summary>
     [Serializable]
-    public class DataLoggingBlock : FunctionBlockBase
+    public class DataLoggingBlock : FunctionBlockBase, IConfigurableObject
     {
         #region Fields
 

@@ -14,12 +14,38 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
     {
         #region Fields
 
+        private int _step;
         private MotionStepTypeEnum _type;
         private string _pto;
+        private int _pos;
+        private int _distance;
+        private int _vel;
+        private int _acc;
+        private int _dec;
+        private int _jerkRatio;
+        private MotionStepNextEnum _next;
+        private string _delay;
+        private string _event;
 
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// Gets or sets the step.
+        /// </summary>
+        public int Step
+        {
+            get { return _step; }
+            set
+            {
+                if (!Equals(_step, value))
+                {
+                    _step = value;
+                    RaisePropertyChanged("Step");
+                }
+            }
+        }
 
         /// <summary>
         /// Gets or sets the type.
@@ -49,6 +75,150 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
                 {
                     _pto = value;
                     RaisePropertyChanged("Pto");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the pos.
+        /// </summary>
+        public int Pos
+        {
+            get { return _pos; }
+            set
+            {
+                if (!Equals(_pos, value))
+                {
+                    _pos = value;
+                    RaisePropertyChanged("Pos");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the distance.
+        /// </summary>
+        public int Distance
+        {
+            get { return _distance; }
+            set
+            {
+                if (!Equals(_distance, value))
+                {
+                    _distance = value;
+                    RaisePropertyChanged("Distance");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the vel.
+        /// </summary>
+        public int Vel
+        {
+            get { return _vel; }
+            set
+            {
+                if (!Equals(_vel, value))
+                {
+                    _vel = value;
+                    RaisePropertyChanged("Vel");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the acc.
+        /// </summary>
+        public int Acc
+        {
+            get { return _acc; }
+            set
+            {
+                if (!Equals(_acc, value))
+                {
+                    _acc = value;
+                    RaisePropertyChanged("Acc");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the dec.
+        /// </summary>
+        public int Dec
+        {
+            get { return _dec; }
+            set
+            {
+                if (!Equals(_dec, value))
+                {
+                    _dec = value;
+                    RaisePropertyChanged("Dec");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the jerk ratio.
+        /// </summary>
+        public int JerkRatio
+        {
+            get { return _jerkRatio; }
+            set
+            {
+                if (!Equals(_jerkRatio, value))
+                {
+                    _jerkRatio = value;
+                    RaisePropertyChanged("JerkRatio");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the next.
+        /// </summary>
+        public MotionStepNextEnum Next
+        {
+            get { return _next; }
+            set
+            {
+                if (!Equals(_next, value))
+                {
+                    _next = value;
+                    RaisePropertyChanged("Next");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the delay.
+        /// </summary>
+        public string Delay
+        {
+            get { return _delay; }
+            set
+            {
+                if (!Equals(_delay, value))
+                {
+                    _delay = value;
+                    RaisePropertyChanged("Delay");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the event.
+        /// </summary>
+        public string Event
+        {
+            get { return _event; }
+            set
+            {
+                if (!Equals(_event, value))
+                {
+                    _event = value;
+                    RaisePropertyChanged("Event");
                 }
             }
         }

@@ -9,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
     /// Motion task table: the steps a motion block plays on pulse output axes.
     /// </summary>
     [Serializable]
-    public class MotionTaskTable : BasePlcObject, IMotionTaskTable
+    public class MotionTaskTable : BasePlcObject, IMotionTaskTable, IConfigurableObject
     {
         #region Fields
 
@@ -140,7 +140,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         public override object Clone()
         {
             var clone = (MotionTaskTable)base.Clone();
-            clone._motionSteps = new ObservableCollection<MotionStep>(_motionSteps.Select(s => new MotionStep { Type = s.Type, Pto = s.Pto }));
+            clone._motionSteps = new ObservableCollection<MotionStep>(_motionSteps.Select(s => new MotionStep { Step = s.Step, Type = s.Type, Pto = s.Pto, Pos = s.Pos, Distance = s.Distance, Vel = s.Vel, Acc = s.Acc, Dec = s.Dec, JerkRatio = s.JerkRatio, Next = s.Next, Delay = s.Delay, Event = s.Event }));
             return clone;
         }
 
