@@ -90,7 +90,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         /// </summary>
         public int MaxMotionPtoMotionTaskObjectsAllocated
         {
-            get { return Enum.GetValues(typeof(PtoAxis)).Length; }
+            get { return Enum.GetValues(typeof(PtoAxis)).Cast<PtoAxis>().Count(a => a != PtoAxis.Undefined); }
         }
 
         /// <summary>

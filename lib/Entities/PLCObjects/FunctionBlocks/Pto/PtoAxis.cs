@@ -5,6 +5,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
     /// </summary>
     public enum PtoAxis
     {
+        /// <summary>No axis chosen.</summary>
+        Undefined = -1,
+
         /// <summary>Pto0.</summary>
         Pto0,
 

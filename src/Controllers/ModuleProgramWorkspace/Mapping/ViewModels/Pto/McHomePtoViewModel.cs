@@ -357,7 +357,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                             // With no axis chosen there is nothing to look up, so only the
                             // management-level rule applies.
-                            if(Axis != PulseTrainOutputAxis.Undefined)
+                            if(Axis != PtoAxis.Undefined)
                             {
                                 var stringValue = StringEnum.GetStringValue(Axis);
                                 // Matches the configured pulse output of type Pto whose address
