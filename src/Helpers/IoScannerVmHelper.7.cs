@@ -9,7 +9,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Symbols.Variables;
 using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.UserLibraryVersionHelpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.FileVerification;
-using JaldeMex.Automation.SoMachineBasic.Catalog.PersistenceLayerCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Interfaces.Clean;
 using JaldeMex.Automation.SoMachineBasic.Entities.InstanceHolders;
@@ -20,7 +19,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Devices.LMI;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.FunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog.Interfaces.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.ServiceInformationManagement;
 

@@ -165,16 +165,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
             {
                 var attributes = (IDictionary<string, object>)ioScannerDevice;
                 object configurations;
-                var supported = DeviceSupportedConfiguration.None;
-                if (attributes.TryGetValue("Configurations", out configurations))
-                {
-                    supported = (DeviceSupportedConfiguration)Enum.Parse(typeof(DeviceSupportedConfiguration), (string)configurations);
-                }
-                if ((supported & configuration) != DeviceSupportedConfiguration.None)
+                List<string> supported = attributes.TryGetValue("Configurations", out configurations)
+                    ? ((string)configurations).Split(',').Select(c => c.Trim()).ToList()
+                    : new List<string>();
+                if (configuration == DeviceSupportedConfiguration.All || supported.Contains(DeviceSupportedConfiguration.All.ToString()) || supported.Contains(configuration.ToString()))
                 {
                     dynamic item = new ExpandoObject();
                     item.Device = ioScannerDevice;
-                    item.Configuration = supported;
                     result.Add(item);
                 }
             }

@@ -66,7 +66,6 @@ using System.Globalization;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Persistence;
 using System.IO.Ports;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProject;
-using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.Rack.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Controls.Views.Popups;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Interfaces;
 

@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.ReportTool.Services.PLCObjectsReport;
-using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog.Services.ModuleEditor;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {

@@ -14,7 +14,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
     public static partial class PlcHelper
     {
-        private static readonly ICatalogueService CatalogueService;
 
         #region Utils
 

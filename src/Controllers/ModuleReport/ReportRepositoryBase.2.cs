@@ -8,7 +8,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DevicePIN;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
-using JaldeMex.Automation.SoMachineBasic.Catalog.InfoCatalog;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility.Files;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;

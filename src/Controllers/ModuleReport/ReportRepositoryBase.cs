@@ -7,7 +7,6 @@ using LibUsbDotNet;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.IoScannerConfiguration;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Context;
-using JaldeMex.Automation.SoMachineBasic.Catalog.EquipmentHandler.Synchronization;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ProjectExchangeController;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
@@ -42,7 +41,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using JaldeMex.EcoStruxure.Entities.Error;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Debugger;
 using SeUtilityLibrary.SeLogger;
-using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog.OutputTypes;
 using SE.SoMachine.Services.UmasClient;
 
 

@@ -37,8 +37,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using JaldeMex.Automation.SoMachineBasic.LanguageModel.Services;
     using JaldeMex.Automation.SoMachineBasic.Managers.ServiceManager;
     using JaldeMex.Automation.SoMachineBasic.CommonCore.ManagementLevel;
-    using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog.DataAccessor;
-    using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog.SystemWordBitNaming;
     using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
     using JaldeMex.Automation.SoMachineBasic.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
@@ -76,7 +74,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using JaldeMex.ZallanexPlcCodeGenerator.Metadatas;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Configuration;
-    using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog.Hmi.Triggers;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 
     public partial class MetadatasHelper

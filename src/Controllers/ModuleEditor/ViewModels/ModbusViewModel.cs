@@ -1108,7 +1108,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
             // Get the devices from the catalog
             var catalogService = ServiceLocator.Current.GetInstance<ICatalogueService>();
-            foreach (var device in catalogService.GetIoScannerDevices(2).Select(d => d.Device))
+            foreach (var device in catalogService.GetIoScannerDevices(DeviceSupportedConfiguration.Ethernet).Select(d => d.Device))
             {
                 // Entries without a type name are skipped. "Generic device" is left out of the
                 // predefined list.
