@@ -32,6 +32,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog
             DefaultSerialLineValues = new List<PropertyValueAccess>();
             SystemBitPrenaming = new Dictionary<string, IoPrenaming>();
             SystemWordPrenaming = new Dictionary<string, IoPrenaming>();
+            DigitalInputPrenaming = new List<IoPrenaming>();
+            DigitalOutputPrenaming = new List<IoPrenaming>();
+            ConfigurationStructure = new DeviceConfigurationStructure();
             SystemObjectsReadOnly = new List<string>();
             AssociatedTemplates = new List<string>();
             Connectors = new List<Connector>();
@@ -98,6 +101,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog
 
         /// <summary>Gets the default symbols and comments of the system words, by address.</summary>
         public Dictionary<string, IoPrenaming> SystemWordPrenaming { get; private set; }
+
+        /// <summary>Gets the default symbols and comments of the digital inputs, by channel index.</summary>
+        public List<IoPrenaming> DigitalInputPrenaming { get; private set; }
+
+        /// <summary>Gets the default symbols and comments of the digital outputs, by channel index.</summary>
+        public List<IoPrenaming> DigitalOutputPrenaming { get; private set; }
+
+        /// <summary>Gets or sets the prefix added to the default symbols of the device's channels.</summary>
+        public string PrenamingSymbolPrefix { get; set; }
+
+        /// <summary>Gets the configuration structure of the module as the controller's bus expects it.</summary>
+        public DeviceConfigurationStructure ConfigurationStructure { get; private set; }
 
         /// <summary>Gets the addresses of the system objects that the program may not write.</summary>
         public List<string> SystemObjectsReadOnly { get; private set; }

@@ -148,6 +148,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
                 device.SystemWordPrenaming[Attribute(systemObject, "Address")] = ReadPrenaming(systemObject);
             }
 
+            device.DigitalInputPrenaming.AddRange(element.Elements("InputPrenaming").Select(ReadPrenaming));
+            device.DigitalOutputPrenaming.AddRange(element.Elements("OutputPrenaming").Select(ReadPrenaming));
+            device.PrenamingSymbolPrefix = Attribute(element, "PrenamingSymbolPrefix");
+            foreach (XElement field in element.Elements("Structure"))
+            {
+                device.ConfigurationStructure[Attribute(field, "Name")] = Attribute(field, "Value");
+            }
+
             device.SystemObjectsReadOnly.AddRange(element.Elements("ReadOnly").Select(r => Attribute(r, "Address")));
             device.AssociatedTemplates.AddRange(element.Elements("Template").Select(t => Attribute(t, "Name")));
             device.TwidoReferences.AddRange(element.Elements("Twido").Select(t => Attribute(t, "Reference")));
@@ -211,7 +219,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
 
         private static IoPrenaming ReadPrenaming(XElement element)
         {
-            return new IoPrenaming { Symbol = Attribute(element, "Symbol"), Comment = Attribute(element, "Comment") };
+            return new IoPrenaming { Symbol = Text(Attribute(element, "Symbol")), Comment = Text(Attribute(element, "Comment")) };
         }
 
         private static ConfigurationMapping ReadMapping(XElement element)
