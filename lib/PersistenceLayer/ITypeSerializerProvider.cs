@@ -1,0 +1,30 @@
+using System;
+
+namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
+{
+    /// <summary>
+    /// Gives the adapter that reads and writes values of a type in the XML form of a project version.
+    /// </summary>
+    public interface ITypeSerializerProvider
+    {
+        /// <summary>
+        /// Gets whether a write is in progress (set between SetWriteUsed and UnsetWriteUsed).
+        /// </summary>
+        bool IsWriteUsed { get; }
+
+        /// <summary>
+        /// Gets the adapter for <paramref name="type"/> in the form of <paramref name="projectVersion"/>.
+        /// </summary>
+        ITypeSerializerAdapter GetSerializerAdapter(Type type, Version projectVersion, bool forCompilation);
+
+        /// <summary>
+        /// Marks a write in progress.
+        /// </summary>
+        void SetWriteUsed();
+
+        /// <summary>
+        /// Marks the write ended.
+        /// </summary>
+        void UnsetWriteUsed();
+    }
+}
