@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 
 namespace JaldeMex.Automation.SoMachineBasic.CodeGeneratorService
@@ -18,7 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.CodeGeneratorService
         /// <summary>
         /// Gets the POUs in the order of the sections of the last generated code.
         /// </summary>
-        IList<EntityId> PouSectionsOrdering { get; }
+        IList<ProgramOrganizationUnits> PouSectionsOrdering { get; }
 
         /// <summary>
         /// Reads the status of the connected controller (state, devices, system objects).
