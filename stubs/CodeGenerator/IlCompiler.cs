@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
+using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Helpers;
 
 namespace Stubs.CodeGenerator
 {
@@ -57,7 +58,10 @@ namespace Stubs.CodeGenerator
         public const int UnbalancedId = 42000101;
 
         /// <summary>Id of the message for a jump to a label that doesn't exist.</summary>
-        public const int UnknownLabelId = 42000102;
+        public const int UnknownLabelId = MessageHelper.UndefinedLabel;
+
+        /// <summary>Id of the message for a call to a subroutine that doesn't exist.</summary>
+        public const int UnknownSubroutineId = 42000102;
 
         /// <summary>Id of the message for a label defined twice.</summary>
         public const int DuplicateLabelId = 42000103;
@@ -72,7 +76,7 @@ namespace Stubs.CodeGenerator
         };
 
         private static readonly Regex LabelDefinition = new Regex(@"^\s*(%L\d+|SR\d+)\s*:", RegexOptions.IgnoreCase);
-        private static readonly Regex JumpTarget = new Regex(@"^\s*JMPC?N?\s+(%L\d+)", RegexOptions.IgnoreCase);
+        private static readonly Regex JumpTarget = new Regex(@"^\s*JMPC?N?\s+(%L(\d+))", RegexOptions.IgnoreCase);
         private static readonly Regex SubroutineCall = new Regex(@"^\s*(SR\d+)\s*$", RegexOptions.IgnoreCase);
         private static readonly Regex Address = new Regex(@"%(?<kind>[A-Z]+)(?<index>\d+)(\.\d+)*", RegexOptions.IgnoreCase);
 
@@ -133,7 +137,7 @@ namespace Stubs.CodeGenerator
                     {
                         if (!labels.ContainsKey(call.Groups[1].Value))
                         {
-                            errors.Add(Error(section, i, UnknownLabelId, string.Format("Subroutine {0} does not exist", call.Groups[1].Value)));
+                            errors.Add(Error(section, i, UnknownSubroutineId, string.Format("Subroutine {0} does not exist", call.Groups[1].Value)));
                         }
 
                         continue;
@@ -162,7 +166,7 @@ namespace Stubs.CodeGenerator
                     var jump = JumpTarget.Match(line);
                     if (jump.Success && !labels.ContainsKey(jump.Groups[1].Value))
                     {
-                        errors.Add(Error(section, i, UnknownLabelId, string.Format("Label {0} does not exist", jump.Groups[1].Value)));
+                        errors.Add(Error(section, i, UnknownLabelId, MessageHelper.GetMessage(MessageHelper.UndefinedLabel, jump.Groups[2].Value)));
                     }
                 }
 
@@ -217,7 +221,7 @@ namespace Stubs.CodeGenerator
         public bool CheckLine(string line, out string message)
         {
             var section = new IlSection(Guid.Empty, 0, string.Empty, false, new[] { line });
-            var errors = Check(new[] { section }).Where(e => e.ErrorId != UnknownLabelId).ToList();
+            var errors = Check(new[] { section }).Where(e => e.ErrorId != UnknownLabelId && e.ErrorId != UnknownSubroutineId).ToList();
             message = errors.Count > 0 ? errors[0].Message : null;
             return errors.Count == 0;
         }

@@ -19,6 +19,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Xml;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
@@ -223,7 +224,7 @@ namespace Stubs.CodeGenerator
                     var sections = new List<IlSection>();
                     for (int i = 0; i < pous.Count; i++)
                     {
-                        sections.Add(ToSection(pous[i], i, project));
+                        sections.Add(ToSection(pous[i]));
                         ar.ReportProgress((i + 1) * 50 / Math.Max(pous.Count, 1), pous[i].Name);
                     }
 
@@ -1472,17 +1473,25 @@ namespace Stubs.CodeGenerator
 
         private static List<ProgramOrganizationUnits> GetPous(ProjectDescriptor project)
         {
-            var software = project.SoftwareConfiguration;
-            return software.ProgramPous
-                .Concat(software.FreePous)
-                .Concat(software.PeriodicPous)
-                .Concat(software.EventPous)
-                .Concat(software.UserFunctionPous)
-                .Distinct()
-                .ToList();
+            var pous = new List<ProgramOrganizationUnits>();
+            foreach (var pou in CodeGeneratorHelper.GetAllSections(project))
+            {
+                var grafcetPou = pou as GrafcetPou;
+                if (grafcetPou == null)
+                {
+                    pous.Add(pou);
+                    continue;
+                }
+
+                pous.AddRange(grafcetPou.Elements.OfType<GrafcetNodeStep>()
+                    .OrderBy(step => step.StepIlLadderPou.StepNumber)
+                    .Select(step => (ProgramOrganizationUnits)step.StepIlLadderPou));
+            }
+
+            return pous;
         }
 
-        private static IlSection ToSection(ProgramOrganizationUnits pou, int index, ProjectDescriptor project)
+        private static IlSection ToSection(ProgramOrganizationUnits pou)
         {
             var lines = new List<string>();
             var ilLadderPou = pou as IlLadderPou;
@@ -1508,8 +1517,7 @@ namespace Stubs.CodeGenerator
                 }
             }
 
-            bool isFast = project.SoftwareConfiguration.PeriodicPous.Cast<ProgramOrganizationUnits>().Contains(pou);
-            return new IlSection(pou.Id, index, pou.Name, isFast, lines);
+            return new IlSection(pou.Id, pou.SectionNumber, pou.Name, pou is PeriodicPou, lines);
         }
 
         private byte[] SerializeProject(ProjectDescriptor project)
