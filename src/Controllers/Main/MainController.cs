@@ -68,7 +68,6 @@ using System.IO.Ports;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProject;
 using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.Rack.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Controls.Views.Popups;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Interfaces;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 {

@@ -8,7 +8,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.MemoryObjects;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
-using JaldeMex.SoMachineBasic.CodeGeneratorService.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProject;
 using JaldeMex.Automation.SoMachineBasic.Common;
 using System.Timers;

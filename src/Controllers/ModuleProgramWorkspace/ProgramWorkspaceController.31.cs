@@ -18,7 +18,6 @@ using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Modbus;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.FastTask;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleVariableIOManagement;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.PersistenceLayer;
 using JaldeMex.Automation.SoMachineBasic.Business.DataErrorInfo;
 using JaldeMex.Automation.SoMachineBasic.Business.DeviceConfiguration;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
@@ -62,7 +61,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock.
 using JaldeMex.Automation.SoMachineBasic.LanguageModel.Entities;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel.Ironpython;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel.Misc;
-using JaldeMex.Automation.SoMachineBasic.PersistenceLayer.BaseEntities;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.BusinessServices;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Misc.DataManipulation;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.VariousObjects;

@@ -12,7 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ProjectSettings;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SystemVariables;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel;
-using JaldeMex.Automation.SoMachineBasic.PersistenceLayer.Persistence.Project;
 using System;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Entities.Pcdx;

@@ -33,7 +33,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using JaldeMex.Automation.SoMachineBasic.Entities.SerialLineIoScanners.LineToScan;
     using JaldeMex.Automation.SoMachineBasic.Entities.SerialLineIoScanners.LineToScan.Slave.Modbus;
     using JaldeMex.Automation.SoMachineBasic.Entities.SerialLineIoScanners.LineToScan.Slave.PowerSupply;
-    using JaldeMex.Automation.SoMachineBasic.Interfaces.PersistenceLayer;
     using JaldeMex.Automation.SoMachineBasic.LanguageModel.Services;
     using JaldeMex.Automation.SoMachineBasic.Managers.ServiceManager;
     using JaldeMex.Automation.SoMachineBasic.CommonCore.ManagementLevel;

@@ -9,7 +9,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.WorkerActions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
 using JaldeMex.Automation.SoMachineBasic.Entities;

@@ -22,7 +22,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.ViewModel.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.ViewModel.Connection.WatchTable;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Helpers;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.WorkerActions;
 using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DatalogService;

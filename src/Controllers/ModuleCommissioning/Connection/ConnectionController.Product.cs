@@ -10,7 +10,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.WorkerActions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;

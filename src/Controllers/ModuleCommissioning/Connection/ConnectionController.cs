@@ -26,7 +26,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Rules;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.UpdateAndDownloadProject;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.WorkerActions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;

@@ -15,7 +15,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Variables;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.WorkerActions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;

@@ -12,7 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Project;
 using JaldeMex.Automation.SoMachineBasic.Registration.SeRegistrationService;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel.Extension.Program.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Resources;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Shared.Enums;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ProductVersionProviderService;
 using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Modules.ApplicationContextInterface;
 using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Modules.Program.DataEditorInterface;
