@@ -8,11 +8,6 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
     public interface ITypeSerializerProvider
     {
         /// <summary>
-        /// Gets whether a write is in progress (set between SetWriteUsed and UnsetWriteUsed).
-        /// </summary>
-        bool IsWriteUsed { get; }
-
-        /// <summary>
         /// Gets the adapter for <paramref name="type"/> in the form of <paramref name="projectVersion"/>.
         /// </summary>
         ITypeSerializerAdapter GetSerializerAdapter(Type type, Version projectVersion, bool forCompilation);

@@ -145,10 +145,18 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
         }
 
         /// <summary>
-        /// Saves the project to its file; the reservation of the file is taken back once written.
+        /// Saves the project to its file (the file is written once the whole content is ready); the
+        /// reservation of the file is taken back once written.
         /// </summary>
         public void OptimizedSave(ProjectDescriptor project, ProjectDescriptor cpuProject)
         {
+            byte[] content;
+            using (var memoryStream = new MemoryStream())
+            {
+                Write(memoryStream, project);
+                content = memoryStream.ToArray();
+            }
+
             bool wasReserved = project.ReservedFile != null;
             if (wasReserved)
             {
@@ -157,10 +165,7 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
 
             try
             {
-                using (var stream = new FileStream(project.FullName, FileMode.Create, FileAccess.Write, FileShare.None))
-                {
-                    Write(stream, project);
-                }
+                File.WriteAllBytes(project.FullName, content);
             }
             finally
             {

@@ -63,9 +63,14 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
                     continue;
                 }
 
+                var serializer = GetSerializer(property.PropertyType);
+                if (serializer == null)
+                {
+                    continue;
+                }
+
                 using (var reader = new XmlNodeReader(valueElement))
                 {
-                    var serializer = GetSerializer(property.PropertyType);
                     if (serializer.CanDeserialize(reader))
                     {
                         property.SetValue(settings, serializer.Deserialize(reader), null);
@@ -84,7 +89,6 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
             XmlDocument document = File.Exists(path) ? ReadDocument(path) : new XmlDocumentSecure();
             if (document.DocumentElement == null)
             {
-                document.AppendChild(document.CreateXmlDeclaration("1.0", "utf-8", null));
                 document.AppendChild(document.CreateElement(RootNode));
             }
 
@@ -96,17 +100,27 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
 
             foreach (var property in toSave)
             {
+                var serializer = GetSerializer(property.PropertyType);
+                if (serializer == null)
+                {
+                    continue;
+                }
+
                 var existing = document.DocumentElement.ChildNodes.OfType<XmlElement>()
                     .FirstOrDefault(e => e.Name == SettingNode && e.GetAttribute(NameAttribute) == property.Name);
                 var setting = document.CreateElement(SettingNode);
                 setting.SetAttribute(NameAttribute, property.Name);
-                var navigator = setting.CreateNavigator();
-                using (var writer = navigator.AppendChild())
+                var text = new StringWriter();
+                using (var writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
                 {
                     var namespaces = new XmlSerializerNamespaces();
                     namespaces.Add(string.Empty, string.Empty);
-                    GetSerializer(property.PropertyType).Serialize(writer, property.GetValue(settings, null), namespaces);
+                    serializer.Serialize(writer, property.GetValue(settings, null), namespaces);
                 }
+
+                var value = new XmlDocumentSecure();
+                value.LoadXml(text.ToString());
+                setting.AppendChild(document.ImportNode(value.DocumentElement, true));
 
                 if (existing != null)
                 {
@@ -124,9 +138,9 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
                 Directory.CreateDirectory(directory);
             }
 
-            using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
+            using (var writer = XmlWriter.Create(path, new XmlWriterSettings { Indent = true, Encoding = new System.Text.UTF8Encoding(false) }))
             {
-                document.Save(stream);
+                document.DocumentElement.WriteTo(writer);
             }
         }
 
@@ -151,6 +165,10 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
                 .ToDictionary(p => p.Name);
         }
 
+        /// <summary>
+        /// Gets the serializer of a setting type, null for a type XML serialization can't write
+        /// (such a setting is not kept in the file).
+        /// </summary>
         private XmlSerializer GetSerializer(Type type)
         {
             lock (_serializers)
@@ -158,7 +176,15 @@ namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
                 XmlSerializer serializer;
                 if (!_serializers.TryGetValue(type, out serializer))
                 {
-                    serializer = new XmlSerializer(type, new XmlRootAttribute(ValueNode));
+                    try
+                    {
+                        serializer = new XmlSerializer(type, new XmlRootAttribute(ValueNode));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        serializer = null;
+                    }
+
                     _serializers.Add(type, serializer);
                 }
 
