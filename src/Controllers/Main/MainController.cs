@@ -67,7 +67,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Persistence;
 using System.IO.Ports;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProject;
 using JaldeMex.Automation.SoMachineBasic.Controls.Views.Popups;
-using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Interfaces;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 {
