@@ -14,7 +14,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ProgramLanguage.Text;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-    using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Framework.Core;
 
     #endregion
 

@@ -7,10 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.ServiceLocation;
 
 using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog;

@@ -6,7 +6,6 @@ using System.Windows;
 
 using DevExpress.Xpf.Ribbon;
 
-using Microsoft.Practices.Prism.Regions;
 
 using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;

@@ -91,9 +91,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Display.BLL.Controller;
     using JaldeMex.Automation.SoMachineBasic.Entities.ModularDevices;
     using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
-    using JaldeMex.CSRegistration;
-    using JaldeMex.CSRegistration.Common;
-    using JaldeMex.CSRegistration.Common.Entity;
     using ToolTip = System.Windows.Controls.ToolTip;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.View;

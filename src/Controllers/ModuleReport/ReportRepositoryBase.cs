@@ -15,7 +15,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ConfigurationMode;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.CustomerSoftware.IdqsFoundations;
-using JaldeMex.CustomerSoftware.IdqsFC;
 using JaldeMex.CtrlIODevicesInternal;
 using JaldeMex.CtrlIo.CommonDeviceUtilities;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;

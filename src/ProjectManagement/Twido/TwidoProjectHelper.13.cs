@@ -22,7 +22,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.HardwareConfiguration;
 using JaldeMex.Automation.SoMachineBasic.Entities.ModularDevice.Peripheral;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Globalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Command;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection
 {

@@ -4,7 +4,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.CustomerSoftware.Internationnalization;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 using System.Windows.Input;
 

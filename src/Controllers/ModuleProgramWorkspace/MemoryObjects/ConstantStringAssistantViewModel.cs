@@ -13,7 +13,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.PlcBehavior;
 using JaldeMex.CustomerSoftware.Pace;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
-using JaldeMex.Internationalization;
 
 
 

@@ -4,7 +4,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.CustomerSoftware.Pace;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
-using JaldeMex.Internationalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring
 {

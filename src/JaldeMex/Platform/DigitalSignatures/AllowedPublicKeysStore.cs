@@ -5,7 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
-using Logging;
+using static JaldeMex.Platform.DigitalSignatures.Logging;
 
 namespace JaldeMex.Platform.DigitalSignatures
 {

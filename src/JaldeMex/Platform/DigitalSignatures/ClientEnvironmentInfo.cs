@@ -1,5 +1,5 @@
 using System;
-using Logging;
+using static JaldeMex.Platform.DigitalSignatures.Logging;
 
 namespace JaldeMex.Platform.DigitalSignatures
 {

@@ -22,7 +22,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
-    using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Framework.Core;
 
     #endregion
 

@@ -5,7 +5,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.CustomerSoftware.Pace.Infrastructure;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using System.Diagnostics.CodeAnalysis;
 

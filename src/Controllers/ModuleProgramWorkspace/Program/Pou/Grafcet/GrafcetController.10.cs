@@ -4,7 +4,6 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.CommonCore.Commands;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using Microsoft.Practices.Prism.Commands;
 using JaldeMex.Automation.SoMachineBasic.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ApplicationContext;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.ModuleProgramWorkspace.ElementEditor;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.ServiceLocation;
 
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;

@@ -9,9 +9,7 @@ using System.Windows.Input;
 
 using Elau.Netmanage.Core;
 
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
 
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Menus;

@@ -16,7 +16,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.SubLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Variable.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Variable.Interface;
-using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Commands;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

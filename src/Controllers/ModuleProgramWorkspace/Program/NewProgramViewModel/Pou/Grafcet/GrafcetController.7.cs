@@ -11,12 +11,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Services;
-using JaldeMex.ShellToolkit.Commands;
-using JaldeMex.ShellToolkit.Controls.PaperKit;
-using JaldeMex.ShellToolkit.Enums;
-using JaldeMex.UndoManager;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
-using ICommand = JaldeMex.ShellToolkit.Commands.ICommand;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.NewProgramViewModel.Pou.Grafcet
 {

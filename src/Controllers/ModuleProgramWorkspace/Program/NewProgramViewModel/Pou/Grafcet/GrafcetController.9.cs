@@ -26,7 +26,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Types.
 using JaldeMex.Automation.SoMachineBasic.Entities.Utility;
 using JaldeMex.Automation.SoMachineBasic.Entities.Utility.PouRules;
 using DevExpress.Xpf.Core;
-using JaldeMex.Internationalization;
 
 #endregion
 

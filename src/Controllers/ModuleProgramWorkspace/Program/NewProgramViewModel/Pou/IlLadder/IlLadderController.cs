@@ -38,10 +38,8 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
-using JaldeMex.CustomerSoftware.Pace.NamespaceCommands.ApplicationCommands;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
-using JaldeMex.CustomerSoftware.Pace.Validation;
 using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.NewProgramViewModel.Pou.IlLadder
