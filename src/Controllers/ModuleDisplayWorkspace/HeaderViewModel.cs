@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 using System.ComponentModel;
 using System.Windows;
-using DevExpress.Xpf.Core;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.Enum;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Utilities;
 using System.Dynamic;

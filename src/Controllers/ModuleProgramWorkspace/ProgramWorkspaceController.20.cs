@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Windows;
-using DevExpress.Xpf.Ribbon;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.EventManagement;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;

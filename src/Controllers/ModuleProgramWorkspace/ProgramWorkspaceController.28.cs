@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
-using DevExpress.Xpf.Ribbon;
 
 
 using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;

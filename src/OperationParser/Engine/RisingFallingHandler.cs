@@ -11,7 +11,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using DevExpress.Xpf.Ribbon;
 using System.Diagnostics.Contracts;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine

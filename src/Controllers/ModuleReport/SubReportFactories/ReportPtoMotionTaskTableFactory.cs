@@ -1,6 +1,5 @@
 using System.Linq;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraReports.Parameters;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using JaldeMex.Automation.SoMachineBasic.ReportTool;

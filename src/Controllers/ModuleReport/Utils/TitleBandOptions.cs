@@ -1,3 +1,4 @@
+using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using JaldeMex.Automation.SoMachineBasic.ReportTool;
 using System.Drawing;

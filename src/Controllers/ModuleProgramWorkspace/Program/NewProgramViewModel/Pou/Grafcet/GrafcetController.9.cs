@@ -25,7 +25,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Projec
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Types.Blocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Utility;
 using JaldeMex.Automation.SoMachineBasic.Entities.Utility.PouRules;
-using DevExpress.Xpf.Core;
 
 #endregion
 
