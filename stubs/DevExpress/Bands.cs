@@ -41,12 +41,12 @@ namespace DevExpress.XtraReports.UI
             base.Add(band);
         }
 
-        /// <summary>Adds every band of <paramref name="bands"/>.</summary>
-        public void AddRange(Band[] bands)
+        /// <summary>Adds every band of <paramref name="bands"/> (each must be a band).</summary>
+        public void AddRange(XRControl[] bands)
         {
             foreach (var band in bands)
             {
-                Add(band);
+                Add((Band)band);
             }
         }
     }

@@ -10,6 +10,19 @@ namespace DevExpress.XtraReports.UI
     /// <summary>A text label.</summary>
     public class XRLabel : XRControl
     {
+        /// <summary>The text's lines; setting them sets the text (null leaves it).</summary>
+        public string[] Lines
+        {
+            get { return (Text ?? string.Empty).Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None); }
+            set
+            {
+                if (value != null)
+                {
+                    Text = string.Join(System.Environment.NewLine, value);
+                }
+            }
+        }
+
         /// <summary>Whether the label widens to fit its text.</summary>
         public bool AutoWidth { get; set; }
     }
@@ -141,6 +154,9 @@ namespace DevExpress.XtraReports.UI
     {
         /// <summary>What is printed.</summary>
         public PageInfo PageInfo { get; set; }
+
+        /// <summary>Number of the first page.</summary>
+        public int StartPageNumber { get; set; }
 
         /// <summary>Format of the value ("{0}" is the value).</summary>
         public string Format { get; set; }

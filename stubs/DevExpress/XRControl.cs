@@ -15,6 +15,7 @@ namespace DevExpress.XtraReports.UI
         private readonly XRControlCollection _controls;
         private readonly XRBindingCollection _dataBindings = new XRBindingCollection();
         private readonly StylePriority _stylePriority = new StylePriority();
+        private readonly StyleUsing _parentStyleUsing = new StyleUsing();
 
         /// <summary>Creates an empty control.</summary>
         public XRControl()
@@ -138,6 +139,17 @@ namespace DevExpress.XtraReports.UI
             }
         }
 
+        /// <summary>Top-left corner.</summary>
+        public PointF LocationF
+        {
+            get { return new PointF(LeftF, TopF); }
+            set
+            {
+                LeftF = value.X;
+                TopF = value.Y;
+            }
+        }
+
         /// <summary>Size.</summary>
         public SizeF SizeF
         {
@@ -181,6 +193,12 @@ namespace DevExpress.XtraReports.UI
             get { return _stylePriority; }
         }
 
+        /// <summary>Which appearance settings the control takes from its parent.</summary>
+        public StyleUsing ParentStyleUsing
+        {
+            get { return _parentStyleUsing; }
+        }
+
         /// <summary>Releases the control and its children.</summary>
         public void Dispose()
         {
@@ -219,6 +237,19 @@ namespace DevExpress.XtraReports.UI
         public bool UseTextAlignment { get; set; }
     }
 
+    /// <summary>Which appearance settings a control takes from its parent.</summary>
+    public class StyleUsing
+    {
+        /// <summary>Creates the settings, all taken from the parent.</summary>
+        public StyleUsing()
+        {
+            UseBorders = true;
+        }
+
+        /// <summary>Whether the borders are the parent's.</summary>
+        public bool UseBorders { get; set; }
+    }
+
     /// <summary>The child controls of a control.</summary>
     public class XRControlCollection : List<XRControl>
     {
@@ -235,6 +266,15 @@ namespace DevExpress.XtraReports.UI
         {
             control.Parent = _owner;
             base.Add(control);
+        }
+
+        /// <summary>Moves <paramref name="control"/> to position <paramref name="index"/> among the children.</summary>
+        public void SetChildIndex(XRControl control, int index)
+        {
+            if (Remove(control))
+            {
+                Insert(Math.Min(Math.Max(index, 0), Count), control);
+            }
         }
 
         /// <summary>Adds every control of <paramref name="controls"/> as a child.</summary>

@@ -6,7 +6,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System.Linq;
     using System.Windows;
 
-    using Microsoft.Practices.Prism.Regions;
     using Microsoft.Practices.ServiceLocation;
     using Microsoft.Win32;
 

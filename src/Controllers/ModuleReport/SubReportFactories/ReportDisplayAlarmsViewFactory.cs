@@ -8,6 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
     using System.Windows;
 
     using DevExpress.XtraPrinting;
+    using TextAlignment = DevExpress.XtraPrinting.TextAlignment;
     using DevExpress.XtraReports.UI;
 
     using JaldeMex.Automation.SoMachineBasic.Entities;

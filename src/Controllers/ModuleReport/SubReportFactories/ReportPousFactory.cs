@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using DevExpress.Utils;
 using DevExpress.XtraPrinting;
+using TextAlignment = DevExpress.XtraPrinting.TextAlignment;
 using DevExpress.XtraReports.UI;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;

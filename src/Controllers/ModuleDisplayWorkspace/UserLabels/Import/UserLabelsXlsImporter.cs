@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.ShellToolkit.Service;
 using Microsoft.Office.Interop.Excel;
 using System.Windows.Input;
 using System.Windows.Controls;

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Xml;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.ShellToolkit.Service;
 using Microsoft.Win32;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels;
 using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
