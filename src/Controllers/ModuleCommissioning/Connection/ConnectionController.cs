@@ -10,7 +10,6 @@ using Elau.Netmanage.Core.DataModel.Catalog;
 using Elau.Netmanage.Core.DataModel.Toolbox;
 using Elau.Netmanage.Core.UI.Dialogs;
 using LibUsbDotNet;
-using LibUsbDotNet.LudnMonoLibUsb;
 using LibUsbDotNet.Main;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
