@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 
-using Elau.NetManage.Core;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
