@@ -21,7 +21,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.CanF
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Can.TM2;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Variables;
-using JaldeMex.CtrlIo.CommonDeviceUtilities;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 using Microsoft.Practices.ServiceLocation;

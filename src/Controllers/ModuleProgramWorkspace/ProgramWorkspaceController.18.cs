@@ -53,12 +53,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.SequentialFunctionChart;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-    using JaldeMex.CtrlIo.CommonDeviceUtilities;
-    using JaldeMex.CtrlIo.CommonDeviceUtilities.ConfIO;
     using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 
-    using DeviceConstants = JaldeMex.CtrlIo.CommonDeviceUtilities.DeviceConstants;
-    using DeviceDefinitionConstants = JaldeMex.CtrlIo.CommonDeviceUtilities.DeviceDefinitionConstants;
 
     #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.ServiceProcess;
-using CoreInformation;
 using LibUsbDotNet;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.IoScannerConfiguration;
@@ -15,8 +14,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ConfigurationMode;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.CustomerSoftware.IdqsFoundations;
-using JaldeMex.CtrlIODevicesInternal;
-using JaldeMex.CtrlIo.CommonDeviceUtilities;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Lad;
@@ -38,11 +35,8 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Ethernet;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ErrorLogger;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables.PdeVariables;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
-using JaldeMex.EcoStruxure.Entities.Error;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Debugger;
-using SeUtilityLibrary.SeLogger;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog.OutputTypes;
-using SE.SoMachine.Services.UmasClient;
 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport

@@ -43,8 +43,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.Metadata.PouDataStructure;
 using JaldeMex.Automation.SoMachineBasic.Modeler.Services.WatchListService;
-using JaldeMex.CtrlIo.CommonDeviceUtilities;
-using JaldeMex.CtrlIo.CommonTM3BCUtilities.CommonUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using JaldeMex.Naam.NaamLibrary.Entities.Entities.Parameters;
