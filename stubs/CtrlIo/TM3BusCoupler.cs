@@ -5,7 +5,6 @@
 // files named are only recorded, not read. Called members only.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 
