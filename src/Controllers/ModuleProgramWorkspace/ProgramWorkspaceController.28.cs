@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
-using DevExpress.Xpf.Ribbon;
 
-using Microsoft.Practices.Prism.Regions;
 
 using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 
-using Elau.NetManage.Core;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
@@ -25,8 +24,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Projec
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.NewProgramModel.Types.Blocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Utility;
 using JaldeMex.Automation.SoMachineBasic.Entities.Utility.PouRules;
-using DevExpress.Xpf.Core;
-using JaldeMex.Internationalization;
 
 #endregion
 
