@@ -34,6 +34,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         /// <summary>
         /// Raised when a property of the entity changes.
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>

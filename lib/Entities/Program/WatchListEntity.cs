@@ -13,6 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         private string _name;
 
         /// <summary>Raised before the name changes; setting Cancel keeps the old name.</summary>
+        [field: NonSerialized]
         public event EventHandler<PropertyChangingCancelEventArgs> Renaming;
 
         /// <summary>Creates an empty list.</summary>

@@ -25,6 +25,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
         /// <summary>
         /// Raised when the name (displayed address) of the object changed and the code using it must follow.
         /// </summary>
+        [field: NonSerialized]
         public event EventHandler<UserFunctionObjectNameEventArgs> UserFunctionObjectNameChanged;
 
         /// <summary>Creates an object.</summary>

@@ -16,6 +16,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
         private int _index;
 
         /// <summary>Raised when a property changes.</summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>Creates an unnamed input or output.</summary>

@@ -25,19 +25,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
         /// <summary>
         /// Raised when the blocks using this definition must update themselves.
         /// </summary>
+        [field: NonSerialized]
         public event EventHandler UpdateRelatedUdfBlocks;
 
-        /// <summary>Creates an empty block (for the serializer).</summary>
+        /// <summary>Creates a block without word objects (for the serializer, which fills them).</summary>
         public UserFunctionBlockPou()
         {
-            _inputObjects = new ObservableCollection<UserFunctionObject> { NewWord(UserFunctionObjectType.Input) };
-            _outputObjects = new ObservableCollection<UserFunctionObject> { NewWord(UserFunctionObjectType.Output) };
+            _inputObjects = new ObservableCollection<UserFunctionObject>();
+            _outputObjects = new ObservableCollection<UserFunctionObject>();
         }
 
-        /// <summary>Creates an empty block for a project of the given management level.</summary>
+        /// <summary>Creates an empty block for a project of the given management level: one word object for its inputs, one for its outputs.</summary>
         public UserFunctionBlockPou(ManagementLevel managementLevel)
             : this()
         {
+            _inputObjects.Add(NewWord(UserFunctionObjectType.Input));
+            _outputObjects.Add(NewWord(UserFunctionObjectType.Output));
         }
 
         /// <summary>Creates an empty block with a name.</summary>
