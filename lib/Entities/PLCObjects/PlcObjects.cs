@@ -199,6 +199,50 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         }
 
         /// <summary>
+        /// Gets the object of an address with the objects that stand for its bits ("%MW3" gives
+        /// %MW3 and the objects whose address is "%MW3:Xn"); a bit address gives its word too.
+        /// </summary>
+        public IList<BasePlcObject> GetPlcObjectAndBitExtractions(string address)
+        {
+            var found = new List<BasePlcObject>();
+            BasePlcObject plcObject = GetPlcObject(address, false, true);
+            if (plcObject == null)
+            {
+                return found;
+            }
+
+            found.Add(plcObject);
+            string prefix = Normalize(plcObject.Address) + ":X";
+            found.AddRange(Index().Where(pair => pair.Key.StartsWith(prefix, StringComparison.Ordinal) && !ReferenceEquals(pair.Value, plcObject))
+                                  .Select(pair => pair.Value));
+            return found;
+        }
+
+        /// <summary>
+        /// Gets the addresses and symbols that begin with the typed text, addresses in address
+        /// order then symbols in alphabetical order.
+        /// </summary>
+        public IEnumerable<string> GetWatchlistSuggestions(string typedText)
+        {
+            if (string.IsNullOrWhiteSpace(typedText))
+            {
+                return new List<string>();
+            }
+
+            string text = typedText.Trim();
+            List<BasePlcObject> objects = AllPlcObjects().ToList();
+            IEnumerable<string> addresses = objects.Where(o => !(o is CustomSymbol) && o.Address != null && o.Address.StartsWith(text, StringComparison.OrdinalIgnoreCase))
+                                                   .Select(o => o.Address)
+                                                   .Distinct(StringComparer.OrdinalIgnoreCase)
+                                                   .OrderBy(a => a, new Tools.MemoryComparator(true));
+            IEnumerable<string> symbols = objects.Where(o => !string.IsNullOrEmpty(o.Symbol) && o.Symbol.StartsWith(text, StringComparison.OrdinalIgnoreCase))
+                                                 .Select(o => o.Symbol)
+                                                 .Distinct(StringComparer.OrdinalIgnoreCase)
+                                                 .OrderBy(symbol => symbol, StringComparer.OrdinalIgnoreCase);
+            return addresses.Concat(symbols).ToList();
+        }
+
+        /// <summary>
         /// Tells whether an object of the project has the address; <paramref name="isUsed"/>
         /// tells whether that object is used.
         /// </summary>
