@@ -23,6 +23,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         private Dictionary<string, BasePlcObject> _byAddress;
         private int _indexVersion = -1;
         private bool _disposed;
+        private bool _delaying;
+        private bool _invalidatePending;
+        private bool _watching = true;
 
         #endregion
 
@@ -103,6 +106,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
             lock (_sync)
             {
                 _byAddress = null;
+                if (_delaying)
+                {
+                    // Raised once by ExecuteDelayedUserFunctionBlockActions.
+                    _invalidatePending = true;
+                    return;
+                }
             }
 
             EventHandler handler = BaseEntityCollectionChanged;
@@ -110,6 +119,61 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
             {
                 handler(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Starts gathering the changes of the object collections (user function blocks added or
+        /// removed): the change notification is held until
+        /// <see cref="ExecuteDelayedUserFunctionBlockActions"/>.
+        /// </summary>
+        public void InitializeDelayedUserFunctionBlockActions()
+        {
+            lock (_sync)
+            {
+                _delaying = true;
+            }
+        }
+
+        /// <summary>
+        /// Stops gathering and tells the subscribers once if the collections changed meanwhile.
+        /// </summary>
+        public void ExecuteDelayedUserFunctionBlockActions()
+        {
+            bool pending;
+            lock (_sync)
+            {
+                _delaying = false;
+                pending = _invalidatePending;
+                _invalidatePending = false;
+            }
+
+            if (pending)
+            {
+                Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// Stops following the object collections of the project (while a user function or
+        /// block is rebuilt); queries still see the objects.
+        /// </summary>
+        public void UnsubscribeAllUserFunctionHandlers()
+        {
+            _watching = false;
+            UnwatchCollections();
+            lock (_sync)
+            {
+                _byAddress = null;
+            }
+        }
+
+        /// <summary>
+        /// Follows the object collections of the project again and tells the subscribers.
+        /// </summary>
+        public void SubscribeAllUserFunctionHandlers()
+        {
+            _watching = true;
+            Invalidate();
         }
 
         private void OnProjectChanged(object sender, EventArgs e)
@@ -528,7 +592,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         {
             lock (_sync)
             {
-                if (_byAddress != null && _indexVersion == _collectionsVersion)
+                if (_byAddress != null && _indexVersion == _collectionsVersion && _watching)
                 {
                     return _byAddress;
                 }
@@ -603,6 +667,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
                     }
 
                     // Objects added to or removed from a list of the project reset the index.
+                    if (!_watching)
+                    {
+                        return;
+                    }
+
                     foreach (INotifyCollectionChanged collection in entity.GetChildCollections().OfType<INotifyCollectionChanged>())
                     {
                         collection.CollectionChanged += OnWatchedCollectionChanged;
