@@ -23,6 +23,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         private Dictionary<string, BasePlcObject> _byAddress;
         private int _indexVersion = -1;
         private bool _disposed;
+        private bool _delaying;
+        private bool _invalidatePending;
+        private bool _watching = true;
 
         #endregion
 
@@ -103,6 +106,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
             lock (_sync)
             {
                 _byAddress = null;
+                if (_delaying)
+                {
+                    // Raised once by ExecuteDelayedUserFunctionBlockActions.
+                    _invalidatePending = true;
+                    return;
+                }
             }
 
             EventHandler handler = BaseEntityCollectionChanged;
@@ -110,6 +119,61 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
             {
                 handler(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Starts gathering the changes of the object collections (user function blocks added or
+        /// removed): the change notification is held until
+        /// <see cref="ExecuteDelayedUserFunctionBlockActions"/>.
+        /// </summary>
+        public void InitializeDelayedUserFunctionBlockActions()
+        {
+            lock (_sync)
+            {
+                _delaying = true;
+            }
+        }
+
+        /// <summary>
+        /// Stops gathering and tells the subscribers once if the collections changed meanwhile.
+        /// </summary>
+        public void ExecuteDelayedUserFunctionBlockActions()
+        {
+            bool pending;
+            lock (_sync)
+            {
+                _delaying = false;
+                pending = _invalidatePending;
+                _invalidatePending = false;
+            }
+
+            if (pending)
+            {
+                Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// Stops following the object collections of the project (while a user function or
+        /// block is rebuilt); queries still see the objects.
+        /// </summary>
+        public void UnsubscribeAllUserFunctionHandlers()
+        {
+            _watching = false;
+            UnwatchCollections();
+            lock (_sync)
+            {
+                _byAddress = null;
+            }
+        }
+
+        /// <summary>
+        /// Follows the object collections of the project again and tells the subscribers.
+        /// </summary>
+        public void SubscribeAllUserFunctionHandlers()
+        {
+            _watching = true;
+            Invalidate();
         }
 
         private void OnProjectChanged(object sender, EventArgs e)
@@ -196,6 +260,50 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         public IEnumerable<BasePlcObject> GetPlcObjects(IEnumerable<string> descriptors)
         {
             return descriptors.Select(d => GetPlcObject(d, true, true)).Where(o => o != null).ToList();
+        }
+
+        /// <summary>
+        /// Gets the object of an address with the objects that stand for its bits ("%MW3" gives
+        /// %MW3 and the objects whose address is "%MW3:Xn"); a bit address gives its word too.
+        /// </summary>
+        public IList<BasePlcObject> GetPlcObjectAndBitExtractions(string address)
+        {
+            var found = new List<BasePlcObject>();
+            BasePlcObject plcObject = GetPlcObject(address, false, true);
+            if (plcObject == null)
+            {
+                return found;
+            }
+
+            found.Add(plcObject);
+            string prefix = Normalize(plcObject.Address) + ":X";
+            found.AddRange(Index().Where(pair => pair.Key.StartsWith(prefix, StringComparison.Ordinal) && !ReferenceEquals(pair.Value, plcObject))
+                                  .Select(pair => pair.Value));
+            return found;
+        }
+
+        /// <summary>
+        /// Gets the addresses and symbols that begin with the typed text, addresses in address
+        /// order then symbols in alphabetical order.
+        /// </summary>
+        public IEnumerable<string> GetWatchlistSuggestions(string typedText)
+        {
+            if (string.IsNullOrWhiteSpace(typedText))
+            {
+                return new List<string>();
+            }
+
+            string text = typedText.Trim();
+            List<BasePlcObject> objects = AllPlcObjects().ToList();
+            IEnumerable<string> addresses = objects.Where(o => !(o is CustomSymbol) && o.Address != null && o.Address.StartsWith(text, StringComparison.OrdinalIgnoreCase))
+                                                   .Select(o => o.Address)
+                                                   .Distinct(StringComparer.OrdinalIgnoreCase)
+                                                   .OrderBy(a => a, new Tools.MemoryComparator(true));
+            IEnumerable<string> symbols = objects.Where(o => !string.IsNullOrEmpty(o.Symbol) && o.Symbol.StartsWith(text, StringComparison.OrdinalIgnoreCase))
+                                                 .Select(o => o.Symbol)
+                                                 .Distinct(StringComparer.OrdinalIgnoreCase)
+                                                 .OrderBy(symbol => symbol, StringComparer.OrdinalIgnoreCase);
+            return addresses.Concat(symbols).ToList();
         }
 
         /// <summary>
@@ -484,7 +592,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         {
             lock (_sync)
             {
-                if (_byAddress != null && _indexVersion == _collectionsVersion)
+                if (_byAddress != null && _indexVersion == _collectionsVersion && _watching)
                 {
                     return _byAddress;
                 }
@@ -559,6 +667,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
                     }
 
                     // Objects added to or removed from a list of the project reset the index.
+                    if (!_watching)
+                    {
+                        return;
+                    }
+
                     foreach (INotifyCollectionChanged collection in entity.GetChildCollections().OfType<INotifyCollectionChanged>())
                     {
                         collection.CollectionChanged += OnWatchedCollectionChanged;
