@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.LanguageModel;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
 {

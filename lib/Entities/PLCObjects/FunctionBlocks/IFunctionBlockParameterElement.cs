@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using JaldeMex.Automation.SoMachineBasic.LanguageModel;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
 {

@@ -1,0 +1,54 @@
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.LanguageModel;
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive
+{
+    /// <summary>
+    /// Resets the errors of a drive axis.
+    /// </summary>
+    [Serializable]
+    public class McResetAtv : DriveFunctionBlockBase
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Creates the block with its elements and default values.
+        /// </summary>
+        public McResetAtv()
+        {
+            AddInput("Execute");
+            AddOutput("Done");
+            AddOutput("Busy");
+            AddOutput("Error");
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the program element type of the block.
+        /// </summary>
+        [XmlIgnore]
+        public override ProgramElementTypes ProgramElementType
+        {
+            get { return ProgramElementTypes.McResetAtvFunctionBlock; }
+        }
+
+        /// <summary>
+        /// Gets the identifier of the block type.
+        /// </summary>
+        [XmlIgnore]
+        public override string FbTypeId
+        {
+            get { return "MC_RESET_ATV"; }
+        }
+
+        #endregion
+    }
+}
