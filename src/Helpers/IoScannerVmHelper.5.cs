@@ -16,8 +16,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.AkdDrives;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.CanFunctionBlocks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.CanFunctionBlocks.ButtonVariables;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Can.TM2;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Variables;

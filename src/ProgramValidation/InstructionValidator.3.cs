@@ -7,8 +7,6 @@ using System.Text;
 using JaldeMex.Automation.SoMachineBasic.Business.Language.InstructionList;
 using JaldeMex.Automation.SoMachineBasic.Business.Language.StructuredText;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Communication.Modbus.Client;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.LogicLibrary;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog;
 

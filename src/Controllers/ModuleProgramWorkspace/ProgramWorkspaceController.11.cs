@@ -44,7 +44,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Events.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.EventsArgs;
 using JaldeMex.Automation.SoMachineBasic.Entities.EventsArgs.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.RegularFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Handlers;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;

@@ -66,7 +66,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Entities.Catalog;
     using JaldeMex.Automation.SoMachineBasic.Entities.Catalog.General;
     using JaldeMex.Automation.SoMachineBasic.Entities.Catalog.Parameters;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.TimerHistory;
     using JaldeMex.Automation.SoMachineBasic.Entities.Project.ProjectSettings;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;

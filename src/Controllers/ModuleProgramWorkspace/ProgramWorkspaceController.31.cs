@@ -47,7 +47,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Com;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.DataLogging;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefinePage;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Structure;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -66,7 +65,6 @@ using JaldeMex.Automation.SoMachineBasic.PersistenceLayer.BaseEntities;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.BusinessServices;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Misc.DataManipulation;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.VariousObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Base;
 using LocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 using BusinessLocalizationResources = JaldeMex.Automation.SoMachineBasic.Business.Resources.LocalizationResources;
 

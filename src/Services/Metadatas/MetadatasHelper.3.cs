@@ -15,7 +15,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties.GeneralSettings;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Standard;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 

@@ -51,9 +51,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             Register(() => new McMotionTaskPto());
             Register(() => new McJogAtv());
             Register(() => new McMoveVelocityAtv());
+            Register(() => new McPowerAtv());
+            Register(() => new McStopAtv());
+            Register(() => new McResetAtv());
+            Register(() => new McReadStatusAtv());
+            Register(() => new McReadMotionStateAtv());
             Register(() => new ReadVarBasic());
+            Register(() => new WriteVarBasic());
             Register(() => new WriteReadVarBasic());
             Register(() => new SendRecvMsgBasic());
+            Register(() => new SendRecvSMS());
             Register(() => new RtcFunctionBlock());
             Register(() => new DataLoggingBlock());
         }

@@ -21,7 +21,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
 
         private List<IConsumedMemoryObjectDescription> _usedMemoryObjects = new List<IConsumedMemoryObjectDescription>();
         private FbParameterElementBase<FBComLinkParameterEnums> _link;
-        private FbParameterElementBase<int> _slaveAddress;
+        private FbParameterElementBase<int> _remoteDeviceId;
         private FbParameterElementBase<FBComObjTypeParameterEnums> _objType;
         private FbParameterElementBase<int> _firstObj;
         private FbParameterElementBase<int> _quantity;
@@ -44,7 +44,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Aborted");
             AddOutput("Error");
             _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
-            _slaveAddress = AddParameter<int>("SlaveAddress", "SlaveAddress", TypeClass.DInt, AccessRight.ReadWrite, 1);
+            _remoteDeviceId = AddParameter<int>("RemoteDeviceId", "RemoteDeviceId", TypeClass.DInt, AccessRight.ReadWrite, 1);
             _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
             _firstObj = AddParameter<int>("FirstObj", "FirstObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
             _quantity = AddParameter<int>("Quantity", "Quantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
@@ -84,12 +84,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         }
 
         /// <summary>
-        /// Gets or sets the slave address parameter.
+        /// Gets or sets the remote device id parameter.
         /// </summary>
-        public FbParameterElementBase<int> SlaveAddress
+        public FbParameterElementBase<int> RemoteDeviceId
         {
-            get { return _slaveAddress; }
-            set { SetParameter(_slaveAddress, value); }
+            get { return _remoteDeviceId; }
+            set { SetParameter(_remoteDeviceId, value); }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Interfaces.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Motif;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels.Drive
 {
