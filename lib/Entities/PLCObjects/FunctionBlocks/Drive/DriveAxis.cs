@@ -1,35 +1,45 @@
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive
 {
     /// <summary>
-    /// Drive axis a block controls.
+    /// Drive axis a block controls; its string value is the address of the drive.
     /// </summary>
     public enum DriveAxis
     {
-        /// <summary>None.</summary>
+        /// <summary>No drive chosen.</summary>
         None,
 
-        /// <summary>Axis0.</summary>
+        /// <summary>Drive %DRV0.</summary>
+        [StringEnumValue("%DRV0")]
         Axis0,
 
-        /// <summary>Axis1.</summary>
+        /// <summary>Drive %DRV1.</summary>
+        [StringEnumValue("%DRV1")]
         Axis1,
 
-        /// <summary>Axis2.</summary>
+        /// <summary>Drive %DRV2.</summary>
+        [StringEnumValue("%DRV2")]
         Axis2,
 
-        /// <summary>Axis3.</summary>
+        /// <summary>Drive %DRV3.</summary>
+        [StringEnumValue("%DRV3")]
         Axis3,
 
-        /// <summary>Axis4.</summary>
+        /// <summary>Drive %DRV4.</summary>
+        [StringEnumValue("%DRV4")]
         Axis4,
 
-        /// <summary>Axis5.</summary>
+        /// <summary>Drive %DRV5.</summary>
+        [StringEnumValue("%DRV5")]
         Axis5,
 
-        /// <summary>Axis6.</summary>
+        /// <summary>Drive %DRV6.</summary>
+        [StringEnumValue("%DRV6")]
         Axis6,
 
-        /// <summary>Axis7.</summary>
+        /// <summary>Drive %DRV7.</summary>
+        [StringEnumValue("%DRV7")]
         Axis7
     }
 }

@@ -1,23 +1,29 @@
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto
 {
     /// <summary>
-    /// Pulse output axis a block drives.
+    /// Pulse output axis a block drives; its string value is the address of the pulse output.
     /// </summary>
     public enum PtoAxis
     {
         /// <summary>No axis chosen.</summary>
         Undefined = -1,
 
-        /// <summary>Pto0.</summary>
+        /// <summary>Pulse output %PTO0.</summary>
+        [StringEnumValue("%PTO0")]
         Pto0,
 
-        /// <summary>Pto1.</summary>
+        /// <summary>Pulse output %PTO1.</summary>
+        [StringEnumValue("%PTO1")]
         Pto1,
 
-        /// <summary>Pto2.</summary>
+        /// <summary>Pulse output %PTO2.</summary>
+        [StringEnumValue("%PTO2")]
         Pto2,
 
-        /// <summary>Pto3.</summary>
+        /// <summary>Pulse output %PTO3.</summary>
+        [StringEnumValue("%PTO3")]
         Pto3
     }
 }
