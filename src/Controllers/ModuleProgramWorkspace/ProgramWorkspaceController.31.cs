@@ -46,7 +46,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Com;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.DataLogging;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefinePage;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Structure;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -64,7 +63,6 @@ using JaldeMex.Automation.SoMachineBasic.LanguageModel.Misc;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.BusinessServices;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Misc.DataManipulation;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.VariousObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Base;
 using LocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 using BusinessLocalizationResources = JaldeMex.Automation.SoMachineBasic.Business.Resources.LocalizationResources;
 
