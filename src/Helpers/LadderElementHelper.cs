@@ -7,7 +7,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
-using SE.DevelopmentTools.Entities.Strings;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities.Core.Epm;
 using JaldeMex.Automation.SoMachineBasic.Entities.Motion.MotionParameters;

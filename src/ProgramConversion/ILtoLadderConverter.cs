@@ -1,6 +1,5 @@
 #region using
 
-using OverloadAutoBrickLib;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
 using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
 using JaldeMex.Automation.SoMachineBasic.CommonCore.Diagnostic;

@@ -8,7 +8,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.MemoryObjects;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
-using JaldeMex.SoMachineBasic.CodeGeneratorService.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProject;
 using JaldeMex.Automation.SoMachineBasic.Common;
 using System.Timers;
@@ -34,7 +33,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Sfc2Language;
 using System.Runtime.CompilerServices;
-using IoScannerController = Evberen.SoMachineExternal.Core.Controllers.IoScannerController;
 using JaldeMex.Automation.SoMachineBasic.Services.CoreService.ReservedWord;
 using System.Text;
 

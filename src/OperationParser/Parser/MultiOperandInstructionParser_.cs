@@ -43,7 +43,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Projects;
 using JaldeMex.Automation.SoMachineBasic.Library;
 using JaldeMex.Automation.SoMachineBasic.Library.OperationParser;
 using JaldeMex.Automation.SoMachineBasic.Library.OperationParser.Engine;
-using SEBasic_CodeGen.ExpressionProcessor.ExpressionProcessor.Tokenizer;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Utils;
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
 {

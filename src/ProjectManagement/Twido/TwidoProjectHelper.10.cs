@@ -33,7 +33,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
 using JaldeMex.Automation.SoMachineBasic.Services.CommandErrorHandlingService;
-using JaldeMex.SoMachine.SoMachinexlControl.SoMachinexlControl;
 using JaldeMex.Automation.SoMachineBasic.ProgramManagement;
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {

@@ -45,8 +45,6 @@ using JaldeMex.Automation.SoMachineBasic.Metadata.PouDataStructure;
 using JaldeMex.Automation.SoMachineBasic.Modeler.Services.WatchListService;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
-using JaldeMex.Naam.NaamLibrary.Entities.Entities.Parameters;
-using JaldeMex.Naam.NaamWorkerActions.ProjectConversion.ConversionResults;
 using Microsoft.Practices.Prism.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Connectors.Interface;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;

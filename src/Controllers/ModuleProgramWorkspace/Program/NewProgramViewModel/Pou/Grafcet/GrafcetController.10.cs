@@ -24,7 +24,6 @@ using JaldeMex.Automation.SoMachineBasic.ReportTool;
 using JaldeMex.Automation.SoMachineBasic.ReportTool.Simulation;
 using JaldeMex.Automation.SoMachineBasic.Services.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Services.ServicesCatalog.CodeGeneratorService;
-using JaldeMex.Shell.Common.Logging;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.NewProgramViewModel.Pou.Grafcet
 {
