@@ -12,7 +12,7 @@ using ControllerDataItem = Elau.Netmanage.Core.Controller.ControllerData.Control
 namespace Elau.Netmanage.Core
 {
     /// <summary>Entry point of the discovery service.</summary>
-    public class CoreEntry
+    public class CoreEntry : IDisposable
     {
         private static readonly ControllersDataArchive SharedArchive = new ControllersDataArchive();
 
@@ -23,6 +23,18 @@ namespace Elau.Netmanage.Core
         public void StartListening()
         {
             ControllersDataArchive = SharedArchive;
+        }
+
+        /// <summary>Stops listening: the archive is no longer handed out.</summary>
+        public void StopListening()
+        {
+            ControllersDataArchive = null;
+        }
+
+        /// <summary>Releases the entry.</summary>
+        public void Dispose()
+        {
+            StopListening();
         }
     }
 

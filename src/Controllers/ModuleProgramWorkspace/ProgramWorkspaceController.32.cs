@@ -79,7 +79,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     
     using Font = Entities.PLCObjects.LadderTooltip.Font;
     
-    using CommonCoreLib.Common;
     
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.RedesignedControls.GridControl.ClipboardParser.EntitiesParser;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.ViewModel;
