@@ -141,6 +141,9 @@ namespace DevExpress.XtraReports.UI
         /// <summary>Whether pages are printed in landscape.</summary>
         public bool Landscape { get; set; }
 
+        /// <summary>Version of the report layout.</summary>
+        public string Version { get; set; }
+
         /// <summary>Releases the report and its bands.</summary>
         protected override void Dispose(bool disposing)
         {
