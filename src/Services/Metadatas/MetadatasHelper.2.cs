@@ -51,7 +51,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using JaldeMex.Automation.SoMachineBasic.Entities.StdLib;
     using JaldeMex.Automation.SoMachineBasic.Entities.UltiLang;
     using JaldeMex.Automation.SoMachineBasic.Entities.Variables;
-    using Zallanex.SoMachineBasic.Devices;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine.Config;
     using JaldeMex.Automation.SoMachineBasic.Business.Services.CodeGeneration;
     using JaldeMex.Automation.SoMachineBasic.Business.Services.Pous;
@@ -72,8 +71,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using JaldeMex.Automation.SoMachineBasic.Entities.UltiLang.Enumeration;
     using JaldeMex.Automation.SoMachineBasic.Entities.UltiLang.PouIoMapping;
     using JaldeMex.Automation.SoMachineBasic.Entities.Variables.Locations;
-    using JaldeMex.ZallanexPlcCodeGenerator;
-    using JaldeMex.ZallanexPlcCodeGenerator.Metadatas;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Configuration;
     using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog.Hmi.Triggers;
