@@ -33,7 +33,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Sfc2Language;
 using System.Runtime.CompilerServices;
-using IoScannerController = Evberen.SoMachineExternal.Core.Controllers.IoScannerController;
 using JaldeMex.Automation.SoMachineBasic.Services.CoreService.ReservedWord;
 using System.Text;
 
