@@ -36,13 +36,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as NormallyOpenContact.</summary>
         CONTACT = NormallyOpenContact,
         /// <summary>Same as NormallyOpenContact.</summary>
-        Contact = NormallyOpenContact,
-        /// <summary>Same as NormallyOpenContact.</summary>
         LadderContact = NormallyOpenContact,
         /// <summary>NormallyOpenedContact.</summary>
         NormallyOpenedContact = 2,
+        /// <summary>Contact.</summary>
+        Contact = 3,
         /// <summary>NormallyClosedContact.</summary>
-        NormallyClosedContact = 3,
+        NormallyClosedContact = 4,
         /// <summary>Same as NormallyClosedContact.</summary>
         ContactNC = NormallyClosedContact,
         /// <summary>Same as NormallyClosedContact.</summary>
@@ -54,9 +54,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as NormallyClosedContact.</summary>
         CONTACT_NEGATED = NormallyClosedContact,
         /// <summary>NegatedContact.</summary>
-        NegatedContact = 4,
+        NegatedContact = 5,
         /// <summary>RisingEdgeContact.</summary>
-        RisingEdgeContact = 5,
+        RisingEdgeContact = 6,
         /// <summary>Same as RisingEdgeContact.</summary>
         ContactRE = RisingEdgeContact,
         /// <summary>Same as RisingEdgeContact.</summary>
@@ -66,9 +66,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as RisingEdgeContact.</summary>
         CONTACT_R_TRIG = RisingEdgeContact,
         /// <summary>AscendingEdgeDetectionContact.</summary>
-        AscendingEdgeDetectionContact = 6,
+        AscendingEdgeDetectionContact = 7,
         /// <summary>FallingEdgeContact.</summary>
-        FallingEdgeContact = 7,
+        FallingEdgeContact = 8,
         /// <summary>Same as FallingEdgeContact.</summary>
         ContactFE = FallingEdgeContact,
         /// <summary>Same as FallingEdgeContact.</summary>
@@ -78,21 +78,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as FallingEdgeContact.</summary>
         CONTACT_F_TRIG = FallingEdgeContact,
         /// <summary>DescendingEdgeDetectionContact.</summary>
-        DescendingEdgeDetectionContact = 8,
+        DescendingEdgeDetectionContact = 9,
         /// <summary>Coil.</summary>
-        Coil = 9,
-        /// <summary>Same as Coil.</summary>
-        COIL = Coil,
-        /// <summary>Same as Coil.</summary>
-        NormallyOpenCoil = Coil,
-        /// <summary>Same as Coil.</summary>
-        StraightCoil = Coil,
-        /// <summary>Same as Coil.</summary>
-        CoilNO = Coil,
-        /// <summary>SimpleCoil.</summary>
-        SimpleCoil = 10,
+        Coil = 10,
+        /// <summary>COIL.</summary>
+        COIL = 11,
+        /// <summary>Same as COIL.</summary>
+        SimpleCoil = COIL,
+        /// <summary>Same as COIL.</summary>
+        NormallyOpenCoil = COIL,
+        /// <summary>Same as COIL.</summary>
+        StraightCoil = COIL,
+        /// <summary>Same as COIL.</summary>
+        CoilNO = COIL,
         /// <summary>NegatedCoil.</summary>
-        NegatedCoil = 11,
+        NegatedCoil = 12,
         /// <summary>Same as NegatedCoil.</summary>
         CoilNC = NegatedCoil,
         /// <summary>Same as NegatedCoil.</summary>
@@ -102,9 +102,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as NegatedCoil.</summary>
         NormallyReverseCoil = NegatedCoil,
         /// <summary>CoilReverse.</summary>
-        CoilReverse = 12,
+        CoilReverse = 13,
         /// <summary>SetCoil.</summary>
-        SetCoil = 13,
+        SetCoil = 14,
         /// <summary>Same as SetCoil.</summary>
         Set = SetCoil,
         /// <summary>Same as SetCoil.</summary>
@@ -114,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as SetCoil.</summary>
         COIL_S = SetCoil,
         /// <summary>ResetCoil.</summary>
-        ResetCoil = 14,
+        ResetCoil = 15,
         /// <summary>Same as ResetCoil.</summary>
         Reset = ResetCoil,
         /// <summary>Same as ResetCoil.</summary>
@@ -124,7 +124,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as ResetCoil.</summary>
         COIL_R = ResetCoil,
         /// <summary>CompareBlock.</summary>
-        CompareBlock = 15,
+        CompareBlock = 16,
         /// <summary>Same as CompareBlock.</summary>
         ComparisonBlock = CompareBlock,
         /// <summary>Same as CompareBlock.</summary>
@@ -136,7 +136,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as CompareBlock.</summary>
         lad_Compare = CompareBlock,
         /// <summary>OperateBlock.</summary>
-        OperateBlock = 16,
+        OperateBlock = 17,
         /// <summary>Same as OperateBlock.</summary>
         OperationBlock = OperateBlock,
         /// <summary>Same as OperateBlock.</summary>
@@ -144,7 +144,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as OperateBlock.</summary>
         lad_Operate = OperateBlock,
         /// <summary>For.</summary>
-        For = 17,
+        For = 18,
         /// <summary>Same as For.</summary>
         FOR = For,
         /// <summary>Same as For.</summary>
@@ -158,25 +158,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as For.</summary>
         StartFor = For,
         /// <summary>EndFor.</summary>
-        EndFor = 18,
+        EndFor = 19,
         /// <summary>Same as EndFor.</summary>
         Endfor = EndFor,
         /// <summary>Same as EndFor.</summary>
         BaseNext = EndFor,
         /// <summary>If.</summary>
-        If = 19,
+        If = 20,
         /// <summary>Same as If.</summary>
         IfStart = If,
         /// <summary>Same as If.</summary>
         StartIf = If,
         /// <summary>Else.</summary>
-        Else = 20,
+        Else = 21,
         /// <summary>Same as Else.</summary>
         BaseElse = Else,
         /// <summary>Same as Else.</summary>
         StartElse = Else,
         /// <summary>EndIf.</summary>
-        EndIf = 21,
+        EndIf = 22,
         /// <summary>Same as EndIf.</summary>
         Endif = EndIf,
         /// <summary>Same as EndIf.</summary>
@@ -184,7 +184,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as EndIf.</summary>
         StartEndIf = EndIf,
         /// <summary>Xor.</summary>
-        Xor = 22,
+        Xor = 23,
         /// <summary>Same as Xor.</summary>
         XOR = Xor,
         /// <summary>Same as Xor.</summary>
@@ -192,71 +192,71 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as Xor.</summary>
         ExclusifOr = Xor,
         /// <summary>Xorr.</summary>
-        Xorr = 23,
+        Xorr = 24,
         /// <summary>Same as Xorr.</summary>
         XORR = Xorr,
         /// <summary>Same as Xorr.</summary>
         ExclusifOrEdgeDetectionRising = Xorr,
         /// <summary>Xorf.</summary>
-        Xorf = 24,
+        Xorf = 25,
         /// <summary>Same as Xorf.</summary>
         XORF = Xorf,
         /// <summary>Same as Xorf.</summary>
         ExclusifOrEdgeDetectionFalling = Xorf,
         /// <summary>Xorn.</summary>
-        Xorn = 25,
+        Xorn = 26,
         /// <summary>Same as Xorn.</summary>
         XORN = Xorn,
         /// <summary>TimerBlock.</summary>
-        TimerBlock = 26,
+        TimerBlock = 27,
         /// <summary>Same as TimerBlock.</summary>
         Timer = TimerBlock,
         /// <summary>CounterBlock.</summary>
-        CounterBlock = 27,
+        CounterBlock = 28,
         /// <summary>Same as CounterBlock.</summary>
         Counter = CounterBlock,
         /// <summary>DrumBlock.</summary>
-        DrumBlock = 28,
+        DrumBlock = 29,
         /// <summary>Same as DrumBlock.</summary>
         Drum = DrumBlock,
         /// <summary>RegisterBlock.</summary>
-        RegisterBlock = 29,
+        RegisterBlock = 30,
         /// <summary>Same as RegisterBlock.</summary>
         Register = RegisterBlock,
         /// <summary>FastCounterBlock.</summary>
-        FastCounterBlock = 30,
+        FastCounterBlock = 31,
         /// <summary>Same as FastCounterBlock.</summary>
         FastCounter = FastCounterBlock,
         /// <summary>HighSpeedCounterBlock.</summary>
-        HighSpeedCounterBlock = 31,
+        HighSpeedCounterBlock = 32,
         /// <summary>Same as HighSpeedCounterBlock.</summary>
         HighSpeedCounter = HighSpeedCounterBlock,
         /// <summary>MessageBlock.</summary>
-        MessageBlock = 32,
+        MessageBlock = 33,
         /// <summary>Same as MessageBlock.</summary>
         Message = MessageBlock,
         /// <summary>ShiftBitRegisterBlock.</summary>
-        ShiftBitRegisterBlock = 33,
+        ShiftBitRegisterBlock = 34,
         /// <summary>Same as ShiftBitRegisterBlock.</summary>
         ShiftBitRegister = ShiftBitRegisterBlock,
         /// <summary>PulseWidthModulationBlock.</summary>
-        PulseWidthModulationBlock = 34,
+        PulseWidthModulationBlock = 35,
         /// <summary>Same as PulseWidthModulationBlock.</summary>
         PulseWidthModulation = PulseWidthModulationBlock,
         /// <summary>Same as PulseWidthModulationBlock.</summary>
         Pwm = PulseWidthModulationBlock,
         /// <summary>FrequencyGeneratorBlock.</summary>
-        FrequencyGeneratorBlock = 35,
+        FrequencyGeneratorBlock = 36,
         /// <summary>Same as FrequencyGeneratorBlock.</summary>
         FrequencyGenerator = FrequencyGeneratorBlock,
         /// <summary>Same as FrequencyGeneratorBlock.</summary>
         FreqencyGeneration = FrequencyGeneratorBlock,
         /// <summary>PulseBlock.</summary>
-        PulseBlock = 36,
+        PulseBlock = 37,
         /// <summary>Same as PulseBlock.</summary>
         Pls = PulseBlock,
         /// <summary>UserFunctionBlock.</summary>
-        UserFunctionBlock = 37,
+        UserFunctionBlock = 38,
         /// <summary>Same as UserFunctionBlock.</summary>
         UserDefineFunctionBlock = UserFunctionBlock,
         /// <summary>Same as UserFunctionBlock.</summary>
@@ -266,59 +266,59 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as UserFunctionBlock.</summary>
         BLK_UDFB = UserFunctionBlock,
         /// <summary>Div.</summary>
-        Div = 38,
+        Div = 39,
         /// <summary>Same as Div.</summary>
         DIV = Div,
         /// <summary>Same as Div.</summary>
         Divide = Div,
         /// <summary>Mul.</summary>
-        Mul = 39,
+        Mul = 40,
         /// <summary>Same as Mul.</summary>
         MUL = Mul,
         /// <summary>Same as Mul.</summary>
         Multiply = Mul,
         /// <summary>Mod.</summary>
-        Mod = 40,
+        Mod = 41,
         /// <summary>Same as Mod.</summary>
         Modulo = Mod,
         /// <summary>Sqrt.</summary>
-        Sqrt = 41,
+        Sqrt = 42,
         /// <summary>Same as Sqrt.</summary>
         SQRT = Sqrt,
         /// <summary>Same as Sqrt.</summary>
         SquareRoot = Sqrt,
         /// <summary>Add.</summary>
-        Add = 42,
+        Add = 43,
         /// <summary>Same as Add.</summary>
         ADD = Add,
         /// <summary>Same as Add.</summary>
         Plus = Add,
         /// <summary>Sub.</summary>
-        Sub = 43,
+        Sub = 44,
         /// <summary>Same as Sub.</summary>
         SUB = Sub,
         /// <summary>Same as Sub.</summary>
         Minus = Sub,
         /// <summary>McAbortTriggerPto.</summary>
-        McAbortTriggerPto = 44,
+        McAbortTriggerPto = 45,
         /// <summary>Same as McAbortTriggerPto.</summary>
         McAbortTriggerPTO = McAbortTriggerPto,
         /// <summary>McMotionTaskPto.</summary>
-        McMotionTaskPto = 45,
+        McMotionTaskPto = 46,
         /// <summary>Same as McMotionTaskPto.</summary>
         McMotionTaskPTO = McMotionTaskPto,
         /// <summary>Jump.</summary>
-        Jump = 46,
+        Jump = 47,
         /// <summary>Same as Jump.</summary>
         JumpLabel = Jump,
         /// <summary>Same as Jump.</summary>
         Source_JUMP = Jump,
         /// <summary>Label.</summary>
-        Label = 47,
+        Label = 48,
         /// <summary>Same as Label.</summary>
         Receiver_LABEL = Label,
         /// <summary>Return.</summary>
-        Return = 48,
+        Return = 49,
         /// <summary>Same as Return.</summary>
         RETURN = Return,
         /// <summary>Same as Return.</summary>
@@ -326,1006 +326,1006 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Same as Return.</summary>
         ReturnPou = Return,
         /// <summary>HorizontalConnector.</summary>
-        HorizontalConnector = 49,
-        /// <summary>Same as HorizontalConnector.</summary>
-        Horizontal = HorizontalConnector,
-        /// <summary>Same as HorizontalConnector.</summary>
-        HorizontalConnection = HorizontalConnector,
-        /// <summary>Same as HorizontalConnector.</summary>
-        WIRE_RIGHT = HorizontalConnector,
+        HorizontalConnector = 50,
+        /// <summary>Horizontal.</summary>
+        Horizontal = 51,
+        /// <summary>Same as Horizontal.</summary>
+        HorizontalConnection = Horizontal,
+        /// <summary>WIRE_RIGHT.</summary>
+        WIRE_RIGHT = 52,
         /// <summary>VerticalConnector.</summary>
-        VerticalConnector = 50,
+        VerticalConnector = 53,
         /// <summary>Same as VerticalConnector.</summary>
         VerticalConnection = VerticalConnector,
         /// <summary>Same as VerticalConnector.</summary>
         ConnectorVertical = VerticalConnector,
-        /// <summary>Same as VerticalConnector.</summary>
-        V_LINE_CONNECTION = VerticalConnector,
+        /// <summary>V_LINE_CONNECTION.</summary>
+        V_LINE_CONNECTION = 54,
         /// <summary>Not.</summary>
-        Not = 51,
+        Not = 55,
         /// <summary>Same as Not.</summary>
         NotOperator = Not,
         /// <summary>Negation.</summary>
-        Negation = 52,
+        Negation = 56,
         /// <summary>ACOS.</summary>
-        ACOS = 53,
+        ACOS = 57,
         /// <summary>ASIN.</summary>
-        ASIN = 54,
+        ASIN = 58,
         /// <summary>ATAN.</summary>
-        ATAN = 55,
+        ATAN = 59,
         /// <summary>Abs.</summary>
-        Abs = 56,
+        Abs = 60,
         /// <summary>Action.</summary>
-        Action = 57,
+        Action = 61,
         /// <summary>And.</summary>
-        And = 58,
+        And = 62,
         /// <summary>Assertion.</summary>
-        Assertion = 59,
+        Assertion = 63,
         /// <summary>Assign.</summary>
-        Assign = 60,
+        Assign = 64,
         /// <summary>BeginOfFBD.</summary>
-        BeginOfFBD = 61,
+        BeginOfFBD = 65,
         /// <summary>BlockConnection.</summary>
-        BlockConnection = 62,
+        BlockConnection = 66,
         /// <summary>BlockEnd.</summary>
-        BlockEnd = 63,
+        BlockEnd = 67,
         /// <summary>BlockPou.</summary>
-        BlockPou = 64,
+        BlockPou = 68,
         /// <summary>Branch.</summary>
-        Branch = 65,
+        Branch = 69,
         /// <summary>BranchClose.</summary>
-        BranchClose = 66,
+        BranchClose = 70,
         /// <summary>BranchEnd.</summary>
-        BranchEnd = 67,
+        BranchEnd = 71,
         /// <summary>BranchMode.</summary>
-        BranchMode = 68,
+        BranchMode = 72,
         /// <summary>BranchNormallyOpenContact.</summary>
-        BranchNormallyOpenContact = 69,
+        BranchNormallyOpenContact = 73,
         /// <summary>BranchOR.</summary>
-        BranchOR = 70,
+        BranchOR = 74,
         /// <summary>BranchOpen.</summary>
-        BranchOpen = 71,
+        BranchOpen = 75,
         /// <summary>BranchSimulatedCoil.</summary>
-        BranchSimulatedCoil = 72,
+        BranchSimulatedCoil = 76,
         /// <summary>COIL_F_TRIG.</summary>
-        COIL_F_TRIG = 73,
+        COIL_F_TRIG = 77,
         /// <summary>COIL_R_TRIG.</summary>
-        COIL_R_TRIG = 74,
+        COIL_R_TRIG = 78,
         /// <summary>CONCAT.</summary>
-        CONCAT = 75,
+        CONCAT = 79,
         /// <summary>Same as CONCAT.</summary>
         Concat = CONCAT,
         /// <summary>CONNECTION_LINK_END.</summary>
-        CONNECTION_LINK_END = 76,
+        CONNECTION_LINK_END = 80,
         /// <summary>CONNECTION_LINK_ENDCHILD.</summary>
-        CONNECTION_LINK_ENDCHILD = 77,
+        CONNECTION_LINK_ENDCHILD = 81,
         /// <summary>CONNECTION_LINK_START.</summary>
-        CONNECTION_LINK_START = 78,
+        CONNECTION_LINK_START = 82,
         /// <summary>CONNECTION_LINK_STARTCHILD.</summary>
-        CONNECTION_LINK_STARTCHILD = 79,
+        CONNECTION_LINK_STARTCHILD = 83,
         /// <summary>COS.</summary>
-        COS = 80,
+        COS = 84,
         /// <summary>Same as COS.</summary>
         Cos = COS,
         /// <summary>CalEnd.</summary>
-        CalEnd = 81,
+        CalEnd = 85,
         /// <summary>Call.</summary>
-        Call = 82,
+        Call = 86,
         /// <summary>Cell.</summary>
-        Cell = 83,
+        Cell = 87,
         /// <summary>ClassUdfb.</summary>
-        ClassUdfb = 84,
+        ClassUdfb = 88,
         /// <summary>CoilCreate.</summary>
-        CoilCreate = 85,
+        CoilCreate = 89,
         /// <summary>CoilFE.</summary>
-        CoilFE = 86,
+        CoilFE = 90,
         /// <summary>CoilInsert.</summary>
-        CoilInsert = 87,
+        CoilInsert = 91,
         /// <summary>CoilInvert.</summary>
-        CoilInvert = 88,
+        CoilInvert = 92,
         /// <summary>CoilNOTNcToReset.</summary>
-        CoilNOTNcToReset = 89,
+        CoilNOTNcToReset = 93,
         /// <summary>CoilNOTNcToSet.</summary>
-        CoilNOTNcToSet = 90,
+        CoilNOTNcToSet = 94,
         /// <summary>CoilNOTNoToReset.</summary>
-        CoilNOTNoToReset = 91,
+        CoilNOTNoToReset = 95,
         /// <summary>CoilNOTNoToSet.</summary>
-        CoilNOTNoToSet = 92,
+        CoilNOTNoToSet = 96,
         /// <summary>CoilNOToCoilNC.</summary>
-        CoilNOToCoilNC = 93,
+        CoilNOToCoilNC = 97,
         /// <summary>CoilNReset.</summary>
-        CoilNReset = 94,
+        CoilNReset = 98,
         /// <summary>CoilNSet.</summary>
-        CoilNSet = 95,
+        CoilNSet = 99,
         /// <summary>CoilNcToNegR.</summary>
-        CoilNcToNegR = 96,
+        CoilNcToNegR = 100,
         /// <summary>CoilNcToPosR.</summary>
-        CoilNcToPosR = 97,
+        CoilNcToPosR = 101,
         /// <summary>CoilNcToReset.</summary>
-        CoilNcToReset = 98,
+        CoilNcToReset = 102,
         /// <summary>CoilNcToSet.</summary>
-        CoilNcToSet = 99,
+        CoilNcToSet = 103,
         /// <summary>CoilNoToNegR.</summary>
-        CoilNoToNegR = 100,
+        CoilNoToNegR = 104,
         /// <summary>CoilNoToPosR.</summary>
-        CoilNoToPosR = 101,
+        CoilNoToPosR = 105,
         /// <summary>CoilNoToReset.</summary>
-        CoilNoToReset = 102,
+        CoilNoToReset = 106,
         /// <summary>CoilNoToSet.</summary>
-        CoilNoToSet = 103,
+        CoilNoToSet = 107,
         /// <summary>CoilNotConservedReset.</summary>
-        CoilNotConservedReset = 104,
+        CoilNotConservedReset = 108,
         /// <summary>CoilNotConservedSet.</summary>
-        CoilNotConservedSet = 105,
+        CoilNotConservedSet = 109,
         /// <summary>CoilOperation.</summary>
-        CoilOperation = 106,
+        CoilOperation = 110,
         /// <summary>CoilOperationD.</summary>
-        CoilOperationD = 107,
+        CoilOperationD = 111,
         /// <summary>CoilPulseFe.</summary>
-        CoilPulseFe = 108,
+        CoilPulseFe = 112,
         /// <summary>CoilPulseRe.</summary>
-        CoilPulseRe = 109,
+        CoilPulseRe = 113,
         /// <summary>CoilPulseReset.</summary>
-        CoilPulseReset = 110,
+        CoilPulseReset = 114,
         /// <summary>CoilPulseSet.</summary>
-        CoilPulseSet = 111,
+        CoilPulseSet = 115,
         /// <summary>CoilRE.</summary>
-        CoilRE = 112,
+        CoilRE = 116,
         /// <summary>CoilRemove.</summary>
-        CoilRemove = 113,
+        CoilRemove = 117,
         /// <summary>CoilToResetDominant.</summary>
-        CoilToResetDominant = 114,
+        CoilToResetDominant = 118,
         /// <summary>CoilToResetDominantNot.</summary>
-        CoilToResetDominantNot = 115,
+        CoilToResetDominantNot = 119,
         /// <summary>CoilToSetDominant.</summary>
-        CoilToSetDominant = 116,
+        CoilToSetDominant = 120,
         /// <summary>CoilToSetDominantNot.</summary>
-        CoilToSetDominantNot = 117,
+        CoilToSetDominantNot = 121,
         /// <summary>Coil_FallingEdgeDetection.</summary>
-        Coil_FallingEdgeDetection = 118,
+        Coil_FallingEdgeDetection = 122,
         /// <summary>Comment.</summary>
-        Comment = 119,
+        Comment = 123,
         /// <summary>ConditionBegin.</summary>
-        ConditionBegin = 120,
+        ConditionBegin = 124,
         /// <summary>ConditionEnd.</summary>
-        ConditionEnd = 121,
+        ConditionEnd = 125,
         /// <summary>ConditionalJump.</summary>
-        ConditionalJump = 122,
+        ConditionalJump = 126,
         /// <summary>ConnAddiction.</summary>
-        ConnAddiction = 123,
+        ConnAddiction = 127,
         /// <summary>Connection.</summary>
-        Connection = 124,
+        Connection = 128,
         /// <summary>Connector.</summary>
-        Connector = 125,
+        Connector = 129,
         /// <summary>ConnectorEmpty.</summary>
-        ConnectorEmpty = 126,
+        ConnectorEmpty = 130,
         /// <summary>ContactEdge.</summary>
-        ContactEdge = 127,
+        ContactEdge = 131,
         /// <summary>ContactNOToContactNC.</summary>
-        ContactNOToContactNC = 128,
+        ContactNOToContactNC = 132,
         /// <summary>ContactOrCoil.</summary>
-        ContactOrCoil = 129,
+        ContactOrCoil = 133,
         /// <summary>CounterDown.</summary>
-        CounterDown = 130,
+        CounterDown = 134,
         /// <summary>CounterLoop.</summary>
-        CounterLoop = 131,
+        CounterLoop = 135,
         /// <summary>CounterUpDown.</summary>
-        CounterUpDown = 132,
+        CounterUpDown = 136,
         /// <summary>DELETE.</summary>
-        DELETE = 133,
+        DELETE = 137,
         /// <summary>DataLogging.</summary>
-        DataLogging = 134,
+        DataLogging = 138,
         /// <summary>DataLoggingFunctionBlock.</summary>
-        DataLoggingFunctionBlock = 135,
+        DataLoggingFunctionBlock = 139,
         /// <summary>Different.</summary>
-        Different = 136,
+        Different = 140,
         /// <summary>ET_CONV.</summary>
-        ET_CONV = 137,
+        ET_CONV = 141,
         /// <summary>ET_VAR_OUT.</summary>
-        ET_VAR_OUT = 138,
+        ET_VAR_OUT = 142,
         /// <summary>EXP.</summary>
-        EXP = 139,
+        EXP = 143,
         /// <summary>Same as EXP.</summary>
         Exp = EXP,
         /// <summary>EdgeFalling.</summary>
-        EdgeFalling = 140,
+        EdgeFalling = 144,
         /// <summary>EdgeRising.</summary>
-        EdgeRising = 141,
+        EdgeRising = 145,
         /// <summary>ElementComparator.</summary>
-        ElementComparator = 142,
+        ElementComparator = 146,
         /// <summary>ElseCondition.</summary>
-        ElseCondition = 143,
+        ElseCondition = 147,
         /// <summary>ElseIfLabel.</summary>
-        ElseIfLabel = 144,
+        ElseIfLabel = 148,
         /// <summary>ElseIlLineElement.</summary>
-        ElseIlLineElement = 145,
+        ElseIlLineElement = 149,
         /// <summary>ElseLabel.</summary>
-        ElseLabel = 146,
+        ElseLabel = 150,
         /// <summary>Empty.</summary>
-        Empty = 147,
+        Empty = 151,
         /// <summary>EnEndHeader.</summary>
-        EnEndHeader = 148,
+        EnEndHeader = 152,
         /// <summary>End.</summary>
-        End = 149,
+        End = 153,
         /// <summary>EndCn.</summary>
-        EndCn = 150,
+        EndCn = 154,
         /// <summary>EndElse.</summary>
-        EndElse = 151,
+        EndElse = 155,
         /// <summary>EndForIlLineElement.</summary>
-        EndForIlLineElement = 152,
+        EndForIlLineElement = 156,
         /// <summary>EndIfCondition.</summary>
-        EndIfCondition = 153,
+        EndIfCondition = 157,
         /// <summary>EndIfIlLineElement.</summary>
-        EndIfIlLineElement = 154,
+        EndIfIlLineElement = 158,
         /// <summary>EndIfLabel.</summary>
-        EndIfLabel = 155,
+        EndIfLabel = 159,
         /// <summary>EndOfFBD.</summary>
-        EndOfFBD = 156,
+        EndOfFBD = 160,
         /// <summary>EndOfSubRoutine.</summary>
-        EndOfSubRoutine = 157,
+        EndOfSubRoutine = 161,
         /// <summary>EndSubroutine.</summary>
-        EndSubroutine = 158,
+        EndSubroutine = 162,
         /// <summary>EndT.</summary>
-        EndT = 159,
+        EndT = 163,
         /// <summary>EndTransition.</summary>
-        EndTransition = 160,
+        EndTransition = 164,
         /// <summary>EndWhileLabel.</summary>
-        EndWhileLabel = 161,
+        EndWhileLabel = 165,
         /// <summary>Equal.</summary>
-        Equal = 162,
+        Equal = 166,
         /// <summary>ErrorNode.</summary>
-        ErrorNode = 163,
+        ErrorNode = 167,
         /// <summary>ExclusifOrEdgeDetectionBoth.</summary>
-        ExclusifOrEdgeDetectionBoth = 164,
+        ExclusifOrEdgeDetectionBoth = 168,
         /// <summary>ExtendedComparator.</summary>
-        ExtendedComparator = 165,
+        ExtendedComparator = 169,
         /// <summary>FBD_ADD.</summary>
-        FBD_ADD = 166,
+        FBD_ADD = 170,
         /// <summary>FBD_ADD_REAL.</summary>
-        FBD_ADD_REAL = 167,
+        FBD_ADD_REAL = 171,
         /// <summary>FBD_DIVIDE.</summary>
-        FBD_DIVIDE = 168,
+        FBD_DIVIDE = 172,
         /// <summary>FBD_DIVIDE_REAL.</summary>
-        FBD_DIVIDE_REAL = 169,
+        FBD_DIVIDE_REAL = 173,
         /// <summary>FBD_LOW.</summary>
-        FBD_LOW = 170,
+        FBD_LOW = 174,
         /// <summary>FBD_MOD.</summary>
-        FBD_MOD = 171,
+        FBD_MOD = 175,
         /// <summary>FBD_MOVE.</summary>
-        FBD_MOVE = 172,
+        FBD_MOVE = 176,
         /// <summary>FBD_MULTIPLY.</summary>
-        FBD_MULTIPLY = 173,
+        FBD_MULTIPLY = 177,
         /// <summary>FBD_MULTIPLY_REAL.</summary>
-        FBD_MULTIPLY_REAL = 174,
+        FBD_MULTIPLY_REAL = 178,
         /// <summary>FBD_RSAT.</summary>
-        FBD_RSAT = 175,
+        FBD_RSAT = 179,
         /// <summary>FBD_SAT.</summary>
-        FBD_SAT = 176,
+        FBD_SAT = 180,
         /// <summary>FBD_SUBTRACT.</summary>
-        FBD_SUBTRACT = 177,
+        FBD_SUBTRACT = 181,
         /// <summary>FBD_SUBTRACT_REAL.</summary>
-        FBD_SUBTRACT_REAL = 178,
+        FBD_SUBTRACT_REAL = 182,
         /// <summary>FCNComparison.</summary>
-        FCNComparison = 179,
+        FCNComparison = 183,
         /// <summary>FCNOperation.</summary>
-        FCNOperation = 180,
+        FCNOperation = 184,
         /// <summary>Falling.</summary>
-        Falling = 181,
+        Falling = 185,
         /// <summary>FallingEdge.</summary>
-        FallingEdge = 182,
+        FallingEdge = 186,
         /// <summary>FallingEdgeComparator.</summary>
-        FallingEdgeComparator = 183,
+        FallingEdgeComparator = 187,
         /// <summary>FallingEdgeDetection.</summary>
-        FallingEdgeDetection = 184,
+        FallingEdgeDetection = 188,
         /// <summary>FallingEdgeDetectionV.</summary>
-        FallingEdgeDetectionV = 185,
+        FallingEdgeDetectionV = 189,
         /// <summary>FallingEdgeDetectionZ.</summary>
-        FallingEdgeDetectionZ = 186,
+        FallingEdgeDetectionZ = 190,
         /// <summary>FallingEdgeXorContact.</summary>
-        FallingEdgeXorContact = 187,
+        FallingEdgeXorContact = 191,
         /// <summary>FallingOperator.</summary>
-        FallingOperator = 188,
+        FallingOperator = 192,
         /// <summary>FallingTrigger.</summary>
-        FallingTrigger = 189,
+        FallingTrigger = 193,
         /// <summary>False.</summary>
-        False = 190,
+        False = 194,
         /// <summary>FbContact.</summary>
-        FbContact = 191,
+        FbContact = 195,
         /// <summary>FbDecomposition.</summary>
-        FbDecomposition = 192,
+        FbDecomposition = 196,
         /// <summary>FbUsedInProgram.</summary>
-        FbUsedInProgram = 193,
+        FbUsedInProgram = 197,
         /// <summary>Fb_McHaltPto.</summary>
-        Fb_McHaltPto = 194,
+        Fb_McHaltPto = 198,
         /// <summary>Fb_McHomePto.</summary>
-        Fb_McHomePto = 195,
+        Fb_McHomePto = 199,
         /// <summary>Fb_McMoveAbsolutePto.</summary>
-        Fb_McMoveAbsolutePto = 196,
+        Fb_McMoveAbsolutePto = 200,
         /// <summary>Fb_McMoveRelativePto.</summary>
-        Fb_McMoveRelativePto = 197,
+        Fb_McMoveRelativePto = 201,
         /// <summary>Fb_McMoveVelocityPto.</summary>
-        Fb_McMoveVelocityPto = 198,
+        Fb_McMoveVelocityPto = 202,
         /// <summary>Fb_McPowerPto.</summary>
-        Fb_McPowerPto = 199,
+        Fb_McPowerPto = 203,
         /// <summary>Fb_McReadActualPositionPto.</summary>
-        Fb_McReadActualPositionPto = 200,
+        Fb_McReadActualPositionPto = 204,
         /// <summary>Fb_McReadActualVelocityPto.</summary>
-        Fb_McReadActualVelocityPto = 201,
+        Fb_McReadActualVelocityPto = 205,
         /// <summary>Fb_McReadAxisErrorPto.</summary>
-        Fb_McReadAxisErrorPto = 202,
+        Fb_McReadAxisErrorPto = 206,
         /// <summary>Fb_McReadMotionStatePto.</summary>
-        Fb_McReadMotionStatePto = 203,
+        Fb_McReadMotionStatePto = 207,
         /// <summary>Fb_McReadParameterPto.</summary>
-        Fb_McReadParameterPto = 204,
+        Fb_McReadParameterPto = 208,
         /// <summary>Fb_McReadStsPto.</summary>
-        Fb_McReadStsPto = 205,
+        Fb_McReadStsPto = 209,
         /// <summary>Fb_McResetPto.</summary>
-        Fb_McResetPto = 206,
+        Fb_McResetPto = 210,
         /// <summary>Fb_McSetPositionPto.</summary>
-        Fb_McSetPositionPto = 207,
+        Fb_McSetPositionPto = 211,
         /// <summary>Fb_McStopPto.</summary>
-        Fb_McStopPto = 208,
+        Fb_McStopPto = 212,
         /// <summary>Fb_McTouchProbePto.</summary>
-        Fb_McTouchProbePto = 209,
+        Fb_McTouchProbePto = 213,
         /// <summary>Fb_McWriteParameterPto.</summary>
-        Fb_McWriteParameterPto = 210,
+        Fb_McWriteParameterPto = 214,
         /// <summary>Fbkend.</summary>
-        Fbkend = 211,
+        Fbkend = 215,
         /// <summary>ForCondition.</summary>
-        ForCondition = 212,
+        ForCondition = 216,
         /// <summary>ForEndIteration.</summary>
-        ForEndIteration = 213,
+        ForEndIteration = 217,
         /// <summary>ForIlLineElement.</summary>
-        ForIlLineElement = 214,
+        ForIlLineElement = 218,
         /// <summary>ForIteration.</summary>
-        ForIteration = 215,
+        ForIteration = 219,
         /// <summary>Function.</summary>
-        Function = 216,
+        Function = 220,
         /// <summary>FunctionBlock.</summary>
-        FunctionBlock = 217,
+        FunctionBlock = 221,
         /// <summary>FunctionBlockJunctionOrConnectorVertical.</summary>
-        FunctionBlockJunctionOrConnectorVertical = 218,
+        FunctionBlockJunctionOrConnectorVertical = 222,
         /// <summary>FunctionBlockNegatedOutput.</summary>
-        FunctionBlockNegatedOutput = 219,
+        FunctionBlockNegatedOutput = 223,
         /// <summary>FunctionBlockOutput.</summary>
-        FunctionBlockOutput = 220,
+        FunctionBlockOutput = 224,
         /// <summary>GrafcetDiagnosisTransitionCoil.</summary>
-        GrafcetDiagnosisTransitionCoil = 221,
+        GrafcetDiagnosisTransitionCoil = 225,
         /// <summary>GrafcetTransitionCoil.</summary>
-        GrafcetTransitionCoil = 222,
+        GrafcetTransitionCoil = 226,
         /// <summary>GreaterOrEqual.</summary>
-        GreaterOrEqual = 223,
+        GreaterOrEqual = 227,
         /// <summary>GreaterThan.</summary>
-        GreaterThan = 224,
+        GreaterThan = 228,
         /// <summary>HidingVariable.</summary>
-        HidingVariable = 225,
+        HidingVariable = 229,
         /// <summary>HorizontalConnectorClosed.</summary>
-        HorizontalConnectorClosed = 226,
+        HorizontalConnectorClosed = 230,
         /// <summary>HorizontalSelector.</summary>
-        HorizontalSelector = 227,
+        HorizontalSelector = 231,
         /// <summary>HybridNodeEmptyFilled.</summary>
-        HybridNodeEmptyFilled = 228,
+        HybridNodeEmptyFilled = 232,
         /// <summary>IL_AND_AR.</summary>
-        IL_AND_AR = 229,
+        IL_AND_AR = 233,
         /// <summary>IL_AND_AR_NOT.</summary>
-        IL_AND_AR_NOT = 230,
+        IL_AND_AR_NOT = 234,
         /// <summary>IL_LD_AR.</summary>
-        IL_LD_AR = 231,
+        IL_LD_AR = 235,
         /// <summary>IL_LD_AR_NOT.</summary>
-        IL_LD_AR_NOT = 232,
+        IL_LD_AR_NOT = 236,
         /// <summary>IL_LD_FB_OUTPUT.</summary>
-        IL_LD_FB_OUTPUT = 233,
+        IL_LD_FB_OUTPUT = 237,
         /// <summary>IL_OR_AR.</summary>
-        IL_OR_AR = 234,
+        IL_OR_AR = 238,
         /// <summary>IL_OR_AR_NOT.</summary>
-        IL_OR_AR_NOT = 235,
+        IL_OR_AR_NOT = 239,
         /// <summary>IL_ST_AR.</summary>
-        IL_ST_AR = 236,
+        IL_ST_AR = 240,
         /// <summary>IL_ST_AR_NOT.</summary>
-        IL_ST_AR_NOT = 237,
+        IL_ST_AR_NOT = 241,
         /// <summary>IL_XOR_AR.</summary>
-        IL_XOR_AR = 238,
+        IL_XOR_AR = 242,
         /// <summary>IL_XOR_AR_NOT.</summary>
-        IL_XOR_AR_NOT = 239,
+        IL_XOR_AR_NOT = 243,
         /// <summary>INSERT.</summary>
-        INSERT = 240,
+        INSERT = 244,
         /// <summary>INSTRUCTION_COIL.</summary>
-        INSTRUCTION_COIL = 241,
+        INSTRUCTION_COIL = 245,
         /// <summary>INSTRUCTION_LABEL.</summary>
-        INSTRUCTION_LABEL = 242,
+        INSTRUCTION_LABEL = 246,
         /// <summary>INVERSE_FALLING_CONTACT.</summary>
-        INVERSE_FALLING_CONTACT = 243,
+        INVERSE_FALLING_CONTACT = 247,
         /// <summary>INVERSE_RISING_CONTACT.</summary>
-        INVERSE_RISING_CONTACT = 244,
+        INVERSE_RISING_CONTACT = 248,
         /// <summary>IfCondition.</summary>
-        IfCondition = 245,
+        IfCondition = 249,
         /// <summary>IfElseCondition.</summary>
-        IfElseCondition = 246,
+        IfElseCondition = 250,
         /// <summary>IfIlLineElement.</summary>
-        IfIlLineElement = 247,
+        IfIlLineElement = 251,
         /// <summary>IfLabel.</summary>
-        IfLabel = 248,
+        IfLabel = 252,
         /// <summary>IlLadderEndBranchElement.</summary>
-        IlLadderEndBranchElement = 249,
+        IlLadderEndBranchElement = 253,
         /// <summary>IlLadderEndRungElement.</summary>
-        IlLadderEndRungElement = 250,
+        IlLadderEndRungElement = 254,
         /// <summary>InitInstances.</summary>
-        InitInstances = 251,
+        InitInstances = 255,
         /// <summary>Input.</summary>
-        Input = 252,
+        Input = 256,
         /// <summary>InstanceUserDefineFunctionBlock.</summary>
-        InstanceUserDefineFunctionBlock = 253,
+        InstanceUserDefineFunctionBlock = 257,
         /// <summary>InvertedPower.</summary>
-        InvertedPower = 254,
+        InvertedPower = 258,
         /// <summary>JUMPCN.</summary>
-        JUMPCN = 255,
+        JUMPCN = 259,
         /// <summary>Same as JUMPCN.</summary>
         JumpCN = JUMPCN,
         /// <summary>JUMP_TARGET.</summary>
-        JUMP_TARGET = 256,
+        JUMP_TARGET = 260,
         /// <summary>Jmpend.</summary>
-        Jmpend = 257,
+        Jmpend = 261,
         /// <summary>JumpBackward.</summary>
-        JumpBackward = 258,
+        JumpBackward = 262,
         /// <summary>JumpCNC.</summary>
-        JumpCNC = 259,
+        JumpCNC = 263,
         /// <summary>KEYWORD_OUTPUT.</summary>
-        KEYWORD_OUTPUT = 260,
+        KEYWORD_OUTPUT = 264,
         /// <summary>LClosedHorizontalButton.</summary>
-        LClosedHorizontalButton = 261,
+        LClosedHorizontalButton = 265,
         /// <summary>LEFT.</summary>
-        LEFT = 262,
+        LEFT = 266,
         /// <summary>LN.</summary>
-        LN = 263,
+        LN = 267,
         /// <summary>Same as LN.</summary>
         Ln = LN,
         /// <summary>LOG.</summary>
-        LOG = 264,
+        LOG = 268,
         /// <summary>Same as LOG.</summary>
         Log = LOG,
         /// <summary>LadderFalling.</summary>
-        LadderFalling = 265,
+        LadderFalling = 269,
         /// <summary>LadderRising.</summary>
-        LadderRising = 266,
+        LadderRising = 270,
         /// <summary>Lbend.</summary>
-        Lbend = 267,
+        Lbend = 271,
         /// <summary>LdNegativeLong.</summary>
-        LdNegativeLong = 268,
+        LdNegativeLong = 272,
         /// <summary>LdNegativeReal.</summary>
-        LdNegativeReal = 269,
+        LdNegativeReal = 273,
         /// <summary>LdNegativeSmallestLong.</summary>
-        LdNegativeSmallestLong = 270,
+        LdNegativeSmallestLong = 274,
         /// <summary>LdNegativeSmallestReal.</summary>
-        LdNegativeSmallestReal = 271,
+        LdNegativeSmallestReal = 275,
         /// <summary>LdNonNegativeLong.</summary>
-        LdNonNegativeLong = 272,
+        LdNonNegativeLong = 276,
         /// <summary>LdNonNegativeReal.</summary>
-        LdNonNegativeReal = 273,
+        LdNonNegativeReal = 277,
         /// <summary>LdNonNegativeSmallestLong.</summary>
-        LdNonNegativeSmallestLong = 274,
+        LdNonNegativeSmallestLong = 278,
         /// <summary>LdNonNegativeSmallestReal.</summary>
-        LdNonNegativeSmallestReal = 275,
+        LdNonNegativeSmallestReal = 279,
         /// <summary>LdNonPositiveLong.</summary>
-        LdNonPositiveLong = 276,
+        LdNonPositiveLong = 280,
         /// <summary>LdNonPositiveReal.</summary>
-        LdNonPositiveReal = 277,
+        LdNonPositiveReal = 281,
         /// <summary>LdNonPositiveSmallestLong.</summary>
-        LdNonPositiveSmallestLong = 278,
+        LdNonPositiveSmallestLong = 282,
         /// <summary>LdNonPositiveSmallestReal.</summary>
-        LdNonPositiveSmallestReal = 279,
+        LdNonPositiveSmallestReal = 283,
         /// <summary>LdPositiveLong.</summary>
-        LdPositiveLong = 280,
+        LdPositiveLong = 284,
         /// <summary>LdPositiveReal.</summary>
-        LdPositiveReal = 281,
+        LdPositiveReal = 285,
         /// <summary>LdPositiveSmallestLong.</summary>
-        LdPositiveSmallestLong = 282,
+        LdPositiveSmallestLong = 286,
         /// <summary>LdPositiveSmallestReal.</summary>
-        LdPositiveSmallestReal = 283,
+        LdPositiveSmallestReal = 287,
         /// <summary>LdSingleDoubleInteger.</summary>
-        LdSingleDoubleInteger = 284,
+        LdSingleDoubleInteger = 288,
         /// <summary>LdSingleInteger.</summary>
-        LdSingleInteger = 285,
+        LdSingleInteger = 289,
         /// <summary>LdSingleLong.</summary>
-        LdSingleLong = 286,
+        LdSingleLong = 290,
         /// <summary>LdSingleReal.</summary>
-        LdSingleReal = 287,
+        LdSingleReal = 291,
         /// <summary>LeftRightVerticalConnector.</summary>
-        LeftRightVerticalConnector = 288,
+        LeftRightVerticalConnector = 292,
         /// <summary>LeftVerticalConnection.</summary>
-        LeftVerticalConnection = 289,
+        LeftVerticalConnection = 293,
         /// <summary>LimitTest.</summary>
-        LimitTest = 290,
+        LimitTest = 294,
         /// <summary>Line.</summary>
-        Line = 291,
+        Line = 295,
         /// <summary>Link.</summary>
-        Link = 292,
+        Link = 296,
         /// <summary>LinkedNode.</summary>
-        LinkedNode = 293,
+        LinkedNode = 297,
         /// <summary>LoopBegin.</summary>
-        LoopBegin = 294,
+        LoopBegin = 298,
         /// <summary>LoopEnd.</summary>
-        LoopEnd = 295,
+        LoopEnd = 299,
         /// <summary>LosDesigner.</summary>
-        LosDesigner = 296,
+        LosDesigner = 300,
         /// <summary>LowerOrEqual.</summary>
-        LowerOrEqual = 297,
+        LowerOrEqual = 301,
         /// <summary>LowerThan.</summary>
-        LowerThan = 298,
+        LowerThan = 302,
         /// <summary>MC_HALT_PTO.</summary>
-        MC_HALT_PTO = 299,
+        MC_HALT_PTO = 303,
         /// <summary>Same as MC_HALT_PTO.</summary>
         McHaltPTO = MC_HALT_PTO,
         /// <summary>MC_MOVEABS_PTO.</summary>
-        MC_MOVEABS_PTO = 300,
+        MC_MOVEABS_PTO = 304,
         /// <summary>MC_MOVEREL_PTO.</summary>
-        MC_MOVEREL_PTO = 301,
+        MC_MOVEREL_PTO = 305,
         /// <summary>MC_MOVEVEL_PTO.</summary>
-        MC_MOVEVEL_PTO = 302,
+        MC_MOVEVEL_PTO = 306,
         /// <summary>MC_SETPOS_PTO.</summary>
-        MC_SETPOS_PTO = 303,
+        MC_SETPOS_PTO = 307,
         /// <summary>MID.</summary>
-        MID = 304,
+        MID = 308,
         /// <summary>MOVE.</summary>
-        MOVE = 305,
-        /// <summary>Same as MOVE.</summary>
-        Move = MOVE,
+        MOVE = 309,
         /// <summary>MaskEq.</summary>
-        MaskEq = 306,
+        MaskEq = 310,
         /// <summary>MaskNotEq.</summary>
-        MaskNotEq = 307,
+        MaskNotEq = 311,
         /// <summary>McHomePTO.</summary>
-        McHomePTO = 308,
+        McHomePTO = 312,
         /// <summary>McJogATV.</summary>
-        McJogATV = 309,
+        McJogATV = 313,
         /// <summary>McJogAtvFunctionBlock.</summary>
-        McJogAtvFunctionBlock = 310,
+        McJogAtvFunctionBlock = 314,
         /// <summary>McMoveAbsolutePTO.</summary>
-        McMoveAbsolutePTO = 311,
+        McMoveAbsolutePTO = 315,
         /// <summary>McMoveRelativePTO.</summary>
-        McMoveRelativePTO = 312,
+        McMoveRelativePTO = 316,
         /// <summary>McMoveVelATV.</summary>
-        McMoveVelATV = 313,
+        McMoveVelATV = 317,
         /// <summary>McMoveVelAtvFunctionBlock.</summary>
-        McMoveVelAtvFunctionBlock = 314,
+        McMoveVelAtvFunctionBlock = 318,
         /// <summary>McMoveVelocityPTO.</summary>
-        McMoveVelocityPTO = 315,
+        McMoveVelocityPTO = 319,
         /// <summary>McPowerATV.</summary>
-        McPowerATV = 316,
+        McPowerATV = 320,
         /// <summary>McPowerAtvFunctionBlock.</summary>
-        McPowerAtvFunctionBlock = 317,
+        McPowerAtvFunctionBlock = 321,
         /// <summary>McPowerPTO.</summary>
-        McPowerPTO = 318,
+        McPowerPTO = 322,
         /// <summary>McReadActualPositionPTO.</summary>
-        McReadActualPositionPTO = 319,
+        McReadActualPositionPTO = 323,
         /// <summary>McReadActualVelocityPTO.</summary>
-        McReadActualVelocityPTO = 320,
+        McReadActualVelocityPTO = 324,
         /// <summary>McReadAxisErrorPTO.</summary>
-        McReadAxisErrorPTO = 321,
+        McReadAxisErrorPTO = 325,
         /// <summary>McReadMotionStateATV.</summary>
-        McReadMotionStateATV = 322,
+        McReadMotionStateATV = 326,
         /// <summary>McReadMotionStateAtvFunctionBlock.</summary>
-        McReadMotionStateAtvFunctionBlock = 323,
+        McReadMotionStateAtvFunctionBlock = 327,
         /// <summary>McReadMotionStatePTO.</summary>
-        McReadMotionStatePTO = 324,
+        McReadMotionStatePTO = 328,
         /// <summary>McReadParameterPTO.</summary>
-        McReadParameterPTO = 325,
+        McReadParameterPTO = 329,
         /// <summary>McReadStatusATV.</summary>
-        McReadStatusATV = 326,
+        McReadStatusATV = 330,
         /// <summary>McReadStatusAtvFunctionBlock.</summary>
-        McReadStatusAtvFunctionBlock = 327,
+        McReadStatusAtvFunctionBlock = 331,
         /// <summary>McReadStatusPTO.</summary>
-        McReadStatusPTO = 328,
+        McReadStatusPTO = 332,
         /// <summary>McResetATV.</summary>
-        McResetATV = 329,
+        McResetATV = 333,
         /// <summary>McResetAtvFunctionBlock.</summary>
-        McResetAtvFunctionBlock = 330,
+        McResetAtvFunctionBlock = 334,
         /// <summary>McResetPTO.</summary>
-        McResetPTO = 331,
+        McResetPTO = 335,
         /// <summary>McSetPositionPTO.</summary>
-        McSetPositionPTO = 332,
+        McSetPositionPTO = 336,
         /// <summary>McStopATV.</summary>
-        McStopATV = 333,
+        McStopATV = 337,
         /// <summary>McStopAtvFunctionBlock.</summary>
-        McStopAtvFunctionBlock = 334,
+        McStopAtvFunctionBlock = 338,
         /// <summary>McStopPTO.</summary>
-        McStopPTO = 335,
+        McStopPTO = 339,
         /// <summary>McTouchProbePTO.</summary>
-        McTouchProbePTO = 336,
+        McTouchProbePTO = 340,
         /// <summary>McWriteParameterPTO.</summary>
-        McWriteParameterPTO = 337,
+        McWriteParameterPTO = 341,
         /// <summary>MotionTaskTableWait.</summary>
-        MotionTaskTableWait = 338,
+        MotionTaskTableWait = 342,
+        /// <summary>Move.</summary>
+        Move = 343,
         /// <summary>MoveAbsoluteConf.</summary>
-        MoveAbsoluteConf = 339,
+        MoveAbsoluteConf = 344,
         /// <summary>MoveAdditiveConf.</summary>
-        MoveAdditiveConf = 340,
+        MoveAdditiveConf = 345,
         /// <summary>MoveRelativeConf.</summary>
-        MoveRelativeConf = 341,
+        MoveRelativeConf = 346,
         /// <summary>MoveVelocityConf.</summary>
-        MoveVelocityConf = 342,
+        MoveVelocityConf = 347,
         /// <summary>NExpression.</summary>
-        NExpression = 343,
+        NExpression = 348,
         /// <summary>NOP.</summary>
-        NOP = 344,
+        NOP = 349,
         /// <summary>NcNegativeBranchEnd.</summary>
-        NcNegativeBranchEnd = 345,
+        NcNegativeBranchEnd = 350,
         /// <summary>NcNegativeBranchStart.</summary>
-        NcNegativeBranchStart = 346,
+        NcNegativeBranchStart = 351,
         /// <summary>NcPositiveBranchEnd.</summary>
-        NcPositiveBranchEnd = 347,
+        NcPositiveBranchEnd = 352,
         /// <summary>NcPositiveBranchStart.</summary>
-        NcPositiveBranchStart = 348,
+        NcPositiveBranchStart = 353,
         /// <summary>Ncm.</summary>
-        Ncm = 349,
+        Ncm = 354,
         /// <summary>NegatedXorContact.</summary>
-        NegatedXorContact = 350,
+        NegatedXorContact = 355,
         /// <summary>NegativeDetectionHorizontalPowerRail.</summary>
-        NegativeDetectionHorizontalPowerRail = 351,
+        NegativeDetectionHorizontalPowerRail = 356,
         /// <summary>NegativeInput.</summary>
-        NegativeInput = 352,
+        NegativeInput = 357,
         /// <summary>NegativeOutput.</summary>
-        NegativeOutput = 353,
+        NegativeOutput = 358,
         /// <summary>NegativeTransition.</summary>
-        NegativeTransition = 354,
+        NegativeTransition = 359,
         /// <summary>Network.</summary>
-        Network = 355,
+        Network = 360,
         /// <summary>NetworkView.</summary>
-        NetworkView = 356,
+        NetworkView = 361,
         /// <summary>NoNegativeBranchEnd.</summary>
-        NoNegativeBranchEnd = 357,
+        NoNegativeBranchEnd = 362,
         /// <summary>NoNegativeBranchStart.</summary>
-        NoNegativeBranchStart = 358,
+        NoNegativeBranchStart = 363,
         /// <summary>NoPositiveBranchEnd.</summary>
-        NoPositiveBranchEnd = 359,
+        NoPositiveBranchEnd = 364,
         /// <summary>NoPositiveBranchStart.</summary>
-        NoPositiveBranchStart = 360,
+        NoPositiveBranchStart = 365,
         /// <summary>NoRepresentation.</summary>
-        NoRepresentation = 361,
+        NoRepresentation = 366,
         /// <summary>Node.</summary>
-        Node = 362,
+        Node = 367,
         /// <summary>Nom.</summary>
-        Nom = 363,
+        Nom = 368,
         /// <summary>Nomp.</summary>
-        Nomp = 364,
+        Nomp = 369,
         /// <summary>NormallyClosedBitContact.</summary>
-        NormallyClosedBitContact = 365,
+        NormallyClosedBitContact = 370,
         /// <summary>NormallyClosedContactV.</summary>
-        NormallyClosedContactV = 366,
+        NormallyClosedContactV = 371,
         /// <summary>NormallyClosedContactZ.</summary>
-        NormallyClosedContactZ = 367,
+        NormallyClosedContactZ = 372,
         /// <summary>NormallyClosedSystemContact.</summary>
-        NormallyClosedSystemContact = 368,
+        NormallyClosedSystemContact = 373,
         /// <summary>NormallyOpenBitContact.</summary>
-        NormallyOpenBitContact = 369,
+        NormallyOpenBitContact = 374,
         /// <summary>NormallyOpenContactV.</summary>
-        NormallyOpenContactV = 370,
+        NormallyOpenContactV = 375,
         /// <summary>NormallyOpenContactZ.</summary>
-        NormallyOpenContactZ = 371,
+        NormallyOpenContactZ = 376,
         /// <summary>NormallyOpenSystemContact.</summary>
-        NormallyOpenSystemContact = 372,
+        NormallyOpenSystemContact = 377,
         /// <summary>Open.</summary>
-        Open = 373,
+        Open = 378,
         /// <summary>OpenPath.</summary>
-        OpenPath = 374,
+        OpenPath = 379,
         /// <summary>OpenSubRoutine.</summary>
-        OpenSubRoutine = 375,
+        OpenSubRoutine = 380,
         /// <summary>Or.</summary>
-        Or = 376,
+        Or = 381,
         /// <summary>OrBranchMerge.</summary>
-        OrBranchMerge = 377,
+        OrBranchMerge = 382,
         /// <summary>Output.</summary>
-        Output = 378,
+        Output = 383,
         /// <summary>ParallelBlockConnection.</summary>
-        ParallelBlockConnection = 379,
+        ParallelBlockConnection = 384,
         /// <summary>Paste.</summary>
-        Paste = 380,
+        Paste = 385,
         /// <summary>PositiveInput.</summary>
-        PositiveInput = 381,
+        PositiveInput = 386,
         /// <summary>PositiveTransition.</summary>
-        PositiveTransition = 382,
+        PositiveTransition = 387,
         /// <summary>Power.</summary>
-        Power = 383,
+        Power = 388,
         /// <summary>PulseTrain.</summary>
-        PulseTrain = 384,
+        PulseTrain = 389,
         /// <summary>REPLACE.</summary>
-        REPLACE = 385,
+        REPLACE = 390,
         /// <summary>RIGHT.</summary>
-        RIGHT = 386,
+        RIGHT = 391,
         /// <summary>RSFlipFlop.</summary>
-        RSFlipFlop = 387,
+        RSFlipFlop = 392,
         /// <summary>ReadVarBasic.</summary>
-        ReadVarBasic = 388,
+        ReadVarBasic = 393,
         /// <summary>Relay.</summary>
-        Relay = 389,
+        Relay = 394,
         /// <summary>RepeatUntil.</summary>
-        RepeatUntil = 390,
+        RepeatUntil = 395,
         /// <summary>RightHorizontalPowerRail.</summary>
-        RightHorizontalPowerRail = 391,
+        RightHorizontalPowerRail = 396,
         /// <summary>RightPowerRail.</summary>
-        RightPowerRail = 392,
+        RightPowerRail = 397,
         /// <summary>RightVerticalConnection.</summary>
-        RightVerticalConnection = 393,
+        RightVerticalConnection = 398,
         /// <summary>RightVerticalConnector.</summary>
-        RightVerticalConnector = 394,
+        RightVerticalConnector = 399,
         /// <summary>RightVerticalPowerRail.</summary>
-        RightVerticalPowerRail = 395,
+        RightVerticalPowerRail = 400,
         /// <summary>Rising.</summary>
-        Rising = 396,
+        Rising = 401,
         /// <summary>RisingEdge.</summary>
-        RisingEdge = 397,
+        RisingEdge = 402,
         /// <summary>RisingEdgeDetection.</summary>
-        RisingEdgeDetection = 398,
+        RisingEdgeDetection = 403,
         /// <summary>RisingEdgeDetectionV.</summary>
-        RisingEdgeDetectionV = 399,
+        RisingEdgeDetectionV = 404,
         /// <summary>RisingEdgeDetectionZ.</summary>
-        RisingEdgeDetectionZ = 400,
+        RisingEdgeDetectionZ = 405,
         /// <summary>RisingEdgeXorContact.</summary>
-        RisingEdgeXorContact = 401,
+        RisingEdgeXorContact = 406,
         /// <summary>RisingOperator.</summary>
-        RisingOperator = 402,
+        RisingOperator = 407,
         /// <summary>RisingTrigger.</summary>
-        RisingTrigger = 403,
+        RisingTrigger = 408,
         /// <summary>Rotate.</summary>
-        Rotate = 404,
+        Rotate = 409,
         /// <summary>RtcFunctionBlock.</summary>
-        RtcFunctionBlock = 405,
+        RtcFunctionBlock = 410,
         /// <summary>RungBreakpoint.</summary>
-        RungBreakpoint = 406,
+        RungBreakpoint = 411,
         /// <summary>RungComment.</summary>
-        RungComment = 407,
+        RungComment = 412,
         /// <summary>RungLabel.</summary>
-        RungLabel = 408,
+        RungLabel = 413,
         /// <summary>SIN.</summary>
-        SIN = 409,
+        SIN = 414,
         /// <summary>Same as SIN.</summary>
         Sin = SIN,
         /// <summary>SR.</summary>
-        SR = 410,
+        SR = 415,
         /// <summary>SRFlipFlop.</summary>
-        SRFlipFlop = 411,
+        SRFlipFlop = 416,
         /// <summary>SaveExpression.</summary>
-        SaveExpression = 412,
+        SaveExpression = 417,
         /// <summary>SaveNExpression.</summary>
-        SaveNExpression = 413,
+        SaveNExpression = 418,
         /// <summary>Sc.</summary>
-        Sc = 414,
+        Sc = 419,
         /// <summary>Select.</summary>
-        Select = 415,
+        Select = 420,
         /// <summary>SendRecvMsgBasic.</summary>
-        SendRecvMsgBasic = 416,
+        SendRecvMsgBasic = 421,
         /// <summary>SendRecvSMS.</summary>
-        SendRecvSMS = 417,
+        SendRecvSMS = 422,
         /// <summary>SerialMessage.</summary>
-        SerialMessage = 418,
+        SerialMessage = 423,
         /// <summary>SetBit.</summary>
-        SetBit = 419,
+        SetBit = 424,
         /// <summary>SetOutPut.</summary>
-        SetOutPut = 420,
+        SetOutPut = 425,
         /// <summary>SetResetRelay.</summary>
-        SetResetRelay = 421,
+        SetResetRelay = 426,
         /// <summary>SharpEIEP.</summary>
-        SharpEIEP = 422,
+        SharpEIEP = 427,
         /// <summary>SharpRCPR.</summary>
-        SharpRCPR = 423,
+        SharpRCPR = 428,
         /// <summary>ShiftLeft.</summary>
-        ShiftLeft = 424,
+        ShiftLeft = 429,
         /// <summary>ShiftRegister.</summary>
-        ShiftRegister = 425,
+        ShiftRegister = 430,
         /// <summary>ShiftRight.</summary>
-        ShiftRight = 426,
+        ShiftRight = 431,
         /// <summary>Short.</summary>
-        Short = 427,
+        Short = 432,
         /// <summary>ShortPath.</summary>
-        ShortPath = 428,
+        ShortPath = 433,
         /// <summary>SimpleComparator.</summary>
-        SimpleComparator = 429,
+        SimpleComparator = 434,
         /// <summary>SimulatedCoil.</summary>
-        SimulatedCoil = 430,
+        SimulatedCoil = 435,
         /// <summary>SourceStep.</summary>
-        SourceStep = 431,
+        SourceStep = 436,
         /// <summary>StartBlockFallingXor.</summary>
-        StartBlockFallingXor = 432,
+        StartBlockFallingXor = 437,
         /// <summary>StartBlockNXor.</summary>
-        StartBlockNXor = 433,
+        StartBlockNXor = 438,
         /// <summary>StartBlockRisingXor.</summary>
-        StartBlockRisingXor = 434,
+        StartBlockRisingXor = 439,
         /// <summary>StartBlockXor.</summary>
-        StartBlockXor = 435,
+        StartBlockXor = 440,
         /// <summary>StartComparison.</summary>
-        StartComparison = 436,
+        StartComparison = 441,
         /// <summary>StartEnd.</summary>
-        StartEnd = 437,
+        StartEnd = 442,
         /// <summary>StartEndC.</summary>
-        StartEndC = 438,
+        StartEndC = 443,
         /// <summary>StartEndFor.</summary>
-        StartEndFor = 439,
+        StartEndFor = 444,
         /// <summary>StartEndST.</summary>
-        StartEndST = 440,
+        StartEndST = 445,
         /// <summary>StartFalling.</summary>
-        StartFalling = 441,
+        StartFalling = 446,
         /// <summary>StartInitInstance.</summary>
-        StartInitInstance = 442,
+        StartInitInstance = 447,
         /// <summary>StartInput.</summary>
-        StartInput = 443,
+        StartInput = 448,
         /// <summary>StartInputFalling.</summary>
-        StartInputFalling = 444,
+        StartInputFalling = 449,
         /// <summary>StartInputNegated.</summary>
-        StartInputNegated = 445,
+        StartInputNegated = 450,
         /// <summary>StartInputRising.</summary>
-        StartInputRising = 446,
+        StartInputRising = 451,
         /// <summary>StartIo.</summary>
-        StartIo = 447,
+        StartIo = 452,
         /// <summary>StartIoD.</summary>
-        StartIoD = 448,
+        StartIoD = 453,
         /// <summary>StartIsEqual.</summary>
-        StartIsEqual = 449,
+        StartIsEqual = 454,
         /// <summary>StartJump.</summary>
-        StartJump = 450,
+        StartJump = 455,
         /// <summary>StartJumpN.</summary>
-        StartJumpN = 451,
+        StartJumpN = 456,
         /// <summary>StartOperation.</summary>
-        StartOperation = 452,
+        StartOperation = 457,
         /// <summary>StartOutput.</summary>
-        StartOutput = 453,
+        StartOutput = 458,
         /// <summary>StartOutputNegated.</summary>
-        StartOutputNegated = 454,
+        StartOutputNegated = 459,
         /// <summary>StartOutputReset.</summary>
-        StartOutputReset = 455,
+        StartOutputReset = 460,
         /// <summary>StartOutputSet.</summary>
-        StartOutputSet = 456,
+        StartOutputSet = 461,
         /// <summary>StartRising.</summary>
-        StartRising = 457,
+        StartRising = 462,
         /// <summary>StartThen.</summary>
-        StartThen = 458,
+        StartThen = 463,
         /// <summary>StartVerticalDashDot.</summary>
-        StartVerticalDashDot = 459,
+        StartVerticalDashDot = 464,
         /// <summary>StartVerticalLineDotted.</summary>
-        StartVerticalLineDotted = 460,
+        StartVerticalLineDotted = 465,
         /// <summary>StateContact.</summary>
-        StateContact = 461,
+        StateContact = 466,
         /// <summary>StateFallingEdgeContact.</summary>
-        StateFallingEdgeContact = 462,
+        StateFallingEdgeContact = 467,
         /// <summary>StateRisingEdgeContact.</summary>
-        StateRisingEdgeContact = 463,
+        StateRisingEdgeContact = 468,
         /// <summary>StepCounterBlock.</summary>
-        StepCounterBlock = 464,
+        StepCounterBlock = 469,
         /// <summary>Stop.</summary>
-        Stop = 465,
+        Stop = 470,
         /// <summary>Stor.</summary>
-        Stor = 466,
+        Stor = 471,
         /// <summary>SubRoutine.</summary>
-        SubRoutine = 467,
+        SubRoutine = 472,
         /// <summary>SubString.</summary>
-        SubString = 468,
+        SubString = 473,
         /// <summary>TAN.</summary>
-        TAN = 469,
+        TAN = 474,
         /// <summary>Same as TAN.</summary>
         Tan = TAN,
         /// <summary>TargetStep.</summary>
-        TargetStep = 470,
+        TargetStep = 475,
         /// <summary>TestEquality.</summary>
-        TestEquality = 471,
+        TestEquality = 476,
         /// <summary>TestInequality.</summary>
-        TestInequality = 472,
+        TestInequality = 477,
         /// <summary>TestInferiority.</summary>
-        TestInferiority = 473,
+        TestInferiority = 478,
         /// <summary>TestInferiorityOrEq.</summary>
-        TestInferiorityOrEq = 474,
+        TestInferiorityOrEq = 479,
         /// <summary>TestSuperiority.</summary>
-        TestSuperiority = 475,
+        TestSuperiority = 480,
         /// <summary>TestSuperiorityOrEq.</summary>
-        TestSuperiorityOrEq = 476,
+        TestSuperiorityOrEq = 481,
         /// <summary>Then.</summary>
-        Then = 477,
+        Then = 482,
         /// <summary>ThenClause.</summary>
-        ThenClause = 478,
+        ThenClause = 483,
         /// <summary>ThenIlLineElement.</summary>
-        ThenIlLineElement = 479,
+        ThenIlLineElement = 484,
         /// <summary>TransitionFallingEdge.</summary>
-        TransitionFallingEdge = 480,
+        TransitionFallingEdge = 485,
         /// <summary>TransitionRisingEdge.</summary>
-        TransitionRisingEdge = 481,
+        TransitionRisingEdge = 486,
         /// <summary>True.</summary>
-        True = 482,
+        True = 487,
         /// <summary>UO_FBD_HIGH.</summary>
-        UO_FBD_HIGH = 483,
+        UO_FBD_HIGH = 488,
         /// <summary>UO_NORM_X.</summary>
-        UO_NORM_X = 484,
+        UO_NORM_X = 489,
         /// <summary>UO_SCALE_X.</summary>
-        UO_SCALE_X = 485,
+        UO_SCALE_X = 490,
         /// <summary>UdfCounter.</summary>
-        UdfCounter = 486,
+        UdfCounter = 491,
         /// <summary>UdfDrum.</summary>
-        UdfDrum = 487,
+        UdfDrum = 492,
         /// <summary>UdfFastCounter.</summary>
-        UdfFastCounter = 488,
+        UdfFastCounter = 493,
         /// <summary>UdfFrequencyGenerator.</summary>
-        UdfFrequencyGenerator = 489,
+        UdfFrequencyGenerator = 494,
         /// <summary>UdfHighSpeedCounter.</summary>
-        UdfHighSpeedCounter = 490,
+        UdfHighSpeedCounter = 495,
         /// <summary>UdfMessage.</summary>
-        UdfMessage = 491,
+        UdfMessage = 496,
         /// <summary>UdfPlsFunctionBlock.</summary>
-        UdfPlsFunctionBlock = 492,
+        UdfPlsFunctionBlock = 497,
         /// <summary>UdfPwmFunctionBlock.</summary>
-        UdfPwmFunctionBlock = 493,
+        UdfPwmFunctionBlock = 498,
         /// <summary>UdfRegister.</summary>
-        UdfRegister = 494,
+        UdfRegister = 499,
         /// <summary>UdfShiftRegister.</summary>
-        UdfShiftRegister = 495,
+        UdfShiftRegister = 500,
         /// <summary>UdfStepCounter.</summary>
-        UdfStepCounter = 496,
+        UdfStepCounter = 501,
         /// <summary>UdfTemplateFunctionBlock.</summary>
-        UdfTemplateFunctionBlock = 497,
+        UdfTemplateFunctionBlock = 502,
         /// <summary>UdfTimerFunctionBlock.</summary>
-        UdfTimerFunctionBlock = 498,
+        UdfTimerFunctionBlock = 503,
         /// <summary>UdfUserDefineFunctionBlock.</summary>
-        UdfUserDefineFunctionBlock = 499,
+        UdfUserDefineFunctionBlock = 504,
         /// <summary>UnusedFunctionBlock.</summary>
-        UnusedFunctionBlock = 500,
+        UnusedFunctionBlock = 505,
         /// <summary>UserFunction.</summary>
-        UserFunction = 501,
+        UserFunction = 506,
         /// <summary>VerticalBottomLeft.</summary>
-        VerticalBottomLeft = 502,
+        VerticalBottomLeft = 507,
         /// <summary>VerticalBottomRight.</summary>
-        VerticalBottomRight = 503,
+        VerticalBottomRight = 508,
         /// <summary>VerticalBottomRightLeft.</summary>
-        VerticalBottomRightLeft = 504,
+        VerticalBottomRightLeft = 509,
         /// <summary>VerticalConnectorClosed.</summary>
-        VerticalConnectorClosed = 505,
+        VerticalConnectorClosed = 510,
         /// <summary>VerticalDown.</summary>
-        VerticalDown = 506,
+        VerticalDown = 511,
         /// <summary>VerticalDownLeft.</summary>
-        VerticalDownLeft = 507,
+        VerticalDownLeft = 512,
         /// <summary>VerticalDownRight.</summary>
-        VerticalDownRight = 508,
+        VerticalDownRight = 513,
         /// <summary>VerticalDownRightLeft.</summary>
-        VerticalDownRightLeft = 509,
+        VerticalDownRightLeft = 514,
         /// <summary>VerticalDownUp.</summary>
-        VerticalDownUp = 510,
+        VerticalDownUp = 515,
         /// <summary>VerticalDownUpCenter.</summary>
-        VerticalDownUpCenter = 511,
+        VerticalDownUpCenter = 516,
         /// <summary>VerticalDownUpLeft.</summary>
-        VerticalDownUpLeft = 512,
+        VerticalDownUpLeft = 517,
         /// <summary>VerticalDownUpRight.</summary>
-        VerticalDownUpRight = 513,
+        VerticalDownUpRight = 518,
         /// <summary>VerticalDownUpRightLeft.</summary>
-        VerticalDownUpRightLeft = 514,
+        VerticalDownUpRightLeft = 519,
         /// <summary>VerticalSelector.</summary>
-        VerticalSelector = 515,
+        VerticalSelector = 520,
         /// <summary>VerticalTopLeft.</summary>
-        VerticalTopLeft = 516,
+        VerticalTopLeft = 521,
         /// <summary>VerticalTopRight.</summary>
-        VerticalTopRight = 517,
+        VerticalTopRight = 522,
         /// <summary>VerticalTopRightLeft.</summary>
-        VerticalTopRightLeft = 518,
+        VerticalTopRightLeft = 523,
         /// <summary>VerticalUp.</summary>
-        VerticalUp = 519,
+        VerticalUp = 524,
         /// <summary>VerticalUpLeft.</summary>
-        VerticalUpLeft = 520,
+        VerticalUpLeft = 525,
         /// <summary>VerticalUpRight.</summary>
-        VerticalUpRight = 521,
+        VerticalUpRight = 526,
         /// <summary>Virtual.</summary>
-        Virtual = 522,
+        Virtual = 527,
         /// <summary>WIRE_AFTER.</summary>
-        WIRE_AFTER = 523,
+        WIRE_AFTER = 528,
         /// <summary>While.</summary>
-        While = 524,
+        While = 529,
         /// <summary>WhileLabel.</summary>
-        WhileLabel = 525,
+        WhileLabel = 530,
         /// <summary>Wire.</summary>
-        Wire = 526,
+        Wire = 531,
         /// <summary>WriteReadVarBasic.</summary>
-        WriteReadVarBasic = 527,
+        WriteReadVarBasic = 532,
         /// <summary>WriteVarBasic.</summary>
-        WriteVarBasic = 528,
+        WriteVarBasic = 533,
         /// <summary>XorContact.</summary>
-        XorContact = 529,
+        XorContact = 534,
         /// <summary>Zoom.</summary>
-        Zoom = 530,
+        Zoom = 535,
         /// <summary>forLblelment.</summary>
-        forLblelment = 531,
+        forLblelment = 536,
         /// <summary>lad_Discrete.</summary>
-        lad_Discrete = 532
+        lad_Discrete = 537
     }
 }
