@@ -673,7 +673,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                                     // controller now holds.
                                                     rung.InitialInstructionLineList = CreateStringListWithInstructionLines(idlLadderRung.InstructionLines);
                                                     rung.Entity.CompiledInstructionList.Clear();
-                                                    idlLadderRung.Comments.ForEach(item => rung.Entity.CompiledInstructionList.Add(item.InstructionLine));
+                                                    idlLadderRung.InstructionLines.ToList().ForEach(item => rung.Entity.CompiledInstructionList.Add(item.InstructionLine));
                                                     ((IlLadderController)rung.PouController).RegisterInstructionLinesEvents(rung.Entity, rung.LocalId);
                                                     rung.RungViewModel.HasInvalidChanges = false;
                                                     rung.RungViewModel.HasPendingChanges = false;

@@ -15,7 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         #region Fields
         private ObservableCollectionExtended<InstructionLineEntity> _instructionLines;
         private ObservableCollectionExtended<LadderEntity> _ladderElements;
-        private List<InstructionLineEntity> _comments;
         private List<string> _compiledInstructionList;
         private List<string> _bodyCompiledInstructions;
         private int _rungIndex;
@@ -34,7 +33,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         {
             _instructionLines = new ObservableCollectionExtended<InstructionLineEntity>();
             _ladderElements = new ObservableCollectionExtended<LadderEntity>();
-            _comments = new List<InstructionLineEntity>();
             _compiledInstructionList = new List<string>();
             _bodyCompiledInstructions = new List<string>();
             _name = string.Empty;
@@ -57,13 +55,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         {
             get { return _ladderElements; }
             set { SetProperty(ref _ladderElements, value, "LadderElements"); }
-        }
-
-        /// <summary>Comment lines of the rung.</summary>
-        public List<InstructionLineEntity> Comments
-        {
-            get { return _comments; }
-            set { _comments = value; }
         }
 
         /// <summary>Instructions the rung was last compiled into.</summary>
@@ -155,7 +146,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
             };
             clone.InstructionLines.AddRange(InstructionLines.Select(line => line.Clone()));
             clone.LadderElements.AddRange(LadderElements.Select(cell => cell.Clone()));
-            clone.Comments.AddRange(Comments.Select(line => line.Clone()));
             clone.CompiledInstructionList.AddRange(CompiledInstructionList);
             clone.BodyCompiledInstructions.AddRange(BodyCompiledInstructions);
             return clone;
