@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 
@@ -12,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
     /// type, its address in the block and the pins of its kind.
     /// </summary>
     [Serializable]
-    public class TemplateFunctionBlock : BasePlcObject
+    public class TemplateFunctionBlock
     {
         /// <summary>Creates an empty template.</summary>
         public TemplateFunctionBlock()
@@ -38,6 +37,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
             ExtensionsDoubleWord = new List<string>(source.ExtensionsDoubleWord);
             InternalFunctionBlock = source.InternalFunctionBlock;
         }
+
+        /// <summary>Address of the block in the user function block (%name + template address).</summary>
+        public string Address { get; set; }
+
+        /// <summary>Index of the block among the local blocks of its kind.</summary>
+        public int Index { get; set; }
+
+        /// <summary>Comment of the block.</summary>
+        public string Comment { get; set; }
 
         /// <summary>Kind of the function block.</summary>
         public ProgramElementTypes Type { get; set; }
