@@ -96,7 +96,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
 
         private static bool IsActionName(string name)
         {
-            if (name == "CoilCreate" || name == "CoilInsert" || name == "CoilRemove")
+            if (name == "CoilCreate" || name == "CoilInsert" || name == "CoilRemove" || name == "ContactOrCoil")
             {
                 return false;
             }
