@@ -41,7 +41,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
             : base(source.Id)
         {
             CopyValues(source);
-            RungEntities.AddRange(source.RungEntities);
+            foreach (var rung in source.RungEntities)
+            {
+                RungEntities.Add(rung);
+            }
             CopySubroutine(source);
         }
 

@@ -153,7 +153,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         protected void CopyFrom(IlLadderPou source)
         {
             CopyValues(source);
-            _rungEntities.AddRange(source.RungEntities.Select(rung => rung.Clone()));
+            foreach (var rung in source.RungEntities)
+            {
+                _rungEntities.Add(rung.Clone());
+            }
         }
 
         /// <summary>

@@ -144,8 +144,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
                 MainComment = MainComment,
                 IsLadderSelected = IsLadderSelected
             };
-            clone.InstructionLines.AddRange(InstructionLines.Select(line => line.Clone()));
-            clone.LadderElements.AddRange(LadderElements.Select(cell => cell.Clone()));
+            foreach (var line in InstructionLines)
+            {
+                clone.InstructionLines.Add(line.Clone());
+            }
+            foreach (var cell in LadderElements)
+            {
+                clone.LadderElements.Add(cell.Clone());
+            }
             clone.CompiledInstructionList.AddRange(CompiledInstructionList);
             clone.BodyCompiledInstructions.AddRange(BodyCompiledInstructions);
             return clone;
