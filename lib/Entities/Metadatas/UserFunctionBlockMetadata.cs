@@ -20,8 +20,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Metadatas
             Outputs = new ObservableCollection<UserDefineFunctionBlockOutput>();
             InputObjects = new ObservableCollection<UserFunctionObject>();
             OutputObjects = new ObservableCollection<UserFunctionObject>();
-            UserFunctionObjects = new List<UserFunctionObject>();
-            LocalFBInternalObjects = new List<InstanceFunctionBlock>();
+            UserFunctionObjects = new ObservableCollection<UserFunctionObject>();
+            LocalFBInternalObjects = new ObservableCollection<InstanceFunctionBlock>();
         }
 
         /// <summary>Name of the user function block definition.</summary>
@@ -55,9 +55,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Metadatas
         public ObservableCollection<UserFunctionObject> OutputObjects { get; set; }
 
         /// <summary>Objects of the instance.</summary>
-        public List<UserFunctionObject> UserFunctionObjects { get; set; }
+        public ObservableCollection<UserFunctionObject> UserFunctionObjects { get; set; }
 
         /// <summary>Function blocks local to the instance.</summary>
-        public List<InstanceFunctionBlock> LocalFBInternalObjects { get; set; }
+        public ObservableCollection<InstanceFunctionBlock> LocalFBInternalObjects { get; set; }
     }
 }

@@ -11,8 +11,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
     /// type, its address in the block and the pins of its kind.
     /// </summary>
     [Serializable]
-    public class TemplateFunctionBlock
+    public class TemplateFunctionBlock : EntityId
     {
+        private string _address;
+        private int _index;
+        private string _comment;
+
         /// <summary>Creates an empty template.</summary>
         public TemplateFunctionBlock()
         {
@@ -39,13 +43,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
         }
 
         /// <summary>Address of the block in the user function block (%name + template address).</summary>
-        public string Address { get; set; }
+        public string Address
+        {
+            get { return _address; }
+            set { SetProperty(ref _address, value, "Address"); }
+        }
 
         /// <summary>Index of the block among the local blocks of its kind.</summary>
-        public int Index { get; set; }
+        public int Index
+        {
+            get { return _index; }
+            set { SetProperty(ref _index, value, "Index"); }
+        }
 
         /// <summary>Comment of the block.</summary>
-        public string Comment { get; set; }
+        public string Comment
+        {
+            get { return _comment; }
+            set { SetProperty(ref _comment, value, "Comment"); }
+        }
 
         /// <summary>Kind of the function block.</summary>
         public ProgramElementTypes Type { get; set; }
