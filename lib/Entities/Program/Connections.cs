@@ -112,43 +112,47 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         InputOrLowerInput = 4096,
         /// <summary>InputOutput.</summary>
         InputOutput = 8192,
+        /// <summary>IsLastValidatedRung.</summary>
+        IsLastValidatedRung = 16384,
         /// <summary>LeftAbove.</summary>
-        LeftAbove = 16384,
+        LeftAbove = 32768,
         /// <summary>LeftBelow.</summary>
-        LeftBelow = 32768,
+        LeftBelow = 65536,
         /// <summary>LeftHorizontal.</summary>
-        LeftHorizontal = 65536,
+        LeftHorizontal = 131072,
         /// <summary>LeftVertical.</summary>
-        LeftVertical = 131072,
+        LeftVertical = 262144,
         /// <summary>LowerInput.</summary>
-        LowerInput = 262144,
+        LowerInput = 524288,
         /// <summary>LowerOutput.</summary>
-        LowerOutput = 524288,
+        LowerOutput = 1048576,
         /// <summary>MergeNode.</summary>
-        MergeNode = 1048576,
+        MergeNode = 2097152,
         /// <summary>OutputLeft.</summary>
-        OutputLeft = 2097152,
+        OutputLeft = 4194304,
         /// <summary>RightAbove.</summary>
-        RightAbove = 4194304,
+        RightAbove = 8388608,
         /// <summary>RightBelow.</summary>
-        RightBelow = 8388608,
+        RightBelow = 16777216,
         /// <summary>RightHorizontal.</summary>
-        RightHorizontal = 16777216,
+        RightHorizontal = 33554432,
         /// <summary>RightStype.</summary>
-        RightStype = 33554432,
+        RightStype = 67108864,
         /// <summary>RightVertical.</summary>
-        RightVertical = 67108864,
+        RightVertical = 134217728,
         /// <summary>RightVerticalFeedBelow.</summary>
-        RightVerticalFeedBelow = 134217728,
+        RightVerticalFeedBelow = 268435456,
         /// <summary>SecondConnectionPresent.</summary>
-        SecondConnectionPresent = 268435456,
+        SecondConnectionPresent = 536870912,
         /// <summary>SignalFlow.</summary>
-        SignalFlow = 536870912,
+        SignalFlow = 1073741824,
         /// <summary>Starting.</summary>
-        Starting = 1073741824,
+        Starting = 2147483648,
         /// <summary>ThirdConnectionPresent.</summary>
-        ThirdConnectionPresent = 2147483648,
+        ThirdConnectionPresent = 4294967296,
+        /// <summary>TypeForAll.</summary>
+        TypeForAll = 8589934592,
         /// <summary>UpperOutput.</summary>
-        UpperOutput = 4294967296
+        UpperOutput = 17179869184
     }
 }

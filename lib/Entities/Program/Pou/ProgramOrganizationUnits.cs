@@ -91,6 +91,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
         }
 
         /// <summary>
+        /// Deep copy of the POU with a new identity.
+        /// </summary>
+        public ProgramOrganizationUnits Clone()
+        {
+            return CloneUnit();
+        }
+
+        /// <summary>
+        /// Deep copy of the POU with a new identity, as its own kind.
+        /// </summary>
+        protected abstract ProgramOrganizationUnits CloneUnit();
+
+        /// <summary>
         /// Moves the POU to <paramref name="pouIndex"/>.
         /// </summary>
         public virtual void UpdatePouIndex(int pouIndex)

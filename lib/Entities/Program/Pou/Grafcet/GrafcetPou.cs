@@ -93,6 +93,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
             }
         }
 
+        /// <inheritdoc/>
+        protected override ProgramOrganizationUnits CloneUnit()
+        {
+            return new GrafcetPou(this);
+        }
+
         /// <summary>
         /// Elements of the chart of type <typeparamref name="T"/>.
         /// </summary>

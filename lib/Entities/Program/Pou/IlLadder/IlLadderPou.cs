@@ -142,9 +142,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         /// <summary>
         /// Deep copy with a new identity.
         /// </summary>
-        public virtual IlLadderPou Clone()
+        public new virtual IlLadderPou Clone()
         {
             return new IlLadderPou(this);
+        }
+
+        /// <inheritdoc/>
+        protected override ProgramOrganizationUnits CloneUnit()
+        {
+            return Clone();
         }
 
         /// <summary>
