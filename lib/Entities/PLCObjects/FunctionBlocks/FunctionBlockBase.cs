@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
 {
@@ -16,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// its elements with it.
     /// </summary>
     [Serializable]
-    public abstract class FunctionBlockBase : BasePlcObject, IFunctionBlock, IFunctionBlockMonitorable
+    public abstract class FunctionBlockBase : BasePlcObject, IFunctionBlock, IFunctionBlockMonitorable, ICopyableFunctionBlock
     {
         #region Fields
 
@@ -120,6 +121,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// Takes the configuration of another block of the same type (address, index, symbol and
+        /// comment stay).
+        /// </summary>
+        public void LoadConfiguration(object source)
+        {
+            FunctionBlockConfiguration.Copy(this, source);
+        }
 
         /// <summary>
         /// Gets the name of the block type.

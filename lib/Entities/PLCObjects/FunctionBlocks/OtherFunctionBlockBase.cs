@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
 {
@@ -11,7 +12,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// named by the block's address followed by the pin name (e.g. "%TM0.Q").
     /// </summary>
     [Serializable]
-    public abstract class OtherFunctionBlockBase : BasePlcObject, IOtherFunctionBlock
+    public abstract class OtherFunctionBlockBase : BasePlcObject, IOtherFunctionBlock, ICopyableFunctionBlock
     {
         #region Properties
 
@@ -78,6 +79,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// Takes the configuration of another block of the same type (address, index, symbol and
+        /// comment stay).
+        /// </summary>
+        public void LoadConfiguration(object source)
+        {
+            FunctionBlockConfiguration.Copy(this, source);
+        }
 
         /// <summary>
         /// Builds a read-only list of pin names.

@@ -1,4 +1,5 @@
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using System;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
@@ -9,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// PID controller: measurement, setpoint, corrector, limits, alarms and outputs.
     /// </summary>
     [Serializable]
-    public class Pid : BasePlcObject, IConfigurableObject
+    public class Pid : BasePlcObject, IConfigurableObject, ICopyableFunctionBlock
     {
         #region Fields
 
@@ -751,6 +752,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         public bool IsConfigured
         {
             get { return !string.IsNullOrEmpty(Measurement) && (!string.IsNullOrEmpty(AnalogOutput) || (PwmOutputEnabled && !string.IsNullOrEmpty(PwmOutputBit))); }
+        }
+
+        /// <summary>
+        /// Takes the configuration of another block of the same type (address, index, symbol and
+        /// comment stay).
+        /// </summary>
+        public void LoadConfiguration(object source)
+        {
+            FunctionBlockConfiguration.Copy(this, source);
         }
 
         #endregion

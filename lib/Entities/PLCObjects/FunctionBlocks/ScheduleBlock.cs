@@ -1,3 +1,4 @@
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using System;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
@@ -8,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// Schedule block: sets an output bit on chosen days between two dates.
     /// </summary>
     [Serializable]
-    public class ScheduleBlock : BasePlcObject
+    public class ScheduleBlock : BasePlcObject, ICopyableFunctionBlock
     {
         #region Fields
 
@@ -202,6 +203,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
                     RaisePropertyChanged("Sunday");
                 }
             }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Takes the configuration of another block of the same type (address, index, symbol and
+        /// comment stay).
+        /// </summary>
+        public void LoadConfiguration(object source)
+        {
+            FunctionBlockConfiguration.Copy(this, source);
         }
 
         #endregion

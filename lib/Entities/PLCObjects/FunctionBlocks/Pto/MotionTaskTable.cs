@@ -1,3 +1,4 @@
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -9,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
     /// Motion task table: the steps a motion block plays on pulse output axes.
     /// </summary>
     [Serializable]
-    public class MotionTaskTable : BasePlcObject, IMotionTaskTable, IConfigurableObject
+    public class MotionTaskTable : BasePlcObject, IMotionTaskTable, IConfigurableObject, ICopyableFunctionBlock
     {
         #region Fields
 
@@ -142,6 +143,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             var clone = (MotionTaskTable)base.Clone();
             clone._motionSteps = new ObservableCollection<MotionStep>(_motionSteps.Select(s => new MotionStep { Step = s.Step, Type = s.Type, Pto = s.Pto, Pos = s.Pos, Distance = s.Distance, Vel = s.Vel, Acc = s.Acc, Dec = s.Dec, JerkRatio = s.JerkRatio, Next = s.Next, Delay = s.Delay, Event = s.Event }));
             return clone;
+        }
+
+        /// <summary>
+        /// Takes the configuration of another block of the same type (address, index, symbol and
+        /// comment stay).
+        /// </summary>
+        public void LoadConfiguration(object source)
+        {
+            FunctionBlockConfiguration.Copy(this, source);
         }
 
         #endregion
