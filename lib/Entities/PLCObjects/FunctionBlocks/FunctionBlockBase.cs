@@ -132,6 +132,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         }
 
         /// <summary>
+        /// Gets whether the configuration is that of a new block of the same type.
+        /// </summary>
+        public override bool IsConfigurationByDefault()
+        {
+            return FunctionBlockConfiguration.IsDefault(this);
+        }
+
+        /// <summary>
         /// Gets the name of the block type.
         /// </summary>
         public virtual string GetLocalizedName()

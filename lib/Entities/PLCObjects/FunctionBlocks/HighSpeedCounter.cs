@@ -233,6 +233,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         }
 
         /// <summary>
+        /// Gets whether the counter has no counting function, whatever its other settings.
+        /// </summary>
+        public override bool IsConfigurationByDefault()
+        {
+            return Type == HscTypeEnum.None;
+        }
+
+        /// <summary>
         /// Gets whether a counting function is chosen for the counter.
         /// </summary>
         [XmlIgnore]

@@ -90,6 +90,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         }
 
         /// <summary>
+        /// Gets whether the configuration is that of a new block of the same type.
+        /// </summary>
+        public override bool IsConfigurationByDefault()
+        {
+            return FunctionBlockConfiguration.IsDefault(this);
+        }
+
+        /// <summary>
         /// Builds a read-only list of pin names.
         /// </summary>
         protected static IList<string> Names(params string[] names)

@@ -218,6 +218,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             FunctionBlockConfiguration.Copy(this, source);
         }
 
+        /// <summary>
+        /// Gets whether the configuration is that of a new block of the same type.
+        /// </summary>
+        public override bool IsConfigurationByDefault()
+        {
+            return FunctionBlockConfiguration.IsDefault(this);
+        }
+
         #endregion
     }
 }
