@@ -36,12 +36,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             AddOutput("Done");
             AddOutput("Busy");
             AddOutput("Error");
-            _day = AddParameter<int>("Day", "Day", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _month = AddParameter<int>("Month", "Month", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _year = AddParameter<int>("Year", "Year", TypeClass.DInt, AccessRight.ReadWrite, 2000);
-            _hours = AddParameter<int>("Hours", "Hours", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _minutes = AddParameter<int>("Minutes", "Minutes", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _seconds = AddParameter<int>("Seconds", "Seconds", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _day = AddParameter<int>("Day", "Day", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _month = AddParameter<int>("Month", "Month", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _year = AddParameter<int>("Year", "Year", TypeClass.Dword, AccessRight.ReadWrite, 2000);
+            _hours = AddParameter<int>("Hours", "Hours", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _minutes = AddParameter<int>("Minutes", "Minutes", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _seconds = AddParameter<int>("Seconds", "Seconds", TypeClass.Dword, AccessRight.ReadWrite, 0);
         }
 
         #endregion

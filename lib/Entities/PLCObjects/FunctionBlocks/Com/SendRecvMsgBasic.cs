@@ -42,12 +42,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("Aborted");
             AddOutput("Error");
-            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
-            _quantityToSend = AddParameter<int>("QuantityToSend", "QuantityToSend", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _bufferToSend = AddParameter<int>("BufferToSend", "BufferToSend", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _sizeRecvBuffer = AddParameter<int>("SizeRecvBuffer", "SizeRecvBuffer", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _bufferToRecv = AddParameter<int>("BufferToRecv", "BufferToRecv", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
+            _quantityToSend = AddParameter<int>("QuantityToSend", "QuantityToSend", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _bufferToSend = AddParameter<int>("BufferToSend", "BufferToSend", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _sizeRecvBuffer = AddParameter<int>("SizeRecvBuffer", "SizeRecvBuffer", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _bufferToRecv = AddParameter<int>("BufferToRecv", "BufferToRecv", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.Dword, AccessRight.ReadWrite, 100);
         }
 
         #endregion

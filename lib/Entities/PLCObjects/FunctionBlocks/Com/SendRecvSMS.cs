@@ -48,12 +48,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("Aborted");
             AddOutput("Error");
-            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
-            _valueA = AddParameter<int>("ValueA", "ValueA", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _valueB = AddParameter<int>("ValueB", "ValueB", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _maskPhone = AddParameter<int>("MaskPhone", "MaskPhone", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _tableIndex = AddParameter<int>("TableIndex", "TableIndex", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
+            _valueA = AddParameter<int>("ValueA", "ValueA", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _valueB = AddParameter<int>("ValueB", "ValueB", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _maskPhone = AddParameter<int>("MaskPhone", "MaskPhone", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _tableIndex = AddParameter<int>("TableIndex", "TableIndex", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.Dword, AccessRight.ReadWrite, 100);
             _phoneNumbers = NewTable(SmsStringType.TelephoneNumber);
             _commands = NewTable(SmsStringType.CommandReply);
             _messages = NewTable(SmsStringType.CommandReply);

@@ -46,16 +46,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("Aborted");
             AddOutput("Error");
-            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
-            _remoteDeviceId = AddParameter<int>("RemoteDeviceId", "RemoteDeviceId", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
-            _firstReadObj = AddParameter<int>("FirstReadObj", "FirstReadObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _readQuantity = AddParameter<int>("ReadQuantity", "ReadQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _indexDataIn = AddParameter<int>("IndexDataIn", "IndexDataIn", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _firstWriteObj = AddParameter<int>("FirstWriteObj", "FirstWriteObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _writeQuantity = AddParameter<int>("WriteQuantity", "WriteQuantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _indexDataOut = AddParameter<int>("IndexDataOut", "IndexDataOut", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
+            _remoteDeviceId = AddParameter<int>("RemoteDeviceId", "RemoteDeviceId", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
+            _firstReadObj = AddParameter<int>("FirstReadObj", "FirstReadObj", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _readQuantity = AddParameter<int>("ReadQuantity", "ReadQuantity", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _indexDataIn = AddParameter<int>("IndexDataIn", "IndexDataIn", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _firstWriteObj = AddParameter<int>("FirstWriteObj", "FirstWriteObj", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _writeQuantity = AddParameter<int>("WriteQuantity", "WriteQuantity", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _indexDataOut = AddParameter<int>("IndexDataOut", "IndexDataOut", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.Dword, AccessRight.ReadWrite, 100);
         }
 
         #endregion

@@ -43,13 +43,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("Aborted");
             AddOutput("Error");
-            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
-            _remoteDeviceId = AddParameter<int>("RemoteDeviceId", "RemoteDeviceId", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
-            _firstObj = AddParameter<int>("FirstObj", "FirstObj", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _quantity = AddParameter<int>("Quantity", "Quantity", TypeClass.DInt, AccessRight.ReadWrite, 1);
-            _indexData = AddParameter<int>("IndexData", "IndexData", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.DInt, AccessRight.ReadWrite, 100);
+            _link = AddParameter<FBComLinkParameterEnums>("Link", "Link", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComLinkParameterEnums.SerialLine1);
+            _remoteDeviceId = AddParameter<int>("RemoteDeviceId", "RemoteDeviceId", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _objType = AddParameter<FBComObjTypeParameterEnums>("ObjType", "ObjType", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums.FBComObjTypeParameterEnums.Mw);
+            _firstObj = AddParameter<int>("FirstObj", "FirstObj", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _quantity = AddParameter<int>("Quantity", "Quantity", TypeClass.Dword, AccessRight.ReadWrite, 1);
+            _indexData = AddParameter<int>("IndexData", "IndexData", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _timeout = AddParameter<int>("Timeout", "Timeout", TypeClass.Dword, AccessRight.ReadWrite, 100);
         }
 
         #endregion

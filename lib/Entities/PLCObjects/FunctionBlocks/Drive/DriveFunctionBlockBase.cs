@@ -27,7 +27,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// </summary>
         protected DriveFunctionBlockBase()
         {
-            _axis = AddParameter<DriveAxis>("Axis", "Axis", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive.DriveAxis.None);
+            _axis = AddParameter<DriveAxis>("Axis", "Axis", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive.DriveAxis.None);
         }
 
         #endregion

@@ -35,9 +35,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Active");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _bufferMode = AddParameter<BufferMode>("BufferMode", "BufferMode", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.BufferMode.Aborting);
+            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _bufferMode = AddParameter<BufferMode>("BufferMode", "BufferMode", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.BufferMode.Aborting);
         }
 
         #endregion

@@ -41,15 +41,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Active");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _mode = AddParameter<HomeMode>("Mode", "Mode", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.HomeMode.PositionSetting);
-            _position = AddParameter<int>("Position", "Position", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _direction = AddParameter<Direction>("Direction", "Direction", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.Direction.Positive);
-            _highVelocity = AddParameter<int>("HighVelocity", "HighVelocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _lowVelocity = AddParameter<int>("LowVelocity", "LowVelocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _acceleration = AddParameter<int>("Acceleration", "Acceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _offset = AddParameter<int>("Offset", "Offset", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _mode = AddParameter<HomeMode>("Mode", "Mode", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.HomeMode.PositionSetting);
+            _position = AddParameter<int>("Position", "Position", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _direction = AddParameter<Direction>("Direction", "Direction", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.Direction.Positive);
+            _highVelocity = AddParameter<int>("HighVelocity", "HighVelocity", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _lowVelocity = AddParameter<int>("LowVelocity", "LowVelocity", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _acceleration = AddParameter<int>("Acceleration", "Acceleration", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _offset = AddParameter<int>("Offset", "Offset", TypeClass.Dword, AccessRight.ReadWrite, 0);
         }
 
         #endregion

@@ -35,9 +35,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Active");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _table = AddParameter<PtoMotionTaskTable>("Table", "Table", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoMotionTaskTable.Table0);
-            _startStep = AddParameter<int>("StartStep", "StartStep", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _endStep = AddParameter<int>("EndStep", "EndStep", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _table = AddParameter<PtoMotionTaskTable>("Table", "Table", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoMotionTaskTable.Table0);
+            _startStep = AddParameter<int>("StartStep", "StartStep", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _endStep = AddParameter<int>("EndStep", "EndStep", TypeClass.Dword, AccessRight.ReadWrite, 0);
         }
 
         #endregion

@@ -39,12 +39,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Active");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _velocity = AddParameter<int>("Velocity", "Velocity", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _acceleration = AddParameter<int>("Acceleration", "Acceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _direction = AddParameter<Direction>("Direction", "Direction", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.Direction.Positive);
-            _bufferMode = AddParameter<BufferMode>("BufferMode", "BufferMode", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.BufferMode.Aborting);
+            _velocity = AddParameter<int>("Velocity", "Velocity", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _acceleration = AddParameter<int>("Acceleration", "Acceleration", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _deceleration = AddParameter<int>("Deceleration", "Deceleration", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _jerkRatio = AddParameter<int>("JerkRatio", "JerkRatio", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _direction = AddParameter<Direction>("Direction", "Direction", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.Direction.Positive);
+            _bufferMode = AddParameter<BufferMode>("BufferMode", "BufferMode", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.BufferMode.Aborting);
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Valid");
             AddOutput("Busy");
             AddOutput("Error");
-            _parameterNumber = AddParameter<PtoParameter>("ParameterNumber", "ParameterNumber", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoParameter.CommandedPosition);
+            _parameterNumber = AddParameter<PtoParameter>("ParameterNumber", "ParameterNumber", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoParameter.CommandedPosition);
         }
 
         #endregion

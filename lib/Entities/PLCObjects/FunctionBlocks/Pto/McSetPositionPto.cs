@@ -31,7 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Done");
             AddOutput("Busy");
             AddOutput("Error");
-            _position = AddParameter<int>("Position", "Position", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _position = AddParameter<int>("Position", "Position", TypeClass.Dword, AccessRight.ReadWrite, 0);
         }
 
         #endregion

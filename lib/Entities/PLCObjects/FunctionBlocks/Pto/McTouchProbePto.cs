@@ -34,8 +34,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Busy");
             AddOutput("CommandAborted");
             AddOutput("Error");
-            _firstPosition = AddParameter<int>("FirstPosition", "FirstPosition", TypeClass.DInt, AccessRight.ReadWrite, 0);
-            _lastPosition = AddParameter<int>("LastPosition", "LastPosition", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _firstPosition = AddParameter<int>("FirstPosition", "FirstPosition", TypeClass.Dword, AccessRight.ReadWrite, 0);
+            _lastPosition = AddParameter<int>("LastPosition", "LastPosition", TypeClass.Dword, AccessRight.ReadWrite, 0);
         }
 
         #endregion

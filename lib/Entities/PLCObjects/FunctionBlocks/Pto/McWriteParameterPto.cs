@@ -32,8 +32,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
             AddOutput("Done");
             AddOutput("Busy");
             AddOutput("Error");
-            _parameterNumber = AddParameter<PtoParameter>("ParameterNumber", "ParameterNumber", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoParameter.CommandedPosition);
-            _parameterValue = AddParameter<int>("ParameterValue", "ParameterValue", TypeClass.DInt, AccessRight.ReadWrite, 0);
+            _parameterNumber = AddParameter<PtoParameter>("ParameterNumber", "ParameterNumber", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoParameter.CommandedPosition);
+            _parameterValue = AddParameter<int>("ParameterValue", "ParameterValue", TypeClass.Dword, AccessRight.ReadWrite, 0);
         }
 
         #endregion

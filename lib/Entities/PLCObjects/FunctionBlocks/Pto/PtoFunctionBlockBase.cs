@@ -27,7 +27,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// </summary>
         protected PtoFunctionBlockBase()
         {
-            _axis = AddParameter<PtoAxis>("Axis", "Axis", TypeClass.EnumValue, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoAxis.Pto0);
+            _axis = AddParameter<PtoAxis>("Axis", "Axis", TypeClass.Int, AccessRight.ReadWrite, global::JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto.PtoAxis.Pto0);
         }
 
         #endregion
