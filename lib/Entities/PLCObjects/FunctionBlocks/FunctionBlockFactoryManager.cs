@@ -63,6 +63,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             Register(() => new SendRecvSMS());
             Register(() => new RtcFunctionBlock());
             Register(() => new DataLoggingBlock());
+
+            // The steps of a motion task table name the block that plays them.
+            _baseAddresses[ProgramElementTypes.MoveAbsoluteConf] = _baseAddresses[ProgramElementTypes.Fb_McMoveAbsolutePto];
+            _baseAddresses[ProgramElementTypes.MoveRelativeConf] = _baseAddresses[ProgramElementTypes.Fb_McMoveRelativePto];
+            _baseAddresses[ProgramElementTypes.MoveVelocityConf] = _baseAddresses[ProgramElementTypes.Fb_McMoveVelocityPto];
         }
 
         #endregion
@@ -90,7 +95,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         /// </summary>
         public IEnumerable<string> FunctionBlockBaseAddresses
         {
-            get { return _baseAddresses.Values.ToList(); }
+            get { return _baseAddresses.Values.Distinct().ToList(); }
         }
 
         #endregion
@@ -149,11 +154,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             }
 
             string prefix = name.Substring(0, end);
-            foreach (var pair in _baseAddresses)
+            foreach (var factory in _factories)
             {
-                if (string.Equals(pair.Value, prefix, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(_baseAddresses[factory.Key], prefix, StringComparison.OrdinalIgnoreCase))
                 {
-                    var functionBlock = _factories[pair.Key]();
+                    var functionBlock = factory.Value();
                     int index;
                     functionBlock.Index = end < name.Length && int.TryParse(name.Substring(end), NumberStyles.None, CultureInfo.InvariantCulture, out index) ? index : 0;
                     return functionBlock;
