@@ -197,7 +197,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.FunctionnalLevel
             // result gives descending order. Only values accepted by Supports.IsSupported are
             // kept.
             var managementLevelAvailable = Enum.GetValues(typeof(ManagementLevel)).Cast<ManagementLevel>()
-                .Where(m => Supports.IsSupported(m)).ToArray();
+                .Where(m => Supports.IsSupported(m)).Distinct().ToArray();
 
             // Reverse sort the management level values
             Array.Reverse(managementLevelAvailable);
