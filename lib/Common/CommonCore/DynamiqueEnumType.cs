@@ -1,0 +1,25 @@
+namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
+{
+    /// <summary>
+    /// A value of an enumeration whose members come from data (the hardware catalogue): a name and
+    /// its number.
+    /// </summary>
+    public class DynamiqueEnumType
+    {
+        /// <summary>
+        /// Gets or sets the name of the value.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Gets or sets the number of the value.
+        /// </summary>
+        public int Value { get; set; }
+
+        /// <inheritdoc />
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}
