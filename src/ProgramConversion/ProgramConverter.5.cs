@@ -129,7 +129,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // level always requires multi-block conversion and a rung controller is present.
             if (newLadderElements.Count(i => i.IsFunctionBlock) == 1)
             {
-                if (!ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel) ||
+                if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel) ||
                      rungController == null)
                 {
                     result = ConvertFunctionBlockToIL(newLadderElements, colCount, useGraph);
@@ -216,11 +216,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             {
                 // This path needs a rung controller. It is taken for more than one function block,
                 // or for any rung when the management level always uses multi-block conversion.
-                if ((newLadderElements.Count(i => i.IsFunctionBlock) > 1) || ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
+                if ((newLadderElements.Count(i => i.IsFunctionBlock) > 1) || JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
                 {
                     // Several blocks in one rung are rejected outright when the functional level
                     // does not support blocks in series.
-                    if (!ManagementLevel.Supports.SupportsMultiFbInSerial(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiFbInSerial(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
                     {
                         result = new ILConversionResult();
                         result.AddLadderError(LocalizationResources.MultipleFbBadFunctionalLevel);

@@ -76,7 +76,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 bool isRisingFalling = fullValue.StartsWith("RISING") || fullValue.StartsWith("FALLING");
                 if (isRisingFalling)
                 {
-                    if (!ManagementLevel.Supports.SupportsRisingFalling(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsRisingFalling(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                     {
                         string compatibilityIssue = LocalizationResources.RisingFallingFunctionnalLevelError;
                         result.AddError(compatibilityIssue, false);
@@ -99,7 +99,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 bool instructionContainsSchedule = fullValue.Contains("%SCH"); // Check if rung contains schedule block
                 // The regex below runs only when the project's level lacks runtime schedules. In
                 // that case only the listed extension fields are refused; a plain %SCH use passes.
-                if (instructionContainsSchedule && !ManagementLevel.Supports.SupportsRuntimeSchedule(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+                if (instructionContainsSchedule && !JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsRuntimeSchedule(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                 {
                     Regex scheduleBlockIndexRegex = new Regex(@"%SCH\d+.(STARTDAY|STARTMONTH|STARTHOUR|STARTMIN|ENDDAY|ENDMONTH|ENDHOUR|ENDMIN|DOW)");
                     if (scheduleBlockIndexRegex.IsMatch(fullValue))
@@ -249,7 +249,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                         Match match = InstructionConstants.LoopsAndConditionsRegex.Match(pairValue);
                         if (match.Success)
                         {
-                            if (!ManagementLevel.Supports.SupportsLoopsConditions(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+                            if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsLoopsConditions(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                             {
                                 string loopCondCompatibilityIssue = LocalizationResources.LoopCondFunctionnalLevelError;
                                 result.AddError(loopCondCompatibilityIssue, false);
@@ -776,7 +776,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                             }
 
                             bool isMemoryBitIndex = OperandTypeHelpers.ItsOperandType(word) == SimpleOperandType.MemoryBitIndex;
-                            bool supportMemoryBitIndex = ManagementLevel.Supports.SupportsMemoryBitIndex(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel);
+                            bool supportMemoryBitIndex = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMemoryBitIndex(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel);
                             if (isMemoryBitIndex && !supportMemoryBitIndex)
                             {
                                 result.AddError(

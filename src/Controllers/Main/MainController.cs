@@ -1903,7 +1903,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 };
 
                 string commercialReference = CurrentProject.HardwareConfiguration.Plc.Cpu.Reference;
-                Common.CommonCore.ManagementLevel.ManagementLevel currentManagementLevel = CurrentProject.ManagementLevel;
+                JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.ManagementLevel currentManagementLevel = CurrentProject.ManagementLevel;
 
                 // Two descriptors are built from the same CPU reference and given the same
                 // management level. One is passed as the new state and one as the old state to

@@ -409,7 +409,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
             // When the project's management level does not support modes, OneShot and ModuloLoop
             // are always removed, whatever the CPU allows.
-            if (ManagementLevel.Supports.SupportsHscModes(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+            if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsHscModes(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
             {
                 // Each mode the CPU does not allow is left out of the list. Both tests are run
                 // again in the later branches, so each CPU check may be called more than once.
@@ -681,7 +681,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         {
             // This restriction applies only when modes are supported, and only to the QuadCodeur
             // type in Dual or ModuloLoop mode with QuadX1 selected.
-            if(ManagementLevel.Supports.SupportsHscModes(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+            if(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsHscModes(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
             {
             if (_viewModelType == HscViewModelTypeEnum.QuadCodeur)
             {

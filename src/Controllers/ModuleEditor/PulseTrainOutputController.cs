@@ -423,13 +423,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             switch (newPulseTrainOutput.Type)
             {
                 case PtoTypeEnum.PTO:
-                    if (!ManagementLevel.Supports.SupportsPto(this.CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsPto(this.CurrentProject.ManagementLevel))
                     {
                         return string.Format(CommonLocalizationResources.ConfigurationErrorFllowingFL, CommonLocalizationResources.enumPTO, "2.0");
                     }
                     return string.Empty;
                 case PtoTypeEnum.FREQGEN:
-                    if (!ManagementLevel.Supports.SupportsFrequencyGenerator(this.CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsFrequencyGenerator(this.CurrentProject.ManagementLevel))
                     {
                         return string.Format(CommonLocalizationResources.ConfigurationErrorFllowingFL, CommonLocalizationResources.enumFREQGEN, "4.0");
                     }

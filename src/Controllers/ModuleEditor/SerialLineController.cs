@@ -720,7 +720,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         /// </summary>
         private bool CanModemBeConfigured()
         {
-            if (!ManagementLevel.Supports.SupportsModemOnSL2(CurrentProject.ManagementLevel))
+            if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsModemOnSL2(CurrentProject.ManagementLevel))
             {
                 return (_portNumber == 1);
             }

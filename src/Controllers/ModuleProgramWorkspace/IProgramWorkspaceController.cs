@@ -208,7 +208,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Occurs when [full screen change].
         /// </summary>
-        event EventHandler<Common.CommonCore.UndoRedo.OldValueNewValueChangingEventArgs<bool>> FullscreenModeChange;
+        event EventHandler<JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo.OldValueNewValueChangingEventArgs<bool>> FullscreenModeChange;
 
         /// <summary>
         /// Gets or sets a value indicating whether [show rungs informations].

@@ -61,7 +61,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					reportMessages.AddRange(pulseTrainOutputIoProvider.BuildReport());
 				}
 				
-				if (!ManagementLevel.Supports.SupportsHscModes(_cpuBehaviorViewModel.ManagementLevelSelected))
+				if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsHscModes(_cpuBehaviorViewModel.ManagementLevelSelected))
 				{
 					var hscModified = new List<HighSpeedCounter>();
 					var forbiddenTypes = new List<HscTypeEnum> { HscTypeEnum.QuadratureBinary1, HscTypeEnum.QuadraturePosition1, HscTypeEnum.Pulse, HscTypeEnum.QuadratureBinary2, HscTypeEnum.QuadraturePosition2, HscTypeEnum.QuadratureBinary4, HscTypeEnum.QuadraturePosition4 };
@@ -98,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 				// This check only warns. No correction is queued, so the EtherNet/IP and Modbus
 				// TCP mapping values stay unless something else erases them.
-				if (!ManagementLevel.Supports.SupportsEthIpModbusMapping(_cpuBehaviorViewModel.ManagementLevelSelected))
+				if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsEthIpModbusMapping(_cpuBehaviorViewModel.ManagementLevelSelected))
 				{
 					var ethernetEntity = currentPlcEntity.Cpu.EthernetConfiguration;
 					var ethernetIpEntity = ethernetEntity.EthernetIpEntity;
@@ -114,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				// SL2 is checked before the general modem check. The trailing 2 in the message is
 				// the serial line number, and clearing it also clears InitCommand so that no modem
 				// init string remains.
-				if (!ManagementLevel.Supports.SupportsModemOnSL2(_cpuBehaviorViewModel.ManagementLevelSelected) && secondSl != null && secondSl.ModemReference != "No Modem")
+				if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsModemOnSL2(_cpuBehaviorViewModel.ManagementLevelSelected) && secondSl != null && secondSl.ModemReference != "No Modem")
 				{
 					reportMessages.Add(new ReportMessage(DeviceMessageLevel.Warning, string.Format(CultureInfo.CurrentCulture, LocalizationResources.WarningEraseModemConfiguration,
 					2), true));
@@ -128,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 				// Warns only, for serial line 1, and queues no action. The TMH2GDB reference gets
 				// the display wording instead of the modem wording.
-				if (!ManagementLevel.Supports.SupportsModem(_cpuBehaviorViewModel.ManagementLevelSelected) && currentPlcEntity.SerialLineConfiguration.ModemReference != "No Modem")
+				if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsModem(_cpuBehaviorViewModel.ManagementLevelSelected) && currentPlcEntity.SerialLineConfiguration.ModemReference != "No Modem")
 				{
 					var resx = currentPlcEntity.SerialLineConfiguration.ModemReference == "TMH2GDB" ? LocalizationResources.WarningEraseDisplayConfiguration : LocalizationResources.WarningEraseModemConfiguration;
 					reportMessages.Add(new ReportMessage(DeviceMessageLevel.Warning, string.Format(CultureInfo.CurrentCulture, resx,
@@ -141,7 +141,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 				// TCP scanner removal takes precedence. When it applies, the serial and capacity
 				// checks below are skipped through else if.
-				if (!ManagementLevel.Supports.SupportsTcpIoScanner(_cpuBehaviorViewModel.ManagementLevelSelected) && ioScannerEntity is ModbusEntity)
+				if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsTcpIoScanner(_cpuBehaviorViewModel.ManagementLevelSelected) && ioScannerEntity is ModbusEntity)
 				{
 					reportMessages.Add(new ReportMessage(DeviceMessageLevel.Warning, string.Format(CultureInfo.CurrentCulture, LocalizationResources.WarningEraseIoScannerConfiguration), true));
 					actionsIfContinue.Add(() =>
@@ -213,7 +213,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 						}
 					});
 				}
-				else if (!ManagementLevel.Supports.SupportsSerialIoScanner(
+				else if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsSerialIoScanner(
 					_cpuBehaviorViewModel.ManagementLevelSelected) && ioScannerEntity != null)
 				{
 					reportMessages.Add(new ReportMessage(DeviceMessageLevel.Warning, string.Format(CultureInfo.CurrentCulture, LocalizationResources.WarningEraseIoScannerConfiguration), true));
@@ -323,8 +323,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				// numbering used in messages. An expander therefore shares the number of the
 				// module before it.
 				var expansionIndex = 0;
-				var supportsNegTempNtc = ManagementLevel.Supports.SupportsNegTempNtc(_cpuBehaviorViewModel.ManagementLevelSelected);
-				var supportsDIOBuffer = ManagementLevel.Supports.SupportsDIOBuffer(_cpuBehaviorViewModel.ManagementLevelSelected);
+				var supportsNegTempNtc = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsNegTempNtc(_cpuBehaviorViewModel.ManagementLevelSelected);
+				var supportsDIOBuffer = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDIOBuffer(_cpuBehaviorViewModel.ManagementLevelSelected);
 				foreach (var module in virtualizePlcEntity.Extensions)
 				{
 					if (!module.IsExpander)

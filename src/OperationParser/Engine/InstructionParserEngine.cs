@@ -630,7 +630,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
             else if (_multiOperandRanges.MultiFbAllowedOnline == true)
             {
                 // Levels without 32-bit udfb support reserve a single word for multi-fb.
-                if (ManagementLevel.Supports.SupportsUdfb32bits(_projectDescriptor.ManagementLevel) == false)
+                if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfb32bits(_projectDescriptor.ManagementLevel) == false)
                 {
                     addressUpperLimit = 1;
                 }
@@ -1462,7 +1462,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
             // use _addressTempUsedInRungWithMultipleFb count to find out if we are in a multi-fb project
             if (_addressTempUsedInRungWithMultipleFb.Any())
             {
-                if (ManagementLevel.Supports.SupportsMultiOpRanges(_projectDescriptor.ManagementLevel) == false)
+                if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiOpRanges(_projectDescriptor.ManagementLevel) == false)
                 {
                     totalReservedObjectSize = 1;
                 }
@@ -1491,7 +1491,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
                 // On management levels that support this, the reserved block is not added on top
                 // of the last temp word's index. Example: last temp %MW at index 199 gives 200
                 // here, and 200 + reserved on other levels.
-                if (ManagementLevel.Supports.FixesMemoryAllocationForcedBug(_projectDescriptor.ManagementLevel))
+                if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.FixesMemoryAllocationForcedBug(_projectDescriptor.ManagementLevel))
                 {
                     _memoryAllocationViewModel.MemoryAllocationEntity.TotalObjectNumber = lastMemoryWordUsedAsTempAddress.Index + 1;
                 }

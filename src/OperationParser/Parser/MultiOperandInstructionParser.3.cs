@@ -72,7 +72,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
             if (forcedCount > 0)
             {
                 // take the maximum choice and the used descriptor
-                if (ManagementLevel.Supports.SupportsMultiOpComp(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
+                if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiOpComp(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
                 {
                     // take the previous word in last index for multioperand
                     multiOperandAddressUsed.AddRange(MultiOperandHelper.GetSimpleOperandAddressUsed(string.Format("%MW{0}", (forcedCount - 1)), true));

@@ -27,7 +27,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             
             // Only one arrangement rule is checked: parallel blocks are tested only when the
             // management level allows blocks in series.
-            if (!ManagementLevel.Supports.SupportsMultiFbInSerial(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
+            if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiFbInSerial(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
             {
                 if (PreventSeveralFunctionBlockInSerial(rootFunctionBlocks))
                 {
@@ -44,7 +44,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                         }
                 }
             }
-            else if (!ManagementLevel.Supports.SupportsMultiFbInParallal(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
+            else if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiFbInParallal(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
             {
                 if (PreventSeveralFunctionBlockInParallal(rootFunctionBlocks))
                 {

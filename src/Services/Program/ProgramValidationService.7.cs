@@ -127,7 +127,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 if ((parseResult.Type & InstructionType.String) == InstructionType.String)
                 {
                     // Check if strings are supported by the PLC level
-                    if (!ManagementLevel.Supports.SupportsStrings(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsStrings(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                     {
                         IList<RuleResult> errors = new List<RuleResult>
                         {
@@ -147,7 +147,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // Check if OpererationEveryWhere are supported by the PLC level when there is more than one
                     // instruction in the comparison expression.
                     if ((parseResult.Instructions.Count > 1) &&
-                        (!ManagementLevel.Supports.SupportsOperEverywhere(SoMachineBasicContext.Instance.CurrentProject.
+                        (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsOperEverywhere(SoMachineBasicContext.Instance.CurrentProject.
                                                                               ManagementLevel)))
                     {
                         IList<RuleResult> errors = new List<RuleResult>();
@@ -167,7 +167,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // Check if MultiOperand operator are supported by the PLC level when there is more than one
                     // instruction in the comparison expression.
                     if ((parseResult.Instructions.Count > 1) &&
-                        (!ManagementLevel.Supports.SupportsMultiOpComp(
+                        (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiOpComp(
                             SoMachineBasicContext.Instance.CurrentProject.ManagementLevel)))
                     {
                         IList<RuleResult> errors = new List<RuleResult>();
@@ -390,7 +390,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 if ((parseResult.Type & InstructionType.String) == InstructionType.String)
                 {
                     // Check if strings are supported by the PLC level
-                    if (!ManagementLevel.Supports.SupportsStrings(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsStrings(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                     {
                         IList<RuleResult> errors = new List<RuleResult>();
 
@@ -410,7 +410,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // Check if MultiOperand operator are supported by the PLC level when there is more than one
                     // instruction in the operation expression.
                     if ((parseResult.Instructions.Count > 1) &&
-                        (!ManagementLevel.Supports.SupportsMultiOpOper(
+                        (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiOpOper(
                             SoMachineBasicContext.Instance.CurrentProject.ManagementLevel)))
                     {
                         IList<RuleResult> errors = new List<RuleResult>
@@ -565,7 +565,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
             // For blocks are exempt from the level check. Any other loop or condition block is
             // rejected when the level lacks SupportsLoopsConditions.
-            if (!ManagementLevel.Supports.SupportsLoopsConditions(_projectContext.CurrentProject.ManagementLevel) &&
+            if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsLoopsConditions(_projectContext.CurrentProject.ManagementLevel) &&
                 loopOrConditionsViewModel.ElementType != ProgramElementTypes.LadderFor)
             {
                 loopOrConditionsViewModel.ValidationState =

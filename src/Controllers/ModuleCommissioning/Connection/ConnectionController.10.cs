@@ -40,7 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 				string password = this.UserPassword;
 				// For management levels that apply these rules the read password is stored as a
 				// salted SHA-256 hash, otherwise as the plain text the user entered.
-				if (Common.CommonCore.ManagementLevel.Supports.SupportsCaliforniaRules(this.CurrentProject.ManagementLevel))
+				if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsCaliforniaRules(this.CurrentProject.ManagementLevel))
 				{
 					password = EncryptionHelper.EncryptSha256Salted(this.UserPassword);
 				}

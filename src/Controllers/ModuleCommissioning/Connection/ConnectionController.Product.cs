@@ -110,7 +110,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             var hasInvalidRuns = _programController.GetSelectedRungController() != null && _programController.GetSelectedRungController().RungViewModel.HasInvalidChanges;
             // Analysis runs only when the management level supports metadata download, a
             // controller is connected, and the selected rung has no invalid changes.
-            if (ManagementLevel.Supports.SupportsDownloadMetadata(CurrentProject.ManagementLevel) && ApplicationContext.IsConnected && !hasInvalidRuns)
+            if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDownloadMetadata(CurrentProject.ManagementLevel) && ApplicationContext.IsConnected && !hasInvalidRuns)
             {
                 ServiceLocator.Current.GetInstance<IInstructionParserEngine>().RebuildTempMemoriesRelations();
                 // A zero checksum is treated as having no metadata stored on the controller, so
@@ -123,7 +123,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     // When the full metadata is larger than the CPU's metadata area and partial
                     // sync is supported, only the light metadata can be sent, so the checksum is
                     // compared against that and sending full metadata is flagged as lacking space.
-                    if (ManagementLevel.Supports.SupportsPartiallySync(CurrentProject.ManagementLevel) && metadata.Length > ((DeviceObject)CurrentProject.HardwareConfiguration.Plc.Cpu).TechnicalConfiguration.MetadataAreaSize)
+                    if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsPartiallySync(CurrentProject.ManagementLevel) && metadata.Length > ((DeviceObject)CurrentProject.HardwareConfiguration.Plc.Cpu).TechnicalConfiguration.MetadataAreaSize)
                     {
                         isSynctWithMetadata = CurrentProject.MetadataChecksum == CodeGeneratorHelper.ComputeChecksum(MetadatasHelper.BuildLightMetadatas(CurrentProject));
                         _versioningController.EnoughSpaceForMatadatasSending = false;

@@ -409,7 +409,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 }
 
                 //find first char non ASCII
-                var searchCount = helpText.IsSerializable(!ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
+                var searchCount = helpText.IsSerializable(!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
                 if (searchCount != -1)
                 {
                     // Only the first unsupported character is quoted in the message.
@@ -438,7 +438,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             if (!String.IsNullOrEmpty(title))
             {
                 //find first char non ASCII
-                var searchCount = title.IsSerializable(!ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
+                var searchCount = title.IsSerializable(!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
                 if (searchCount != -1)
                 {
                     var nonAsciiChar = string.Format(LocalizationResources.DisplayPageTitleWithNonAsciiChars, ownerPage.PageName, title.Substring(searchCount, 1));
@@ -472,7 +472,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             if (!String.IsNullOrEmpty(buttonText))
             {
                 //find first char non ASCII
-                var searchCount = buttonText.IsSerializable(!ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
+                var searchCount = buttonText.IsSerializable(!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
                 if (searchCount != -1)
                 {
                     var nonAsciiChar = string.Format(LocalizationResources.DisplayButtonTextWithNonAsciiChars, buttonId.ToString(), ownerPage.PageName, buttonText.Substring(searchCount, 1));

@@ -562,7 +562,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         /// </summary>
         public bool BacklashCompensationFunctionalLevelEnable
         {
-            get { return ManagementLevel.Supports.SupportsBacklashCompensation(_projectContext.CurrentProject.ManagementLevel); }
+            get { return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsBacklashCompensation(_projectContext.CurrentProject.ManagementLevel); }
         }
 
         /// <summary>

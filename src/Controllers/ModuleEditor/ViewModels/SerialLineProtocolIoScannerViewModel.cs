@@ -285,7 +285,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                     return LocalizationResources.BusCouplerNotSupported;
                 }
 
-                if (!ManagementLevel.Supports.SupportsBusCoupler(Context.CurrentProject.ManagementLevel))
+                if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsBusCoupler(Context.CurrentProject.ManagementLevel))
                 {
                     return LocalizationResources.BusCouplerFlRequired;
                 }

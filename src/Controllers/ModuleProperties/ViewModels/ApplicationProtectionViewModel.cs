@@ -460,7 +460,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperti
                         // management level supports California rules. Otherwise it is stored as
                         // typed.
                         string pass = Supports.SupportsCaliforniaRules(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel) ? 
-                            CommonUtility.Cryptography.EncryptionHelper.EncryptSha256Salted(_password) : 
+                            JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography.EncryptionHelper.EncryptSha256Salted(_password) : 
                             _password;
                         _applicationProtection.Password = pass.Initialize();
                     }
@@ -481,7 +481,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperti
                     {
                         // Unlike the read password, the download password is always salted and
                         // hashed with SHA-256, whatever the management level.
-                        _applicationProtection.DownloadPassword = CommonUtility.Cryptography.EncryptionHelper.EncryptSha256Salted(_downloadPassword).Initialize();
+                        _applicationProtection.DownloadPassword = JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography.EncryptionHelper.EncryptSha256Salted(_downloadPassword).Initialize();
                     }
                 }
                 else

@@ -77,7 +77,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 // is set and the project's management level does not support fallback on maintain.
                 // Every other case keeps the fallback columns.
                 var formatOption = SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.CpuBehavior.MaintainOnFallback &&
-                    !Common.CommonCore.ManagementLevel.Supports.SupportsFallbackOnMaintain(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel) ?
+                    !JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsFallbackOnMaintain(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel) ?
                     KReport.AnalogOutputWithoutFallbackFormat :
                     KReport.AnalogOutputWithFallbackFormat;
 

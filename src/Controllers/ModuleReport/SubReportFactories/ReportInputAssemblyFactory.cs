@@ -40,7 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 				// When the CPU keeps its values on fallback and the project's management level
 				// does not support that, the table is printed without its fallback column.
 				// Otherwise the fallback column is kept.
-				var formatOptions = ((Entities.SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.CpuBehavior.MaintainOnFallback && !Common.CommonCore.ManagementLevel.Supports.SupportsFallbackOnMaintain(Entities.SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))?Utils.KReport.InputAssemblyWithoutFallbackFormat:Utils.KReport.InputAssemblyWithFallbackFormat);
+				var formatOptions = ((Entities.SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.CpuBehavior.MaintainOnFallback && !JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsFallbackOnMaintain(Entities.SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))?Utils.KReport.InputAssemblyWithoutFallbackFormat:Utils.KReport.InputAssemblyWithFallbackFormat);
 
                 var tableBand = new Utils.TableBandOptions { FormatOptions = formatOptions, Values = data };
 				var subBand = tableBand.CreateBand(width);

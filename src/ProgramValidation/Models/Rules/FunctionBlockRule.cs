@@ -90,7 +90,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                 if (simpleOperand.OperandType == SimpleOperandType.IndexedFunctionBlock)
                 {
                     bool supportsIndexedFunctionBlocks =
-                        ManagementLevel.Supports.SupportsIndexedFunctionBlocks(
+                        JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsIndexedFunctionBlocks(
                             SoMachineBasicContext.Instance.CurrentProject.ManagementLevel);
                     if (supportsIndexedFunctionBlocks)
                     {

@@ -63,7 +63,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                 {
                     // The level check comes first and does not stop the operand checks, so one
                     // instruction can get both the level message and type messages.
-                    if (!ManagementLevel.Supports.SupportsSwapInstruction(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsSwapInstruction(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
                     {
                         ResultsHelper.AddResult(LadderValidationStates.UnsupportedInstructionWithActualFunctionalLevel, "SWAP", "11.0");
                     }

@@ -96,7 +96,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         // CPU maintains outputs on fallback and the management level does not
                         // support fallback on maintain.
                         return !SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.CpuBehavior.MaintainOnFallback ||
-                               ManagementLevel.Supports.SupportsFallbackOnMaintain(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel);
+                               JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsFallbackOnMaintain(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel);
                     }
                 }
 

@@ -322,7 +322,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             get
             {
                 if (IsTm3Ti8T() && this.IsNtc &&
-                    !Common.CommonCore.ManagementLevel.Supports.SupportsNegTempNtc(CurrentProject.ManagementLevel))
+                    !JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsNegTempNtc(CurrentProject.ManagementLevel))
                 {
                     double temperature;
                     if (this.IsChartSelected)
@@ -538,7 +538,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             // level supports negative NTC, 0 on the others, and 1 for other
                             // modules.
                             int minTemperatureValue = this.IsTm3Ti8T()
-                                                 ? Common.CommonCore.ManagementLevel.Supports.SupportsNegTempNtc(CurrentProject.ManagementLevel)
+                                                 ? JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsNegTempNtc(CurrentProject.ManagementLevel)
                                                        ? -273
                                                        : 0
                                                  : 1;

@@ -117,7 +117,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     
                     // On levels that support the feature checked here, every parameter number is
                     // accepted.
-                    if (!ManagementLevel.Supports.SupportsEnableDirPosNegPto(contextProvider.CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsEnableDirPosNegPto(contextProvider.CurrentProject.ManagementLevel))
                     {
                         // Only these two numbers are refused on lower levels; any other value
                         // passes.

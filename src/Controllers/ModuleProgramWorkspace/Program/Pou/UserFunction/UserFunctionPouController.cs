@@ -71,7 +71,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             get
             {
-                return ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel) && !ApplicationContext.IsConnected;
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel) && !ApplicationContext.IsConnected;
             }
         }
 
@@ -79,7 +79,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             get
             {
-                return ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel);
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel);
             }
         }
         //gets all parameters and variables of the Udf
@@ -140,7 +140,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             get
             {
-                return ManagementLevel.Supports.SupportsUdfProtection(CurrentProject.ManagementLevel) && IsUnlocked;
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfProtection(CurrentProject.ManagementLevel) && IsUnlocked;
             }
         }
 
@@ -150,7 +150,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 // Editing is allowed if the management level lacks protection support, the pou is
                 // not protected, or it has been unlocked.
-                return !ManagementLevel.Supports.SupportsUdfProtection(CurrentProject.ManagementLevel) || !Pou.IsProtected || Pou.IsUnlocked;
+                return !JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfProtection(CurrentProject.ManagementLevel) || !Pou.IsProtected || Pou.IsUnlocked;
             }
         }
         public bool CanEditDescription
@@ -374,7 +374,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         public bool MoveUpUserFunctionObjectCanExecute(string address)
         {
-            if (!ApplicationContext.IsConnected && ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
+            if (!ApplicationContext.IsConnected && JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
             {
                 // Only the first non-output entry decides: moving up is refused for it, since it
                 // would pass above the return value.
@@ -391,7 +391,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public bool MoveDoUserFunctionObjectCanExecute(string address)
         {
             return (!ApplicationContext.IsConnected
-                && ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel)
+                && JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel)
                 && _userFunctionObjects.Count > 0 && _userFunctionObjects[_userFunctionObjects.Count - 1].Address != address);
         }
 
@@ -476,7 +476,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             // When renaming is supported the order the user chose is kept. Otherwise objects are
             // regrouped in enum order of UserFunctionObjectType.
-            if (ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
+            if (JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
             {
                 foreach (UserFunctionObjectViewModel udfObjectVm in _userFunctionObjects)
                 {
@@ -701,7 +701,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 {
                     // Without renaming support, names follow position: the n-th parameter or
                     // variable is renamed to the default name at index n.
-                    if (!ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
+                    if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
                     {
                         for (int index = 0; index < Parameters.Count(); index++)
                         {
@@ -716,7 +716,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         return;
                     }
                 }
-                else if (e.PropertyName == "TypeChanged" && ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
+                else if (e.PropertyName == "TypeChanged" && JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsUdfObjectsRenaming(CurrentProject.ManagementLevel))
                 {
                     if (udfObject.Type == UserFunctionObjectType.Input || udfObject.Type == UserFunctionObjectType.Local)
                     {
