@@ -1,3 +1,4 @@
+using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

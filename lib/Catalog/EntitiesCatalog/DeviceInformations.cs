@@ -1,3 +1,4 @@
+using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 using System.Collections.Generic;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 
