@@ -1,0 +1,46 @@
+using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
+using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile
+{
+    /// <summary>
+    /// A PLC memory variable.
+    /// </summary>
+    [Serializable]
+    public class MemoryValue : KP_DataObject
+    {
+        /// <summary>
+        /// Gets the kind of data object.
+        /// </summary>
+        public override DataObjectType Type
+        {
+            get { return DataObjectType.MemoryVariable; }
+        }
+
+        /// <summary>
+        /// Gets or sets the memory area.
+        /// </summary>
+        public MemoryType TypeMemory { get; set; }
+
+        /// <summary>
+        /// Gets or sets the address in the area.
+        /// </summary>
+        public int Address { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the value is shown in hexadecimal.
+        /// </summary>
+        public bool HexFlag { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether one bit of the word is used.
+        /// </summary>
+        public bool IsBit { get; set; }
+
+        /// <summary>
+        /// Gets or sets the index of the bit used.
+        /// </summary>
+        public int BitIndex { get; set; }
+    }
+}
