@@ -9,6 +9,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionF
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 using Label = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Label;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace
 {

@@ -21,6 +21,7 @@ using Label = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuf
 using ScreenDefinitionFile = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace
 {

@@ -9,6 +9,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.E
 using System;
 using System.Collections.Generic;
 
+using DisplayPage = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.DisplayPage;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {
     /// <summary>

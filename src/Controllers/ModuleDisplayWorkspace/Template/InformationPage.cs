@@ -13,6 +13,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionF
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label;
 using ScrollBar = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.ScrollBar;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {

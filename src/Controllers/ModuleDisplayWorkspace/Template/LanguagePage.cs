@@ -8,6 +8,8 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.E
 using System.Collections.Generic;
 using System.Windows.Controls;
 
+using DisplayPage = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.DisplayPage;
+using Orientation = System.Windows.Controls.Orientation;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {
     /// <summary>

@@ -10,6 +10,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Label = JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {

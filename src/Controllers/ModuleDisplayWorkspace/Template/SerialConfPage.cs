@@ -4,10 +4,10 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
-using Display = JaldeMex.Automation.SoMachineBasic.Business.Resources.Display;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {
+    using Display = JaldeMex.Automation.SoMachineBasic.Business.Resources.Display;
     /// <summary>
     /// Built-in setup page that lists the serial line settings. Each row shows a label and the live
     /// value, and opens the edit page named by EditParamPage.SetupAppPageName when the row is

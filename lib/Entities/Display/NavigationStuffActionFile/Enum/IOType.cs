@@ -1,4 +1,4 @@
-namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum
 {
     /// <summary>
     /// Kind of PLC input or output.
