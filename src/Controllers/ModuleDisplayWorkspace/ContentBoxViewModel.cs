@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;

@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings.Dis
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.SymbolDefinitionFile;
 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace

@@ -7,8 +7,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using System.ComponentModel;
 using System.Windows;
 using DevExpress.Xpf.Core;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.Enum;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Utilities;
 using System.Dynamic;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;

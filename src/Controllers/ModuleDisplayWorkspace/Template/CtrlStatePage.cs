@@ -4,7 +4,6 @@ using System;
 using ComputingLibrary = JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label.Library;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.LibraryFile.Data;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 

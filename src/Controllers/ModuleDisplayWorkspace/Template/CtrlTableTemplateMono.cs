@@ -12,8 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels.Events;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Validator;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleKeyword;
-using JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Keyboard;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.VariableServices;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;

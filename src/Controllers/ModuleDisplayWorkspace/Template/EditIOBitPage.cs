@@ -7,8 +7,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
 
 using DisplayPage = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.DisplayPage;
-using PageType = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.PageType;
-using ContentDisplay = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.ContentDisplay;
 using EventType = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.EventType;
 using FunctionType = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.FunctionType;
 using KP_Action = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.KP_Action;
@@ -18,7 +16,6 @@ using ScreenDefinition = JaldeMex.Automation.SoMachineBasic.Entities.Display.Scr
 using PResources = JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label.Library;
 using FontSize = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum.FontSize;
 using IOType = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.IOType;
-using LabelType = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum.LabelType;
 using AlignmentType = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum.AlignmentType;
 using ContentType = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.ContentType;
 

@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.ExceptionProperties;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Model.VariableType;

@@ -1,7 +1,6 @@
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {
     using System.Windows.Controls;
-	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Core;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;

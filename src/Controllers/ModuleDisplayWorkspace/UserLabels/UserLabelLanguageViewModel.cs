@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels;
 using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.Validator;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Validator;
 using System.Globalization;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;

@@ -1,11 +1,11 @@
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum
 {
     /// <summary>
-    /// Orientation of a scroll bar.
+    /// Orientation of a scroll bar (same values as the designer's System.Windows.Controls.Orientation).
     /// </summary>
     public enum Orientation
     {
-        Vertical = 0,
-        Horizontal = 1
+        Horizontal = 0,
+        Vertical = 1
     }
 }
