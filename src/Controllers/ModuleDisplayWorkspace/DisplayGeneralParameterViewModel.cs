@@ -207,6 +207,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       _kpApplication.IsSetupAppProtected = IsSetupAppProtected;
       _kpApplication.F1Key = F1Key;
       _kpApplication.F2Key = F2Key;
+      int homePageIndex = _kpApplication.Pages.ToList().FindIndex(page => page.Name == OperatingApplicationHomePage);
+      if (homePageIndex >= 0) { HomePageIndex = (byte)homePageIndex; }
       _kpApplication.HomePageIndex = HomePageIndex;
       _kpApplication.MultilingualSupport = Convert.ToByte(MultilingualSupportEnabled);
       // Actions are rebuilt from _events each time; selectors that return null are left out.
@@ -240,6 +242,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       TimeFormat = kpApplication.TimeFormat;
       F1Key = kpApplication.F1Key;
       F2Key = kpApplication.F2Key;
+      HomePageIndex = kpApplication.HomePageIndex;
+      if (HomePageIndex < kpApplication.Pages.Count) { OperatingApplicationHomePage = kpApplication.Pages[HomePageIndex].Name; }
       MultilingualSupportEnabled = Convert.ToBoolean(kpApplication.MultilingualSupport);
       foreach (KP_Action kpAction in kpApplication.Actions)
       {

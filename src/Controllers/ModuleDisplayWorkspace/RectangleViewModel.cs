@@ -1,4 +1,6 @@
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
+using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
+using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace
 {
@@ -33,6 +35,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         {
             get { return _thickness.Value; }
             set { _thickness.Value = value; }
+        }
+
+        /// <summary>
+        /// Saves the rectangle as its four sides, background lines of its thickness; as for
+        /// LineViewModel, a line's vertical position is its bottom edge.
+        /// </summary>
+        public override void SaveToModel(KP_Page kpPage, ScreenSummary screen)
+        {
+            var lines = screen.Screen.Configuration.BackgroundLines;
+            lines.Add(new BackgroundLine { HorizontalPosition = Left, VerticalPosition = Top + Thickness, Width = Width, Height = Thickness });
+            lines.Add(new BackgroundLine { HorizontalPosition = Left, VerticalPosition = Top + Height, Width = Width, Height = Thickness });
+            lines.Add(new BackgroundLine { HorizontalPosition = Left, VerticalPosition = Top + Height, Width = Thickness, Height = Height });
+            lines.Add(new BackgroundLine { HorizontalPosition = Left + Width - Thickness, VerticalPosition = Top + Height, Width = Thickness, Height = Height });
         }
 
         #endregion

@@ -20,7 +20,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// <summary>
         /// Creates an allocated object.
         /// </summary>
-        public AllocatedDataObject(DataObjectType objectType, MemorySpace declarationSpace, MemorySpace storageSpace, int size)
+        public AllocatedDataObject(DataObjectType objectType, MemorySpace declarationSpace, MemorySpace storageSpace, uint size)
         {
             ObjectType = objectType;
             DeclarationSpace = declarationSpace;
@@ -54,6 +54,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// <summary>
         /// Gets or sets the size (0 for a bit).
         /// </summary>
-        public int Size { get; set; }
+        public uint Size { get; set; }
     }
 }

@@ -15,6 +15,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         private List<IDataObject> _parameters = new List<IDataObject>();
 
         /// <summary>
+        /// Gets the kind of data object (an action, like a function call).
+        /// </summary>
+        [XmlIgnore]
+        public DataObjectType Type
+        {
+            get { return DataObjectType.Function; }
+        }
+
+        /// <summary>
         /// Gets or sets the name of the page opened.
         /// </summary>
         public string Name { get; set; }

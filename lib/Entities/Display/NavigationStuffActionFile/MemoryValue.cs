@@ -26,7 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// <summary>
         /// Gets or sets the address in the area.
         /// </summary>
-        public int Address { get; set; }
+        public ushort Address { get; set; }
 
         /// <summary>
         /// Gets or sets whether the value is shown in hexadecimal.

@@ -15,7 +15,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// </summary>
         public override DataObjectType Type
         {
-            get { return DataObjectType.TemporaryVariable; }
+            get { return DataObjectType.FunctionResult; }
         }
 
         /// <summary>

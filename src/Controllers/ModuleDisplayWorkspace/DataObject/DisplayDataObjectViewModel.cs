@@ -13,6 +13,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
     /// </summary>
     public abstract class DisplayDataObjectViewModel : DisplayBaseViewModel
     {
+        /// <summary>
+        /// Name of the property raised when the text shown changes.
+        /// </summary>
+        public const string DisplayedTextPropertyName = "DisplayedText";
+
         #region Events
 
         /// <summary>
@@ -80,7 +85,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         public void OnDisplayedTextChanged()
         {
-            var e = new PropertyChangedEventArgs("DisplayedText");
+            var e = new PropertyChangedEventArgs(DisplayedTextPropertyName);
             PropertyChangedEventHandler handler = DisplayedTextChanged;
             if (handler != null)
             {

@@ -1,6 +1,7 @@
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
+using JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Bitmap;
 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject

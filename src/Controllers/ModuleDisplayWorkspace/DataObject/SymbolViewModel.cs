@@ -9,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
     /// <summary>
     /// A symbol identified only by its name, which is also its displayed text.
     /// </summary>
-    public class SymbolViewModel : DisplayDataObjectViewModel
+    public partial class SymbolViewModel : DisplayDataObjectViewModel
     {
         #region properties
 

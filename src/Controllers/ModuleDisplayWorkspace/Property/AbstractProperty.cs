@@ -140,7 +140,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// <summary>
         /// Gets the page the property belongs to.
         /// </summary>
-        public DisplayPage Page { get; protected set; }
+        public DisplayPage Page { get; set; }
 
         /// <summary>
         /// Gets the validator that holds this property.

@@ -50,7 +50,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             InitializeButtonR2();
             // The constructor order matters: the panel is created before the Up/Down events, and
             // validation and label subscriptions are set up last, after all parts exist.
-            CreateFreeEventSelector(false);
+            CreateFreeEventSelector(false, false, true, true);
             SetCleanValidatorOwner(this, this, ApplicationOwnerType.Page);
             SubscribeUserLabelsEvents();
         }
@@ -848,7 +848,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             /// <param name="page">page</param>
             /// <param name="isLabel">is label selected</param>
             public CtrlTableItemTemplate(DisplayPage page, bool isLabel)
-                : base(DefaultComposition)
+                : base(DefaultComposition, DefaultHasKey)
             {
                 Page = page;
                 _isLabel = isLabel;

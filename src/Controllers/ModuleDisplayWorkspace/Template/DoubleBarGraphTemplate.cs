@@ -57,11 +57,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             // Sets which free keys the operator may assign on this screen. R1 and R2 are excluded
             // because they are reserved for the edit keys.
-            CreateFreeEventSelector(
-                freeEventR1: false,
-                freeEventR2: false,
-                freeEventR1R2: true,
-                freeEventT1: true);
+            CreateFreeEventSelector(false, false, true, true);
 
             // Registers this template as the page-level owner for validation. Each item registers
             // itself separately as an Items owner.

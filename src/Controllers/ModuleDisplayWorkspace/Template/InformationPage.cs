@@ -176,7 +176,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             scrollBar.Width = 10;
             scrollBar.Height = _scrollPanel.Height;
             scrollBar.AttachedZoneId = zone.ZoneId;
-            scrollBar.Orientation = _scrollPanel.Orientation;
+            scrollBar.Orientation = (Entities.Display.ScreenDefinitionFile.Enum.Orientation)_scrollPanel.Orientation;
 
             var kpZone = new KP_Zone();
             kpZone.Memory = MemorySpace.LOCAL;

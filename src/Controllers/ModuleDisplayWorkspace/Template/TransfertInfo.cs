@@ -1,3 +1,4 @@
+using KP_Action = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.KP_Action;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;

@@ -64,7 +64,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         private void InitializeVisiblePositions()
         {
             _visiblePositions = new ObservableDictionary<UserLabelLanguageCode, int>();
-            foreach (UserLabelLanguageCode userLabelLanguageCode in Enum.GetValues(typeof(UserLabelLanguageCode)))
+            foreach (UserLabelLanguageCode userLabelLanguageCode in System.Enum.GetValues(typeof(UserLabelLanguageCode)))
             {
                 _visiblePositions.Add(userLabelLanguageCode, (int) userLabelLanguageCode);
             }

@@ -342,6 +342,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         public void Update(DisplayUserLabelsConfiguration displayUserLabelsConfiguration)
         {
+            if (_mainConfiguration == null) { LoadModel(displayUserLabelsConfiguration); return; }
             if (_mainConfiguration != null)
             {
                 _mainConfiguration.UnsubscriveEvents();
@@ -386,7 +387,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             // Candidates are 0..9998, since Enumerable.Range(0, 9999) yields 9999 values. Except
             // skips every number already used by a "KS-nnnn" mnemonic. FirstOrDefault on ints
             // returns 0 when nothing is left, so the nullable here is always set.
-            int? firstInexistentMnemonic = Enumerable.Range(0, 9999).Except(mnemonicValuesAsInt).FirstOrDefault();
+            int? firstInexistentMnemonic = Enumerable.Range(0, 9999).Except(mnemonicValuesAsInt).Cast<int?>().FirstOrDefault();
 
             if(!firstInexistentMnemonic.HasValue)
             {

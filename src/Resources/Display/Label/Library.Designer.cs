@@ -4,8 +4,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label {
     
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
-    ///   Each entry is the identifier of a label of the remote graphic terminal's built-in library;
-    ///   the text shown for it is looked up by that identifier.
+    ///   Each entry is the identifier of a label of the remote graphic terminal's built-in library; the text shown for it is looked up by that identifier.
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -1120,6 +1119,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to PasswordTitle.
+        /// </summary>
+        public static string PasswordTitle {
+            get {
+                return ResourceManager.GetString("PasswordTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Pm.
         /// </summary>
         public static string Pm {
@@ -1467,24 +1475,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label {
         public static string StopController {
             get {
                 return ResourceManager.GetString("StopController", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Switch_Left.
-        /// </summary>
-        public static string Switch_Left {
-            get {
-                return ResourceManager.GetString("Switch_Left", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Switch_Right.
-        /// </summary>
-        public static string Switch_Right {
-            get {
-                return ResourceManager.GetString("Switch_Right", resourceCulture);
             }
         }
         

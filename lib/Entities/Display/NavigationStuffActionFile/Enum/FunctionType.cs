@@ -6,6 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
     public enum FunctionType
     {
         NullFunction = 0,
+        GetStringValue = 187,
         ACTION1_COPY_VALUE = 1,
         Add = 2,
         AddVarValue = 3,

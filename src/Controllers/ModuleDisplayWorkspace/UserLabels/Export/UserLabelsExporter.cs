@@ -54,7 +54,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         public virtual bool Export()
         {
             // When called without arguments, every defined UserLabelLanguageCode is exported.
-            var languageCodes = Enum.GetValues(typeof(UserLabelLanguageCode)) as UserLabelLanguageCode[];
+            var languageCodes = System.Enum.GetValues(typeof(UserLabelLanguageCode)) as UserLabelLanguageCode[];
             return Export(languageCodes);
         }
 

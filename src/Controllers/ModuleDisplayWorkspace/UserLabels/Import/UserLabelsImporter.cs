@@ -48,7 +48,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         public virtual bool Import()
         {
             // When called without arguments, every defined UserLabelLanguageCode is imported.
-            var languageCodes = Enum.GetValues(typeof(UserLabelLanguageCode)) as UserLabelLanguageCode[];
+            var languageCodes = System.Enum.GetValues(typeof(UserLabelLanguageCode)) as UserLabelLanguageCode[];
             return Import(languageCodes);
         }
 

@@ -132,7 +132,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                         UserLabelLanguageCode columnLanguageCode;
                         // Headers that do not parse as a language code name are skipped, so extra
                         // columns are tolerated.
-                        if (Enum.TryParse(columnHeader, out columnLanguageCode))
+                        if (System.Enum.TryParse(columnHeader, out columnLanguageCode))
                         {
                             dataSet.Language.AddLanguageRow((int)columnLanguageCode, columnHeader, true);
                             languageColumnIndexes.Add(columnIndex, columnLanguageCode);
