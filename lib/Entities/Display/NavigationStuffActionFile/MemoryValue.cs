@@ -26,7 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// <summary>
         /// Gets or sets the address in the area.
         /// </summary>
-        public ushort Address { get; set; }
+        public int Address { get; set; }
 
         /// <summary>
         /// Gets or sets whether the value is shown in hexadecimal.
@@ -41,6 +41,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// <summary>
         /// Gets or sets the index of the bit used.
         /// </summary>
-        public int BitIndex { get; set; }
+        public ushort BitIndex { get; set; }
     }
 }
