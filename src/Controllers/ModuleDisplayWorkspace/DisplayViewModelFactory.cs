@@ -1,6 +1,5 @@
 using System;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.IO;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace
 {

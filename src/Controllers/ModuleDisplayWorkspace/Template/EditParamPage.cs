@@ -8,7 +8,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionF
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.Model.VariableType;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {

@@ -4,7 +4,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
-	using JaldeMex.Automation.SoMachineBasic.Entities.ConfigModel;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 	using Enum = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;

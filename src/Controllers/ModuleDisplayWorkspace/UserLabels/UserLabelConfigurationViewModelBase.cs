@@ -3,7 +3,6 @@ using System.Windows.Input;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
-using CommonMessageBox = JaldeMex.Automation.SoMachineBasic.Entities.CommonMessageBox;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels
 {
