@@ -59,15 +59,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels
         /// </summary>
         [XmlArray("TranslationValues")]
         [XmlArrayItem("TranslationValue")]
-        public List<UserLabelTranslationValue> SerializedTranslationValues
+        public UserLabelTranslationValue[] SerializedTranslationValues
         {
-            get { return _translationValues.Select(pair => new UserLabelTranslationValue { Code = pair.Key, Value = pair.Value }).ToList(); }
+            get { return _translationValues.Select(pair => new UserLabelTranslationValue { Code = pair.Key, Value = pair.Value }).ToArray(); }
             set
             {
                 _translationValues.Clear();
                 if (value != null)
                 {
-                    value.ForEach(item => _translationValues[item.Code] = item.Value);
+                    foreach (UserLabelTranslationValue item in value)
+                    {
+                        _translationValues[item.Code] = item.Value;
+                    }
                 }
             }
         }

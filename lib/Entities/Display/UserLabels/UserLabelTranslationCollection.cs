@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels
 {
@@ -11,11 +12,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels
     public class UserLabelTranslationCollection : ObservableCollection<UserLabelTranslation>
     {
         /// <summary>
-        /// Adds a new label with the given mnemonic and returns it.
+        /// Adds a new label with the given mnemonic, with an empty text in every language (so each
+        /// language can be edited), and returns it.
         /// </summary>
         public UserLabelTranslation Add(string mnemonic)
         {
             var translation = new UserLabelTranslation(mnemonic);
+            foreach (UserLabelLanguageCode code in System.Enum.GetValues(typeof(UserLabelLanguageCode)))
+            {
+                if (code != UserLabelLanguageCode.Unknown)
+                {
+                    translation.TranslationValues[code] = string.Empty;
+                }
+            }
             Add(translation);
             return translation;
         }

@@ -115,7 +115,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels
 
             foreach (MnemonicRow mnemonicRow in dataSet.Mnemonic)
             {
-                UserLabelTranslation translation = configuration.Translations.Add(mnemonicRow.Value);
+                var translation = new UserLabelTranslation(mnemonicRow.Value);
+                configuration.Translations.Add(translation);
                 foreach (TranslationRow translationRow in mnemonicRow.GetTranslationRows())
                 {
                     translation[(UserLabelLanguageCode)translationRow.LanguageCode] = translationRow.Value;
