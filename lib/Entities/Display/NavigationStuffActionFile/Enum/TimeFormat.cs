@@ -1,3 +1,5 @@
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum
 {
     /// <summary>
@@ -5,11 +7,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
     /// </summary>
     public enum TimeFormat
     {
+        [StringEnumValue("")]
         NONE = 0,
+        [StringEnumValue("DDD HH:MM:SS")]
         DDD_HMS = 1,
+        [StringEnumValue("HH:MM:SS")]
         H24 = 2,
         NoneTimeFormat = NONE,
+        [StringEnumValue("HH:MM AM")]
         hhmmAMPM = 3,
+        [StringEnumValue("HH:MM:SS AM")]
         hhmmssAMPM = 4
     }
 }
