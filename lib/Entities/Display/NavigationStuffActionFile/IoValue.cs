@@ -37,5 +37,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// Gets or sets whether the value is shown in hexadecimal.
         /// </summary>
         public bool HexFlag { get; set; }
+
+        /// <summary>
+        /// Gives the address of the input or output, e.g. "%I0.3" or "%QW1.0".
+        /// </summary>
+        public override string ToString()
+        {
+            string prefix;
+            switch (TypeIO)
+            {
+                case IOType.InputDiscrete: prefix = "%I"; break;
+                case IOType.InputAnalog: prefix = "%IW"; break;
+                case IOType.InputStatus: prefix = "%IWS"; break;
+                case IOType.OutputDiscrete: prefix = "%Q"; break;
+                case IOType.OutputAnalog: prefix = "%QW"; break;
+                case IOType.OutputStatus: prefix = "%QWS"; break;
+                default: prefix = string.Empty; break;
+            }
+            return prefix + Module + "." + Channel;
+        }
     }
 }

@@ -42,5 +42,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         /// Gets or sets the index of the bit used.
         /// </summary>
         public ushort BitIndex { get; set; }
+
+        /// <summary>
+        /// Gives the address of the variable, e.g. "%MW12", "%M3" or "%MW12:X4" for one bit of a word.
+        /// </summary>
+        public override string ToString()
+        {
+            if (IsBit)
+            {
+                return "%MW" + Address + ":X" + BitIndex;
+            }
+            switch (TypeMemory)
+            {
+                case MemoryType.ConstantWord: return "%KW" + Address;
+                case MemoryType.MemoryBit: return "%M" + Address;
+                case MemoryType.MemoryWord: return "%MW" + Address;
+                case MemoryType.System: return "%S" + Address;
+                case MemoryType.SystemWord: return "%SW" + Address;
+                case MemoryType.MemoryDoubleWord: return "%MD" + Address;
+                default: return Address.ToString();
+            }
+        }
     }
 }

@@ -5,15 +5,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
     /// </summary>
     public enum IOType
     {
-        BitInput = 0,
-        BitOutput = 1,
+        BitInput = InputDiscrete,
+        BitOutput = OutputDiscrete,
         Customer = 2,
         InputAnalog = 3,
         InputDiscrete = 4,
         InputStatus = 5,
         Internal = 6,
-        LocalAnalogInput = 7,
-        LocalAnalogOutput = 8,
+        LocalAnalogInput = InputAnalog,
+        LocalAnalogOutput = OutputAnalog,
         Machine = 9,
         OutputAnalog = 10,
         OutputDiscrete = 11,

@@ -1,23 +1,23 @@
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum
 {
     /// <summary>
-    /// Memory area of a PLC memory object.
+    /// Memory area of a PLC memory object (System: system bits %S).
     /// </summary>
     public enum MemoryType
     {
         Constant = 0,
         ConstantWord = 1,
-        MEMORY_BITS = 2,
-        MEMORY_CONSTANT_WORDS = 3,
-        MEMORY_DOUBLE_WORDS = 4,
-        MEMORY_WORDS = 5,
+        MEMORY_BITS = MemoryBit,
+        MEMORY_CONSTANT_WORDS = ConstantWord,
+        MEMORY_DOUBLE_WORDS = MemoryDoubleWord,
+        MEMORY_WORDS = MemoryWord,
         MemoryBit = 6,
         MemoryDoubleWord = 7,
         MemoryWord = 8,
         Recipe = 9,
         Retain = 10,
-        SYS_BITS = 11,
-        SYS_WORDS = 12,
+        SYS_BITS = System,
+        SYS_WORDS = SystemWord,
         System = 13,
         SystemWord = 14
     }
