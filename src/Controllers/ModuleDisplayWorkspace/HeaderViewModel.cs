@@ -6,8 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 using System.ComponentModel;
 using System.Windows;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.Enum;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Utilities;
 using System.Dynamic;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
@@ -20,6 +18,7 @@ using Label = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuf
 using ScreenDefinitionFile = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace
 {

@@ -9,7 +9,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Enum;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Selector;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels.Events;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Validator;
@@ -18,6 +17,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionF
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {
@@ -50,7 +50,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             InitializeButtonR2();
             // The constructor order matters: the panel is created before the Up/Down events, and
             // validation and label subscriptions are set up last, after all parts exist.
-            CreateFreeEventSelector(false);
+            CreateFreeEventSelector(false, false, true, true);
             SetCleanValidatorOwner(this, this, ApplicationOwnerType.Page);
             SubscribeUserLabelsEvents();
         }
@@ -848,7 +848,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             /// <param name="page">page</param>
             /// <param name="isLabel">is label selected</param>
             public CtrlTableItemTemplate(DisplayPage page, bool isLabel)
-                : base(DefaultComposition)
+                : base(DefaultComposition, DefaultHasKey)
             {
                 Page = page;
                 _isLabel = isLabel;

@@ -6,10 +6,8 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorks
 
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.ExceptionProperties;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.Model.VariableType;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {

@@ -13,6 +13,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionF
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label;
 using ScrollBar = JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.ScrollBar;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Template
 {
@@ -175,7 +176,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             scrollBar.Width = 10;
             scrollBar.Height = _scrollPanel.Height;
             scrollBar.AttachedZoneId = zone.ZoneId;
-            scrollBar.Orientation = _scrollPanel.Orientation;
+            scrollBar.Orientation = (Entities.Display.ScreenDefinitionFile.Enum.Orientation)_scrollPanel.Orientation;
 
             var kpZone = new KP_Zone();
             kpZone.Memory = MemorySpace.LOCAL;

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
-using CommonMessageBox = JaldeMex.Automation.SoMachineBasic.Entities.CommonMessageBox;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels
 {
@@ -64,7 +63,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         private void InitializeVisiblePositions()
         {
             _visiblePositions = new ObservableDictionary<UserLabelLanguageCode, int>();
-            foreach (UserLabelLanguageCode userLabelLanguageCode in Enum.GetValues(typeof(UserLabelLanguageCode)))
+            foreach (UserLabelLanguageCode userLabelLanguageCode in System.Enum.GetValues(typeof(UserLabelLanguageCode)))
             {
                 _visiblePositions.Add(userLabelLanguageCode, (int) userLabelLanguageCode);
             }
