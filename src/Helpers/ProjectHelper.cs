@@ -44,7 +44,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Validation;
-using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.AdapterInformations;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer.Helpers;
 

@@ -569,7 +569,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 AsyncHelper.UnlockOperation();
             }
 
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
 
             if (AttachedView != null)
             {
@@ -671,7 +671,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             }
 
             AsyncHelper.UnlockOperation();
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
             return Entities.FoundDeviceStatus.Found;
         }
 
@@ -901,7 +901,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             if (result == OpenFileResult.Success)
             {
                 DirtyService.StackActivation(false);
-                RaisePropertyChanged("IsProjectDirty");
+                RaisePropertyChanged("ProjectNameWithDirty");
                 if (!ApplicationContext.IsLaunchedByExternalApplication)
                 {
                     // The file is removed and then added again so it moves to the top of the
@@ -1002,7 +1002,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             // isSaveFromExternalApplication bypasses SaveCanExecute. That check always refuses
             // while the application is launched externally.
             SaveExecute(file, false, true);
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
             AttachedView.Focus();
 
             DirtyService.UnStackDeactivation(false);
@@ -1045,7 +1045,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             SaveExecute(file, false, true);
 
             AttachedView.SetWindowTitle(CurrentProject.Name);
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
             AttachedView.Focus();
 
             DirtyService.UnStackDeactivation(false);
@@ -1145,7 +1145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                         // project. That status lets NewProjectExecute skip recreating a project.
                         CurrentProject.IsDefaultProject = false;
 
-                        BuffersSizesHelper.UpdateBufferSize();
+                        BuffersSizesHelper.UpdateBufferSize(true);
                         var projectDescriptor = ProjectHelper.CreateProjectDescriptorFromCpu((CurrentProject.HardwareConfiguration.Plc.Cpu.Reference));
 
                         _projectPresistenceService.OptimizedSave(CurrentProject, projectDescriptor);
@@ -1199,7 +1199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             tracer.Trace("<SaveExecute");
             if (Saved)
             {
-                RaisePropertyChanged("IsProjectDirty");
+                RaisePropertyChanged("ProjectNameWithDirty");
             }
 
             return Saved;
@@ -1258,7 +1258,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                         // Save As also unstacks one level of dirty-service deactivation when it
                         // succeeds.
                         DirtyService.UnStackDeactivation(false);
-                        RaisePropertyChanged("IsProjectDirty");
+                        RaisePropertyChanged("ProjectNameWithDirty");
                     }
                     else
                     {
@@ -1329,7 +1329,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                     SaveExecute(info, true);
 
                     DirtyService.UnStackDeactivation(false);
-                    RaisePropertyChanged("IsProjectDirty");
+                    RaisePropertyChanged("ProjectNameWithDirty");
                 }
             }
 

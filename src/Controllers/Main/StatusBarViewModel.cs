@@ -100,7 +100,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             get { return ConnectionPollingService.Instance.IsConnected ? LocalizationResources.OnlineStatus : LocalizationResources.OfflineStatus; }
         }
 
-        public ProjectProperties.PlcStates ControllerStatus
+        public Entities.ProjectProperties.PlcStates ControllerStatus
         {
             get
             {
@@ -112,7 +112,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
         {
             get
             {
-                return ControllerStatus == ProjectProperties.PlcStates.RUNNING;
+                return ControllerStatus == Entities.ProjectProperties.PlcStates.RUNNING;
             }
         }
 
@@ -120,7 +120,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
         {
             get
             {
-                return ControllerStatus == ProjectProperties.PlcStates.HALTED;
+                return ControllerStatus == Entities.ProjectProperties.PlcStates.HALTED;
             }
         }
 
@@ -128,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
         {
             get
             {
-                return ControllerStatus == ProjectProperties.PlcStates.POWERLESS;
+                return ControllerStatus == Entities.ProjectProperties.PlcStates.POWERLESS;
             }
         }
 

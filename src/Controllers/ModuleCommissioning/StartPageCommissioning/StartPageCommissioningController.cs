@@ -114,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     }
 
                     ProjectHelper.AttachedView = this.AttachedView;
-                    ProjectHelper.Open(new FileInfo(rootFileInfoToUp.FullName), false, true);
+                    ProjectHelper.Open(new FileInfo(rootFileInfoToUp.FullName));
 
                     if (!isSameSelectedProject)
                     {
