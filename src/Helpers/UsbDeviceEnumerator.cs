@@ -26,9 +26,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             var result = new List<UsbCpuViewModel>();
             foreach (var controllerIdentification in controllersIdentification)
             {
-                // Each tuple holds the product ID in Item1 and the vendor ID in Item2, so they are
-                // swapped when passed to the finder.
-                var finder = new UsbDeviceFinder(controllerIdentification.Item2, controllerIdentification.Item1);
+                // Each tuple holds the vendor ID in Item1 and the product ID in Item2.
+                var finder = new UsbDeviceFinder(controllerIdentification.Item1, controllerIdentification.Item2);
                 result.AddRange(UsbDevice.AllLibUsbDevices.Where(finder.Check).Select(
                     (usb) => new UsbCpuViewModel() { Name = usb.Name, Key = usb.SymbolicName }).ToArray());
             }

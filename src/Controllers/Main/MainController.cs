@@ -1787,7 +1787,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 {
                     filehashToVerify = VerifySignedFile.ComputeSha256FileHash(fileToVerify);
 
-                    if (!CustomIntegrityVerifierService.IsCustomFileIntegrityValid(filename, filehashToVerify))
+                    if (!CustomIntegrityVerifierService.IsCustomFileIntegrityValid(fileToVerify, filehashToVerify))
                     {
                         isHelpFileUntrusted = true;
                         break;
