@@ -18,6 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
 
         private readonly IApplicationContext _applicationContext;
         private readonly List<IDirtyViewModel> _pages;
+        private readonly ModulePropertiesController _controller;
         private bool _disposed;
 
         #endregion
@@ -30,6 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
         public GlobalPropertiesErrorManagementService(ModulePropertiesController controller)
         {
             _applicationContext = SoMachineBasicContext.Instance.ApplicationContext;
+            _controller = controller;
             _pages = new List<IDirtyViewModel>
             {
                 controller.UserInformationsViewModel,
@@ -56,7 +58,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
                 return;
             }
 
-            _applicationContext.GlobalPropertiesStatus = _pages.All(page => page.IsValid) ? MessageLevel.Success : MessageLevel.Error;
+            _applicationContext.GlobalPropertiesStatus = MessageLevelConvert.ToStatus(
+                IsValid(_controller.ProjectProtectionViewModel),
+                IsValid(_controller.ApplicationProtectionViewModel),
+                _pages.All(page => page.IsValid));
+        }
+
+        private static bool IsValid(IDirtyViewModel page)
+        {
+            return page == null || page.IsValid;
         }
 
         /// <summary>

@@ -11,5 +11,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
         /// Gets or sets the result of the save.
         /// </summary>
         public SaveProjectResult SaveProjectResult { get; set; }
+
+        /// <summary>
+        /// Gets or sets the path of the saved project file.
+        /// </summary>
+        public string ProjectFilePath { get; set; }
     }
 }

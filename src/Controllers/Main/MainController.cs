@@ -1438,7 +1438,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                     {
                         if (compile)
                         {
-                            connectionController.CompileProgram(false, false, generateBinaryFileAction);
+                            connectionController.CompileProgram(false, false, generateBinaryFileAction, null);
                         }
                     }
                 );
@@ -1687,7 +1687,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             }
 
             LifecycleObserver.InformStopping();
-            AttachedView.Execute(() => AttachedView.ExitApplication());
+            AttachedView.Execute(m => m.ExitApplication());
         }
 
         #endregion
