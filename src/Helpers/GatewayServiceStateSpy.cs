@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.ServiceProcess;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Log;
-using JaldeMex.Automation.SoMachineBasic.Business.Properties;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 {

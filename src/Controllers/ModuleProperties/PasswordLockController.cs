@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Business.Properties; 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperties
 {
