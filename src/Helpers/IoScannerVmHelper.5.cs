@@ -105,10 +105,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             if (deletedDriveAddresses.Any() && moduleEditorView != null)
             {
                 ObsoleteConfOptionViewModel obsoleteConfOptionViewModel = new ObsoleteConfOptionViewModel(deletedDriveAddresses);
-                UserNotification.QuestionResponses dialogResult = moduleEditorView.AskUserBeforeResetingConf(obsoleteConfOptionViewModel);
+                JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses dialogResult = moduleEditorView.AskUserBeforeResetingConf(obsoleteConfOptionViewModel);
 
                 // Any answer other than Yes leaves every drive configuration unchanged.
-                if (dialogResult == UserNotification.QuestionResponses.Yes)
+                if (dialogResult == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses.Yes)
                 {
                     // Deferred query: it is re-evaluated for every drive in the loop below,
                     // reading IsToBeDeleted as the user left it in the dialog.

@@ -493,7 +493,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                         LocalizationResources.PasteIncompatibleAddressIndexMessage,
                         hsc.Address),
                     LocalizationResources.dlgInvalidOperationTitle,
-                    UserNotification.InformationLevel.Error);
+                    JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Error);
                 return;
             }
 

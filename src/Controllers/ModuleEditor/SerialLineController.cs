@@ -168,8 +168,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 bool hasIoScannerChangedToSomethingElse = serialLine.HasChangedFromIoScannerProtocolToOther();
                 if (hasDisplayChangedToSomethingElse || hasIoScannerChangedToSomethingElse)
                 {
-                    UserNotification.QuestionResponses response = AttachedView.Ask((hasDisplayChangedToSomethingElse ? LocalizationResources.RemovingDisplayProtocolMessage : LocalizationResources.RemovingIoScannerProtocolMessage), LocalizationResources.WarningMessageTitle, UserNotification.InformationLevel.Information, UserNotification.QuestionResponses.YesNo);
-                    if (response == UserNotification.QuestionResponses.Yes)
+                    JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses response = AttachedView.Ask((hasDisplayChangedToSomethingElse ? LocalizationResources.RemovingDisplayProtocolMessage : LocalizationResources.RemovingIoScannerProtocolMessage), LocalizationResources.WarningMessageTitle, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Information, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses.YesNo);
+                    if (response == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses.Yes)
                     {
                         if (hasIoScannerChangedToSomethingElse)
                         {
@@ -264,8 +264,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             //Need to check if Display or IoScanner protocol is defined to warn the user that the Annotation or IO Scanner configuration in the memory map will be deleted
             if (_source.Protocol == Protocol.Display || _source.Protocol == Protocol.IoScanner)
             {
-                UserNotification.QuestionResponses response = AttachedView.Ask((_source.Protocol == Protocol.Display ? LocalizationResources.RemovingDisplayProtocolMessage : LocalizationResources.RemovingIoScannerProtocolMessage), LocalizationResources.WarningMessageTitle, UserNotification.InformationLevel.Information, UserNotification.QuestionResponses.YesNo);
-                if (response != UserNotification.QuestionResponses.Yes)
+                JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses response = AttachedView.Ask((_source.Protocol == Protocol.Display ? LocalizationResources.RemovingDisplayProtocolMessage : LocalizationResources.RemovingIoScannerProtocolMessage), LocalizationResources.WarningMessageTitle, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Information, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses.YesNo);
+                if (response != JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses.Yes)
                 {
                     return;
                 }
@@ -312,7 +312,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     // configuration allows. Equal to the limit is accepted.
                     if (CurrentProject.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration.ModbusIoScanTM3BCMax < ioScannerEntity.Devices.Count(r => r.DeviceGeneralType == (IoScannerDeviceType.BusCoupler)))
                     {
-                        AttachedView.Display(string.Format(LocalizationResources.BusCouplerMaxBusCouplerReached, CurrentProject.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration.ModbusIoScanTM3BCMax), LocalizationResources.ErrorMessageTitle, UserNotification.InformationLevel.Error);
+                        AttachedView.Display(string.Format(LocalizationResources.BusCouplerMaxBusCouplerReached, CurrentProject.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration.ModbusIoScanTM3BCMax), LocalizationResources.ErrorMessageTitle, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Error);
                         return;
                     }
                 }
@@ -459,7 +459,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             String errorMessage = SerialLineConfigurationConflict(serialLines, copy.SerialLineEntity);
             if (!String.IsNullOrEmpty(errorMessage))
             {
-                AttachedView.Display(errorMessage, LocalizationResources.dlgInvalidOperationTitle, UserNotification.InformationLevel.Error);
+                AttachedView.Display(errorMessage, LocalizationResources.dlgInvalidOperationTitle, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Error);
                 return;
             }
 

@@ -97,7 +97,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             {
                 // Editing is blocked whenever another function uses the input, whether that is an
                 // error (Prohibited) or only a notice (Info), even if the stored flag allows it.
-                return _editable && InputStatus != UserNotification.InformationLevel.Prohibited && InputStatus != UserNotification.InformationLevel.Info;
+                return _editable && InputStatus != JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Prohibited && InputStatus != JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Info;
             }
             set
             {
@@ -241,7 +241,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         /// <summary>
         /// Indicates the Input status (Prohibited, Info)
         /// </summary>
-        public UserNotification.InformationLevel InputStatus
+        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel InputStatus
         {
             get
             {
@@ -257,13 +257,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         {
                             // A conflict is an error only if this input is required; otherwise it
                             // is shown as information and the user may keep it.
-                            return UserNotification.InformationLevel.Prohibited;
+                            return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Prohibited;
                         }
 
-                        return UserNotification.InformationLevel.Info;
+                        return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Info;
                     }
                 }
-                return UserNotification.InformationLevel.None;
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.None;
             }
         }
 
@@ -274,7 +274,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         {
             get
             {
-                if (InputStatus == UserNotification.InformationLevel.Prohibited || InputStatus == UserNotification.InformationLevel.Info)
+                if (InputStatus == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Prohibited || InputStatus == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Info)
                 {
                     // Reached only when InputStatus found at least one foreign usage, so
                     // _discretInput is non-null here and First() cannot throw.

@@ -5,6 +5,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 
 
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
 
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Constants.Namespaces;

@@ -185,11 +185,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             // Action takes priority: a single selected transition copies its rung content, and
             // whole elements are copied only when that case does not apply.
-            if (CanCopy(CopyService.CopyType.Action))
+            if (CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action))
             {
                 CopyTransitionRungContentCommandExecute();
             }
-            else if (CanCopy(CopyService.CopyType.GrafcetElement))
+            else if (CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
             {
                 IList<IGrafcetElement> selectedObjects = AttachedGrafcetView.GetSelectedElements();
                 CopyElements(selectedObjects);
@@ -201,13 +201,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         public override bool CanCopy()
         {
-            return CanCopy(CopyService.CopyType.Action) || CanCopy(CopyService.CopyType.GrafcetElement);
+            return CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action) || CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement);
         }
 
         /// <summary>
         /// Tells whether or not some content may be copied.
         /// </summary>
-        public bool CanCopy(CopyService.CopyType copyType)
+        public bool CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType copyType)
         {
             if (AttachedView.HasFocus(copyType))
             {
@@ -227,13 +227,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 switch (copyType)
                 {
-                    case CopyService.CopyType.Action:
+                    case JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action:
                         // Rung content can be copied only from exactly one selected element, and
                         // that element must be a transition.
                         return AttachedGrafcetView.GetSelectedElements().Count == 1
                                &&
                                AttachedGrafcetView.GetSelectedElements().First().ElementType == GrafcetElementType.Transition;
-                    case CopyService.CopyType.GrafcetElement:
+                    case JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement:
                         // Every selected element must pass the per-element check; a single element
                         // that cannot be copied blocks the whole selection.
                         return AttachedGrafcetView.GetSelectedElements().All(CanCopy);
@@ -252,7 +252,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         public override void Cut()
         {
-            if (CanCut(CopyService.CopyType.GrafcetElement))
+            if (CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
             {
                 IList<IGrafcetElement> selectedObjects = AttachedGrafcetView.GetSelectedElements();
                 CutElements(selectedObjects);
@@ -262,16 +262,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Tells whether or not some content may be cut.
         /// </summary>
-        public bool CanCut(CopyService.CopyType cutType)
+        public bool CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType cutType)
         {
             // Only whole chart elements can be cut; rung content of a transition can be copied but
             // never cut.
-            return AttachedView.HasFocus(cutType) && cutType == CopyService.CopyType.GrafcetElement && CanCopy(cutType);
+            return AttachedView.HasFocus(cutType) && cutType == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement && CanCopy(cutType);
         }
 
         public override bool CanCut()
         {
-            return CanCut(CopyService.CopyType.GrafcetElement);
+            return CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement);
         }
 
         #endregion
@@ -285,11 +285,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Action is checked before GrafcetElement, so when exactly one transition is selected
             // and rung content can replace it, pasting replaces its rung instead of dropping chart
             // elements at the mouse.
-            if (CanPaste(CopyService.CopyType.Action))
+            if (CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action))
             {
                 ReplaceTransitionRungContentCommandExecute();
             }
-            else if (CanPaste(CopyService.CopyType.GrafcetElement))
+            else if (CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
             {
                 // the current mouse position
                 Point mousePoint = AttachedGrafcetView.GetLastMousePoint();
@@ -306,7 +306,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
         }
 
-        public bool CanPaste(CopyService.CopyType pasteType)
+        public bool CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType pasteType)
         {
             // Unlike copy, pasting does not need a selection, only an attached view and editing
             // allowed.
@@ -317,9 +317,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
             switch (pasteType)
             {
-                case CopyService.CopyType.Action:
+                case JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action:
                     return ReplaceTransitionRungContentCommandCanExecute();
-                case CopyService.CopyType.GrafcetElement:
+                case JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement:
                     // the current mouse position
                     Point mousePoint = AttachedGrafcetView.GetLastMousePoint();
                     int column = mousePoint.GetGrafcetColumn();
@@ -331,7 +331,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         public override bool CanPaste()
         {
-            return CanPaste(CopyService.CopyType.Action) || CanPaste(CopyService.CopyType.GrafcetElement);
+            return CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action) || CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement);
         }
 
         #endregion
@@ -339,31 +339,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Uses the same order as Copy, so the type reported here is the one Copy will run.
         /// </summary>
-        public override CopyService.CopyType GetHighestCopyType
+        public override JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType GetHighestCopyType
         {
             get
             {
-                if (CanCopy(CopyService.CopyType.Action))
+                if (CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action))
                 {
-                    return CopyService.CopyType.Action;
+                    return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action;
                 }
-                if (CanCopy(CopyService.CopyType.GrafcetElement))
+                if (CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
                 {
-                    return CopyService.CopyType.GrafcetElement;
+                    return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement;
                 }
-                return CopyService.CopyType.None;
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.None;
             }
         }
 
-        public override CopyService.CopyType GetHighestCutType
+        public override JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType GetHighestCutType
         {
             get
             {
-                if (CanCut(CopyService.CopyType.GrafcetElement))
+                if (CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
                 {
-                    return CopyService.CopyType.GrafcetElement;
+                    return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement;
                 }
-                return CopyService.CopyType.None;
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.None;
             }
         }
 
@@ -371,19 +371,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// Uses the same order as Paste, so Action is reported whenever rung replacement is
         /// possible.
         /// </summary>
-        public override CopyService.CopyType GetHighestPasteType
+        public override JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType GetHighestPasteType
         {
             get
             {
-                if (CanPaste(CopyService.CopyType.Action))
+                if (CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action))
                 {
-                    return CopyService.CopyType.Action;
+                    return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.Action;
                 }
-                if (CanPaste(CopyService.CopyType.GrafcetElement))
+                if (CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
                 {
-                    return CopyService.CopyType.GrafcetElement;
+                    return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement;
                 }
-                return CopyService.CopyType.None;
+                return JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.None;
             }
         }
 

@@ -140,14 +140,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public override void Copy()
         {
             // if one rung selected
-            if (CanCopy(CopyService.CopyType.TransitionRung))
+            if (CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.TransitionRung))
             {
                  // A single selected transition copies its rung logic rather than the transition
                  // element, because this branch is tested first.
                  CopyTransitionRungContentCommandExecute();
             }
             // check here if we need to copy state/transition
-            else if (CanCopy(CopyService.CopyType.GrafcetElement))
+            else if (CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
             {
                 // copy all elements
                 var selectedElements = AttachedGrafcetView.GetSelectedElements();
@@ -166,7 +166,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public override bool CanCopy()
         {
             // Copy is offered when either the rung logic or the selected elements can be copied.
-            return CanCopy(CopyService.CopyType.TransitionRung) || CanCopy(CopyService.CopyType.GrafcetElement);
+            return CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.TransitionRung) || CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns>
         /// <c>true</c> if this instance can copy; otherwise, <c>false</c>.
         /// </returns>
-        public bool CanCopy(CopyService.CopyType copyType)
+        public bool CanCopy(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType copyType)
         {
             // basic settings
             var baseCanCopy = IsActive
@@ -195,7 +195,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
 
             // one transition is selected
-            if (copyType == CopyService.CopyType.TransitionRung)
+            if (copyType == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.TransitionRung)
             {
                 // The selection is read up to three times here and must stay the same between
                 // reads. The result is true only for exactly one selected element that is a
@@ -205,7 +205,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                        GrafcetElementType.Transition;
             }
             // all selected elements are copy ables
-            if (copyType == CopyService.CopyType.GrafcetElement)
+            if (copyType == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement)
             {
                 // Every selected element must pass the per-element CanCopy overload, so one
                 // uncopyable element blocks the whole copy. The empty case never reaches here
@@ -224,7 +224,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             // Only whole elements can be cut. A transition's rung logic can be copied but never
             // cut.
-            if (CanCut(CopyService.CopyType.GrafcetElement))
+            if (CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
             {
                 var selectedElements = AttachedGrafcetView.GetSelectedElements();
                 CutElements(selectedElements);
@@ -237,10 +237,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns>
         /// <c>true</c> if this instance can Cut the specified cut type; otherwise, <c>false</c>.
         /// </returns>
-        public bool CanCut(CopyService.CopyType cutType)
+        public bool CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType cutType)
         {
             // Cut follows the same rules as the element copy; any other type is refused.
-            return cutType == CopyService.CopyType.GrafcetElement && CanCopy(cutType);
+            return cutType == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement && CanCopy(cutType);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public override bool CanCut()
         {
             // only state and transition can be cut/copy here
-            return CanCut(CopyService.CopyType.GrafcetElement);
+            return CanCut(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement);
         }
 
         /// <summary>
@@ -261,14 +261,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public override void Paste()
         {
             // on a rung copy
-            if (CanPaste(CopyService.CopyType.TransitionRung))
+            if (CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.TransitionRung))
             {
                 // Replacing a transition's rung content is tried before pasting elements, so a
                 // possible rung paste always wins.
                 ReplaceTransitionRungContentCommandExecute();
             }
             // paste states and transitions
-            else if (CanPaste(CopyService.CopyType.GrafcetElement))
+            else if (CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement))
             {
                 // Elements are pasted at the grid cell under the last mouse point, not at the
                 // current selection.
@@ -292,7 +292,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns>
         /// 	<c>true</c> if this instance can paste the specified paste type; otherwise, <c>false</c>.
         /// </returns>
-        public bool CanPaste(CopyService.CopyType pasteType)
+        public bool CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType pasteType)
         {
             // Check if copy possibile or not
             var basePasteConditions = IsActive
@@ -306,13 +306,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return false;
             }
 
-            if (pasteType == CopyService.CopyType.TransitionRung)
+            if (pasteType == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.TransitionRung)
             {
                 // Whether rung content can be pasted is left entirely to the replace command's
                 // CanExecute.
                 return ReplaceTransitionRungContentCommandCanExecute();
             }
-            if (pasteType == CopyService.CopyType.GrafcetElement)
+            if (pasteType == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement)
             {
                 // This must use the same position-to-cell conversion as Paste, so that CanPaste
                 // reports exactly what Paste will accept.
@@ -336,8 +336,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public override bool CanPaste()
         {
             // check if paste is possible
-            return CanPaste(CopyService.CopyType.TransitionRung) ||
-                   CanPaste(CopyService.CopyType.GrafcetElement);
+            return CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.TransitionRung) ||
+                   CanPaste(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.CopyService.CopyType.GrafcetElement);
         }
 
         #endregion

@@ -744,7 +744,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         rungController.AttachedView
                             .Display(LocalizationResources.LadderIlConversionRungCannotBeConverted, LocalizationResources.InformationMessageTitle,
-                                     UserNotification.InformationLevel.Warning);
+                                     JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Warning);
 
                         _rungLanguageSelectionCancelled = true;
                         rungController.AttachedView.SelectLanguage(e.OldLanguage);
@@ -1598,9 +1598,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // Others are removed locally at once.
                 if (ApplicationContext.ConnectedAndSync && DeleteRungCommandCanExecute(rung) && rung.Entity.CompiledInstructionList.Any())
                 {
-                    UserNotification.QuestionResponses requestAnswer = rung.AttachedView.AskDeleteRungOnline(CommonLocalizationResources.DeleteRungOnlineConfirmationTitle,
+                    JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses requestAnswer = rung.AttachedView.AskDeleteRungOnline(CommonLocalizationResources.DeleteRungOnlineConfirmationTitle,
                             string.Format(CommonLocalizationResources.DeleteRungOnlineConfirmationMessage, rung.RungViewModel.DisplayedName));
-                    if (requestAnswer == UserNotification.QuestionResponses.Cancel)
+                    if (requestAnswer == JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses.Cancel)
                     {
                         return;
                     }
@@ -2427,7 +2427,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if (containsNotConvertibleRung)
                 {
                     AttachedView.Display(LocalizationResources.LadderIlConversionRungsCannotBeConverted,
-                                         LocalizationResources.InformationMessageTitle, UserNotification.InformationLevel.Warning);
+                                         LocalizationResources.InformationMessageTitle, JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel.Warning);
                 }
             }
 
