@@ -1440,7 +1440,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                         {
                             connectionController.CompileProgram(false, false, generateBinaryFileAction, null);
                         }
-                    }
+                    }, null
                 );
 
                 var listError = ProjectValidationHelper.ValidateProject(CurrentProject, false);
