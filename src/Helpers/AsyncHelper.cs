@@ -44,7 +44,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// </summary>
         /// <param name="action">The action.</param>
         /// <param name="isAsynchronous">True to queue the action and return at once; false to wait until it ran.</param>
-        public static void ExecuteActionInMainThread(Action action, bool isAsynchronous = false)
+        /// <param name="minimalTimeBeforeRedraw">Milliseconds the calling thread then waits, when it is not the main
+        /// thread, so that the main thread can redraw before the caller goes on.</param>
+        public static void ExecuteActionInMainThread(Action action, bool isAsynchronous = false, int minimalTimeBeforeRedraw = 0)
         {
             if (action == null)
             {
@@ -62,6 +64,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             else
             {
                 _mainThreadContext.Send(state => action(), null);
+            }
+            if (minimalTimeBeforeRedraw > 0)
+            {
+                Thread.Sleep(minimalTimeBeforeRedraw);
             }
         }
 

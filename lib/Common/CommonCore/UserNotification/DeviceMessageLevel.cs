@@ -17,8 +17,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification
         /// <summary>Note.</summary>
         Note = 2,
 
-        /// <summary>Message about user labels.</summary>
-        USERLABEL = 3,
+        /// <summary>A user label does not fit.</summary>
+        USERLABEL_OUT_OF_BOUNDS = 3,
 
         /// <summary>Warning.</summary>
         Warning = 4,

@@ -1,7 +1,7 @@
 using System;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 
-namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers
+namespace JaldeMex.Automation.SoMachineBasic.Common.CommonHelper
 {
     /// <summary>
     /// Calls on a controller's view that do nothing while no view is attached.
