@@ -6,6 +6,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 
 namespace JaldeMex.Automation.SoMachineBasic.CodeGeneratorService
 {

@@ -7,6 +7,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer.Helpers;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 
 namespace JaldeMex.Automation.SoMachineBasic.PersistenceLayer
 {

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock
 {
