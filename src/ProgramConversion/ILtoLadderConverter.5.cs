@@ -1,17 +1,12 @@
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.EditorController.InputManagerControl;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
-using JaldeMex.Automation.SoMachineBasic.Entities.Controllers.AbstractElements.ProgramElement;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.SfcStep;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Variables;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.SfcStep.Action;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 {

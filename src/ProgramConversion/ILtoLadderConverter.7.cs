@@ -10,17 +10,9 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.User
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Instruction;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.ProgramElement;
 
 
-using JaldeMex.Automation.SoMachineBasic.Business.Tools.ProgramManipulation;
-using JaldeMex.Automation.SoMachineBasic.Business.Tools.StoreManipulation;
-using JaldeMex.Automation.SoMachineBasic.Business.Tools.Graphics;
-using JaldeMex.Automation.SoMachineBasic.Business.Tools.General;
-using JaldeMex.Automation.SoMachineBasic.Business.Tools.Store;
 
-using ChangeNotification;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 
 

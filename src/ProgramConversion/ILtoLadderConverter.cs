@@ -1,25 +1,12 @@
 #region using
 
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.Diagnostic;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper.UIObjects;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper.Utility;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility.Logger;
-using JaldeMex.Automation.SoMachineBasic.Entities.EventArguments;
-using JaldeMex.Automation.SoMachineBasic.Entities.Exceptions;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.BaseBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.ProgramOrganisationUnits;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.ConstantValues;
-using JaldeMex.Automation.SoMachineBasic.ReportTool.Display.Converter;
-using JaldeMex.Automation.SoMachineBasic.ReportTool.Display.Utility;
 
 #endregion
 

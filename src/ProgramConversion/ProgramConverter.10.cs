@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Il.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Il;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-using JaldeMex.Automation.SoMachineBasic.Entities.Language;
-using JaldeMex.Automation.SoMachineBasic.Entities.Language.Item;
-using JaldeMex.Automation.SoMachineBasic.Entities.Language.Section;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.MachineProgramming.ProgramItems;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 {

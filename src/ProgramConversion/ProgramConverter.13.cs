@@ -6,7 +6,6 @@ using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
-using JaldeMex.Automation.SoMachineBasic.Business.Properties;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.MultipleFunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
@@ -18,7 +17,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProjectsHandlingEntities;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 

@@ -1,21 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Ladder;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Entities.Extensions;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleControllers;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
-using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ServiceInterfaces.EventArgsClasses;
-using JaldeMex.Automation.SoMachineBasic.Entities.TM5;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Keypad.KeypadViewModel.ParameterGroupEditor.DataRowView;
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 {
     public static partial class ProgramConverter

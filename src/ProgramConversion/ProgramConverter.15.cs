@@ -6,9 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Resources;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.GraphicalProgramming;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -19,14 +16,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
     /// The two lookup tables below are read here but never filled in this class, so they must be
     /// populated before the input gathering runs.
     /// </summary>
-    public static class ProgramConverter
+    public static partial class ProgramConverter
     {
-        #region private static field
-
-        private static readonly Dictionary<Guid, Dictionary<string, string>> _ladderTempAddress;
-        private static readonly IList<LadderEntity> _tempCoilEquivalent;
-        #endregion
-
         #region ProgramConverter
         /// <summary>
         /// both first time and after existing item modification on program screen.

@@ -8,15 +8,12 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
-using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.MultiElements;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.ValidationResults;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.EntityFlags;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;

@@ -1,36 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.MachineWorkspace.Memory;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.AbstractProgramWorkspace.MemoryGrid.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.PropertiesGrid.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.AbstractProgramWorkspace.AbstractProgramWorkspace;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.ProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.AppServices;
-using JaldeMex.Automation.SoMachineBasic.Services.AppServices;
-using JaldeMex.Automation.SoMachineBasic.Entities.Machine;
-using JaldeMex.Automation.SoMachineBasic.Business.DialogServices;
-using JaldeMex.Automation.SoMachineBasic.Business.ModuleServices;
-using JaldeMex.Automation.SoMachineBasic.Business.CoreServices;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Module;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.Commands;
 using System.Windows;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility;
-using JaldeMex.Automation.SoMachineBasic.Infrastructure.Events;
-using JaldeMex.Automation.SoMachineBasic.Services.Controllers;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Module.Data;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Module.Common;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Module.Data.Function;
-using JaldeMex.Automation.SoMachineBasic.Entities.Memory;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Fbd;
-using JaldeMex.Automation.SoMachineBasic.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Contracts;
-using JaldeMex.Automation.SoMachineBasic.Controls;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.Commands.Edition.Connections;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 {

@@ -3,34 +3,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
     #region [Using Directories]
     using System.Windows;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug.Services;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.ViewModel;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Utils;
     using JaldeMex.Automation.SoMachineBasic.Entities;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.CommentsAndIndexes;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.CommentsAndIndexes.Interface;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.CommonHelpers;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.CommonHelpers.LibraryElement.ElementInfo;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Fbd;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Fbd.Converter;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.IL_Lad.ConversionAndDisplay;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.IL_Lad.DetailHelpers;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.IL_Lad.Parser;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.PouHelpers;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.PouHelpers.VariableInfo;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.PouUtils;
     using MessageBoxButton = System.Windows.MessageBoxButton;
     using MessageBoxImage = System.Windows.MessageBoxImage;
     using MessageBoxResult = System.Windows.MessageBoxResult;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Networks.Instruction;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Fbd;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.AtModif;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Diffs;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.IL_Lad.Converter;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Comments.Interface;
     using System.Windows.Controls;
     #endregion
 

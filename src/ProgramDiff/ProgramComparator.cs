@@ -5,7 +5,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff
     using System.Globalization;
     using System.Linq;
 
-    using JaldeMex.Automation.SoMachineBasic.Entities.Business;
 
     /// <summary>
     /// program's modification computation

@@ -11,7 +11,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Project;
 
     using Microsoft.Practices.ServiceLocation;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.EquipmentAccess;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;

@@ -4,7 +4,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
     using System.Linq;
 
     using Controllers.ModuleProgramWorkspace;
-    using Commands;
     using Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
     using Decompositions;
     using Entities.Program;

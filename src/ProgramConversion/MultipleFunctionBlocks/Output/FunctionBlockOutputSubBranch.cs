@@ -1,7 +1,6 @@
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.MultipleFunctionBlocks.Output
 {
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-	using JaldeMex.Automation.SoMachineBasic.Business.Ladder;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 
