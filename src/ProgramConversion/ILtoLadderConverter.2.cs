@@ -220,7 +220,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 //Ladder Logic will be too long, allow one more column
                 if (!_errors.Any())
                 {
-                    _errors.Add(new DebugMessageViewModelBase(string.Format(CultureInfo.CurrentCulture, LocalizationResources.ILtoLadderConversionError_LadderLogicTooLong), -1, MessageLevel.Output, MessageSource.Conversion, showInMessageView: false));
+                    _errors.Add(new DebugMessageViewModelBase(string.Format(CultureInfo.CurrentCulture, LocalizationResources.ILtoLadderConversionError_LadderLogicTooLong), -1, MessageLevel.Output, MessageSource.Conversion, false, true));
                     _conversionResult.NeedExtraColumn = true;
                 }
             }
@@ -237,7 +237,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 {
                     // A contact with no right-hand connection is turned into an edge contact.
                     // Empty cells are never copied to the result.
-                    if ((entity.ChosenConnection & ConnectionTypes.RightConnection) != ConnectionTypes.RightConnection)
+                    if ((entity.ChosenConnection & Connections.Right) != Connections.Right)
                     {
                         entity.ElementType = ProgramElementTypes.ContactEdge;
                     }
@@ -251,7 +251,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // still allowed.
             if (rows > 255)
             {
-                _errors.Add(new DebugMessageViewModelBase(string.Format(CultureInfo.CurrentCulture, LocalizationResources.ILtoLadderConversionError_LadderExceedsMaxHeight, rows, 255), -1, MessageLevel.Output, MessageSource.Conversion));
+                _errors.Add(new DebugMessageViewModelBase(string.Format(CultureInfo.CurrentCulture, LocalizationResources.ILtoLadderConversionError_LadderExceedsMaxHeight, rows, 255), -1, MessageLevel.Output, MessageSource.Conversion, false, true));
             }
 
             _conversionResult.Errors.AddRange(_errors);
@@ -275,7 +275,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 firstInstruction.Contains(":="))
             {
                 chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_OnlyAssignmentBlocks, 0, MessageLevel.Output, MessageSource.Conversion,
-                                                               showInMessageView: false));
+                                                               false, true));
                 return chgRevErrors;
             }
 
@@ -309,7 +309,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         if (ldActionSeparate)
                         {
                             chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_OrDirectlyAfterAction, lineIterator, MessageLevel.Output, MessageSource.Conversion,
-                                                                           showInMessageView: false));
+                                                                           false, true));
                             break;
                         }
                     }
@@ -354,7 +354,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         if (mppBefore)
                         {
                             chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_OrDirectlyAfterMPP, lineIterator, MessageLevel.Output, MessageSource.Conversion,
-                                                                           showInMessageView: false));
+                                                                           false, true));
                             break;
                         }
 
@@ -388,7 +388,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     {
                         chgRevErrors.Add(
                                 new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_OrBetweenMpsAndMpp, orMppLine, MessageLevel.Output, MessageSource.Conversion,
-                                                              showInMessageView: false));
+                                                              false, true));
                         break;
                     }
                 }
@@ -451,7 +451,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             previousInstruction.StartsWith("MPP"))
                         {
                             chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_NoActionBeforeMrdOrMpp, lineIterator, MessageLevel.Output, MessageSource.Conversion,
-                                                                           showInMessageView: false));
+                                                                           false, true));
                             break;
                         }
                     }
@@ -477,7 +477,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     if(instr.StartsWith("OR") && scopeCountEndOpenBlkError == 0)
                     {
                         chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_OrOutsideParenthesisInFbOutput, i, MessageLevel.Output, MessageSource.Conversion,
-                                                                       showInMessageView: false));
+                                                                       false, true));
                         break;
                     }
 
@@ -512,7 +512,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             InstructionConstants.FbDirectAccessInstructions.Any(instructionLdType.Equals))
                         {
                             chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_FbDirectAccessNotReversible, lineIter, MessageLevel.Output, MessageSource.Conversion,
-                                                                           showInMessageView: false));
+                                                                           false, true));
                             break;
                         }
                     }
@@ -530,7 +530,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 if ((refactoredInstruction.StartsWith("AND(") || refactoredInstruction.StartsWith("OR(")) && instructionList.Count > lineIter + 1 && instructionList[lineIter + 1].Equals(")"))
                 {
                     chgRevErrors.Add(new DebugMessageViewModelBase(LocalizationResources.ILtoLadderConversionError_UselessParenthesis, lineIter, MessageLevel.Output, MessageSource.Conversion,
-                                                                   showInMessageView: false));
+                                                                   false, true));
                     break;
                 }
 

@@ -303,7 +303,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
         {
             // Substitutes two-character sequences first, so that the splitting on spaces and
             // brackets below does not break them up.
-            var twoCharsConversionObject = instructionString.ConvertTwoCharsIntoGuid(false);
+            var twoCharsConversionObject = ProgramValidation.Utils.ConvertTwoCharsIntoGuid(instructionString, false);
 
 
             var instructionWithoutParenthesis =
@@ -463,8 +463,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         // spaces. That path requires operationList to be non-empty.
                         var instructionModel = new BinaryInstruction(expressionToDecode, false);
 
-                        if ((instructionModel.BinaryInstructionOperator != BinaryInstruction.BinaryInstructionOperators.Unknown)
-                            || (instructionModel.UnaryInstructionOperator != UnaryInstructionOperators.Unknown))
+                        if ((instructionModel.BinaryInstructionOperator != ProgramValidation.Enums.BinaryInstructionOperator.None)
+                            || (instructionModel.UnaryInstructionOperator != ProgramValidation.Enums.UnaryInstructionOperator.None))
                         {
                     instructionsArray[instructionIndex] = ProgramValidation.Utils.ReplaceFirstOccurrence(
                 ProgramValidation.Utils.ReplaceLastOccurrence(instructionsArray[instructionIndex], "]", string.Empty), "[", string.Empty);

@@ -48,7 +48,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             {
                 // An infinite loop found by the memory finder is reported as a compilation
                 // message, any other failure as a conversion message.
-                result.AddLadderError(new DebugMessageViewModelBase(ValidationMessageProvider.BuildMessage(new List<RuleResult> {memoryFinderResult.Error}), "0", MessageLevel.Compilation, memoryFinderResult.IsInfiniteLoop ? MessageSource.Compilation : MessageSource.Conversion));
+                result.AddLadderError(new DebugMessageViewModelBase(ValidationMessageProvider.BuildMessage(new List<RuleResult> {memoryFinderResult.Error}, string.Empty), "0", MessageLevel.Compilation, memoryFinderResult.IsInfiniteLoop ? MessageSource.Compilation : MessageSource.Conversion, true));
                 return result;
             }
             // The sorter records its own errors in result, so its output is only usable when
@@ -123,7 +123,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     var finalLayout = FinalizeIecCompliancy(intermediateLayout, false, useGraph).ToList();
 
                     //converting pool in IL code
-                    var poolConverted = LadderToIlConverter.Convert(finalLayout, 30, true);
+                    var poolConverted = LadderToIlConverter.Convert(finalLayout, 30, true, true);
 
                     if (!poolConverted.Success)
                     {
@@ -212,7 +212,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // error and nothing more is added.
                     if (userFunctionBlock == null || !userFunctionBlock.Address.Contains(functionBlockVm.ElementName))
                     {
-                        result.AddLadderError(new DebugMessageViewModelBase("Error", "0", MessageLevel.Compilation, MessageSource.Conversion));
+                        result.AddLadderError(new DebugMessageViewModelBase("Error", "0", MessageLevel.Compilation, MessageSource.Conversion, true));
                         return result;
                     }
 
@@ -233,7 +233,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 }
                 else
                 {
-                    result2.AddMainInstruction(new LadderInstruction(functionBlockVm.Entity.Id, functionBlockVm.ToIL()));
+                    result2.AddMainInstruction(new LadderInstruction(functionBlockVm.Entity.Id, functionBlockVm.ToIL(false)));
                 }
 
                 //if elements are connected to the function block inputs
@@ -369,7 +369,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         while (finalLayout.Any(i => !i.IsConnector))
                         {
                             //convert the input layout of the function block
-                            var convertedFunctionBlock = LadderToIlConverter.Convert(finalLayout, functionBlockVm.Column + functionBlockVm.Width, true);
+                            var convertedFunctionBlock = LadderToIlConverter.Convert(finalLayout, functionBlockVm.Column + functionBlockVm.Width, true, true);
 
 
                             if (!convertedFunctionBlock.Success)
@@ -673,7 +673,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 break;
                             }
                             //convert function block in IL code
-                            var convertedFunctionBlock = LadderToIlConverter.Convert(finalLayout, columnCount, false);
+                            var convertedFunctionBlock = LadderToIlConverter.Convert(finalLayout, columnCount, false, true);
 
                             if (!convertedFunctionBlock.Success)
                             {
@@ -827,7 +827,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     var finalLayout = FinalizeIecCompliancy(intermediateLayout, false, useGraph).ToList();
 
                     //converting pool in IL code
-                    var poolConverted = LadderToIlConverter.Convert(finalLayout, 30, true);
+                    var poolConverted = LadderToIlConverter.Convert(finalLayout, 30, true, true);
 
                     if (!poolConverted.Success)
                     {
@@ -902,7 +902,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 var finalLayout = FinalizeIecCompliancy(intermediateLayout, false, useGraph).ToList();
 
                 //converting pool in IL code
-                var poolConverted = LadderToIlConverter.Convert(finalLayout, 30, true);
+                var poolConverted = LadderToIlConverter.Convert(finalLayout, 30, true, true);
 
                 if (!poolConverted.Success)
                 {

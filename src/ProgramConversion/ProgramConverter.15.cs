@@ -273,7 +273,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         ElementName = ProgramElementTypes.Empty.ToString().ToUpperInvariant()
                     };
 
-                    return new List<LadderElementViewModel> { new TempLadderContactOrCoilViewModel(inputTempCoil) };
+                    return new List<LadderElementViewModel> { new TempLadderContactOrCoilViewModel(inputTempCoil, null, false) };
                 }
             }
 

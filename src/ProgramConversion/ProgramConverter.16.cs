@@ -111,7 +111,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                                 // The temp contact is added without a duplicate check, so repeated
                                 // walks over the same output add it again.
-                                linkedItems.Add(new TempLadderContactOrCoilViewModel(tempCoil));
+                                linkedItems.Add(new TempLadderContactOrCoilViewModel(tempCoil, null, false));
                             }
                             else if (!linkedItems.Contains(leftFunctionBlock))
                             {
@@ -403,7 +403,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // This registers the coil so that IncrementalLeftSearch can find it by
                     // descriptor.
                     _tempCoilEquivalent.Add(tempCoilEquivalent);
-                    outputItems.Add(new TempLadderContactOrCoilViewModel(tempCoilEquivalent));
+                    outputItems.Add(new TempLadderContactOrCoilViewModel(tempCoilEquivalent, null, false));
                 }
 
                 // remove output elements from every item

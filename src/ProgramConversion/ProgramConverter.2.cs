@@ -30,9 +30,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         line,
                         Entities.Program.MessageLevel.Error,
                         MessageSource.Conversion,
-                        correctionSuggested: true,
-                        correctionProcessed: true,
-                        isCorrectionAvailable: false)
+                        false,
+                        true)
                 }
             };
             return result;

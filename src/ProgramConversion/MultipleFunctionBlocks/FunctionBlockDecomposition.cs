@@ -99,7 +99,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 // end at each input pin.
                 var branchLeftEnd = conversionResult.LadderEntities.SingleOrDefault(ladderEntity => ladderEntity.Column + ladderEntity.ElementType.GetWidth() - 1 == _functionBlock.Column - 1
                                                                                                     && ladderEntity.Row == branchIndex + _functionBlock.Row
-                                                                                                    && (ladderEntity.ChosenConnection & ConnectionSide.E) == ConnectionSide.E);
+                                                                                                    && (ladderEntity.ChosenConnection & Connections.East) == Connections.East);
                 if (branchLeftEnd == null)
                 {
                     // Every pin gets exactly one entry, void or not, so list position equals pin
@@ -180,7 +180,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 // inputs, SingleOrDefault throws when two entities match.
                 var branchRightEnd = conversionResult.LadderEntities.SingleOrDefault(ladderEntity => ladderEntity.Column == _functionBlock.Column + _functionBlock.Width
                                                                                                      && ladderEntity.Row == _functionBlock.Row + branchIndex
-                                                                                                     && (ladderEntity.ChosenConnection & ConnectionSide.W) == ConnectionSide.W);
+                                                                                                     && (ladderEntity.ChosenConnection & Connections.West) == Connections.West);
                 if (branchRightEnd == null)
                 {
                     _outputBranches.Add(new FunctionBlockOutputVoidBranch(branchIndex));

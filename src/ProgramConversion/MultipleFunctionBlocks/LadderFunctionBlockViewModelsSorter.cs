@@ -184,13 +184,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                     hierarchyLeft,
                                     e,
                                     Connections.Left,
-                                    linkDone: true);
+                                    false, false);
                             ProgramConverter.IncrementalLeftSearch(
                                 allItems,
                                 hierarchyLeftAllParallal,
                                 e,
                                 Connections.Left,
-                                linkDone: false);
+                                true, false);
                         }
 
                         // Parents are indexed by input position, counted from the block's top row.
@@ -239,13 +239,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 hierarchyRight,
                                 e,
                                 Connections.Right,
-                                linkDone: true);
+                                false, false);
                             ProgramConverter.IncrementalRightSearch(
                                 allItems,
                                 hierarchyRightAllParallal,
                                 e,
                                 Connections.Right,
-                                linkDone: false);
+                                true, false);
                         }
 
                         FunctionBlockHierarchy.AddChildren(i - row, hierarchyRight, hierarchyRightAllParallal);

@@ -178,7 +178,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.ProjectComparison
 					}
 					else
 					{
-						var pcModuleInformations = new List<ConfigurationDatas>(), plcModuleCInformations = new List<ConfigurationDatas>();
+						List<ConfigurationDatas> pcModuleInformations = new List<ConfigurationDatas>(), plcModuleCInformations = new List<ConfigurationDatas>();
 						if(pcModule != null)
 						{
 							pcModuleInformations.Add(new ConfigurationDatas(LocalizationResources.Reference, pcModule.Reference));

@@ -52,7 +52,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 Column = MainNode.Column
             };
 
-            LadderElementViewModel elementViewModel = new LadderElementViewModel(ladderEntity);
+            LadderElementViewModel elementViewModel = new LadderElementViewModel(ladderEntity, null, false);
             MajorSubBranch.LadderElementsViewModel.Add(elementViewModel);
             return ladderEntity;
         }
@@ -62,7 +62,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
         /// </summary>
         public void AddConnections(LadderEntity ladderEntity)
         {
-            MajorSubBranch.LadderElementsViewModel.Add(new LadderElementViewModel(ladderEntity));
+            MajorSubBranch.LadderElementsViewModel.Add(new LadderElementViewModel(ladderEntity, null, false));
         }
 
         #endregion

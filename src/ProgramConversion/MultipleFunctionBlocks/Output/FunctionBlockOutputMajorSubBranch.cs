@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             SubBranchIndex = subBranchIndex;
 
             LadderElementsViewModel = new List<LadderElementViewModel>(from l in ladderEntities
-                                                                       select new LadderElementViewModel(l, null));
+                                                                       select new LadderElementViewModel(l, null, false));
 
             SubBranchVerticalConnectors = new List<LadderElementViewModel>();
             SubBranchHorizontalConnectors = new List<LadderElementViewModel>();
@@ -115,7 +115,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.RIGHT | Connections.LEFT
                 };
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null, false));
                 SubBranchHorizontalConnectors.Add(LadderElementsViewModel.Last());
 
                 TopSubBranchConnector.Column += 1;
@@ -161,7 +161,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.RIGHT | Connections.LEFT
                 };
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null, false));
                 SubBranchLaddersViewModel.Add(LadderElementsViewModel.Last());
             }
             else
@@ -195,7 +195,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.RIGHT | Connections.LEFT
                 };
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null, false));
                 foreach (var c in SubBranchLaddersViewModel)
                 {
                     c.Column += 1;
@@ -213,7 +213,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.RIGHT | Connections.LEFT
                 };
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null, false));
                 SubBranchLaddersViewModel.Add(LadderElementsViewModel.Last());
             }
         }
@@ -232,7 +232,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     ElementName = ProgramElementTypes.NegativeDetectionHorizontalPowerRail.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.TOP | Connections.BOTTOM
                 };
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null, false));
                 SubBranchVerticalConnectors.Add(LadderElementsViewModel.Last());
             }
             else
@@ -286,7 +286,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.LEFT | Connections.BOTTOM
                 };
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null, false));
                 TopSubBranchConnector = LadderElementsViewModel.Last();
             }
 
@@ -344,7 +344,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 // The connector left in the output's old cell keeps the output's connections and
                 // gains a right link toward the moved output.
                 ladderEntity.ChosenConnection |= Connections.RIGHT;
-                LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null));
+                LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null, false));
                 SubBranchLaddersViewModel.Add(LadderElementsViewModel.Last());
 
                 //On décale le FB en dernière position
@@ -363,7 +363,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                         ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                         ChosenConnection = Connections.LEFT | Connections.RIGHT
                     };
-                    LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null));
+                    LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null, false));
                     SubBranchLaddersViewModel.Add(LadderElementsViewModel.Last());
                 }
             }
@@ -381,7 +381,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 ChosenConnection = MainOutput.ViewModel.Connections | Connections.RIGHT
             };
 
-            LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null));
+            LadderElementsViewModel.Add(new LadderConnectorViewModel(ladderEntity, null, false));
             LadderElementsViewModel.Remove(MainOutput.ViewModel);
         }
 

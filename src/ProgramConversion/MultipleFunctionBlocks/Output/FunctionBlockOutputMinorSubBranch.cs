@@ -93,7 +93,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 		public FunctionBlockOutputMinorSubBranch(int subBranchIndex, IEnumerable<LadderEntity> ladderEntities, IEnumerable<string> tempAddresses)
 		{
             this.SubBranchIndex = subBranchIndex;
-			this.LadderElementsViewModel = new List<LadderElementViewModel>(ladderEntities.Select(l => new LadderElementViewModel(l)));
+			this.LadderElementsViewModel = new List<LadderElementViewModel>(ladderEntities.Select(l => new LadderElementViewModel(l, null, false)));
 			this.MinorSubBranchVerticalConnectors = new List<LadderElementViewModel>();
 			this.SubBranchLaddersViewModel = new List<LadderElementViewModel>();
 
@@ -150,7 +150,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 					ElementName = ProgramElementTypes.Action.ToString().ToUpperInvariant(),
 					ChosenConnection = Connections.LeftVertical | Connections.RightVertical
 				};
-				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder));
+				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder, null, false));
 
 				// The new cell joins the vertical links. Later passive shifts move it with them.
 				this.MinorSubBranchVerticalConnectors.Add(this.LadderElementsViewModel.Last());
@@ -210,7 +210,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 					ElementName = ProgramElementTypes.Branch.ToString().ToUpperInvariant(),
 					ChosenConnection = Connections.LeftHorizontal | Connections.RightHorizontal
 				};
-				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder));
+				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder, null, false));
 
 				this.MinorSubBranchVerticalConnectors.Add(this.LadderElementsViewModel.Last());
 
@@ -274,7 +274,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 				// The connector keeps the output's links and also gets a right wire so it reaches
 				// the filler wires.
 				newSubBranchLadder.ChosenConnection |= Connections.RightHorizontal;
-				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder));
+				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder, null, false));
 
 				#endregion
 
@@ -298,7 +298,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 						ElementName = ProgramElementTypes.Branch.ToString().ToUpperInvariant(),
 						ChosenConnection = Connections.LeftHorizontal | Connections.RightHorizontal
 					};
-					this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder2));
+					this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder2, null, false));
 
 					#endregion
 
@@ -322,7 +322,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 				ElementName = ProgramElementTypes.Branch.ToString().ToUpperInvariant(),
 				ChosenConnection = this.MainOutput.ViewModel.Connections | Connections.RightHorizontal
 			};
-			this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder));
+			this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder, null, false));
 
 			#endregion
 			// The output view model leaves the list, but MainOutput still refers to it. Later
