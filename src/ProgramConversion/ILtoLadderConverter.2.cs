@@ -49,7 +49,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 var blockIndex = int.Parse(instructionList.ElementAt(0).Substring("BLK_UDFB".Count()));
                 // Single throws when no block or more than one block has this index, so the
                 // project must hold exactly one match.
-                var userDefineFunctionBlock = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.SoftwareConfiguration.UserDefineFunctionBlocks.Single(s => s.Index == blockIndex);
+                var userDefineFunctionBlock = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.SoftwareConfiguration.UserDefineFunctionBlocks.Single(s => s.UdfbIndex == blockIndex);
                 var userFunctionBlock = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.SoftwareConfiguration.UserFunctionBlockPous.Single(s => s.UdfbPouIndex == userDefineFunctionBlock.Index);
                 new UserDefineFunctionBlockInstructionFactory(userDefineFunctionBlock);
                 var udfbLine = -1;
@@ -80,7 +80,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         var inputMatch = inputRegex.Match(item);
 
                         // UDFB input name need to change the instruction.
-                        var udfbInput = userFunctionBlock.Inputs.First(input => string.Equals(input.Name, inputMatch.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+                        var udfbInput = userFunctionBlock.Inputs.First(input => string.Equals(input.MainIoName, inputMatch.Groups[MainIoName].Value, StringComparison.OrdinalIgnoreCase));
                         correctedInstructionList.Add(udfbInput.Name);
                     }
                     else if (outputRegex != null && outputRegex.Match(item).Success)
@@ -90,7 +90,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         isLdUdfbFound = true;
 
                         // UDFB output name need to change the instruction.
-                        var udfbOutput = userFunctionBlock.Outputs.First(output => string.Equals(output.Name, outputMatch.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
+                        var udfbOutput = userFunctionBlock.Outputs.First(output => string.Equals(output.MainIoName, outputMatch.Groups[MainIoName].Value, StringComparison.OrdinalIgnoreCase));
                         correctedInstructionList.Add(string.Format("{0} {1}", "LD", udfbOutput.Name));
                     }
                     else

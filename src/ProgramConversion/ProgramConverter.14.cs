@@ -49,7 +49,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 // Groups are matched by both Id lists in the same order, because
                                 // SequenceEqual compares order. Coils that share the same before
                                 // and after blocks end up in one group.
-                                var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionsAfter));
+                                var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionsAfter));
                                 if (itemsToExtendExistingFinalElementDecomposition != null)
                                 {
                                     // A coil that the existing group rejects is dropped without
@@ -128,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                         foreach (var finalElement in outputRowItems.Where(o => o != null && o.IsFinal))
                         {
-                            var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionsAfter));
+                            var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionsAfter));
                             if (itemsToExtendExistingFinalElementDecomposition != null)
                             {
                                 if (itemsToExtendExistingFinalElementDecomposition.CanFinalElementBeAdded(finalElement))

@@ -116,8 +116,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 								// the before and after id lists match exactly in order, so the
 								// same blocks found in a different order make a new decomposition.
 								var finalElementsDecompositionValidForFinalElement = finalElementsDecomposition.FirstOrDefault(
-									(decomposition) => decomposition.FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionsBefore)
-													   && decomposition.FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionsAfter));
+									(decomposition) => decomposition.FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionsBefore)
+													   && decomposition.FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionsAfter));
 
 								if (finalElementsDecompositionValidForFinalElement != null)
 								{
@@ -200,8 +200,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 							// Finalize the new final element decomposition with all the ladder elements of the sentence.
 							foreach (var finalLadderElements in outputRowItems.Where((o) => o.IsFinal))
 							{
-								var validFinalElementsDecomposition = finalElementsDecomposition.FirstOrDefault((decomposition) => decomposition.FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionsBefore)
-									&& decomposition.FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionsAfter));
+								var validFinalElementsDecomposition = finalElementsDecomposition.FirstOrDefault((decomposition) => decomposition.FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionsBefore)
+									&& decomposition.FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionsAfter));
 
 								if (validFinalElementsDecomposition != null)
 								{

@@ -90,15 +90,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 get { return _finalElementsViewModel; }
             }
 
-            public IEnumerable<Guid> FunctionBlockDecompositionsAfter { get; private set; }
+            public IEnumerable<Guid> FunctionBlockDecompositionJustAfter { get; private set; }
 
-            public IEnumerable<Guid> FunctionBlockDecompositionsBefore { get; private set; }
+            public IEnumerable<Guid> FunctionBlockDecompositionJustBefore { get; private set; }
 
             public FinalElementsDecomposition(IEnumerable<Guid> functionBlockDecompositionJustBefore, IEnumerable<Guid> functionBlockDecompositionJustAfter)
             {
                 _finalElementsViewModel = new List<LadderElementViewModel>();
-                FunctionBlockDecompositionsBefore = functionBlockDecompositionJustBefore;
-                FunctionBlockDecompositionsAfter = functionBlockDecompositionJustAfter;
+                FunctionBlockDecompositionJustBefore = functionBlockDecompositionJustBefore;
+                FunctionBlockDecompositionJustAfter = functionBlockDecompositionJustAfter;
             }
 
             /// <summary>
@@ -106,8 +106,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             /// </summary>
             public bool ContainsSimilarDecomposition(IEnumerable<Guid> functionBlockDecompositionJustBefore, IEnumerable<Guid> functionBlockDecompositionJustAfter)
             {
-                return FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionJustBefore)
-                       && FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionJustAfter);
+                return FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionJustBefore)
+                       && FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionJustAfter);
             }
 
             public bool CanFinalElementBeAdded(LadderElementViewModel finalElementViewModel)

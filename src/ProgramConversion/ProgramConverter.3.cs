@@ -60,7 +60,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     {
                         multifbLines++;
                     }
-                    else if (trimmedInstruction.StartsWith("BLK"))
+                    else if (trimmedInstruction.StartsWith("BLK") && !trimmedInstruction.StartsWith("BLK_UDFB"))
                     {
                         // Block markers must alternate in order. BLK may open only when no block
                         // is open, OUT_BLK only after BLK, and END_BLK after BLK or OUT_BLK.
@@ -72,7 +72,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                         fbInIlCheck = FbInIlCheck.Blk;
                     }
-                    else if (trimmedInstruction.StartsWith("OUT_BLK"))
+                    else if (trimmedInstruction.StartsWith("OUT_BLK") && !trimmedInstruction.StartsWith("OUT_BLK_UDFB"))
                     {
                         if (fbInIlCheck != FbInIlCheck.Blk)
                         {
@@ -81,7 +81,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                         fbInIlCheck = FbInIlCheck.OutBlk;
                     }
-                    else if (trimmedInstruction.StartsWith("END_BLK"))
+                    else if (trimmedInstruction.StartsWith("END_BLK") && !trimmedInstruction.StartsWith("END_BLK_UDFB"))
                     {
                         if (fbInIlCheck != FbInIlCheck.Blk && fbInIlCheck != FbInIlCheck.OutBlk)
                         {

@@ -202,10 +202,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff
                                 // copied to both sides.
                                 if (firstLineModified != -1)
                                 {
-                                    // SourceIndex + Length - 1 is the span's last index and can
-                                    // never equal Count, so this test never excludes a span; the
-                                    // IL variant compares SourceIndex + Length instead.
-                                    if (result.SourceIndex + (result.Length - 1) != oldIlProgram.Count())
+                                    // The unchanged span that ends the program is left out.
+                                    if (result.SourceIndex + result.Length != oldIlProgram.Count())
                                     {
                                         for(var i = 0; i < result.Length; i++)
                                         {

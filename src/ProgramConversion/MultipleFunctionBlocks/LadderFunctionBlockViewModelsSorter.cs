@@ -38,7 +38,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 LocalizationResources.LadderMultipleFunctionBlocks,
                                 functionBlockViewModel,
                                 MessageLevel.Error,
-                                MessageSource.RungConsistency);
+                                MessageSource.RungConsistency, false, true);
                             conversionResult.AddLadderError(message);
                         }
                 }
@@ -53,7 +53,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 LocalizationResources.ParallelMultipleFunctionBlocks,
                                 functionBlockViewModel,
                                 MessageLevel.Error,
-                                MessageSource.Conversion);
+                                MessageSource.Conversion, false, true);
                             conversionResult.AddLadderError(message);
                         }
                 }
@@ -78,7 +78,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 functionBlockHierarchy.FunctionBlockViewModel.Descriptor),
                             functionBlockHierarchy.FunctionBlockViewModel,
                             MessageLevel.Error,
-                            MessageSource.Conversion);
+                            MessageSource.Conversion, false, true);
                         conversionResult.AddLadderError(message);
                     }
                 }
@@ -98,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                         string.Format(LocalizationResources.SeveralFbNestedRungMessage, functionBlockInError.Descriptor),
                         functionBlockInError,
                         MessageLevel.Error,
-                        MessageSource.Conversion);
+                        MessageSource.Conversion, false, true);
                     conversionResult.AddLadderError(message);
                 }
             }
