@@ -11,7 +11,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Project;
 
     using Microsoft.Practices.ServiceLocation;
 
@@ -39,7 +38,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 LocalizationResources.LadderMultipleFunctionBlocks,
                                 functionBlockViewModel,
                                 MessageLevel.Error,
-                                MessageSource.RungConsistency);
+                                MessageSource.RungConsistency, false, true);
                             conversionResult.AddLadderError(message);
                         }
                 }
@@ -54,7 +53,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 LocalizationResources.ParallelMultipleFunctionBlocks,
                                 functionBlockViewModel,
                                 MessageLevel.Error,
-                                MessageSource.Conversion);
+                                MessageSource.Conversion, false, true);
                             conversionResult.AddLadderError(message);
                         }
                 }
@@ -79,7 +78,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 functionBlockHierarchy.FunctionBlockViewModel.Descriptor),
                             functionBlockHierarchy.FunctionBlockViewModel,
                             MessageLevel.Error,
-                            MessageSource.Conversion);
+                            MessageSource.Conversion, false, true);
                         conversionResult.AddLadderError(message);
                     }
                 }
@@ -99,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                         string.Format(LocalizationResources.SeveralFbNestedRungMessage, functionBlockInError.Descriptor),
                         functionBlockInError,
                         MessageLevel.Error,
-                        MessageSource.Conversion);
+                        MessageSource.Conversion, false, true);
                     conversionResult.AddLadderError(message);
                 }
             }
@@ -185,13 +184,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                     hierarchyLeft,
                                     e,
                                     Connections.Left,
-                                    linkDone: true);
+                                    false, false);
                             ProgramConverter.IncrementalLeftSearch(
                                 allItems,
                                 hierarchyLeftAllParallal,
                                 e,
                                 Connections.Left,
-                                linkDone: false);
+                                true, false);
                         }
 
                         // Parents are indexed by input position, counted from the block's top row.
@@ -240,13 +239,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 hierarchyRight,
                                 e,
                                 Connections.Right,
-                                linkDone: true);
+                                false, false);
                             ProgramConverter.IncrementalRightSearch(
                                 allItems,
                                 hierarchyRightAllParallal,
                                 e,
                                 Connections.Right,
-                                linkDone: false);
+                                true, false);
                         }
 
                         FunctionBlockHierarchy.AddChildren(i - row, hierarchyRight, hierarchyRightAllParallal);

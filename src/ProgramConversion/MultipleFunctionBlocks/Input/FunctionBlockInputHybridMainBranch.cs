@@ -1,6 +1,5 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.EquipmentAccess;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
@@ -53,7 +52,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 Column = MainNode.Column
             };
 
-            LadderElementViewModel elementViewModel = new LadderElementViewModel(ladderEntity);
+            LadderElementViewModel elementViewModel = new LadderElementViewModel(ladderEntity, null, false);
             MajorSubBranch.LadderElementsViewModel.Add(elementViewModel);
             return ladderEntity;
         }
@@ -63,7 +62,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
         /// </summary>
         public void AddConnections(LadderEntity ladderEntity)
         {
-            MajorSubBranch.LadderElementsViewModel.Add(new LadderElementViewModel(ladderEntity));
+            MajorSubBranch.LadderElementsViewModel.Add(new LadderElementViewModel(ladderEntity, null, false));
         }
 
         #endregion
