@@ -1,0 +1,24 @@
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
+{
+    /// <summary>
+    /// The table row of one block of <see cref="ReportComWriteReadVarBasicCollection"/>.
+    /// </summary>
+    public class ReportComWriteReadVarBasic : ReportPlcObjectData
+    {
+        /// <summary>
+        /// Creates the row of <paramref name="plcObject"/>.
+        /// </summary>
+        public ReportComWriteReadVarBasic(object plcObject)
+            : base(plcObject)
+        {
+        }
+
+        /// <summary>
+        /// Gets the block's address.
+        /// </summary>
+        public string Address
+        {
+            get { return System.Convert.ToString(GetValue("Address"), System.Globalization.CultureInfo.InvariantCulture); }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
+{
+    /// <summary>
+    /// Report data of the project's pto read motion state blocks: one table row per block.
+    /// </summary>
+    public class ReportPtoReadMotionStateCollection : ReportBasePlcObjectCollection
+    {
+        /// <summary>
+        /// Creates the data of <paramref name="objects"/>.
+        /// </summary>
+        /// <param name="usedOnly">Whether only used blocks get a row.</param>
+        /// <param name="objects">The blocks of the project.</param>
+        public ReportPtoReadMotionStateCollection(bool usedOnly, IEnumerable<object> objects)
+            : base(usedOnly, objects)
+        {
+        }
+    }
+}
