@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
 {

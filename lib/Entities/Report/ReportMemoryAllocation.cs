@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
 {
