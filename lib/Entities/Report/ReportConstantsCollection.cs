@@ -23,13 +23,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             switch (kind)
             {
                 case "ConstantDoubleWord":
-                    Name = LocalizationResources.ConstantDoubleWord;
+                    Name = Business.Resources.LocalizationResources.ConstantDoubleWord;
                     break;
                 case "ConstantFloat":
-                    Name = LocalizationResources.ConstantMemoryFloat;
+                    Name = Business.Resources.LocalizationResources.ConstantMemoryFloat;
                     break;
                 default:
-                    Name = LocalizationResources.ConstantWord;
+                    Name = Business.Resources.LocalizationResources.ConstantWord;
                     break;
             }
         }

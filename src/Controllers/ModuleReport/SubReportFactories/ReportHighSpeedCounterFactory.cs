@@ -148,7 +148,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 {
                     // The title text is empty, so these follow-on tables show no heading and only
                     // get the extra padding that separates them from the table above.
-                    var titleBandOptions = new TitleBandOptions(string.Empty, level, hasExtraPadding: true);
+                    var titleBandOptions = new TitleBandOptions(string.Empty, level);
                     var tableBandOptions2 = new TableBandOptions
                     {
                         Level = level,
@@ -171,7 +171,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
                 if (highSpeedCounterData.Inputs.Count > 0)
                 {
-                    var titleBandOptions = new TitleBandOptions(string.Empty, level, hasExtraPadding: true);
+                    var titleBandOptions = new TitleBandOptions(string.Empty, level);
                     var tableBandOptions2 = new TableBandOptions
                     {
                         Level = level,
@@ -188,7 +188,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
                 if (highSpeedCounterData.Outputs.Count > 0)
                 {
-                    var titleBandOptions = new TitleBandOptions(string.Empty, level, hasExtraPadding: true);
+                    var titleBandOptions = new TitleBandOptions(string.Empty, level);
                     var tableBandOptions2 = new TableBandOptions
                     {
                         Level = level,

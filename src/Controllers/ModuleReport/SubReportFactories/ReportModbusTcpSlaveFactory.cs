@@ -115,7 +115,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                     // The remote-server table title is one level below the section title and not
                     // styled as a main title. In I/O-scanner mode it reuses the section's own
                     // title text.
-                    TitleOptions titleRemoteServersOptions = new TitleOptions(titleRemoteServers, level + 1, tocParent, isTitleStyle: false) {
+                    TitleOptions titleRemoteServersOptions = new TitleOptions(titleRemoteServers, level + 1, tocParent, useTitleCase: false) {
 
                         WidthF = width
                     };
@@ -274,7 +274,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
                         // This title gets no TOC parent, so the per-device blocks are left out of
                         // the table of contents.
-                        TitleOptions titleRemoteDevices = new TitleOptions(string.Format(@CommonResources.LocalizationResources.compareDeviceIdFormat, remoteServer.DeviceId), level + 2, null, isTitleStyle: false) { WidthF = width };
+                        TitleOptions titleRemoteDevices = new TitleOptions(string.Format(@CommonResources.LocalizationResources.compareDeviceIdFormat, remoteServer.DeviceId), level + 2, null, useTitleCase: false) { WidthF = width };
 
                         // The false argument is passed through to ToValues; its meaning is defined
                         // there.

@@ -56,8 +56,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
             /// <param name="tocTitle">title of the table of content</param>
             internal PidsReport(IReportRepository reportRepository, SubReport subReport, XRControl tocParent, float width, int level, out XRControl tocTitle)
             {
-                TitleOptions titleOptions = new TitleOptions(LocalizationResources.enumPid, level, tocParent, sectionForTableOfContent: true, sectionBreak: false) { WidthF = width };
-                TitleBandOptions options = new TitleBandOptions(titleOptions, drawBorders: false);
+                TitleOptions titleOptions = new TitleOptions(LocalizationResources.enumPid, level, tocParent, hasTocParent: true) { WidthF = width };
+                TitleBandOptions options = new TitleBandOptions(titleOptions);
 
                 Band title = options.CreateBand(out tocTitle);
                 this.Bands.Add(title);
@@ -103,8 +103,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                         // Each controller is titled by its address one level below the section. No
                         // table-of-contents parent is passed, so it does not get a separate entry
                         // there.
-                        TitleOptions titleOptionsPid = new TitleOptions(pidGroup.Address, level + 1, null, sectionForTableOfContent: false, sectionBreak: false) { WidthF = width };
-                        TitleBandOptions titleBandPid = new TitleBandOptions(titleOptionsPid, isDetail: true);
+                        TitleOptions titleOptionsPid = new TitleOptions(pidGroup.Address, level + 1, null, hasTocParent: false) { WidthF = width };
+                        TitleBandOptions titleBandPid = new TitleBandOptions(titleOptionsPid);
 
                         // This overwrites the tocTitle out parameter on every PID, so the caller
                         // receives the title of the last non auto-tuning PID. If there is no such
@@ -160,7 +160,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                             generalTableValues.Add(new KeyValueData(LocalizationResources.lblPidStates, pidGroup.PidStates));
                         }
 
-                        TitleOptions titleOptionsPidTabGeneral = new TitleOptions(LocalizationResources.tabGeneral, level + 2, null, sectionForTableOfContent: false, sectionBreak: false) { WidthF = width };
+                        TitleOptions titleOptionsPidTabGeneral = new TitleOptions(LocalizationResources.tabGeneral, level + 2, null, hasTocParent: false) { WidthF = width };
                         TableBandOptions tableBandGeneral = new TableBandOptions
                         {
                             FormatOptions = CellFormatOptions.KeyValueFormatOptions,
@@ -204,7 +204,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
                         // The TopF offset of 10 separates this title from the table above it. The
                         // same offset is used for the PID, auto-tuning and output titles.
-                        TitleOptions titleOptionsPidInput = new TitleOptions(LocalizationResources.lblInput, level + 2, null, sectionForTableOfContent: false, sectionBreak: false) { WidthF = width, TopF = 10f };
+                        TitleOptions titleOptionsPidInput = new TitleOptions(LocalizationResources.lblInput, level + 2, null, hasTocParent: false) { WidthF = width, TopF = 10f };
                         TableBandOptions tableBandPidInput = new TableBandOptions
                         {
                             FormatOptions = new List<CellFormatOptions>
@@ -234,7 +234,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                             new MultiValueData { Value3 = KeyValueLabel(LocalizationResources.lblDerivativeCoefficient, pidGroup.DerivativeActionCoefficient) }
                         };
 
-                        TitleOptions titleOptionsPidTabRegulation = new TitleOptions(LocalizationResources.lblPID, level + 2, null, sectionForTableOfContent: false, sectionBreak: false) { WidthF = width, TopF = 10f };
+                        TitleOptions titleOptionsPidTabRegulation = new TitleOptions(LocalizationResources.lblPID, level + 2, null, hasTocParent: false) { WidthF = width, TopF = 10f };
                         TableBandOptions tableBandPid = new TableBandOptions
                         {
                             Values = pidRegulation,
@@ -271,7 +271,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                 atModeType.Add(new MultiValueData { Value1 = KeyValueLabel(LocalizationResources.lblMax, pidGroup.MeasureRangeMaxValue) });
                             }
 
-                            TitleOptions titleOptionsPidTabAt = new TitleOptions(LocalizationResources.tabAt, level + 2, null, sectionForTableOfContent: false, sectionBreak: false) { WidthF = width, TopF = 10f };
+                            TitleOptions titleOptionsPidTabAt = new TitleOptions(LocalizationResources.tabAt, level + 2, null, hasTocParent: false) { WidthF = width, TopF = 10f };
                             TableBandOptions tableBandTabAt = new TableBandOptions
                             {
                                 FormatOptions = new List<CellFormatOptions>
@@ -322,7 +322,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                             outputType.Add(new MultiValueData { Value2 = KeyValueLabel(LocalizationResources.lblMax, pidGroup.MaxLimit) });
                         }
 
-                        TitleOptions titleOptionsPidTabOutput = new TitleOptions(LocalizationResources.lblOutput, level + 2, null, sectionForTableOfContent: false, sectionBreak: false) { WidthF = width, TopF = 10f };
+                        TitleOptions titleOptionsPidTabOutput = new TitleOptions(LocalizationResources.lblOutput, level + 2, null, hasTocParent: false) { WidthF = width, TopF = 10f };
                         TableBandOptions tableBandOutput = new TableBandOptions
                         {
                             FormatOptions = new List<CellFormatOptions>

@@ -18,6 +18,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         /// </summary>
         private const float _defaultFontSize = 10f;
 
+        /// <summary>
+        /// Height in report units (hundredths of an inch) of a line of text of <paramref name="sizeInPoints"/> points.
+        /// </summary>
+        public static float FontScale(float sizeInPoints)
+        {
+            return sizeInPoints * 100f / 72f;
+        }
+
         static string _headerFooterFontFamily;
 
         static string _labelFontFamily;

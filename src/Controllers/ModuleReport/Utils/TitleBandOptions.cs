@@ -37,7 +37,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
       /// <summary>
       /// Initializes a new instance of the <see cref="TitleBandOptions"/> class.
       /// </summary>
-      internal TitleBandOptions(TitleOptions titleOptions, bool addPageBreak) {
+      internal TitleBandOptions(TitleOptions titleOptions, bool addPageBreak = false) {
          TitleOptions = titleOptions;
          AddPageBreak = addPageBreak;
       }
