@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Linq;
+
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
 {
     /// <summary>
@@ -19,6 +22,36 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public string Address
         {
             get { return System.Convert.ToString(GetValue("Address"), System.Globalization.CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>
+        /// Gets the rows of the channel's phone numbers.
+        /// </summary>
+        public TableListData[] Phones
+        {
+            get { return Rows("Phones"); }
+        }
+
+        /// <summary>
+        /// Gets the rows of the channel's commands.
+        /// </summary>
+        public TableListData[] Commands
+        {
+            get { return Rows("Commands"); }
+        }
+
+        /// <summary>
+        /// Gets the rows of the channel's messages.
+        /// </summary>
+        public TableListData[] Messages
+        {
+            get { return Rows("Messages"); }
+        }
+
+        private TableListData[] Rows(string listName)
+        {
+            IEnumerable items = GetValue(listName) as IEnumerable;
+            return items == null ? new TableListData[0] : items.Cast<object>().Select(i => (TableListData)new ReportPlcObjectData(i)).ToArray();
         }
     }
 }

@@ -36,7 +36,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             {
                 new KeyValueData(Business.Resources.LocalizationResources.DataLoggingBlock, System.Convert.ToString(GetValue("DataLoggingType"), CultureInfo.CurrentCulture)),
                 new KeyValueData(LocalizationResources.lblMaxFileSize, System.Convert.ToString(GetValue("MaxFileSize"), CultureInfo.CurrentCulture)),
-                new KeyValueData("Date/Time", true.Equals(GetValue("AddDateTime")) ? LocalizationResources.Yes : LocalizationResources.No)
+                new KeyValueData(LocalizationResources.lblAddDate, true.Equals(GetValue("AddDateTime")) ? LocalizationResources.Yes : LocalizationResources.No)
             };
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
@@ -17,6 +18,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportDrumRegistersCollectionData(bool usedOnly, MemoryAllocationEntity memoryAllocation, IEnumerable<object> objects)
             : base(usedOnly, memoryAllocation, objects)
         {
+        }
+
+        /// <summary>
+        /// Gets the drums of the project, each with its step table.
+        /// </summary>
+        public IEnumerable<ReportDrum> Drums
+        {
+            get { return Objects.Select(o => new ReportDrum(o)).ToList(); }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
@@ -25,6 +26,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         protected override ReportPlcObjectData CreateRow(object plcObject)
         {
             return new ReportFbScheduleBlock(plcObject);
+        }
+
+        /// <summary>
+        /// Gets the rows of the configured schedule blocks.
+        /// </summary>
+        public IEnumerable<ReportFbScheduleBlock> ConfiguredSchedules
+        {
+            get { return ToValues().Cast<ReportFbScheduleBlock>().Where(s => s.Configured).ToList(); }
         }
     }
 }

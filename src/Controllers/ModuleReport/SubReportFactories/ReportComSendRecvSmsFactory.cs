@@ -89,7 +89,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                };
                 // This summary table lists every channel in one band, ahead of the per-channel
                 // sections.
-                DetailBand mainObjectBand = tableBandOptions.CreateBand(width);
+                Band mainObjectBand = tableBandOptions.CreateBand(width);
                 Bands.AddRange(new Band[] { mainObjectBand });
 
                 // Each detail report band gets its own level starting at 1, so the channel
@@ -117,7 +117,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                               };
                     // Level 1 puts the channel's own table first inside its detail report, before
                     // the phone, command and message tables.
-                    DetailBand tableBand = tableBandOptions.CreateBand(width);
+                    Band tableBand = tableBandOptions.CreateBand(width);
 
                     // detail report band of the preceding detail band
                     DetailReportBand ioChannelReport = new SombDetailReportBand { Level = ++currentLevel };
@@ -139,7 +139,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                                   };
                         // Phones, when present, always take level 2 because detailBandLevel starts
                         // at 2.
-                        DetailBand tableBand2 = tableBandOptions.CreateBand(width);
+                        Band tableBand2 = tableBandOptions.CreateBand(width);
 
                         // Every band is added to the channel's detail report, not to the report
                         // itself, so it prints inside that channel's section.
@@ -158,7 +158,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                                   };
                         // Commands come after phones, so their level is 2 or 3 depending on
                         // whether phones were added.
-                        DetailBand tableBand3 = tableBandOptions.CreateBand(width);
+                        Band tableBand3 = tableBandOptions.CreateBand(width);
 
                         // Empty command lists add no band, so no empty table is printed.
                         ioChannelReport.Bands.AddRange(new XRControl[] { tableBand3 });
@@ -176,7 +176,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                                   };
                         // No increment here because messages are always the last table in the
                         // channel section.
-                        DetailBand tableBand4 = tableBandOptions.CreateBand(width);
+                        Band tableBand4 = tableBandOptions.CreateBand(width);
 
                         // Messages print last in the channel section.
                         ioChannelReport.Bands.AddRange(new XRControl[] { tableBand4 });

@@ -88,7 +88,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                                         };
                 // This summary table lists all write/read objects together before the per-object
                 // sections.
-                DetailBand mainObjectBand = tableBandOptions.CreateBand(width);
+                Band mainObjectBand = tableBandOptions.CreateBand(width);
                 Bands.AddRange(new Band[] { mainObjectBand });
 
                 // Detail report levels are numbered from 1 in the order of the values array.
@@ -113,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                               Values = new[] {value}
                                           };
                     // Level 1 prints the write part of the object before the read part.
-                    DetailBand tableBand = tableBandOptions.CreateBand(width);
+                    Band tableBand = tableBandOptions.CreateBand(width);
 
                     // read var detail Band
                     tableBandOptions = new TableBandOptions
@@ -124,7 +124,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                           };
                     // The same object is shown again at level 2 with the read format, so each
                     // object always has exactly two tables.
-                    DetailBand tableBand2 = tableBandOptions.CreateBand(width);
+                    Band tableBand2 = tableBandOptions.CreateBand(width);
 
                     // detail report of report COM write/read var
                     DetailReportBand commDetailReport = new SombDetailReportBand{Level = ++currentLevel};

@@ -88,7 +88,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                                         };
                 // This summary table lists all write objects before the individual object
                 // sections.
-                DetailBand mainObjectBand = tableBandOptions.CreateBand(width);
+                Band mainObjectBand = tableBandOptions.CreateBand(width);
                 Bands.AddRange(new Band[] { mainObjectBand });
 
                 // Each object's detail report gets the next level, starting at 1, in array order.
@@ -113,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                                             };
                     // No level is set because this is the only table inside the object's detail
                     // report.
-                    DetailBand tableBand = tableBandOptions.CreateBand(width);
+                    Band tableBand = tableBandOptions.CreateBand(width);
 
                     // detail report of report COM write var
                     DetailReportBand commDetailReport = new SombDetailReportBand { Level = ++currentLevel };

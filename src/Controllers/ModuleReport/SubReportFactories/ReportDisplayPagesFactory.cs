@@ -80,7 +80,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 							titleImage = picOptions.CreateControl();
 						}
 
-						var titleBandOpts = (titleImage == null) ? new TitleBandOptions(titleOption, false) : new TitleBandOptions(titleOption, false, titleImage);
+						var titleBandOpts = (titleImage == null) ? new TitleBandOptions(titleOption, false) : new TitleBandOptions(titleOption, false, new[] { titleImage });
 
 						var titleBandInfos = titleBandOpts.CreateBand(out tableTitle);
 
