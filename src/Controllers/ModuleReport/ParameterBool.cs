@@ -12,25 +12,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         /// <summary>
         /// Gets or sets the labels associated to the boolean true value.
         /// </summary>
-        [XmlAttribute("LabelTrue")]
+        [XmlAttribute("labelTrue")]
         public string LabelTrue { get; set; }
 
         /// <summary>
         /// Gets or sets the labels associated to the boolean false value.
         /// </summary>
-        [XmlAttribute("LabelFalse")]
+        [XmlAttribute("labelFalse")]
         public string LabelFalse { get; set; }
 
         /// <summary>
         /// Gets or sets the resource key associated to the label of the report parameter.
         /// </summary>
-        [XmlAttribute("LabelkeyName")]
+        [XmlAttribute("labelKeyName")]
         public string LabelkeyName { get; set; }
 
         /// <summary>
         /// Gets or sets the default value for the parameter.
         /// </summary>
-        [XmlAttribute("DefaultValue")]
+        [XmlAttribute("defaultValue")]
         public bool DefaultValue { get; set; }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
     /// <summary>
     /// Manages all interactions with the report view.
     /// </summary>
-    public class ReportViewController : BaseController<IModuleReportView>
+    public partial class ReportViewController : BaseController<IModuleReportView>
     {
         #region Properties
         /// <summary>
@@ -24,6 +24,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         /// </summary>
         public void ApplyCommandExecute()
         {
+            if (ApplyCommandCanExecute())
+            {
+                CurrentReportViewModel.SaveCurrentViewModel();
+            }
         }
 
         /// <summary>

@@ -1,0 +1,363 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
+using DevExpress.XtraReports.UI;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReportFactories;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.Report;
+using JaldeMex.Automation.SoMachineBasic.ReportTool;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
+{
+    /// <summary>
+    /// Builds the project report: the cover, the table of contents, then for each sub report of the report
+    /// configuration the part its factory builds from the repository's data, with the header and footer
+    /// repeated on every page.
+    /// </summary>
+    public class ReportGenerator
+    {
+        #region Fields
+
+        /// <summary>
+        /// File name of the report configuration shipped with the program.
+        /// </summary>
+        public const string ConfigurationFileName = "ReportConfiguration.xml";
+
+        private readonly IReportRepository _repository;
+
+        private readonly ReportConfiguration _configuration;
+
+        private readonly Entities.Report.ReportConfiguration _projectSettings;
+
+        private readonly Dictionary<string, IReportFactory> _factories = new Dictionary<string, IReportFactory>();
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates the generator of the report of <paramref name="configuration"/> over <paramref name="repository"/>,
+        /// with the section settings of the project (<paramref name="projectSettings"/>, null for the defaults).
+        /// </summary>
+        public ReportGenerator(IReportRepository repository, ReportConfiguration configuration, Entities.Report.ReportConfiguration projectSettings)
+        {
+            _repository = repository;
+            _configuration = configuration;
+            _projectSettings = projectSettings;
+            PageSetup = new PageSetup();
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the paper the report is laid out on.
+        /// </summary>
+        public PageSetup PageSetup { get; set; }
+
+        #endregion
+
+        #region Configuration
+
+        /// <summary>
+        /// Reads a report configuration.
+        /// </summary>
+        public static ReportConfiguration LoadConfiguration(Stream stream)
+        {
+            return (ReportConfiguration)new XmlSerializer(typeof(ReportConfiguration)).Deserialize(stream);
+        }
+
+        /// <summary>
+        /// Reads the report configuration shipped beside the program (lib/ReportTool/ReportConfiguration.xml).
+        /// </summary>
+        public static ReportConfiguration LoadDefaultConfiguration()
+        {
+            string directory = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
+            using (Stream stream = File.OpenRead(Path.Combine(Path.Combine(Path.Combine(directory, "lib"), "ReportTool"), ConfigurationFileName)))
+            {
+                return LoadConfiguration(stream);
+            }
+        }
+
+        /// <summary>
+        /// Whether the project prints the section <paramref name="subReport"/> (a section the project has no
+        /// setting for is printed).
+        /// </summary>
+        public bool IsSelected(SubReport subReport)
+        {
+            SubReportConfiguration setting = GetSetting(subReport.Guid);
+            return setting == null || setting.IsSelected;
+        }
+
+        private SubReportConfiguration GetSetting(Guid id)
+        {
+            return _projectSettings == null || _projectSettings.SubReportConfigurations == null
+                ? null
+                : _projectSettings.SubReportConfigurations.FirstOrDefault(s => s.Id == id);
+        }
+
+        private IReportFactory GetFactory(string factoryId)
+        {
+            IReportFactory factory;
+            if (_factories.TryGetValue(factoryId, out factory))
+            {
+                return factory;
+            }
+
+            Factory description = _configuration.Factories.FirstOrDefault(f => f.Id == factoryId);
+            if (description == null)
+            {
+                throw new InvalidOperationException(string.Format("The report configuration has no factory '{0}'.", factoryId));
+            }
+
+            Assembly assembly = string.IsNullOrEmpty(description.AssemblyName) ? Assembly.GetExecutingAssembly() : Assembly.Load(description.AssemblyName);
+            Type type = assembly.GetType(description.TypeName, true);
+            factory = (IReportFactory)Activator.CreateInstance(type, true);
+            _factories[factoryId] = factory;
+            return factory;
+        }
+
+        #endregion
+
+        #region Generation
+
+        /// <summary>
+        /// Builds the whole report.
+        /// </summary>
+        public SombReport Generate()
+        {
+            SizeF page = GetPrintableSize(PageSetup);
+            float width = page.Width;
+            float height = page.Height;
+
+            var report = new SombReport
+            {
+                PaperKind = PageSetup.PaperKind,
+                Landscape = PageSetup.IsLandscape,
+                Margins = new Margins(PageSetup.Left, PageSetup.Right, PageSetup.Top, PageSetup.Bottom)
+            };
+
+            // Header and footer, printed again on every page.
+            float headerHeight;
+            XRControl[] header = ReportHeaderFactory.CreateControls(_repository, PageSetup, width, out headerHeight);
+            if (header != null)
+            {
+                var headerBand = new GroupHeaderBand { RepeatEveryPage = true, HeightF = headerHeight, WidthF = width };
+                headerBand.Controls.AddRange(header);
+                report.Bands.Add(headerBand);
+            }
+
+            // Cover, alone on its page.
+            var cover = new SombDetailBand { HeightF = height };
+            XRControl[] coverControls = ReportCoverFactory.CreateControls(_repository, PageSetup, width, height);
+            if (coverControls != null)
+            {
+                cover.Controls.AddRange(coverControls);
+            }
+            cover.Controls.Add(new XRPageBreak { TopF = height });
+            report.Bands.Add(cover);
+
+            // Table of contents, filled once the sections are built.
+            var tableOfContents = new SombDetailBand { WidthF = width };
+            report.Bands.Add(tableOfContents);
+
+            foreach (Band band in CreateSections(_configuration.SubReports, null, width, height, 1))
+            {
+                report.Bands.Add(band);
+            }
+
+            FillTableOfContents(report, tableOfContents, width);
+
+            float footerHeight;
+            XRControl[] footer = ReportFooterFactory.CreateControls(_repository, PageSetup, width, out footerHeight);
+            if (footer != null)
+            {
+                var footerBand = new GroupFooterBand { RepeatEveryPage = true, HeightF = footerHeight, WidthF = width };
+                footerBand.Controls.AddRange(footer);
+                report.Bands.Add(footerBand);
+            }
+
+            return report;
+        }
+
+        /// <summary>
+        /// Builds the sections of <paramref name="subReports"/> the project prints, each followed by its children;
+        /// a section that hides when empty is left out with its children when none of them prints anything.
+        /// </summary>
+        private List<Band> CreateSections(IEnumerable<SubReport> subReports, XRControl tocParent, float width, float height, int level)
+        {
+            var bands = new List<Band>();
+            if (subReports == null)
+            {
+                return bands;
+            }
+
+            bool isFirstChild = true;
+            foreach (SubReport subReport in subReports.Where(IsSelected))
+            {
+                IReportFactory factory = GetFactory(subReport.FactoryId);
+                var own = new List<Band>();
+                var children = new List<Band>();
+
+                var reportFactory2 = factory as IReportFactory2;
+                if (reportFactory2 != null && subReport.SubReportElements != null && subReport.SubReportElements.Count > 0)
+                {
+                    // One part for each element of the project the section is about (controller, cartridges, modules …).
+                    foreach (BaseEntity element in subReport.SubReportElements.SelectMany(e => _repository.GetSubReportElement(e)))
+                    {
+                        XRControl tocTitle;
+                        SombSubReport part = reportFactory2.Create(_repository, PageSetup, subReport, tocParent, width, height, level, isFirstChild, element, out tocTitle);
+                        AddPart(own, part, width);
+                        children.AddRange(CreateSections(subReport.Children, tocTitle ?? tocParent, width, height, level + 1));
+                    }
+                }
+                else
+                {
+                    XRControl tocTitle;
+                    SombSubReport part = factory.Create(_repository, PageSetup, subReport, tocParent, width, height, level, isFirstChild, out tocTitle);
+                    AddPart(own, part, width);
+                    children.AddRange(CreateSections(subReport.Children, tocTitle ?? tocParent, width, height, level + 1));
+                }
+
+                if (subReport.HideWhenEmpty && children.Count == 0 && subReport.Children != null && subReport.Children.Count > 0)
+                {
+                    foreach (Band band in own)
+                    {
+                        band.Dispose();
+                    }
+                    continue;
+                }
+
+                bands.AddRange(own);
+                bands.AddRange(children);
+                isFirstChild = false;
+            }
+
+            return bands;
+        }
+
+        private static void AddPart(List<Band> bands, SombSubReport part, float width)
+        {
+            if (part == null)
+            {
+                return;
+            }
+
+            part.WidthF = width;
+            var band = new SombDetailBand();
+            band.Controls.Add(part);
+            bands.Add(band);
+        }
+
+        /// <summary>
+        /// Lists every bookmarked title of the report in <paramref name="tableOfContents"/>, indented by its
+        /// depth below its table-of-contents parent.
+        /// </summary>
+        private static void FillTableOfContents(XtraReport report, Band tableOfContents, float width)
+        {
+            var titles = new List<XRControl>();
+            CollectBookmarks(report, titles);
+
+            float top = 0;
+            foreach (XRControl title in titles)
+            {
+                int depth = 0;
+                for (XRControl parent = title.BookmarkParent; parent != null && depth < 10; parent = parent.BookmarkParent)
+                {
+                    depth++;
+                }
+
+                XRTableOfContentsLevel style = ReportFont.TocLevels[Math.Min(depth, ReportFont.TocLevels.Length - 1)];
+                tableOfContents.Controls.Add(new XRLabel
+                {
+                    Text = title.Bookmark,
+                    Font = style.Font,
+                    LeftF = depth * 20f,
+                    TopF = top,
+                    WidthF = width - depth * 20f,
+                    HeightF = style.Height
+                });
+                top += style.Height;
+            }
+
+            tableOfContents.HeightF = top;
+            tableOfContents.Controls.Add(new XRPageBreak { TopF = top });
+        }
+
+        private static void CollectBookmarks(XRControl control, List<XRControl> titles)
+        {
+            if (!string.IsNullOrEmpty(control.Bookmark))
+            {
+                titles.Add(control);
+            }
+
+            var xtraReport = control as XtraReport;
+            if (xtraReport != null)
+            {
+                foreach (Band band in xtraReport.Bands)
+                {
+                    CollectBookmarks(band, titles);
+                }
+            }
+
+            var detailReport = control as DetailReportBand;
+            if (detailReport != null)
+            {
+                foreach (Band band in detailReport.Bands)
+                {
+                    CollectBookmarks(band, titles);
+                }
+            }
+
+            var subreport = control as XRSubreport;
+            if (subreport != null && subreport.ReportSource != null)
+            {
+                CollectBookmarks(subreport.ReportSource, titles);
+            }
+
+            foreach (XRControl child in control.Controls)
+            {
+                CollectBookmarks(child, titles);
+            }
+        }
+
+        /// <summary>
+        /// The printable size (hundredths of an inch) of a page of <paramref name="pageSetup"/>.
+        /// </summary>
+        public static SizeF GetPrintableSize(PageSetup pageSetup)
+        {
+            SizeF paper;
+            switch (pageSetup.PaperKind)
+            {
+                case PaperKind.Letter:
+                    paper = new SizeF(850, 1100);
+                    break;
+                case PaperKind.Legal:
+                    paper = new SizeF(850, 1400);
+                    break;
+                case PaperKind.A3:
+                    paper = new SizeF(1169, 1654);
+                    break;
+                default:
+                    paper = new SizeF(827, 1169);
+                    break;
+            }
+
+            if (pageSetup.IsLandscape)
+            {
+                paper = new SizeF(paper.Height, paper.Width);
+            }
+
+            return new SizeF(paper.Width - pageSetup.Left - pageSetup.Right, paper.Height - pageSetup.Top - pageSetup.Bottom);
+        }
+
+        #endregion
+    }
+}
