@@ -1,6 +1,5 @@
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Controllers.ModuleReport;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
 using DevExpress.XtraReports.UI;
 using System.Drawing;
