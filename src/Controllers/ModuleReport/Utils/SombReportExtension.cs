@@ -4,7 +4,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using JaldeMex.Automation.SoMachineBasic.ReportTool;
 using System.Windows;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Constants;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils.Builders;
 using System.Collections.Generic;
 

@@ -29,7 +29,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         /// <summary>
         /// The builders array must not be null, since AddRange throws on a null collection.
         /// </summary>
-        internal DetailReportBandBuilder(int level, AbstractBandBuilder[] builders)
+        internal DetailReportBandBuilder(int level, params AbstractBandBuilder[] builders)
             : this(level)
         {
             this._innerBuilders.AddRange(builders);
