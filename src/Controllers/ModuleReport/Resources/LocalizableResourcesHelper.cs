@@ -18,7 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.R
         /// get a blank label instead of an error.
         /// </summary>
         public static string ConvertPropertyNameToLocalizableRessources(
-            ProgramTreeItemType treeItemType, string propertyName)
+            ProgramTreeItemType treeItemType, string propertyName = null)
         {
             // For a drum every property name is printed as the bit label followed by the name
             // itself, so "3" becomes the bit label plus "3".

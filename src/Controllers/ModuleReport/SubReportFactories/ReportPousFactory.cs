@@ -1124,9 +1124,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                     case PouType.Il:
                         // Unnamed rungs of regular POUs are named with the POU label followed by
                         // the rung index.
-                        result = string.IsNullOrEmpty(PouRungNameHelper.RungDisplayedName(entity))
+                        result = string.IsNullOrEmpty(PouRungNameHelper.RungDisplayedName(entity, type))
                             ? $"{CommonResources.LocalizationResources.Pou}{count}"
-                            : PouRungNameHelper.RungDisplayedName(entity);
+                            : PouRungNameHelper.RungDisplayedName(entity, type);
                         break;
                     case PouType.Step:
                         result = PouRungNameHelper.RungDisplayedName(entity, type);

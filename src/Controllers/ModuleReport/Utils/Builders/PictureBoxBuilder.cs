@@ -17,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         private SizeF _sizeF;
         private readonly BorderSide _borderSide;
 
-        public PictureBoxBuilder(AbstractImageBuilder imageBuilder, Rect xrPictureBoxRect, ImageSizeMode sizeMode, BorderSide borderSide)
+        public PictureBoxBuilder(AbstractImageBuilder imageBuilder, Rect xrPictureBoxRect, ImageSizeMode sizeMode, BorderSide borderSide = BorderSide.None)
         {
             _imageBuilder = imageBuilder;
             // Rectangle values are narrowed from double to float.

@@ -19,7 +19,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         /// <summary>
         /// The geometry is rasterized to a bitmap here, and box sets where that bitmap is placed.
         /// </summary>
-        internal ShapeBuilder(string geometryDescription, Rect box, double width, double height, SolidColorBrush brush, Stretch stretch, ImageSizeMode sizeMode, BorderSide borderSide)
+        internal ShapeBuilder(string geometryDescription, Rect box, double width, double height, SolidColorBrush brush, Stretch stretch, ImageSizeMode sizeMode = ImageSizeMode.ZoomImage, BorderSide borderSide = BorderSide.None)
         {
             WidthF = (float)width;
             _height = height;

@@ -20,7 +20,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         /// above 5 keeps the normal font and left alignment.
         /// </summary>
         public TitleBuilder(string title, uint level, float top, float width, XRControl tableOfContentParent,
-            bool hasTocParent, bool useTitleCase, bool addToBookmarks)
+            bool hasTocParent = true, bool useTitleCase = true, bool addToBookmarks = true)
             : base(title)
         {
             _tableOfContentParent = tableOfContentParent;

@@ -9,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
     /// </summary>
     internal class PageBreakDecorator : AroundDecorator
     {
-        public PageBreakDecorator(DetailBandBuilder builder, Func<bool> conditionToAddPageBreak, bool isBefore) : base(builder, new XRPageBreak(), conditionToAddPageBreak, isBefore)
+        public PageBreakDecorator(DetailBandBuilder builder, Func<bool> conditionToAddPageBreak, bool isBefore = true) : base(builder, new XRPageBreak(), conditionToAddPageBreak, isBefore)
         {
         }
     }
