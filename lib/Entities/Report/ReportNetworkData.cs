@@ -1,0 +1,16 @@
+namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
+{
+    /// <summary>
+    /// A table row showing one network object: the table's columns are bound to the object's properties.
+    /// </summary>
+    public class ReportNetworkData : ReportPlcObjectData
+    {
+        /// <summary>
+        /// Creates the row of <paramref name="networkObject"/>.
+        /// </summary>
+        public ReportNetworkData(object networkObject)
+            : base(networkObject)
+        {
+        }
+    }
+}
