@@ -131,7 +131,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
             #region Device specific functions
 
-            private static XRControl CreateDeviceRow(ReportBillOfMaterialData.DeviceData deviceData, float width)
+            private static XRTableRow CreateDeviceRow(ReportBillOfMaterialData.DeviceData deviceData, float width)
             {
                 // Every device row is 135 high. The image cell's height and the picture
                 // proportions in Column1Table are worked out from this value.

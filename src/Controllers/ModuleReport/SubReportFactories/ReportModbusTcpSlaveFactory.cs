@@ -23,13 +23,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
         /// This overload has no entity to report on, so it always returns no subreport and no TOC
         /// title.
         /// </summary>
-        public SombSubReport Create(IReportRepository reportRepository, PageSetup pageSetup, Entities.PLCObjects.Report.SubReport subReport, XRControl tocParent, float width, float height, int level, bool isFirstChild, out XRControl tocTitle)
+        public SombSubReport Create(IReportRepository reportRepository, PageSetup pageSetup, SubReport subReport, XRControl tocParent, float width, float height, int level, bool isFirstChild, out XRControl tocTitle)
         {
             tocTitle = null;
             return null;
         }
 
-        public SombSubReport Create(IReportRepository reportRepository, PageSetup pageSetup, Entities.PLCObjects.Report.SubReport subReport, XRControl tocParent, float width, float height, int level, bool isFirstChild, BaseEntity baseEntity, out XRControl tocTitle)
+        public SombSubReport Create(IReportRepository reportRepository, PageSetup pageSetup, SubReport subReport, XRControl tocParent, float width, float height, int level, bool isFirstChild, BaseEntity baseEntity, out XRControl tocTitle)
         {
             // Returning null with a null TOC title tells the caller there is nothing to add for
             // this entity.

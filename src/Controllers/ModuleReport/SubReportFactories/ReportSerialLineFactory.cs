@@ -195,7 +195,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 var serialLineTitleBandOptions = new TitleBandOptions(serialLineTitleOptions);
                 Band serialLineTitle = serialLineTitleBandOptions.CreateBand(out tocTitle);
 
-                IList<CellFormatOptions> formatOptions = CellFormatOptions.KeyValueFormatOptions;
+                List<CellFormatOptions> formatOptions = CellFormatOptions.KeyValueFormatOptions;
                 // Group headers sit one level below the line title; slave devices sit two below it
                 // and their tables three below it.
                 var groupPhysicalTitleOptions = new TitleOptions(CommonResources.LocalizationResources.headerSerialLinePhysicalSettings, level + 1, null, false, true) { WidthF = width };
