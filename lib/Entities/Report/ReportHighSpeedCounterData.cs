@@ -9,10 +9,10 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
 {
     /// <summary>
-    /// The report data of one high speed counter: its kind, general settings, thresholds, dedicated inputs and
-    /// reflex outputs.
+    /// The report data of one high speed counter: its row in the counters' table (IsUsed, Address, CompleteType),
+    /// its kind, general settings, thresholds, dedicated inputs and reflex outputs.
     /// </summary>
-    public class ReportHighSpeedCounterData
+    public class ReportHighSpeedCounterData : ReportPlcObjectData
     {
         private readonly HighSpeedCounter _counter;
 
@@ -20,8 +20,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         /// Creates the data of <paramref name="counter"/>.
         /// </summary>
         public ReportHighSpeedCounterData(HighSpeedCounter counter)
+            : base(counter)
         {
             _counter = counter;
+            AddValue("IsUsed", counter.Used ? "X" : string.Empty);
+            AddValue("CompleteType", counter.Type.ToString());
             Thresholds = Rows(counter.Thresholds);
             Inputs = Rows(counter.DedicatedInputs);
             Outputs = Rows(counter.ReflexOutputs);

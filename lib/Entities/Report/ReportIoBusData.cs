@@ -6,73 +6,73 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
     public class ReportIoBusData
     {
         /// <summary>Gets or sets the current the controller's 5 V bus supplies (mA).</summary>
-        public double Power5VCapacities { get; set; }
+        public int Power5VCapacities { get; set; }
 
         /// <summary>Gets or sets the current the modules draw from the controller's 5 V bus (mA).</summary>
-        public double Power5VTotalConsumption { get; set; }
+        public int Power5VTotalConsumption { get; set; }
 
         /// <summary>Gets the share of the controller's 5 V bus used (percent, at most 100).</summary>
-        public double Power5VUsedPercent
+        public int Power5VUsedPercent
         {
             get { return UsedPercent(Power5VTotalConsumption, Power5VCapacities); }
         }
 
         /// <summary>Gets the share of the controller's 5 V bus still available (percent).</summary>
-        public double Power5VAvailablePercent
+        public int Power5VAvailablePercent
         {
             get { return 100 - Power5VUsedPercent; }
         }
 
         /// <summary>Gets or sets the current the controller's 24 V bus supplies (mA).</summary>
-        public double Power24VCapacities { get; set; }
+        public int Power24VCapacities { get; set; }
 
         /// <summary>Gets or sets the current the modules draw from the controller's 24 V bus (mA).</summary>
-        public double Power24VTotalConsumption { get; set; }
+        public int Power24VTotalConsumption { get; set; }
 
         /// <summary>Gets the share of the controller's 24 V bus used (percent, at most 100).</summary>
-        public double Power24VUsedPercent
+        public int Power24VUsedPercent
         {
             get { return UsedPercent(Power24VTotalConsumption, Power24VCapacities); }
         }
 
         /// <summary>Gets the share of the controller's 24 V bus still available (percent).</summary>
-        public double Power24VAvailablePercent
+        public int Power24VAvailablePercent
         {
             get { return 100 - Power24VUsedPercent; }
         }
 
         /// <summary>Gets or sets the current the expander's 5 V bus supplies (mA).</summary>
-        public double ExpanderPower5VCapacities { get; set; }
+        public int ExpanderPower5VCapacities { get; set; }
 
         /// <summary>Gets or sets the current the modules draw from the expander's 5 V bus (mA).</summary>
-        public double ExpanderPower5VTotalConsumption { get; set; }
+        public int ExpanderPower5VTotalConsumption { get; set; }
 
         /// <summary>Gets the share of the expander's 5 V bus used (percent, at most 100).</summary>
-        public double ExpanderPower5VUsedPercent
+        public int ExpanderPower5VUsedPercent
         {
             get { return UsedPercent(ExpanderPower5VTotalConsumption, ExpanderPower5VCapacities); }
         }
 
         /// <summary>Gets the share of the expander's 5 V bus still available (percent).</summary>
-        public double ExpanderPower5VAvailablePercent
+        public int ExpanderPower5VAvailablePercent
         {
             get { return 100 - ExpanderPower5VUsedPercent; }
         }
 
         /// <summary>Gets or sets the current the expander's 24 V bus supplies (mA).</summary>
-        public double ExpanderPower24VCapacities { get; set; }
+        public int ExpanderPower24VCapacities { get; set; }
 
         /// <summary>Gets or sets the current the modules draw from the expander's 24 V bus (mA).</summary>
-        public double ExpanderPower24VTotalConsumption { get; set; }
+        public int ExpanderPower24VTotalConsumption { get; set; }
 
         /// <summary>Gets the share of the expander's 24 V bus used (percent, at most 100).</summary>
-        public double ExpanderPower24VUsedPercent
+        public int ExpanderPower24VUsedPercent
         {
             get { return UsedPercent(ExpanderPower24VTotalConsumption, ExpanderPower24VCapacities); }
         }
 
         /// <summary>Gets the share of the expander's 24 V bus still available (percent).</summary>
-        public double ExpanderPower24VAvailablePercent
+        public int ExpanderPower24VAvailablePercent
         {
             get { return 100 - ExpanderPower24VUsedPercent; }
         }
@@ -85,13 +85,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             get { return ExpanderPower5VCapacities > 0 || ExpanderPower24VCapacities > 0; }
         }
 
-        private static double UsedPercent(double consumption, double capacity)
+        private static int UsedPercent(int consumption, int capacity)
         {
             if (capacity <= 0)
             {
                 return consumption > 0 ? 100 : 0;
             }
-            double percent = consumption * 100 / capacity;
+            int percent = (int)((long)consumption * 100 / capacity);
             return percent > 100 ? 100 : percent;
         }
     }
