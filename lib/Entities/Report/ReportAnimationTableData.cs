@@ -21,7 +21,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             Title = watchList.Name;
             _items = watchList.WatchListItemEntities == null
                 ? new List<TableListData>()
-                : watchList.WatchListItemEntities.Select(i => (TableListData)new ReportPlcObjectData(i)).ToList();
+                : watchList.WatchListItemEntities.Select(i => (TableListData)CreateRow(i)).ToList();
         }
 
         /// <summary>Gets the table's name.</summary>
@@ -31,6 +31,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public IEnumerable<TableListData> Items
         {
             get { return _items; }
+        }
+
+        private static ReportPlcObjectData CreateRow(WatchListItemEntity item)
+        {
+            var row = new ReportPlcObjectData(item);
+            row.AddValue("Trace", item.IsTraced ? "X" : string.Empty);
+            return row;
         }
 
         /// <summary>
