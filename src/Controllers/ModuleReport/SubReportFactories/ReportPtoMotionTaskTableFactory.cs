@@ -1,3 +1,5 @@
+using DevExpress.XtraPrinting;
+using System.Collections.Generic;
 using System.Linq;
 using DevExpress.XtraReports.UI;
 using JaldeMex.Automation.SoMachineBasic.Entities;
@@ -36,6 +38,37 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
 		partial class MotionTaskTableReport : SombReport
 		{
+			private static readonly string[] StepColumns = { "Step", "Type", "Pto", "Pos", "Distance", "Vel", "Acc", "Dec", "JerkRatio", "Next", "Delay", "Event" };
+
+			/// <summary>
+			/// Builds the section: its title, then for each table a title, its properties and its steps.
+			/// </summary>
+			internal MotionTaskTableReport(XRControl tocParent, float width, float height, int level, ReportPtoMotionTaskTable[] tables, out XRControl tocTitle)
+			{
+				var titleOptions = new TitleOptions(LocalizationResources.lblMotionTaskPto, level, tocParent) { WidthF = width };
+				Bands.AddRange(new Band[] { new TitleBandOptions(titleOptions).CreateBand(out tocTitle) });
+
+				var stepFormat = new List<CellFormatOptions>();
+				foreach (string column in StepColumns)
+				{
+					stepFormat.Add(new CellFormatOptions { Alignment = TextAlignment.MiddleCenter, Font = ReportFont.TableContent, Width = width / StepColumns.Length, PropertyName = column, Header = column });
+				}
+
+				int bandLevel = 0;
+				foreach (ReportPtoMotionTaskTable table in tables)
+				{
+					var tableTitleOptions = new TitleOptions(table.Address, level + 1, tocTitle) { WidthF = width, BookmarkText = string.Empty };
+					XRControl tableTocTitle;
+					Band tableTitle = new TitleBandOptions(tableTitleOptions).CreateBand(out tableTocTitle);
+
+					var properties = new TableBandOptions { Level = 1, FormatOptions = CellFormatOptions.KeyValueFormatOptions, Values = table.ToValues() };
+					var steps = new TableBandOptions { Level = 2, FormatOptions = stepFormat, Values = table.Steps() };
+
+					var detail = new SombDetailReportBand { Level = ++bandLevel };
+					detail.Bands.AddRange(new Band[] { tableTitle, properties.CreateBand(width), steps.CreateBand(width) });
+					Bands.AddRange(new Band[] { detail });
+				}
+			}
 		}
 		#endregion
 	}
