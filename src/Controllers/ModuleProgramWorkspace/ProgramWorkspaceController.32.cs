@@ -79,7 +79,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     
     using Font = Entities.PLCObjects.LadderTooltip.Font;
     
-    using CommonCoreLib.Common;
     
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.RedesignedControls.GridControl.ClipboardParser.EntitiesParser;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.ViewModel;
@@ -91,9 +90,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Display.BLL.Controller;
     using JaldeMex.Automation.SoMachineBasic.Entities.ModularDevices;
     using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
-    using JaldeMex.CSRegistration;
-    using JaldeMex.CSRegistration.Common;
-    using JaldeMex.CSRegistration.Common.Entity;
     using ToolTip = System.Windows.Controls.ToolTip;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.View;
