@@ -36,19 +36,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <param name="raiseEvents">Whether <see cref="ElementAdded"/> is raised for the built elements.</param>
         public void BuildLadder(bool validate, bool raiseEvents)
         {
+            ClearLadderCollection();
+            if (_entity.IsLadderSelected)
+            {
+                LoadLadderEntities(!_isStaticController, validate || raiseEvents);
+            }
+        }
+
+        /// <summary>
+        /// Removes the element view models of the rung; its ladder entities stay.
+        /// </summary>
+        public void ClearLadderCollection()
+        {
             foreach (LadderElementViewModel element in _ladderElements.ToList())
             {
                 UnregisterLadderElement(element);
                 element.Dispose();
             }
             _ladderElements.Clear();
+            _branchingElement = null;
+        }
 
-            if (!_entity.IsLadderSelected)
-            {
-                return;
-            }
-
-            List<LadderElementViewModel> elements = GenerateViewModels(_entity.LadderElements.ToList(), !_isStaticController, true);
+        /// <summary>
+        /// Creates the view models of the ladder entities of the rung and adds them to the rung.
+        /// </summary>
+        /// <param name="register">Whether the view models register themselves in the services.</param>
+        /// <param name="raiseEvents">Whether <see cref="ElementAdded"/> is raised for them.</param>
+        public void LoadLadderEntities(bool register, bool raiseEvents)
+        {
+            List<LadderElementViewModel> elements = GenerateViewModels(_entity.LadderElements.ToList(), register, true);
             if (elements.Count > 0)
             {
                 _ladderElements.Add(elements);
@@ -57,8 +73,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 RegisterLadderElement(element);
             }
+            UpdateRungHeight(true, _isRungSelected, false);
 
-            if ((validate || raiseEvents) && elements.Count > 0 && ElementAdded != null)
+            if (raiseEvents && elements.Count > 0 && ElementAdded != null)
             {
                 ElementAdded(this, new LadderElementEventArgs(elements));
             }

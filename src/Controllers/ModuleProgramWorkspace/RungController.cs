@@ -63,6 +63,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private bool _displayComments;
         private double _rungHeight;
         private bool _isDisposed;
+        private bool _bigFont;
 
         #endregion
 
@@ -161,6 +162,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public IlLadderController PouController
         {
             get { return _pouController; }
+        }
+
+        /// <summary>Gets the POU holding the rung.</summary>
+        public IlLadderPou Pou
+        {
+            get { return _pouController != null ? _pouController.Pou : null; }
+        }
+
+        /// <summary>Gets or sets a value indicating whether the ladder is drawn with the big font.</summary>
+        public bool BigFont
+        {
+            get { return _bigFont; }
+            set
+            {
+                if (_bigFont != value)
+                {
+                    _bigFont = value;
+                    RaisePropertyChanged("BigFont");
+                }
+            }
         }
 
         /// <summary>Gets the type of the POU holding the rung.</summary>
@@ -452,7 +473,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             RaisePropertyChanged("Label");
             RaisePropertyChanged("LabelType");
             RaisePropertyChanged("LabelIndex");
-            RaiseLabelChanged();
+            if (LabelChanged != null)
+            {
+                LabelChanged(this, EventArgs.Empty);
+            }
             return true;
         }
 
@@ -471,6 +495,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         public void RaiseLabelChanged()
         {
+            ValidateGrafcetType();
+
+            if (LabelChanged != null)
+            {
+                LabelChanged(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Reads the label (%Ln, or the grafcet mark -*- / =*= / POST) of an IL rung again from its first line.
+        /// </summary>
+        public void ValidateGrafcetType()
+        {
             if (!IsLadderSelected)
             {
                 string label = LabelOfInstruction(_instructionLines.OrderBy(l => l.SerialNumber).Select(l => l.InstText).FirstOrDefault());
@@ -482,11 +519,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     RaisePropertyChanged("LabelType");
                     RaisePropertyChanged("LabelIndex");
                 }
-            }
-
-            if (LabelChanged != null)
-            {
-                LabelChanged(this, EventArgs.Empty);
             }
         }
 
