@@ -225,7 +225,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                         {
                                             // The entity's current text is passed to
                                             // ModifyModelInstruction, not convertedLine.
-                                            rung.ModifyModelInstruction(rung.InstructionLines.First((InstructionLineViewModel il) => il.Line == line), line, instructionLineEntity.InstructionLine);
+                                            rung.ModifyModelInstruction(rung.InstructionLines.First((InstructionLineViewModel il) => il.SerialNumber == line), line, instructionLineEntity.InstructionLine);
                                         }
                                     }
                                 }

@@ -20,7 +20,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         /// <param name="position">The position.</param>
         /// <returns></returns>
-        public static int GetGrafcetRow(Point position)
+        public static int GetGrafcetRow(this Point position)
         {
             // The first 220 units are an offset, so row 0 starts at Y = 220; each row is 220 high.
             // Truncate on the positive side and Floor on the negative side both round toward minus
@@ -35,7 +35,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         /// <param name="position">The position.</param>
         /// <returns></returns>
-        public static int GetGrafcetColumn(Point position)
+        public static int GetGrafcetColumn(this Point position)
         {
             // Same rule as rows on X: column 0 starts at X = 220 and each column is 220 wide, e.g.
             // X = 700 gives 2 and X = 0 gives -1.

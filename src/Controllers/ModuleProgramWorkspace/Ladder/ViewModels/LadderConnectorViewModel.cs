@@ -23,7 +23,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Class constructor.
         /// </summary>
-        public LadderConnectorViewModel(LadderEntity entity, IRungController parentRung, bool register) : base(entity, parentRung, register)
+        public LadderConnectorViewModel(LadderEntity entity, IRungController parentRung = null, bool register = false) : base(entity, parentRung, register)
         {
         }
 

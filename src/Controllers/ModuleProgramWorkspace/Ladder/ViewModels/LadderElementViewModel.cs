@@ -954,7 +954,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <param name="entity">Ladder entity.</param>
         /// <param name="parentRung">Parent rung.</param>
         /// <param name="register">Entiy must be registered into parent rung (Add behavior).</param>
-        public LadderElementViewModel(LadderEntity entity, IRungController parentRung, bool register)
+        public LadderElementViewModel(LadderEntity entity, IRungController parentRung = null, bool register = false)
         {
             _entity = entity;
             _parentRung = parentRung;

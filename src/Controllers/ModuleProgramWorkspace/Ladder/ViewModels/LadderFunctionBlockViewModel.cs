@@ -154,9 +154,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         #endregion
 
+        /// <summary>
+        /// Gets the size of the block drawing, in cells (its width and height).
+        /// </summary>
+        public System.Windows.Size Viewbox
+        {
+            get { return new System.Windows.Size(Width, Height); }
+        }
+
         #region [M] ToIL/Print
 
-        public override string ToIL(bool useSymbols)
+        public override string ToIL(bool useSymbols = false)
         {
             // Uses the symbol when asked and one is set, else the descriptor; an empty descriptor
             // or a bare "%" falls back to the symbol.

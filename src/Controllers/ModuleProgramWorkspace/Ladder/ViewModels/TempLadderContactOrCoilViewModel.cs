@@ -8,7 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// </summary>
     public class TempLadderContactOrCoilViewModel : LadderContactOrCoilViewModel
     {
-        public TempLadderContactOrCoilViewModel(LadderEntity entity, IRungController parentRung, bool register)
+        public TempLadderContactOrCoilViewModel(LadderEntity entity, IRungController parentRung = null, bool register = false)
             : base(entity, parentRung, register)
         {
         }

@@ -19,18 +19,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     public partial class GrafcetController : PouController
     {
         /// <summary>
-        /// Gets the Pou
-        /// </summary>
-        #region AsPou
-        public GrafcetPou Pou
-        {
-            get
-            {
-                return (GrafcetPou)IECObject;
-            }
-        }
-        #endregion //AsPou
-        /// <summary>
         /// Insert a column after the specified column at the specified row.
         /// </summary>
         /// <param name="currentRow">The specified row</param>

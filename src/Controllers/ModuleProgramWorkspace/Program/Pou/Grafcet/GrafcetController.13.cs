@@ -37,7 +37,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			GrafcetNodeStep drawStep = new GrafcetNodeStep(-1, -1, -1);
 			this.CallStartDrawAction(drawStep);
 
-			this.GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, LocalizationResources.GrafcetControllerChangesInsertStepBellow);
+			GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, LocalizationResources.GrafcetControllerChangesInsertStepBellow);
 			// Relies on InsertStepBellowCommandCanExecute having checked that the first selected
 			// element is a step. A null here would throw on step.Row.
 			GrafcetNodeStep step = this.AttachedGrafcetView.GetSelectedElements().First() as GrafcetNodeStep;
@@ -80,7 +80,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			// Links are changed between BeginGrafcetTransaction and EndGrafcetTransaction, so the
 			// before and after element lists taken there cover the whole insertion as one change.
 			this.AddLinkStep(step, newStep);
-			this.GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
+			GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
 
 			this.CallEndDrawAction(drawStep, false);
 		}

@@ -304,9 +304,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         private void CallStartDrawAction(IGrafcetElement grafcetElement)
         {
-            if (ese != null)
+            if (StartDrawAction != null)
             {
-                ese(this, new GrafcetElementActionEventArgs(grafcetElement));
+                StartDrawAction(this, new GrafcetElementActionEventArgs(grafcetElement));
             }
         }
 
@@ -316,9 +316,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         private void CallEndDrawAction(IGrafcetElement grafcetElement, bool doValidation)
         {
-            if (esf != null)
+            if (EndDrawAction != null)
             {
-                esf(this, new GrafcetElementActionEventArgs(grafcetElement));
+                EndDrawAction(this, new GrafcetElementActionEventArgs(grafcetElement));
             }
 
             if (doValidation)
@@ -363,8 +363,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public IEnumerable<DebugMessageViewModelBase> DoValidateChart()
         {
             var args = new GrafcetValidationEventArgs();
-            if (esd != null)
-                esd(this, args);
+            if (ValidateChart != null)
+                ValidateChart(this, args);
 
             return args.DebugMessages;
         }

@@ -54,11 +54,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     {
         #region Public Properties
 
-        public GrafcetPou Pou
-        {
-            get;
-        }
-
         public bool CanAddStep(int row, int column)
         {
             // The grid holds 32 rows and 32 columns, indices 0 to 31; a step also needs a free

@@ -19,19 +19,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     {
         #region Properties
 
-        /// <summary>
-        /// Gets the POU.
-        /// </summary>
-        /// <value>The POU.</value>
-        public GrafcetPou Pou
-        {
-            // Null when the entity is not a GrafcetPou.
-            get
-            {
-                return this.Entity as GrafcetPou;
-            }
-        }
-
         #endregion
 
         #region Functions
@@ -56,7 +43,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // The element list is snapshotted before and after the edits so the whole batch is
             // recorded as one undoable transaction. The label is plural only when more than one
             // transition is passed.
-            this.GrafcetControllerChanges.BeginGrafcetTransaction(
+            GrafcetControllerChanges.BeginGrafcetTransaction(
                 this.Pou.Elements.ToList(),
                 this.Pou.Id,
                 transitions.Count > 1
@@ -74,7 +61,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            this.GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
+            GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
         }
 
         #endregion
@@ -97,7 +84,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // removed and no transaction is opened.
             if (elementsToCut.All(this.CanCopy))
             {
-                this.GrafcetControllerChanges.BeginGrafcetTransaction(
+                GrafcetControllerChanges.BeginGrafcetTransaction(
                     this.Pou.Elements.ToList(),
                     this.Pou.Id,
                     elementsToCut.Count() > 1 ? LocalizationResources.GrafcetControllerChangesCutSteps : LocalizationResources.GrafcetControllerChangesCutStep);
@@ -106,7 +93,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 this.CopyElements(elementsToCut);
                 // Removal runs inside the open transaction, so undo restores the cut elements.
                 this.RemoveElements(elementsToCut);
-                this.GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
+                GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
             }
         }
 

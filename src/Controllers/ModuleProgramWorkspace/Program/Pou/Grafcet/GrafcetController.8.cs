@@ -14,10 +14,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 {
     public partial class GrafcetController : PouController
     {
-        public GrafcetPou Pou
-        {
-            get { return (GrafcetPou)PouProgramFather; }
-        }
         /// <summary>
         /// Pastes the clipboard's chart elements so the top-left pasted step lands on (row,
         /// column). Returns the pasted steps, which may be empty, or null when pasting is not

@@ -496,9 +496,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            foreach (RungController rungController in _rungControllers)
+            foreach (RungController controller in _rungControllers)
             {
-                rungController.UpdatePositionInPou();
+                controller.UpdatePositionInPou();
             }
 
             var rungController = GetRungController(rung);

@@ -48,6 +48,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private int _rungIndex;
         private bool _hasInvalidChanges;
         private bool _hasPendingChanges;
+        private bool _hasInvalidPlcChanges;
 
         public event EventHandler<EventArgs> RungPrefixChanged;
         public event EventHandler<PropertyChangingCancelEventArgs> Renaming;
@@ -152,6 +153,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 {
                     _hasInvalidChanges = value;
                     OnPropertyChanged("HasInvalidChanges");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the controller refused the changes of the rung.
+        /// </summary>
+        public bool HasInvalidPlcChanges
+        {
+            get
+            {
+                return _hasInvalidPlcChanges;
+            }
+            set
+            {
+                if (_hasInvalidPlcChanges != value)
+                {
+                    _hasInvalidPlcChanges = value;
+                    OnPropertyChanged("HasInvalidPlcChanges");
                 }
             }
         }

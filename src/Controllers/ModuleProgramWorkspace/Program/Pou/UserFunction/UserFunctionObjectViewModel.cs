@@ -350,7 +350,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // A change to a function block input or output list can create or remove a name clash,
             // while a change to the parameter or variable lists changes the count limit checked
             // under "Type".
-            if (e.PropertyName == "Inputs" || e.PropertyName == "Outputs")
+            if (e.PropertyName == "UserFunctionInputs" || e.PropertyName == "UserFunctionOutputs")
             {
                 EvaluateDisplayedAddress();
             }

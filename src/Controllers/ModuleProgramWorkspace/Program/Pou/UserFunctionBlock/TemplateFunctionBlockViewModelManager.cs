@@ -290,7 +290,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private void FunctionBlocks_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             // The property name raised here differs from the collection's property name.
-            OnPropertyChanged("FunctionBlockViewModels");
+            OnPropertyChanged("TemplateFunctionBlockViewModels");
         }
 
         private void TemplateFunctionBlocksOnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

@@ -732,8 +732,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
 
             // refresh properties
-            this.RaisePropertyChanged("Inputs");
-            this.RaisePropertyChanged("Outputs");
+            this.RaisePropertyChanged("UserFunctionInputs");
+            this.RaisePropertyChanged("UserFunctionOutputs");
 
             base.ComputeUserFunctionViewModels(setDeepClean);
         }
