@@ -142,9 +142,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         /// <summary>
         /// Deep copy with a new identity.
         /// </summary>
-        public virtual IlLadderPou Clone()
+        public new virtual IlLadderPou Clone()
         {
             return new IlLadderPou(this);
+        }
+
+        /// <inheritdoc/>
+        protected override ProgramOrganizationUnits CloneUnit()
+        {
+            return Clone();
         }
 
         /// <summary>
@@ -153,7 +159,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         protected void CopyFrom(IlLadderPou source)
         {
             CopyValues(source);
-            _rungEntities.AddRange(source.RungEntities.Select(rung => rung.Clone()));
+            foreach (var rung in source.RungEntities)
+            {
+                _rungEntities.Add(rung.Clone());
+            }
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 
@@ -12,8 +11,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
     /// type, its address in the block and the pins of its kind.
     /// </summary>
     [Serializable]
-    public class TemplateFunctionBlock : BasePlcObject
+    public class TemplateFunctionBlock : EntityId
     {
+        private string _address;
+        private int _index;
+        private string _comment;
+
         /// <summary>Creates an empty template.</summary>
         public TemplateFunctionBlock()
         {
@@ -37,6 +40,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
             ExtensionsWord = new List<string>(source.ExtensionsWord);
             ExtensionsDoubleWord = new List<string>(source.ExtensionsDoubleWord);
             InternalFunctionBlock = source.InternalFunctionBlock;
+        }
+
+        /// <summary>Address of the block in the user function block (%name + template address).</summary>
+        public string Address
+        {
+            get { return _address; }
+            set { SetProperty(ref _address, value, "Address"); }
+        }
+
+        /// <summary>Index of the block among the local blocks of its kind.</summary>
+        public int Index
+        {
+            get { return _index; }
+            set { SetProperty(ref _index, value, "Index"); }
+        }
+
+        /// <summary>Comment of the block.</summary>
+        public string Comment
+        {
+            get { return _comment; }
+            set { SetProperty(ref _comment, value, "Comment"); }
         }
 
         /// <summary>Kind of the function block.</summary>
