@@ -350,7 +350,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         /// <param name="elements">The elements.</param>
         /// <param name="recordUndo">Whether the removal is recorded for undo.</param>
-        public void RemoveElements(IList<LadderElementViewModel> elements, bool recordUndo = true)
+        /// <param name="bIsPrivate">Whether the removal is the editor's own cleanup (placeholders): neither recorded nor told to the listeners.</param>
+        public void RemoveElements(IEnumerable<LadderElementViewModel> elements, bool recordUndo = true, bool bIsPrivate = false)
         {
             List<LadderElementViewModel> removed = elements.Where(e => e != null && !e.IsReadOnlyItem && _ladderElements.Contains(e)).ToList();
             if (removed.Count == 0)
@@ -358,14 +359,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return;
             }
 
-            if (recordUndo)
+            if (recordUndo && !bIsPrivate)
             {
                 RungControllerChanges.RemoveLadderElements(_entity.Id, removed.Where(e => !e.IsEmpty).ToList(), new List<LadderElementViewModel>());
             }
 
             foreach (LadderElementViewModel element in removed)
             {
-                DoRemove(element);
+                if (bIsPrivate)
+                {
+                    UnregisterLadderElement(element);
+                    _ladderElements.Remove(element);
+                    RemoveEntityOf(element);
+                    element.Dispose();
+                }
+                else
+                {
+                    DoRemove(element);
+                }
             }
             RemoveEmptyCells();
             UpdateRungHeight(true, _isRungSelected, false);
@@ -384,12 +395,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             UnregisterLadderElement(element);
             _ladderElements.Remove(element);
-            LadderEntity entity = _entity.LadderElements.FirstOrDefault(e => ReferenceEquals(e, element.Entity))
-                                  ?? _entity.LadderElements.FirstOrDefault(e => e.Id == element.Entity.Id);
-            if (entity != null)
-            {
-                _entity.LadderElements.Remove(entity);
-            }
+            RemoveEntityOf(element);
             if (_branchingElement != null && _branchingElement.LadderItem == element)
             {
                 _branchingElement = null;
@@ -411,12 +417,33 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 UnregisterLadderElement(element);
                 _ladderElements.Remove(element);
-                LadderEntity entity = _entity.LadderElements.FirstOrDefault(e => ReferenceEquals(e, element.Entity));
-                if (entity != null)
-                {
-                    _entity.LadderElements.Remove(entity);
-                }
+                RemoveEntityOf(element);
                 element.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Removes the entity of an element from the rung entity (found by reference, else by id).
+        /// </summary>
+        private void RemoveEntityOf(LadderElementViewModel element)
+        {
+            int index = -1;
+            for (int i = 0; i < _entity.LadderElements.Count; i++)
+            {
+                if (ReferenceEquals(_entity.LadderElements[i], element.Entity))
+                {
+                    index = i;
+                    break;
+                }
+            }
+            if (index < 0)
+            {
+                LadderEntity sameId = _entity.LadderElements.FirstOrDefault(e => e.Id == element.Entity.Id);
+                index = sameId != null ? _entity.LadderElements.IndexOf(sameId) : -1;
+            }
+            if (index >= 0)
+            {
+                _entity.LadderElements.RemoveAt(index);
             }
         }
 

@@ -1051,12 +1051,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         ValidationState |= DeviceBasedLadderElementValidationStates.TooMuchUdfbInstanceError;
                     }
-                    else if (addressIsValid == AddressErrorType.None)
+                    else if (addressIsValid == AddressErrorType.Allowed)
                     {
                         ValidationState &= ~DeviceBasedLadderElementValidationStates.RisingFallingFunctionnalLevelError;
                         ValidationState &= ~DeviceBasedLadderElementValidationStates.MemoryBitIndexUsingError;
                         ValidationState &= ~DeviceBasedLadderElementValidationStates.FunctionBlockUsedAsLocalFbInstance;
-                        ValidationState &= ~DeviceBasedLadderElementValidationStates.OutOfRangeArrayError;
                         ValidationState &= ~DeviceBasedLadderElementValidationStates.ExtentionWithIndexedFunctionBlockDetected;
                     }
 

@@ -128,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// replacedElement is ignored. A multiple-output source loses replacedElement and gains
         /// newToElement; either may be null to skip that half. A null source does nothing.
         /// </summary>
-        private void SetOrReplaceTo(IGrafcetElement source, IGrafcetElement newToElement, IGrafcetElement replacedElement)
+        private void SetOrReplaceTo(IGrafcetElement source, IGrafcetElement newToElement, IGrafcetElement replacedElement = null)
         {
             if (source != null)
             {
@@ -155,7 +155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Input-side counterpart of SetOrReplaceTo, with the same null rules.
         /// </summary>
-        private void SetOrReplaceFrom(IGrafcetElement source, IGrafcetElement newFromElement, IGrafcetElement replacedElement)
+        private void SetOrReplaceFrom(IGrafcetElement source, IGrafcetElement newFromElement, IGrafcetElement replacedElement = null)
         {
             if (source != null)
             {
