@@ -16,7 +16,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
-using JaldeMex.Automation.SoMachineBasic.Business.Properties;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Usages;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
@@ -926,7 +925,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // reported for this line's serial number.
                 IsValid = false;
                 ServiceLocator.Current.GetInstance<IDebugMessageService>().AddInstructionMessages(_parentRung,
-                         new DebugMessageViewModelBase(string.Format(Resources.LocalizationResources.LadderObsoleteDescriptor, obj.Address), SerialNumber, MessageLevel.Error, Business.Controllers.ModuleProgramWorkspace.Debug.MessageSource.InstructionsList, true, true));
+                         new[] { new DebugMessageViewModelBase(string.Format(Resources.LocalizationResources.LadderObsoleteDescriptor, obj.Address), SerialNumber, MessageLevel.Error, Business.Controllers.ModuleProgramWorkspace.Debug.MessageSource.InstructionsList, true, true) });
             }
         }
 

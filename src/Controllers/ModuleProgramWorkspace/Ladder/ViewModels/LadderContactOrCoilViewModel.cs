@@ -5,9 +5,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System.Globalization;
     using System.Linq;
 
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels.Templates;
     using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramChecker;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;
     using JaldeMex.Automation.SoMachineBasic.CommonCore;
@@ -22,8 +20,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     
     using Microsoft.Practices.ServiceLocation;
 
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.Commands;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.ValidationToken;
 
     /// <summary>
     /// Editor model for one contact or coil in a ladder rung. It classifies the element type, gates

@@ -10,7 +10,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using ModuleDevice.Project;
     using Project;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
-    using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
 
     public class GrafcetCodeGenerator : CodeGeneratorBase, IGrafcetCodeGenerator
     {

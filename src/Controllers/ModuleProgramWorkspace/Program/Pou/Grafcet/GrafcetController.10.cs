@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ApplicationContext;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.ModuleProgramWorkspace.ElementEditor;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variable;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.TextEditor;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.POE.LD.Image;

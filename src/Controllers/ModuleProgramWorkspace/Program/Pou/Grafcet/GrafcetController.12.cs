@@ -2,7 +2,6 @@ using Elau.Netmanage.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.ServiceLocating;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility.Log;
 using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
@@ -14,8 +13,6 @@ using JaldeMex.Automation.SoMachineBasic.LanguageModel.Extension.Program.Grafcet
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Resources;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Shared.Enums;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ProductVersionProviderService;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Modules.ApplicationContextInterface;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Modules.Program.DataEditorInterface;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Controls.UserInput;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;

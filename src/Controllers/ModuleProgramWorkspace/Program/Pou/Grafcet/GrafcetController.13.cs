@@ -9,7 +9,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-	using JaldeMex.Automation.SoMachineBasic.Business.Events;
 	using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ControllerValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ControllerValidation.Validators.GrafcetPou;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.LogicBuilderGeneration;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 using JaldeMex.Automation.SoMachineBasic.Common.Common.WPF.Core;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;

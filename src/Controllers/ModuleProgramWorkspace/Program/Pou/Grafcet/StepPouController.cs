@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.ProgramValidationService;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.WorkFlowManagerService.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.CommonCore.SimpleModifiableObject;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility.Models;

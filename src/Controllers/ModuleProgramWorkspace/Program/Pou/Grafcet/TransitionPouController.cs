@@ -4,8 +4,6 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.DebugMessageService.Interfaces;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.ProgramValidationService;
 using JaldeMex.Automation.SoMachineBasic.CommonCore.SimpleModifiableObject;
 using JaldeMex.Automation.SoMachineBasic.CommonCore.VisitorPattern;
 using JaldeMex.Automation.SoMachineBasic.Controls.ViewModels;

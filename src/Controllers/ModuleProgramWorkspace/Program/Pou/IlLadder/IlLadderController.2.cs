@@ -13,9 +13,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings.Lad
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Runtime;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.TargetProject;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Results;

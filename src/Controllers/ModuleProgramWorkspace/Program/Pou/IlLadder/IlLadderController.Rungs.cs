@@ -5,7 +5,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System.Linq;
     using System.Windows;
 
-    using JaldeMex.Automation.SoMachineBasic.Business.Commands;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Events;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;

@@ -1,6 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.DataType.Member;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Variable;
-using JaldeMex.Automation.SoMachineBasic.Business.GenericModel;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Controller;
@@ -20,10 +17,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Catalog;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleTarget.OrganizationTree;
-using JaldeMex.Automation.SoMachineBasic.Business.HelpViewer;
-using JaldeMex.Automation.SoMachineBasic.Business.PlcAccess;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Entities.Commands.Device.UsbDevice;
 using JaldeMex.Automation.SoMachineBasic.Entities.Device.ArchitecturalType;
