@@ -128,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             _isStaticController = isStaticController;
             _label = entity.Label ?? string.Empty;
             _rungViewModel = new RungViewModel(entity, ParentPouType);
-            _ladderElements = new LadderElementsCollection(pouController != null ? pouController.ColumnCount : LadderSettings.ColumnCount);
+            _ladderElements = new LadderElementsCollection(pouController != null && pouController.ColumnCount > 0 ? pouController.ColumnCount : LadderSettings.ColumnCount);
             _selectedLanguage = entity.IsLadderSelected ? Languages[LadderIndex] : Languages[IlIndex];
 
             if (pouController != null)

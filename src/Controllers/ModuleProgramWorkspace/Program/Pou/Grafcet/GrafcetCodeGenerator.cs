@@ -7,8 +7,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Entities.Program.Pou.Grafcet;
     using Entities.Program.Pou.IlLadder;
     using Grafcet;
-    using ModuleDevice.Project;
-    using Project;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 
     public class GrafcetCodeGenerator : CodeGeneratorBase, IGrafcetCodeGenerator

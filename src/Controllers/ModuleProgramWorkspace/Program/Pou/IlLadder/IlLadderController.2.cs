@@ -48,7 +48,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             _columnCount = Pou.ColumnCount;
 
-            SelectedTool = new LadderProgram.LadderProgramElement(ProgramElementTypes.None);
+            SelectedTool = new LadderProgramElement(ProgramElementTypes.None);
             _selectedRungs = new ObservableCollection<RungController>();
 
             PropertyChanged += OnPropertyChanged;
