@@ -1116,6 +1116,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         }
 
         /// <summary>
+        /// Tells whether the element starts at a cell (X = column, Y = row).
+        /// </summary>
+        /// <param name="cell">The cell.</param>
+        public bool IsStartAt(System.Drawing.Point cell)
+        {
+            return _column == cell.X && _row == cell.Y;
+        }
+
+        /// <summary>
         /// Gets a string representation of the element.
         /// </summary>
         /// <returns>String representation of the element.</returns>

@@ -155,6 +155,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         #endregion
 
         /// <summary>
+        /// Gets a value indicating whether the block starts the rung (first column, fed by the left rail).
+        /// </summary>
+        public bool IsStartCell
+        {
+            get { return Column == 0; }
+        }
+
+        /// <summary>
         /// Gets the size of the block drawing, in cells (its width and height).
         /// </summary>
         public System.Windows.Size Viewbox

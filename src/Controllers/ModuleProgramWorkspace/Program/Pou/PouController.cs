@@ -93,6 +93,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         }
 
         /// <summary>
+        /// Gets the name of the pou.
+        /// </summary>
+        public string Name
+        {
+            get { return _pou.Name; }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the editor shows symbols instead of descriptors.
+        /// </summary>
+        public virtual bool DisplaySymbols { get; set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the editor shows the comments.
+        /// </summary>
+        public virtual bool DisplayComments { get; set; }
+
+        /// <summary>
         /// Gets the pou view model.
         /// </summary>
         public PouViewModel PouViewModel

@@ -246,7 +246,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		/// <summary>
 		/// Propagate the property to all existing RungController
 		/// </summary>
-		public bool DisplaySymbols
+		public override bool DisplaySymbols
 		{
 			get { return _displaySymbols; }
 			set
@@ -268,7 +268,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		/// <summary>
 		/// Propagate the property to all existing RungController, but only the IL rung to avoid "invisible" comments in ladder.
 		/// </summary>
-		public bool DisplayComments
+		public override bool DisplayComments
 		{
 			get { return _displayComments; }
 			set
