@@ -29,6 +29,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private RelayCommand _deleteInstructionsCommand;
         private RelayCommand<object> _insertNewLineCommand;
 
+        /// <summary>A line whose change the controller refused: the line puts its old text back and tells it once more.</summary>
+        private InstructionLineViewModel _lineBeingReverted;
+
         #endregion
 
         #region Commands
@@ -603,6 +606,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return;
             }
 
+            if (line == _lineBeingReverted)
+            {
+                _lineBeingReverted = null;
+                return;
+            }
+
             if (ApplicationContext != null && ApplicationContext.IsConnected)
             {
                 var type = string.IsNullOrEmpty(e.OldText) ? ModificationType.Insert : string.IsNullOrEmpty(e.NewText) ? ModificationType.Delete : ModificationType.Replace;
@@ -613,6 +622,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 if (online.Cancel)
                 {
+                    _lineBeingReverted = line;
                     e.Cancel = true;
                     return;
                 }

@@ -229,7 +229,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				bool isFinished = false;
 				while (!isFinished)
 				{
-					if (this._grafcetElementControllers.OfType<TransitionPouController>().All(t => t.Entity.RungIndex != index))
+					if (this._grafcetElementControllers.OfType<TransitionPouController>().All(t => t.Rungs.All(r => r.Entity.RungIndex != index)))
 					{
 						isFinished = true;
 					}
