@@ -645,14 +645,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Releases the element and line view models of the rung.
         /// </summary>
-        public void Dispose()
+        /// <param name="disposing">True when called from Dispose().</param>
+        protected override void Dispose(bool disposing)
         {
-            if (_isDisposed)
+            if (_isDisposed || !disposing)
             {
+                base.Dispose(disposing);
                 return;
             }
 
             _isDisposed = true;
+            base.Dispose(disposing);
             UnsubscribeEvent();
             foreach (LadderElementViewModel element in _ladderElements.ToList())
             {
