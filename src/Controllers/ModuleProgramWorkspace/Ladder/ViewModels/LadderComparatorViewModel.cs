@@ -215,7 +215,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         // rung.
                         if (ParentRung.PouController != null)
                         {
-                            currentUfbPouRelations = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(ParentRung.PouController.Pou.Id);
+                            currentUfbPouRelations = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(ParentRung.PouController.Pou.Id, false);
                         }
                     }
 
@@ -225,7 +225,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                     // The entity is written on every call, even when the text is unchanged, so the
                     // stored expression stays in step with the instructions.
-                    string comparisonExpression = InstructionValidator.InternalUdfToUserFormat(MultiOperandHelper.ToString(this._comparisonInstruction), currentUfbPouRelations);
+                    string comparisonExpression = InstructionValidator.InternalUdfToUserFormat(MultiOperandHelper.ToString(this._comparisonInstruction, false), currentUfbPouRelations, true);
                     this.Entity.ComparisonExpression = comparisonExpression;
                     // The fields are written directly instead of through the setters, so
                     // rebuilding from instructions raises no InstructionChanging or undo/redo
@@ -236,7 +236,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         this.Entity.ComparisonExpression = comparisonExpression;
                         this.OnPropertyChanged("ComparisonExpression");
                     }
-                    string symboleComparisonExpression = InstructionValidator.InternalUdfToUserFormat(MultiOperandHelper.ToString(this._comparisonInstruction, true), currentUfbPouRelations);
+                    string symboleComparisonExpression = InstructionValidator.InternalUdfToUserFormat(MultiOperandHelper.ToString(this._comparisonInstruction, true), currentUfbPouRelations, true);
                     if(this._symbolComparisonExpression != symboleComparisonExpression)
                     {
                         this._symbolComparisonExpression = symboleComparisonExpression;

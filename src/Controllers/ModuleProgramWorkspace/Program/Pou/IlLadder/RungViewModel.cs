@@ -1,32 +1,14 @@
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Controller;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Helper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Commands.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Cloning;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Dictionary;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.DataType;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.SubLevel;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Variable.Enum;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Variable.Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
-using JaldeMex.Automation.SoMachineBasic.Entities.Commands.Device.UsbDevice;
-using JaldeMex.Automation.SoMachineBasic.Entities.Device.ArchitecturalType;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Instruction;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IndustryUtilityTextBooks;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.OrganizationTree;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.SubLevel.SubLevelCLunch;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Variable;
-using JaldeMex.Automation.SoMachineBasic.ReportTools.Helpers;
-using EnumHelper = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Helper.EnumHelper;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder
 {
