@@ -327,16 +327,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         }
 
         /// <summary>
-        /// Creates the selected tool at the selected cell.
-        /// </summary>
-        /// <param name="programElement">The element to create.</param>
-        /// <returns>The new element.</returns>
-        public LadderElementViewModel AddNewElement(ILadderProgramElement programElement)
-        {
-            return AddNewElement(programElement, Connections.None, true);
-        }
-
-        /// <summary>
         /// Removes an element from the rung and records it for undo.
         /// </summary>
         /// <param name="element">The element.</param>
@@ -524,16 +514,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 ElementConfigurationChanged(this, new LadderElementEventArgs(elements));
             }
             return noConflict;
-        }
-
-        /// <summary>
-        /// Checks the position of elements (connectors covered are replaced).
-        /// </summary>
-        /// <param name="elements">The elements.</param>
-        /// <returns><c>true</c> if no element overlaps another element.</returns>
-        public bool ValidateItemsPosition(List<LadderElementViewModel> elements)
-        {
-            return ValidateItemsPosition(elements, true, false);
         }
 
         /// <summary>
@@ -752,11 +732,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             List<LadderEntity> before = Snapshot();
             RungControllerChanges.BeginRemoveLadderRow();
 
-            foreach (LadderEntity entity in _entity.LadderElements.Where(e => e.Row == row && !e.IsFinalElement).ToList())
+            foreach (LadderEntity entity in _entity.LadderElements.Where(e => e.Row == row).ToList())
             {
                 _entity.LadderElements.Remove(entity);
             }
-            foreach (LadderEntity entity in _entity.LadderElements.Where(e => e.Row > row && !_entity.LadderElements.Any(o => o.Row == e.Row - 1 && o.Column == e.Column)))
+            foreach (LadderEntity entity in _entity.LadderElements.Where(e => e.Row > row).ToList())
             {
                 entity.Row--;
             }
@@ -779,7 +759,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return false;
             }
 
-            RungEntity before = _entity.Clone();
+            RungEntity before = RungSnapshot();
             RungControllerChanges.BeginInsertLadderColumn();
 
             foreach (LadderEntity entity in _entity.LadderElements.Where(e => e.Column == free).ToList())
@@ -815,7 +795,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <param name="column">The column.</param>
         public void RemoveColumn(int column)
         {
-            RungEntity before = _entity.Clone();
+            RungEntity before = RungSnapshot();
             RungControllerChanges.BeginRemoveLadderColumn();
 
             foreach (LadderEntity entity in _entity.LadderElements.Where(e => !e.IsFinalElement && e.Column <= column && column < e.Column + ProgramElementTypeHelper.GetWidth(e.ElementType)).ToList())
@@ -904,6 +884,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 ElementConfigurationChanged(this, new LadderElementEventArgs(elements));
             }
+        }
+
+        /// <summary>
+        /// Copy of the rung entity under the same id, for the undo records that swap whole rungs.
+        /// </summary>
+        private RungEntity RungSnapshot()
+        {
+            RungEntity copy = _entity.Clone();
+            copy.Id = _entity.Id;
+            return copy;
         }
 
         /// <summary>
