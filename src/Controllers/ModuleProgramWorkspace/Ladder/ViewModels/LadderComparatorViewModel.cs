@@ -3,7 +3,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Common.CommonCore.UndoRedo;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
     using Ladder.Events;
     using Microsoft.Practices.ServiceLocation;
     using OperationParser.Engine;

@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Business.ProgramValidation.Models.Rules;
     using Business.ProgramValidation.UserFunctionObjectsRelations;
     using Business.Services.Program;
-    using Common.CommonCore.UndoRedo;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
     using Events;
     using Microsoft.Practices.ServiceLocation;
     using Entities.Program.Pou.IlLadder;
