@@ -9,7 +9,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-	using JaldeMex.Automation.SoMachineBasic.Business.Events;
 	using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
@@ -37,7 +36,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			GrafcetNodeStep drawStep = new GrafcetNodeStep(-1, -1, -1);
 			this.CallStartDrawAction(drawStep);
 
-			this.GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, LocalizationResources.GrafcetControllerChangesInsertStepBellow);
+			GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, LocalizationResources.GrafcetControllerChangesInsertStepBellow);
 			// Relies on InsertStepBellowCommandCanExecute having checked that the first selected
 			// element is a step. A null here would throw on step.Row.
 			GrafcetNodeStep step = this.AttachedGrafcetView.GetSelectedElements().First() as GrafcetNodeStep;
@@ -80,7 +79,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			// Links are changed between BeginGrafcetTransaction and EndGrafcetTransaction, so the
 			// before and after element lists taken there cover the whole insertion as one change.
 			this.AddLinkStep(step, newStep);
-			this.GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
+			GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
 
 			this.CallEndDrawAction(drawStep, false);
 		}
@@ -230,7 +229,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				bool isFinished = false;
 				while (!isFinished)
 				{
-					if (this._grafcetElementControllers.OfType<TransitionPouController>().All(t => t.Entity.RungIndex != index))
+					if (this._grafcetElementControllers.OfType<TransitionPouController>().All(t => t.Rungs.All(r => r.Entity.RungIndex != index)))
 					{
 						isFinished = true;
 					}

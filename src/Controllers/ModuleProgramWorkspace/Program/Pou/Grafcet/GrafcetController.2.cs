@@ -4,42 +4,21 @@ using System.Linq;
 using System.Windows;
 using Microsoft.Practices.Prism;
 using JaldeMex.Automation.SoMachineBasic.Builders.ModuleProgramWorkspace.Instructions;
-using JaldeMex.Automation.SoMachineBasic.Business.Algorithms;
-using JaldeMex.Automation.SoMachineBasic.Business.CodeGeneration;
-using JaldeMex.Automation.SoMachineBasic.Business.Commands.ModuleModelWorkspace.Display.Labels;
-using JaldeMex.Automation.SoMachineBasic.Business.Common.Builders.ModuleProgramWorkspace;
-using JaldeMex.Automation.SoMachineBasic.Business.Common.Managers.ModuleProgramWorkspace;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleModelWorkspace;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleModelWorkspace.Field;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleModelWorkspace.IoBus;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet.Actions;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet.Operations;
-using JaldeMex.Automation.SoMachineBasic.Business.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.ModuleFactories.Project.IoManagement;
-using JaldeMex.Automation.SoMachineBasic.Business.ModuleHelpers;
-using JaldeMex.Automation.SoMachineBasic.Business.Validators.ModuleModelWorkspace.IoBus;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.ModuleModelWorkspace.Field.Identifier;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.ModuleProvider;
-using JaldeMex.Automation.SoMachineBasic.Business.ModuleFactories;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.EntityValidationResults;
 using JaldeMex.Automation.SoMachineBasic.Entities.Modular.Behaviors;
 using JaldeMex.Automation.SoMachineBasic.Entities.Modular.Descriptors;
 using JaldeMex.Automation.SoMachineBasic.Entities.Modular.Requirements;
-using JaldeMex.Automation.SoMachineBasic.Business.Algorithms.ExhaustiveSearch;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet.FreeDraw;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet.Macrostep;
 using JaldeMex.Automation.SoMachineBasic.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet.Macrostep;
 using GrafcetElementType = JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet.GrafcetElementType;
 using JaldeMex.Automation.SoMachineBasic.Log;
 using JaldeMex.Automation.SoMachineBasic.ServiceProvider;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Poe.Instructions;
 using JaldeMex.Automation.SoMachineBasic.Log.Model;
 using JaldeMex.Automation.SoMachineBasic.Common.Managers.ModuleProgramWorkspace.Pou.Tte.Instructions;
 using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.ModuleModelWorkspace.Field.Channel;
@@ -53,11 +32,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     public partial class GrafcetController : PouController
     {
         #region Public Properties
-
-        public GrafcetPou Pou
-        {
-            get;
-        }
 
         public bool CanAddStep(int row, int column)
         {

@@ -5,7 +5,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System.Linq;
     using System.Windows;
 
-    using JaldeMex.Automation.SoMachineBasic.Business.Commands;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Events;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
@@ -496,9 +495,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            foreach (RungController rungController in _rungControllers)
+            foreach (RungController controller in _rungControllers)
             {
-                rungController.UpdatePositionInPou();
+                controller.UpdatePositionInPou();
             }
 
             var rungController = GetRungController(rung);
