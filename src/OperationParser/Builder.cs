@@ -10,13 +10,11 @@ using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionArgSimpleTypeThreadSafe;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperatorEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 {

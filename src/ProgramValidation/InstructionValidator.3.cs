@@ -4,11 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using JaldeMex.Automation.SoMachineBasic.Business.Language.InstructionList;
-using JaldeMex.Automation.SoMachineBasic.Business.Language.StructuredText;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog;
 
 #endregion
 

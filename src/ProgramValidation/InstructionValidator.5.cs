@@ -5,7 +5,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using System.Linq;
     using System.Text;
 
-    using JaldeMex.Automation.SoMachineBasic.Entities.Interface;
 
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.InstructionsFactory;

@@ -16,12 +16,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
     using JaldeMex.Automation.SoMachineBasic.Business.Services.IoProvider;
-    using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
     using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Entities;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;

@@ -5,13 +5,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using System;
     using System.Collections.Generic;
     using Microsoft.Practices.ServiceLocation;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL.ILManagers;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.MasterDetail.IO.ViewModels;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder.ILEditions;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ProgramLanguage.Text;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 

@@ -4,21 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Compilation.Core;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.SMXml;
-using JaldeMex.Automation.SoMachineBasic.Entities.CommonInterface;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Interfaces;
-using JaldeMex.Automation.SoMachineBasic.Entities.Common;
-using JaldeMex.Automation.SoMachineBasic.Business.ModularProgramValidation.ProgramValidator;
-using JaldeMex.Automation.SoMachineBasic.Entities.SchedulingAndResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LdSfcProgram;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Device;
-using JaldeMex.Automation.SoMachineBasic.Entities.Communication.MachineInterface;
 
 #endregion
 

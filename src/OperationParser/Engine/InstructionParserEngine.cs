@@ -15,7 +15,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Results;
-using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Shared;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
@@ -29,7 +28,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProjectDescriptors;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
 {

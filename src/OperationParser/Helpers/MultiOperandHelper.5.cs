@@ -6,13 +6,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
 
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Results;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Nodes;
-    using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Terms;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Tokens;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Methods;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Functions;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Instructions;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Operands;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperatorEntities;
     using JaldeMex.Automation.SoMachineBasic.Entities;

@@ -9,7 +9,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;

@@ -14,7 +14,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunction
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung;
 using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser

@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Nodes;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Tokens;
@@ -13,7 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.EntityOperators;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperatorEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser

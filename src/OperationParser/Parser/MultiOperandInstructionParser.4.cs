@@ -13,7 +13,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
 {

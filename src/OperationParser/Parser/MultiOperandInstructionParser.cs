@@ -6,17 +6,13 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Nodes;
-using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Nodes.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Results;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Tokens;
-using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Tokens.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.FixedTypes;
-using JaldeMex.Automation.SoMachineBasic.Entities.GeneratedBusinessHelpers;
 using Microsoft.Practices.ServiceLocation;
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
 {

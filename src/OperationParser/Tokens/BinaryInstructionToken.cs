@@ -1,6 +1,5 @@
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperatorEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ComplexObjects.EnhancedDataType;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Tokens
 {

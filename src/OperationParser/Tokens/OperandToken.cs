@@ -1,5 +1,4 @@
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ComplexObjects.EnhancedDataType;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Tokens
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.IntelliSense.Models;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProgramValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Escapes;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.ParserValidation.CheckExpression;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
 {

@@ -14,13 +14,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
     using Controllers.ModuleProgramWorkspace.Program.Pou;
     using Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
     using Entities;
-    using Entities.LogicConfiguration;
     using Entities.Program;
     using Entities.Program.Pou;
     using Entities.Program.Pou.Grafcet;
-    using Entities.Program.Pou.Program;
     using Entities.Program.Pou.UserFunction;
-    using Entities.Program.Variable;
     using Resources;
     using Microsoft.Practices.ServiceLocation;
 

@@ -15,12 +15,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
     using Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
     using Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
     using Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock;
-    using Controllers.ModuleProgramWorkspace.ProgramTreeSection;
     using Helpers;
 
     using Common.CommonResources;
 
-    using CommonHelper.ApplicationContext;
     
     using Controllers.Common;
 
@@ -28,7 +26,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
     using Entities;
     using Entities.PLCObjects;
     using Entities.Program;
-    using Entities.Program.Variables;
 
 
     using ProgramValidation.Enums;

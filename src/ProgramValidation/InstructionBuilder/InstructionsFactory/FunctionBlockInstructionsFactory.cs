@@ -4,7 +4,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
     using Enums;
     using OperatorEntities;
     using Patterns;
-    using RegularExpressions;
 
     #endregion
 

@@ -2,7 +2,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
 {
     #region Namespaces used
     using OperatorEntities;
-    using RegularExpressions;
 
     #endregion
 

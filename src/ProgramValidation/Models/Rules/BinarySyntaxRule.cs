@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Accessories.Operands;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.BinaryParsers.Instructions;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 
-using JaldeMex.Automation.SoMachineBasic.Entities.LadderEntities;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.Patterns;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Accessories.Operands;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.BinaryParsers.Instructions;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.Expressions;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules.FunctionBlockRules;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules.IndexedFunctionBlockRules
