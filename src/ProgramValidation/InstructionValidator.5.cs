@@ -17,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     /// <summary>
     /// Represents the instruction validator.
     /// </summary>
-    public static class InstructionValidator
+    public static partial class InstructionValidator
     {
         /// <summary>
         /// Checks the immediate instruction error.

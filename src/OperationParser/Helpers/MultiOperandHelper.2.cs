@@ -10,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Utils;
+    using static JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Utils;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;

@@ -86,7 +86,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
 
         private InstructionsParseResult ParseInitUdfbInstances(bool useSymbol)
         {
-            Type = InstructionType.None;
+            Type = 0;
             HasHandledExpression = false;
             var result = new InstructionsParseResult();
             var expression = GetExpression(useSymbol);

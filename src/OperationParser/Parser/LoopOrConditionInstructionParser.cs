@@ -90,7 +90,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
         {
             // Type and HasHandledExpression are reset on every run, because the same parser may
             // parse again after the line was edited.
-            Type = InstructionType.None;
+            Type = 0;
             HasHandledExpression = false;
 
             var res = new InstructionsParseResult();

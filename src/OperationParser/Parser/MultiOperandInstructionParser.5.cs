@@ -293,7 +293,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
         {
             // UDF call registration runs only in Live mode; in other parser modes the call graph
             // is never changed.
-            if (_parserFlag != ParserFlag.Live)
+            if (_parserFlag != ParserFlag.BuildAll)
             {
                 return;
             }
@@ -323,7 +323,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
         {
             // Uses the same Live-only rule and the same choice of view model as
             // RemovePreviousUdfCall, so that adds and removes reach the same owner.
-            if (_parserFlag != ParserFlag.Live)
+            if (_parserFlag != ParserFlag.BuildAll)
             {
                 return;
             }

@@ -32,75 +32,75 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         protected override void BuildRegex()
         {            
             // Base instruction pattern for PID 
-            AddPart(InstructionParts.UnaryOperator2, "(OPER)?", false);
+            AddPart(UnaryOperator2, "(OPER)?", false);
             AddOpenBrace();
             // The trailing \s makes PID need a separator before its numeric operand, so a word
             // like PIDX does not match.
-            AddPart(InstructionParts.UnaryOperator, @"(PID)\s", false);
-            AddPart(InstructionParts.UnaryOperand, @"\d+", false);
+            AddPart(UnaryOperator, @"(PID)\s", false);
+            AddPart(UnaryOperand, @"\d+", false);
             AddCloseBrace();
             MemorizeRegex();
 
             // Base instruction pattern for EXCH 
-            AddPart(InstructionParts.UnaryOperator2, "(OPER)?", false);
+            AddPart(UnaryOperator2, "(OPER)?", false);
             AddOpenBrace();
             // Only EXCH1, EXCH2 and EXCH3 match, the same three names registered as operators
             // below.
-            AddPart(InstructionParts.UnaryOperator, "(EXCH[1-3])", false);
-            AddPart(InstructionParts.UnaryOperand, ObjectType.RangeWord, ObjectAccessType.Write);
+            AddPart(UnaryOperator, "(EXCH[1-3])", false);
+            AddPart(UnaryOperand, ObjectType.RangeWord, ObjectAccessType.Write);
             AddCloseBrace();
             MemorizeRegex();
 
             // Base pattern for function blocks, e.g. BLK 
-            AddPart(InstructionParts.UnaryOperator, @"(BLK)\s", false);
+            AddPart(UnaryOperator, @"(BLK)\s", false);
             // The true flag marks this operand as built from the ValidFunctionBlocks list, unlike
             // the literal patterns around it.
-            AddPart(InstructionParts.UnaryOperand, InstructionConstants.ValidFunctionBlocks, true);
+            AddPart(UnaryOperand, InstructionConstants.ValidFunctionBlocks, true);
             MemorizeRegex();
 
             // Base pattern for user-defined function blocks, e.g. BLK_UDFB 
-            AddPart(InstructionParts.UnaryOperator, @"(BLK_UDFB)\s\d+", false);
+            AddPart(UnaryOperator, @"(BLK_UDFB)\s\d+", false);
             MemorizeRegex();
 
             // The count functions
-            AddPart(InstructionParts.UnaryOperator, @"(CU|CD)\s", false);
+            AddPart(UnaryOperator, @"(CU|CD)\s", false);
             // %C and %SBR/%SC need a number after them; a bare %C does not match.
-            AddPart(InstructionParts.UnaryOperand, @"(%(C)(\d+)|%(SBR|SC)(\d+))", false);
+            AddPart(UnaryOperand, @"(%(C)(\d+)|%(SBR|SC)(\d+))", false);
             MemorizeRegex();
 
             // Timer
-            AddPart(InstructionParts.UnaryOperator, @"(IN)\s", false);
-            AddPart(InstructionParts.UnaryOperand, @"(%(TM)(\d+)|%(FC)(\d+)|%(VFC|HSC|PWM|PLS)(\d+))", false);
+            AddPart(UnaryOperator, @"(IN)\s", false);
+            AddPart(UnaryOperand, @"(%(TM)(\d+)|%(FC)(\d+)|%(VFC|HSC|PWM|PLS)(\d+))", false);
             MemorizeRegex();
 
             // I\O
-            AddPart(InstructionParts.UnaryOperator, @"(I|O)\s", false);
-            AddPart(InstructionParts.UnaryOperand, @"(%(R)(\d+))", false);
+            AddPart(UnaryOperator, @"(I|O)\s", false);
+            AddPart(UnaryOperand, @"(%(R)(\d+))", false);
             MemorizeRegex();
 
             // RESET Instruction
-            AddPart(InstructionParts.UnaryOperator, @"(R)\s", false);
+            AddPart(UnaryOperator, @"(R)\s", false);
             // RESET accepts more operand kinds than SET below; %MSG takes only 1 to 3, as for the
             // error connector.
-            AddPart(InstructionParts.UnaryOperand, @"(%(C)(\d+)|%(R|FC)(\d+)|%(SBR|SC|DR)(\d+)|%(PLS)(\d+)|%MSG[1-3])", false);
+            AddPart(UnaryOperand, @"(%(C)(\d+)|%(R|FC)(\d+)|%(SBR|SC|DR)(\d+)|%(PLS)(\d+)|%MSG[1-3])", false);
             MemorizeRegex();
 
             // SET Instruction
-            AddPart(InstructionParts.UnaryOperator, @"(S)\s", false);
-            AddPart(InstructionParts.UnaryOperand, @"(%(C)(\d+)|%(VFC|HSC)(\d+))", false);
+            AddPart(UnaryOperator, @"(S)\s", false);
+            AddPart(UnaryOperand, @"(%(C)(\d+)|%(VFC|HSC)(\d+))", false);
             MemorizeRegex();
 
             // Up Access
-            AddPart(InstructionParts.UnaryOperator, @"(U)\s", false);
-            AddPart(InstructionParts.UnaryOperand, @"(%(DR)(\d+))", false);
+            AddPart(UnaryOperator, @"(U)\s", false);
+            AddPart(UnaryOperand, @"(%(DR)(\d+))", false);
             MemorizeRegex();
 
             // Error connector 
-            AddPart(InstructionParts.UnaryOperator, @"(%MSG[1-3]\.[DE])", false);            
+            AddPart(UnaryOperator, @"(%MSG[1-3]\.[DE])", false);            
             MemorizeRegex();
             
             // Borne of the function block
-            AddPart(InstructionParts.OnlyOneOperator, @"(OUT_BLK|END_BLK|(END_BLK_UDFB)(\s\d+))", false);
+            AddPart(OnlyOneOperator, @"(OUT_BLK|END_BLK|(END_BLK_UDFB)(\s\d+))", false);
             MemorizeRegex();
         }
 

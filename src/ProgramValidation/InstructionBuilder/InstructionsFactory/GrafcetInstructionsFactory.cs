@@ -29,18 +29,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         protected override void BuildRegex()
         {
             //Condition step instruction pattern
-            AddPart(InstructionParts.UnaryOperator, @"(=\*=|-\*-|\#|\#D)\s", false);
+            AddPart(UnaryOperator, @"(=\*=|-\*-|\#|\#D)\s", false);
             // The alternatives have no anchors, so the step number range 1 to 200 holds only when
             // the built pattern bounds this part as a whole.
-            AddPart(InstructionParts.UnaryOperand, @"[1-9]\d?|1\d\d|200", false);
+            AddPart(UnaryOperand, @"[1-9]\d?|1\d\d|200", false);
             MemorizeRegex();
 
             //Post-processing pattern
-            AddPart(InstructionParts.OnlyOneOperator, @"(=\*=)\sPOST", false);
+            AddPart(OnlyOneOperator, @"(=\*=)\sPOST", false);
             MemorizeRegex();
 
             //Abstract step instruction pattern
-            AddPart(InstructionParts.OnlyOneOperator, @"\#", false);
+            AddPart(OnlyOneOperator, @"\#", false);
             MemorizeRegex();
 
         }

@@ -117,11 +117,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         }
 
         /// <summary>
-        /// Every part is wrapped so that whitespace is allowed around it. When checkSymbol is true,
+        /// Every part is wrapped so that whitespace is allowed around it. When isOptional is true,
         /// only the symbol pattern also accepts an optional identifier, such as Name, Name.Field,
         /// Name:Bit or Name[Idx].
         /// </summary>
-        protected void AddPart(string formatName, string rawText, bool checkSymbol = false)
+        protected void AddPart(string formatName, string rawText, bool isOptional = false)
         {
             // Parts added again under the same format name become alternatives inside one named
             // group rather than new groups.
@@ -138,7 +138,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
             }
 
             _symbolDictionary[formatName].Add(AllowSpace(rawText));
-            if (checkSymbol)
+            if (isOptional)
             {
                 _symbolDictionary[formatName].Add(@"([\p{L}]{1}([\p{L}0-9_]*)?([\.:][\p{L}0-9_]+|[\[][\p{L}0-9_]+[\]])?)?");
             }

@@ -31,37 +31,37 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         protected override void BuildRegex()
         {
             // Base instruction patterns
-            AddPart(InstructionParts.UnaryOperator, "(OPER)?", false);
+            AddPart(UnaryOperator, "(OPER)?", false);
             AddOpenBrace();
             // The result word is write access, and the source word below only needs read-write, so
             // the same word may appear on both sides.
-            AddPart(InstructionParts.Operand1, ObjectType.Word, ObjectAccessType.Write);
-            AddPart(InstructionParts.Operator1, ":=", false);
-            AddPart(InstructionParts.Operator2, "(SHL|SHR|ROL|ROR)", false);
+            AddPart(Operand1, ObjectType.Word, ObjectAccessType.Write);
+            AddPart(Operator1, ":=", false);
+            AddPart(Operator2, "(SHL|SHR|ROL|ROR)", false);
             AddOpenParenthesis();
-            AddPart(InstructionParts.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             // The comma is added with 0, and the DWORD pattern below uses 0 as well.
             AddComma(0);
             // Shift count for a word is 0 to 16; for example SHL(%MW0,16) matches, but 17 does
             // not.
-            AddPart(InstructionParts.Operand3, "([0-9]|1[0-6])", false);
+            AddPart(Operand3, "([0-9]|1[0-6])", false);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
             // Base instruction patterns for DWORD
-            AddPart(InstructionParts.UnaryOperator, "(OPER)?", false);
+            AddPart(UnaryOperator, "(OPER)?", false);
             AddOpenBrace();
-            AddPart(InstructionParts.Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
-            AddPart(InstructionParts.Operator1, ":=", false);
-            AddPart(InstructionParts.Operator2, "(SHL|SHR|ROL|ROR)", false);
+            AddPart(Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
+            AddPart(Operator1, ":=", false);
+            AddPart(Operator2, "(SHL|SHR|ROL|ROR)", false);
             AddOpenParenthesis();
             
-            AddPart(InstructionParts.Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
             AddComma(0);
             // Permits 0 to 29 with an optional leading 0 to 2, plus 30 to 32; for example 07 and
             // 32 match.
-            AddPart(InstructionParts.Operand3, "([0-2]?[0-9]|3[0-2])", false);
+            AddPart(Operand3, "([0-2]?[0-9]|3[0-2])", false);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();

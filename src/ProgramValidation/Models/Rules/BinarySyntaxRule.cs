@@ -38,7 +38,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                     // With no operator, operand-level messages would make little sense, so one
                     // expression-wide error is reported and the operand checks are skipped
                     // entirely.
-                    if (binaryInstruction.BinaryInstructionOperator == BinaryInstructionOperator.Blank)
+                    if (binaryInstruction.BinaryInstructionOperator == BinaryInstructionOperator.None)
                     {
                         ResultsHelper.AddResult(LadderValidationStates.SyntaxExpressionError, binaryInstruction.ToString(UseSymbols));
                     }
@@ -85,7 +85,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                 // An operand whose text renders as null or empty is treated as
                                 // missing rather than unknown; any other text is reported as
                                 // Unknown together with that text.
-                                ResultsHelper.AddResult(string.IsNullOrEmpty(operand) ? LadderValidationStates.MissingLeftOperand : LadderValidationStates.Unknown, operand);
+                                ResultsHelper.AddResult(string.IsNullOrEmpty(operand) ? LadderValidationStates.MissingLeftOperand : LadderValidationStates.InvalidLeftOperand, operand);
 
                                 // Try to build the invalid format of the expression
                                 string invalidFormat = ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().StringFormat(binaryInstruction.LeftOperand.ToString(UseSymbols));
@@ -169,7 +169,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                                 // As with the outer operands, empty text counts as
                                                 // missing (Op2) and any other text counts as unknown
                                                 // (Op2).
-                                                ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingOp2RightOperand : LadderValidationStates.UnknownOp2, invalidNumber);
+                                                ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingOp2RightOperand : LadderValidationStates.InvalidOp2RightOperand, invalidNumber);
                                             }
                                         }
 
@@ -199,7 +199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                             {
                                                 // We take the InvalidNumber/InvalidSymbol errors into account to have concrete results on which part of the expression is invalid
                                                 string invalidNumber = binaryInstruction.RightOperand.Expression.RightOperand.ToString(UseSymbols);
-                                                ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingOp3RightOperand : LadderValidationStates.UnknownOp3, invalidNumber);
+                                                ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingOp3RightOperand : LadderValidationStates.InvalidOp3RightOperand, invalidNumber);
                                             }
                                         }
 
@@ -251,7 +251,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                                     {
                                                         // We take the InvalidNumber/InvalidSymbol errors into account to have concrete results on which part of the expression is invalid
                                                         string invalidNumber = operand2.ToString(UseSymbols);
-                                                        ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingOp2RightOperand : LadderValidationStates.UnknownOp2, invalidNumber);
+                                                        ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingOp2RightOperand : LadderValidationStates.InvalidOp2RightOperand, invalidNumber);
                                                     }
                                                 }
                                             }
@@ -273,7 +273,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                     // Empty text maps to MissingRightOperand and any other text
                                     // maps to UnknownOp1, again followed by a format hint when one
                                     // can be built.
-                                    ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingRightOperand : LadderValidationStates.UnknownOp1, invalidNumber);
+                                    ResultsHelper.AddResult(string.IsNullOrEmpty(invalidNumber) ? LadderValidationStates.MissingRightOperand : LadderValidationStates.InvalidRightOperand, invalidNumber);
 
                                     // Try to build the invalid format of the expression
                                     string invalidFormat = ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().StringFormat(binaryInstruction.RightOperand.ToString(UseSymbols));

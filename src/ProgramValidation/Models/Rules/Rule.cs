@@ -9,7 +9,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel;
-using JaldeMex.Automation.SoMachineBasic.Entities.AddressParser;
+using static JaldeMex.Automation.SoMachineBasic.Entities.AddressParser;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
 using FunctionBlock = JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.IFunctionBlock;
 
@@ -76,7 +76,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                 _results.Add(new RuleResult { State = state, Elements = new[] { element }, Rule = _rule });
             }
 
-            public void AddResult(LadderValidationStates state, string[] elements)
+            public void AddResult(LadderValidationStates state, params string[] elements)
             {
                 // A null array becomes a single empty element, so every result carries at least
                 // one element.
@@ -402,7 +402,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                         // Without an instruction, the operand is reported alone. With an
                         // instruction, the message names both the left operand and this operand in
                         // the instruction's symbol mode.
-                        errorCode = inst == null ? LadderValidationStates.FBWordExtensionNotAllowed : LadderValidationStates.IncompatibleLeftRightOperands;
+                        errorCode = inst == null ? LadderValidationStates.BlkExtensionNotAllowed : LadderValidationStates.IncompatibleLeftRightOperands;
                         paramsTest = inst == null ? new[] { "" + simpleOperand.FunctionBlock } : new[] { inst.LeftOperand.ToString(inst.UseSymbols), simpleOperand.ToString(inst.UseSymbols) };
                     }
                 }
@@ -449,7 +449,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                     var item = fbMidTest.Parameters.Cast<IFunctionBlockParameterElement>().SingleOrDefault(par => par.VisibleName.ToUpperInvariant() == simpleOperand.FunctionBlock.Extension);
                     if (item != null && ((item.CompiledType != TypeClass.DWORD) && (item.CompiledType != TypeClass.DINT)))
                     {
-                        errorCode = inst == null ? LadderValidationStates.FBWordExtensionNotAllowed : LadderValidationStates.IncompatibleLeftRightOperands;
+                        errorCode = inst == null ? LadderValidationStates.BlkExtensionNotAllowed : LadderValidationStates.IncompatibleLeftRightOperands;
                         paramsTest = inst == null ? new[] { "" + simpleOperand.FunctionBlock } : new[] { inst.LeftOperand.ToString(inst.UseSymbols), simpleOperand.ToString(inst.UseSymbols) };
                     }
                 }

@@ -30,7 +30,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
             {
                 // A missing operator or a missing operand is reported as a whole-instruction
                 // syntax error, and nothing else is checked.
-                if (binaryInstruction.UnaryInstructionOperator == UnaryExpressionOperator.None || binaryInstruction.SingleOperand == null)
+                if (binaryInstruction.UnaryInstructionOperator == UnaryInstructionOperator.None || binaryInstruction.SingleOperand == null)
                 {
                     ResultsHelper.AddResult(LadderValidationStates.SyntaxExpressionError, binaryInstruction.ToString(UseSymbols));
                 }
@@ -91,7 +91,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                         // An empty text means the operand is absent rather than
                                         // malformed, so MissingLeftOperand is used instead of
                                         // InvalidExpression2.
-                                        ResultsHelper.AddResult(string.IsNullOrEmpty(leftExpression) ? LadderValidationStates.MissingLeftOperand : LadderValidationStates.InvalidExpression2, leftExpression); // "{0}" expression is invalid.
+                                        ResultsHelper.AddResult(string.IsNullOrEmpty(leftExpression) ? LadderValidationStates.MissingLeftOperand : LadderValidationStates.InvalidLeftOperand, leftExpression); // "{0}" expression is invalid.
                                     }
                                 }
                                 // Right operand
@@ -119,7 +119,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                         var rightExpression = binaryInstruction.SingleOperand.Expression.RightOperand.ToString(UseSymbols);
                                         // As on the left: empty text becomes MissingRightOperand,
                                         // otherwise InvalidExpression3.
-                                        ResultsHelper.AddResult(string.IsNullOrEmpty(rightExpression) ? LadderValidationStates.MissingRightOperand : LadderValidationStates.InvalidExpression3, rightExpression); // "{0}" expression is invalid.
+                                        ResultsHelper.AddResult(string.IsNullOrEmpty(rightExpression) ? LadderValidationStates.MissingRightOperand : LadderValidationStates.InvalidRightOperand, rightExpression); // "{0}" expression is invalid.
                                     }
                                 }
 
@@ -170,7 +170,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                                 // Empty operand text means the operand is absent, so
                                                 // MissingOperand is used; this also sets off the
                                                 // format hint below.
-                                                ResultsHelper.AddResult(string.IsNullOrEmpty(singleOperand) ? LadderValidationStates.MissingOperand : LadderValidationStates.InvalidExpression, singleOperand); // "{0}" expression is invalid.
+                                                ResultsHelper.AddResult(string.IsNullOrEmpty(singleOperand) ? LadderValidationStates.MissingOperand : LadderValidationStates.InvalidOperand, singleOperand); // "{0}" expression is invalid.
                                             }
                                         }
                                     }
@@ -198,7 +198,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                             // reported as missing, otherwise as an invalid expression, followed by
                             // the expected format for the text when one is known.
                             var expression = binaryInstruction.SingleOperand.ToString(UseSymbols);
-                            ResultsHelper.AddResult(string.IsNullOrEmpty(expression) ? LadderValidationStates.MissingOperand : LadderValidationStates.InvalidExpression, expression); // "{0}" expression is invalid.
+                            ResultsHelper.AddResult(string.IsNullOrEmpty(expression) ? LadderValidationStates.MissingOperand : LadderValidationStates.InvalidOperand, expression); // "{0}" expression is invalid.
 
                             string stringFormat = ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().StringFormat(binaryInstruction.SingleOperand.ToString(UseSymbols));
                             if (!string.IsNullOrEmpty(stringFormat))

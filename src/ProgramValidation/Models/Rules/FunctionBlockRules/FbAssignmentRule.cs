@@ -101,7 +101,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                     var funcBlockData = OperandHelper.GetFunctionBlock(this.AnalyzingInstruction.LeftOperand.FunctionBlock);
                     // The block must be allowed in the program before its enumeration values can
                     // be checked.
-                    if (ValidationService.IsAllowedInProgram(this.AnalyzingInstruction.LeftOperand.FunctionBlock.ToString(), null) != ProgramUsageState.Allowed)
+                    if (ValidationService.IsAllowedInProgram(this.AnalyzingInstruction.LeftOperand.FunctionBlock.ToString(), null) != AddressErrorType.Allowed)
                     {
                         RaiseError(LadderValidationStates.InvalidTypeLeftOperand);
                         return false;

@@ -59,7 +59,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
         /// </summary>
         /// <param name="state">The descriptor for the issue found</param>
         /// <param name="faultyElements">The elements generating a rule violation</param>
-        protected virtual void RaiseError(LadderValidationStates state, object[] faultyElements)
+        protected virtual void RaiseError(LadderValidationStates state, params object[] faultyElements)
         {
             // Check mandatory parameters
             if (faultyElements == null || faultyElements.Length == 0)
