@@ -17,13 +17,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
     /// Static helpers that classify, parse and validate the IL condition and loop instructions
     /// (IF/THEN/ELSE/ENDIF, FOR/ENDFOR).
     /// </summary>
-    public class LoopCondHelper
+    public static class LoopCondHelper
     {
         /// <summary>
         /// Maps an IL line to its element type by case-insensitive prefix; an unmatched line stays
         /// Uninitialized.
         /// </summary>
-        public static ProgramElementTypes ExtractTypeFromInstruction(string instruction)
+        public static ProgramElementTypes ExtractTypeFromInstruction(this string instruction)
         {
             var type = ProgramElementTypes.Uninitialized;
             if (instruction.StartsWith("IF", StringComparison.InvariantCultureIgnoreCase))
@@ -58,7 +58,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// Reads the "loopOrConditionIndex" named group; the match must come from a regex that
         /// defines it and captures digits.
         /// </summary>
-        public static int ExtractIndexFromMatch(Match match)
+        public static int ExtractIndexFromMatch(this Match match)
         {
             int index;
             if (int.TryParse(match.Groups["loopOrConditionIndex"].Value, out index))
@@ -75,7 +75,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// defaulting to empty when absent.
         /// </summary>
         public static void ExtractParametersFromForExpression(
-            string forExpression,
+            this string forExpression,
             out string loopCounter,
             out string startValue,
             out string sign,
@@ -168,7 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// The counter must be a memory word that exists and is allocated; any other operand type
         /// is rejected.
         /// </summary>
-        public static LadderValidationStates ValidateForLoopCounter(string loopCounter)
+        public static LadderValidationStates ValidateForLoopCounter(this string loopCounter)
         {
             if (string.IsNullOrEmpty(loopCounter))
             {
@@ -203,7 +203,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// <summary>
         /// A start, end or step value is either an allocated memory word or an integer literal.
         /// </summary>
-        public static LadderValidationStates ValidateForValuesAndIncrementation(string valueOrIncrementation)
+        public static LadderValidationStates ValidateForValuesAndIncrementation(this string valueOrIncrementation)
         {
             if (string.IsNullOrEmpty(valueOrIncrementation))
             {

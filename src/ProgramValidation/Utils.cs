@@ -68,13 +68,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// <summary>
         /// Ordinal comparison. When find is absent, the source comes back unchanged.
         /// </summary>
-        public static string ReplaceFirstOccurrence(string source, string find, string replace)
+        public static string ReplaceFirstOccurrence(this string source, string find, string replace)
         {
             var index = source.IndexOf(find, StringComparison.Ordinal);
             return index < 0 ? source : source.Remove(index, find.Length).Insert(index, replace);
         }
 
-        public static string ReplaceLastOccurrence(string source, string find, string replace)
+        public static string ReplaceLastOccurrence(this string source, string find, string replace)
         {
             var index = source.LastIndexOf(find, StringComparison.Ordinal);
             return index < 0 ? source : source.Remove(index, find.Length).Insert(index, replace);
@@ -301,7 +301,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// The key-to-text map lets ConvertBackTwoCharsIntoGuid restore them. Null or empty input
         /// gives an empty result.
         /// </summary>
-        public static TwoCharsConversion<string> ConvertTwoCharsIntoGuid(string instructionString, bool convertHtmlChar = false)
+        public static TwoCharsConversion<string> ConvertTwoCharsIntoGuid(this string instructionString, bool convertHtmlChar = false)
         {
             if (String.IsNullOrEmpty(instructionString))
             {
@@ -530,7 +530,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             return newString;
         }
 
-        public static string ApplyUpperCaseOnString(string instruction, bool trim = false)
+        public static string ApplyUpperCaseOnString(this string instruction, bool trim = false)
         {
             return ApplyActionOnString(instruction, s =>
                                                     {
@@ -568,7 +568,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                                                     });
         }
 
-        public static string CleanInstruction(string value)
+        public static string CleanInstruction(this string value)
         {
             return ApplyActionOnString(value, s =>
                                               {
@@ -602,13 +602,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// Runs the action on the text with strings hidden behind keys, then restores them. The
         /// action must keep the keys intact for restoration to work.
         /// </summary>
-        public static string ApplyActionOnString(string instruction, Func<string, string> action)
+        public static string ApplyActionOnString(this string instruction, Func<string, string> action)
         {
             var twoCharsReturn = ConvertTwoCharsIntoGuid(instruction);
             return ConvertBackTwoCharsIntoGuid(twoCharsReturn.ConvertedExpression, action(twoCharsReturn.Instruction));
         }
 
-        public static string[] ApplyActionOnString(string instruction, Func<string, string[]> action)
+        public static string[] ApplyActionOnString(this string instruction, Func<string, string[]> action)
         {
             var twoCharsReturn = ConvertTwoCharsIntoGuid(instruction);
             return ConvertBackTwoCharsIntoGuid(twoCharsReturn.ConvertedExpression, action(twoCharsReturn.Instruction));

@@ -12,7 +12,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Operator
         /// </summary>
         /// <param name="name">The name.</param>
         /// <param name="single">if set to <c>true</c> [single].</param>
-        public BasicOperatorEntity(string name, bool single) : base(name, single)
+        public BasicOperatorEntity(string name, bool single = false) : base(name, single)
         {
         }
 

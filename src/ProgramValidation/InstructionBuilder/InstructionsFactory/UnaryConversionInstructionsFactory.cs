@@ -25,213 +25,213 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         {
             // The optional OPER prefix and the braces come first in every shape, so a line with or
             // without the prefix can match the same pattern.
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
             // ROUND writes into a word range rather than a single word, as do FLOAT_TO_ASCII,
             // INT_TO_ASCII and SWAP below, so a plain word target does not match these shapes.
-            AddPart(this.Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"ROUND", false);
+            AddPart(Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"ROUND", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddComma(0);
             // The digit count for ROUND is matched as a literal from 1 to 8, so 0, 9 or a word
             // address in this position does not match this shape.
-            AddPart(this.Operand3, @"[1-8]", false);
+            AddPart(Operand3, @"[1-8]", false);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
             // CONCATW joins two words into one double word, so its target is a DoubleWord while
             // both of its inputs are Words.
-            AddPart(this.Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"CONCATW", false);
+            AddPart(Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"CONCATW", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddComma(0);
-            AddPart(this.Operand3, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand3, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Word, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
+            AddPart(Operand1, ObjectType.Word, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
             // NOT is listed with the conversions and accepts only Word operands here.
-            AddPart(this.Operator2, @"NOT", false);
+            AddPart(Operator2, @"NOT", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Float, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"ASCII_TO_FLOAT", false);
+            AddPart(Operand1, ObjectType.Float, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"ASCII_TO_FLOAT", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"FLOAT_TO_ASCII", false);
+            AddPart(Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"FLOAT_TO_ASCII", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Word, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"ASCII_TO_INT", false);
+            AddPart(Operand1, ObjectType.Word, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"ASCII_TO_INT", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"INT_TO_ASCII", false);
+            AddPart(Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"INT_TO_ASCII", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Float, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
+            AddPart(Operand1, ObjectType.Float, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
             // INT_TO_REAL reads a Word and DINT_TO_REAL reads a DoubleWord, while both write a
             // Float; REAL_TO_INT and REAL_TO_DINT below go the other way with the same widths.
-            AddPart(this.Operator2, @"INT_TO_REAL", false);
+            AddPart(Operator2, @"INT_TO_REAL", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Float, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"DINT_TO_REAL", false);
+            AddPart(Operand1, ObjectType.Float, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"DINT_TO_REAL", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Word, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"REAL_TO_INT", false);
+            AddPart(Operand1, ObjectType.Word, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"REAL_TO_INT", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"REAL_TO_DINT", false);
+            AddPart(Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"REAL_TO_DINT", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Word, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
+            AddPart(Operand1, ObjectType.Word, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
             // LW and HW share one shape because both read a DoubleWord and write a Word; the
             // alternation keeps them in one pattern, and the entity list below separates them by
             // name.
-            AddPart(this.Operator2, @"(LW|HW)", false);
+            AddPart(Operator2, @"(LW|HW)", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
+            AddPart(Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
             // DWORD reverses the LW and HW shape, reading a Word and writing a DoubleWord.
-            AddPart(this.Operator2, @"DWORD", false);
+            AddPart(Operator2, @"DWORD", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Float, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
+            AddPart(Operand1, ObjectType.Float, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
             // DEG_TO_RAD and RAD_TO_DEG share one pattern because both take a Float and give a
             // Float.
-            AddPart(this.Operator2, @"(DEG_TO_RAD|RAD_TO_DEG)", false);
+            AddPart(Operator2, @"(DEG_TO_RAD|RAD_TO_DEG)", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Float, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.Word, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
+            AddPart(Operand1, ObjectType.Word, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
             // BTI and ITB are accepted in two widths, Word to Word here and DoubleWord to
             // DoubleWord in the next block; a mixed-width line such as a Word target with a
             // DoubleWord input matches neither block.
-            AddPart(this.Operator2, @"(BTI|ITB)", false);
+            AddPart(Operator2, @"(BTI|ITB)", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.Word, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"(BTI|ITB)", false);
+            AddPart(Operand1, ObjectType.DoubleWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"(BTI|ITB)", false);
             AddOpenParenthesis();
-            AddPart(this.Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.DoubleWord, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
 
-            AddPart(this.UnaryOperator, @"(OPER)?", false);
+            AddPart(UnaryOperator, @"(OPER)?", false);
             AddOpenBrace();
-            AddPart(this.Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
-            AddPart(this.Operator1, @":=", false);
-            AddPart(this.Operator2, @"SWAP", false);
+            AddPart(Operand1, ObjectType.RangeWord, ObjectAccessType.Write);
+            AddPart(Operator1, @":=", false);
+            AddPart(Operator2, @"SWAP", false);
             AddOpenParenthesis();
             // SWAP takes a word range on both sides, unlike the other functions here, which read a
             // single operand.
-            AddPart(this.Operand2, ObjectType.RangeWord, ObjectAccessType.ReadWrite);
+            AddPart(Operand2, ObjectType.RangeWord, ObjectAccessType.ReadWrite);
             AddCloseParenthesis();
             AddCloseBrace();
             MemorizeRegex();
