@@ -16,6 +16,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
     using JaldeMex.Automation.SoMachineBasic.Business.Services.IoProvider;
+    using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
     using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;

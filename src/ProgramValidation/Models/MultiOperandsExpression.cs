@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Escapes;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models

@@ -9,6 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
     using Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
     using Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
     using Automation.SoMachineBasic.Business.Resources;
+    using Automation.SoMachineBasic.Business.Services.Project;
     using Automation.SoMachineBasic.Entities;
     using Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
     using Automation.SoMachineBasic.Entities.Program;
