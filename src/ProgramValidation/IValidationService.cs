@@ -85,5 +85,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// <param name="operationExpression">Operation Expression.</param>
         /// <returns>errorRules list.</returns>
         List<RuleResult> ValidateOperationExpression(BinaryInstruction operationExpression);
+
+        int GetFirstAvailableLabelIndexForGrafcet();
     }
 }

@@ -1,0 +1,287 @@
+namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+
+    using Microsoft.Practices.ServiceLocation;
+
+    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
+    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
+    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
+    using JaldeMex.Automation.SoMachineBasic.Business.Services;
+    using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
+    using JaldeMex.Automation.SoMachineBasic.Entities;
+    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
+    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
+    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
+    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
+    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
+
+    using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
+
+    /// <summary>
+    /// Validation of symbols, operation and comparison blocks against the current project, and the
+    /// checks on where an address may be used in the program.
+    /// </summary>
+    public class ValidationService : IValidationService
+    {
+        /// <summary>
+        /// Addresses local to a user function: %PARAMn, %VARn, %RET and their word, double word and
+        /// float forms.
+        /// </summary>
+        private static readonly Regex UdfLocalAddress = new Regex(@"^%(PARAM|VAR|RET)[WDF]?\d*", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+
+        /// <summary>
+        /// I/O addresses; the first number is the module (0 for the controller itself).
+        /// </summary>
+        private static readonly Regex IoAddress = new Regex(@"^%(I|Q)(W|WS)?(\d+)\.\d+(\.\d+)?", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+
+        #region Private Static Properties
+
+        private static ISoMachineBasicContext Context
+        {
+            get { return ServiceLocator.Current.GetInstance<ISoMachineBasicContext>(); }
+        }
+
+        #endregion
+
+        #region IValidationService
+
+        /// <summary>
+        /// Tells whether the symbol names an object of the project.
+        /// </summary>
+        public bool IsValidSymbol(string symbol)
+        {
+            return !string.IsNullOrEmpty(symbol) && Context.PlcObjects.ContainsSymbol(symbol);
+        }
+
+        /// <summary>
+        /// Tells whether the comparison block is valid.
+        /// </summary>
+        public bool IsValidComparison(string expression, bool useSymbols = false)
+        {
+            return string.IsNullOrEmpty(ValidateComparison(expression, useSymbols));
+        }
+
+        /// <summary>
+        /// Tells whether the operation block is valid.
+        /// </summary>
+        public bool IsValidOperation(string expression, bool useSymbols = false)
+        {
+            return string.IsNullOrEmpty(ValidateOperation(expression, useSymbols));
+        }
+
+        /// <summary>
+        /// Returns the error message of the comparison block, or an empty string when it is valid.
+        /// </summary>
+        public string ValidateComparison(string expression, bool useSymbols = false)
+        {
+            return BuildMessage(ValidateComparisonExpression(new BinaryInstruction(expression, useSymbols)), expression);
+        }
+
+        /// <summary>
+        /// Returns the error message of the operation block, or an empty string when it is valid.
+        /// </summary>
+        public string ValidateOperation(string expression, bool useSymbols = false)
+        {
+            return BuildMessage(ValidateOperationExpression(new BinaryInstruction(expression, useSymbols)), expression);
+        }
+
+        /// <summary>
+        /// Returns the symbol of the address, or null when it has none.
+        /// </summary>
+        public string GetSymbol(string descriptor)
+        {
+            return Context.PlcObjects.GetSymbol(descriptor);
+        }
+
+        /// <summary>
+        /// Returns the address carrying the symbol, or the text itself when it is no symbol.
+        /// </summary>
+        public string GetDescriptor(string symbol)
+        {
+            var address = Context.PlcObjects.GetAddress(symbol);
+            return string.IsNullOrEmpty(address) ? symbol : address;
+        }
+
+        /// <summary>
+        /// Returns the object of the project at the address or symbol.
+        /// </summary>
+        public BasePlcObject GetPlcObject(string descriptor)
+        {
+            return Context.PlcObjects.GetPlcObject(descriptor);
+        }
+
+        /// <summary>
+        /// Runs the comparison rules on the instruction.
+        /// </summary>
+        public List<RuleResult> ValidateComparisonExpression(BinaryInstruction comparisonExpression)
+        {
+            return ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().RulesEngine.AnalyzeComparison(comparisonExpression);
+        }
+
+        /// <summary>
+        /// Runs the operation rules on the instruction.
+        /// </summary>
+        public List<RuleResult> ValidateOperationExpression(BinaryInstruction operationExpression)
+        {
+            return ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().RulesEngine.AnalyzeOperation(operationExpression);
+        }
+
+        /// <summary>
+        /// Returns the first label index no rung of the current project uses, for a grafcet transition.
+        /// </summary>
+        public int GetFirstAvailableLabelIndexForGrafcet()
+        {
+            return ProjectDescriptorUtils.GetFirstAvailableLabelIndexForGrafcet(Context.CurrentProject);
+        }
+
+        #endregion
+
+        #region Public Static Methods
+
+        /// <summary>
+        /// Tells whether the address may be used in the rung (null: anywhere in the program).
+        /// </summary>
+        public static AddressErrorType IsAllowedInProgram(string descriptor, IRungController rungController)
+        {
+            if (string.IsNullOrEmpty(descriptor))
+            {
+                return AddressErrorType.Allowed;
+            }
+
+            if (rungController != null && UdfLocalAddress.IsMatch(descriptor) && !(rungController.PouController.Pou is UserFunctionPou))
+            {
+                return AddressErrorType.OutOfUdfPouUsing;
+            }
+
+            var plcObject = Context.PlcObjects.GetPlcObject(descriptor);
+            if (plcObject == null)
+            {
+                return AddressErrorType.Allowed;
+            }
+
+            if ((plcObject is DiscretInput || plcObject is DiscretOutput) && plcObject.Usages.Any(u => u != CommonLocalizationResources.UserLogicUsage))
+            {
+                return AddressErrorType.DiscretIoMultipleUsage;
+            }
+
+            if (IsUsedByMotionTaskTable(plcObject as PtoFunctionBlockBase, descriptor))
+            {
+                return AddressErrorType.MotionTaskTableMultipleUsage;
+            }
+
+            if (plcObject is UserDefineFunctionBlock && plcObject.Index >= Context.CurrentProject.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration.UdfbInstanceMax)
+            {
+                return AddressErrorType.TooMuchUdfbInstance;
+            }
+
+            return IsMemoryObjectAllowed(plcObject as MemoryObject);
+        }
+
+        /// <summary>
+        /// Tells whether the PTO function block is driven by a motion task table, so that the
+        /// descriptor (the block or one of its parameters) may not be written by the program.
+        /// </summary>
+        public static bool IsUsedByMotionTaskTable(PtoFunctionBlockBase ptoFunctionBlock, string descriptor)
+        {
+            if (ptoFunctionBlock == null || string.IsNullOrEmpty(descriptor)
+                || !descriptor.StartsWith(ptoFunctionBlock.Address, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+
+            var tableUsages = Context.CurrentProject.SoftwareConfiguration.MotionTaskTables
+                                     .Select(t => string.Format(CultureInfo.CurrentCulture, CommonLocalizationResources.MotionTaskStepUsage, t.Index));
+            return ptoFunctionBlock.Usages.Intersect(tableUsages).Any();
+        }
+
+        /// <summary>
+        /// Tells whether the variable is a boolean extension of a function block that a user function
+        /// block template uses as a local (indexed) instance.
+        /// </summary>
+        public static bool IsLocalFbBoolean(BasePlcObject functionBlock, string baseVariable)
+        {
+            return functionBlock is IFunctionBlock
+                   && !string.IsNullOrEmpty(baseVariable)
+                   && baseVariable.Contains(".")
+                   && IsUsedInLocalFb(functionBlock);
+        }
+
+        /// <summary>
+        /// Tells whether the function block is used as the local instance of a user function block.
+        /// </summary>
+        public static bool IsUsedInLocalFb(BasePlcObject functionBlock)
+        {
+            if (functionBlock == null)
+            {
+                return false;
+            }
+
+            return Context.CurrentProject.SoftwareConfiguration.UserFunctionBlockPous
+                          .SelectMany(pou => pou.TemplateFunctionBlocks)
+                          .Any(template => string.Equals(template.Address, functionBlock.Address, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// A memory object not allocated in the controller may not be used while connected online.
+        /// </summary>
+        public static AddressErrorType IsMemoryObjectAllowed(MemoryObject memoryObject)
+        {
+            if (memoryObject == null || !ConnectionPollingService.Instance.IsConnected)
+            {
+                return AddressErrorType.Allowed;
+            }
+
+            bool isUsed;
+            return Context.PlcObjects.ContainsAddress(memoryObject.Address, out isUsed) && isUsed
+                       ? AddressErrorType.Allowed
+                       : AddressErrorType.MemoryWordMultiOperandOnlineNotAllocated;
+        }
+
+        /// <summary>
+        /// A subroutine linked to an event may use only the I/O of the controller itself, not those
+        /// of the expansion modules.
+        /// </summary>
+        public static bool IsValidForSubroutine(SimpleOperandType operandType, string descriptor)
+        {
+            switch (operandType)
+            {
+                case SimpleOperandType.DiscretInput:
+                case SimpleOperandType.DiscretOutput:
+                case SimpleOperandType.AnalogInput:
+                case SimpleOperandType.AnalogOutput:
+                case SimpleOperandType.AnalogIoStatus:
+                case SimpleOperandType.AnalogInputBitExtraction:
+                case SimpleOperandType.AnalogOutputBitExtraction:
+                case SimpleOperandType.AnalogIoStatusBitExtraction:
+                    var match = IoAddress.Match(descriptor ?? string.Empty);
+                    return !match.Success || match.Groups[3].Value.TrimStart('0').Length == 0;
+                default:
+                    return true;
+            }
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private static string BuildMessage(List<RuleResult> results, string expression)
+        {
+            if (results == null || results.All(r => r.State == LadderValidationStates.Valid))
+            {
+                return string.Empty;
+            }
+
+            return ValidationMessageProvider.BuildMessage(results, expression);
+        }
+
+        #endregion
+    }
+}
