@@ -43,6 +43,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 		public const char DelimiterComment = '\t';
 
 		/// <summary>
+		/// Text of the arithmetic operators of a multi-operand expression.
+		/// </summary>
+		public static readonly Dictionary<BinaryExpressionOperator, string> BinaryOperators = new Dictionary<BinaryExpressionOperator, string>
+			{
+				{ BinaryExpressionOperator.Times, "*" },
+				{ BinaryExpressionOperator.Divide, "/" },
+				{ BinaryExpressionOperator.Plus, "+" },
+				{ BinaryExpressionOperator.Minus, "-" },
+				{ BinaryExpressionOperator.Remainder, "REM" }
+			};
+
+		/// <summary>
 		/// Non exhaustive list of all the program elements available
 		/// </summary>
 		#region Common instructions

@@ -9,6 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using Microsoft.Practices.ServiceLocation;
 
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
@@ -145,6 +146,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         #endregion
 
         #region Public Static Methods
+
+        /// <summary>
+        /// Validates an IL line of the rung, inside the function block it belongs to, if any.
+        /// </summary>
+        public static InstructionValidationResult IsValidInstruction(InstructionLineViewModel instructionLine, IRungController rungController, bool useSymbol)
+        {
+            var instructions = rungController.InstructionLines.Select(l => l.InstText).ToList();
+            return IsValidInstruction(instructionLine.InstText, instructions, rungController.InstructionLines.IndexOf(instructionLine), useSymbol, rungController);
+        }
+
+        /// <summary>
+        /// Validates the instruction at the index of the rung's instruction list. The block is the
+        /// last BLK line before it that no END_BLK closes; the instruction is in the input part of
+        /// the block until its OUT_BLK.
+        /// </summary>
+        public static InstructionValidationResult IsValidInstruction(string instruction, IList<string> instructions, int index, bool useSymbol, IRungController rungController)
+        {
+            string block = null;
+            bool inBlock = false;
+            var previous = instructions.Take(Math.Max(index, 0)).Select(i => (i ?? string.Empty).Trim().ToUpperInvariant()).ToList();
+            int blockIndex = previous.FindLastIndex(i => i.StartsWith("BLK", StringComparison.Ordinal));
+            if (blockIndex >= 0 && !previous.Skip(blockIndex + 1).Any(i => i.StartsWith("END_BLK", StringComparison.Ordinal)))
+            {
+                block = instructions[blockIndex];
+                inBlock = !previous.Skip(blockIndex + 1).Any(i => i.StartsWith("OUT_BLK", StringComparison.Ordinal));
+            }
+
+            return InstructionValidator.IsValidInstruction(instruction, instruction, useSymbol, block, inBlock, rungController, instructions);
+        }
 
         /// <summary>
         /// Tells whether the address may be used in the rung (null: anywhere in the program).

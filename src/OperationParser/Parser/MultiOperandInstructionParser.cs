@@ -16,7 +16,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using Microsoft.Practices.ServiceLocation;
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
 {
-    public partial class MultiOperandInstructionParser : InstructionParser, IMultiOperandInstructionParser
+    public partial class MultiOperandInstructionParser : InstructionParser, IMultiOperandInstructionParser, IInternalParser
     {
         #region Private methods
         /// <summary>

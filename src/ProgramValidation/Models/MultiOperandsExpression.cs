@@ -148,7 +148,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
                 // Check operand
                 if (!found)
                 {
-                    SimpleOperand operand = SimpleOperand.ParseOperand(part);
+                    SimpleOperand operand = SimpleOperand.ParseOperand(Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IInstructionValidatorManager>(), part);
                     if (operand.IsValid)
                     {
                         elts.Add(operand);

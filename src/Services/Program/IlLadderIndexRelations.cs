@@ -71,11 +71,51 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
         }
 
         /// <summary>
+        /// Tells whether the left element stands after the right one in the program: a later rung,
+        /// or in the same rung a later IL line or a ladder element further right (then lower).
+        /// </summary>
+        public static bool operator >(IlLadderIndexRelations left, IlLadderIndexRelations right)
+        {
+            return Compare(left, right) > 0;
+        }
+
+        /// <summary>
+        /// Tells whether the left element stands before the right one in the program.
+        /// </summary>
+        public static bool operator <(IlLadderIndexRelations left, IlLadderIndexRelations right)
+        {
+            return Compare(left, right) < 0;
+        }
+
+        /// <summary>
         /// Returns the element as the program writes it, e.g. "ENDIF2".
         /// </summary>
         public override string ToString()
         {
             return InstructionType.ToString().ToUpperInvariant() + Index.ToString(CultureInfo.InvariantCulture);
+        }
+
+        private static int Compare(IlLadderIndexRelations left, IlLadderIndexRelations right)
+        {
+            int byRung = left.LadderIlViewModelBase.ParentRung.Entity.RungIndex.CompareTo(right.LadderIlViewModelBase.ParentRung.Entity.RungIndex);
+            if (byRung != 0)
+            {
+                return byRung;
+            }
+
+            if (left.InstructionLineViewModel != null && right.InstructionLineViewModel != null)
+            {
+                var lines = left.LadderIlViewModelBase.ParentRung.InstructionLines;
+                return lines.IndexOf(left.InstructionLineViewModel).CompareTo(lines.IndexOf(right.InstructionLineViewModel));
+            }
+
+            if (left.LadderLoopOrConditionsViewModel != null && right.LadderLoopOrConditionsViewModel != null)
+            {
+                int byColumn = left.LadderLoopOrConditionsViewModel.Column.CompareTo(right.LadderLoopOrConditionsViewModel.Column);
+                return byColumn != 0 ? byColumn : left.LadderLoopOrConditionsViewModel.Row.CompareTo(right.LadderLoopOrConditionsViewModel.Row);
+            }
+
+            return 0;
         }
     }
 }

@@ -89,7 +89,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     {
                         // Only NoError yields NotConfiguredFuctionBlock; every other error type is
                         // reported as IoAlreadyUsed.
-                        if (ValidationService.IsAllowedInProgram(descriptor,rungController) == AddressErrorType.NoError)
+                        if (ValidationService.IsAllowedInProgram(descriptor,rungController) == AddressErrorType.Allowed)
                         {
                             item.ValidationState = DeviceBasedLadderElementValidationStates.NotConfiguredFuctionBlock;
                         }
@@ -282,7 +282,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                             {
                                 item.ValidationState = DeviceBasedLadderElementValidationStates.TooMuchUdfbInstanceError;
                             }
-                            else if (errorType == AddressErrorType.NoError)
+                            else if (errorType == AddressErrorType.Allowed)
                             {
 
                                 if (!functionBlockConfigurable.IsConfigured)

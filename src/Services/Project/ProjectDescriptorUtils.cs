@@ -142,17 +142,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Project
         }
 
         /// <summary>
-        /// Returns the step a step rung label ("=*= 3", "-*- 3") defines, or -1.
+        /// Returns the step a step rung label ("=*= 3", "-*- 3", "3") defines, or -1.
         /// </summary>
         private static int StepOfLabel(string label)
         {
-            if (string.IsNullOrEmpty(label) || !(label.Contains("=*=") || label.Contains("-*-")))
-            {
-                return -1;
-            }
-
             int step;
-            return int.TryParse(label.Replace("=*=", string.Empty).Replace("-*-", string.Empty).Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out step) ? step : -1;
+            return !string.IsNullOrEmpty(label) && int.TryParse(label.Replace("=*=", string.Empty).Replace("-*-", string.Empty).Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out step) ? step : -1;
         }
 
         #endregion

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using static JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.InstructionPatterns;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.Patterns;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
