@@ -11,7 +11,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
     using ProgramValidation;
     using ProgramValidation.Enums;
     using ProgramValidation.InstructionBuilder.InstructionsFactory;
-    using ProgramValidation.InstructionBuilder.Tokenizer;
     
     /// <summary>
     /// Static helpers that classify, parse and validate the IL condition and loop instructions

@@ -150,7 +150,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 		private string GetFormatFromInstruction(string instruction)
 		{
 			var binary = new BinaryInstruction(instruction, false);
-			if (binary.UnaryInstructionOperator != UnaryInstruction.None)
+			if (binary.UnaryInstructionOperator != UnaryInstructionOperator.None)
 			{
 				// Single throws unless exactly one registered operator matches.
 				var unaryOperator = _instructionValidatorManager.UnaryInstructions.Keys.Single(key => key.UnaryInstructionOperator == binary.UnaryInstructionOperator);
@@ -635,7 +635,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 						return strBinOperatorInstructionFormat;
 					}
 				}
-				else if (extractResultingAddress.UnaryInstructionOperator != UnaryInstruction.None)
+				else if (extractResultingAddress.UnaryInstructionOperator != UnaryInstructionOperator.None)
 				{
 					_tempAddresses.AddRange(content.Select(d => d.Key));
 					var strUnaryRightInstructions = string.Format(isForLadder ? "{0}" : "[{0}]", TreatExpression(extractResultingAddress.SingleOperand, content, _useSymbol, plcObjects));

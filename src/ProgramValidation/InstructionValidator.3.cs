@@ -199,7 +199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 // address.
                 tmpFB = FunctionBlockFactoryManager.Instance.CreateSingle(item);
                 // A block with no inputs gets no "_IN" entry.
-                if (tmpFB.Inputs.Length > 0)
+                if (tmpFB.Inputs.Count > 0)
                 {
                     tmpSyntax = new RegularExpressionSyntax();
                     tmpSyntaxArray = new List<RegularExpressionSyntax>();
@@ -223,7 +223,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                     m_SyntaxDictionary.Add(String.Format("{0}_IN", tmpFB.BaseAddress), tmpSyntaxArray);
                 }
 
-                if (tmpFB.Inputs.Length > 0)
+                if (tmpFB.Inputs.Count > 0)
                 {
                     tmpSyntax = new RegularExpressionSyntax();
                     tmpSyntaxArray = new List<RegularExpressionSyntax>();

@@ -500,7 +500,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             return result;
         }
 
-        public static string[] ConvertBackTwoCharsIntoGuid(Dictionary<string, string> convertedTwoChars, string[] oldString)
+        public static string[] ConvertBackTwoCharsIntoGuid(this Dictionary<string, string> convertedTwoChars, string[] oldString)
         {
             var returnValue = new List<string>();
 
@@ -515,7 +515,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// <summary>
         /// Keys are restored in dictionary order. A key that no longer appears is skipped.
         /// </summary>
-        public static string ConvertBackTwoCharsIntoGuid(Dictionary<string, string> convertedTwoChars, string oldString)
+        public static string ConvertBackTwoCharsIntoGuid(this Dictionary<string, string> convertedTwoChars, string oldString)
         {
             var newString = oldString;
 

@@ -261,7 +261,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
                 return erroredParsedToken;
             }
 
-            var tokenializer = new Tokenizer(tokens);
+            var tokenializer = new Tokenizer(tokens.ToList());
 
             // Now we can connect to the validation Engine.
             if (MultiOperandHelper.BracketIssue(tokenializer))
@@ -272,7 +272,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
                 return erroredParsedToken;
             }
 
-            var wrongToken = MultiOperandHelper.FunctionBracketIssue(new Tokenizer(tokens));
+            var wrongToken = MultiOperandHelper.FunctionBracketIssue(new Tokenizer(tokens.ToList()));
             if (wrongToken != null)
             {
                 var erroredParsedToken = new TokenParseResult { Success = false };

@@ -80,7 +80,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
         /// <summary>
         /// Convenience overload for callers that only need the yes/no answer.
         /// </summary>
-        public static bool ContainsUdfCall(InstructionTokenResult instructionTokenResult)
+        public static bool ContainsUdfCall(this InstructionTokenResult instructionTokenResult)
         {
             List<string> udfNames;
             return ContainsUdfCall(instructionTokenResult, out udfNames);

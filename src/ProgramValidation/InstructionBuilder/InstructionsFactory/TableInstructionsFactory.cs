@@ -1,7 +1,6 @@
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperatorEntities;
 using P = JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.Patterns;
-using O = JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperandEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.InstructionsFactory
 {
