@@ -20,6 +20,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
     {
         private sealed partial class UpConnectedRowFilter
         {
+            public int rowIndex;
+
             /// <summary>
             /// Matches elements on the filter's row that connect upward, ignoring floating
             /// elements, which are not yet attached to the ladder grid.

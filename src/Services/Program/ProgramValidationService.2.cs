@@ -304,8 +304,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             if ((validationTypes & ValidationTypes.Symbol) == ValidationTypes.Symbol)
             {
                 DoValidation(ValidationTypes.Symbol);
-                if (jas != null)
-                    jas(this, new EventArgs());
+                if (RefreshSymbol != null)
+                    RefreshSymbol(this, new EventArgs());
                 return;
             }
 

@@ -168,7 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
         public void ReloadProject()
         {
-            var handler = jat;
+            var handler = ReloadProjectRequested;
             if (handler != null)
             {
                 handler(this, new System.EventArgs());
