@@ -25,8 +25,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
       private readonly ProjectDescriptor _projectDescriptor;
       private readonly Dictionary<Guid, int> _risingIndexes;
       private readonly Dictionary<Guid, int> _fallingIndexes;
-      private readonly IList<InstructionLineViewModel> _overflowRisingIndexes;
-      private readonly IList<InstructionLineViewModel> _overflowFallingIndexes;
+      private readonly List<InstructionLineViewModel> _overflowRisingIndexes;
+      private readonly List<InstructionLineViewModel> _overflowFallingIndexes;
 
       private bool _isTranslatingFromIl;
       private bool _isConvertionFromLadder;

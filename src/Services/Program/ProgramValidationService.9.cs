@@ -57,12 +57,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             {
                // The relations are looked up by the id of the POU that owns the rung, so
                // user-function parameters resolve against that POU only.
-               currentUserFunctionPouRelation = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(((EntityId)rungController.PouController.Pou).Id);
+               currentUserFunctionPouRelation = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(((EntityId)rungController.PouController.Pou).Id, false);
             }
 
             // Every later check, the usage update and the monitored list use this internal form,
             // not the text the user typed.
-            string descriptor = InstructionValidator.UserToInternalUdfFormat(item.Descriptor, currentUserFunctionPouRelation);
+            string descriptor = InstructionValidator.UserToInternalUdfFormat(item.Descriptor, currentUserFunctionPouRelation, true);
 
             //Set the entities validation
             if (item.IsFunctionBlock)
