@@ -21,6 +21,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Entities;
+    using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;

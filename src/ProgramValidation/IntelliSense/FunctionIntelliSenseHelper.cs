@@ -137,7 +137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.IntelliS
 
             // add user functions
             SoMachineBasicContext soMachineBasicContext = SoMachineBasicContext.Instance;
-            Project project = soMachineBasicContext.CurrentProject;
+            ProjectDescriptor project = soMachineBasicContext.CurrentProject;
             SoftwareConfiguration softwareConfiguration = project.SoftwareConfiguration;
 
             // User functions of the project are added after the built-ins, so a user function

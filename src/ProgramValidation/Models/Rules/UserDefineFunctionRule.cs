@@ -5,6 +5,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
     using Enums;
     using InstructionBuilder;
     using InstructionBuilder.Patterns;
+    using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 
