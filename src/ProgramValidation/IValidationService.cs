@@ -86,6 +86,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// <returns>errorRules list.</returns>
         List<RuleResult> ValidateOperationExpression(BinaryInstruction operationExpression);
 
+        /// <summary>
+        /// Gets the first label index no rung uses, for a grafcet transition.
+        /// </summary>
+        /// <returns>The label index.</returns>
         int GetFirstAvailableLabelIndexForGrafcet();
     }
 }
