@@ -5,7 +5,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using System.Linq;
     using System.Text;
 
-    using JaldeMex.Automation.SoMachineBasic.Entities.Interface;
 
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionBuilder.InstructionsFactory;
@@ -18,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     /// <summary>
     /// Represents the instruction validator.
     /// </summary>
-    public static class InstructionValidator
+    public static partial class InstructionValidator
     {
         /// <summary>
         /// Checks the immediate instruction error.

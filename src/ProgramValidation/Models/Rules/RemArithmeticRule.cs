@@ -13,7 +13,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Operands;
 #endregion
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules
