@@ -11,8 +11,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IO;
-using JaldeMex.Automation.SoMachineBasic.Entities.Instance;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
 

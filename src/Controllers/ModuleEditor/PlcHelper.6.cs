@@ -14,12 +14,9 @@ using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.CliCatalogEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CLI;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.MessageBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor

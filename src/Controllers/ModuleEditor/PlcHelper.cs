@@ -1,9 +1,6 @@
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
-    using CommonControls.ViewModels;
-    using Services.Catalog;
     using Services.Program;
-    using Wrappers.Interfaces.SoMachine;
     using System;
     using System.Linq;
     using System.Windows.Input;
@@ -22,7 +19,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
     using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls;
     using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-    using HardwareConfiguration;
     using Microsoft.Practices.ServiceLocation;
 
     /// <summary>

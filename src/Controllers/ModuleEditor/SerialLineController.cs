@@ -13,7 +13,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
-using JaldeMex.Automation.SoMachineBasic.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;

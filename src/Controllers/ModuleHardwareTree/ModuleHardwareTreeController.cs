@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Business.Behaviors;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardwareTree.HardwareTreeEntities;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardwareTree.ViewModel;
@@ -6,7 +5,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste;
-using JaldeMex.Automation.SoMachineBasic.Entities.ServicesCatalog.IDCodeRelated;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardwareTree
 {

@@ -46,5 +46,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardware
         TM2ARI8HTAnalogInput,
         TM3TI8TAnalogInput,
         BusCoupler,
+        PlcIoBus,
+        ModuleIoBus,
+        SerialLineIoScannerDevice,
+        SerialLineIoScannerIOModule,
+        ModbusSerialLineIoScannerDevice,
+        ModbusSerialLineIoScannerIOModule,
+        ModbusSerialLineIoScannerIoBus,
     }
 }

@@ -5,7 +5,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Usages;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using Microsoft.Practices.ServiceLocation;
 

@@ -5,7 +5,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using System.Collections.Specialized;
     using System.ComponentModel;
     using System.Linq;
-    using Common.CommonCore;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using Entities.PLCObjects.DeviceEntities;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;

@@ -17,17 +17,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using Entities.PLCObjects.DeviceEntities;
     using Entities.PLCObjects.Network;
     using Entities.PLCObjects.SerialLine;
-    using Entities.PLCObjects.SerialLine.Line;
     using Entities.Events;
     using Microsoft.Practices.ServiceLocation;
     using Services;
-    using Services.Dialog;
     using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
-    using Properties;
     using Resources;
-    using UI.Controls;
 
     /// <summary>
     /// View model for modbus module

@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Business.Commands;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;

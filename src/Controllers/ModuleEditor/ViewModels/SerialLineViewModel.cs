@@ -17,7 +17,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog;
     using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Entities;

@@ -8,8 +8,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using System.ComponentModel;
     using System.Linq;
     using Helpers;
-    using Common.CommonCore;
-    using Common.CommonHelper.Exceptions;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Exceptions;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
     using Entities;
     using Entities.PLCObjects.IOObjects;

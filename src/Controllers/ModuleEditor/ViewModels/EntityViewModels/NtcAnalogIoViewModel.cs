@@ -7,7 +7,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.BaseSignal.CommonIoSettings;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
