@@ -735,5 +735,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         {
             this.LocalIoBusConsumption.UpdateConsumption(this, this._moduleExtensionObjects);
         }
+
+        /// <summary>
+        /// Detaches the handler on the device's expansion list, so a removed device stops following it.
+        /// </summary>
+        public void UnsubscribeEvents()
+        {
+            if (_serialLineIoScannerDeviceEntity != null)
+            {
+                _serialLineIoScannerDeviceEntity.ModulesExtensionObject.CollectionChanged -= OnExtensionsCollectionChanged;
+            }
+        }
     }
 }
