@@ -38,11 +38,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         private int _holdUpTime;
 
         /// <summary>
-        /// Setting the value from anywhere, including a cancel, marks it dirty; the notified name
-        /// differs in case from the property name, so bindings on "HoldupTime" are not told of the
-        /// change.
+        /// Setting the value from anywhere, including a cancel, marks it dirty.
         /// </summary>
-        public int HoldupTime { get { return _holdUpTime; } set { _holdUpTime = value; _holdUpTimeDirty = true; RaisePropertyChanged("HoldUpTime"); } }
+        public int HoldupTime { get { return _holdUpTime; } set { _holdUpTime = value; _holdUpTimeDirty = true; RaisePropertyChanged("HoldupTime"); } }
         /// <summary>
         /// Holdup time is editable only for a module extension in independent functional mode and
         /// when the application context allows editing the functional mode.

@@ -84,7 +84,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 bool mainValidationDisabled = ServiceLocation.Current.GetInstance<IProgramValidationService>().DisableValidation;
                 ServiceLocation.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
                 _viewModel.SaveCurrentViewModel();
-                IoScannerVmHelper.SaveIoScannerViewModel(CurrentProject.HardwareConfiguration.Plc.Cpu.EthernetConfiguration.ModbusTcpSlave.Devices);
+                IoScannerVmHelper.SaveIoScannerViewModel(CurrentProject.HardwareConfiguration.Plc.Cpu.EthernetConfiguration.ModbusTcpSlave.Devices, 3);
                 ServiceLocation.Current.GetInstance<IProgramValidationService>().DisableValidation = mainValidationDisabled;
                 if (ethernetViewModel == null)
                 {

@@ -735,10 +735,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
                 var errors = PlcHelper.SetCpu(DraggedDevice.Reference,
                                               CurrentProject,
-                                              isExpander,
-                                              isTwidoBCoupler,
-                                              true,
-                                              true);
+                                              isReplaceCpu: true,
+                                              getPrenaming: true);
 
 
                 var pcSerialLine = SerialLineHelper.GetSL2Entity(PlcEntity);

@@ -20,6 +20,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using UserNotification = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor

@@ -137,10 +137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         moduleExtensionDeviceObject.DIOFunctionalMode = _dioFunctionalMode;
                     }
 
-                    // The name raised is "DioFunctionalMode", which differs in case from the
-                    // property name DIOFunctionalMode, so a binding to that property is not
-                    // notified.
-                    OnPropertyChanged("DioFunctionalMode");
+                    OnPropertyChanged("DIOFunctionalMode");
                 }
             }
         }

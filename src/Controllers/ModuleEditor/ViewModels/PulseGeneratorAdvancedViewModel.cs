@@ -109,7 +109,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             set
             {
                 _pulseGenerator = value;
-                OnPropertyChanged("PulseTrainOutput");
+                OnPropertyChanged("PulseGenerator");
             }
         }
 

@@ -98,9 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 if (_difiltering != value)
                 {
                     _difiltering = value;
-                    // The notified name differs in case from the property name, so bindings
-                    // listening for DIFiltering by name are not told of this change.
-                    OnPropertyChanged("DiFiltering");
+                    OnPropertyChanged("DIFiltering");
                 }
             }
         }
@@ -116,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 if (_diLatch != value)
                 {
                     _diLatch = value;
-                    OnPropertyChanged("DiLatch");
+                    OnPropertyChanged("DILatch");
                 }
             }
         }
@@ -380,8 +378,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             OnPropertyChanged("Usages");
             OnPropertyChanged("Used");
 
-            OnPropertyChanged("DiFiltering");
-            OnPropertyChanged("DiLatch");
+            OnPropertyChanged("DIFiltering");
+            OnPropertyChanged("DILatch");
         }
 
         private void ApplicationContextOnPropertyChanged(object sender, PropertyChangedEventArgs args)

@@ -10,6 +10,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
 using BusinessResources = JaldeMex.Automation.SoMachineBasic.Business.Resources.LocalizationResources;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 using System.Collections.Specialized;
+using UserNotification = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels.HighSpeedCounterViewModels
 {
