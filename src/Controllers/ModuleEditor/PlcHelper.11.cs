@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
+{
+    /// <summary>
+    /// System object prenaming: the symbols and comments the catalogue gives the system bits and
+    /// words of a controller.
+    /// </summary>
+    public static partial class PlcHelper
+    {
+        /// <summary>
+        /// Gives the catalogue's symbol and comment to each system bit and word of the project that
+        /// has no symbol; symbols the user gave are kept.
+        /// </summary>
+        public static void GetSystemObjectPrenaming(PlcObjects plcObjects, ProjectDescriptor project, CpuDeviceObject cpu)
+        {
+            if (project == null || cpu == null)
+            {
+                return;
+            }
+
+            GetSystemObjectPrenaming(plcObjects, project, cpu.Reference, project.SoftwareConfiguration.SystemBits, project.SoftwareConfiguration.SystemWords);
+        }
+
+        /// <summary>
+        /// Gives the catalogue's symbol and comment of the controller <paramref name="cpuReference"/>
+        /// to each of the given system bits and words that has no symbol.
+        /// </summary>
+        public static void GetSystemObjectPrenaming(PlcObjects plcObjects, ProjectDescriptor project, string cpuReference, IEnumerable<BasePlcObject> systemBits, IEnumerable<BasePlcObject> systemWords)
+        {
+            Device device = cpuReference == null ? null : CatalogueService.GetCatalogueItem(cpuReference);
+            if (plcObjects == null || device == null)
+            {
+                return;
+            }
+
+            ApplyPrenaming(plcObjects, device.SystemBitPrenaming, systemBits);
+            ApplyPrenaming(plcObjects, device.SystemWordPrenaming, systemWords);
+        }
+
+        private static void ApplyPrenaming(PlcObjects plcObjects, IDictionary<string, IoPrenaming> prenaming, IEnumerable<BasePlcObject> objects)
+        {
+            if (objects == null)
+            {
+                return;
+            }
+
+            foreach (var plcObject in objects)
+            {
+                IoPrenaming name;
+                if (string.IsNullOrEmpty(plcObject.Symbol) && prenaming.TryGetValue(plcObject.Address, out name))
+                {
+                    plcObjects.Associate(plcObject.Address, name.Symbol, name.Comment);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives the project one message block per serial line of its controller (%MSG1 for the
+        /// first line, %MSG2 for the second one, on the controller or on a cartridge).
+        /// </summary>
+        public static void UpdateMessageBlocks(ProjectDescriptor currentProject)
+        {
+            if (currentProject == null || currentProject.HardwareConfiguration == null || currentProject.HardwareConfiguration.Plc == null)
+            {
+                return;
+            }
+
+            var plc = currentProject.HardwareConfiguration.Plc;
+            var count = plc.SerialLineConfiguration != null ? 1 : 0;
+            if ((plc.Cpu != null && plc.Cpu.AdditionalSerialLineConfiguration != null)
+                || (plc.Cartridge1 != null && plc.Cartridge1.AdditionalSerialLineConfiguration != null)
+                || (plc.Cartridge2 != null && plc.Cartridge2.AdditionalSerialLineConfiguration != null))
+            {
+                count++;
+            }
+
+            PlcObjects.UpdateCollection(count, currentProject.SoftwareConfiguration.MessageBlocks, i => new MessageBlock { Index = i + 1 });
+        }
+    }
+}
