@@ -13,6 +13,9 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using Microsoft.Practices.ServiceLocation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
@@ -111,6 +114,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             }
             return false;
             
+        }
+
+        /// <summary>
+        /// Saves the hold-up time and every valid output with pending edits, then checks the
+        /// hardware and validates the program, as the input twin does.
+        /// </summary>
+        protected void ApplyAllCommandExecute()
+        {
+            if (_holdUpTimeDirty && ModuleExtensionObject != null)
+            {
+                ModuleExtensionObject.HoldupTime = _holdUpTime;
+            }
+
+            _holdUpTimeDirty = false;
+            foreach (DiscretOutputViewModel objectVm in _allDataObjectsVm)
+            {
+                if (objectVm.DeepDirty && objectVm.IsValid)
+                {
+                    objectVm.SaveCurrentViewModel();
+                }
+            }
+
+            ServiceLocator.Current.GetInstance<IHardwareErrorManagementService>().CheckHardwareConfigurationOffline();
+            ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
         }
 
         protected void CancelAllCommandExecute()

@@ -1,5 +1,8 @@
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using Microsoft.Practices.ServiceLocation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
@@ -65,6 +68,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             }
 
             return string.Equals((string)((dynamic)clipboard).Reference, (string)((dynamic)target).Reference);
+        }
+
+        #endregion
+
+        #region Validation
+
+        /// <summary>
+        /// Checks the hardware configuration and validates the program again after a change was
+        /// saved or pasted.
+        /// </summary>
+        protected void RunValidation()
+        {
+            ServiceLocator.Current.GetInstance<IHardwareErrorManagementService>().CheckHardwareConfigurationOffline();
+            ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
         }
 
         #endregion
