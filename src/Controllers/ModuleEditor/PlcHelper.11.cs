@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
@@ -81,6 +84,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             }
 
             PlcObjects.UpdateCollection(count, currentProject.SoftwareConfiguration.MessageBlocks, i => new MessageBlock { Index = i + 1 });
+        }
+
+        /// <summary>
+        /// Gives the device the technical characteristics (memory sizes, object counts, network
+        /// ranges) that its catalogue item states, each detail under the name of the property.
+        /// </summary>
+        public static void SetCustomTechnicalConfiguration(DeviceObject device, Device catalogItem)
+        {
+            if (device == null || catalogItem == null)
+            {
+                return;
+            }
+
+            var technicalConfiguration = new TechnicalConfiguration();
+            technicalConfiguration.Load(device.TechnicalConfiguration);
+            foreach (PropertyInfo property in typeof(TechnicalConfiguration).GetProperties())
+            {
+                string text;
+                if (property.CanWrite && catalogItem.Details.TryGetValue(property.Name, out text))
+                {
+                    property.SetValue(technicalConfiguration, Convert.ChangeType(text, property.PropertyType, CultureInfo.InvariantCulture), null);
+                }
+            }
+
+            device.TechnicalConfiguration = technicalConfiguration;
         }
     }
 }
