@@ -7,6 +7,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
@@ -58,9 +59,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 IoPrenaming name;
                 if (string.IsNullOrEmpty(plcObject.Symbol) && prenaming.TryGetValue(plcObject.Address, out name))
                 {
-                    plcObjects.Associate(plcObject.Address, name.Symbol, name.Comment);
+                    plcObjects.Associate(plcObject.Address, Localized(name.Symbol), Localized(name.Comment));
                 }
             }
+        }
+
+        /// <summary>
+        /// Gives the text of the user interface language, else the default one.
+        /// </summary>
+        private static string Localized(GlobalObject<string> text)
+        {
+            if (text == null)
+            {
+                return null;
+            }
+
+            return text.AvailableCultures.Contains(CultureInfo.CurrentUICulture) ? text[CultureInfo.CurrentUICulture] : text.Default;
         }
 
         /// <summary>
