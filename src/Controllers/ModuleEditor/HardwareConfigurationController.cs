@@ -32,6 +32,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.EnvironmentServices.Changes;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
