@@ -1,93 +1,158 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Validation;
+using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+using Microsoft.Practices.ServiceLocation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services
 {
     /// <summary>
-    /// Keeps the view model of the project's controller and the errors of its hardware configuration found offline:
-    /// each device (controller, cartridges, modules) must be in the catalogue.
+    /// Holds the view model of the current project's PLC and the hardware configuration errors shown
+    /// beside it: the module checks (extension count per bus, TM2 modules and expanders) go to the
+    /// PLC's global errors, and to its popup errors when asked. The PLC view model's error changes
+    /// are passed on as this service's own.
     /// </summary>
     public class HardwareErrorManagementService : IHardwareErrorManagementService
     {
+        #region Fields
+
+        /// <summary>
+        /// Origin given to the errors of the module checks, so they can be cleared alone.
+        /// </summary>
+        private const string ModulesErrorOrigin = "Modules";
+
         private readonly ISoMachineBasicContext _context;
-        private readonly ICatalogueService _catalogueService;
         private PlcViewModel _plcViewModel;
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="HardwareErrorManagementService"/> class.
-        /// </summary>
-        public HardwareErrorManagementService(ISoMachineBasicContext context, ICatalogueService catalogueService)
-        {
-            _context = context;
-            _catalogueService = catalogueService;
-        }
+        #endregion
+
+        #region Constructor
 
         /// <summary>
-        /// Raised when <see cref="HasHardwareConfigurationError"/> may have changed.
+        /// Initializes a new instance of the <see cref="HardwareErrorManagementService"/> class on
+        /// the context service.
+        /// </summary>
+        public HardwareErrorManagementService()
+        {
+            _context = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>();
+        }
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Occurs when a property value changes.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
+        #endregion
+
+        #region Properties
+
         /// <summary>
-        /// Gets the view model of the project's controller (made on first use).
+        /// Gets the view model of the current project's PLC; a new one is made when the project holds
+        /// another PLC.
         /// </summary>
         public PlcViewModel PlcViewModel
         {
             get
             {
-                if (_plcViewModel == null)
+                var project = _context == null ? null : _context.CurrentProject;
+                var plc = project == null || project.HardwareConfiguration == null ? null : project.HardwareConfiguration.Plc;
+                if (plc != null && (_plcViewModel == null || _plcViewModel.PlcEntity != plc))
                 {
-                    _plcViewModel = new PlcViewModel(_context.CurrentProject.HardwareConfiguration.Plc);
+                    if (_plcViewModel != null)
+                    {
+                        _plcViewModel.PropertyChanged -= OnPlcViewModelPropertyChanged;
+                        _plcViewModel.UnsubscribeEvent();
+                    }
+                    _plcViewModel = new PlcViewModel(plc);
                     _plcViewModel.PropertyChanged += OnPlcViewModelPropertyChanged;
+                    RaisePropertyChanged("PlcViewModel");
                 }
-
                 return _plcViewModel;
             }
         }
 
         /// <summary>
-        /// Gets whether the configuration holds an error.
+        /// Gets whether the configuration holds an error (global or on a device).
         /// </summary>
         public bool HasHardwareConfigurationError
         {
             get
             {
-                return PlcViewModel.GlobalErrors.Concat(Devices.SelectMany(d => d.Errors))
-                                   .Any(e => e.Level == DeviceMessageLevel.Error || e.Level == DeviceMessageLevel.Failed);
+                var plcViewModel = PlcViewModel;
+                if (plcViewModel == null)
+                {
+                    return false;
+                }
+
+                var errors = new List<ErrorMessage>(plcViewModel.GlobalErrors);
+                if (plcViewModel.CpuDeviceViewModel != null)
+                {
+                    errors.AddRange(plcViewModel.CpuDeviceViewModel.Errors);
+                }
+                if (plcViewModel.Cartridge1DeviceViewModel != null)
+                {
+                    errors.AddRange(plcViewModel.Cartridge1DeviceViewModel.Errors);
+                }
+                if (plcViewModel.Cartridge2DeviceViewModel != null)
+                {
+                    errors.AddRange(plcViewModel.Cartridge2DeviceViewModel.Errors);
+                }
+                foreach (var module in plcViewModel.ModuleDeviceViewModels)
+                {
+                    errors.AddRange(module.Errors);
+                }
+
+                return errors.Any(error => error.Level == DeviceMessageLevel.Error);
             }
         }
 
+        #endregion
+
+        #region Methods
+
         /// <summary>
-        /// Removes the errors that concern the whole configuration.
+        /// Removes every global error.
         /// </summary>
         public void ClearGlobalHardwareError()
         {
-            PlcViewModel.GlobalErrors.Clear();
-            RaisePropertyChanged("HasHardwareConfigurationError");
+            var plcViewModel = PlcViewModel;
+            if (plcViewModel != null)
+            {
+                plcViewModel.GlobalErrors.Clear();
+            }
         }
 
         /// <summary>
-        /// Removes the errors of the devices and those waiting to be shown.
+        /// Removes the errors of the module checks.
         /// </summary>
         public void ClearConfigurationError()
         {
-            foreach (var device in Devices)
+            var plcViewModel = PlcViewModel;
+            if (plcViewModel == null)
             {
-                device.Errors.Clear();
+                return;
             }
 
-            PlcViewModel.PopupErrors.Clear();
-            RaisePropertyChanged("HasHardwareConfigurationError");
+            foreach (var error in plcViewModel.GlobalErrors.Where(error => error.ErrorOrigin == ModulesErrorOrigin).ToList())
+            {
+                plcViewModel.GlobalErrors.Remove(error);
+            }
         }
 
         /// <summary>
-        /// Checks the whole configuration.
+        /// Runs the checks of the configuration again, without popup.
         /// </summary>
         public void CheckHardwareConfigurationOffline()
         {
@@ -95,60 +160,60 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
         }
 
         /// <summary>
-        /// Checks each device; with <paramref name="popup"/>, the new errors are also put to be shown to the user.
+        /// Checks the expansion modules of the controller and of the scanned bus couplers; the
+        /// errors replace the former ones and, with <paramref name="popup"/>, are also shown.
         /// </summary>
         public void CheckModulesOffline(bool popup)
         {
-            var found = new List<ErrorMessage>();
-            foreach (var device in Devices)
+            var plcViewModel = PlcViewModel;
+            if (plcViewModel == null)
             {
-                device.Errors.Clear();
-                string reference = device.DeviceObject.Reference;
-                if (!string.IsNullOrEmpty(reference) && _catalogueService.GetCatalogueItem(reference) == null)
-                {
-                    var error = new ErrorMessage
-                    {
-                        Level = DeviceMessageLevel.Error,
-                        MessageContent = string.Format(LocalizationResources.ErrorUnknownDevice, reference),
-                        ErrorOrigin = reference
-                    };
-                    device.Errors.Add(error);
-                    found.Add(error);
-                }
+                return;
             }
 
-            if (popup)
+            ClearConfigurationError();
+            var messages = new List<string>();
+            var plc = plcViewModel.PlcEntity;
+            if (plc.Cpu != null && plc.Cpu.Reference != null)
             {
-                foreach (var error in found)
-                {
-                    PlcViewModel.PopupErrors.Add(error);
-                }
+                var cpuItem = ServiceLocator.Current.GetInstance<ICatalogueService>().GetCatalogueItem(plc.Cpu.Reference);
+                messages.AddRange(PlcHelper.CheckDeviceCount(plc.Cpu.Reference, plc.Extensions, CatalogHelper.GetNumberOfSupportedExtensions(cpuItem)));
             }
 
-            RaisePropertyChanged("HasHardwareConfigurationError");
+            foreach (var device in plcViewModel.IoScannerDevicesViewModel
+                .Concat(plcViewModel.SerialLineDevicesViewModel)
+                .Concat(plcViewModel.AdditionalSerialLineDevicesViewModel)
+                .Where(device => device.SerialLineIoScannerDeviceEntity != null))
+            {
+                var entity = device.SerialLineIoScannerDeviceEntity;
+                messages.AddRange(PlcHelper.CheckDeviceCount(entity.DeviceTypeName, entity.ModulesExtensionObject, CatalogHelper.GetNumberOfBCSupportedExtensions(entity.DeviceTypeName)));
+            }
+
+            messages.Add(ProjectValidationHelper.ValidateTm2WithoutExpander(plc.Extensions));
+
+            foreach (var message in messages.Where(message => !string.IsNullOrEmpty(message)))
+            {
+                var error = new ErrorMessage { Level = DeviceMessageLevel.Error, MessageContent = message, ErrorOrigin = ModulesErrorOrigin };
+                plcViewModel.GlobalErrors.Add(error);
+                if (popup)
+                {
+                    plcViewModel.PopupErrors.Add(new ErrorMessage { Level = error.Level, MessageContent = message, ErrorOrigin = ModulesErrorOrigin });
+                }
+            }
         }
 
         /// <summary>
-        /// Gets the device view models: controller, cartridges and modules.
+        /// Passes the PLC's error changes on, and checks the modules again when the PLC asks for it.
         /// </summary>
-        private IEnumerable<HardwareDeviceViewModel<DeviceObject>> Devices
-        {
-            get
-            {
-                var plc = PlcViewModel;
-                var devices = new List<HardwareDeviceViewModel<DeviceObject>> { plc.CpuDeviceViewModel, plc.Cartridge1DeviceViewModel, plc.Cartridge2DeviceViewModel };
-                devices.AddRange(plc.ModuleDeviceViewModels.Where(m => m.DeviceType == DeviceType.Module));
-                return devices.Where(d => d != null && d.DeviceObject != null).ToList();
-            }
-        }
-
         private void OnPlcViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // The controller's view model asks for a check when its modules change.
             if (e.PropertyName == "CheckModulesOffline")
             {
                 CheckModulesOffline(false);
+                return;
             }
+
+            RaisePropertyChanged(e.PropertyName);
         }
 
         private void RaisePropertyChanged(string propertyName)
@@ -159,5 +224,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
                 handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
+
+        #endregion
     }
 }

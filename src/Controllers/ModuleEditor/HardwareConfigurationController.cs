@@ -20,8 +20,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
@@ -34,6 +32,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.EnvironmentServices.Changes;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
@@ -737,10 +736,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
                 var errors = PlcHelper.SetCpu(DraggedDevice.Reference,
                                               CurrentProject,
-                                              isExpander,
-                                              isTwidoBCoupler,
-                                              true,
-                                              true);
+                                              isReplaceCpu: true,
+                                              getPrenaming: true);
 
 
                 var pcSerialLine = SerialLineHelper.GetSL2Entity(PlcEntity);

@@ -1,7 +1,6 @@
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper.Exceptions.DeepCopyHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
@@ -99,9 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 if (_difiltering != value)
                 {
                     _difiltering = value;
-                    // The notified name differs in case from the property name, so bindings
-                    // listening for DIFiltering by name are not told of this change.
-                    OnPropertyChanged("DiFiltering");
+                    OnPropertyChanged("DIFiltering");
                 }
             }
         }
@@ -117,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 if (_diLatch != value)
                 {
                     _diLatch = value;
-                    OnPropertyChanged("DiLatch");
+                    OnPropertyChanged("DILatch");
                 }
             }
         }
@@ -381,8 +378,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             OnPropertyChanged("Usages");
             OnPropertyChanged("Used");
 
-            OnPropertyChanged("DiFiltering");
-            OnPropertyChanged("DiLatch");
+            OnPropertyChanged("DIFiltering");
+            OnPropertyChanged("DILatch");
         }
 
         private void ApplicationContextOnPropertyChanged(object sender, PropertyChangedEventArgs args)
