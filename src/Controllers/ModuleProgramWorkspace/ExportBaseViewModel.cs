@@ -13,7 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// <summary>
     /// Base view model to define settings when exporting to a CSV file.
     /// </summary>
-    public partial class ExportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, IDirtyViewModel
+    public partial class ExportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
     {
         #region Fields
 
@@ -171,6 +171,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// This property is used in the general dirty evaluation system in the framework
         /// </summary>
         public bool DeepDirty { get; private set; }
+
+        /// <summary>
+        /// Nothing is written back: the settings are read from the view model when the file is made.
+        /// </summary>
+        public void SaveCurrentViewModel()
+        {
+            SetClean();
+        }
+
+        /// <summary>
+        /// Marks the settings as clean.
+        /// </summary>
+        public void CleanCurrentViewModel()
+        {
+            SetClean();
+        }
         
         #endregion IDirtyViewModel Membres
     }

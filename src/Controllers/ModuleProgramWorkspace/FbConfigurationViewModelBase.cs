@@ -9,20 +9,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
 {
     /// <summary>
-    /// Configuration view model for a function block that also reports per-parameter errors.
-    /// </summary>
-    public interface IFbConfigurationViewModel : IDataConfigurationViewModel, IDataErrorInfo
-    {
-        IFbConfigurationViewModelValidator Validator { get;  }
-        IFunctionBlock AssociatedFunctionBlock { get; }
-        /// <summary>
-        /// Returns a copy of the block carrying the unsaved edits, for validating without touching
-        /// the real block.
-        /// </summary>
-        IFunctionBlock VirtualizeCurrentFunctionBlock();
-    }
-
-    /// <summary>
     /// Base for function block editors; combines parameter validation with the symbol checks.
     /// </summary>
     public abstract class FbConfigurationViewModelBase :

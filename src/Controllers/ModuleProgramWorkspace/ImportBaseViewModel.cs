@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// <summary>
     /// View model to define settings when import file for SoMachine.
     /// </summary>
-    public partial class ImportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, IDirtyViewModel
+    public partial class ImportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
     {
         #region Consts
         
@@ -170,6 +170,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// This property is used in the general dirty evaluation system in the framework
         /// </summary>
         public bool DeepDirty { get; private set; }
+
+        /// <summary>
+        /// Nothing is written back: the settings are read from the view model when the file is made.
+        /// </summary>
+        public void SaveCurrentViewModel()
+        {
+            SetClean();
+        }
+
+        /// <summary>
+        /// Marks the settings as clean.
+        /// </summary>
+        public void CleanCurrentViewModel()
+        {
+            SetClean();
+        }
 
         #endregion IDirtyViewModel Membres
 

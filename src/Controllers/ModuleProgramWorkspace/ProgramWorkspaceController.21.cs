@@ -416,14 +416,10 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
         #region Events
 
         /// <summary>
-        /// This event is backed by the hmf delegate, which SetFullScreenExecute raises after each
+        /// Raised by SetFullScreenExecute after each
         /// toggle.
         /// </summary>
-        public event EventHandler<OldValueNewValueChangingEventArgs<bool>> FullscreenModeChange
-        {
-            add { hmf += value; }
-            remove { hmf -= value; }
-        }
+        public event EventHandler<OldValueNewValueChangingEventArgs<bool>> FullscreenModeChange;
 
         #endregion Events
 
@@ -454,11 +450,11 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
                 // state is taken from that result rather than flipped locally.
                 IsFullscreenMode = AttachedView.ChangeFullScreenMode();
 
-                if (hmf != null)
+                if (FullscreenModeChange != null)
                 {
                     // The old value is the negation of the new one, because the view is expected
                     // to always toggle. Nothing is raised when there is no attached view.
-                    hmf(this, new OldValueNewValueChangingEventArgs<bool>(!IsFullscreenMode, IsFullscreenMode));
+                    FullscreenModeChange(this, new OldValueNewValueChangingEventArgs<bool>(!IsFullscreenMode, IsFullscreenMode));
                 }
             }
         }

@@ -92,7 +92,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private bool _inRefreshProcess;
         private IProgramDataPropertiesView _dataPropertiesView;
         private string _quickSearch;
-        private bool _canResetConstants;
         private bool _isFullscreenMode;
     }
 }

@@ -16,11 +16,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+    using ManagementLevel = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.ManagementLevel;
 
     /// <summary>
     /// View model for the Cpu behavior management.
     /// </summary>
-    public class CpuBehaviorViewModel : DirtyViewModelBase, IDataErrorInfo, IDirtyViewModel
+    public class CpuBehaviorViewModel : DirtyViewModelBase, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
     {
         /// <summary>
         /// The management level service.
