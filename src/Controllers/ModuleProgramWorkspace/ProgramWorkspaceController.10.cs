@@ -27,8 +27,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.UndoRedo;
-using JaldeMex.Automation.SoMachineBasic.Entities.UndoRedo.RestorationData;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 #endregion
@@ -120,7 +118,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             List<IlLadderPou> ilLadderPous = new List<IlLadderPou>();
 
             ImportState importState = ImportExportHelper.IsImportAvailable<UserFunctionPouCopyPaste>(fileName);
-            if (importState == ImportState.Available)
+            if (importState == ImportState.Ok)
             {
                 UserFunctionPouCopyPaste clipboardContent = ImportExportHelper.Import<UserFunctionPouCopyPaste>(fileName);
                 // The imported content is sanitized before its pous are counted or checked for

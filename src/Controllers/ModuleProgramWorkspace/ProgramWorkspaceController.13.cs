@@ -11,18 +11,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
     using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-    using JaldeMex.Automation.SoMachineBasic.Display.Constants.ToolBoxNames;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.CopyPaste;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Graphic;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Contact;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Coil;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.FunctionBlock;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.JumpReturn;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Operate;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
     public partial class ProgramWorkspaceController : BaseController<IProgramWorkspaceView>, System.ComponentModel.IDataErrorInfo, IProgramWorkspaceController, System.ComponentModel.INotifyPropertyChanged

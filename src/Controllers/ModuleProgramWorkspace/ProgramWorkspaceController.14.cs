@@ -4,50 +4,23 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Specialized.Xml;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleAddressing;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleToolbox;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.UsageValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.Views.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Editor.Interfaces;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.UserControls;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ErrorLog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Controls.AddressEditors;
-using JaldeMex.Automation.SoMachineBasic.Controls.ApplicationExtensions;
-using JaldeMex.Automation.SoMachineBasic.Controls.PouEditors.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Controls.PouEditors.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Controls.PouEditors.Program;
-using JaldeMex.Automation.SoMachineBasic.Controls.ProjectNavigation;
-using JaldeMex.Automation.SoMachineBasic.Controls.UserControls;
 using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Addressing;
-using JaldeMex.Automation.SoMachineBasic.Entities.Equipment.EquipmentBase;
-using JaldeMex.Automation.SoMachineBasic.Entities.Framework;
-using JaldeMex.Automation.SoMachineBasic.Entities.Framework.Containers;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.CopyPaste;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Instructions.NotDisplayed;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.FunctionBlockSymbol;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Instructions.IlElements;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Instructions.LdElements;
-using JaldeMex.Automation.SoMachineBasic.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Dpi;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
 {
@@ -76,7 +49,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             var freePouImportState = ImportExportHelper.IsImportAvailable<MastPouCopyPaste>(fileName);
             // The first format tried is MastPouCopyPaste, although the variable and the local
             // below are named as free POU ones.
-            if (freePouImportState == ImportState.OK)
+            if (freePouImportState == ImportState.Ok)
             {
                 var freePouCopyPaste = ImportExportHelper.Import<MastPouCopyPaste>(fileName);
                 freePouCopyPaste.SanitizeBeforePasting();
@@ -90,7 +63,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 //Import MastIlLadderPou
                 var mastPouImportState = ImportExportHelper.IsImportAvailable<MastIlLadderPouCopyPaste>(fileName);
-                if (mastPouImportState == ImportState.OK)
+                if (mastPouImportState == ImportState.Ok)
                 {
                     var mastPouCopyPaste = ImportExportHelper.Import<MastIlLadderPouCopyPaste>(fileName);
                     mastPouCopyPaste.SanitizeBeforePasting();
@@ -102,7 +75,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 {
                     //Import GRAFCET PoU
                     var grafcetPouImportState = ImportExportHelper.IsImportAvailable<MastGrafcetPouCopyPaste>(fileName);
-                    if (grafcetPouImportState == ImportState.OK)
+                    if (grafcetPouImportState == ImportState.Ok)
                     {
                         // A GRAFCET file is recognised here but nothing is added to the list, so
                         // this method returns an empty list for it. The pending asynchronous
@@ -113,7 +86,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         //Import PeriodicPou
                         var periodicPouImportState = ImportExportHelper.IsImportAvailable<PeriodicPouCopyPaste>(fileName);
-                        if (periodicPouImportState == ImportState.OK)
+                        if (periodicPouImportState == ImportState.Ok)
                         {
                             var periodicPouCopyPaste = ImportExportHelper.Import<PeriodicPouCopyPaste>(fileName);
                             periodicPouCopyPaste.SanitizeBeforePasting();
@@ -125,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         {
                             // Import EventPou
                             var eventPouImportState = ImportExportHelper.IsImportAvailable<EventPouCopyPaste>(fileName);
-                            if (eventPouImportState == ImportState.OK)
+                            if (eventPouImportState == ImportState.Ok)
                             {
                                 var eventPouCopyPaste = ImportExportHelper.Import<EventPouCopyPaste>(fileName);
                                 eventPouCopyPaste.SanitizeBeforePasting();
@@ -137,7 +110,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             {
                                 // Import FreePou
                                 var freePouState = ImportExportHelper.IsImportAvailable<FreePouCopyPaste>(fileName);
-                                if (freePouState == ImportState.OK)
+                                if (freePouState == ImportState.Ok)
                                 {
                                     var freePouCopyPaste = ImportExportHelper.Import<FreePouCopyPaste>(fileName);
                                     freePouCopyPaste.SanitizeBeforePasting();
@@ -149,7 +122,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                 {
                                     //Import UserFunctionPou
                                     var userFunctionPouImportState = ImportExportHelper.IsImportAvailable<UserFunctionPouCopyPaste>(fileName);
-                                    if (userFunctionPouImportState == ImportState.OK)
+                                    if (userFunctionPouImportState == ImportState.Ok)
                                     {
                                         var userFunctionPouCopyPaste = ImportExportHelper.Import<UserFunctionPouCopyPaste>(fileName);
                                         userFunctionPouCopyPaste.SanitizeBeforePasting();
@@ -179,7 +152,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                     {
                                         //Import UserFunctionBlockPou
                                         var userFunctionBlockPouImportState = ImportExportHelper.IsImportAvailable<UserFunctionBlockPouCopyPaste>(fileName);
-                                        if (userFunctionBlockPouImportState == ImportState.OK)
+                                        if (userFunctionBlockPouImportState == ImportState.Ok)
                                         {
                                             var userFunctionBlockPouCopyPaste = ImportExportHelper.Import<UserFunctionBlockPouCopyPaste>(fileName);
                                             userFunctionBlockPouCopyPaste.SanitizeBeforePasting();

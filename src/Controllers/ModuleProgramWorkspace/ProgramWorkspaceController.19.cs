@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Business.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.FastTask;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.EventManagement;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
@@ -18,16 +16,8 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Ppu.Sr2Mem210;
-using JaldeMex.Automation.SoMachineBasic.Entities.Ppu.Sr2Mem216;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper.Services;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper.Util;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities.ModularDeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ProjectEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Ppu.Sr3;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper.Services.Interfaces;
-using JaldeMex.Automation.SoMachineBasic.Entities.Ppu.Sr3.Sr3t;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
 {

@@ -13,7 +13,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Instances;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
@@ -31,8 +30,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.CopyPaste;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Instances;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Symbol;
     using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
     #endregion
 

@@ -18,12 +18,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.KeyWords;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Variables;
-using JaldeMex.Automation.SoMachineBasic.Entities.Project;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Alarms;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Monitoring;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
 {

@@ -1,11 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
-using JaldeMex.Automation.SoMachineBasic.Entities.BusinessModel;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProgramElementPersistence;
-using JaldeMex.Automation.SoMachineBasic.LanguageModel.Program;
-using JaldeMex.Automation.SoMachineBasic.LanguageModel.Program.Helper;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace {
     /// <summary>

@@ -6,56 +6,18 @@ using System.Windows;
 
 
 
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Data;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Interfaces;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Hardware;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.MotionControl.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Software.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.FileAttributes;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Popup;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Project;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Resource;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.ComponentModel;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.DataObjectService;
-using JaldeMex.Automation.SoMachineBasic.DataHandler.Controllers;
-using JaldeMex.Automation.SoMachineBasic.Entities.Catalog.EQ;
-using JaldeMex.Automation.SoMachineBasic.Entities.EventArgs.Projects;
-using JaldeMex.Automation.SoMachineBasic.Entities.EventArgs.UndoRedo;
-using JaldeMex.Automation.SoMachineBasic.Entities.EventArgs.Validation;
-using JaldeMex.Automation.SoMachineBasic.Entities.EventArgs.ViewControllersManager;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DDT;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DisplayConfiguration;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Hardware;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SystemVariable;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SystemVariable.Factory;
-using JaldeMex.Automation.SoMachineBasic.Entities.Project.DisplayConfiguration;
-using JaldeMex.Automation.SoMachineBasic.Entities.Project.ReferenceData;
-using JaldeMex.Automation.SoMachineBasic.Enums.Application;
-using JaldeMex.Automation.SoMachineBasic.Enums.ReferenceData;
-using ViewModels = JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Software.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.FastTask;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.MotionControl;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility.ExtensionMethods;
-using JaldeMex.Automation.SoMachineBasic.Business.Models.Display;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.GlobalVariableList.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ArrayOfSystemVariables;
-using JaldeMex.Automation.SoMachineBasic.Entities.Display.Widget;
-using WidgetEntities = JaldeMex.Automation.SoMachineBasic.Entities.Display.Widget;
 using System.Text;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DisplayConfiguration.Widget;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.Services;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
 {

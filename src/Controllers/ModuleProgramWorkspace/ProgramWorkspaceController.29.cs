@@ -9,46 +9,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Microsoft.Practices.ServiceLocation;
     using Microsoft.Win32;
 
-    using JaldeMex.Automation.SoMachineBasic.Business.CodeGeneration;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock.TemplateFunctionBlockSupport;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserMacro;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
-    using JaldeMex.Automation.SoMachineBasic.Common.AbstractFactoryLibrary;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-    using JaldeMex.Automation.SoMachineBasic.Common.DataModel;
     using JaldeMex.Automation.SoMachineBasic.Entities;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
-    using JaldeMex.Automation.SoMachineBasic.Entities.HmiGraphics;
-    using JaldeMex.Automation.SoMachineBasic.Entities.HmiGraphics.DiagramApplication;
-    using JaldeMex.Automation.SoMachineBasic.Entities.HmiGraphics.ListApplication;
-    using JaldeMex.Automation.SoMachineBasic.Entities.HmiGraphics.TableApplication;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CommunicationInterfaces;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Com;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.DataLogging;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Webserver;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserMacro;
-    using JaldeMex.Automation.SoMachineBasic.Entities.ProgressionConstrains;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Settings;
-    using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog;
-    using JaldeMex.Automation.SoMachineBasic.KeypadUmsGenerator.Compiler;
-    using JaldeMex.Automation.SoMachineBasic.ServicesCatalog;
 
     /// <summary>
     /// The class ProgramWorkspaceController

@@ -17,7 +17,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
-    using JaldeMex.Automation.SoMachineBasic.Business.Events;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
     using JaldeMex.Automation.SoMachineBasic.Business.Services;
     using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;

@@ -7,101 +7,52 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System.Windows;
     using System.Windows.Controls;
 
-    using Data;
     using Entities;
-    using Entities.Common;
     using Entities.Program;
-    using Entities.Program.Categories;
-    using Entities.Program.CodeModel;
-    using Entities.Program.Common;
-    using Entities.Program.EventTasks;
-    using Entities.Program.Explorer;
-    using Entities.Program.FindReplace;
     using Entities.Program.Pou;
     using Entities.Program.Pou.IlLadder;
     using Entities.Program.Pou.UserFunction;
     using Entities.Program.Pou.UserFunctionBlock;
-    using Entities.Program.PouDescription;
-    using Entities.Program.Variables;
     using Entities.PLCObjects;
     using Entities.PLCObjects.SerialLine;
-    using Entities.User;
 
     using LanguageModel;
 
     using Microsoft.Practices.Prism.Events;
 
-    using Program.Common;
-    using Program.Common.Variables.Selectors;
-    using Program.Configuration;
-    using Program.FindAndReplace;
-    using Program.Monitoring;
-    using Program.Pou.BaseCommands;
     using Program.Pou.IlLadder;
-    using Program.Pou.Sfc;
     using Program.Pou.UserFunction;
     using Program.Pou.UserFunctionBlock;
-    using Program.Pou.UserFunctionBlock.Multi;
     using Program.Pou.UserFunctionBlock.Single;
-    using Program.Tasks;
     
-    using Controls;
     using Controls.RedesignedControls.GridControl;
-    using Controls.RedesignedControls.GridControl.ClipboardParser.EntitiesParser;
     
-    using CommonCore;
-    using CommonCore.DataContract;
-    using CommonCore.DataContractSecured;
     using CodeGeneratorService;
     
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-    using DeviceUtilities;
-    using DeviceUtilities.USB;
-    using Projects.ProjectSettings;
 
     using PersistenceLayer;
 
     using ReportTool;
     
-    using UndoManager.Infrastructure;
 
-    using ViewModel;
 
-    using View;
     
-    using DataStore.Services;
     
-    using IlLadder;
     
     using Monitoring;
     
     using Program;
     
-    using Font = Entities.PLCObjects.LadderTooltip.Font;
     
     
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.RedesignedControls.GridControl.ClipboardParser.EntitiesParser;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.ViewModel;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Common.EventsHandler;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Common.EventsHandler.Program;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.ModbusOnScm;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.ProgramOperations.Interfaces;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Util;
-    using JaldeMex.Automation.SoMachineBasic.Display.BLL.Controller;
-    using JaldeMex.Automation.SoMachineBasic.Entities.ModularDevices;
     using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
     using ToolTip = System.Windows.Controls.ToolTip;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.View;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Tooltip.BLL;
 
-    using JaldeMex.Automation.SoMachineBasic.Controls.RedesignedControls.BrowserControl.Intelligence.Controllers;
 
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Sfc;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock.Multi;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock.Single;
     using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Developer;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
@@ -12,11 +11,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.Models;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.UiManager;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Common.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.CopyPaste;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
@@ -28,7 +23,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 
 
 using QuestionResponses = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.QuestionResponses;
-using ResultResponses = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.ResultResponses;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
 {

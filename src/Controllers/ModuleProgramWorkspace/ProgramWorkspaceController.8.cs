@@ -6,28 +6,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System.Globalization;
     using System.Linq;
     using System.Windows;
-    using Common.CommonCore.UndoRedo;
-    using Common.CommonCore.UserNotification;
-    using Common.CommonCore.Utility;
-    using Common.CommonCore.UtilityClasses;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using Helpers;
     using ModuleProgramTree;
     using Program;
     using Program.Pou;
     using Program.Pou.IlLadder;
-    using PropertiesPanel;
     using Entities.PLCObjects;
     using Entities.Program;
     using Entities.Program.CopyPaste;
     using Entities.Program.Pou;
     using Entities.Program.Pou.IlLadder;
-    using Entities.Program.Pou.IlLadder.Symbols;
-    using EntitiesCatalog.SoftwareResources.Program;
     using Microsoft.Practices.ServiceLocation;
     using Resources;
     using Services.Program;
-    using UserLabelsInterfaces;
-    using Validations;
 
     /// <summary>
     /// Manages program Model/View interractions.

@@ -98,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Each known clipboard format is tried in turn. Only a WrongType answer moves on to
             // the next format; any other state ends the check with the import error message and
             // returns false.
-            if (importState == ImportState.Import)
+            if (importState == ImportState.Ok)
             {
                 var importObject = ImportExportHelper.Import<MastPouCopyPaste>(fileName);
                 // Both the first and last lists of a master program file count toward the units to
@@ -110,7 +110,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 // For ladder
                 var ladderState = ImportExportHelper.IsImportAvailable<MastIlLadderPouCopyPaste>(fileName);
-                if (ladderState == ImportState.Import)
+                if (ladderState == ImportState.Ok)
                 {
                     pouFiles.AddRange(ImportExportHelper.Import<MastIlLadderPouCopyPaste>(fileName).Pous);
                 }
@@ -120,7 +120,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     var grafcetState = ImportExportHelper.IsImportAvailable<MastGrafcetPouCopyPaste>(fileName);
                     // A file in the Grafcet format is recognised but refused without showing any
                     // message.
-                    if (grafcetState == ImportState.Import)
+                    if (grafcetState == ImportState.Ok)
                     {
                         // Not supported.
                         return false;
@@ -129,7 +129,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         // For period
                         var periodState = ImportExportHelper.IsImportAvailable<PeriodicPouCopyPaste>(fileName);
-                        if (periodState == ImportState.Import)
+                        if (periodState == ImportState.Ok)
                         {
                             pouFiles.AddRange(ImportExportHelper.Import<PeriodicPouCopyPaste>(fileName).PeriodicPous);
                         }
@@ -137,7 +137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         {
                             // For event
                             var eventState = ImportExportHelper.IsImportAvailable<EventPouCopyPaste>(fileName);
-                            if (eventState == ImportState.Import)
+                            if (eventState == ImportState.Ok)
                             {
                                 pouFiles.AddRange(ImportExportHelper.Import<EventPouCopyPaste>(fileName).EventPous);
                             }
@@ -145,7 +145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             {
                                 // For free pou
                                 var freePouState = ImportExportHelper.IsImportAvailable<FreePouCopyPaste>(fileName);
-                                if (freePouState == ImportState.Import)
+                                if (freePouState == ImportState.Ok)
                                 {
                                     pouFiles.AddRange(ImportExportHelper.Import<FreePouCopyPaste>(fileName).FreePous);
                                 }
@@ -154,7 +154,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                     // For user function
                                     var userFunctionpouState =
                                         ImportExportHelper.IsImportAvailable<UserFunctionPouCopyPaste>(fileName);
-                                    if (userFunctionpouState == ImportState.Import)
+                                    if (userFunctionpouState == ImportState.Ok)
                                     {
                                         pouFiles.AddRange(ImportExportHelper.Import<UserFunctionPouCopyPaste>(fileName).UserFunctionPous);
                                     }
@@ -163,7 +163,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                         // For user function block
                                         var userFunctionBlockpouState =
                                             ImportExportHelper.IsImportAvailable<UserFunctionBlockPouCopyPaste>(fileName);
-                                        if (userFunctionBlockpouState == ImportState.Import)
+                                        if (userFunctionBlockpouState == ImportState.Ok)
                                         {
                                             pouFiles.AddRange(
                                                 ImportExportHelper.Import<UserFunctionBlockPouCopyPaste>(fileName).

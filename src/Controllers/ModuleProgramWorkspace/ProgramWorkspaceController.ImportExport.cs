@@ -13,12 +13,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
 	using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 	using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-	using JaldeMex.Automation.SoMachineBasic.Business.LanguageInjection;
 	using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 	using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-	using JaldeMex.Automation.SoMachineBasic.Common.ShellToolkit;
 	using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program.CopyPaste;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;

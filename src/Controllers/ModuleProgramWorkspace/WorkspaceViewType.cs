@@ -21,5 +21,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// start as Debug.
         /// </summary>
         None,
+
+        /// <summary>
+        /// The logic (program) view.
+        /// </summary>
+        Logic,
     }
 }

@@ -13,14 +13,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.ProgramEditor;
     using JaldeMex.Automation.SoMachineBasic.Business.Helpers.SearchReplace;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Events;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-    using JaldeMex.Automation.SoMachineBasic.Entities.ProjectGroup;
 
     using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
 

@@ -11,6 +11,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Search in Program
         /// </summary>
+        /// <summary>
+        /// Nowhere.
+        /// </summary>
+        None = 0,
         Program = 1,
         /// <summary>
         /// Search in comments

@@ -12,7 +12,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Microsoft.Practices.ServiceLocation;
     using ModuleEditor.ViewModels;
     using Entities.PLCObjects.IOObjects;
-    using Entities.PLCObjects.PlcBehavior;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;

@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Configuration;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 using Microsoft.Practices.ServiceLocation;
 

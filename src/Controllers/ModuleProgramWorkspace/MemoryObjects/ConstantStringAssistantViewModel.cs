@@ -10,7 +10,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.PlcBehavior;
 using JaldeMex.CustomerSoftware.Pace;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 

@@ -23,7 +23,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Business.Helpers;
     using Business.ProgramValidation.Enums;
     using CustomerSoftware.Pace.ShellToolkit.ViewModel;
-    using Common.CommonCore;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using Microsoft.Practices.ServiceLocation;
     using Catalog.BusinessCatalog;
     using Business.Resources;

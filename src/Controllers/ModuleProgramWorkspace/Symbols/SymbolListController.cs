@@ -12,7 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Views.ModuleProgramWorkspace.Symbols;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers.SearchReplace;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
@@ -36,12 +35,9 @@ using System.IO;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using System.Text;
-using JaldeMex.Automation.SoMachineBasic.Business.Ril.Editor;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.Common;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Files.Data;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Symbols
@@ -1496,7 +1492,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 case CsvCodepage.Unicode:
                     return Encoding.Unicode;
-                case CsvCodepage.ANSI:
+                case CsvCodepage.Ansi:
                 default:
                     // ANSI maps to the system default code page, so the same file can read
                     // differently on machines with different regional settings.
