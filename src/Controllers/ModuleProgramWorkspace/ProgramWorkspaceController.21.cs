@@ -13,8 +13,6 @@ using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Business.DataAccess.TransformationMapping;
-using JaldeMex.Automation.SoMachineBasic.Business.EventArguments;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;
@@ -23,16 +21,10 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Controls;
-using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces.Hook;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.EntitiesFactory;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.SoMachineBasicEntities;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 
@@ -416,14 +408,10 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
         #region Events
 
         /// <summary>
-        /// This event is backed by the hmf delegate, which SetFullScreenExecute raises after each
+        /// Raised by SetFullScreenExecute after each
         /// toggle.
         /// </summary>
-        public event EventHandler<OldValueNewValueChangingEventArgs<bool>> FullscreenModeChange
-        {
-            add { hmf += value; }
-            remove { hmf -= value; }
-        }
+        public event EventHandler<OldValueNewValueChangingEventArgs<bool>> FullscreenModeChange;
 
         #endregion Events
 
@@ -454,11 +442,11 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
                 // state is taken from that result rather than flipped locally.
                 IsFullscreenMode = AttachedView.ChangeFullScreenMode();
 
-                if (hmf != null)
+                if (FullscreenModeChange != null)
                 {
                     // The old value is the negation of the new one, because the view is expected
                     // to always toggle. Nothing is raised when there is no attached view.
-                    hmf(this, new OldValueNewValueChangingEventArgs<bool>(!IsFullscreenMode, IsFullscreenMode));
+                    FullscreenModeChange(this, new OldValueNewValueChangingEventArgs<bool>(!IsFullscreenMode, IsFullscreenMode));
                 }
             }
         }

@@ -12,15 +12,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Microsoft.Practices.ServiceLocation;
     using ModuleEditor.ViewModels;
     using Entities.PLCObjects.IOObjects;
-    using Entities.PLCObjects.PlcBehavior;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+    using ManagementLevel = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.ManagementLevel;
 
     /// <summary>
     /// View model for the Cpu behavior management.
     /// </summary>
-    public class CpuBehaviorViewModel : DirtyViewModelBase, IDataErrorInfo, IDirtyViewModel
+    public class CpuBehaviorViewModel : DirtyViewModelBase, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
     {
         /// <summary>
         /// The management level service.
