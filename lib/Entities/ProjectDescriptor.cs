@@ -9,7 +9,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
-using JaldeMex.Automation.SoMachineBasic.PersistenceLayer.Helpers;
+using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities

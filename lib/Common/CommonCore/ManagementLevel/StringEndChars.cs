@@ -1,0 +1,17 @@
+namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
+{
+    /// <summary>
+    /// How strings end in memory.
+    /// </summary>
+    public enum StringEndChars
+    {
+        /// <summary>No end character.</summary>
+        None = 0,
+        /// <summary>No end character.</summary>
+        NoEndChar = None,
+        /// <summary>An end character.</summary>
+        EndChar = 1,
+        /// <summary>An end character.</summary>
+        EndChars = EndChar
+    }
+}
