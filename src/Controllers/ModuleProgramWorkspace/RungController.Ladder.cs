@@ -285,7 +285,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 Row = cell.Row,
                 Column = cell.Column,
                 ElementType = programElement.ElementType,
-                ElementName = programElement.ElementType.ToString().ToUpperInvariant(),
+                ElementName = programElement.ElementName,
                 ChosenConnection = cell.Connection
             };
             return AddNewEntity(entity, recordUndo);
@@ -301,8 +301,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public LadderElementViewModel AddNewElement(ILadderProgramElement programElement, Connections connections, bool recordUndo = true)
         {
             LadderElementViewModel selected = SelectedElements.LastOrDefault();
+            bool selectedIsCursor = selected != null && (selected.IsEmpty || selected.IsConnector || selected.ElementType == ProgramElementTypes.None);
             int row = selected != null ? selected.Row : 0;
-            int column = selected != null ? selected.Column : 0;
+            int column = selected == null ? 0 : selectedIsCursor ? selected.Column : selected.Column + selected.Width;
             if (selected == null)
             {
                 while (column < _ladderElements.ColumnCount && _ladderElements.GetItemFromCell(row, column) != null)
@@ -316,12 +317,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 Row = row,
                 Column = column,
                 ElementType = programElement.ElementType,
-                ElementName = programElement.ElementType.ToString().ToUpperInvariant(),
+                ElementName = programElement.ElementName,
                 ChosenConnection = connections
             };
-            if (selected != null && (selected.IsEmpty || selected.ElementType == ProgramElementTypes.None))
+            if (selectedIsCursor)
             {
-                DoRemove(selected);
+                RemoveCell(selected);
             }
             return AddNewEntity(entity, recordUndo);
         }
@@ -413,6 +414,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         }
 
         /// <summary>
+        /// Removes a cell covered by a new element: an empty cursor cell goes silently, anything else as a removal.
+        /// </summary>
+        private void RemoveCell(LadderElementViewModel cell)
+        {
+            if (cell.ElementType == ProgramElementTypes.None && cell.Connections == Connections.None)
+            {
+                UnregisterLadderElement(cell);
+                _ladderElements.Remove(cell);
+                RemoveEntityOf(cell);
+                cell.Dispose();
+            }
+            else
+            {
+                DoRemove(cell);
+            }
+        }
+
+        /// <summary>
         /// Removes the entity of an element from the rung entity (found by reference, else by id).
         /// </summary>
         private void RemoveEntityOf(LadderElementViewModel element)
@@ -454,7 +473,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             List<LadderElementViewModel> replaced = _ladderElements.GetIntersectingItems(element).Where(e => e.IsConnector || e.IsEmpty || e.ElementType == ProgramElementTypes.None).ToList();
             foreach (LadderElementViewModel cell in replaced)
             {
-                DoRemove(cell);
+                RemoveCell(cell);
             }
             AddLadderElement(element);
 
@@ -499,7 +518,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         if (replaceConnectors)
                         {
-                            DoRemove(other);
+                            RemoveCell(other);
                         }
                     }
                     else
