@@ -1165,6 +1165,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
         }
 
+        /// <summary>
+        /// Elements put in the collection by any path (undo/redo, conversion) are followed like the ones the controller adds.
+        /// </summary>
+        private void OnLadderElementsCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            if (e.OldItems != null)
+            {
+                foreach (LadderElementViewModel element in e.OldItems.OfType<LadderElementViewModel>())
+                {
+                    UnregisterLadderElement(element);
+                }
+            }
+            if (e.NewItems != null)
+            {
+                foreach (LadderElementViewModel element in e.NewItems.OfType<LadderElementViewModel>())
+                {
+                    RegisterLadderElement(element);
+                }
+            }
+        }
+
         private void UnregisterLadderElement(LadderElementViewModel element)
         {
             element.PropertyChanged -= OnLadderElementPropertyChanged;

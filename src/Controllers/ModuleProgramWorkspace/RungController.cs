@@ -130,6 +130,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             _rungViewModel = new RungViewModel(entity, ParentPouType);
             _ladderElements = new LadderElementsCollection(pouController != null && pouController.ColumnCount > 0 ? pouController.ColumnCount : LadderSettings.ColumnCount);
             _selectedLanguage = entity.IsLadderSelected ? Languages[LadderIndex] : Languages[IlIndex];
+            _ladderElements.CollectionChanged += OnLadderElementsCollectionChanged;
 
             if (pouController != null)
             {
