@@ -106,7 +106,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 {
                     try
                     {
-                        if (Clipboard.ContainsData(format.Key))
+                        if (System.Windows.Clipboard.ContainsData(format.Key))
                         {
                             object value = null;
                             // MotionTaskStep and Ladder are read with the plain XmlSerializer. The
@@ -252,7 +252,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
             try
             {
-                var text = Clipboard.GetData(format) as string;
+                var text = System.Windows.Clipboard.GetData(format) as string;
 
                 if (text != null)
                 {
@@ -316,7 +316,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
         public static string GetTextFromClipboard()
         {
-            return Clipboard.GetText(TextDataFormat.UnicodeText);
+            return System.Windows.Clipboard.GetText(TextDataFormat.UnicodeText);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             try
             {
                 var serializer = new XmlSerializer(typeof(T));
-                var data = Clipboard.GetData(format) as string;
+                var data = System.Windows.Clipboard.GetData(format) as string;
 
                 if (data != null)
                 {
@@ -359,9 +359,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 var serializer = new XmlSerializer(typeof(T));
                 serializer.Serialize(sw, data);
 
-                Clipboard.Clear();
+                System.Windows.Clipboard.Clear();
                 // Throws NotImplementedException when T has no entry in DictionnaryFormatType.
-                Clipboard.SetData(GetDatasFormat<T>(), sw.ToString());
+                System.Windows.Clipboard.SetData(GetDatasFormat<T>(), sw.ToString());
             }
         }
 
@@ -408,7 +408,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 xw.WriteEndElement();
             }
 
-            Clipboard.Clear();
+            System.Windows.Clipboard.Clear();
             var dataObject = new DataObject();
             // The optional text is put on the same DataObject as the custom format, so other
             // applications can paste it as plain text.
@@ -417,13 +417,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 dataObject.SetText(txt);
             }
             dataObject.SetData(GetDatasFormat<T>(), sw.ToString());
-            Clipboard.SetDataObject(dataObject);
+            System.Windows.Clipboard.SetDataObject(dataObject);
         }
 
         public static void SetTextFromClipboard(string text)
         {
-            Clipboard.Clear();
-            Clipboard.SetText(text, TextDataFormat.UnicodeText);
+            System.Windows.Clipboard.Clear();
+            System.Windows.Clipboard.SetText(text, TextDataFormat.UnicodeText);
         }
 
         public static Type GetClipboardType()
@@ -450,7 +450,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// </summary>
         public static bool IlDatas()
         {
-            return Clipboard.ContainsText() && ClipboardType == null;
+            return System.Windows.Clipboard.ContainsText() && ClipboardType == null;
         }
     }
 }
