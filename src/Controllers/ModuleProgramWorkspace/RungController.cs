@@ -113,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// Initializes a new instance of the <see cref="RungController"/> class over a rung entity.
         /// </summary>
         /// <param name="entity">The rung entity.</param>
-        /// <param name="validate">Whether the IL lines built now are formatted through the parser (the caller validates the rung).</param>
+        /// <param name="validate">Whether the ladder elements built now are announced as added (the POU controller validates the rung).</param>
         /// <param name="pouController">The POU controller holding the rung.</param>
         /// <param name="isStaticController">A static controller (print, report, conversion) registers nothing in the services.</param>
         public RungController(RungEntity entity, bool validate, IlLadderController pouController, bool isStaticController = false)
