@@ -7,7 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
     /// <summary>
     /// The report data of one pulse generator: its kind, settings and the inputs and outputs it reserves.
     /// </summary>
-    public class ReportPulseGeneratorData
+    public class ReportPulseGeneratorData : TableListData
     {
         /// <summary>
         /// Creates empty data.

@@ -80,7 +80,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             public IoScannerDeviceData(object device)
                 : base(device)
             {
+                IoScannerInitRequestData = ReportSettings.Rows(device, "InitRequests");
+                IoScannerChannelData = ReportSettings.Rows(device, "Channels");
             }
+
+            /// <summary>Gets the rows of the device's init requests.</summary>
+            public List<TableListData> IoScannerInitRequestData { get; private set; }
+
+            /// <summary>Gets the rows of the device's channels.</summary>
+            public List<TableListData> IoScannerChannelData { get; private set; }
 
             /// <summary>Gets the device's id.</summary>
             public string DeviceId

@@ -19,7 +19,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
     using ReportTool;
-    using Services.Report;
     using Utils;
     using Utils.Builders;
 

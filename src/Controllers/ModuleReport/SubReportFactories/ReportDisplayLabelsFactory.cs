@@ -1,5 +1,4 @@
 using DevExpress.XtraReports.UI;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReports.DisplayTree;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;

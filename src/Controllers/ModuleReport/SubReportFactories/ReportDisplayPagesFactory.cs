@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReports.DisplayTree;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;

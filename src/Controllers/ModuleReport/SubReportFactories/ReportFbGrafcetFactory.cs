@@ -13,9 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
     using ReportTool;
-    using Services.Report;
     using Utils;
-    using Entities.Report.Factories;
 
     #endregion
 

@@ -1,7 +1,6 @@
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;

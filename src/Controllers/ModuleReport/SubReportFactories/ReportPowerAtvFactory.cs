@@ -4,12 +4,10 @@ using System.Linq;
 using DevExpress.XtraReports.UI;
 
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 
 using KC = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 using KReport = JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils.KReport;
-using KApp = JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils.KApplication;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReportFactories
 {
