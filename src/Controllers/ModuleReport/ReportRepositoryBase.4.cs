@@ -339,7 +339,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         /// </summary>
         /// <param name="value">if set to <c>true</c> [value].</param>
         /// <returns>String representing the boolean value</returns>
-        private static string BoolToXstring(bool value)
+        private string BoolToXstring(bool value)
         {
             // "X" marks a true value. False prints nothing.
             return value ? "X" : string.Empty;
