@@ -61,6 +61,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         }
 
         /// <summary>
+        /// Adds one entry for every I/O assigned to the controller's high speed counters when at least one of
+        /// them is configured. Nothing is added when the counters list is null or no provider is registered
+        /// for HighSpeedCounter.
+        /// </summary>
+        private void InHscSearch(HashSet<ReportCrossReferenceData> results)
+        {
+            var counters = CurrentProject.HardwareConfiguration.Plc.Cpu.HighSpeedCounters;
+            if (counters != null && counters.Any(c => c.IsConfigured))
+            {
+                IIoProvider ioProvider = IoProviderManager.Instance.GetIoProvider(typeof(HighSpeedCounter));
+                if (null != ioProvider)
+                {
+                    foreach (var assignedIo in ioProvider.AllAssignedIos)
+                    {
+                        this.AddCrossReferenceData(results, assignedIo.Address, assignedIo.Id, assignedIo.UsageDescription, string.Empty, 0, false, string.Empty);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// Adds one entry per configured fast counter, keyed by its input, with the function shown
         /// and its address.
         /// </summary>
