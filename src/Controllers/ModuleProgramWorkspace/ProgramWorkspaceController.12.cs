@@ -176,7 +176,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // The file is read again here, after the checks in CanImportToUserFunctionBlockPou.
             var ilLadderPous = PrepareImportIlLadderPou<UserFunctionBlockPou>(fileName);
 
-            ProgramTreeControllerChanges.BeginImportPous();
+            ProgramTreeControllerChanges.BeginImportPous(false);
             AsyncHelper.LockOperation();
 
             AttachedView.ShowUdfbGlobalVariableWarning(ilLadderPous);
@@ -286,7 +286,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 var isPreviousUndoRedoActive = ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable;
                 ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = false;
                 ServiceLocator.Current.GetInstance<ITransactionManager>().CanClearUndoStack = false;
-                AddNewMastPou();
+                AddNewMastPou(LanguageType.Ladder);
                     ServiceLocator.Current.GetInstance<ITransactionManager>().CanClearUndoStack = isPreviousUndoStackClearingRequired;
                     ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = isPreviousUndoRedoActive;
                     mast = CurrentProject.SoftwareConfiguration.MastPous.OfType<IlLadderPou>().FirstOrDefault();

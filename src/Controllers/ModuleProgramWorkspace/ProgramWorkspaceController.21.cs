@@ -112,7 +112,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
             // fewer may be added.
             foreach (var descriptor in descriptors.Take(Math.Min(64, descriptors.Count())))
             {
-                if (!_watchListController.SelectedWatchList.WatchListItemsViewModel.Any(v => v.Descriptor == descriptor) && _watchListController.AddNewObjectToWatchListCommandCanExecute(descriptor))
+                if (!_watchListController.SelectedWatchList.WatchListItemsViewModel.Any(v => v.Expression == descriptor) && _watchListController.AddNewObjectToWatchListCommandCanExecute(descriptor))
                 {
                     _watchListController.AddNewObjectToWatchListCommandExecute(descriptor, null);
                 }

@@ -412,7 +412,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			ProgramValidationService.RunMainValidation();
 
 			// 2 - Notify the treView
-			ProgramTreeControllerChanges.AssignFreePou(fastPou.Id);
+			ProgramTreeControllerChanges.AssignFreePou(fastPou.Id, null);
 
 			// 3 - Set the new selected pou
 			this.SelectedPouController = GetPouController(fastPou.Id);
@@ -437,7 +437,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			ProgramValidationService.RunMainValidation();
 
 			// 2 - Notify the treView
-			ProgramTreeControllerChanges.UnassignFreePou(freePou.Id);
+			ProgramTreeControllerChanges.UnassignFreePou(freePou.Id, null);
 
 			// 3 - Set the new selected pou
 			this.SelectedPouController = GetPouController(freePou.Id);

@@ -125,7 +125,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <param name="preventConversion">if set to <c>true</c> [prevent conversion].</param>
         /// <param name="automaticDeletion">if set to <c>true</c> [automatic deletion].</param>
         /// <param name="hasRecursion">if set to <c>true</c> [has recursion].</param>
-        public DebugMessageViewModelBase(string message, LadderElementViewModel element, MessageLevel level, MessageSource source, bool preventConversion, bool automaticDeletion, bool hasRecursion = false)
+        public DebugMessageViewModelBase(string message, LadderElementViewModel element, MessageLevel level, MessageSource source, bool preventConversion = true, bool automaticDeletion = true, bool hasRecursion = false)
             : this(message, level, source, preventConversion, automaticDeletion, hasRecursion)
         {
             // The backing field is set directly because the object is still being built and no

@@ -351,7 +351,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // the POU that owns the parent rung.
             if (baseObjectAsUDFunction != null && parentRung != null && parentRung.PouController != null)
             {
-                UserFunctionPouRelation udfRelations = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(parentRung.PouController.Pou.Id);
+                UserFunctionPouRelation udfRelations = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(parentRung.PouController.Pou.Id, false);
                 DisplayedExpression = InstructionValidator.InternalUdfToUserFormat(DisplayedExpression, udfRelations);
             }
         }

@@ -422,7 +422,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                                                                                            Entities.Program.MessageLevel.Error,
                                                                                                            MessageSource.SymbolErrors,
                                                                                                            address: vm.BaseObject.Address,
-                                                                                                           location: ProgramTreeItemType.Symbols)));
+                                                                                                           programTreeItemType: ProgramTreeItemType.Symbols)));
                 }
             }
 
@@ -1142,7 +1142,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // the caller tells that case apart by a non-empty alreadyUsedSymbol.
             if (string.IsNullOrEmpty(symbol) &&
                 address.StartsWith("%") &&
-                BusinessSearchAndReplaceTools.SearchInRungs(searchIn, address).Any())
+                BusinessSearchAndReplaceTools.SearchInRungs(searchIn, address, false).Any())
             {
                 string defaultSymbol = GetdefaultSymbolFromAddress(address);
                 if (!string.IsNullOrEmpty(defaultSymbol))
