@@ -13,7 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// <summary>
     /// Base view model to define settings when exporting to a CSV file.
     /// </summary>
-    public partial class ExportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
+    public partial class ExportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, IDirtyViewModel
     {
         #region Fields
 

@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// <summary>
     /// View model to define settings when import file for SoMachine.
     /// </summary>
-    public partial class ImportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
+    public partial class ImportBaseViewModel : DirtyViewModelBase, IReleaseEvent, IDataErrorInfo, IDirtyViewModel
     {
         #region Consts
         

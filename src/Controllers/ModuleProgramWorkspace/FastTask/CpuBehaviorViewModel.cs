@@ -20,7 +20,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// <summary>
     /// View model for the Cpu behavior management.
     /// </summary>
-    public class CpuBehaviorViewModel : DirtyViewModelBase, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
+    public class CpuBehaviorViewModel : DirtyViewModelBase, IDataErrorInfo, IDirtyViewModel
     {
         /// <summary>
         /// The management level service.

@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// Holds the fast task settings as editable text. Edits reach _source only through
     /// SaveCurrentViewModel.
     /// </summary>
-    public class FastTaskViewModel : DirtyViewModelBase, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel, IDataErrorInfo
+    public class FastTaskViewModel : DirtyViewModelBase, IDirtyViewModel, IDataErrorInfo
     {
         private readonly FastTaskConfiguration _source;
 

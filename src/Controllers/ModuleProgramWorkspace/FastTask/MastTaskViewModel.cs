@@ -12,7 +12,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// <summary>
     /// View model for the Mast Task management.
     /// </summary>
-    public class MastTaskViewModel : DirtyViewModelBase, IDataErrorInfo, JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common.IDirtyViewModel
+    public class MastTaskViewModel : DirtyViewModelBase, IDataErrorInfo, IDirtyViewModel
     {
         /// <summary>
         /// The Mast task source
