@@ -10,13 +10,11 @@ using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.InstructionArgSimpleTypeThreadSafe;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.OperatorEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 {
@@ -152,7 +150,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 		private string GetFormatFromInstruction(string instruction)
 		{
 			var binary = new BinaryInstruction(instruction, false);
-			if (binary.UnaryInstructionOperator != UnaryInstruction.None)
+			if (binary.UnaryInstructionOperator != UnaryInstructionOperator.None)
 			{
 				// Single throws unless exactly one registered operator matches.
 				var unaryOperator = _instructionValidatorManager.UnaryInstructions.Keys.Single(key => key.UnaryInstructionOperator == binary.UnaryInstructionOperator);
@@ -637,7 +635,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 						return strBinOperatorInstructionFormat;
 					}
 				}
-				else if (extractResultingAddress.UnaryInstructionOperator != UnaryInstruction.None)
+				else if (extractResultingAddress.UnaryInstructionOperator != UnaryInstructionOperator.None)
 				{
 					_tempAddresses.AddRange(content.Select(d => d.Key));
 					var strUnaryRightInstructions = string.Format(isForLadder ? "{0}" : "[{0}]", TreatExpression(extractResultingAddress.SingleOperand, content, _useSymbol, plcObjects));

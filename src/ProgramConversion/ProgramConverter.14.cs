@@ -1,21 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Ladder;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Entities.Extensions;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleControllers;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
-using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ServiceInterfaces.EventArgsClasses;
-using JaldeMex.Automation.SoMachineBasic.Entities.TM5;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Keypad.KeypadViewModel.ParameterGroupEditor.DataRowView;
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 {
     public static partial class ProgramConverter
@@ -57,7 +49,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 // Groups are matched by both Id lists in the same order, because
                                 // SequenceEqual compares order. Coils that share the same before
                                 // and after blocks end up in one group.
-                                var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionsAfter));
+                                var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionsAfter));
                                 if (itemsToExtendExistingFinalElementDecomposition != null)
                                 {
                                     // A coil that the existing group rejects is dropped without
@@ -136,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                         foreach (var finalElement in outputRowItems.Where(o => o != null && o.IsFinal))
                         {
-                            var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionsBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionsAfter.SequenceEqual(functionBlockDecompositionsAfter));
+                            var itemsToExtendExistingFinalElementDecomposition = finalElementsDecomposition.FirstOrDefault(item => item.FunctionBlockDecompositionJustBefore.SequenceEqual(functionBlockDecompositionsBefore) && item.FunctionBlockDecompositionJustAfter.SequenceEqual(functionBlockDecompositionsAfter));
                             if (itemsToExtendExistingFinalElementDecomposition != null)
                             {
                                 if (itemsToExtendExistingFinalElementDecomposition.CanFinalElementBeAdded(finalElement))

@@ -4,11 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using JaldeMex.Automation.SoMachineBasic.Business.Language.InstructionList;
-using JaldeMex.Automation.SoMachineBasic.Business.Language.StructuredText;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog;
 
 #endregion
 
@@ -202,7 +199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 // address.
                 tmpFB = FunctionBlockFactoryManager.Instance.CreateSingle(item);
                 // A block with no inputs gets no "_IN" entry.
-                if (tmpFB.Inputs.Length > 0)
+                if (tmpFB.Inputs.Count > 0)
                 {
                     tmpSyntax = new RegularExpressionSyntax();
                     tmpSyntaxArray = new List<RegularExpressionSyntax>();
@@ -226,7 +223,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                     m_SyntaxDictionary.Add(String.Format("{0}_IN", tmpFB.BaseAddress), tmpSyntaxArray);
                 }
 
-                if (tmpFB.Inputs.Length > 0)
+                if (tmpFB.Inputs.Count > 0)
                 {
                     tmpSyntax = new RegularExpressionSyntax();
                     tmpSyntaxArray = new List<RegularExpressionSyntax>();

@@ -24,7 +24,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.PlcBehavior;
 
 using Microsoft.Practices.ServiceLocation;
 

@@ -19,21 +19,17 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.TracerExtension;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Log;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDebug.Event;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Validation;
-using JaldeMex.Automation.SoMachineBasic.Business.InDgrControllers;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.ViewModels.TemplateViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.ViewModels.ConnectionViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido;
-using JaldeMex.Automation.SoMachineBasic.Business.ProjectMigration;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using NotificationInformationLevel = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification.InformationLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
@@ -47,13 +43,9 @@ using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using System.IO;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonWrapper;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ModuleHardwareConfiguration;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.ProjectMigration;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Input;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.CodeGenerator;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Program.SoCloud;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility.Services;
 using LibUsbDotNet.Main;
 using JaldeMex.Platform.DigitalSignatures.Tools;
@@ -61,8 +53,6 @@ using System.ServiceProcess;
 using System.Globalization;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Persistence;
 using System.IO.Ports;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProject;
-using JaldeMex.Automation.SoMachineBasic.Controls.Views.Popups;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 {
@@ -579,7 +569,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 AsyncHelper.UnlockOperation();
             }
 
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
 
             if (AttachedView != null)
             {
@@ -681,7 +671,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             }
 
             AsyncHelper.UnlockOperation();
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
             return Entities.FoundDeviceStatus.Found;
         }
 
@@ -911,7 +901,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             if (result == OpenFileResult.Success)
             {
                 DirtyService.StackActivation(false);
-                RaisePropertyChanged("IsProjectDirty");
+                RaisePropertyChanged("ProjectNameWithDirty");
                 if (!ApplicationContext.IsLaunchedByExternalApplication)
                 {
                     // The file is removed and then added again so it moves to the top of the
@@ -1012,7 +1002,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             // isSaveFromExternalApplication bypasses SaveCanExecute. That check always refuses
             // while the application is launched externally.
             SaveExecute(file, false, true);
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
             AttachedView.Focus();
 
             DirtyService.UnStackDeactivation(false);
@@ -1055,7 +1045,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             SaveExecute(file, false, true);
 
             AttachedView.SetWindowTitle(CurrentProject.Name);
-            RaisePropertyChanged("IsProjectDirty");
+            RaisePropertyChanged("ProjectNameWithDirty");
             AttachedView.Focus();
 
             DirtyService.UnStackDeactivation(false);
@@ -1155,7 +1145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                         // project. That status lets NewProjectExecute skip recreating a project.
                         CurrentProject.IsDefaultProject = false;
 
-                        BuffersSizesHelper.UpdateBufferSize();
+                        BuffersSizesHelper.UpdateBufferSize(true);
                         var projectDescriptor = ProjectHelper.CreateProjectDescriptorFromCpu((CurrentProject.HardwareConfiguration.Plc.Cpu.Reference));
 
                         _projectPresistenceService.OptimizedSave(CurrentProject, projectDescriptor);
@@ -1209,7 +1199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             tracer.Trace("<SaveExecute");
             if (Saved)
             {
-                RaisePropertyChanged("IsProjectDirty");
+                RaisePropertyChanged("ProjectNameWithDirty");
             }
 
             return Saved;
@@ -1268,7 +1258,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                         // Save As also unstacks one level of dirty-service deactivation when it
                         // succeeds.
                         DirtyService.UnStackDeactivation(false);
-                        RaisePropertyChanged("IsProjectDirty");
+                        RaisePropertyChanged("ProjectNameWithDirty");
                     }
                     else
                     {
@@ -1339,7 +1329,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                     SaveExecute(info, true);
 
                     DirtyService.UnStackDeactivation(false);
-                    RaisePropertyChanged("IsProjectDirty");
+                    RaisePropertyChanged("ProjectNameWithDirty");
                 }
             }
 
@@ -1448,9 +1438,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                     {
                         if (compile)
                         {
-                            connectionController.CompileProgram(false, false, generateBinaryFileAction);
+                            connectionController.CompileProgram(false, false, generateBinaryFileAction, null);
                         }
-                    }
+                    }, null
                 );
 
                 var listError = ProjectValidationHelper.ValidateProject(CurrentProject, false);
@@ -1697,7 +1687,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             }
 
             LifecycleObserver.InformStopping();
-            AttachedView.Execute(() => AttachedView.ExitApplication());
+            AttachedView.Execute(m => m.ExitApplication());
         }
 
         #endregion
@@ -1797,7 +1787,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 {
                     filehashToVerify = VerifySignedFile.ComputeSha256FileHash(fileToVerify);
 
-                    if (!CustomIntegrityVerifierService.IsCustomFileIntegrityValid(filename, filehashToVerify))
+                    if (!CustomIntegrityVerifierService.IsCustomFileIntegrityValid(fileToVerify, filehashToVerify))
                     {
                         isHelpFileUntrusted = true;
                         break;

@@ -11,10 +11,11 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IO;
-using JaldeMex.Automation.SoMachineBasic.Entities.Instance;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using Microsoft.Practices.ServiceLocation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 {
@@ -40,11 +41,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         private int _holdUpTime;
 
         /// <summary>
-        /// Setting the value from anywhere, including a cancel, marks it dirty; the notified name
-        /// differs in case from the property name, so bindings on "HoldupTime" are not told of the
-        /// change.
+        /// Setting the value from anywhere, including a cancel, marks it dirty.
         /// </summary>
-        public int HoldupTime { get { return _holdUpTime; } set { _holdUpTime = value; _holdUpTimeDirty = true; RaisePropertyChanged("HoldUpTime"); } }
+        public int HoldupTime { get { return _holdUpTime; } set { _holdUpTime = value; _holdUpTimeDirty = true; RaisePropertyChanged("HoldupTime"); } }
         /// <summary>
         /// Holdup time is editable only for a module extension in independent functional mode and
         /// when the application context allows editing the functional mode.
@@ -115,6 +114,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             }
             return false;
             
+        }
+
+        /// <summary>
+        /// Saves the hold-up time and every valid output with pending edits, then checks the
+        /// hardware and validates the program, as the input twin does.
+        /// </summary>
+        protected void ApplyAllCommandExecute()
+        {
+            if (_holdUpTimeDirty && ModuleExtensionObject != null)
+            {
+                ModuleExtensionObject.HoldupTime = _holdUpTime;
+            }
+
+            _holdUpTimeDirty = false;
+            foreach (DiscretOutputViewModel objectVm in _allDataObjectsVm)
+            {
+                if (objectVm.DeepDirty && objectVm.IsValid)
+                {
+                    objectVm.SaveCurrentViewModel();
+                }
+            }
+
+            ServiceLocator.Current.GetInstance<IHardwareErrorManagementService>().CheckHardwareConfigurationOffline();
+            ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
         }
 
         protected void CancelAllCommandExecute()

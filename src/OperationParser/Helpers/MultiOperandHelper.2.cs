@@ -10,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
-    using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Utils;
+    using static JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Utils;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -261,7 +261,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
                 return erroredParsedToken;
             }
 
-            var tokenializer = new Tokenizer(tokens);
+            var tokenializer = new Tokenizer(tokens.ToList());
 
             // Now we can connect to the validation Engine.
             if (MultiOperandHelper.BracketIssue(tokenializer))
@@ -272,7 +272,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
                 return erroredParsedToken;
             }
 
-            var wrongToken = MultiOperandHelper.FunctionBracketIssue(new Tokenizer(tokens));
+            var wrongToken = MultiOperandHelper.FunctionBracketIssue(new Tokenizer(tokens.ToList()));
             if (wrongToken != null)
             {
                 var erroredParsedToken = new TokenParseResult { Success = false };

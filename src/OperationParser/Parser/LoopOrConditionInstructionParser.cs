@@ -13,12 +13,10 @@ using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Interfaces;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Results;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Project;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
@@ -92,7 +90,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
         {
             // Type and HasHandledExpression are reset on every run, because the same parser may
             // parse again after the line was edited.
-            Type = InstructionType.None;
+            Type = 0;
             HasHandledExpression = false;
 
             var res = new InstructionsParseResult();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.IntelliSense.Models;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
@@ -138,7 +137,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.IntelliS
 
             // add user functions
             SoMachineBasicContext soMachineBasicContext = SoMachineBasicContext.Instance;
-            Project project = soMachineBasicContext.CurrentProject;
+            ProjectDescriptor project = soMachineBasicContext.CurrentProject;
             SoftwareConfiguration softwareConfiguration = project.SoftwareConfiguration;
 
             // User functions of the project are added after the built-ins, so a user function

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Escapes;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.ParserValidation.CheckExpression;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
 {
@@ -150,7 +148,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
                 // Check operand
                 if (!found)
                 {
-                    SimpleOperand operand = SimpleOperand.ParseOperand(part);
+                    SimpleOperand operand = SimpleOperand.ParseOperand(Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IInstructionValidatorManager>(), part);
                     if (operand.IsValid)
                     {
                         elts.Add(operand);

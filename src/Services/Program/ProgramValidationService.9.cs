@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Managers.Program.Grafcet.StepTransition;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;
@@ -17,19 +16,14 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung.Element;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.IOHelpers.CapabilityObjects.Base;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.ProgramPou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung.Element.ElementObjects;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
@@ -64,12 +58,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             {
                // The relations are looked up by the id of the POU that owns the rung, so
                // user-function parameters resolve against that POU only.
-               currentUserFunctionPouRelation = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(((EntityId)rungController.PouController.Pou).Id);
+               currentUserFunctionPouRelation = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(((EntityId)rungController.PouController.Pou).Id, false);
             }
 
             // Every later check, the usage update and the monitored list use this internal form,
             // not the text the user typed.
-            string descriptor = InstructionValidator.UserToInternalUdfFormat(item.Descriptor, currentUserFunctionPouRelation);
+            string descriptor = InstructionValidator.UserToInternalUdfFormat(item.Descriptor, currentUserFunctionPouRelation, true);
 
             //Set the entities validation
             if (item.IsFunctionBlock)
@@ -96,7 +90,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     {
                         // Only NoError yields NotConfiguredFuctionBlock; every other error type is
                         // reported as IoAlreadyUsed.
-                        if (ValidationService.IsAllowedInProgram(descriptor,rungController) == AddressErrorType.NoError)
+                        if (ValidationService.IsAllowedInProgram(descriptor,rungController) == AddressErrorType.Allowed)
                         {
                             item.ValidationState = DeviceBasedLadderElementValidationStates.NotConfiguredFuctionBlock;
                         }
@@ -289,7 +283,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                             {
                                 item.ValidationState = DeviceBasedLadderElementValidationStates.TooMuchUdfbInstanceError;
                             }
-                            else if (errorType == AddressErrorType.NoError)
+                            else if (errorType == AddressErrorType.Allowed)
                             {
 
                                 if (!functionBlockConfigurable.IsConfigured)

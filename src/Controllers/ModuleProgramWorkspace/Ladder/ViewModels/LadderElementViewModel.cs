@@ -5,7 +5,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
-using JaldeMex.Automation.SoMachineBasic.Business.Tools.Report;
 using JaldeMex.Automation.SoMachineBasic.CommonCore.ExceptionHandling;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -954,7 +953,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <param name="entity">Ladder entity.</param>
         /// <param name="parentRung">Parent rung.</param>
         /// <param name="register">Entiy must be registered into parent rung (Add behavior).</param>
-        public LadderElementViewModel(LadderEntity entity, IRungController parentRung, bool register)
+        public LadderElementViewModel(LadderEntity entity, IRungController parentRung = null, bool register = false)
         {
             _entity = entity;
             _parentRung = parentRung;
@@ -1114,6 +1113,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public virtual void SmartCodingAwaken()
         {
             // Do nothing;
+        }
+
+        /// <summary>
+        /// Tells whether the element starts at a cell (X = column, Y = row).
+        /// </summary>
+        /// <param name="cell">The cell.</param>
+        public bool IsStartAt(System.Drawing.Point cell)
+        {
+            return _column == cell.X && _row == cell.Y;
         }
 
         /// <summary>

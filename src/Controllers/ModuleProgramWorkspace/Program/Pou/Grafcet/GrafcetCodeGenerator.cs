@@ -7,10 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Entities.Program.Pou.Grafcet;
     using Entities.Program.Pou.IlLadder;
     using Grafcet;
-    using ModuleDevice.Project;
-    using Project;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
-    using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
 
     public class GrafcetCodeGenerator : CodeGeneratorBase, IGrafcetCodeGenerator
     {

@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ApplicationContext;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.ModuleProgramWorkspace.ElementEditor;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variable;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.TextEditor;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.POE.LD.Image;
@@ -18,18 +17,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     /// </summary>
     public partial class GrafcetController : PouController
     {
-        /// <summary>
-        /// Gets the Pou
-        /// </summary>
-        #region AsPou
-        public GrafcetPou Pou
-        {
-            get
-            {
-                return (GrafcetPou)IECObject;
-            }
-        }
-        #endregion //AsPou
         /// <summary>
         /// Insert a column after the specified column at the specified row.
         /// </summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramStructureWorkspace.Pou.Container;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramStructureWorkspace.Pou.Task;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Application;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Events;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
@@ -128,7 +125,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// replacedElement is ignored. A multiple-output source loses replacedElement and gains
         /// newToElement; either may be null to skip that half. A null source does nothing.
         /// </summary>
-        private void SetOrReplaceTo(IGrafcetElement source, IGrafcetElement newToElement, IGrafcetElement replacedElement)
+        private void SetOrReplaceTo(IGrafcetElement source, IGrafcetElement newToElement, IGrafcetElement replacedElement = null)
         {
             if (source != null)
             {
@@ -155,7 +152,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Input-side counterpart of SetOrReplaceTo, with the same null rules.
         /// </summary>
-        private void SetOrReplaceFrom(IGrafcetElement source, IGrafcetElement newFromElement, IGrafcetElement replacedElement)
+        private void SetOrReplaceFrom(IGrafcetElement source, IGrafcetElement newFromElement, IGrafcetElement replacedElement = null)
         {
             if (source != null)
             {
@@ -304,9 +301,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         private void CallStartDrawAction(IGrafcetElement grafcetElement)
         {
-            if (ese != null)
+            if (StartDrawAction != null)
             {
-                ese(this, new GrafcetElementActionEventArgs(grafcetElement));
+                StartDrawAction(this, new GrafcetElementActionEventArgs(grafcetElement));
             }
         }
 
@@ -316,9 +313,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         private void CallEndDrawAction(IGrafcetElement grafcetElement, bool doValidation)
         {
-            if (esf != null)
+            if (EndDrawAction != null)
             {
-                esf(this, new GrafcetElementActionEventArgs(grafcetElement));
+                EndDrawAction(this, new GrafcetElementActionEventArgs(grafcetElement));
             }
 
             if (doValidation)
@@ -363,8 +360,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public IEnumerable<DebugMessageViewModelBase> DoValidateChart()
         {
             var args = new GrafcetValidationEventArgs();
-            if (esd != null)
-                esd(this, args);
+            if (ValidateChart != null)
+                ValidateChart(this, args);
 
             return args.DebugMessages;
         }

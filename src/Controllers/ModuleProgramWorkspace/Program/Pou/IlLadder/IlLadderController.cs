@@ -2,19 +2,13 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDevice.Configuration;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDevice.Configuration.Device;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProcessingUnit;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProcessingUnit.Configuration.Detailed;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Commands.Utils;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Events;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder.Components.CodeGeneration;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.ST;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Communication.DeviceInformation;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
@@ -252,7 +246,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		/// <summary>
 		/// Propagate the property to all existing RungController
 		/// </summary>
-		public bool DisplaySymbols
+		public override bool DisplaySymbols
 		{
 			get { return _displaySymbols; }
 			set
@@ -274,7 +268,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		/// <summary>
 		/// Propagate the property to all existing RungController, but only the IL rung to avoid "invisible" comments in ladder.
 		/// </summary>
-		public bool DisplayComments
+		public override bool DisplayComments
 		{
 			get { return _displayComments; }
 			set
