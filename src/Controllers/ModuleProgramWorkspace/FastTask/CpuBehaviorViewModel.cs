@@ -15,7 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
-    using ManagementLevel = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.ManagementLevel;
 
     /// <summary>
     /// View model for the Cpu behavior management.
