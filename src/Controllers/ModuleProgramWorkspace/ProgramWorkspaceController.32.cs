@@ -23,9 +23,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using Program.Pou.IlLadder;
     using Program.Pou.UserFunction;
     using Program.Pou.UserFunctionBlock;
-    using Program.Pou.UserFunctionBlock.Single;
     
-    using Controls.RedesignedControls.GridControl;
     
     using CodeGeneratorService;
     
@@ -53,7 +51,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock.Single;
     using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
 
     using UserDefineFunctionBlock = JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock.UserDefineFunctionBlock;

@@ -352,7 +352,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             if (baseObjectAsUDFunction != null && parentRung != null && parentRung.PouController != null)
             {
                 UserFunctionPouRelation udfRelations = ServiceLocator.Current.GetInstance<IUserFunctionObjectsRelation>().GetCurrentPouRelations(parentRung.PouController.Pou.Id, false);
-                DisplayedExpression = InstructionValidator.InternalUdfToUserFormat(DisplayedExpression, udfRelations);
+                DisplayedExpression = InstructionValidator.InternalUdfToUserFormat(DisplayedExpression, udfRelations, true);
             }
         }
 
