@@ -264,14 +264,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // selection changes must refresh it.
             _watchListController.WatchListsChanged += (s, e) =>
             {
-                this.RaisePropertyChanged("Title");
+                this.RaisePropertyChanged("ViewsTitle");
             };
 
             _watchListController.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == "SelectedWatchList")
                 {
-                    this.RaisePropertyChanged("Title");
+                    this.RaisePropertyChanged("ViewsTitle");
                 }
             };
 
