@@ -23,7 +23,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using SerialLine = JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using StringExtensions = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.StringExtensions;
+using StringExtensions = JaldeMex.Automation.SoMachineBasic.Entities.StringExtensions;
 #endregion
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardwareTree.ViewModel
