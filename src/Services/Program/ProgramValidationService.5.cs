@@ -10,6 +10,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Tokenizer;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
