@@ -23,6 +23,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
+    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 
     using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 
@@ -233,30 +234,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         }
 
         /// <summary>
-        /// Tells whether the variable is a boolean extension of a function block that a user function
-        /// block template uses as a local (indexed) instance.
+        /// Tells whether the variable names an indexed function block (the template instance of a
+        /// user function block), whose objects the program may not reach through an extension.
         /// </summary>
         public static bool IsLocalFbBoolean(BasePlcObject functionBlock, string baseVariable)
         {
-            return functionBlock is IFunctionBlock
-                   && !string.IsNullOrEmpty(baseVariable)
-                   && baseVariable.Contains(".")
-                   && IsUsedInLocalFb(functionBlock);
+            return functionBlock is TemplateFunctionBlock
+                   || (!string.IsNullOrEmpty(baseVariable) && AllTemplates().Any(t => string.Equals(t.Address, baseVariable, StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>
-        /// Tells whether the function block is used as the local instance of a user function block.
+        /// Tells whether the function block is the local instance a user function block template uses.
         /// </summary>
         public static bool IsUsedInLocalFb(BasePlcObject functionBlock)
         {
-            if (functionBlock == null)
-            {
-                return false;
-            }
-
-            return Context.CurrentProject.SoftwareConfiguration.UserFunctionBlockPous
-                          .SelectMany(pou => pou.TemplateFunctionBlocks)
-                          .Any(template => string.Equals(template.Address, functionBlock.Address, StringComparison.OrdinalIgnoreCase));
+            return functionBlock != null
+                   && AllTemplates().Select(t => t.InternalFunctionBlock as BasePlcObject)
+                                    .Any(local => local != null && string.Equals(local.Address, functionBlock.Address, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -301,6 +295,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         #endregion
 
         #region Private Methods
+
+        private static IEnumerable<TemplateFunctionBlock> AllTemplates()
+        {
+            return Context.CurrentProject.SoftwareConfiguration.UserFunctionBlockPous.SelectMany(pou => pou.TemplateFunctionBlocks);
+        }
 
         private static string BuildMessage(List<RuleResult> results, string expression)
         {
