@@ -1,3 +1,13 @@
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.FunctionnalLevel;
+using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
+using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
+using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
@@ -26,10 +36,32 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
         }
 
         /// <summary>
-        /// Registers the services in the order their constructors need them.
+        /// Registers the services; each is created on its first request, so the order of the constructors that
+        /// resolve other services is kept by the calls themselves.
         /// </summary>
         private static void RegisterServices(ServiceRegistry container)
         {
+            // The application context with its project, as the shell creates it.
+            container.RegisterInstance<ISoMachineBasicContext>(SoMachineBasicContext.Instance);
+            container.Register<IProjectDirtyService>(ProjectDirtyService.CreateInstance);
+            container.Register<IEventAggregator>(() => new EventAggregator());
+            container.Register<IProductVersionProvider>(() => new ProductVersionProvider());
+
+            // Undo and redo.
+            container.Register<IUndoManager>(() => new UndoManager());
+            container.Register<ITransactionManager>(() => new TransactionManager(container.GetInstance<IUndoManager>()));
+
+            // Catalogue and management level.
+            container.Register<IManagementLevelService>(() => new ManagementLevelService(container.GetInstance<ICatalogueService>()));
+
+            // Project files.
+            container.Register<ITypeSerializerProvider>(() => new TypeSerializerProvider());
+            container.Register<IProjectPersistence>(() => new ProjectPersistence(container.GetInstance<ITypeSerializerProvider>()));
+            container.Register<IMetadataPersistence>(() => new MetadataPersistence(container.GetInstance<ITypeSerializerProvider>()));
+            container.Register<IUserSettingsPersistence>(() => new UserSettingsPersistence());
+
+            // Licence activation: the registration service refuses every key.
+            container.Register<IApplicationActivationService>(ApplicationActivationService.CreateInstance);
         }
     }
 }

@@ -12,6 +12,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
@@ -573,9 +574,9 @@ namespace Stubs.CodeGenerator
                             CpuReference = GetCpuReference(project),
                             ModuleCount = GetModuleCount(project),
                             ProtectionActive = protection != null && protection.Active,
-                            ReadPassword = protection == null ? null : protection.Password,
+                            ReadPassword = protection == null || protection.Password == null ? null : new NetworkCredential(string.Empty, protection.Password).Password,
                             DownloadProtectionActive = protection != null && protection.DownloadActive,
-                            DownloadPassword = protection == null ? null : protection.DownloadPassword
+                            DownloadPassword = protection == null || protection.DownloadPassword == null ? null : new NetworkCredential(string.Empty, protection.DownloadPassword).Password
                         };
                         ar.ReportProgress(80);
                         _controller.Download(stored);
