@@ -253,7 +253,56 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         public ObservableCollection<MotionTaskTable> MotionTaskTables { get; set; } = new ObservableCollection<MotionTaskTable>();
 
         /// <summary>Gets the other function blocks (PTO, drive, communication, data logging …).</summary>
+        [XmlIgnore]
         public FunctionBlockCollection FunctionBlocks { get; set; } = new FunctionBlockCollection();
+
+        /// <summary>Gets or sets the other function blocks as the project file holds them (each under its own type).</summary>
+        [XmlArray("FunctionBlocks")]
+        [XmlArrayItem(typeof(McAbortTriggerPto))]
+        [XmlArrayItem(typeof(McHaltPto))]
+        [XmlArrayItem(typeof(McHomePto))]
+        [XmlArrayItem(typeof(McMotionTaskPto))]
+        [XmlArrayItem(typeof(McMoveAbsolutePto))]
+        [XmlArrayItem(typeof(McMoveRelativePto))]
+        [XmlArrayItem(typeof(McMoveVelocityPto))]
+        [XmlArrayItem(typeof(McPowerPto))]
+        [XmlArrayItem(typeof(McReadActualPositionPto))]
+        [XmlArrayItem(typeof(McReadActualVelocityPto))]
+        [XmlArrayItem(typeof(McReadAxisErrorPto))]
+        [XmlArrayItem(typeof(McReadMotionStatePto))]
+        [XmlArrayItem(typeof(McReadParameterPto))]
+        [XmlArrayItem(typeof(McReadStsPto))]
+        [XmlArrayItem(typeof(McResetPto))]
+        [XmlArrayItem(typeof(McSetPositionPto))]
+        [XmlArrayItem(typeof(McStopPto))]
+        [XmlArrayItem(typeof(McTouchProbePto))]
+        [XmlArrayItem(typeof(McWriteParameterPto))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McJogAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McMoveVelocityAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McPowerAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McReadMotionStateAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McReadStatusAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McResetAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Drive.McStopAtv))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Com.ReadVarBasic))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Com.WriteVarBasic))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Com.WriteReadVarBasic))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Com.SendRecvMsgBasic))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.Com.SendRecvSMS))]
+        [XmlArrayItem(typeof(PLCObjects.FunctionBlocks.DataLogging.DataLoggingBlock))]
+        [XmlArrayItem(typeof(RtcFunctionBlock))]
+        public object[] FunctionBlockItems
+        {
+            get { return FunctionBlocks.Cast<object>().ToArray(); }
+            set
+            {
+                FunctionBlocks.Clear();
+                foreach (IFunctionBlock functionBlock in value ?? new object[0])
+                {
+                    FunctionBlocks.Add(functionBlock);
+                }
+            }
+        }
 
         #endregion
 

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
 {
+    [Collection("Program")]
     public class StartTests
     {
         [Fact]
