@@ -1,6 +1,5 @@
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network.Ethip;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 using System;
 using System.Globalization;

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Type;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;

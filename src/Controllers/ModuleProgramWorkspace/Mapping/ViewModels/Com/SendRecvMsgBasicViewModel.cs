@@ -5,22 +5,11 @@ using System.Windows;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels.Com
 {
     using JaldeMex.Automation.SoMachineBasic.Business.Services;
-    using JaldeMex.Automation.SoMachineBasic.Common.Services;
-    using JaldeMex.Automation.SoMachineBasic.Common.SrcLogMgmt;
-    using JaldeMex.Automation.SoMachineBasic.Controls;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PlatformSettings.ApplicationEnvironment.ApplicationSettings.Enum;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PlatformSettings.Parameters;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PlatformSettings.Parameters.KeypadMenu;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PlatformSettings.Parameters.KeypadMenu.UmsToken.Tm2;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CodeGen;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Com;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SystemObjects.LogComponent;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tasks.Kernel;
     using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
-    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels.Units;
     
     /// <summary>
     /// Editing copy of a SendRecvMsgBasic block's four size and position values; edits stay in

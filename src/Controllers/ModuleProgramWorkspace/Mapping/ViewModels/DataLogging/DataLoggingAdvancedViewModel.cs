@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Services.UnitAccessController;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;

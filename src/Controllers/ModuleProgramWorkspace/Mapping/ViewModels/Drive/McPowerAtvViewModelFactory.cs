@@ -15,5 +15,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             return functionBlock.ProgramElementType == ProgramElementTypes.McPowerAtvFunctionBlock;
         }
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        {
+            if (functionBlock.ProgramElementType == ProgramElementTypes.McPowerAtvFunctionBlock)
+                return new McPowerAtvViewModel(functionBlock as McPowerAtv);
+            return null;
+        }
     }
 }

@@ -15,5 +15,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             return functionBlock.ProgramElementType == ProgramElementTypes.McReadMotionStateAtvFunctionBlock;
         }
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        {
+            if (functionBlock.ProgramElementType == ProgramElementTypes.McReadMotionStateAtvFunctionBlock)
+                return new McReadMotionStateAtvViewModel(functionBlock as McReadMotionStateAtv);
+            return null;
+        }
     }
 }

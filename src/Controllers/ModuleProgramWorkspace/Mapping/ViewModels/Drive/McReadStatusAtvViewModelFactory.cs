@@ -15,5 +15,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             return functionBlock.ProgramElementType == ProgramElementTypes.McReadStatusAtvFunctionBlock;
         }
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        {
+            if (functionBlock.ProgramElementType == ProgramElementTypes.McReadStatusAtvFunctionBlock)
+                return new McReadStatusAtvViewModel(functionBlock as McReadStatusAtv);
+            return null;
+        }
     }
 }

@@ -15,5 +15,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             return functionBlock.ProgramElementType == ProgramElementTypes.McResetAtvFunctionBlock;
         }
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        {
+            if (functionBlock.ProgramElementType == ProgramElementTypes.McResetAtvFunctionBlock)
+                return new McResetAtvViewModel(functionBlock as McResetAtv);
+            return null;
+        }
     }
 }

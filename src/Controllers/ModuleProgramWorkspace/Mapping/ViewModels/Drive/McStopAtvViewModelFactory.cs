@@ -15,5 +15,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             return functionBlock.ProgramElementType == ProgramElementTypes.McStopAtvFunctionBlock;
         }
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        {
+            if (functionBlock.ProgramElementType == ProgramElementTypes.McStopAtvFunctionBlock)
+                return new McStopAtvViewModel(functionBlock as McStopAtv);
+            return null;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Entities.Exceptions;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
 using System.ComponentModel;
 

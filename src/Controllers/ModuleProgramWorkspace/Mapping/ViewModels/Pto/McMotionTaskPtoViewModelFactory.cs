@@ -24,7 +24,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             return functionBlock.ProgramElementType == ProgramElementTypes.McMotionTaskPto;
         }
 
-        public Mapping.ViewModels.IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
+        public IFbConfigurationViewModel Create(IFunctionBlock functionBlock)
         {
             // Returns null for other element types; callers are expected to check GetMatch first.
             if (functionBlock.ProgramElementType == ProgramElementTypes.McMotionTaskPto)
