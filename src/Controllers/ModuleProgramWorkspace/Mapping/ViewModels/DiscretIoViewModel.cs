@@ -40,7 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if (this._value != value)
                 {
                     this._value = value;
-                    this.OnPropertyChanged();
+                    this.OnPropertyChanged("Value");
                 }
             }
         }
