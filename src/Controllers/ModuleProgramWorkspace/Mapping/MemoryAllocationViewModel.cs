@@ -4,7 +4,9 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping
 {
@@ -116,14 +118,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         }
 
         /// <summary>
-        /// Gets the count automatic allocation takes: up to the last object the program uses.
+        /// Gets the count automatic allocation takes: up to the last object the program uses,
+        /// directly or through an overlapping object.
         /// </summary>
         public int AutoAllocated
         {
             get
             {
                 var used = _configurationViewModels
-                    .Where(vm => vm.BaseObject != null && vm.BaseObject.Usages != null && vm.BaseObject.Usages.Count > 0)
+                    .Where(vm => vm.BaseObject != null && (vm.BaseObject.Used || IsEqUsed(vm.BaseObject)))
                     .Select(vm => vm.BaseObject.Index)
                     .ToList();
                 return used.Count == 0 ? 0 : used.Max() + 1;
@@ -241,6 +244,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 _memoryAllocationEntity.PropertyChanged -= OnEntityPropertyChanged;
             }
+        }
+
+        private static bool IsEqUsed(BasePlcObject basePlcObject)
+        {
+            var eqUsedSupportObject = basePlcObject as EqUsedSupportObject;
+            return eqUsedSupportObject != null && eqUsedSupportObject.EqUsed;
         }
 
         private void OnEntityPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
