@@ -26,7 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             {
                 var operandType = OperandTypeHelpers.ItsOperandType(descriptor);
 
-                if (operandType == SimpleOperandType.InvalidType)
+                if (operandType == SimpleOperandType.None)
                 {
                     return false;
                 }

@@ -4,6 +4,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
     using System.Globalization;
     using System.Linq;
     using Common.CommonResources;
+    using Entities;
     using Entities.Program.Pou;
     using Entities.Program.Pou.Grafcet;
     using Entities.Program.Pou.IlLadder;
@@ -74,7 +75,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             // Then relations are dropped and the rest are ordered by type, so the first entry is
             // If or For when present.
             var data = ilLadderIndexService.GetRelations(rungEntity)
-                    .Where(relation => relation.InstructionType != Parser.InstructionType.Then)
+                    .Where(relation => relation.InstructionType != OperationParser.Parser.InstructionType.Then)
                     .OrderBy(relation => relation.InstructionType).ToList();
 
             if (!data.Any())

@@ -29,7 +29,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Xml;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.SevenZip;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Exceptions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Extensions;

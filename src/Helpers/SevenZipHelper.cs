@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 
-namespace JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.SevenZip
+namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 {
     /// <summary>
     /// Unpacks archives by running the 7-Zip command line program (7z.exe beside the application, else
