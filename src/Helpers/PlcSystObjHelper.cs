@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.Business.TargetInfos.PlcSystemObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers

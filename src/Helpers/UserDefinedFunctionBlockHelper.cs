@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.EquipmentObjects.FieldbusDevice;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
