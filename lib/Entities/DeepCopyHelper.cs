@@ -1,7 +1,7 @@
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
-namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
+namespace JaldeMex.Automation.SoMachineBasic.Entities
 {
     /// <summary>
     /// Copies serializable objects with everything they hold, so the copy shares nothing with the source.
@@ -9,11 +9,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
     public static class DeepCopyHelper
     {
         /// <summary>
-        /// Returns a deep copy of a serializable object (null for null).
+        /// Returns a deep copy of a serializable object (null for null); callable as an extension.
         /// </summary>
         /// <typeparam name="T">The type of the object.</typeparam>
         /// <param name="source">The object to copy.</param>
-        public static T DeepCopy<T>(T source)
+        public static T DeepCopy<T>(this T source)
         {
             if (ReferenceEquals(source, null))
             {
