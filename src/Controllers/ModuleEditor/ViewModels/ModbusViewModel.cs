@@ -7,7 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using System.Globalization;
     using System.Linq;
     using System.Windows.Input;
-    using Helpers;
+    using Business.Helpers;
     using Catalog.BusinessCatalog;
     using Catalog.ServicesCatalog;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
