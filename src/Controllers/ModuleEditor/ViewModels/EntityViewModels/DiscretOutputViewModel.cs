@@ -7,7 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using System.Collections.Specialized;
     using System.ComponentModel;
     using System.Linq;
-    using Helpers;
+    using Business.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Exceptions;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
