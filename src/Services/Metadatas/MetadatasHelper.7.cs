@@ -6,9 +6,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
 
 	using Microsoft.Practices.Prism;
 
-	using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.ProjectOpeningClosingService;
-	using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.ProjectReadWriteService;
-	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.BusinessFacadeInterfaces;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Log;
 	using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 	using JaldeMex.Automation.SoMachineBasic.Entities;

@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using System.Threading;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Business.ApplicationContextModel;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
-using JaldeMex.Automation.SoMachineBasic.Business.DataModel;
-using JaldeMex.Automation.SoMachineBasic.Business.HardwareXmlHandler;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Validation;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
@@ -23,14 +20,11 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Extensions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Entities.Metadata;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
-using DashboardExtension = JaldeMex.Automation.SoMachineBasic.Business.DataModel.DashboardExtension;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection
 {

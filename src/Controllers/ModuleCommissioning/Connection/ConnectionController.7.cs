@@ -20,7 +20,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
     using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
     using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Connection;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;

@@ -7,7 +7,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
     using System.Windows.Input;
     using Automation.SoMachineBasic.Business.ProgramDiff;
     using Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-    using Automation.SoMachineBasic.Entities.Helpers;
     using Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
     using Automation.SoMachineBasic.Entities.Program.Pou;
     using Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;

@@ -4,7 +4,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
     using global::JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel;
     using global::JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-    using global::JaldeMex.Automation.SoMachineBasic.Business.Modes.ModuleCommissioning;
     using global::JaldeMex.Automation.SoMachineBasic.Business.Services;
     using global::JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
     using global::JaldeMex.Automation.SoMachineBasic.Entities;

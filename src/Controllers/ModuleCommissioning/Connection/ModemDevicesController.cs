@@ -5,7 +5,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissionin
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Project;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection
 {

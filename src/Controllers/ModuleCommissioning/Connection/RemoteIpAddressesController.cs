@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
-using JaldeMex.Automation.SoMachineBasic.Entities.Commands;
-using JaldeMex.Automation.SoMachineBasic.Entities.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 

@@ -9,7 +9,6 @@ using Microsoft.Practices.ServiceLocation;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using JaldeMex.Automation.SoMachineBasic.Common.Utilities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.RtcTime
 {

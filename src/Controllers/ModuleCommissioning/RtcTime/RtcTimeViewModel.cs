@@ -7,7 +7,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.RtcTimeManagement;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
-using JaldeMex.Automation.SoMachineBasic.Common.Utilities;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.RtcTime
 {
     /// <summary>

@@ -12,11 +12,8 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.KeypadMessage;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine.Device;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.ProjectComparison;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IECObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Configuration
 {

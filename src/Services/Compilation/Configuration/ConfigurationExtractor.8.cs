@@ -13,32 +13,17 @@ using Common.CommonUtility;
 using Controllers.ModuleEditor;
 using Controllers.ModuleEditor.ViewModels;
 using Controllers.ModuleReport.Utils;
-using Controllers.Services;
 
 using Entities;
 using Entities.PLCObjects;
-using Entities.PLCObjects.CanOpen;
-using Entities.PLCObjects.CanOpen.Interface;
 using Entities.PLCObjects.DeviceEntities;
-using Entities.PLCObjects.DeviceEntities.PredefinedSlaveDevices;
-using Entities.PLCObjects.DeviceEntities.SoftObjects;
-using Entities.PLCObjects.DeviceEntities.SoftObjectsFolder;
-using Entities.PLCObjects.EthernetCommunicationModuleEntity;
-using Entities.PLCObjects.Gateway;
-using Entities.PLCObjects.Gateway.Interface;
-using Entities.PLCObjects.PacDrive.Ctrlio;
 using Entities.PLCObjects.SerialLine;
-using Entities.PLCObjects.TaskAssignment.AssignmentChannels;
 using Entities.Report;
-using Entities.Report.ReportSerialLineData;
-using Entities.Variables.AdvancedProperties;
 
-using Export;
 
 using Services;
 using Services.ProjectComparison;
 
-using IEC = Controllers.IEC61131_3.OnlineActions.CustomPropertyGridObjects;
 
 /// <summary>
 /// Extract Configuration.

@@ -1,10 +1,8 @@
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Configuration
 {
-    using Catalogs;
     using Controllers.ModuleEditor;
     using Controllers.ModuleReport;
     using Controllers.ModuleReport.Utils;
-    using Entities.Common;
     using Entities.PLCObjects;
     using Entities.PLCObjects.DeviceEntities;
     using Entities.PLCObjects.FunctionBlocks;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.IlCode.CodeBuilder;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.IlCode.SoMachine.Formater;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.IlCode
 {
