@@ -64,7 +64,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 			{
 				// For example, port "3" shows as "COM3" with the plain COM type, and for any other
 				// type the type name is appended after "@".
-				return string.Format("COM{0}{1}", this.ComPort, (ComConnectionTypes.COM == this.ConnectionType) ? string.Empty : ("@" + this.ConnectionType));
+				return string.Format("COM{0}{1}", this.ComPort, (ComConnectionTypes.Serial == this.ConnectionType) ? string.Empty : ("@" + this.ConnectionType));
 			}
 		}
 	}
