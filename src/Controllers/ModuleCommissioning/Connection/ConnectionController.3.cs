@@ -88,6 +88,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
             
             
+            // The application is read from the controller, then the controller's catalogue is left and
+            // the controller disconnected.
+            uploadAction = () => _codeGeneratorService.BeginPlcToPcTransfert(
+                _versioningController.LevelPlcApplication,
+                iar =>
+                {
+                    uploadTask = _codeGeneratorService.EndPlcToPcTransfert(iar);
+                    AsyncHelper.TestActionResult(uploadTask);
+                    retrieveOldPlcAppCompatibilityAction.Invoke();
+                },
+                null,
+                (s, e) => UpdateProgress(e));
+
             var response = AttachedView.Ask(LocalizationResources.CompareWarningMessageDisconnect, LocalizationResources.InformationMessageTitle, InformationLevel.Question, QuestionResponses.No | QuestionResponses.Yes);
                       
             if (response == QuestionResponses.Yes)

@@ -214,7 +214,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
       {
          IAsyncResult asyncResult = _codeGeneratorService.BeginGetQFallbackEthernetIp(iar2 => { }, null);
          asyncResult.AsyncWaitHandle.WaitOne();
-         ActionResult actionResult = _codeGeneratorService.EndGetQFallbackModuleConf(asyncResult);
+         ActionResult actionResult = _codeGeneratorService.EndGetQFallbackEthernetIp(asyncResult);
          AsyncHelper.TestActionResult(actionResult);
          if (actionResult.Success)
          {

@@ -500,7 +500,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // The end call must match the begin call used for the selected device type; any device
             // that is neither serial nor USB is taken as Ethernet.
             ActionResult res;
-            if (currentCpu is SerialCpuViewModel)
+            if (currentCpu is SerialCpuViewModel || currentCpu is ModemCpuViewModel)
             {
                 res = _codeGeneratorService.EndSetSerialConnection(t);
             }

@@ -127,7 +127,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 // held by this attempt carries over to the retry.
                                 if ((response & QuestionResponses.Yes) == QuestionResponses.Yes)
                                 {
-                                    this.ConnectCommand(forceFirstLaunchMode: false, initializeApplicationState: true, acceptChangeSent: false, startConnection: null, forceReload: true);
+                                    this.ConnectCommand(true, true, false, null, true);
                                     return;
                                 }
                             }
@@ -510,7 +510,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             var ilLadderController = currentPou as IlLadderController;
             if (ilLadderController != null)
             {
-                this.RefreshAllRungsIlCode(ilLadderController);
+                RefreshAllRungsIlCode(ilLadderController);
                 ilLadderController.GenerateBodyCode();
             }
         }
@@ -642,15 +642,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     tempFile,
                     out isFullyDecompilable,
                     descriptorJustToOpen,
-                    loadFull: true,
-                    checkForBackup: false,
-                    forceMigration: true,
-                    generateIlFromSt: true,
-                    skipIlErrorsMessages: false,
-                    platform: null,
-                    openProjectCallback: null,
-                    progressChangedCallback: null,
-                    ilLoadingDelegate: workerMultiOperand);
+                    true,
+                    fromUpload: true,
+                    multiOperandInstructionsUpload: workerMultiOperand);
                 // The memory word count is captured before evaluation. If
                 // EvaluateMemoryWordAllocation returns true, the count is put back to the value
                 // from the file.

@@ -64,13 +64,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     out ignoreUploadedLayout1,
                     createdProject,
                     true,
-                    dialogForm: false,
-                    clearScreen: true,
-                    processSystemObjectsLabels: true,
-                    forceDpd: false,
-                    noWaitingLogoForm: null,
-                    iJaldeMexIOMapService: null,
-                    actionResultForUpload: null,
+                    fromUpload: true,
                     multiOperandInstructionsUpload: multiOperandInstructionsUploadHelper
                 );
 
@@ -187,7 +181,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             this.ComputeNetworkObjectFallback(providedProject);
             this.ComputeSmsFunctionBlockConfiguration(providedProject);
 
-            this.InstructionPostTreatment(providedProject);
+            InstructionPostTreatment(providedProject);
 
             // The motion task table is computed inside LoadAfterUpload through the callback, so it
             // runs against the project being loaded, not here.

@@ -272,8 +272,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 }
             }
 
-            var validChanges = true;
-            var errorAlreadyDisplayed = false;
 
             var maxLabelUsed = ProjectDescriptorUtils.GetMaxLabelUsed(CurrentProject);
 
@@ -298,7 +296,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             int modifiedRungSize;
             // Deletion is expressed as a diff from the current instructions to an empty list.
             // maxLabelUsed is passed so labels stay consistent with the rest of the project.
-            List<TransactionChange> changes = ProgramComparator.ComputeLadderChanges(TransactionType.DeleteLadderRung, ladderInstructions, new List<string>(), true, maxLabelUsed, out modifiedRungSize);
+            List<InstructionModification> changes = ProgramComparator.ComputeLadderChanges(TransactionType.DeleteLadderRung, ladderInstructions, new List<string>(), true, maxLabelUsed, out modifiedRungSize);
             // A null change list means no diff could be computed. The rung is flagged invalid and
             // nothing is sent.
             if ((changes == null))
@@ -314,130 +312,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // The undo stack is cleared before the device is changed, because earlier local undo
             // frames no longer match the PLC program.
             ServiceLocator.Current.GetInstance<IUndoManager>().ClearStack();
-            var lastChangeIndex = -1;
-
-            var worker = new System.ComponentModel.BackgroundWorker() { WorkerReportsProgress = true };
-            worker.DoWork += (s, e) =>
-                {
-                    if (validChanges)
-                    {
-                        // lastChangeIndex is passed by ref so the bridge can record how far it got
-                        // through the change list.
-                        var editResult = PlcBridgeProcedures.DeleteRungs(changes, ref lastChangeIndex);
-                        if (editResult.Success)
-                        {
-                            e.Result = new { UpdatedPous = new List<BasePlcObject>(), ModifiedRungsToSend = rung.Entity };
-                        }
-                        else
-                        {
-                            e.Result = editResult.Status;
-                        }
-                    }
-                    else
-                    {
-                        e.Result = DeviceEditStatus.ApplicationInvalid;
-                    }
-                };
-            worker.RunWorkerCompleted += (s, e) =>
-                {
-                    // Unlocks the UI before handling the result, whether the change succeeded or
-                    // failed.
-                    LockOperation(false);
-
-                    var result = e.Result;
-                    // The worker returns either a DeviceEditStatus on failure or an anonymous
-                    // object on success. Any non-status result therefore counts as Success.
-                    var error = result is DeviceEditStatus ? (DeviceEditStatus)result : DeviceEditStatus.Success;
-                    // The success payload is an anonymous type, so its members are reached through
-                    // dynamic. The compiler cannot check the names UpdatedPous and
-                    // ModifiedRungsToSend, so they must match the DoWork lambda exactly.
-                    var successResult = result as dynamic;
-                    if (!(result is DeviceEditStatus))
-                    {
-                        var updatedPous = successResult.UpdatedPous as List<BasePlcObject>;
-
-                        ResetOnlineModifErrors();
-
-                        // The local program is updated only after the device accepted the change.
-                        // If this step fails, the change objects are never applied.
-                        bool succeeded = PlcBridgeProcedures.UpdateApplicationProgram(rung, successResult.ModifiedRungsToSend);
-                        if (succeeded)
-                        {
-                            // apply instruction changes on server side
-                            foreach (var change in changes)
-                            {
-                                change.Apply();
-                                // Each applied instruction is tied back to the deleted rung's Id.
-                                change.Instruction.RungId = rung.Entity.Id;
-                            }
-                            _programValidationService.UpdateProgramInformation(updatedPous, true);
-
-                            if (rung.IsLadderSelected)
-                            {
-                                rung.RungViewModel.HasInvalidChanges = false;
-                                rung.RungViewModel.HasInvalidPlcChanges = false;
-                                rung.RungViewModel.HasPendingChanges = false;
-                            }
-                            else
-                            {
-                                //Needed to rebuild the FB IL
-                                rung.BuildLadder(false, false);
-                                rung.ComputeElementsForViewModel();
-                                rung.UpdateInstructions(rung.GetInstructionsForViewModel());
-                                rung.StoreOnlineModificationUndoFrame();
-                            }
-
-                            // Refreshes the PLC index cache, because the indexes used by the
-                            // checks above may have changed.
-                            _indexService.RefreshLastIndexInformationInPlc();
-
-                            MainController.UpdateOpenedProjectDirtyState(CurrentProject);
-
-                            var needToRelaunchTimer = rung.Parent.ExecuteOnlineModificationCommand.RelaunchTimer;
-                            var signalProvider = rung.Parent as ISignalProvider;
-                            // The pause is also applied when any updated POU is a user-defined
-                            // function block, whether or not the timer relaunch flag is set. In
-                            // this path the list is always empty, so only the flag and the signal
-                            // provider matter here.
-                            if ((needToRelaunchTimer && signalProvider != null) || updatedPous.Exists(p => p is UserDefineFunctionBlock))
-                            {
-                                WpfApplicationStatusService wpfAppStatusService = ServiceLocator.Current.GetInstance<IApplicationStatusService>() as WpfApplicationStatusService;
-                                if (wpfAppStatusService != null)
-                                {
-                                    wpfAppStatusService.PauseRefreshSignal = true;
-                                    new Thread(() =>
-                                    {
-                                        // Keeps the status service's signal refresh paused for
-                                        // three seconds after the online change before letting it
-                                        // resume. The sleep runs on a separate thread so the UI
-                                        // thread is not blocked.
-                                        Thread.Sleep(3000);
-                                        wpfAppStatusService.PauseRefreshSignal = false;
-                                    }).Start();
-                                }
-                            }
-                        }
-                        else
-                        {
-                            ShowOnlineChangeConfirmationDialog(
-                                OnlineModificationEditErrors.UnableToSend,
-                                LocalizationResources.OnlineModification_ConfirmMessage_UnableToSend);
-                        }
-                    }
-                    else if (error == DeviceEditStatus.ApplicationInvalid)
-                    {
-                        rung.RungViewModel.HasInvalidChanges = true;
-                        _debugMessageService.AddOnlineModifErrorsMessage();
-                    }
-                    else
-                    {
-                        rung.RungViewModel.HasInvalidPlcChanges = true;
-                        ShowOnlineChangeConfirmationDialog(GetOnlineModificationEditErrorsFromStatus(error));
-                    }
-                };
-            worker.ProgressChanged += (s, e) => UpdateProgress(new ProgressChangeEventArgs(e.ProgressPercentage));
+            // Operations are locked while the deletion is applied; ApplyPendingOnlineModifications
+            // runs the completion actions and unlocks them.
             LockOperation(true);
-            worker.RunWorkerAsync();
+            ApplyPendingOnlineModifications(rung, changes, modifiedRungSize, onCompletedActions);
         }
 
         public void AddRungOnlineModifErrors()

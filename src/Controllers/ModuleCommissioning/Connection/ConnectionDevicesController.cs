@@ -138,7 +138,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         {
             ConnectionViewModel = new ConnectionViewModel(CurrentProject.GlobalProperties);
 
-            LocalDevicesController = new LocalDevicesController(this);
+            LocalDevicesController = new LocalDevicesController(this, 3000);
             GlobalDeviceListController = new GlobalDeviceListController(this);
             ModemDevicesController = new ModemDevicesController(this);
             ConfiguredIpAddressController = new ConfiguredIpAddressController(this);
