@@ -335,7 +335,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // The view model subscribes to long-lived sources, including the
             // ConnectionPollingService singleton, and never unsubscribes, so those sources keep it
             // alive.
-            _connectionController.PropertyChanged += OnConnectionControllerPropertyChanged;
+            _connectionController.VersioningController.PropertyChanged += OnConnectionControllerPropertyChanged;
             (_applicationContext).PropertyChanged += ApplicationContextOnPropertyChanged;
             ConnectionPollingService.Instance.PropertyChanged += OnConnectionPollingServicePropertyChanged;
         }

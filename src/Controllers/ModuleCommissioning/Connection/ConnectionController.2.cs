@@ -304,6 +304,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 {
                                     _simulatorProcess = SimulatorHelper.Start();
                                 }
+                                _simulatorProcess.EnableRaisingEvents = true;
                                 _simulatorProcess.Exited += OnSimulatorExited;
                                 // IsSimuLaunched reflects whether the simulator answered, not only
                                 // whether the process started.

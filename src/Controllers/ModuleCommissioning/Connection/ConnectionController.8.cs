@@ -548,7 +548,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 // released. On the worker path, onCompletedAction is not invoked by this method.
                 if (onCompletedAction != null)
                 {
-                    LockOperation(false);
+                    UnlockOperation();
                     AsyncHelper.ExecuteActionInMainThread(onCompletedAction, true);
                 }
             }

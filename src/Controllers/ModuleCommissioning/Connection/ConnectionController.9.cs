@@ -286,7 +286,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                         }
                                         else if (instruction.HasInitUdfbInstancesDecompositionInstructions)
                                         {
-                                            index += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
+                                            currentIndex += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
                                         }
                                         else
                                         {
@@ -406,7 +406,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                     }
                                     else if (instruction.HasInitUdfbInstancesDecompositionInstructions)
                                     {
-                                        index += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
+                                        currentIndex += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
                                     }
                                     else
                                     {

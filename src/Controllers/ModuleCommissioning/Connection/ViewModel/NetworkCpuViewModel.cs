@@ -232,9 +232,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 		{
 			get
 			{
-				// The key "ConnectionName" is not handled by the indexer and always yields an
-				// empty string, so NetworkName errors never affect IsValid.
-				return this["IpAddress"] + this["GatewayAddress"] + this["SubnetMask"] + this["ConnectionName"];
+				return this["IpAddress"] + this["GatewayAddress"] + this["SubnetMask"] + this["NetworkName"];
 			}
 		}
 		/// <summary>
