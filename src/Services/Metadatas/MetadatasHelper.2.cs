@@ -6,6 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     using System.Linq;
     using Microsoft.Practices.ServiceLocation;
     using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.Metadatas;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.ComponentModel;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Business.Commissioning.OnlineProject;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
