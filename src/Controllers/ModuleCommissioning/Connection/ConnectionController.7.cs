@@ -126,7 +126,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 if (!string.IsNullOrEmpty(providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.ModemReference) &&
                     providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.ModemReference.Equals("TMH2GDB"))
                 {
-                    providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.Protocol = SerialLine.Protocol.Modbus;
+                    providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.Protocol = Entities.PLCObjects.SerialLine.Protocol.Modbus;
                 }
             }
 

@@ -119,7 +119,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                     {
                                         _dirtyService.StackDeactivation(); // #176093 Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status
 
-                                        if (!programValidationService.BuildILProgram(rungController, regenerateProgram: true, selectProgramViewer: true))
+                                        if (!programValidationService.BuildILProgram(rungController))
                                         {
                                             success = false;
                                         }
@@ -154,7 +154,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                             {
                                 _dirtyService.StackDeactivation(); // #176093 Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status  
 
-                                if (!programValidationService.BuildILProgram(rungController, regenerateProgram: true, selectProgramViewer: true))
+                                if (!programValidationService.BuildILProgram(rungController))
                                 {
                                     success = false;
                                 }
@@ -406,9 +406,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             ILConversionResult newIlProgram = ProgramConverter.ConvertLadderToIL(
                 rung.LadderElements,
                 rung.PouController.Pou.ColumnCount,
-                rung,
-                trimCommentLines: true,
-                trimEmptyLines: true);
+                rung);
 
             // The instance index checks run only when the conversion succeeded. Either modified
             // index blocks the send and leads to the error branch below.

@@ -356,7 +356,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             }
             // Auto-start modes would run or stop the PLC after the transfer, so the user must
             // confirm first.
-            if (CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == PlcBehavior.StartingModes.StartInRun || CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == PlcBehavior.StartingModes.StartInStop)
+            if (CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == StartingModes.StartInRun || CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == StartingModes.StartInStop)
             {
                 var behaviorDescription = EnumLocalizationHelper.GetEnumMemberLocalization(CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode);
                 var questionResponse = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(string.Format(LocalizationResources.WarningStartInRunCpuBehavior, behaviorDescription), QuestionButtons.OkCancel, QuestionResponses.Ok);
@@ -369,7 +369,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // The state before the transfer is saved so it can be restored in the callback,
             // whether the transfer succeeded or failed.
             var previousState = this.PollingService.PlcState;
-            this.PollingService.PlcState = ProjectProperties.PlcStates.Transferring;
+            this.PollingService.PlcState = PlcStates.Transferring;
             this._codeGeneratorService.BeginPcToPlcTransfert(this.CurrentProject, delegate(IAsyncResult t)
             {
                 ActionResult result2 = this._codeGeneratorService.EndPcToPlcTransfert(t);
@@ -384,7 +384,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     // With metadata supported and a valid FAWS state, the metadata is sent unless
                     // download protection is active. With protection active, only the settings are
                     // updated and the backup is run with a different first flag.
-                    if (this.PollingService.PlcState != ProjectProperties.PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel))
+                    if (this.PollingService.PlcState != PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel))
                     {
                         if (!Supports.SupportsDownloadProtection(this.CurrentProject.ManagementLevel) || !this.CurrentProject.GlobalProperties.ApplicationProtection.DownloadActive)
                         {
@@ -441,7 +441,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         /// </summary>
         private bool DownloadMetadataInProgressCanExecute()
         {
-            return ApplicationContext.ConnectedAndSync && this._versioningController.IsNotWriteProtected && this._versioningController.IsPartiallySynchronized && !this.PollingService.WaitForRefresh && this.PollingService.PlcState != ProjectProperties.PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel);
+            return ApplicationContext.ConnectedAndSync && this._versioningController.IsNotWriteProtected && this._versioningController.IsPartiallySynchronized && !this.PollingService.WaitForRefresh && this.PollingService.PlcState != PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel);
         }
 
 

@@ -171,7 +171,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             if (this.CurrentProject.IsDeepDirty())
             {
                 var userResponse = this.AttachedView.ExecuteAndReturn(
-                    m => m.Ask(messageString, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.WarningDialogTitle));
+                    m => m.Ask(messageString, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.WarningDialogTitle, InformationLevel.Question, QuestionResponses.Yes | QuestionResponses.No));
 
                 // Focus returns to the view after the dialog closes.
                 this.AttachedView.Focus();

@@ -129,7 +129,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Confi
 
         private static Func<PtoFunctionBlockBase, bool> GetGenericFbDelagate(ProjectType projectType)
         {
-            if (projectType == ProjectType.BasicProject)
+            if (projectType == ProjectType.PcProject)
             {
                 return fb => fb.Used;
             }
@@ -139,7 +139,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Confi
 
         private static Func<BasePlcObject, bool> GetOlFbDelegate(ProjectType projectType, MemoryAllocationEntity memoryAllocationEntity)
         {
-            if (projectType == ProjectType.BasicProject)
+            if (projectType == ProjectType.PcProject)
             {
                 if (memoryAllocationEntity.Allocation == AllocationModeEnum.Forced)
                 {
