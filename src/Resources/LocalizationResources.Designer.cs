@@ -3156,6 +3156,51 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Enter an address..
+        /// </summary>
+        internal static string IpAddressEmptyErrorMsg {
+            get {
+                return ResourceManager.GetString("IpAddressEmptyErrorMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enter the address as four numbers from 0 to 255 separated by dots..
+        /// </summary>
+        internal static string IpAddressFormatErrorMsg {
+            get {
+                return ResourceManager.GetString("IpAddressFormatErrorMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The gateway must be in the same subnet as the IP address..
+        /// </summary>
+        internal static string IpAddressGatewayErrorMsg {
+            get {
+                return ResourceManager.GetString("IpAddressGatewayErrorMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The address can't be the network or broadcast address of its subnet..
+        /// </summary>
+        internal static string IpAddressHostErrorMsg {
+            get {
+                return ResourceManager.GetString("IpAddressHostErrorMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enter a subnet mask made of 1 bits followed by 0 bits..
+        /// </summary>
+        internal static string IpAddressSubnetMaskErrorMsg {
+            get {
+                return ResourceManager.GetString("IpAddressSubnetMaskErrorMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to A jump must be the last instruction of the rung..
         /// </summary>
         internal static string JumpNotLastInstruction {

@@ -6,6 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
     using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+    using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;

@@ -3,6 +3,7 @@ using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
 using System.Text.RegularExpressions;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel
