@@ -1,41 +1,27 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
-using JaldeMex.Automation.SoMachineBasic.Business.DataCollector;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Connection;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Errors;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Signature;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Tm3Expansion;
-using JaldeMex.Automation.SoMachineBasic.Business.Utility;
-using JaldeMex.Automation.SoMachineBasic.Business.ViewModel.Connection;
-using JaldeMex.Automation.SoMachineBasic.Business.ViewModel.Connection.WatchTable;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Helpers;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DatalogService;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Extensions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProductConfiguration;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProgramEntities.POU;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog;
-using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.DataCollector;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using Microsoft.Practices.ServiceLocation;
 using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
@@ -319,6 +305,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 {
                                     _simulatorProcess = SimulatorHelper.Start();
                                 }
+                                _simulatorProcess.EnableRaisingEvents = true;
                                 _simulatorProcess.Exited += OnSimulatorExited;
                                 // IsSimuLaunched reflects whether the simulator answered, not only
                                 // whether the process started.

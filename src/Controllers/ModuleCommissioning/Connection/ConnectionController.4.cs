@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDeviceEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Entities;
@@ -215,7 +214,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
       {
          IAsyncResult asyncResult = _codeGeneratorService.BeginGetQFallbackEthernetIp(iar2 => { }, null);
          asyncResult.AsyncWaitHandle.WaitOne();
-         ActionResult actionResult = _codeGeneratorService.EndGetQFallbackModuleConf(asyncResult);
+         ActionResult actionResult = _codeGeneratorService.EndGetQFallbackEthernetIp(asyncResult);
          AsyncHelper.TestActionResult(actionResult);
          if (actionResult.Success)
          {

@@ -23,12 +23,10 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Usages;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.IlInstructionTranslators;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Connection;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using CommonLocalizationResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
@@ -36,8 +34,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Versioning.ViewModel;
-using JaldeMex.Automation.SoMachineBasic.Business.Watchlist;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Extensions;
 
@@ -131,7 +127,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 // held by this attempt carries over to the retry.
                                 if ((response & QuestionResponses.Yes) == QuestionResponses.Yes)
                                 {
-                                    this.ConnectCommand(forceFirstLaunchMode: false, initializeApplicationState: true, acceptChangeSent: false, startConnection: null, forceReload: true);
+                                    this.ConnectCommand(true, true, false, null, true);
                                     return;
                                 }
                             }
@@ -514,7 +510,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             var ilLadderController = currentPou as IlLadderController;
             if (ilLadderController != null)
             {
-                this.RefreshAllRungsIlCode(ilLadderController);
+                RefreshAllRungsIlCode(ilLadderController);
                 ilLadderController.GenerateBodyCode();
             }
         }
@@ -646,15 +642,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     tempFile,
                     out isFullyDecompilable,
                     descriptorJustToOpen,
-                    loadFull: true,
-                    checkForBackup: false,
-                    forceMigration: true,
-                    generateIlFromSt: true,
-                    skipIlErrorsMessages: false,
-                    platform: null,
-                    openProjectCallback: null,
-                    progressChangedCallback: null,
-                    ilLoadingDelegate: workerMultiOperand);
+                    true,
+                    fromUpload: true,
+                    multiOperandInstructionsUpload: workerMultiOperand);
                 // The memory word count is captured before evaluation. If
                 // EvaluateMemoryWordAllocation returns true, the count is put back to the value
                 // from the file.

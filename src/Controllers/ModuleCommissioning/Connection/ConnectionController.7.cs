@@ -20,7 +20,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
     using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
     using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-    using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Connection;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
@@ -65,13 +64,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     out ignoreUploadedLayout1,
                     createdProject,
                     true,
-                    dialogForm: false,
-                    clearScreen: true,
-                    processSystemObjectsLabels: true,
-                    forceDpd: false,
-                    noWaitingLogoForm: null,
-                    iJaldeMexIOMapService: null,
-                    actionResultForUpload: null,
+                    fromUpload: true,
                     multiOperandInstructionsUpload: multiOperandInstructionsUploadHelper
                 );
 
@@ -133,7 +126,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 if (!string.IsNullOrEmpty(providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.ModemReference) &&
                     providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.ModemReference.Equals("TMH2GDB"))
                 {
-                    providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.Protocol = SerialLine.Protocol.Modbus;
+                    providedProject.HardwareConfiguration.Plc.SerialLineConfiguration.Protocol = Entities.PLCObjects.SerialLine.Protocol.Modbus;
                 }
             }
 
@@ -188,7 +181,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             this.ComputeNetworkObjectFallback(providedProject);
             this.ComputeSmsFunctionBlockConfiguration(providedProject);
 
-            this.InstructionPostTreatment(providedProject);
+            InstructionPostTreatment(providedProject);
 
             // The motion task table is computed inside LoadAfterUpload through the callback, so it
             // runs against the project being loaded, not here.

@@ -7,7 +7,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
     using System.Windows.Input;
     using Automation.SoMachineBasic.Business.ProgramDiff;
     using Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-    using Automation.SoMachineBasic.Entities.Helpers;
     using Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
     using Automation.SoMachineBasic.Entities.Program.Pou;
     using Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
@@ -287,7 +286,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                         }
                                         else if (instruction.HasInitUdfbInstancesDecompositionInstructions)
                                         {
-                                            index += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
+                                            currentIndex += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
                                         }
                                         else
                                         {
@@ -407,7 +406,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                     }
                                     else if (instruction.HasInitUdfbInstancesDecompositionInstructions)
                                     {
-                                        index += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
+                                        currentIndex += instruction.GetInitUdfbInstancesDecompositionInstructions.Count();
                                     }
                                     else
                                     {

@@ -18,41 +18,25 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.IndexedFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Rules;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.UpdateAndDownloadProject;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Connectors.Parameters;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Controller;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Controller.Behavior;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Memory.Memory;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ModuleDevice;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
-using JaldeMex.Automation.SoMachineBasic.Metadata.PouDataStructure;
-using JaldeMex.Automation.SoMachineBasic.Modeler.Services.WatchListService;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using Microsoft.Practices.Prism.Events;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Connectors.Interface;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.LadderDiagramUnsigned;
-using JaldeMex.Automation.SoMachineBasic.Entities.General;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Logs;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 
 
@@ -372,7 +356,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             }
             // Auto-start modes would run or stop the PLC after the transfer, so the user must
             // confirm first.
-            if (CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == PlcBehavior.StartingModes.StartInRun || CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == PlcBehavior.StartingModes.StartInStop)
+            if (CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == StartingModes.StartInRun || CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == StartingModes.StartInStop)
             {
                 var behaviorDescription = EnumLocalizationHelper.GetEnumMemberLocalization(CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode);
                 var questionResponse = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(string.Format(LocalizationResources.WarningStartInRunCpuBehavior, behaviorDescription), QuestionButtons.OkCancel, QuestionResponses.Ok);
@@ -385,7 +369,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // The state before the transfer is saved so it can be restored in the callback,
             // whether the transfer succeeded or failed.
             var previousState = this.PollingService.PlcState;
-            this.PollingService.PlcState = ProjectProperties.PlcStates.Transferring;
+            this.PollingService.PlcState = PlcStates.Transferring;
             this._codeGeneratorService.BeginPcToPlcTransfert(this.CurrentProject, delegate(IAsyncResult t)
             {
                 ActionResult result2 = this._codeGeneratorService.EndPcToPlcTransfert(t);
@@ -400,7 +384,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     // With metadata supported and a valid FAWS state, the metadata is sent unless
                     // download protection is active. With protection active, only the settings are
                     // updated and the backup is run with a different first flag.
-                    if (this.PollingService.PlcState != ProjectProperties.PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel))
+                    if (this.PollingService.PlcState != PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel))
                     {
                         if (!Supports.SupportsDownloadProtection(this.CurrentProject.ManagementLevel) || !this.CurrentProject.GlobalProperties.ApplicationProtection.DownloadActive)
                         {
@@ -457,7 +441,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         /// </summary>
         private bool DownloadMetadataInProgressCanExecute()
         {
-            return ApplicationContext.ConnectedAndSync && this._versioningController.IsNotWriteProtected && this._versioningController.IsPartiallySynchronized && !this.PollingService.WaitForRefresh && this.PollingService.PlcState != ProjectProperties.PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel);
+            return ApplicationContext.ConnectedAndSync && this._versioningController.IsNotWriteProtected && this._versioningController.IsPartiallySynchronized && !this.PollingService.WaitForRefresh && this.PollingService.PlcState != PlcStates.InvalidFAWS && Supports.SupportsDownloadMetadata(this.CurrentProject.ManagementLevel);
         }
 
 

@@ -4,7 +4,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
     using global::JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel;
     using global::JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-    using global::JaldeMex.Automation.SoMachineBasic.Business.Modes.ModuleCommissioning;
     using global::JaldeMex.Automation.SoMachineBasic.Business.Services;
     using global::JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
     using global::JaldeMex.Automation.SoMachineBasic.Entities;
@@ -139,7 +138,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         {
             ConnectionViewModel = new ConnectionViewModel(CurrentProject.GlobalProperties);
 
-            LocalDevicesController = new LocalDevicesController(this);
+            LocalDevicesController = new LocalDevicesController(this, 3000);
             GlobalDeviceListController = new GlobalDeviceListController(this);
             ModemDevicesController = new ModemDevicesController(this);
             ConfiguredIpAddressController = new ConfiguredIpAddressController(this);

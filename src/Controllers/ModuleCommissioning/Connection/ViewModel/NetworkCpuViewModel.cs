@@ -3,6 +3,7 @@ using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
 using System.Text.RegularExpressions;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
+using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel
@@ -232,9 +233,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 		{
 			get
 			{
-				// The key "ConnectionName" is not handled by the indexer and always yields an
-				// empty string, so NetworkName errors never affect IsValid.
-				return this["IpAddress"] + this["GatewayAddress"] + this["SubnetMask"] + this["ConnectionName"];
+				return this["IpAddress"] + this["GatewayAddress"] + this["SubnetMask"] + this["NetworkName"];
 			}
 		}
 		/// <summary>
