@@ -387,7 +387,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                             {
                                 // HasWarning maps to Error and its absence to Warning, so the flag
                                 // name reads opposite to the level it gives.
-                                instCheckMessages.Add(new DebugMessageViewModelBase(instruction.ValidationMessage, instruction.SerialNumber, instruction.HasWarning ? MessageLevel.Error : MessageLevel.Warning, MessageSource.InstructionsList, !instruction.IsReversible));
+                                instCheckMessages.Add(new DebugMessageViewModelBase(instruction.ValidationMessage, instruction.SerialNumber, instruction.HasWarning ? MessageLevel.Error : MessageLevel.Warning, MessageSource.InstructionsList, !instruction.IsReversible, true));
                             }
                         }
                     }
@@ -398,7 +398,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 var message = instCheckMessages.First();
                 instCheckMessages.Clear();
                 // The message text and line are kept; only the level and source change.
-                instCheckMessages.Add(new DebugMessageViewModelBase(message.Message, message.InstructionLine, MessageLevel.Warning, MessageSource.Conversion));
+                instCheckMessages.Add(new DebugMessageViewModelBase(message.Message, message.InstructionLine, MessageLevel.Warning, MessageSource.Conversion, true, true));
             }
 
             return instCheckMessages;

@@ -141,6 +141,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     loopCondRelation.LadderLoopOrConditionsViewModel,
                     MessageLevel.Error,
                     MessageSource.LoopsAndConditionsLabels,
+                    true,
                     true);
             }
             else if (loopCondRelation.InstructionLineViewModel != null)

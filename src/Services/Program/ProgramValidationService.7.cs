@@ -129,7 +129,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // Check if strings are supported by the PLC level
                     if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsStrings(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                     {
-                        IList<RuleResult> errors = new List<RuleResult>
+                        List<RuleResult> errors = new List<RuleResult>
                         {
                             new RuleResult
                             {
@@ -150,7 +150,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                         (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsOperEverywhere(SoMachineBasicContext.Instance.CurrentProject.
                                                                               ManagementLevel)))
                     {
-                        IList<RuleResult> errors = new List<RuleResult>();
+                        List<RuleResult> errors = new List<RuleResult>();
                         errors.Add(new RuleResult
                                    {
                                        State = LadderValidationStates.LadderMultiOperandOperationEverywhereNotAllowed,
@@ -170,7 +170,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                         (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiOpComp(
                             SoMachineBasicContext.Instance.CurrentProject.ManagementLevel)))
                     {
-                        IList<RuleResult> errors = new List<RuleResult>();
+                        List<RuleResult> errors = new List<RuleResult>();
 
                         errors.Add(new RuleResult
                                    {
@@ -392,7 +392,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // Check if strings are supported by the PLC level
                     if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsStrings(SoMachineBasicContext.Instance.CurrentProject.ManagementLevel))
                     {
-                        IList<RuleResult> errors = new List<RuleResult>();
+                        List<RuleResult> errors = new List<RuleResult>();
 
                         errors.Add(new RuleResult
                                    {
@@ -413,7 +413,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                         (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsMultiOpOper(
                             SoMachineBasicContext.Instance.CurrentProject.ManagementLevel)))
                     {
-                        IList<RuleResult> errors = new List<RuleResult>
+                        List<RuleResult> errors = new List<RuleResult>
                         {
                             new RuleResult
                             {

@@ -602,7 +602,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             // Only elements bound to a PLC object have a stored comment to compare with.
             if (item.BaseObject != null)
             {
-                var customSymbol = Entities.SoMachineBasicContext.Instance.PlcObjects.GetPlcObject(item.Descriptor, true, false) as Entities.PLCObjects.CustomSymbol;
+                var customSymbol = Entities.SoMachineBasicContext.Instance.PlcObjects.GetPlcObject(item.Descriptor, true, false) as Entities.CustomSymbol;
                 var comment = item.Comment;
                 // The stored comment is read from the custom symbol first, then from the
                 // additional object, then from the base object. This is the same object that
