@@ -141,7 +141,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     loopCondRelation.LadderLoopOrConditionsViewModel,
                     MessageLevel.Error,
                     MessageSource.LoopsAndConditionsLabels,
-                    true,
                     true);
             }
             else if (loopCondRelation.InstructionLineViewModel != null)
@@ -155,6 +154,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     lineIndex,
                     MessageLevel.Error,
                     MessageSource.LoopsAndConditionsLabels,
+                    true,
                     true);
             }
             else
