@@ -154,6 +154,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     lineIndex,
                     MessageLevel.Error,
                     MessageSource.LoopsAndConditionsLabels,
+                    true,
                     true);
             }
             else
