@@ -17,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
         #region Utils
 
-        private static string GetAddressTemplateAccordingPtoType(PtoTypeEnum type, TechnicalConfiguration technicalConfiguration, int ptoAddressIndex)
+        internal static string GetAddressTemplateAccordingPtoType(PtoTypeEnum type, TechnicalConfiguration technicalConfiguration, int ptoAddressIndex)
         {
             switch (type)
             {

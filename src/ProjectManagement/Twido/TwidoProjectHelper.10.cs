@@ -8,21 +8,9 @@ using DevExpress.XtraCharts;
 using DevExpress.XtraReports.UI;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserDefinedFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
-using JaldeMex.Automation.SoMachineBasic.Business.Helpers.Twido.ExpressionRuleAndPatterns.IlInstruction;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Upload;
-using JaldeMex.Automation.SoMachineBasic.Business.ProductImplementation.Behaviors.GrafcetSmallerProduct.CodeGenerator.Helpers.Compiler;
-using JaldeMex.Automation.SoMachineBasic.Business.ProductImplementation.Behaviors.GrafcetSmallerProduct.ProjectPropertiesManagement.XmlSerializer.Helper;
-using JaldeMex.Automation.SoMachineBasic.Business.ProductImplementation.Behaviors.SmaProgramOperations.Upload.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.ProductImplementation.ServiceProxies;
-using JaldeMex.Automation.SoMachineBasic.Business.ProductImplementation.ServiceProxies.CodeUpload;
-using JaldeMex.Automation.SoMachineBasic.Business.ProductImplementation.ServiceProxies.TwidoCodeExecution;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramOperationsManagement.ProgramValidation;
-using JaldeMex.Automation.SoMachineBasic.CommonExpressionEvaluatorHelper.CodeValidation;
-using JaldeMex.Automation.SoMachineBasic.ComponentModule;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
@@ -31,9 +19,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
-using JaldeMex.Automation.SoMachineBasic.Services.CommandErrorHandlingService;
-using JaldeMex.Automation.SoMachineBasic.ProgramManagement;
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {
     public partial class TwidoProjectHelper
@@ -188,7 +173,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         // address that is a prefix of a longer one would match first and leave
                         // part of the longer one unreplaced.
                         string alternatives = string.Join("|", matchingAddresses.OrderByDescending(address => address.Length));
-                        Regex addressRegex = new Regex(string.Format(DefaultPouNameTemplate, alternatives));
+                        Regex addressRegex = new Regex(string.Format(UdfbAddressRegexTemplate, alternatives));
                         if (!addressRegex.IsMatch(instructionLine.InstructionLine))
                         {
                             // A line that contains a compiled address but does not match the

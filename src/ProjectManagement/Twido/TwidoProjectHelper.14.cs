@@ -8,7 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
     /// <summary>
     /// An object holding miscelanneous methods to extract program information from a project.
     /// </summary>
-    public class TwidoProjectHelper
+    public partial class TwidoProjectHelper
     {
         /// <summary>
         /// Extract the transition code

@@ -37,7 +37,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
             // Seeds the block state from the second child. A list whose second line opens a UDFB
             // address starts with hasFbBlkInLoop set, so the later LD lines of that block do not
             // open new rungs.
-            var hasFbBlkInLoop = node.ChildNodes.Count > 1 && node.ChildNodes[1].InnerText.StartsWith(InstructionConstants.BeginUDFBAddressSignature);
+            var hasFbBlkInLoop = node.ChildNodes.Count > 1 && node.ChildNodes[1].InnerText.StartsWith(InstructionConstants.UserFunctionBlockInstruction);
             var firstRungKeyword = true;
             var labelKeyWord = false;
             var initBlockKeyWord = true;
@@ -105,12 +105,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                 string newLineOfCode = currentNode.InnerText;
                 newLineOfCode = FormatInstruction(newLineOfCode);
 
-                if (newLineOfCode.StartsWith(InstructionConstants.BeginUDFBAddressSignature))
+                if (newLineOfCode.StartsWith(InstructionConstants.UserFunctionBlockInstruction))
                 {
                     hasNetworkInInstLib = true;
                 }
 
-                if (newLineOfCode.StartsWith(InstructionConstants.EndUDFBAddressSignature))
+                if (newLineOfCode.StartsWith(InstructionConstants.UserFunctionEndBlockInstruction))
                 {
                     hasNetworkInInstLib = false;
                 }
@@ -161,7 +161,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         labelCallerReplacementCache.Add(i, newUdfLd);
                     }
                 }
-                else if (newLineOfCode.StartsWith(InstructionConstants.LabelSignature) || newLineOfCode.StartsWith(InstructionConstants.JumpToLabelSignature) || newLineOfCode.StartsWith(InstructionConstants.JumpToLabelConditionally))
+                else if (newLineOfCode.StartsWith(InstructionConstants.StartLabelText) || newLineOfCode.StartsWith(InstructionConstants.JumpInstruction) || newLineOfCode.StartsWith(InstructionConstants.JumpConditionalInstruction))
                 {
                     var labelMatch = InstructionConstants.LabelDefinitionRegex.Match(newLineOfCode);
                     if (labelMatch.Success)
@@ -176,8 +176,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                 // A block or UDFB opening line may sit right after the label. In
                                 // that case the helper LD 1 comes one line later.
                                 var hasDeclarationOffset = node.ChildNodes.Count >= i + 1 + 1 &&
-                                                           (node.ChildNodes[i + 1].InnerText.StartsWith(InstructionConstants.BeginBlockAddressSignature, StringComparison.InvariantCultureIgnoreCase) ||
-                                                            node.ChildNodes[i + 1].InnerText.StartsWith(InstructionConstants.BeginUDFBAddressSignature, StringComparison.InvariantCultureIgnoreCase));
+                                                           (node.ChildNodes[i + 1].InnerText.StartsWith(InstructionConstants.BlockInstruction, StringComparison.InvariantCultureIgnoreCase) ||
+                                                            node.ChildNodes[i + 1].InnerText.StartsWith(InstructionConstants.UserFunctionBlockInstruction, StringComparison.InvariantCultureIgnoreCase));
 
                                 var offsetTest = hasDeclarationOffset ? 1 : 0;
 
@@ -198,7 +198,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                         // by a jump to the repeat label. That jump is dropped. A
                                         // while with no paired repeat is treated as a fault.
                                         var jmpLabel = i > 0 ? node.ChildNodes[i - 1].InnerText : string.Empty;
-                                        if (i > 0 && jmpLabel.StartsWith(InstructionConstants.JumpToLabelSignature, StringComparison.InvariantCultureIgnoreCase) && jmpLabel.EndsWith(string.Format("{0}{1}", InstructionConstants.LabelSignature, attachedRepeatUntilLoop.Label), StringComparison.InvariantCultureIgnoreCase))
+                                        if (i > 0 && jmpLabel.StartsWith(InstructionConstants.JumpInstruction, StringComparison.InvariantCultureIgnoreCase) && jmpLabel.EndsWith(string.Format("{0}{1}", InstructionConstants.StartLabelText, attachedRepeatUntilLoop.Label), StringComparison.InvariantCultureIgnoreCase))
                                         {
                                             rungsToDelete.Add(i - 1); //useless jump to repeat
                                         }
@@ -233,7 +233,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             {
                                                 rungsToDelete.Add(i - 6); //useless <LD 1>
                                             }
-                                            if (node.ChildNodes[i - 5].InnerText.Equals(InstructionConstants.MultiOperationInstruction, StringComparison.InvariantCultureIgnoreCase))
+                                            if (node.ChildNodes[i - 5].InnerText.Equals(InstructionConstants.MultiOp, StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 rungsToDelete.Add(i - 5); //useless <MULTIOP>
                                             }
@@ -242,12 +242,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             {
                                                 rungsToDelete.Add(i - 4); //useless AND [1]
                                             }
-                                            if (node.ChildNodes[i - 3].InnerText.Contains(InstructionConstants.StoreInstruction))
+                                            if (node.ChildNodes[i - 3].InnerText.Contains(InstructionConstants.CoilAssignmentInstruction))
                                             {   //Search for loopCounter and start value
                                                 var loopCounterGroup = "loopCounter";
                                                 var startValueGroup = "startValue";
                                                 // ReSharper disable once UseStringInterpolation
-                                                var pattern = string.Format(@"\[\s*(?<{0}>(.*))\s*{1}\s*(?<{2}>(.*))\s*\]", loopCounterGroup, InstructionConstants.StoreInstruction, startValueGroup);
+                                                var pattern = string.Format(@"\[\s*(?<{0}>(.*))\s*{1}\s*(?<{2}>(.*))\s*\]", loopCounterGroup, InstructionConstants.CoilAssignmentInstruction, startValueGroup);
                                                 var repeatRegex = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
                                                 var match = repeatRegex.Match(node.ChildNodes[i - 3].InnerText);
                                                 if (match.Success)
@@ -261,12 +261,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                     rungsToDelete.Add(i - 3); //useless store instruction has been extracted      
                                                 }
                                             }
-                                            if (node.ChildNodes[i - 2].InnerText.Equals(InstructionConstants.MultiOperationInstruction, StringComparison.InvariantCultureIgnoreCase))
+                                            if (node.ChildNodes[i - 2].InnerText.Equals(InstructionConstants.MultiOp, StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 rungsToDelete.Add(i - 2); //useless <MULTIOP>
                                             }
-                                            var pattern2 = string.Format("{0}{1}", InstructionConstants.LabelSignature, attachedEndForLoop.Label);
-                                            if (node.ChildNodes[i - 1].InnerText.StartsWith(InstructionConstants.JumpToLabelSignature, StringComparison.InvariantCultureIgnoreCase) && node.ChildNodes[i - 1].InnerText.EndsWith(pattern2, StringComparison.InvariantCultureIgnoreCase))
+                                            var pattern2 = string.Format("{0}{1}", InstructionConstants.StartLabelText, attachedEndForLoop.Label);
+                                            if (node.ChildNodes[i - 1].InnerText.StartsWith(InstructionConstants.JumpInstruction, StringComparison.InvariantCultureIgnoreCase) && node.ChildNodes[i - 1].InnerText.EndsWith(pattern2, StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 rungsToDelete.Add(i - 1); //useless jump to begin loop
                                             }
@@ -287,7 +287,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                         var forLoop = projectDescriptor.SoftwareConfiguration.LoopCondLabelRelations.OfType<ForLabelRelation>().SingleOrDefault(x => x.Index == currentLoopCondLabelRelation.Index);
                                         if (forLoop != null)
                                         {
-                                            if (node.ChildNodes[i - 4].InnerText.Equals(InstructionConstants.MultiOperationInstruction, StringComparison.InvariantCultureIgnoreCase))
+                                            if (node.ChildNodes[i - 4].InnerText.Equals(InstructionConstants.MultiOp, StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 rungsToDelete.Add(i - 4); //useless <MULTIOP>
                                             }
@@ -295,12 +295,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             {
                                                 rungsToDelete.Add(i - 3); //useless AND [1]
                                             }
-                                            if (node.ChildNodes[i - 2].InnerText.Contains(InstructionConstants.StoreInstruction))
+                                            if (node.ChildNodes[i - 2].InnerText.Contains(InstructionConstants.CoilAssignmentInstruction))
                                             {   //Search for incrementation parameters
                                                 var incrementationSignGroup = "incrementationSign";
                                                 var incrementationValueGroup = "incrementationValue";
                                                 // ReSharper disable once UseStringInterpolation
-                                                var pattern = string.Format(@"\[\s*" + forLoop.LoopCounter + @"\s*" + InstructionConstants.StoreInstruction + @"\s*" + forLoop.LoopCounter + @"\s*(?<{0}>(\-|\+))\s*(?<{1}>(.*))\s*\]", incrementationSignGroup, incrementationValueGroup);
+                                                var pattern = string.Format(@"\[\s*" + forLoop.LoopCounter + @"\s*" + InstructionConstants.CoilAssignmentInstruction + @"\s*" + forLoop.LoopCounter + @"\s*(?<{0}>(\-|\+))\s*(?<{1}>(.*))\s*\]", incrementationSignGroup, incrementationValueGroup);
                                                 var repeatRegex = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
                                                 var match = repeatRegex.Match(node.ChildNodes[i - 2].InnerText);
                                                 if (match.Success)
@@ -311,7 +311,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                     // The step is stored signed. With "- 2" the step
                                                     // becomes "-2"; with "+ 2", or a value that is not
                                                     // an integer, the text is kept without its sign.
-                                                    if (int.TryParse(value, out result) && sign.Equals(InstructionConstants.MinusOperator, StringComparison.InvariantCultureIgnoreCase))
+                                                    if (int.TryParse(value, out result) && sign.Equals(InstructionConstants.BinaryArithmeticMinus, StringComparison.InvariantCultureIgnoreCase))
                                                     {
                                                         forLoop.IncrementationStep = (result * -1).ToString();
                                                     }
@@ -322,7 +322,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                     rungsToDelete.Add(i - 2); //useless store instruction has been extracted      
                                                 }
                                             }
-                                            if (node.ChildNodes[i - 1].InnerText.Equals(InstructionConstants.MultiOperationInstruction, StringComparison.InvariantCultureIgnoreCase))
+                                            if (node.ChildNodes[i - 1].InnerText.Equals(InstructionConstants.MultiOp, StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 rungsToDelete.Add(i - 1); //useless <MULTIOP>
                                             }
@@ -341,11 +341,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                     rungsToDelete.Add(i + 1); //useless <LD value>
                                                 }
                                             }
-                                            var pattern3 = string.Format("{0}{1}", InstructionConstants.LabelSignature, forLoop.Label);
+                                            var pattern3 = string.Format("{0}{1}", InstructionConstants.StartLabelText, forLoop.Label);
                                             // The back-jump to the for label closes the loop. It
                                             // is dropped because the loop is now shown as a
                                             // keyword pair.
-                                            if (node.ChildNodes[i + 2].InnerText.StartsWith(InstructionConstants.JumpToLabelConditionally, StringComparison.InvariantCultureIgnoreCase) && node.ChildNodes[i + 2].InnerText.EndsWith(pattern3, StringComparison.InvariantCultureIgnoreCase))
+                                            if (node.ChildNodes[i + 2].InnerText.StartsWith(InstructionConstants.JumpConditionalInstruction, StringComparison.InvariantCultureIgnoreCase) && node.ChildNodes[i + 2].InnerText.EndsWith(pattern3, StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 rungsToDelete.Add(i + 2); //useless conditional jump to label (forLoop management)
                                             }
@@ -440,14 +440,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         }
                         else
                         {
-                            if (newLineOfCode.StartsWith(InstructionConstants.MultiOperationInstruction, StringComparison.Ordinal))
+                            if (newLineOfCode.StartsWith(InstructionConstants.MultiOp, StringComparison.Ordinal))
                             {
                                 // MULTIOP lines come in pairs. The first opens the capture and is
                                 // skipped. The second builds one expression from the captured
                                 // lines and continues as a normal line. The first MULTIOP is
                                 // stored as a marker in the capture list.
                                 isInMultiOperation = inPouMultiOperationLines.Count == 0;
-                                inPouMultiOperationLines.Add(InstructionConstants.MultiOperationInstruction);
+                                inPouMultiOperationLines.Add(InstructionConstants.MultiOp);
                                 if (isInMultiOperation)
                                 {
                                     continue;
@@ -467,12 +467,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                 continue;
                             }
 
-                            if (newLineOfCode.StartsWith(InstructionConstants.BeginUDFBAddressSignature))
+                            if (newLineOfCode.StartsWith(InstructionConstants.UserFunctionBlockInstruction))
                             {
                                 hasNetworkInInstLib = true;
                             }
 
-                            if (newLineOfCode.StartsWith(InstructionConstants.EndUDFBAddressSignature))
+                            if (newLineOfCode.StartsWith(InstructionConstants.UserFunctionEndBlockInstruction))
                             {
                                 hasNetworkInInstLib = false;
                             }
@@ -486,7 +486,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                 initBlockKeyWord = false;
                             }
 
-                            if (newLineOfCode.Equals(InstructionConstants.MultiFunctionBlockInstruction, StringComparison.Ordinal))
+                            if (newLineOfCode.Equals(InstructionConstants.MultiFb, StringComparison.Ordinal))
                             {
                                 // The marker toggles, so a first occurrence opens a
                                 // multi-function-block region and the next one closes it. Rung
@@ -502,34 +502,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                 }
                             }
 
-                            if (newLineOfCode.StartsWith(InstructionConstants.BeginBlockIndirectAddressSignature, StringComparison.Ordinal))
+                            if (newLineOfCode.StartsWith(InstructionConstants.BlockIndexedInstruction, StringComparison.Ordinal))
                             {
                                 // Takes the text inside the first bracket pair as the indirect
                                 // block address and rewrites the line as a direct block opening.
                                 var match = Regex.Match(newLineOfCode, @"[^\[]*\[([^\]]*)\][^\]]*");
                                 var builder = new Builder(instructionValidatorManager, false);
-                                newLineOfCode2 = string.Format("{0} {1}", InstructionConstants.BeginBlockAddressSignature, builder.BuildTemplateFunctionBlockAdress(match.Groups[1].Value, plcObjects));
+                                newLineOfCode2 = string.Format("{0} {1}", InstructionConstants.BlockInstruction, builder.BuildTemplateFunctionBlockAdress(match.Groups[1].Value, plcObjects));
                             }
 
                             // These prefixes mark the start of a new rung. A plain LD starts one
                             // only when it is outside a function block. THEN starts one only
                             // before any rung has been opened.
                             if ((!hasFbBlkInLoop && newLineOfCode.StartsWith(InstructionConstants.LoadInstruction, StringComparison.Ordinal)) ||
-                                newLineOfCode.StartsWith(InstructionConstants.BeginBlockAddressSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.BeginUDFBAddressSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.BeginBlockIndirectAddressSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.LabelSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.JumpToLabelSignature + " ", StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.StepSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.PostStepSignature, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.BlockInstruction, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.UserFunctionBlockInstruction, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.BlockIndexedInstruction, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.StartLabelText, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.JumpInstruction + " ", StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.GrafectStep, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.GrafectInitStep, StringComparison.Ordinal) ||
                                 InstructionConstants.IfRegex.IsMatch(newLineOfCode) ||
                                 (firstRungKeyword && InstructionConstants.ThenRegex.IsMatch(newLineOfCode)) ||
                                 InstructionConstants.ElseRegex.IsMatch(newLineOfCode) ||
                                 InstructionConstants.ForRegex.IsMatch(newLineOfCode))
                             {
-                                var isNetworkInstructionInstLibLine = newLineOfCode.StartsWith(InstructionConstants.IfKeyword) ||
-                                                                      newLineOfCode.StartsWith(InstructionConstants.ElseKeyword) ||
-                                                                      newLineOfCode.StartsWith(InstructionConstants.ForKeyword);
+                                var isNetworkInstructionInstLibLine = newLineOfCode.StartsWith(InstructionConstants.IfInstruction) ||
+                                                                      newLineOfCode.StartsWith(InstructionConstants.ElseInstruction) ||
+                                                                      newLineOfCode.StartsWith(InstructionConstants.ForInstruction);
 
                                 if (firstRungKeyword)
                                 {
@@ -540,18 +540,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                     // A new rung is not opened straight after an IF, ELSE or FOR
                                     // line, so the keyword stays with the body that follows it.
                                     var mustSplitFirst = rung.InstructionLines.Any() && (
-                                                                                        (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.IfKeyword) &&
+                                                                                        (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.IfInstruction) &&
                                                                                          InstructionConstants.IfRegex.IsMatch(rung.InstructionLines.Last().InstructionLine)) ||
-                                                                                        (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ElseKeyword) &&
+                                                                                        (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ElseInstruction) &&
                                                                                          InstructionConstants.ElseRegex.IsMatch(rung.InstructionLines.Last().InstructionLine)) ||
-                                                                                        (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ForKeyword) &&
+                                                                                        (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ForInstruction) &&
                                                                                          InstructionConstants.ForRegex.IsMatch(rung.InstructionLines.Last().InstructionLine)));
                                     var isNetworkBlkInstruction = hasNetworkInInstLib && isNetworkInstructionInstLibLine;
 
                                     // A rung is not split after a label or step line, inside a
                                     // multi-function-block region, at a UDFB opening, or for an
                                     // IF, ELSE or FOR line inside an instance-library block.
-                                    if (!labelKeyWord && !hasMultifunctionBlock && (!newLineOfCode.StartsWith(InstructionConstants.BeginUDFBAddressSignature)) && !mustSplitFirst && !isNetworkBlkInstruction)
+                                    if (!labelKeyWord && !hasMultifunctionBlock && (!newLineOfCode.StartsWith(InstructionConstants.UserFunctionBlockInstruction)) && !mustSplitFirst && !isNetworkBlkInstruction)
                                     {
                                         rungEntities.Add(rung);
                                         rung = new RungEntity
@@ -561,13 +561,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                     }
                                 }
 
-                                if (newLineOfCode.StartsWith(InstructionConstants.LabelSignature))
+                                if (newLineOfCode.StartsWith(InstructionConstants.StartLabelText))
                                 {
                                     labelKeyWord = true;
                                     // The label is the text before the first colon.
                                     rung.Label = newLineOfCode.Split(':')[0];
                                 }
-                                else if (newLineOfCode.StartsWith(InstructionConstants.StepSignature) || newLineOfCode.StartsWith(InstructionConstants.PostStepSignature))
+                                else if (newLineOfCode.StartsWith(InstructionConstants.GrafectStep) || newLineOfCode.StartsWith(InstructionConstants.GrafectInitStep))
                                 {
                                     labelKeyWord = true;
                                     if (isGrafcetPou)
@@ -580,7 +580,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                         // the unit.
                                         if (splittedLine.Count() != 4)
                                         {
-                                            if (splittedLine.Count() == 2 && splittedLine[1].Equals(InstructionConstants.PostStepParameterSignature))
+                                            if (splittedLine.Count() == 2 && splittedLine[1].Equals(InstructionConstants.GrafectPostSuffix))
                                             {
                                                 //bug in twido 3.2 need to ensure than code is 100% valid
                                                 return rungEntities;
@@ -616,20 +616,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                     rung.Label = newLineOfCode;
                                 }
 
-                                if (!hasMultifunctionBlock && !newLineOfCode.StartsWith(InstructionConstants.IfKeyword) && !newLineOfCode.StartsWith(InstructionConstants.ElseKeyword) && !newLineOfCode.StartsWith(InstructionConstants.ForKeyword))
+                                if (!hasMultifunctionBlock && !newLineOfCode.StartsWith(InstructionConstants.IfInstruction) && !newLineOfCode.StartsWith(InstructionConstants.ElseInstruction) && !newLineOfCode.StartsWith(InstructionConstants.ForInstruction))
                                 {
                                     // Outside a multi-function-block region, every rung start
                                     // resets the block state to whether this line opens a block.
-                                    hasFbBlkInLoop = newLineOfCode.StartsWith(InstructionConstants.BeginBlockAddressSignature, StringComparison.Ordinal) || newLineOfCode.StartsWith(InstructionConstants.BeginUDFBAddressSignature, StringComparison.Ordinal) || newLineOfCode.StartsWith(InstructionConstants.BeginBlockIndirectAddressSignature, StringComparison.Ordinal);
+                                    hasFbBlkInLoop = newLineOfCode.StartsWith(InstructionConstants.BlockInstruction, StringComparison.Ordinal) || newLineOfCode.StartsWith(InstructionConstants.UserFunctionBlockInstruction, StringComparison.Ordinal) || newLineOfCode.StartsWith(InstructionConstants.BlockIndexedInstruction, StringComparison.Ordinal);
                                 }
                             }
                             else if (newLineOfCode.StartsWith("[") && firstRungKeyword != false)
                             {
                                 firstRungKeyword = false;
                             }
-                            else if (newLineOfCode.StartsWith(InstructionConstants.EndBlockAddressSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.EndUDFBAddressSignature, StringComparison.Ordinal) ||
-                                newLineOfCode.StartsWith(InstructionConstants.EndBlockIndirectAddressSignature, StringComparison.Ordinal))
+                            else if (newLineOfCode.StartsWith(InstructionConstants.EndBlockInstruction, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.UserFunctionEndBlockInstruction, StringComparison.Ordinal) ||
+                                newLineOfCode.StartsWith(InstructionConstants.BlockIndexedEndInstruction, StringComparison.Ordinal))
                             {
                                 // A block end keeps the block state while a multi-function-block
                                 // region is open.
@@ -685,7 +685,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                         newLineOfCode2 = newLineOfCode2.Replace("VFC", "HSC");
                                     }
 
-                                    if (!newLineOfCode.StartsWith(InstructionConstants.LabelSignature) && !newLineOfCode.StartsWith(InstructionConstants.StepSignature) && !newLineOfCode.StartsWith(InstructionConstants.PostStepSignature) && !newLineOfCode.StartsWith(CommentStartString))
+                                    if (!newLineOfCode.StartsWith(InstructionConstants.StartLabelText) && !newLineOfCode.StartsWith(InstructionConstants.GrafectStep) && !newLineOfCode.StartsWith(InstructionConstants.GrafectInitStep) && !newLineOfCode.StartsWith(CommentStartString))
                                     {
                                         labelKeyWord = false;
                                     }
@@ -704,12 +704,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                         // added.
                                         if (newLineOfCode != "END" || currentNode.NextSibling != null)
                                         {
-                                            var isBlockInstruction = newLineOfCode2.StartsWith(InstructionConstants.BeginBlockAddressSignature) || newLineOfCode2.StartsWith(InstructionConstants.BeginUDFBAddressSignature);
-                                            var isNetworkNotInstLibLine = rung.InstructionLines.Any() && (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.IfKeyword) &&
+                                            var isBlockInstruction = newLineOfCode2.StartsWith(InstructionConstants.BlockInstruction) || newLineOfCode2.StartsWith(InstructionConstants.UserFunctionBlockInstruction);
+                                            var isNetworkNotInstLibLine = rung.InstructionLines.Any() && (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.IfInstruction) &&
                                                                                                             InstructionConstants.IfRegex.IsMatch(rung.InstructionLines.Last().InstructionLine) ||
-                                                                                                            (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ElseKeyword) &&
+                                                                                                            (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ElseInstruction) &&
                                                                                                              InstructionConstants.ElseRegex.IsMatch(rung.InstructionLines.Last().InstructionLine)) ||
-                                                                                                            (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ForKeyword) &&
+                                                                                                            (rung.InstructionLines.Last().InstructionLine.StartsWith(InstructionConstants.ForInstruction) &&
                                                                                                              InstructionConstants.ForRegex.IsMatch(rung.InstructionLines.Last().InstructionLine)));
 
                                             // A block line that directly follows an IF, ELSE or
@@ -816,11 +816,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         var newRung = new RungEntity();
                         newRung.InstructionLines.Add(new InstructionLineEntity
                         {
-                            InstructionLine = InstructionConstants.LoadTrue
+                            InstructionLine = InstructionConstants.LoadInstruction + InstructionConstants.ShortInstruction
                         });
                         newRung.InstructionLines.Add(new InstructionLineEntity
                         {
-                            InstructionLine = InstructionConstants.InitInstances
+                            InstructionLine = InstructionConstants.InitIndexedUdfbInstance
                         });
                         rungEntities.Insert(0, newRung);
                     }
@@ -841,7 +841,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
             {
                 // THEN lines are rewritten after attachment. Since the rung objects are shared
                 // with the unit, those edits show there too.
-                var thenInstr = rungEntity.InstructionLines.FirstOrDefault(i => i.InstructionLine.StartsWith(InstructionConstants.ThenKeyword));
+                var thenInstr = rungEntity.InstructionLines.FirstOrDefault(i => i.InstructionLine.StartsWith(InstructionConstants.ThenInstruction));
                 var thenInstrIndex = rungEntity.InstructionLines.IndexOf(thenInstr);
                 if (thenInstr != null)
                 {
@@ -856,7 +856,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         {
                             var index = rungEntity.InstructionLines.IndexOf(instrLine);
 
-                            var blkInstrLine = rungEntity.InstructionLines.FirstOrDefault(i => i.InstructionLine.StartsWith(InstructionConstants.BeginBlockAddressSignature) || i.InstructionLine.StartsWith(InstructionConstants.BeginUDFBAddressSignature));
+                            var blkInstrLine = rungEntity.InstructionLines.FirstOrDefault(i => i.InstructionLine.StartsWith(InstructionConstants.BlockInstruction) || i.InstructionLine.StartsWith(InstructionConstants.UserFunctionBlockInstruction));
                             if (blkInstrLine != null)
                             {
                                 var indexBlk = rungEntity.InstructionLines.IndexOf(blkInstrLine);
@@ -879,7 +879,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 
                             // Instruction is <<IF x THEN>> => this is <<IF x>> or <<IF 1>>
                             var ifLine = matchThen.Groups["loopOrConditionIndex"].Value;
-                            rungEntity.InstructionLines[index].InstructionLine = string.Format("{0}{1}", InstructionConstants.IfKeyword, ifLine);
+                            rungEntity.InstructionLines[index].InstructionLine = string.Format("{0}{1}", InstructionConstants.IfInstruction, ifLine);
                         }
                         else
                         {

@@ -258,7 +258,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     // MPS/MPP when they follow such a line.
                     if (instructionLine.StartsWith("OR") || instructionLine.StartsWith(")") || instructionLine.StartsWith("AND") || instructionLine.StartsWith("XOR")
                         || instructionLine.StartsWith("N") || instructionLine.StartsWith("RISING") || instructionLine.StartsWith("FALLING") ||
-                        instructionLine.StartsWith("%L") || instructionLine.StartsWith("=*=") || instructionLine.StartsWith("-*-") || macro.Type != MacroFunctionTypeEnum.None &&
+                        instructionLine.StartsWith("%L") || instructionLine.StartsWith("=*=") || instructionLine.StartsWith("-*-") || macro.Type != MacroFunctionTypeEnum.NotAMacro &&
                         macro.Type != MacroFunctionTypeEnum.DManager)
                     {
                         if (isConsideredAsComment)
@@ -291,7 +291,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             }
                                         }
                                     }
-                                    else if (ilBeginStack.InstructionType == ILInstructions.Unknown || ilBeginStack.InstructionType == ILInstructions.Stack)
+                                    else if (ilBeginStack.InstructionType == ILInstructions.None || ilBeginStack.InstructionType == ILInstructions.Stack)
                                     {
                                         // MPP is inserted first at the higher position so that
                                         // inserting MPS at a lower position does not move it off

@@ -8,19 +8,12 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
 using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Macros;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Config;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Logging;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper.HmiEditors.Services;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper.InformationManager.Models.Controller;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.DataDictionary;
-using JaldeMex.Automation.SoMachineBasic.Entities.ModuleDeviceTree.ServiceConfiguration;
-using JaldeMex.Automation.SoMachineBasic.Entities.ProjectModelOrganization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.SoftwareConfiguration;
+using static JaldeMex.Automation.SoMachineBasic.Entities.SoftwareConfiguration;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {
@@ -175,7 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         Macro macro;
                         MacroInstruction macroInstruction = SearchForMacro(instruction.InstructionLine);
 
-                        if (macroInstruction.Type != MacroFunctionTypeEnum.None)
+                        if (macroInstruction.Type != MacroFunctionTypeEnum.NotAMacro)
                         {
                             // The instance number picks the macro. A CANopen macro sets only the
                             // Canopen flag, whatever its function type. A non-CANopen macro, or a
@@ -240,7 +233,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         MacroInstruction macroInstruction = SearchForMacro(instruction.InstructionLine);
 
                         // COM Macro in subroutine
-                        if ((macroInstruction.Type != MacroFunctionTypeEnum.None) && allowedTypes.Contains(macroInstruction.Type))
+                        if ((macroInstruction.Type != MacroFunctionTypeEnum.NotAMacro) && allowedTypes.Contains(macroInstruction.Type))
                         {
                             // One warning is logged for each matching macro line, so a rung with
                             // several macros gives several warnings.
@@ -268,7 +261,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
             {
                 MacroInstruction macroInstruction = SearchForMacro(rung.InstructionLines[i].InstructionLine);
 
-                if ((macroInstruction.Type != MacroFunctionTypeEnum.None) && allowedTypes.Contains(macroInstruction.Type))
+                if ((macroInstruction.Type != MacroFunctionTypeEnum.NotAMacro) && allowedTypes.Contains(macroInstruction.Type))
                 {
                     // Only non-CANopen macros are expanded here. A CANopen macro with a matching
                     // number is left in the rung unchanged and gets no report.
@@ -343,7 +336,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                         // Every macro line in the rung is wrapped except D manager
                                         // lines. This runs on the list snapshot, so inserting into
                                         // the live collection does not disturb the foreach.
-                                        bool isNeedMove = macro2.Type != MacroFunctionTypeEnum.None &&
+                                        bool isNeedMove = macro2.Type != MacroFunctionTypeEnum.NotAMacro &&
                                                           macro2.Type != MacroFunctionTypeEnum.DManager;
                                         if (isNeedMove)
                                         {

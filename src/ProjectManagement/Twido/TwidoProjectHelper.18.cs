@@ -196,7 +196,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     // Unknown names leave the returned instruction with type Unknown, which marks
                     // the line as not being a macro.
                     macroInstruction.Type = GetFunctionTypeAccordingFunctionName(words[1]);
-                    if (macroInstruction.Type != MacroFunctionTypeEnum.Unknown)
+                    if (macroInstruction.Type != MacroFunctionTypeEnum.NotAMacro)
                     {
                         int intValue;
                         // A number that fails to parse leaves the instance number or parameter at

@@ -10,32 +10,18 @@ using System.Xml;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.Business.HmiCore;
-using JaldeMex.Automation.SoMachineBasic.Business.Models;
-using JaldeMex.Automation.SoMachineBasic.Business.PlcModel.ApplicationModel;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
-using JaldeMex.Automation.SoMachineBasic.Business.Properties;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Xml;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.DisplayModel;
-using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities.IO.ControllerModule;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Functions;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObject;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.PreConfiguredSlaveObjects.ErrorResponse;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.PreConfiguredSlaveObjects.Status;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.TM2Objects.ApplicationBlocks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.TM3Objects.ApplicationBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
@@ -725,11 +711,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 			LoadDevices(projectDescriptor, loadHardwareConfig, _tm2Replacement);
 
 			// Retrieves all swObjects
-			int countHsc = 0;
+			int ioScannerIndex = 0;
 
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				ParseSwObject(projectFileInfo, projectDescriptor, childNode, ref countHsc);
+				ParseSwObject(projectFileInfo, projectDescriptor, childNode, ref ioScannerIndex);
 			}
 
 			// Thresholds are adjusted after all software objects are parsed, since the counters

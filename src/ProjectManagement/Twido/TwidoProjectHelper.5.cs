@@ -3,7 +3,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
@@ -832,7 +831,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
             ptoChannel.UseDoubleWord = false;
             // The channel index fills the template placeholder, so the address follows the
             // channel's position in the list.
-            ptoChannel.Address = string.Format(GetAddressTemplateAccordingPtoType(ptoChannel.Type), index);
+            ptoChannel.Address = string.Format(Controllers.ModuleEditor.PlcHelper.GetAddressTemplateAccordingPtoType(ptoChannel.Type, projectDescriptor.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration, index), index);
 
             int frequency;
             // An absent or non-integer frequency keeps the channel's previous SignalFrequency.

@@ -2,20 +2,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.XPath;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.DIExtensions;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ProjectSettings;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SystemVariables;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel;
 using System;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Entities.Pcdx;
-using JaldeMex.Automation.SoMachineBasic.Entities.Pwms;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {

@@ -6,25 +6,12 @@ using Core = JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using Entities = JaldeMex.Automation.SoMachineBasic.Entities;
 using LanguageModel = JaldeMex.Automation.SoMachineBasic.LanguageModel;
 using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Macros;
-using JaldeMex.Automation.SoMachineBasic.Entities.LogicalObjects.Variables;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DataEditor;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.HardwareElements;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Plc;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tasks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tasks.TaskPreviousVersions;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Variables;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ProgrammingView;
-using JaldeMex.Automation.SoMachineBasic.Entities.LogicalObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.InputOutput;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.InputOutput.InputOutputAddresses;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.InputOutput.InputOutputAddresses.VariateurAddresses;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {
@@ -284,7 +271,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
             {
                 // Only the text "1" selects Append. Any other value, including an empty one,
                 // selects Rolling.
-                dataLogBlock.DataLoggingType = node["DataLogType"].InnerText == "1" ? Entities.PLCObjects.FunctionBlocks.DataLogging.DataLoggingType.Append : Entities.PLCObjects.FunctionBlocks.DataLogging.DataLoggingType.Rolling;
+                dataLogBlock.DataLoggingType = node["DataLogType"].InnerText == "1" ? JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DataLoggingType.Append : JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DataLoggingType.Rolling;
             }
             if (node["DataLogTimeStamp"] != null)
             {
@@ -386,7 +373,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     // A function is kept only if its name maps to a known type and its address
                     // parses as unsigned. Other functions are dropped without notice while the
                     // macro itself is still added.
-                    if (curMacroFunction.MacroFunctionType != MacroFunctionTypeEnum.UNKNOWN && childNode["MacFunctionAddress"] != null
+                    if (curMacroFunction.MacroFunctionType != MacroFunctionTypeEnum.NotAMacro && childNode["MacFunctionAddress"] != null
                         && uint.TryParse(childNode["MacFunctionAddress"].InnerText, out functionAddress))
                     {
                         curMacroFunction.Address = functionAddress;

@@ -10,18 +10,12 @@ using System.Text;
 using System.Windows;
 using System.Xml;
 
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ChangeDevice;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.HardwareHelpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ModuleInfo;
-using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Operand;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Upload;
-using JaldeMex.Automation.SoMachineBasic.Business.ProgramExport;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Macros;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
-using JaldeMex.Automation.SoMachineBasic.Business.Views;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
@@ -29,22 +23,15 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Xml;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonWrapper.DslWrapperService.DslContract;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FeildBusManagers;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IO;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.MemoryMapping;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.Services;
 
 using ICatalogueService = JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog.ICatalogueService;
 
 using Microsoft.Practices.ServiceLocation;
 
-using OpcMemoryManagementHelper = JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.MemoryMapping.OpcMemoryManagementHelper;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {
@@ -305,15 +292,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                 switch ((result & 0x6) >> 1)
                                                 {
                                                     case 1:
-                                                        projectDescriptor.SoftwareConfiguration.CpuBehavior.StringEndChar = PlcBehavior.StringEndChars.EndChar0;
+                                                        projectDescriptor.SoftwareConfiguration.CpuBehavior.StringEndChar = StringEndChars.EndChar0;
                                                         break;
 
                                                     case 2:
-                                                        projectDescriptor.SoftwareConfiguration.CpuBehavior.StringEndChar = PlcBehavior.StringEndChars.EndChars0Length;
+                                                        projectDescriptor.SoftwareConfiguration.CpuBehavior.StringEndChar = StringEndChars.EndChars0Length;
                                                         break;
 
                                                     default:
-                                                        projectDescriptor.SoftwareConfiguration.CpuBehavior.StringEndChar = PlcBehavior.StringEndChars.NoEndChar;
+                                                        projectDescriptor.SoftwareConfiguration.CpuBehavior.StringEndChar = StringEndChars.NoEndChar;
                                                         break;
                                                 }
                                             }
@@ -542,11 +529,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             int autoLoad = int.Parse(appTableSubNode.InnerText);
                                             if (autoLoad == 1)
                                             {
-                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = PlcBehavior.StartingModes.Auto;
+                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = StartingModes.Auto;
                                             }
                                             else if (autoLoad == 0)
                                             {
-                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = PlcBehavior.StartingModes.Identical;
+                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = StartingModes.Identical;
                                             }
                                         }
                                         else
@@ -559,20 +546,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             // exception is not caught in this method.
                                             if (int.Parse(appTableSubNode.InnerText) == 1)
                                             {
-                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = PlcBehavior.StartingModes.Auto;
+                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = StartingModes.Auto;
                                             }
                                             else if (int.Parse(appTableSubNode.InnerText) == 0)
                                             {
-                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = PlcBehavior.StartingModes.Empty;
+                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = StartingModes.Empty;
                                             }
                                             else if (int.Parse(appTableSubNode.InnerText) == 2)
                                             {
                                                 // if XTWR write connected device
-                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = PlcBehavior.StartingModes.Identical;
+                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = StartingModes.Identical;
                                             }
                                             else if (int.Parse(appTableSubNode.InnerText) == 3)
                                             {
-                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = PlcBehavior.StartingModes.Auto_Manual_Ehhanced;
+                                                projectDescriptor.SoftwareConfiguration.CpuBehavior.StartingMode = StartingModes.Auto_Manual_Ehhanced;
                                             }
                                         }
 
@@ -810,7 +797,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                 MacroConversionFlag projectContainsMacro = ProjectContainsMacro(projectDescriptor);
                 // Macro conversion needs a view to ask the user. With no attached view, macros
                 // stay in the program unconverted.
-                if (projectContainsMacro != MacroConversionFlag.Unknown && AttachedView != null)
+                if (projectContainsMacro != MacroConversionFlag.None && AttachedView != null)
                 {
                     var macroConversionFlag = AttachedView.AskMacroTypesAllowedToBeConverted(projectContainsMacro);
                     // Replacement runs only if the user allowed at least the Com or Drive macro

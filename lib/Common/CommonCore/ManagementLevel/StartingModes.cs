@@ -26,6 +26,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
         /// <summary>Starts in run even after an error.</summary>
         Forced = AutoRunForced,
         /// <summary>Starts in run with the application of the non-volatile memory.</summary>
-        Nvm = 4
+        Nvm = 4,
+        /// <summary>Starts in run, or as set by the run/stop input (enhanced automatic/manual start).</summary>
+        Auto_Manual_Ehhanced = 5
     }
 }

@@ -12,6 +12,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
         /// <summary>An end character.</summary>
         EndChar = 1,
         /// <summary>An end character.</summary>
-        EndChars = EndChar
+        EndChars = EndChar,
+        /// <summary>Strings end with a 0 character.</summary>
+        EndChar0 = EndChar,
+        /// <summary>Strings end with a 0 character and carry their length.</summary>
+        EndChars0Length = 2
     }
 }

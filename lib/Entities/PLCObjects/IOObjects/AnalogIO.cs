@@ -17,8 +17,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         private int _inputFilter;
         private bool _chartCalculation;
         private int _t;
-        private int _t1;
-        private int _t2;
+        private double _t1;
+        private double _t2;
         private int _r;
         private int _r1;
         private int _r2;
@@ -41,6 +41,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
                 }
             }
         }
+
+        /// <summary>
+        /// Gets or sets the channel type (voltage, current, thermistor …) chosen in the catalogue.
+        /// </summary>
+        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType Type { get; set; }
+
+        /// <summary>
+        /// Gets or sets the scope (range) of the channel type.
+        /// </summary>
+        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType Scope { get; set; }
 
         /// <summary>
         /// Gets or sets the monitored value.
@@ -157,7 +167,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the temperature T1 of a thermistor.
         /// </summary>
-        public int T1
+        public double T1
         {
             get { return _t1; }
             set
@@ -173,7 +183,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the temperature T2 of a thermistor.
         /// </summary>
-        public int T2
+        public double T2
         {
             get { return _t2; }
             set
@@ -307,6 +317,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
             InputFilter = source.InputFilter;
             ChartCalculation = source.ChartCalculation;
             T = source.T;
+            Type = source.Type;
+            Scope = source.Scope;
             T1 = source.T1;
             T2 = source.T2;
             R = source.R;

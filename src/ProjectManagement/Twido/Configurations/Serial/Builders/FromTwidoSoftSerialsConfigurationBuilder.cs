@@ -96,11 +96,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
                         if ((options.IsSecondConfiguration && (IsMasterCartridge || IsMasterSerialLine2)) ||
                             (!options.IsSecondConfiguration && IsMasterSerialLine1))
                         {
-                            serialLine.ModbusEntity.Addressing = Entities.PLCObjects.SerialLine.Addressing.Master;
+                            serialLine.ModbusEntity.Addressing = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Addressing.Master;
                         }
                         else
                         {
-                            serialLine.ModbusEntity.Addressing = Entities.PLCObjects.SerialLine.Addressing.Slave;
+                            serialLine.ModbusEntity.Addressing = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Addressing.Slave;
                         }
                     }
                     break;
@@ -217,7 +217,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
                     // settings.
                     if (options.TwidoConfiguration[serialLineIndex].Address == 0)
                     {
-                        serialLine.ModbusEntity.Addressing = Entities.PLCObjects.SerialLine.Addressing.Master;
+                        serialLine.ModbusEntity.Addressing = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Addressing.Master;
                     }
                     else
                     {
@@ -230,7 +230,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
                     // settings, not on the Modbus settings.
                     if (options.TwidoConfiguration[serialLineIndex].Address == 0)
                     {
-                        serialLine.DisplayEntity.Addressing = Entities.PLCObjects.SerialLine.Addressing.Master;
+                        serialLine.DisplayEntity.Addressing = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Addressing.Master;
                     }
                     else
                     {
