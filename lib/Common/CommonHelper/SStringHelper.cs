@@ -40,6 +40,53 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonHelper
         }
 
         /// <summary>
+        /// Gets the typed password of a stored form kept in a secure string.
+        /// </summary>
+        /// <param name="value">The stored form.</param>
+        public static string Decode(System.Security.SecureString value)
+        {
+            return Decode(ToUnsecureString(value));
+        }
+
+        /// <summary>
+        /// Puts a stored form into a read-only secure string, as the protection settings keep it.
+        /// </summary>
+        /// <param name="value">The stored form.</param>
+        public static System.Security.SecureString ToSecureString(this string value)
+        {
+            System.Security.SecureString secure = new System.Security.SecureString();
+            foreach (char c in value ?? string.Empty)
+            {
+                secure.AppendChar(c);
+            }
+
+            secure.MakeReadOnly();
+            return secure;
+        }
+
+        /// <summary>
+        /// Gets the text kept in a secure string; null gives an empty string.
+        /// </summary>
+        /// <param name="value">The secure string.</param>
+        public static string ToUnsecureString(System.Security.SecureString value)
+        {
+            if (value == null || value.Length == 0)
+            {
+                return string.Empty;
+            }
+
+            System.IntPtr pointer = System.Runtime.InteropServices.Marshal.SecureStringToGlobalAllocUnicode(value);
+            try
+            {
+                return System.Runtime.InteropServices.Marshal.PtrToStringUni(pointer);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.ZeroFreeGlobalAllocUnicode(pointer);
+            }
+        }
+
+        /// <summary>
         /// Gets a value indicating whether a stored form holds a password.
         /// </summary>
         /// <param name="value">The stored form.</param>

@@ -29,7 +29,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
         /// <param name="loopCondLabelRelations"></param>
         /// <param name="instruction"></param>
         /// <returns></returns>
-        private static string ConvertToLoopOrCond(List<LoopCondLabelRelation> loopCondLabelRelations, string instruction)
+        private static string ConvertToLoopOrCond(IEnumerable<LoopCondLabelRelation> loopCondLabelRelations, string instruction)
         {
             // Only label definitions ("%L…") and conditional jumps ("JMPC…") can map to a loop or
             // condition; any other instruction falls through and is returned unchanged.

@@ -634,7 +634,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                         // Protection in the AppTable. If Protection is read
                                                         // first, Password is still null and nothing is
                                                         // derived.
-                                                        projectDescriptor.GlobalProperties.ApplicationProtection.Password = EncryptionHelper.EncryptSha256Salted(SStringHelper.Decode(projectDescriptor.GlobalProperties.ProjectProtection.Password)).Initialize();
+                                                        projectDescriptor.GlobalProperties.ApplicationProtection.Password = EncryptionHelper.EncryptSha256Salted(SStringHelper.Decode(projectDescriptor.GlobalProperties.ProjectProtection.Password)).Initialize().ToSecureString();
                                                     }
                                                 }
                                                 else
@@ -661,7 +661,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             // goes to the else branch, which clears the
                                             // application password, not the project password.
                                             string pass = DecryptPasswd(appTableSubNode.InnerText);
-                                            projectDescriptor.GlobalProperties.ProjectProtection.Password = pass.Initialize();
+                                            projectDescriptor.GlobalProperties.ProjectProtection.Password = pass.Initialize().ToSecureString();
 
                                             if (!string.IsNullOrEmpty(pass))
                                             {

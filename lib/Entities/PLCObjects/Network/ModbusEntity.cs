@@ -17,8 +17,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         private bool _modbusServerEnabled;
         private bool _isIoScanner;
         private int? _unitId;
-        private bool _holdingRegister;
-        private bool _inputRegister;
+        private int _holdingRegister;
+        private int _inputRegister;
         private string _ipMasterAddress;
         private int _slavePort = 502;
         private bool _useTimeout;
@@ -78,7 +78,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         /// <summary>
         /// Gets or sets whether the holding registers are mapped.
         /// </summary>
-        public bool HoldingRegister
+        public int HoldingRegister
         {
             get { return _holdingRegister; }
             set
@@ -94,7 +94,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         /// <summary>
         /// Gets or sets whether the input registers are mapped.
         /// </summary>
-        public bool InputRegister
+        public int InputRegister
         {
             get { return _inputRegister; }
             set

@@ -16,7 +16,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         private Parity _parity = Parity.Even;
         private DataBits _dataBits = DataBits.D8;
         private StopBits _stopBits = StopBits.One;
-        private bool _polarization;
+        private JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType _polarization;
         private Protocol _protocol = Protocol.ModbusRtu;
         private int _responseTime = 1000;
         private int _timeBetweenFrames = 10;
@@ -108,9 +108,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         }
 
         /// <summary>
-        /// Gets or sets whether the line is polarized.
+        /// Gets or sets the polarization of the line (one of the catalogue's supported polarizations).
         /// </summary>
-        public bool Polarization
+        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType Polarization
         {
             get { return _polarization; }
             set

@@ -16,8 +16,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
 
         private bool _isConfigured;
         private bool _probeEventWindowOnly;
-        private int _firstPosition;
-        private int _lastPosition;
+        private string _firstPosition;
+        private string _lastPosition;
         private ObservableCollection<MotionStep> _motionSteps = new ObservableCollection<MotionStep>();
 
         #endregion
@@ -71,7 +71,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the first position.
         /// </summary>
-        public int FirstPosition
+        public string FirstPosition
         {
             get { return _firstPosition; }
             set
@@ -87,7 +87,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the last position.
         /// </summary>
-        public int LastPosition
+        public string LastPosition
         {
             get { return _lastPosition; }
             set
