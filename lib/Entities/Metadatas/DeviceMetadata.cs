@@ -32,11 +32,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Metadatas
         /// <summary>Name of the device.</summary>
         public string Name { get; set; }
 
-        /// <summary>Input module flag of the device.</summary>
-        public bool InputModule { get; set; }
+        /// <summary>Input mode of the device (analog modules).</summary>
+        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType InputModule { get; set; }
 
-        /// <summary>Output module flag of the device.</summary>
-        public bool OutputModule { get; set; }
+        /// <summary>Output mode of the device (analog modules).</summary>
+        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType OutputModule { get; set; }
 
         /// <summary>Analog inputs.</summary>
         public List<AnalogIO> AnalogInput { get; set; }
