@@ -224,10 +224,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     ModuleExtensionObject module = new ModuleExtensionObject { Reference = reference, Index = index };
                     _tempModules.Add(module);
 
-                    // The fallback mask of the outputs is applied by LoadDevices, keyed by the
-                    // 1-based position of the module.
+                    // The fallback mask of the outputs is applied by LoadDevices after an upload,
+                    // keyed by the 1-based position of the module.
                     int mask;
-                    if (TryGetChildInt(node, TwidoNodesName.ExpModuleQfallBackTag, out mask) && mask >= 0)
+                    if (_fromUpload && TryGetChildInt(node, TwidoNodesName.ExpModuleQfallBackTag, out mask) && mask >= 0)
                     {
                         _fallBackMaskDictionnary[_tempModules.Count] = (uint)mask;
                     }
@@ -281,13 +281,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
         }
 
         /// <summary>
-        /// Reads the fallback values of the base digital outputs.
+        /// Reads the fallback values of the base digital outputs (the output state mask of the node).
         /// </summary>
         private static void ParseBaseDigitalOutputs(ProjectDescriptor projectDescriptor, XmlNode node)
         {
             IList<DiscretOutput> outputs = projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalOutputs;
             int mask;
-            if (TryGetChildInt(node, TwidoNodesName.BDOFallbackMaskTag, out mask))
+            if (TryGetChildInt(node, TwidoNodesName.BdoOutputStatTag, out mask))
             {
                 // Bit n gives the fallback value of output n.
                 for (int i = 0; i < outputs.Count && i < 32; i++)
