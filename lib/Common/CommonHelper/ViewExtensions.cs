@@ -24,6 +24,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonHelper
         }
 
         /// <summary>
+        /// Runs an action on the view when a view is attached, on the main thread or on the calling one.
+        /// </summary>
+        /// <typeparam name="TView">The interface of the view.</typeparam>
+        /// <param name="view">The view, or null.</param>
+        /// <param name="action">The action.</param>
+        /// <param name="inMainThread">True to run the action on the main thread.</param>
+        public static void Execute<TView>(this TView view, Action<TView> action, bool inMainThread) where TView : class
+        {
+            if (view == null)
+            {
+                return;
+            }
+            if (inMainThread)
+            {
+                AsyncHelper.ExecuteActionInMainThread(() => action(view));
+            }
+            else
+            {
+                action(view);
+            }
+        }
+
+        /// <summary>
         /// Runs a function on the view when a view is attached and returns its result.
         /// </summary>
         /// <typeparam name="TView">The interface of the view.</typeparam>

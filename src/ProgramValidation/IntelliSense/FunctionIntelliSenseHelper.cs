@@ -7,6 +7,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.IntelliSense
 {
