@@ -184,7 +184,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // several FOR lines every entity ends up with the last one.
             foreach (var ladderEntity in ladderEntities.Where(i => i.ElementType == ProgramElementTypes.ForLoop))
             {
-                var forInstruction = correctedInstructionList.Where(ld => ld.StartsWith(InstructionConstants.ForInstructionPrefix));
+                var forInstruction = correctedInstructionList.Where(ld => ld.StartsWith(InstructionConstants.ForInstruction));
                 foreach (var s in forInstruction)
                 {
                     string item;

@@ -464,7 +464,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         /// </summary>
         public void CleanInDepth()
         {
-            ((IDirtyViewModel)this).SetClean();
+            SetClean();
             // Children are cleaned after this object, so once the call returns DeepDirty is false
             // everywhere.
             _hscFrequencyMeterTypeViewModel.CleanInDepth();
@@ -721,7 +721,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             {
                 ModelTypeToViewModelType();
             }
-            ((IDirtyViewModel)this).SetClean();
+            SetClean();
         }
 
         #endregion

@@ -6,7 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     /// Boolean input pin of a function block.
     /// </summary>
     [Serializable]
-    public class FbInputElement : FbElementBase
+    public class FbInputElement : FbElementBase, IFunctionBlockInputElement
     {
         /// <summary>
         /// Creates an unnamed input (for serialization).
@@ -23,5 +23,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
             : base(id, visibleName, KindOfFunctionBlockElement.Input)
         {
         }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the input is the block's entry point.
+        /// </summary>
+        public bool IsEntryPoint { get; set; }
     }
 }

@@ -123,9 +123,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         /// <summary>
         /// Sets the call depth.
         /// </summary>
-        public void SetDepth(int depth)
+        /// <returns>True when the depth changed.</returns>
+        public bool SetDepth(int depth)
         {
+            if (Depth == depth)
+            {
+                return false;
+            }
             Depth = depth;
+            return true;
         }
 
         /// <summary>

@@ -170,6 +170,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder
         }
 
         /// <summary>
+        /// True when <paramref name="other"/> is a cell with the same element, position, wiring and
+        /// texts and, when <paramref name="checkId"/> is true, the same identity too.
+        /// </summary>
+        /// <param name="other">The cell to compare with.</param>
+        /// <param name="checkId">True to require the same <see cref="EntityId.Id"/>.</param>
+        public bool Equals(LadderEntity other, bool checkId)
+        {
+            return Equals(other) && (!checkId || Id == other.Id);
+        }
+
+        /// <summary>
         /// Hash of the compared values.
         /// </summary>
         public override int GetHashCode()
