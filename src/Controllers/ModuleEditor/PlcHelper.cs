@@ -10,6 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+    using PlcBehavior = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;

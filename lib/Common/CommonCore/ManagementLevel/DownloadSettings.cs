@@ -19,6 +19,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
         private bool _downloadCompanyProperties = true;
         private bool _downloadFrontPageProperties = true;
         private bool _downloadWatchLists = true;
+        private bool _resetMemories;
 
         #endregion
 
@@ -80,6 +81,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
             set { if (_downloadWatchLists != value) { _downloadWatchLists = value; RaisePropertyChanged("DownloadWatchLists"); } }
         }
 
+        /// <summary>Gets or sets whether the memories of the controller are reset by the download.</summary>
+        public bool ResetMemories
+        {
+            get { return _resetMemories; }
+            set { if (_resetMemories != value) { _resetMemories = value; RaisePropertyChanged("ResetMemories"); } }
+        }
+
         #endregion
 
         #region Methods
@@ -107,6 +115,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
             DownloadCompanyProperties = source.DownloadCompanyProperties;
             DownloadFrontPageProperties = source.DownloadFrontPageProperties;
             DownloadWatchLists = source.DownloadWatchLists;
+            ResetMemories = source.ResetMemories;
         }
 
         #endregion

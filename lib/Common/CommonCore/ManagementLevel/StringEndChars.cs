@@ -1,7 +1,7 @@
 namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
 {
     /// <summary>
-    /// How strings end in memory.
+    /// How strings end in memory (bits 1-2 of the controller's global flags).
     /// </summary>
     public enum StringEndChars
     {
@@ -9,9 +9,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
         None = 0,
         /// <summary>No end character.</summary>
         NoEndChar = None,
-        /// <summary>An end character.</summary>
-        EndChar = 1,
-        /// <summary>An end character.</summary>
-        EndChars = EndChar
+        /// <summary>The string ends with a 0 character.</summary>
+        EndChar0 = 1,
+        /// <summary>The string ends with a 0 character and carries its length.</summary>
+        EndChars0Length = 2
     }
 }

@@ -28,5 +28,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo
         /// Gets the value after the change.
         /// </summary>
         public T NewValue { get; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the change is to rebuild the IL of the program
+        /// (true unless the sender says otherwise).
+        /// </summary>
+        public bool DoBuildIl { get; set; } = true;
     }
 }

@@ -48,6 +48,64 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography
         }
 
         /// <summary>
+        /// Encrypts data with the key of the open protected project (AES-256, CBC); the random
+        /// initialization vector leads the result.
+        /// </summary>
+        /// <param name="data">The clear data.</param>
+        public static byte[] Encrypt(byte[] data)
+        {
+            using (var aes = CreateAes())
+            {
+                aes.GenerateIV();
+                using (var encryptor = aes.CreateEncryptor())
+                {
+                    byte[] cipher = encryptor.TransformFinalBlock(data, 0, data.Length);
+                    var result = new byte[aes.IV.Length + cipher.Length];
+                    Buffer.BlockCopy(aes.IV, 0, result, 0, aes.IV.Length);
+                    Buffer.BlockCopy(cipher, 0, result, aes.IV.Length, cipher.Length);
+                    return result;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Decrypts data that <see cref="Encrypt"/> gave, with the key of the open protected project.
+        /// </summary>
+        /// <param name="data">The encrypted data.</param>
+        /// <exception cref="CryptographicException">The key is not the one the data was encrypted with.</exception>
+        public static byte[] Decrypt(byte[] data)
+        {
+            using (var aes = CreateAes())
+            {
+                int ivLength = aes.BlockSize / 8;
+                if (data == null || data.Length < ivLength)
+                {
+                    throw new CryptographicException("The encrypted data is too short.");
+                }
+                var iv = new byte[ivLength];
+                Buffer.BlockCopy(data, 0, iv, 0, ivLength);
+                aes.IV = iv;
+                using (var decryptor = aes.CreateDecryptor())
+                {
+                    return decryptor.TransformFinalBlock(data, ivLength, data.Length - ivLength);
+                }
+            }
+        }
+
+        private static Aes CreateAes()
+        {
+            if (Key == null)
+            {
+                throw new InvalidOperationException("No encryption key is set.");
+            }
+            var aes = Aes.Create();
+            aes.Mode = CipherMode.CBC;
+            aes.Padding = PaddingMode.PKCS7;
+            aes.Key = Key;
+            return aes;
+        }
+
+        /// <summary>
         /// Forgets the key.
         /// </summary>
         public static void ResetKey()

@@ -12,6 +12,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using Microsoft.Practices.ServiceLocation;
     using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
     using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
+    using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
 
     /// <summary>
     /// This class handles the logic behind the IoScannerChannelAdvancedAssistant view.
