@@ -1,22 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock
 {
     /// <summary>
-    /// A function block declared inside a user function block (a local timer, counter, …): its
-    /// type, its address in the block and the pins of its kind.
+    /// A function block declared inside a user function block (a local timer, counter, …): a PLC
+    /// object whose address is its address in the block, with its type and the pins of its kind.
     /// </summary>
     [Serializable]
-    public class TemplateFunctionBlock : EntityId
+    public class TemplateFunctionBlock : BasePlcObject
     {
-        private string _address;
-        private int _index;
-        private string _comment;
-
         /// <summary>Creates an empty template.</summary>
         public TemplateFunctionBlock()
         {
@@ -40,27 +37,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
             ExtensionsWord = new List<string>(source.ExtensionsWord);
             ExtensionsDoubleWord = new List<string>(source.ExtensionsDoubleWord);
             InternalFunctionBlock = source.InternalFunctionBlock;
-        }
-
-        /// <summary>Address of the block in the user function block (%name + template address).</summary>
-        public string Address
-        {
-            get { return _address; }
-            set { SetProperty(ref _address, value, "Address"); }
-        }
-
-        /// <summary>Index of the block among the local blocks of its kind.</summary>
-        public int Index
-        {
-            get { return _index; }
-            set { SetProperty(ref _index, value, "Index"); }
-        }
-
-        /// <summary>Comment of the block.</summary>
-        public string Comment
-        {
-            get { return _comment; }
-            set { SetProperty(ref _comment, value, "Comment"); }
         }
 
         /// <summary>Kind of the function block.</summary>

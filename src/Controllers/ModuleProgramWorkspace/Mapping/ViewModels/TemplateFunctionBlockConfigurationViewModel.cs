@@ -8,8 +8,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
 
-using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Constants.Namespaces;
-using JaldeMex.Automation.SoMachineBasic.Entities.Decorator;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
