@@ -42,8 +42,6 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Exceptions;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using System.IO;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonWrapper;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Input;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility.Services;
@@ -51,7 +49,6 @@ using LibUsbDotNet.Main;
 using JaldeMex.Platform.DigitalSignatures.Tools;
 using System.ServiceProcess;
 using System.Globalization;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.Persistence;
 using System.IO.Ports;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
