@@ -1,26 +1,11 @@
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.TreeItemViewModels.IoScannerItems;
-using JaldeMex.Automation.SoMachineBasic.Business.Properties;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
-using JaldeMex.Automation.SoMachineBasic.Entities.Symbols;
-using JaldeMex.Automation.SoMachineBasic.Entities.Symbols.Variables;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.UserLibraryVersionHelpers;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.FileVerification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Interfaces.Clean;
-using JaldeMex.Automation.SoMachineBasic.Entities.InstanceHolders;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Struct;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Typing;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Devices.LMI;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.FunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
-using JaldeMex.Automation.SoMachineBasic.ServiceInformationManagement;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 {

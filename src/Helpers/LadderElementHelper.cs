@@ -1,23 +1,9 @@
-using JaldeMex.Automation.SoMachineBasic.Entities.Enumerations;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Devices.KCO;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Rung.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
-using JaldeMex.Automation.SoMachineBasic.Entities.Core.Epm;
-using JaldeMex.Automation.SoMachineBasic.Entities.Motion.MotionParameters;
-using JaldeMex.Automation.SoMachineBasic.Entities.PersistentStorage.Epm;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Function;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Struct;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Typing;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
-using JaldeMex.Automation.SoMachineBasic.Entities.Project;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Library;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers

@@ -1,21 +1,13 @@
 using System.Collections.Generic;
-using JaldeMex.Automation.SoMachineBasic.BusinessCatalog.BaseClasses;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper.Image;
-using JaldeMex.Automation.SoMachineBasic.Controls.Helper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DevicePIN;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility.Files;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility.RegionalSetting;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonConstants;
-using JaldeMex.Automation.SoMachineBasic.Services.BrickAvailabilityService;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
 {

@@ -4,37 +4,22 @@ using System.Reflection;
 using System.ServiceProcess;
 using LibUsbDotNet;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.IoScannerConfiguration;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Context;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ProjectExchangeController;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ConfigurationMode;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.CustomerSoftware.IdqsFoundations;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Lad;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Ld;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Services;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Types;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Types.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.GlobalVariables;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Ethernet;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ErrorLogger;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables.PdeVariables;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Debugger;
 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport

@@ -4,20 +4,14 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Collections.Generic;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.PropertyPages;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Relocation;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.SimulatorManualOperation;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommunicationTraffic;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.PlcMemoryMapping;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Common;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
@@ -26,7 +20,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Bases;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection

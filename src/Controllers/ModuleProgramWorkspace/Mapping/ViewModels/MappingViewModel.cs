@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.CommonView;
-using JaldeMex.Automation.SoMachineBasic.Common.Constants;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels
 {
