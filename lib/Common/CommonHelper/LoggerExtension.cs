@@ -39,9 +39,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonHelper
             LoggerOf(source).LogError(message, args);
         }
 
+        /// <summary>
+        /// Logs a warning for the object in the duration (timing) log.
+        /// </summary>
+        public static void LogDurationWarn<T>(this T source, string message, params object[] args)
+        {
+            LoggerManager.Get("Duration." + NameOf(source)).LogWarn(message, args);
+        }
+
         private static ILogger LoggerOf<T>(T source)
         {
-            return LoggerManager.Get(source != null ? source.GetType().Name : typeof(T).Name);
+            return LoggerManager.Get(NameOf(source));
+        }
+
+        private static string NameOf<T>(T source)
+        {
+            return source != null ? source.GetType().Name : typeof(T).Name;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
     [Serializable]
     public class GrafcetPou : ProgramOrganizationUnits
     {
-        private readonly ObservableCollection<IGrafcetElement> _elements = new ObservableCollection<IGrafcetElement>();
+        private ObservableCollection<IGrafcetElement> _elements = new ObservableCollection<IGrafcetElement>();
 
         /// <summary>Creates an empty chart.</summary>
         public GrafcetPou()
@@ -79,6 +79,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
         public ObservableCollection<IGrafcetElement> Elements
         {
             get { return _elements; }
+            set
+            {
+                _elements = value ?? new ObservableCollection<IGrafcetElement>();
+                RaisePropertyChanged("Elements");
+            }
         }
 
         /// <summary>The POUs of the steps and of the transitions.</summary>
