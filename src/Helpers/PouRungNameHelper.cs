@@ -4,11 +4,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
     using System.Globalization;
     using System.Linq;
     using Common.CommonResources;
+    using Entities;
     using Entities.Program.Pou;
     using Entities.Program.Pou.Grafcet;
     using Entities.Program.Pou.IlLadder;
     using Microsoft.Practices.ServiceLocation;
     using OperationParser;
+    using Parser = JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
     using Services.Program;
 
     /// <summary>
