@@ -10,6 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
     using Entities.Program.Pou.IlLadder;
     using Microsoft.Practices.ServiceLocation;
     using OperationParser;
+    using Parser = JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
     using Services.Program;
 
     /// <summary>

@@ -19,6 +19,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using PlcBehavior = JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Xml;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
@@ -634,7 +635,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                         // Protection in the AppTable. If Protection is read
                                                         // first, Password is still null and nothing is
                                                         // derived.
-                                                        projectDescriptor.GlobalProperties.ApplicationProtection.Password = EncryptionHelper.EncryptSha256Salted(SStringHelper.Decode(projectDescriptor.GlobalProperties.ProjectProtection.Password)).Initialize().ToSecureString();
+                                                        projectDescriptor.GlobalProperties.ApplicationProtection.Password = EncryptionHelper.EncryptSha256Salted(SStringHelper.Decode(projectDescriptor.GlobalProperties.ProjectProtection.Password)).Initialize();
                                                     }
                                                 }
                                                 else
@@ -661,7 +662,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             // goes to the else branch, which clears the
                                             // application password, not the project password.
                                             string pass = DecryptPasswd(appTableSubNode.InnerText);
-                                            projectDescriptor.GlobalProperties.ProjectProtection.Password = pass.Initialize().ToSecureString();
+                                            projectDescriptor.GlobalProperties.ProjectProtection.Password = pass.Initialize();
 
                                             if (!string.IsNullOrEmpty(pass))
                                             {
