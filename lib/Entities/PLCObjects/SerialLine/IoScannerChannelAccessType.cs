@@ -52,6 +52,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>StaticRegisterPerCommand access.</summary>
         StaticRegisterPerCommand = 22,
         /// <summary>StaticRegisterToggle access.</summary>
-        StaticRegisterToggle = 23
+        StaticRegisterToggle = 23,
+        /// <summary>Write multiple registers done by a read/write multiple registers request.</summary>
+        WriteMultipleRegisters__With_ReadWriteRegister = 24,
+        /// <summary>Legacy digital read (bits to %IN).</summary>
+        Digital_Read = 25,
+        /// <summary>Legacy digital write (bits from %QN).</summary>
+        Digital_Write = 26,
+        /// <summary>Legacy analog read (registers to %IWN).</summary>
+        Analog_Read = 27,
+        /// <summary>Legacy analog write (registers from %QWN).</summary>
+        Analog_Write = 28,
+        /// <summary>Legacy analog read and write (%IWN and %QWN).</summary>
+        Analog_Read_Write = 29,
+        /// <summary>Read coils, function code 01 (bits to %IN).</summary>
+        Coils_FC_01 = 30,
+        /// <summary>Write multiple coils, function code 15 (bits from %QN).</summary>
+        Coils_FC_15 = 31,
+        /// <summary>Read input registers, function code 04 (registers to %IWN).</summary>
+        Registers_FC_04 = 32,
+        /// <summary>Write multiple registers, function code 16 (registers from %QWN).</summary>
+        Registers_FC_16 = 33
     }
 }

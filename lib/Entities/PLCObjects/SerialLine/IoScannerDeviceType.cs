@@ -33,6 +33,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         PreferredDevice = 12,
         /// <summary>SERIALLINE device.</summary>
         SERIALLINE = 13,
+        /// <summary>Serial line master device (the same as <see cref="SERIALLINE"/>).</summary>
+        SERIALLINE_MASTER = SERIALLINE,
         /// <summary>SerialLineNimBaseDevice device.</summary>
         SerialLineNimBaseDevice = 14,
         /// <summary>TCP device.</summary>
