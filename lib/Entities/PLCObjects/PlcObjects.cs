@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
     /// custom symbols …), found by address or by symbol. The index is rebuilt when the project is
     /// (re)loaded or an object collection is resized through <see cref="UpdateCollection{T}"/>.
     /// </summary>
-    public class PlcObjects : IDisposable
+    public partial class PlcObjects : IDisposable
     {
         #region Fields
 
