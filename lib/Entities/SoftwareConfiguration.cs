@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using System.Linq;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
@@ -207,7 +208,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         public ObservableCollection<SystemBit> SystemBits { get; set; } = new ObservableCollection<SystemBit>();
 
         /// <summary>Gets the system words (%SW).</summary>
-        public ObservableCollection<SystemWord> SystemWords { get; set; } = new ObservableCollection<SystemWord>();
+        public ObservableCollectionExtended<SystemWord> SystemWords { get; set; } = new ObservableCollectionExtended<SystemWord>();
 
         /// <summary>Gets the Grafcet step bits (%X).</summary>
         public ObservableCollection<GrafcetStep> GrafcetSteps { get; set; } = new ObservableCollection<GrafcetStep>();

@@ -1,4 +1,5 @@
 using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
 {
@@ -790,6 +791,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
                 }
             }
         }
+
+        /// <summary>
+        /// Gets or sets the I/O mappings of the pulse generators.
+        /// </summary>
+        public PtoIoMappingCollection PtoIoMappingCollection { get; set; } = new PtoIoMappingCollection();
+
+        /// <summary>
+        /// Gets or sets the motion capabilities of the pulse train outputs.
+        /// </summary>
+        public PtoConfiguration PtoConfiguration { get; set; } = new PtoConfiguration();
 
         /// <summary>
         /// Takes the values of another technical configuration.

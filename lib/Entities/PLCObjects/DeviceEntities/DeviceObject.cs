@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
@@ -589,7 +590,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         /// <summary>
         /// Gets or sets the pulse generators.
         /// </summary>
-        public ObservableCollection<PulseTrainOutput> PulseTrainOutputs { get; set; } = new ObservableCollection<PulseTrainOutput>();
+        public ObservableCollectionExtended<PulseTrainOutput> PulseTrainOutputs { get; set; } = new ObservableCollectionExtended<PulseTrainOutput>();
         /// <summary>
         /// Removes the device's objects from use: every I/O and block is disposed so its
         /// subscribers let go of it.

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using System.Collections.ObjectModel;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
@@ -126,7 +127,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
             AnalogInputsStatus = Copy(source.AnalogInputsStatus);
             AnalogOutputsStatus = Copy(source.AnalogOutputsStatus);
             HighSpeedCounters = Copy(source.HighSpeedCounters);
-            PulseTrainOutputs = Copy(source.PulseTrainOutputs);
+            PulseTrainOutputs = new ObservableCollectionExtended<IOObjects.PulseTrainOutput>(Copy(source.PulseTrainOutputs));
         }
 
         /// <summary>

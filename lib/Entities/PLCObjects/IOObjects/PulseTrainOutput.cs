@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 
@@ -10,6 +11,75 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
     [Serializable]
     public class PulseTrainOutput : BasePlcObject, IDoubleWordFunctionBlock
     {
+        #region Pin names
+
+        /// <summary>
+        /// Names of the input pins of the pulse (PLS) block.
+        /// </summary>
+        public static readonly IList<string> PulseInputs = Names("IN", "R");
+
+        /// <summary>
+        /// Names of the output pins of the pulse (PLS) block.
+        /// </summary>
+        public static readonly IList<string> PulseOutputs = Names("Q", "D");
+
+        /// <summary>
+        /// Names of the word extensions of the pulse (PLS) block.
+        /// </summary>
+        public static readonly IList<string> PulseExtensionsWord = Names("P", "N");
+
+        /// <summary>
+        /// Names of the double word extensions of the pulse (PLS) block.
+        /// </summary>
+        public static readonly IList<string> PulseExtensionsDoubleWord = Names("PD", "ND");
+
+        /// <summary>
+        /// Names of the input pins of the pulse width modulation (PWM) block.
+        /// </summary>
+        public static readonly IList<string> PulseWidthModulationInputs = Names("IN");
+
+        /// <summary>
+        /// Names of the output pins of the pulse width modulation (PWM) block (it has none).
+        /// </summary>
+        public static readonly IList<string> PulseWidthModulationOutputs = Names();
+
+        /// <summary>
+        /// Names of the word extensions of the pulse width modulation (PWM) block.
+        /// </summary>
+        public static readonly IList<string> PulseWidthModulationExtensionsWord = Names("P", "R");
+
+        /// <summary>
+        /// Names of the double word extensions of the pulse width modulation (PWM) block (it has none).
+        /// </summary>
+        public static readonly IList<string> PulseWidthModulationExtensionsDoubleWord = Names();
+
+        /// <summary>
+        /// Names of the input pins of the frequency generator (FREQGEN) block.
+        /// </summary>
+        public static readonly IList<string> FrequencyGeneratorInputs = Names("IN");
+
+        /// <summary>
+        /// Names of the output pins of the frequency generator (FREQGEN) block.
+        /// </summary>
+        public static readonly IList<string> FrequencyGeneratorOutputs = Names("BUSY", "ERROR", "INFREQ");
+
+        /// <summary>
+        /// Names of the word extensions of the frequency generator (FREQGEN) block (it has none).
+        /// </summary>
+        public static readonly IList<string> FrequencyGeneratorExtensionsWord = Names();
+
+        /// <summary>
+        /// Names of the double word extensions of the frequency generator (FREQGEN) block.
+        /// </summary>
+        public static readonly IList<string> FrequencyGeneratorExtensionsDoubleWord = Names("FREQ");
+
+        private static IList<string> Names(params string[] names)
+        {
+            return Array.AsReadOnly(names);
+        }
+
+        #endregion
+
         #region Fields
 
         private PtoTypeEnum _type;
