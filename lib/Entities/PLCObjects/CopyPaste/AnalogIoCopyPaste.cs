@@ -10,6 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
     public class AnalogIoCopyPaste : BaseEntity
     {
         private AnalogIO _analogIo;
+        private string _reference;
 
         /// <summary>
         /// Gets or sets the channel.
@@ -23,6 +24,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
                 {
                     _analogIo = value;
                     RaisePropertyChanged("AnalogIo");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the catalogue reference of the device the configuration was copied from.
+        /// </summary>
+        public string Reference
+        {
+            get { return _reference; }
+            set
+            {
+                if (_reference != value)
+                {
+                    _reference = value;
+                    RaisePropertyChanged("Reference");
                 }
             }
         }

@@ -10,6 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
     public class EthernetCopyPaste : BaseEntity
     {
         private EthernetEntity _ethernetEntity;
+        private string _reference;
 
         /// <summary>
         /// Gets or sets the Ethernet configuration.
@@ -23,6 +24,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
                 {
                     _ethernetEntity = value;
                     RaisePropertyChanged("EthernetEntity");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the catalogue reference of the device the configuration was copied from.
+        /// </summary>
+        public string Reference
+        {
+            get { return _reference; }
+            set
+            {
+                if (_reference != value)
+                {
+                    _reference = value;
+                    RaisePropertyChanged("Reference");
                 }
             }
         }

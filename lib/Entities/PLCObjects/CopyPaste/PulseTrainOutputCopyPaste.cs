@@ -11,6 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
     public class PulseTrainOutputCopyPaste : BaseEntity
     {
         private PulseTrainOutput _pulseTrainOutput;
+        private string _reference;
 
         /// <summary>
         /// Gets or sets the pulse generator.
@@ -24,6 +25,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
                 {
                     _pulseTrainOutput = value;
                     RaisePropertyChanged("PulseTrainOutput");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the catalogue reference of the device the configuration was copied from.
+        /// </summary>
+        public string Reference
+        {
+            get { return _reference; }
+            set
+            {
+                if (_reference != value)
+                {
+                    _reference = value;
+                    RaisePropertyChanged("Reference");
                 }
             }
         }

@@ -10,6 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
     public class SerialLineCopyPaste : BaseEntity
     {
         private SerialLineEntity _serialLineEntity;
+        private string _reference;
         private SerialLineIoScannerEntity _serialLineIoScannerEntity;
 
         /// <summary>
@@ -40,6 +41,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.CopyPaste
                 {
                     _serialLineIoScannerEntity = value;
                     RaisePropertyChanged("SerialLineIoScannerEntity");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the catalogue reference of the device the configuration was copied from.
+        /// </summary>
+        public string Reference
+        {
+            get { return _reference; }
+            set
+            {
+                if (_reference != value)
+                {
+                    _reference = value;
+                    RaisePropertyChanged("Reference");
                 }
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
@@ -46,6 +47,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         private int _sl1TranslationY;
         private int _sl1SizeX;
         private int _sl1SizeY;
+        private DynamiqueEnumType _inputModule;
+        private DynamiqueEnumType _outputModule;
 
         /// <summary>
         /// Gets or sets the catalogue reference.
@@ -555,6 +558,38 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
                 {
                     _sl1SizeY = value;
                     RaisePropertyChanged("Sl1SizeY");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the operating mode of the analog inputs (a module type of the catalogue).
+        /// </summary>
+        public DynamiqueEnumType InputModule
+        {
+            get { return _inputModule; }
+            set
+            {
+                if (!Equals(_inputModule, value))
+                {
+                    _inputModule = value;
+                    RaisePropertyChanged("InputModule");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the operating mode of the analog outputs (a module type of the catalogue).
+        /// </summary>
+        public DynamiqueEnumType OutputModule
+        {
+            get { return _outputModule; }
+            set
+            {
+                if (!Equals(_outputModule, value))
+                {
+                    _outputModule = value;
+                    RaisePropertyChanged("OutputModule");
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
@@ -25,6 +26,57 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         private int _b;
         private int _activation;
         private int _reactivation;
+        private DynamiqueEnumType _type;
+        private DynamiqueEnumType _scope;
+        private DynamiqueEnumType _sampling;
+
+        /// <summary>
+        /// Gets or sets the type of the channel (voltage, current, temperature …), a value of the catalogue.
+        /// </summary>
+        public DynamiqueEnumType Type
+        {
+            get { return _type; }
+            set
+            {
+                if (!Equals(_type, value))
+                {
+                    _type = value;
+                    RaisePropertyChanged("Type");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the range of the channel, a value of the catalogue.
+        /// </summary>
+        public DynamiqueEnumType Scope
+        {
+            get { return _scope; }
+            set
+            {
+                if (!Equals(_scope, value))
+                {
+                    _scope = value;
+                    RaisePropertyChanged("Scope");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the sampling of the channel, a value of the catalogue.
+        /// </summary>
+        public DynamiqueEnumType Sampling
+        {
+            get { return _sampling; }
+            set
+            {
+                if (!Equals(_sampling, value))
+                {
+                    _sampling = value;
+                    RaisePropertyChanged("Sampling");
+                }
+            }
+        }
 
         /// <summary>
         /// Gets or sets whether the channel is an input.
@@ -301,6 +353,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
                 return;
             }
 
+            Type = source.Type;
+            Scope = source.Scope;
+            Sampling = source.Sampling;
             Minimum = source.Minimum;
             Maximum = source.Maximum;
             FallbackValue = source.FallbackValue;
@@ -315,6 +370,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
             B = source.B;
             Activation = source.Activation;
             Reactivation = source.Reactivation;
+        }
+
+        /// <summary>
+        /// Marks the channel unchanged.
+        /// </summary>
+        public void SetClean()
+        {
+            SetDeepClean();
         }
 
         /// <summary>

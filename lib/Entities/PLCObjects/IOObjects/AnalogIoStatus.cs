@@ -45,5 +45,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
                 }
             }
         }
+
+        /// <summary>
+        /// Takes symbol and comment of another status word.
+        /// </summary>
+        public void Load(AnalogIoStatus source)
+        {
+            if (source != null)
+            {
+                LoadSymbolAndComment(source);
+            }
+        }
     }
 }

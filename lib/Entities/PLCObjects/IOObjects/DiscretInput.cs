@@ -188,5 +188,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
                    && string.IsNullOrEmpty(SubroutineNumber);
         }
 
+        /// <summary>
+        /// Takes symbol, comment and configuration (filter, latch, Run/Stop, event) of another input.
+        /// </summary>
+        public void Load(DiscretInput source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            LoadSymbolAndComment(source);
+            Filtering = source.Filtering;
+            DIFiltering = source.DIFiltering;
+            DILatch = source.DILatch;
+            Latched = source.Latched;
+            RunStop = source.RunStop;
+            Deactivation = source.Deactivation;
+            Priority = source.Priority;
+            SubroutineNumber = source.SubroutineNumber;
+        }
     }
 }

@@ -85,5 +85,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
             return !Status && !FallbackValue;
         }
 
+        /// <summary>
+        /// Takes symbol, comment and configuration (status, fallback value) of another output.
+        /// </summary>
+        public void Load(DiscretOutput source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            LoadSymbolAndComment(source);
+            Status = source.Status;
+            FallbackValue = source.FallbackValue;
+        }
     }
 }

@@ -40,5 +40,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
             }
         }
 
+        /// <summary>
+        /// Takes the transmission mode, devices and exchanged objects of another scanner (collections shared).
+        /// </summary>
+        public void Load(SerialLineIoScannerEntity source)
+        {
+            CopySerializedProperties(source);
+        }
     }
 }
