@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Xml.Serialization;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
@@ -9,21 +10,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     /// A serial line of the controller or of a cartridge: link settings and the protocol run on it.
     /// </summary>
     [Serializable]
-    public class SerialLineEntity : BaseEntity, ICloneable
+    public class SerialLineEntity : BaseSerialLineEntity, ICloneable
     {
         private PhysicalMedium _physicalMedium;
         private Baud _baud = Baud.Rs_19200;
         private Parity _parity = Parity.Even;
         private DataBits _dataBits = DataBits.D8;
         private StopBits _stopBits = StopBits.One;
-        private bool _polarization;
+        private DynamiqueEnumType _polarization;
         private Protocol _protocol = Protocol.ModbusRtu;
         private int _responseTime = 1000;
         private int _timeBetweenFrames = 10;
-        private string _modemReference;
         private string _initCommand;
         private ModbusEntity _modbusEntity = new ModbusEntity();
-        private ModbusEntity _displayEntity = new ModbusEntity();
+        private SerialLineDisplayEntity _displayEntity = new SerialLineDisplayEntity();
         private AsciiEntity _asciiEntity = new AsciiEntity();
         private SerialLineIoScannerEntity _ioScannerEntity = new SerialLineIoScannerEntity();
 
@@ -108,14 +108,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         }
 
         /// <summary>
-        /// Gets or sets whether the line is polarized.
+        /// Gets or sets the polarization of the line (one of the catalogue's supported polarizations).
         /// </summary>
-        public bool Polarization
+        public DynamiqueEnumType Polarization
         {
             get { return _polarization; }
             set
             {
-                if (_polarization != value)
+                if (!Equals(_polarization, value))
                 {
                     _polarization = value;
                     RaisePropertyChanged("Polarization");
@@ -172,22 +172,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         }
 
         /// <summary>
-        /// Gets or sets the reference of the modem on the line, if any.
-        /// </summary>
-        public string ModemReference
-        {
-            get { return _modemReference; }
-            set
-            {
-                if (!Equals(_modemReference, value))
-                {
-                    _modemReference = value;
-                    RaisePropertyChanged("ModemReference");
-                }
-            }
-        }
-
-        /// <summary>
         /// Gets or sets the modem initialisation command.
         /// </summary>
         public string InitCommand
@@ -222,7 +206,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the settings of the remote display protocol.
         /// </summary>
-        public ModbusEntity DisplayEntity
+        public SerialLineDisplayEntity DisplayEntity
         {
             get { return _displayEntity; }
             set

@@ -9,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     public class SerialLineIoScannerInitRequestEntity : BaseEntity
     {
         private int _requestId;
-        private IoScannerChannelAccessType _accessType;
+        private IoScannerInitRequestAccessType _accessType;
         private int _offset;
         private int _length;
         private string _initializationValue;
@@ -35,7 +35,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the Modbus request.
         /// </summary>
-        public IoScannerChannelAccessType AccessType
+        public IoScannerInitRequestAccessType AccessType
         {
             get { return _accessType; }
             set
