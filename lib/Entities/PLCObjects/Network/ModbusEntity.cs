@@ -17,8 +17,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         private bool _modbusServerEnabled;
         private bool _isIoScanner;
         private int? _unitId;
-        private bool _holdingRegister;
-        private bool _inputRegister;
+        private int _holdingRegister;
+        private int _inputRegister;
         private string _ipMasterAddress;
         private int _slavePort = 502;
         private bool _useTimeout;
@@ -76,9 +76,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         }
 
         /// <summary>
-        /// Gets or sets whether the holding registers are mapped.
+        /// Gets or sets how many holding registers the Modbus server maps.
         /// </summary>
-        public bool HoldingRegister
+        public int HoldingRegister
         {
             get { return _holdingRegister; }
             set
@@ -92,9 +92,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         }
 
         /// <summary>
-        /// Gets or sets whether the input registers are mapped.
+        /// Gets or sets how many input registers the Modbus server maps.
         /// </summary>
-        public bool InputRegister
+        public int InputRegister
         {
             get { return _inputRegister; }
             set

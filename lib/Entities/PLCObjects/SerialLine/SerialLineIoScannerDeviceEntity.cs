@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
@@ -9,6 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     /// A device scanned by an I/O scanner.
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(Network.RemoteServer))]
     public class SerialLineIoScannerDeviceEntity : BaseEntity
     {
         private int _deviceId;
@@ -17,8 +19,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         private int _deviceTypeId;
         private IoScannerDeviceType _deviceGeneralType;
         private string _address;
-        private int _slaveAddress = 1;
-        private int _responseTime = 1000;
+        private string _slaveAddress = "1";
+        private string _responseTime = "1000";
         private string _resetVariable;
 
         /// <summary>
@@ -151,9 +153,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         }
 
         /// <summary>
-        /// Gets or sets the slave address.
+        /// Gets or sets the slave address (a Modbus address on a serial line, an IP address on Modbus TCP).
         /// </summary>
-        public int SlaveAddress
+        public string SlaveAddress
         {
             get { return _slaveAddress; }
             set
@@ -169,7 +171,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the response timeout (ms).
         /// </summary>
-        public int ResponseTime
+        public string ResponseTime
         {
             get { return _responseTime; }
             set
