@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 
@@ -9,13 +10,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
     /// index of its addressable objects and the application state. Forwards the project's
     /// loading events.
     /// </summary>
-    public sealed class SoMachineBasicContext : ISoMachineBasicContext
+    public sealed class SoMachineBasicContext : ISoMachineBasicContext, INotifyPropertyChanged
     {
         private static readonly Lazy<SoMachineBasicContext> LazyInstance = new Lazy<SoMachineBasicContext>(() => new SoMachineBasicContext());
 
         private readonly ProjectDescriptor _currentProject;
         private readonly PlcObjects _plcObjects;
         private readonly ApplicationContext _applicationContext;
+        private bool _isUntrustedDll;
+
+        /// <summary>Raised when a property of the context changed.</summary>
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>Raised before another project is loaded into the current project.</summary>
         public event EventHandler<ProjectLoadedEventArgs> ProjectLoading;
@@ -50,6 +55,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         public ProjectDescriptor CurrentProject
         {
             get { return _currentProject; }
+        }
+
+        /// <summary>
+        /// Gets or sets whether a library the application loaded failed its signature check.
+        /// </summary>
+        public bool IsUntrustedDll
+        {
+            get { return _isUntrustedDll; }
+            set
+            {
+                if (_isUntrustedDll != value)
+                {
+                    _isUntrustedDll = value;
+                    PropertyChangedEventHandler handler = PropertyChanged;
+                    if (handler != null)
+                    {
+                        handler(this, new PropertyChangedEventArgs("IsUntrustedDll"));
+                    }
+                }
+            }
         }
 
         /// <summary>Gets the addressable objects of the current project.</summary>

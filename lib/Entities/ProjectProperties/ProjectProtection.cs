@@ -94,5 +94,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
                 }
             }
         }
+
+        /// <summary>
+        /// Takes the protection settings and copies of the passwords of another project.
+        /// </summary>
+        public void Load(ProjectProtection source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Active = source.Active;
+            Password = source.Password == null ? null : source.Password.Copy();
+            EncryptionPassword = source.EncryptionPassword == null ? null : source.EncryptionPassword.Copy();
+            CanView = source.CanView;
+            CheckCase = source.CheckCase;
+        }
+
+        /// <summary>
+        /// Pattern a project password must match: 1 to 32 printable ASCII characters.
+        /// </summary>
+        public const string PasswordRegex = "^[\\x20-\\x7E]{1,32}$";
     }
 }

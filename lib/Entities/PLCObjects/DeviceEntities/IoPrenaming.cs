@@ -1,20 +1,23 @@
 using System;
+using System.Globalization;
+using System.Linq;
+using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
 {
     /// <summary>
-    /// Symbol and comment a catalogue gives to an I/O in advance.
+    /// Symbol and comment a catalogue gives to an I/O in advance, in each of its languages.
     /// </summary>
     [Serializable]
     public class IoPrenaming : BaseEntity
     {
-        private string _symbol;
-        private string _comment;
+        private GlobalObject<string> _symbol;
+        private GlobalObject<string> _comment;
 
         /// <summary>
-        /// Gets or sets the symbol.
+        /// Gets or sets the symbol, per culture.
         /// </summary>
-        public string Symbol
+        public GlobalObject<string> Symbol
         {
             get { return _symbol; }
             set
@@ -28,9 +31,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         }
 
         /// <summary>
-        /// Gets or sets the comment.
+        /// Gets or sets the comment, per culture.
         /// </summary>
-        public string Comment
+        public GlobalObject<string> Comment
         {
             get { return _comment; }
             set
@@ -41,6 +44,35 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
                     RaisePropertyChanged("Comment");
                 }
             }
+        }
+
+        /// <summary>
+        /// Tells whether an object still carries this prenaming: its symbol (case ignored) and its comment are
+        /// those of one of the prenaming's cultures. A missing symbol or comment stands for an empty one.
+        /// </summary>
+        public bool AreSymbolAndCommentEquals(string symbol, string comment)
+        {
+            var cultures = (_symbol != null ? _symbol.AvailableCultures : Enumerable.Empty<CultureInfo>())
+                .Concat(_comment != null ? _comment.AvailableCultures : Enumerable.Empty<CultureInfo>())
+                .Distinct()
+                .ToList();
+            if (cultures.Count == 0)
+            {
+                return string.IsNullOrEmpty(symbol) && string.IsNullOrEmpty(comment);
+            }
+
+            return cultures.Any(culture => string.Equals(ValueOf(_symbol, culture), symbol ?? string.Empty, StringComparison.OrdinalIgnoreCase)
+                                           && string.Equals(ValueOf(_comment, culture), comment ?? string.Empty, StringComparison.Ordinal));
+        }
+
+        private static string ValueOf(GlobalObject<string> value, CultureInfo culture)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+
+            return (value.AvailableCultures.Contains(culture) ? value[culture] : value.Default) ?? string.Empty;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
 {
@@ -41,6 +42,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
                     RaisePropertyChanged("ForcedCount");
                 }
             }
+        }
+
+        /// <summary>
+        /// Gets or sets how many objects of the family are allocated: the same count as <see cref="ForcedCount"/>
+        /// (the name the upload and the online parser read it under).
+        /// </summary>
+        [XmlIgnore]
+        public int TotalObjectNumber
+        {
+            get { return ForcedCount; }
+            set { ForcedCount = value; }
         }
     }
 }
