@@ -86,6 +86,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         #region Properties
 
         /// <summary>
+        /// Gets the function blocks of one type (its synonyms included).
+        /// </summary>
+        public IEnumerable<IFunctionBlock> this[ProgramElementTypes type]
+        {
+            get
+            {
+                var normalized = Normalize(type);
+                return this.Where(fb => Normalize(fb.ProgramElementType) == normalized).ToList();
+            }
+        }
+
+        /// <summary>
         /// Gets the number of motion task blocks a project may allocate: one per pulse output axis.
         /// </summary>
         public int MaxMotionPtoMotionTaskObjectsAllocated

@@ -1,0 +1,9 @@
+namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
+{
+    /// <summary>
+    /// The settings service the hardware helpers resolve. The first commit calls no member of it.
+    /// </summary>
+    public interface ISettingsService
+    {
+    }
+}
