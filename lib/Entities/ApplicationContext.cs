@@ -17,6 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
 
         private bool _isConnected;
         private bool _isSimuLaunched;
+        private bool _isStep1Firmware;
         private bool _operationInProgress;
         private bool _isSyncWithPlc;
         private bool _isRunning;
@@ -84,6 +85,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
                 {
                     _isSimuLaunched = value;
                     RaisePropertyChanged("IsSimuLaunched");
+                }
+            }
+        }
+
+        /// <summary>Gets or sets whether the connected controller runs a first-step firmware.</summary>
+        public bool IsStep1Firmware
+        {
+            get { return _isStep1Firmware; }
+            set
+            {
+                if (!(_isStep1Firmware == value))
+                {
+                    _isStep1Firmware = value;
+                    RaisePropertyChanged("IsStep1Firmware");
                 }
             }
         }

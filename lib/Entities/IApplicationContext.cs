@@ -25,6 +25,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         /// <summary>Gets or sets whether the simulator runs.</summary>
         bool IsSimuLaunched { get; set; }
 
+        /// <summary>Gets or sets whether the connected controller runs a first-step firmware.</summary>
+        bool IsStep1Firmware { get; set; }
+
         /// <summary>Gets or sets whether a long operation (build, download …) is in progress.</summary>
         bool OperationInProgress { get; set; }
 

@@ -39,5 +39,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog
         /// The samplings of the type, by name.
         /// </summary>
         public Dictionary<string, Sampling> Samplings { get; set; }
+
+        /// <summary>
+        /// The input filter the type allows (none when the catalogue gives no filter).
+        /// </summary>
+        public InputFiltering InputFiltering { get; set; } = new InputFiltering();
+
+        /// <summary>
+        /// The number of the type (that of <see cref="ValueType"/>).
+        /// </summary>
+        public int Value
+        {
+            get { return ValueType != null ? ValueType.Value : 0; }
+        }
     }
 }

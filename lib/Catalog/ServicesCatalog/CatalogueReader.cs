@@ -263,6 +263,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
                             Changeable = Attribute(scopeElement, "Changeable") == "true"
                         };
                     }
+                    XElement filterElement = typeElement.Element("Filter");
+                    if (filterElement != null)
+                    {
+                        channelType.InputFiltering = new InputFiltering
+                        {
+                            IsEnabled = Attribute(filterElement, "Enabled") != "false",
+                            Minimum = IntAttribute(filterElement, "Min"),
+                            Maximum = IntAttribute(filterElement, "Max"),
+                            DefaultValue = IntAttribute(filterElement, "Default")
+                        };
+                    }
                     foreach (XElement samplingElement in typeElement.Elements("Sampling"))
                     {
                         channelType.Samplings[Attribute(samplingElement, "Name")] = new Sampling { ValueSampling = EnumValue(samplingElement) };

@@ -113,6 +113,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
         }
 
         /// <summary>
+        /// Gets whether both the read and the write protection were decided by the user.
+        /// </summary>
+        public bool HasBeenSet
+        {
+            get { return ReadHasBeenSet && WriteHasBeenSet; }
+        }
+
+        /// <summary>
+        /// Gets whether both the read and the download protection are on.
+        /// </summary>
+        public bool IsWellProtected
+        {
+            get { return Active && DownloadActive; }
+        }
+
+        /// <summary>
         /// Pattern an application password must match: up to 32 printable ASCII characters.
         /// </summary>
         public const string PasswordApplicationRegex = "^[\\x20-\\x7E]{0,32}$";

@@ -161,5 +161,46 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
                 }
             }
         }
+
+        /// <summary>
+        /// Takes the company information of another project, logo included.
+        /// </summary>
+        public void Load(CompanyInformations source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Name = source.Name;
+            PhoneNumber = source.PhoneNumber;
+            Street = source.Street;
+            City = source.City;
+            ZipCode = source.ZipCode;
+            State = source.State;
+            Country = source.Country;
+            WebSite = source.WebSite;
+            Logo = source.Logo;
+        }
+
+        /// <summary>
+        /// Takes the company information of another project, except its logo.
+        /// </summary>
+        public void LoadWithoutImage(CompanyInformations source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Name = source.Name;
+            PhoneNumber = source.PhoneNumber;
+            Street = source.Street;
+            City = source.City;
+            ZipCode = source.ZipCode;
+            State = source.State;
+            Country = source.Country;
+            WebSite = source.WebSite;
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
         private ModemConfigurations _modemConfigurations = new ModemConfigurations();
         private RemoteAddresses _remoteIpAddresses = new RemoteAddresses();
         private bool _keepModbusParameters;
+        private string _unitId;
 
         /// <summary>
         /// Gets or sets the protection of the project file.
@@ -159,6 +160,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
                 {
                     _keepModbusParameters = value;
                     RaisePropertyChanged("KeepModbusParameters");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the Modbus unit id the controller is reached under (empty: none).
+        /// </summary>
+        public string UnitId
+        {
+            get { return _unitId; }
+            set
+            {
+                if (_unitId != value)
+                {
+                    _unitId = value;
+                    RaisePropertyChanged("UnitId");
                 }
             }
         }

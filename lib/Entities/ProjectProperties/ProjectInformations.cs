@@ -59,5 +59,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
                 }
             }
         }
+
+        /// <summary>
+        /// Takes the project information of another project, photo included.
+        /// </summary>
+        public void Load(ProjectInformations source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Name = source.Name;
+            Description = source.Description;
+            Photo = source.Photo;
+        }
+
+        /// <summary>
+        /// Takes the project information of another project, except its photo.
+        /// </summary>
+        public void LoadWithoutImage(ProjectInformations source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            Name = source.Name;
+            Description = source.Description;
+        }
     }
 }

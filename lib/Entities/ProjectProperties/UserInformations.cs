@@ -178,5 +178,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
                 }
             }
         }
+
+        /// <summary>
+        /// Takes the user information of another project.
+        /// </summary>
+        public void Load(UserInformations source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            FirstName = source.FirstName;
+            LastName = source.LastName;
+            PhoneNumber = source.PhoneNumber;
+            CellNumber = source.CellNumber;
+            Email = source.Email;
+            Street = source.Street;
+            City = source.City;
+            ZipCode = source.ZipCode;
+            State = source.State;
+            Country = source.Country;
+        }
     }
 }

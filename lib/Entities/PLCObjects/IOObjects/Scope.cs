@@ -76,5 +76,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// Thermistor curve: the B coefficient.
         /// </summary>
         public double BValue { get; set; }
+
+        /// <summary>
+        /// Gets the number of the scope (that of <see cref="ValueScope"/>).
+        /// </summary>
+        public int Value
+        {
+            get { return ValueScope != null ? ValueScope.Value : 0; }
+        }
     }
 }
