@@ -338,6 +338,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         }
 
         /// <summary>
+        /// Takes symbol, comment and configuration (every serialized, settable property but the address and the
+        /// index) of another object of the same kind, as a paste does.
+        /// </summary>
+        public void Load(BasePlcObject source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            LoadSymbolAndComment(source);
+            RestoreFromMetadatas(source);
+        }
+
+        /// <summary>
         /// Takes the stored configuration (every serialized, settable property of the same type
         /// but the address and the index) from an object read back from metadata.
         /// </summary>

@@ -9,6 +9,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
 {
@@ -205,6 +206,99 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
 
         #endregion
 
+        #region Address families
+
+        /// <summary>
+        /// Matches the analog I/O of the first cartridge (%IW0.1nn, %QW0.1nn and their status words).
+        /// </summary>
+        public static readonly Regex Cartridge1AnalogIoRegex = new Regex(@"^%(IW|QW|IWS|QWS)0\.1[0-9]{2}$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Matches the digital I/O of the first cartridge (%I0.1nn, %Q0.1nn).
+        /// </summary>
+        public static readonly Regex Cartridge1DigitalIoRegex = new Regex(@"^%(I|Q)0\.1[0-9]{2}$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Matches the analog I/O of the second cartridge (%IW0.2nn, %QW0.2nn and their status words).
+        /// </summary>
+        public static readonly Regex Cartridge2AnalogIoRegex = new Regex(@"^%(IW|QW|IWS|QWS)0\.2[0-9]{2}$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Matches the digital I/O of the second cartridge (%I0.2nn, %Q0.2nn).
+        /// </summary>
+        public static readonly Regex Cartridge2DigitalIoRegex = new Regex(@"^%(I|Q)0\.2[0-9]{2}$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Matches the device and channel status words of the I/O scanner of serial line 1 (%IWNS1nn, %IWNS1nn.c).
+        /// </summary>
+        public static readonly Regex IoScanSL1StatusRegex = new Regex(@"^%IWNS1[0-9]{2}(\.[0-9]+)?$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Matches the device and channel status words of the I/O scanner of serial line 2 (%IWNS2nn, %IWNS2nn.c).
+        /// </summary>
+        public static readonly Regex IoScanSL2StatusRegex = new Regex(@"^%IWNS2[0-9]{2}(\.[0-9]+)?$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Matches the device and channel status words of the Modbus TCP I/O scanner (%IWNS3nn, %IWNS3nn.c).
+        /// </summary>
+        public static readonly Regex IoScanETHStatusRegex = new Regex(@"^%IWNS3[0-9]{2}(\.[0-9]+)?$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        #endregion
+
+        #region User function block symbols
+
+        /// <summary>
+        /// Takes away the custom symbols given to the instances of a user function block (%NAMEn and their
+        /// members, %NAMEn.x) and gives them back readdressed to the block's new name, for
+        /// <see cref="AssociateUdfbCustomSymbols"/> once the block is renamed.
+        /// </summary>
+        public IList<CustomSymbol> DissociateUdfbCustomSymbols(UserFunctionBlockPou udfb, string newName)
+        {
+            var moved = new List<CustomSymbol>();
+            if (udfb == null || string.IsNullOrEmpty(udfb.Name) || _project == null)
+            {
+                return moved;
+            }
+
+            var instance = new Regex("^%" + Regex.Escape(udfb.Name) + "(?<rest>[0-9]+(\\..*)?)$", RegexOptions.IgnoreCase);
+            foreach (CustomSymbol customSymbol in _project.SoftwareConfiguration.CustomSymbols.ToList())
+            {
+                Match match = customSymbol.Address == null ? Match.Empty : instance.Match(customSymbol.Address);
+                if (!match.Success)
+                {
+                    continue;
+                }
+
+                moved.Add(new CustomSymbol
+                {
+                    Address = "%" + newName + match.Groups["rest"].Value,
+                    Symbol = customSymbol.Symbol,
+                    Comment = customSymbol.Comment
+                });
+                DissociateSymbolAndComment(customSymbol.Address);
+            }
+
+            return moved;
+        }
+
+        /// <summary>
+        /// Gives back the custom symbols <see cref="DissociateUdfbCustomSymbols"/> took away, at their new addresses.
+        /// </summary>
+        public void AssociateUdfbCustomSymbols(IEnumerable<CustomSymbol> customSymbols)
+        {
+            if (customSymbols == null)
+            {
+                return;
+            }
+
+            foreach (CustomSymbol customSymbol in customSymbols)
+            {
+                Associate(customSymbol.Address, customSymbol.Symbol, customSymbol.Comment);
+            }
+        }
+
+        #endregion
+
         #region Available addresses
 
         /// <summary>
@@ -247,7 +341,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         /// family (user function blocks) get none. The element's user function block (<paramref name="parentPou"/>)
         /// and name do not change the list.
         /// </summary>
-        public IEnumerable<string> GetFunctionBlockAvailableAddresses(object parentPou, ProgramElementTypes elementType, string elementName)
+        public IEnumerable<string> GetFunctionBlockAvailableAddresses(UserFunctionBlockPou parentPou, ProgramElementTypes elementType, string elementName)
         {
             Regex family = GetFunctionBlockFamily(elementType);
             if (family == null)

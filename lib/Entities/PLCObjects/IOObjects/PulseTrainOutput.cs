@@ -217,6 +217,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
 
         #endregion
 
+        #region Load
+
+        /// <summary>
+        /// Takes symbol, comment and settings of another generator, with a copy of its motion settings.
+        /// </summary>
+        public void Load(PulseTrainOutput source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+
+            base.Load(source);
+            PtoObject = source.PtoObject == null ? null : source.PtoObject.Clone();
+        }
+
+        #endregion
+
         #region Clone
 
         /// <summary>
