@@ -141,7 +141,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
         }
 
         /// <summary>Returns the number of expansion modules the controller accepts.</summary>
-        public static int GetNumberOfSupportedExtensions(Device device)
+        public static int GetNumberOfSupportedExtensions(this Device device)
         {
             return GetInt(device, "MaxExtensions");
         }
