@@ -55,7 +55,7 @@ internal partial class ConfigurationExtractor : IConfigurationExtractor
         /// <param name="configurationText"> Configurationtext Field.</param>
         /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
         /// <param name="serialLineModbusEntity"> Seriallinemodbusentity Field.</param>
-        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, SerialLineModbusEntity serialLineModbusEntity)
+        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, Entities.PLCObjects.Network.ModbusEntity serialLineModbusEntity)
         {
         }
 
@@ -182,7 +182,7 @@ internal partial class ConfigurationExtractor : IConfigurationExtractor
         /// <param name="configurationText"> Configurationtext Field.</param>
         /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
         /// <param name="serialLineAsciiEntity"> Seriallineasciientity Field.</param>
-        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, SerialLineAsciiEntity serialLineAsciiEntity)
+        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, AsciiEntity serialLineAsciiEntity)
         {
         }
 
