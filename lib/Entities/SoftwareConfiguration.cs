@@ -205,7 +205,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         public ObservableCollection<ConstantFloat> ConstantMemoryFloats { get; set; } = new ObservableCollection<ConstantFloat>();
 
         /// <summary>Gets the system bits (%S).</summary>
-        public ObservableCollection<SystemBit> SystemBits { get; set; } = new ObservableCollection<SystemBit>();
+        public ObservableCollectionExtended<MemoryBit> SystemBits { get; set; } = new ObservableCollectionExtended<MemoryBit>();
 
         /// <summary>Gets the system words (%SW).</summary>
         public ObservableCollectionExtended<SystemWord> SystemWords { get; set; } = new ObservableCollectionExtended<SystemWord>();
