@@ -685,7 +685,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     var ethernetConfiguration = PlcEntity.Cpu.EthernetConfiguration.ModbusTcpSlave;
 
                     foreach (BasePlcObject item in ethernetConfiguration.DigitalInputsIoScanner
-                                                                        .Concat(ethernetConfiguration.DigitalOutputsIoScanner)
+                                                                        .Concat<BasePlcObject>(ethernetConfiguration.DigitalOutputsIoScanner)
                                                                         .Concat(ethernetConfiguration.RegisterInputsIoScanner)
                                                                         .Concat(ethernetConfiguration.RegisterOutputsIoScanner)
                                                                         .Concat(ethernetConfiguration.RegisterDeviceStatusIoScanner)
@@ -846,7 +846,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     var globalService = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>();
 
                     foreach (BasePlcObject item in ioScannerConfig.DigitalInputsIoScanner
-                                                                  .Concat(ioScannerConfig.DigitalOutputsIoScanner)
+                                                                  .Concat<BasePlcObject>(ioScannerConfig.DigitalOutputsIoScanner)
                                                                   .Concat(ioScannerConfig.RegisterInputsIoScanner)
                                                                   .Concat(ioScannerConfig.RegisterOutputsIoScanner)
                                                                   .Concat(ioScannerConfig.RegisterDeviceStatusIoScanner)

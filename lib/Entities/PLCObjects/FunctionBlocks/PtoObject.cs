@@ -408,10 +408,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         };
 
         /// <summary>
-        /// Gets the value the property <paramref name="propertyName"/> of a new axis configuration
+        /// Gets the value the property <paramref name="propertyName"/> of a new axis configuration (the same for every axis)
         /// has, boxed in the property's type.
         /// </summary>
-        public static object GetDefaultValue(string propertyName)
+        public object GetDefaultValue(string propertyName)
         {
             object value;
             if (!Defaults.TryGetValue(propertyName, out value))
