@@ -54,16 +54,6 @@ internal partial class ConfigurationExtractor : IConfigurationExtractor
         /// </summary>
         /// <param name="configurationText"> Configurationtext Field.</param>
         /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
-        /// <param name="serialLineModbusEntity"> Seriallinemodbusentity Field.</param>
-        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, Entities.PLCObjects.Network.ModbusEntity serialLineModbusEntity)
-        {
-        }
-
-        /// <summary>
-        /// Build Hardwareconfigurationtext. 
-        /// </summary>
-        /// <param name="configurationText"> Configurationtext Field.</param>
-        /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
         /// <param name="serialLineEntity"> Seriallineentity Field.</param>
         private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, SerialLineEntity serialLineEntity)
         {
