@@ -18,7 +18,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.HardwareConfiguration;
+using static JaldeMex.Automation.SoMachineBasic.Entities.HardwareConfiguration;
 using JaldeMex.Automation.SoMachineBasic.Entities.ModularDevice.Peripheral;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;

@@ -20,7 +20,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.ProjectModelOrganization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.SoftwareConfiguration;
+using static JaldeMex.Automation.SoMachineBasic.Entities.SoftwareConfiguration;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 {

@@ -361,13 +361,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                         else if (functionBlock is IFunctionBlock)
                         {
                             IFunctionBlock asFunctionBlock = functionBlock as IFunctionBlock;
-                            IFunctionBlockElement[] intputs = asFunctionBlock.Inputs;
+                            IFunctionBlockElement[] intputs = asFunctionBlock.Inputs.ToArray();
                             // Names are matched as "<block address>.<visible name>" ignoring case;
                             // for example a block at A with input IN matches "a.in".
                             isSameInput = i => string.Equals(descriptor, functionBlock.Address + "." + i.VisibleName, StringComparison.InvariantCultureIgnoreCase);
                             if (!intputs.Any(isSameInput))
                             {
-                                IFunctionBlockElement[] outputs = asFunctionBlock.Outputs;
+                                IFunctionBlockElement[] outputs = asFunctionBlock.Outputs.ToArray();
                                 isSameOutput = o => string.Equals(descriptor, functionBlock.Address + "." + o.VisibleName, StringComparison.InvariantCultureIgnoreCase);
                                 if (!outputs.Any(isSameOutput))
                                 {
