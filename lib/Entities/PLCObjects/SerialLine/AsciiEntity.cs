@@ -9,11 +9,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     public class AsciiEntity : BaseEntity
     {
         private bool _startCharacterEnabled;
-        private string _startCharacter;
+        private int _startCharacter;
         private bool _firstEndCharacterEnabled;
-        private string _firstEndCharacter;
+        private int _firstEndCharacter;
         private bool _secondEndCharacterEnabled;
-        private string _secondEndCharacter;
+        private int _secondEndCharacter;
         private bool _frameLengthReceivedAvailable;
         private int _frameLengthReceived;
         private bool _frameReceivedTimeoutAvailable;
@@ -39,7 +39,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the start character code.
         /// </summary>
-        public string StartCharacter
+        public int StartCharacter
         {
             get { return _startCharacter; }
             set
@@ -71,7 +71,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the first end character code.
         /// </summary>
-        public string FirstEndCharacter
+        public int FirstEndCharacter
         {
             get { return _firstEndCharacter; }
             set
@@ -103,7 +103,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the second end character code.
         /// </summary>
-        public string SecondEndCharacter
+        public int SecondEndCharacter
         {
             get { return _secondEndCharacter; }
             set

@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     {
         private string _channel;
         private bool? _value;
-        private bool _fallbackValue;
+        private short _fallbackValue;
 
         /// <summary>
         /// Gets or sets the channel the bit belongs to.
@@ -48,7 +48,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the value the bit takes when the link is lost.
         /// </summary>
-        public bool FallbackValue
+        public short FallbackValue
         {
             get { return _fallbackValue; }
             set

@@ -16,9 +16,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         private IoScannerChannelTrigger _trigger;
         private int _cyclingTime;
         private string _memoryBit;
-        private int _readOffset;
+        private string _readOffset;
         private int _readLength;
-        private int _writeOffset;
+        private string _writeOffset;
         private int _writeLength;
         private IoScannerChannelErrorHandling _errorHandling;
         private bool _canEditChannel = true;
@@ -138,7 +138,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the first object read.
         /// </summary>
-        public int ReadOffset
+        public string ReadOffset
         {
             get { return _readOffset; }
             set
@@ -170,7 +170,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the first object written.
         /// </summary>
-        public int WriteOffset
+        public string WriteOffset
         {
             get { return _writeOffset; }
             set

@@ -10,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     {
         private int _requestId;
         private IoScannerInitRequestAccessType _accessType;
-        private int _offset;
+        private string _offset;
         private int _length;
         private string _initializationValue;
         private string _comment;
@@ -51,7 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the first object written.
         /// </summary>
-        public int Offset
+        public string Offset
         {
             get { return _offset; }
             set
