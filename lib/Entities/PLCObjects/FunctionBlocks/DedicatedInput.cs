@@ -13,7 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
     {
         #region Fields
 
-        private int _index;
+        private uint _index;
         private bool _editable = true;
         private bool _activated;
         private bool _isAvailable = true;
@@ -25,7 +25,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         /// <summary>
         /// Gets or sets the index.
         /// </summary>
-        public int Index
+        public uint Index
         {
             get { return _index; }
             set

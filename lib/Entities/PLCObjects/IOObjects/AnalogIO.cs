@@ -14,15 +14,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         private int? _value;
         private int _minimum;
         private int _maximum;
-        private int _fallbackValue;
+        private short _fallbackValue;
         private int _inputFilter;
         private bool _chartCalculation;
         private int _t;
-        private int _t1;
-        private int _t2;
+        private double _t1;
+        private double _t2;
         private int _r;
-        private int _r1;
-        private int _r2;
+        private double _r1;
+        private double _r2;
         private int _b;
         private int _activation;
         private int _reactivation;
@@ -145,7 +145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the value an output takes when the controller stops.
         /// </summary>
-        public int FallbackValue
+        public short FallbackValue
         {
             get { return _fallbackValue; }
             set
@@ -209,7 +209,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the temperature T1 of a thermistor.
         /// </summary>
-        public int T1
+        public double T1
         {
             get { return _t1; }
             set
@@ -225,7 +225,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the temperature T2 of a thermistor.
         /// </summary>
-        public int T2
+        public double T2
         {
             get { return _t2; }
             set
@@ -257,7 +257,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the resistance R1 of a thermistor.
         /// </summary>
-        public int R1
+        public double R1
         {
             get { return _r1; }
             set
@@ -273,7 +273,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the resistance R2 of a thermistor.
         /// </summary>
-        public int R2
+        public double R2
         {
             get { return _r2; }
             set

@@ -9,7 +9,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
     [Serializable]
     public class Threshold : BaseEntity
     {
-        private int _index;
+        private uint _index;
         private uint _thresholdValue;
         private TriggerEventTypeEnum _thresholdType;
         private string _subroutineNumber;
@@ -18,7 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the position of the threshold.
         /// </summary>
-        public int Index
+        public uint Index
         {
             get { return _index; }
             set
