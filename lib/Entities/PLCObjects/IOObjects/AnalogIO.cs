@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
     public class AnalogIO : BasePlcObject
     {
         private bool _isInput;
-        private int? _value;
+        private short? _value;
         private int _minimum;
         private int _maximum;
         private short _fallbackValue;
@@ -97,7 +97,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the monitored value.
         /// </summary>
-        public int? Value
+        public short? Value
         {
             get { return _value; }
             set

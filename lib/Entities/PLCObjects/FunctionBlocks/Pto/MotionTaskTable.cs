@@ -16,8 +16,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
 
         private bool _isConfigured;
         private bool _probeEventWindowOnly;
-        private int _firstPosition;
-        private int _lastPosition;
+        private string _firstPosition = "-2147483648";
+        private string _lastPosition = "2147483647";
         private ObservableCollection<MotionStep> _motionSteps = new ObservableCollection<MotionStep>();
 
         #endregion
@@ -69,9 +69,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         }
 
         /// <summary>
-        /// Gets or sets the first position.
+        /// Gets or sets the first position of the probe event window, as entered (a 32-bit integer).
         /// </summary>
-        public int FirstPosition
+        public string FirstPosition
         {
             get { return _firstPosition; }
             set
@@ -85,9 +85,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         }
 
         /// <summary>
-        /// Gets or sets the last position.
+        /// Gets or sets the last position of the probe event window, as entered (a 32-bit integer).
         /// </summary>
-        public int LastPosition
+        public string LastPosition
         {
             get { return _lastPosition; }
             set
