@@ -23,6 +23,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         private string _symbol = string.Empty;
         private string _comment = string.Empty;
         private ObservableCollection<string> _usages = new ObservableCollection<string>();
+        private bool _eqUsed;
 
         #endregion
 
@@ -55,6 +56,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
                 {
                     _address = value;
                     RaisePropertyChanged("Address");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the object is used through one of its equivalents (objects overlapping it in
+        /// memory); always false for objects that have none.
+        /// </summary>
+        [XmlIgnore]
+        public bool EqUsed
+        {
+            get { return _eqUsed; }
+            set
+            {
+                if (_eqUsed != value)
+                {
+                    _eqUsed = value;
+                    RaisePropertyChanged("EqUsed", false, true);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
@@ -17,24 +16,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
         [NonSerialized]
         private List<BasePlcObject> _equivalents = new List<BasePlcObject>();
         private bool _subscribed = true;
-        private bool _eqUsed;
-
-        /// <summary>
-        /// Gets or sets whether the object is used through one of its equivalents.
-        /// </summary>
-        [XmlIgnore]
-        public bool EqUsed
-        {
-            get { return _eqUsed; }
-            set
-            {
-                if (_eqUsed != value)
-                {
-                    _eqUsed = value;
-                    RaisePropertyChanged("EqUsed", false, true);
-                }
-            }
-        }
 
         /// <summary>
         /// Registers an object overlapping this one and follows its "used" state.
@@ -113,7 +94,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
             var clone = (EqUsedSupportObject)base.Clone();
             clone._equivalents = new List<BasePlcObject>();
             clone._subscribed = true;
-            clone._eqUsed = false;
+            clone.EqUsed = false;
             return clone;
         }
 
