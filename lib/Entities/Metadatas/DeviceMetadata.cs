@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network;
@@ -32,11 +33,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Metadatas
         /// <summary>Name of the device.</summary>
         public string Name { get; set; }
 
-        /// <summary>Input module flag of the device.</summary>
-        public bool InputModule { get; set; }
+        /// <summary>Operating mode of the analog inputs of the device.</summary>
+        public DynamiqueEnumType InputModule { get; set; }
 
-        /// <summary>Output module flag of the device.</summary>
-        public bool OutputModule { get; set; }
+        /// <summary>Operating mode of the analog outputs of the device.</summary>
+        public DynamiqueEnumType OutputModule { get; set; }
 
         /// <summary>Analog inputs.</summary>
         public List<AnalogIO> AnalogInput { get; set; }

@@ -9,6 +9,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
@@ -356,7 +357,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         /// Tells whether a descriptor (address or symbol) names an instance of the function block family of the
         /// ladder element (%TM for a timer …). Elements of kinds with no instance family need an existing object.
         /// </summary>
-        public bool IsValidForFunctionBlock(string descriptor, LadderProgramElement ladderProgramElement)
+        public bool IsValidForFunctionBlock(string descriptor, ILadderProgramElement ladderProgramElement)
         {
             if (string.IsNullOrWhiteSpace(descriptor) || ladderProgramElement == null)
             {
