@@ -92,7 +92,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Helpers
 
         /// <summary>
         /// Tells whether an I/O scanner output (%QN, %QWN, with or without bit extraction) of the current project
-        /// may not be written by the program: the outputs of drive devices belong to their drive function block.
+        /// may not be written by the program: the outputs of drive devices belong to their drive function block,
+        /// and those a bus coupler exchanges carry the outputs of its modules.
         /// </summary>
         public static bool IsAddressReadOnly(string address)
         {
@@ -117,7 +118,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Helpers
 
             int deviceNumber = int.Parse(match.Groups["device"].Value, CultureInfo.InvariantCulture);
             SerialLineIoScannerDeviceEntity device = ioScanner.Devices.FirstOrDefault(d => busIndex * 100 + d.DeviceId == deviceNumber);
-            return device != null && IsDriveDevice(device.DeviceGeneralType);
+            if (device == null)
+            {
+                return false;
+            }
+
+            string trimmed = address.Trim();
+            return IsDriveDevice(device.DeviceGeneralType)
+                   || !string.Equals(PlcObjects.ConvertBackInstructionFromBusCoupler(project, trimmed), trimmed, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
