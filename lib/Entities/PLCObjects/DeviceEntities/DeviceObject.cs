@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
@@ -45,6 +47,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         private int _sl1TranslationY;
         private int _sl1SizeX;
         private int _sl1SizeY;
+        private DynamiqueEnumType _inputModule;
+        private DynamiqueEnumType _outputModule;
 
         /// <summary>
         /// Gets or sets the catalogue reference.
@@ -569,6 +573,38 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         }
 
         /// <summary>
+        /// Gets or sets the operating mode of the analog inputs (a module type of the catalogue).
+        /// </summary>
+        public DynamiqueEnumType InputModule
+        {
+            get { return _inputModule; }
+            set
+            {
+                if (!Equals(_inputModule, value))
+                {
+                    _inputModule = value;
+                    RaisePropertyChanged("InputModule");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the operating mode of the analog outputs (a module type of the catalogue).
+        /// </summary>
+        public DynamiqueEnumType OutputModule
+        {
+            get { return _outputModule; }
+            set
+            {
+                if (!Equals(_outputModule, value))
+                {
+                    _outputModule = value;
+                    RaisePropertyChanged("OutputModule");
+                }
+            }
+        }
+
+        /// <summary>
         /// Gets or sets the digital inputs.
         /// </summary>
         public ObservableCollection<DiscretInput> DigitalInputs { get; set; } = new ObservableCollection<DiscretInput>();
@@ -599,7 +635,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         /// <summary>
         /// Gets or sets the pulse generators.
         /// </summary>
-        public ObservableCollection<PulseTrainOutput> PulseTrainOutputs { get; set; } = new ObservableCollection<PulseTrainOutput>();
+        public ObservableCollectionExtended<PulseTrainOutput> PulseTrainOutputs { get; set; } = new ObservableCollectionExtended<PulseTrainOutput>();
         /// <summary>
         /// Removes the device's objects from use: every I/O and block is disposed so its
         /// subscribers let go of it.

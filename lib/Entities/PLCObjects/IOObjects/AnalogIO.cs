@@ -1,4 +1,5 @@
 using System;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
@@ -10,21 +11,72 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
     public class AnalogIO : BasePlcObject
     {
         private bool _isInput;
-        private int? _value;
+        private short? _value;
         private int _minimum;
         private int _maximum;
-        private int _fallbackValue;
+        private short _fallbackValue;
         private int _inputFilter;
         private bool _chartCalculation;
         private int _t;
         private double _t1;
         private double _t2;
         private int _r;
-        private int _r1;
-        private int _r2;
+        private double _r1;
+        private double _r2;
         private int _b;
         private int _activation;
         private int _reactivation;
+        private DynamiqueEnumType _type;
+        private DynamiqueEnumType _scope;
+        private DynamiqueEnumType _sampling;
+
+        /// <summary>
+        /// Gets or sets the type of the channel (voltage, current, temperature …), a value of the catalogue.
+        /// </summary>
+        public DynamiqueEnumType Type
+        {
+            get { return _type; }
+            set
+            {
+                if (!Equals(_type, value))
+                {
+                    _type = value;
+                    RaisePropertyChanged("Type");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the range of the channel, a value of the catalogue.
+        /// </summary>
+        public DynamiqueEnumType Scope
+        {
+            get { return _scope; }
+            set
+            {
+                if (!Equals(_scope, value))
+                {
+                    _scope = value;
+                    RaisePropertyChanged("Scope");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the sampling of the channel, a value of the catalogue.
+        /// </summary>
+        public DynamiqueEnumType Sampling
+        {
+            get { return _sampling; }
+            set
+            {
+                if (!Equals(_sampling, value))
+                {
+                    _sampling = value;
+                    RaisePropertyChanged("Sampling");
+                }
+            }
+        }
 
         /// <summary>
         /// Gets or sets whether the channel is an input.
@@ -55,7 +107,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the monitored value.
         /// </summary>
-        public int? Value
+        public short? Value
         {
             get { return _value; }
             set
@@ -103,7 +155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the value an output takes when the controller stops.
         /// </summary>
-        public int FallbackValue
+        public short FallbackValue
         {
             get { return _fallbackValue; }
             set
@@ -215,7 +267,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the resistance R1 of a thermistor.
         /// </summary>
-        public int R1
+        public double R1
         {
             get { return _r1; }
             set
@@ -231,7 +283,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         /// <summary>
         /// Gets or sets the resistance R2 of a thermistor.
         /// </summary>
-        public int R2
+        public double R2
         {
             get { return _r2; }
             set
@@ -311,6 +363,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
                 return;
             }
 
+            Type = source.Type;
+            Scope = source.Scope;
+            Sampling = source.Sampling;
             Minimum = source.Minimum;
             Maximum = source.Maximum;
             FallbackValue = source.FallbackValue;
@@ -327,6 +382,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
             B = source.B;
             Activation = source.Activation;
             Reactivation = source.Reactivation;
+        }
+
+        /// <summary>
+        /// Marks the channel unchanged.
+        /// </summary>
+        public void SetClean()
+        {
+            SetDeepClean();
         }
 
         /// <summary>

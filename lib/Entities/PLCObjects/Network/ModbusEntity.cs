@@ -76,7 +76,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         }
 
         /// <summary>
-        /// Gets or sets whether the holding registers are mapped.
+        /// Gets or sets how many holding registers the Modbus server maps.
         /// </summary>
         public int HoldingRegister
         {
@@ -92,7 +92,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         }
 
         /// <summary>
-        /// Gets or sets whether the input registers are mapped.
+        /// Gets or sets how many input registers the Modbus server maps.
         /// </summary>
         public int InputRegister
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
@@ -5,25 +6,24 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
 {
     /// <summary>
-    /// A Modbus TCP server scanned by the controller: an I/O scanner device reached by its IP
-    /// address instead of a serial slave number.
+    /// A device scanned by the Modbus TCP I/O scanner: its IP address is the slave address, and it is reached
+    /// under a unit id for its channels and one for its init requests.
     /// </summary>
+    [Serializable]
     public class RemoteServer : SerialLineIoScannerDeviceEntity
     {
-        private string _slaveAddress;
-        private string _channelUnitId;
         private string _initRequestUnitId;
-        private string _responseTime;
+        private string _channelUnitId;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="RemoteServer"/> class.
+        /// Creates a device without modules.
         /// </summary>
         public RemoteServer()
         {
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="RemoteServer"/> class with the given modules.
+        /// Creates a device with the given extension modules (a bus coupler's modules).
         /// </summary>
         public RemoteServer(IEnumerable<ModuleExtensionObject> modulesExtensionObject)
             : base(modulesExtensionObject)
@@ -31,39 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         }
 
         /// <summary>
-        /// Gets or sets the IP address of the server.
-        /// </summary>
-        public new string SlaveAddress
-        {
-            get { return _slaveAddress; }
-            set
-            {
-                if (_slaveAddress != value)
-                {
-                    _slaveAddress = value;
-                    RaisePropertyChanged("SlaveAddress");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the Modbus unit id of the channels.
-        /// </summary>
-        public string ChannelUnitId
-        {
-            get { return _channelUnitId; }
-            set
-            {
-                if (_channelUnitId != value)
-                {
-                    _channelUnitId = value;
-                    RaisePropertyChanged("ChannelUnitId");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the Modbus unit id of the init requests.
+        /// Gets or sets the Modbus unit id the init requests are sent to.
         /// </summary>
         public string InitRequestUnitId
         {
@@ -79,17 +47,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
         }
 
         /// <summary>
-        /// Gets or sets the response timeout (ms) as written in the configuration.
+        /// Gets or sets the Modbus unit id the channels exchange with.
         /// </summary>
-        public new string ResponseTime
+        public string ChannelUnitId
         {
-            get { return _responseTime; }
+            get { return _channelUnitId; }
             set
             {
-                if (_responseTime != value)
+                if (_channelUnitId != value)
                 {
-                    _responseTime = value;
-                    RaisePropertyChanged("ResponseTime");
+                    _channelUnitId = value;
+                    RaisePropertyChanged("ChannelUnitId");
                 }
             }
         }

@@ -9,8 +9,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
     public class SerialLineIoScannerInitRequestEntity : BaseEntity
     {
         private int _requestId;
-        private IoScannerChannelAccessType _accessType;
-        private int _offset;
+        private IoScannerInitRequestAccessType _accessType;
+        private string _offset;
         private int _length;
         private string _initializationValue;
         private string _comment;
@@ -35,7 +35,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the Modbus request.
         /// </summary>
-        public IoScannerChannelAccessType AccessType
+        public IoScannerInitRequestAccessType AccessType
         {
             get { return _accessType; }
             set
@@ -51,7 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         /// <summary>
         /// Gets or sets the first object written.
         /// </summary>
-        public int Offset
+        public string Offset
         {
             get { return _offset; }
             set

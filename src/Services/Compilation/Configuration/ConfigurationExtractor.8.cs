@@ -39,16 +39,6 @@ internal partial class ConfigurationExtractor : IConfigurationExtractor
         /// </summary>
         /// <param name="configurationText"> Configurationtext Field.</param>
         /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
-        /// <param name="serialLineModbusEntity"> Seriallinemodbusentity Field.</param>
-        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, SerialLineModbusEntity serialLineModbusEntity)
-        {
-        }
-
-        /// <summary>
-        /// Build Hardwareconfigurationtext. 
-        /// </summary>
-        /// <param name="configurationText"> Configurationtext Field.</param>
-        /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
         /// <param name="serialLineEntity"> Seriallineentity Field.</param>
         private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, SerialLineEntity serialLineEntity)
         {
@@ -167,7 +157,7 @@ internal partial class ConfigurationExtractor : IConfigurationExtractor
         /// <param name="configurationText"> Configurationtext Field.</param>
         /// <param name="hardwareTreeItemType"> Hardwaretreeitemtype Field.</param>
         /// <param name="serialLineAsciiEntity"> Seriallineasciientity Field.</param>
-        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, SerialLineAsciiEntity serialLineAsciiEntity)
+        private static void BuildHardwareTextConfiguration(DeviceObjectsConfiguration configurationText, ConfigurationViewType hardwareTreeItemType, AsciiEntity serialLineAsciiEntity)
         {
         }
 
