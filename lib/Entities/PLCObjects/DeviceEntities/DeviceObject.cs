@@ -163,16 +163,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         }
 
         /// <summary>
-        /// Gets or sets the input mode of an analog module (the input range its channels share).
-        /// </summary>
-        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType InputModule { get; set; }
-
-        /// <summary>
-        /// Gets or sets the output mode of an analog module (the output range its channels share).
-        /// </summary>
-        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType OutputModule { get; set; }
-
-        /// <summary>
         /// Gets or sets the technical limits of the device.
         /// </summary>
         public TechnicalConfiguration TechnicalConfiguration

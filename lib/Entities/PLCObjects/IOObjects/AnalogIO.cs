@@ -95,16 +95,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
         }
 
         /// <summary>
-        /// Gets or sets the channel type (voltage, current, thermistor …) chosen in the catalogue.
-        /// </summary>
-        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType Type { get; set; }
-
-        /// <summary>
-        /// Gets or sets the scope (range) of the channel type.
-        /// </summary>
-        public JaldeMex.Automation.SoMachineBasic.Common.CommonCore.DynamiqueEnumType Scope { get; set; }
-
-        /// <summary>
         /// Gets or sets the monitored value.
         /// </summary>
         public short? Value
@@ -372,8 +362,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
             InputFilter = source.InputFilter;
             ChartCalculation = source.ChartCalculation;
             T = source.T;
-            Type = source.Type;
-            Scope = source.Scope;
             T1 = source.T1;
             T2 = source.T2;
             R = source.R;
