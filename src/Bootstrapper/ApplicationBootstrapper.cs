@@ -52,6 +52,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
             container.Register<ITransactionManager>(() => new TransactionManager(container.GetInstance<IUndoManager>()));
 
             // Catalogue and management level.
+            container.Register<ICatalogueService>(() => new CatalogueService());
+            container.Register<ICatalogCustomService>(() => new CatalogCustomService(container.GetInstance<ICatalogueService>()));
+            container.Register<ICliCatalogService>(() => new CliCatalogService(container.GetInstance<ICatalogueService>()));
+            container.Register<ISettingsService>(() => new SettingsService());
             container.Register<IManagementLevelService>(() => new ManagementLevelService(container.GetInstance<ICatalogueService>()));
 
             // Project files.

@@ -31,10 +31,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
         #region Constructors
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="CatalogueService"/> class on the catalogue shipped beside the assembly.
+        /// Initializes a new instance of the <see cref="CatalogueService"/> class on the catalogue shipped beside the program.
         /// </summary>
         public CatalogueService()
-            : this(Path.Combine(Path.GetDirectoryName(typeof(CatalogueService).Assembly.Location) ?? string.Empty, "lib", "Catalog"))
+            : this(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lib", "Catalog"))
         {
         }
 
