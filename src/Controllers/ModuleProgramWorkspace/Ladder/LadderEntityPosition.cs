@@ -3,12 +3,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System;
 
     using JaldeMex.Automation.SoMachineBasic.Entities;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Interfaces;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-    using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
-    using JaldeMex.Automation.SoMachineBasic.Entities.SchemaEnums;
     using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 

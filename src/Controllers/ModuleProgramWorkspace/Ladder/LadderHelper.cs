@@ -1,7 +1,6 @@
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder
 {
     using Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
-    using Controllers.ModuleProgramWorkspace.ViewModels;
     using Entities.Program;
 
     /// <summary>

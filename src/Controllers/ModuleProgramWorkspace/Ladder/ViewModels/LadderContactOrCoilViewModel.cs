@@ -8,7 +8,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;
-    using JaldeMex.Automation.SoMachineBasic.CommonCore;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -16,7 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
     using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
     using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
-    using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.Enums;
     
     using Microsoft.Practices.ServiceLocation;
 

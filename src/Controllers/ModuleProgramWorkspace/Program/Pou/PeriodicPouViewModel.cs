@@ -1,4 +1,3 @@
-using JaldeMex.Automation.SoMachineBasic.CommonCore.TreeViewModelBase;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Display.UserLabelsInterfaces;
 

@@ -1,14 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.Commands;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ApplicationContext;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variable;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.TextEditor;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.POE.LD.Image;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet
 {

@@ -2,18 +2,10 @@ using Elau.Netmanage.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility.Log;
-using JaldeMex.Automation.SoMachineBasic.CommonWrapper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Entities.Project;
 using JaldeMex.Automation.SoMachineBasic.Registration.SeRegistrationService;
-using JaldeMex.Automation.SoMachineBasic.LanguageModel.Extension.Program.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Resources;
-using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ProductVersionProviderService;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonControls.Controls.UserInput;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet

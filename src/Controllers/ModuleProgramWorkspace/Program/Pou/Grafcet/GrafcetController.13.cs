@@ -17,12 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
-	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Structural.LineOfLogic;
-	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Structural.Symbol;
-	using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Structural.Symbol;
 
-	using CommonEntities = JaldeMex.Automation.SoMachineBasic.CommonCore.CommonEntities;
-	using DataItemsEntities = JaldeMex.Automation.SoMachineBasic.CommonCore.CommonEntities.DataItemsEntities;
 
 	public partial class GrafcetController : PouController
 	{

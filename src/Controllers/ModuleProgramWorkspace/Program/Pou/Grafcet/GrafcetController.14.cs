@@ -12,7 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Container;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet
 {
     public partial class GrafcetController : PouController

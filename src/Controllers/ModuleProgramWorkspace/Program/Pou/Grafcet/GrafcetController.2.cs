@@ -3,26 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Microsoft.Practices.Prism;
-using JaldeMex.Automation.SoMachineBasic.Builders.ModuleProgramWorkspace.Instructions;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.EntityValidationResults;
-using JaldeMex.Automation.SoMachineBasic.Entities.Modular.Behaviors;
-using JaldeMex.Automation.SoMachineBasic.Entities.Modular.Descriptors;
-using JaldeMex.Automation.SoMachineBasic.Entities.Modular.Requirements;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Enums;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet.Macrostep;
 using GrafcetElementType = JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet.GrafcetElementType;
-using JaldeMex.Automation.SoMachineBasic.Log;
-using JaldeMex.Automation.SoMachineBasic.ServiceProvider;
-using JaldeMex.Automation.SoMachineBasic.Log.Model;
-using JaldeMex.Automation.SoMachineBasic.Common.Managers.ModuleProgramWorkspace.Pou.Tte.Instructions;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.ModuleModelWorkspace.Field.Channel;
-using JaldeMex.Automation.SoMachineBasic.TransformationBehaviors;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet
 {

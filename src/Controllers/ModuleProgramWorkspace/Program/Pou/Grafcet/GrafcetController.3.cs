@@ -8,17 +8,12 @@ using System.Windows.Controls;
 using DevExpress.XtraPrinting;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.Constants;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.InternalObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Il;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using System.Windows;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Exceptions.Il;
 using CommonResources = JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 #endregion

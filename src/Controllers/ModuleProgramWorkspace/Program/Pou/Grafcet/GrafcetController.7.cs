@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
-using JaldeMex.Automation.SoMachineBasic.CommonCore.Controllers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variables;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet

@@ -6,11 +6,9 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
-using JaldeMex.Automation.SoMachineBasic.Common.Common.WPF.Core;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderElements;
 
 using Microsoft.Practices.ServiceLocation;
 

@@ -11,11 +11,8 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionRe
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Events;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.MVVM;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
-using JaldeMex.Automation.SoMachineBasic.CommonUtility.NetHelpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;

@@ -19,27 +19,14 @@ using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
-using JaldeMex.Automation.SoMachineBasic.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Controller;
-using JaldeMex.Automation.SoMachineBasic.Entities.DisplayLabel;
-using JaldeMex.Automation.SoMachineBasic.Entities.EAM;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.FBInstance;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Parameters;
-using JaldeMex.Automation.SoMachineBasic.Entities.TypeAndInstance;
-using JaldeMex.Automation.SoMachineBasic.Entities.UI.Events;
-using JaldeMex.Automation.SoMachineBasic.Entities.UI.Workspace;
-using JaldeMex.Automation.SoMachineBasic.Entities.Workspace;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.Catalog.Common;
-using JaldeMex.Automation.SoMachineBasic.EntitiesCatalog.Catalog.Fb;
 using JaldeMex.Automation.SoMachineBasic.LanguageModel;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
-using JaldeMex.Automation.SoMachineBasic.Registration.LmBrick;
 
 #endregion
 

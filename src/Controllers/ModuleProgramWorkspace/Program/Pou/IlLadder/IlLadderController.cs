@@ -2,11 +2,9 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDevice.Configuration.Device;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Events;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder.Components.CodeGeneration;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
@@ -15,22 +13,14 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.Exceptions;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderElements;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Variable;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
-using Command=JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Commands.Command;
-using CommandResult=JaldeMex.Automation.SoMachineBasic.Entities.CommandResult;
-using UndoCommand=JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Commands.Utils.UndoCommand;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderElements.Blocks;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Service;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder
 {
