@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 
 namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
 {
@@ -85,8 +86,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
         /// <summary>
         /// Raises <see cref="PropertyChanged"/> for a changed value and marks the view model dirty.
         /// </summary>
-        /// <param name="propertyName">The name of the property.</param>
-        protected virtual void OnPropertyChanged(string propertyName)
+        /// <param name="propertyName">The name of the property; the calling member's name when left out.</param>
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             Dirty = true;
             RaisePropertyChanged(propertyName);

@@ -813,7 +813,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         }
 
                         // Get and then check all the operands from the ladder binary instruction list
-                        var monitoringObjectViewModels = ladderBinaryInstructionOperandList.GetMonitoredObjects(rungController, true, true, true);
+                        var monitoringObjectViewModels = MonitoringHelper.GetMonitoredObjects(ladderBinaryInstructionOperandList, rungController, true, true, true);
 
                         foreach (string operand in monitoringObjectViewModels.Where(e => e.BaseObject != null).Select(m => m.Expression))
                         {
@@ -864,7 +864,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         s => s.Replace("!", "! ").Split(new[] { " " }, StringSplitOptions.None));
 
                     // Get and then check all the operands from splitted IL
-                    var monitoringObjectViewModels = splittedOperands.GetMonitoredObjects(rungController, true, true, true);
+                    var monitoringObjectViewModels = MonitoringHelper.GetMonitoredObjects(splittedOperands, rungController, true, true, true);
 
                     foreach (MonitoredObjectViewModel monitoringObjectViewModel in monitoringObjectViewModels.Where(e => e.BaseObject != null))
                     {

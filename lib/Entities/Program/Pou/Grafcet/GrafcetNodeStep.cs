@@ -17,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
         private IGrafcetElement _from;
         private IGrafcetElement _to;
         private GrafcetStepPou _stepIlLadderPou;
-        private List<string> _compiledInstructions;
+        private Dictionary<int, List<string>> _compiledInstructions;
 
         /// <summary>Creates a step of number 0 at cell (0, 0).</summary>
         public GrafcetNodeStep()
@@ -31,7 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
             _row = row;
             _column = column;
             _stepIlLadderPou = new GrafcetStepPou(stepNumber);
-            _compiledInstructions = new List<string>();
+            _compiledInstructions = new Dictionary<int, List<string>>();
         }
 
         /// <summary>Kind of the element: a step.</summary>
@@ -91,11 +91,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
             set { SetProperty(ref _stepIlLadderPou, value, "StepIlLadderPou"); }
         }
 
-        /// <summary>Instructions the step was last compiled into.</summary>
-        public List<string> CompiledInstructions
+        /// <summary>Instructions the step was last compiled into, by section (a rung index; -1: the closing section, -2: the transitions leaving the step).</summary>
+        [XmlIgnore]
+        public Dictionary<int, List<string>> CompiledInstructions
         {
             get { return _compiledInstructions; }
-            set { _compiledInstructions = value ?? new List<string>(); }
+            set { _compiledInstructions = value ?? new Dictionary<int, List<string>>(); }
         }
 
         /// <summary>Mark used by the walks of the chart editor.</summary>

@@ -13,7 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
     [Serializable]
     public class GrafcetPou : ProgramOrganizationUnits
     {
-        private readonly ObservableCollection<IGrafcetElement> _elements = new ObservableCollection<IGrafcetElement>();
+        private ObservableCollection<IGrafcetElement> _elements = new ObservableCollection<IGrafcetElement>();
 
         /// <summary>Creates an empty chart.</summary>
         public GrafcetPou()
@@ -79,6 +79,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
         public ObservableCollection<IGrafcetElement> Elements
         {
             get { return _elements; }
+            set { SetProperty(ref _elements, value ?? new ObservableCollection<IGrafcetElement>(), "Elements"); }
         }
 
         /// <summary>The POUs of the steps and of the transitions.</summary>
@@ -117,7 +118,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
                     Index = step.Index,
                     IsInitialStep = step.IsInitialStep,
                     StepIlLadderPou = step.StepIlLadderPou == null ? null : new GrafcetStepPou(step.StepIlLadderPou),
-                    CompiledInstructions = new List<string>(step.CompiledInstructions)
+                    CompiledInstructions = step.CompiledInstructions.ToDictionary(p => p.Key, p => new List<string>(p.Value))
                 };
             }
             var transition = element as GrafcetTransition;
@@ -128,7 +129,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
                     Index = transition.Index,
                     LabelIndex = transition.LabelIndex,
                     TransitionPou = transition.TransitionPou == null ? null : transition.TransitionPou.Clone(),
-                    CompiledInstructions = new List<string>(transition.CompiledInstructions)
+                    CompiledInstructions = transition.CompiledInstructions.ToDictionary(p => p.Key, p => new List<string>(p.Value))
                 };
             }
             if (element is GrafcetOrFork) return new GrafcetOrFork();

@@ -18,7 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
         private IGrafcetElement _from;
         private IGrafcetElement _to;
         private IlLadderPou _transitionPou;
-        private List<string> _compiledInstructions;
+        private Dictionary<Guid, List<string>> _compiledInstructions;
 
         /// <summary>Creates a transition at cell (0, 0).</summary>
         public GrafcetTransition()
@@ -32,7 +32,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
             _row = row;
             _column = column;
             _transitionPou = new IlLadderPou();
-            _compiledInstructions = new List<string>();
+            _compiledInstructions = new Dictionary<Guid, List<string>>();
         }
 
         /// <summary>Kind of the element: a transition.</summary>
@@ -92,11 +92,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
             set { SetProperty(ref _transitionPou, value, "TransitionPou"); }
         }
 
-        /// <summary>Instructions the transition was last compiled into.</summary>
-        public List<string> CompiledInstructions
+        /// <summary>Instructions the transition was last compiled into, by the id of the step it leaves.</summary>
+        [XmlIgnore]
+        public Dictionary<Guid, List<string>> CompiledInstructions
         {
             get { return _compiledInstructions; }
-            set { _compiledInstructions = value ?? new List<string>(); }
+            set { _compiledInstructions = value ?? new Dictionary<Guid, List<string>>(); }
         }
 
         /// <summary>Mark used by the walks of the chart editor.</summary>

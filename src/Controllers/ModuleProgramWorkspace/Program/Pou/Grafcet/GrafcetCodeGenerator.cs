@@ -3,6 +3,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
     using Entities;
     using Entities.Program.Pou.Grafcet;
     using Entities.Program.Pou.IlLadder;

@@ -24,6 +24,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Extensions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Project;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder
 {
