@@ -86,7 +86,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
         /// <summary>
         /// Raises <see cref="PropertyChanged"/> for a changed value and marks the view model dirty.
         /// </summary>
-        /// <param name="propertyName">The name of the property; the calling member's name when left out.</param>
+        /// <param name="propertyName">The name of the property (by default the calling member's).</param>
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             Dirty = true;

@@ -79,7 +79,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
         public ObservableCollection<IGrafcetElement> Elements
         {
             get { return _elements; }
-            set { SetProperty(ref _elements, value ?? new ObservableCollection<IGrafcetElement>(), "Elements"); }
+            set
+            {
+                _elements = value ?? new ObservableCollection<IGrafcetElement>();
+                RaisePropertyChanged("Elements");
+            }
         }
 
         /// <summary>The POUs of the steps and of the transitions.</summary>

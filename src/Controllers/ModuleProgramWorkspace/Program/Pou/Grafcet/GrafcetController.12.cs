@@ -2,6 +2,7 @@ using Elau.Netmanage.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.CommonUtility;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Registration.SeRegistrationService;
