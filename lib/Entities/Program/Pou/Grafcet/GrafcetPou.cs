@@ -122,7 +122,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
                     Index = step.Index,
                     IsInitialStep = step.IsInitialStep,
                     StepIlLadderPou = step.StepIlLadderPou == null ? null : new GrafcetStepPou(step.StepIlLadderPou),
-                    CompiledInstructions = new List<string>(step.CompiledInstructions)
+                    CompiledInstructions = step.CompiledInstructions.ToDictionary(p => p.Key, p => new List<string>(p.Value))
                 };
             }
             var transition = element as GrafcetTransition;
@@ -133,7 +133,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
                     Index = transition.Index,
                     LabelIndex = transition.LabelIndex,
                     TransitionPou = transition.TransitionPou == null ? null : transition.TransitionPou.Clone(),
-                    CompiledInstructions = new List<string>(transition.CompiledInstructions)
+                    CompiledInstructions = transition.CompiledInstructions.ToDictionary(p => p.Key, p => new List<string>(p.Value))
                 };
             }
             if (element is GrafcetOrFork) return new GrafcetOrFork();
