@@ -6,7 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.LanguageModel
     /// <summary>
     /// Literal reading and type compatibility of the PLC's language.
     /// </summary>
-    public class TypeConverter : ITypeConverter
+    public class TypeConverter : ITypeConverter2
     {
         private readonly TypeInfo _typeInfo;
 
@@ -132,6 +132,46 @@ namespace JaldeMex.Automation.SoMachineBasic.LanguageModel
         public bool IsComparable(TypeClass left, TypeClass right)
         {
             return left == right || (_typeInfo.IsNumber(left) && _typeInfo.IsNumber(right));
+        }
+
+        /// <summary>
+        /// Reads a value sent by the controller into the CLR value of the compiled type. The controller sends
+        /// the raw register content, so an integer is taken bit for bit into the type's width and sign.
+        /// </summary>
+        public bool GetIntegerForUmasUsage(string text, TypeClass compiledType, out object value, bool isHexadecimal)
+        {
+            value = null;
+            if (compiledType == TypeClass.Real)
+            {
+                TypeClass realType;
+                return GetReal(text, out value, out realType);
+            }
+            long number;
+            if (!TypeInfo.IsInteger(compiledType) || !TryParse(text, isHexadecimal, out number))
+            {
+                return false;
+            }
+            unchecked
+            {
+                switch (compiledType)
+                {
+                    case TypeClass.SInt:
+                    case TypeClass.Int:
+                        value = (short)number;
+                        break;
+                    case TypeClass.USInt:
+                    case TypeClass.Word:
+                        value = (ushort)number;
+                        break;
+                    case TypeClass.DInt:
+                        value = (int)number;
+                        break;
+                    default:
+                        value = (uint)number;
+                        break;
+                }
+            }
+            return true;
         }
 
         private static bool TryParse(string text, bool isHexadecimal, out long number)

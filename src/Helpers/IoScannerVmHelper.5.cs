@@ -13,19 +13,13 @@ using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonControls;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.AkdDrives;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Can.TM2;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Variables;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 using Microsoft.Practices.ServiceLocation;
-using JaldeMex.Automation.SoMachineBasic.ServicesCatalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
-using JaldeMex.Automation.SoMachineBasic.Persistence.Common;
-using JaldeMex.Automation.SoMachineBasic.Services.LibraryCreationServices;
 using JaldeMex.Automation.SoMachineBasic.CommonUtility;
 
 

@@ -13,9 +13,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.FileVerification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ProjectEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.TargetEntities;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 

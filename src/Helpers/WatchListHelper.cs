@@ -12,7 +12,6 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.CartridgesModules;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
@@ -29,9 +28,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 {
     using CodeGeneratorService;
-    using Entities.ExecutionEntities;
     using Entities.Helpers;
-    using Entities.Monitoring;
 
     /// <summary>
     /// Process-wide scan list manager. It builds the address list for the current tab, keeps
