@@ -542,7 +542,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                     var configBuilder = new TM3BCConfigurationBuilder(
                         nTimeout,
                         nBlockSizeMax,
-                        (byte[] payload) => CrcCalculator.ComputeCrc16InBytes(payload),
+                        (byte[] payload) => JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.FileVerification.CrcCalculator.ComputeCrc16InBytes(payload),
                         1);
 
                     // Only the first generated block is sent below as init requests.

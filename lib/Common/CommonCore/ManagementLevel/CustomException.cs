@@ -21,6 +21,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel
         public string MessageKey { get; set; }
 
         /// <summary>The catalogue version from which the exception applies.</summary>
-        public string InternalCatalogVersion { get; set; }
+        public int InternalCatalogVersion { get; set; }
     }
 }
