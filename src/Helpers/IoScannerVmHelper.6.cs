@@ -13,9 +13,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.FileVerification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.ProjectEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.TargetEntities;
 using JaldeMex.CtrlIo.CommonTM3BCUtilities;
 using JaldeMex.CtrlIo.ModularDeviceUtilities;
 
@@ -544,7 +542,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                     var configBuilder = new TM3BCConfigurationBuilder(
                         nTimeout,
                         nBlockSizeMax,
-                        (byte[] payload) => CrcCalculator.ComputeCrc16InBytes(payload),
+                        (byte[] payload) => JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.FileVerification.CrcCalculator.ComputeCrc16InBytes(payload),
                         1);
 
                     // Only the first generated block is sent below as init requests.
