@@ -435,7 +435,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                             else
                             {
                                 errorMessages.AddRange(openProjectResult.ExecutionMessages.Select(compilationError =>
-                                    new ReportMessage(compilationError.Level, compilationError.Message, true)));
+                                    new ReportMessage(compilationError.Level == ErrorLevel.Warning ? DeviceMessageLevel.Warning
+                                        : compilationError.Level >= ErrorLevel.Error ? DeviceMessageLevel.Error : DeviceMessageLevel.Information,
+                                        compilationError.Message, true)));
 
                                 ((ICommonView) MainController.AttachedView).ShowReportMessages(
                                     errorMessages, LocalizationResources.TitleCanNotLaunchSimulator, true);
