@@ -25,6 +25,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
+using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection
 {

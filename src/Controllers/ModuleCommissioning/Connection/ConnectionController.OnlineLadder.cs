@@ -178,7 +178,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // For a vulnerable project the user must confirm, and Cancel aborts the deletion.
             if (ProjectHelper.IsProjectVulnerable(CurrentProject))
             {
-                var answer = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(LocalizationResources.ProjectVulnerablePopupMessage, QuestionButtons.OKCancel, imageType: Images.Warning);
+                var answer = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(LocalizationResources.ProjectVulnerablePopupMessage, QuestionResponses.OkCancel);
                 if (answer == QuestionResponses.Cancel)
                 {
                     return;
@@ -242,8 +242,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     ProgramElementTypes blockType = fb is IFunctionBlock ? ((IFunctionBlock)fb).ProgramElementType : ((IOtherFunctionBlock)fb).FunctionBlockType;
                     // Only blocks with no remaining reference in any rung or keypad rung are
                     // checked. A block still used elsewhere can be deleted freely.
-                    if (!result.Any(e => e.ResultSource.SourceType == ResultSourceType.Rung ||
-                                         e.ResultSource.SourceType == ResultSourceType.KeypadRung))
+                    if (!result.Any(e => e.Rung != null))
                     {
                         if (blockType == ProgramElementTypes.UserDefineFunctionBlock)
                         {

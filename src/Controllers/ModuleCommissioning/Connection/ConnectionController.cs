@@ -39,6 +39,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonResources.Helpers;
 
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection
@@ -339,7 +340,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // Declining here returns before LockOperation, so no unlock is needed.
             if (ProjectHelper.IsProjectVulnerable(this.CurrentProject))
             {
-                QuestionResponses questionResponses = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(LocalizationResources.ProjectVulnerablePopupMessage, QuestionButtons.OkCancel, QuestionResponses.Ok);
+                QuestionResponses questionResponses = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(LocalizationResources.ProjectVulnerablePopupMessage, QuestionResponses.OkCancel);
                 if (questionResponses == QuestionResponses.Cancel)
                 {
                     return;
@@ -360,7 +361,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             if (CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == StartingModes.StartInRun || CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode == StartingModes.StartInStop)
             {
                 var behaviorDescription = EnumLocalizationHelper.GetEnumMemberLocalization(CurrentProject.SoftwareConfiguration.CpuBehavior.StartingMode);
-                var questionResponse = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(string.Format(LocalizationResources.WarningStartInRunCpuBehavior, behaviorDescription), QuestionButtons.OkCancel, QuestionResponses.Ok);
+                var questionResponse = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(string.Format(LocalizationResources.WarningStartInRunCpuBehavior, behaviorDescription), QuestionResponses.OkCancel);
                 if (questionResponse == QuestionResponses.Cancel)
                 {
                     UnlockOperation(true, true);
@@ -450,7 +451,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         {
             if (ProjectHelper.IsProjectVulnerable(this.CurrentProject))
             {
-                QuestionResponses questionResponses = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(LocalizationResources.ProjectVulnerablePopupMessage, QuestionButtons.OkCancel, QuestionResponses.Ok);
+                QuestionResponses questionResponses = ServiceLocator.Current.GetInstance<INotifyUser>().Ask(LocalizationResources.ProjectVulnerablePopupMessage, QuestionResponses.OkCancel);
                 if (questionResponses == QuestionResponses.Cancel)
                 {
                     return;

@@ -171,6 +171,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         }
 
         /// <summary>
+        /// Gets or sets whether the instance has its memory in the application on the controller
+        /// (an online change may use only such instances).
+        /// </summary>
+        public bool IsAllocatedOnline { get; set; }
+
+        /// <summary>
         /// Gets the named inputs.
         /// </summary>
         public new ObservableCollection<UserDefineFunctionBlockInput> Inputs
