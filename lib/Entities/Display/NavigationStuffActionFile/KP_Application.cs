@@ -112,5 +112,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         {
             RaisePropertyChanged("DisplayConfiguration");
         }
+
+        /// <summary>
+        /// Loads the application from the three display buffers read from the controller (each with its length).
+        /// The layout of these buffers is written by the controller's code generator and is described in none
+        /// of the project's files, so it can't be read here: the call fails instead of loading a guess.
+        /// </summary>
+        public void LoadFromBuffer(JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.ManagementLevel managementLevel,
+            byte[] firstBuffer, uint firstLength, byte[] secondBuffer, uint secondLength, byte[] thirdBuffer, uint thirdLength)
+        {
+            throw new NotSupportedException("The layout of the controller's display buffers is not known.");
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
+    using Microsoft.Practices.Prism.ViewModel;
 
     #endregion usings
 

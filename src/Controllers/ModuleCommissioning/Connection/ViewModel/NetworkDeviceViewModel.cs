@@ -5,6 +5,7 @@ using System.ComponentModel;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
+using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection.ViewModel
 {
