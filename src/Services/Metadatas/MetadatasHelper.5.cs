@@ -18,6 +18,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Driv
 using System.Windows.Media.Media3D;
 
 using Entities = JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.Helpers;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
 {
