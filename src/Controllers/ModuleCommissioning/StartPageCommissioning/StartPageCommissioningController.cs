@@ -113,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                         this.StartPageCommissioningVM.IsDLOnlyProtected = projectProtection.Active && !projectProtection.CanView;
                     }
 
-                    ProjectHelper.AttachedView = this.AttachedView;
+                    ProjectHelper.AttachedView = this.ConnectionController.MainController.AttachedView;
                     ProjectHelper.Open(new FileInfo(rootFileInfoToUp.FullName));
 
                     if (!isSameSelectedProject)
