@@ -86,7 +86,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
         #region Conversion with bases
 
-        public static string ConvertFromInt16(string number, int numBase, bool split = false)
+        public static string ConvertFromInt16(this string number, int numBase, bool split = false)
         {
             string binaryString = string.Empty;
             short num;
@@ -111,7 +111,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             return binaryString;
         }
 
-        public static string ConvertFromInt32(string number, int numBase, bool split = false)
+        public static string ConvertFromInt32(this string number, int numBase, bool split = false)
         {
             string binaryString = string.Empty;
             int num;

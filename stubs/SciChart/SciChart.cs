@@ -19,10 +19,10 @@ namespace Abt.Controls.SciChart
     public interface IRange
     {
         /// <summary>Least value.</summary>
-        IComparable Min { get; }
+        IComparable Min { get; set; }
 
         /// <summary>Greatest value.</summary>
-        IComparable Max { get; }
+        IComparable Max { get; set; }
 
         /// <summary>Max minus Min, of the range's value type.</summary>
         IComparable Diff { get; }
@@ -39,10 +39,10 @@ namespace Abt.Controls.SciChart
         }
 
         /// <summary>Least value.</summary>
-        public T Min { get; private set; }
+        public T Min { get; set; }
 
         /// <summary>Greatest value.</summary>
-        public T Max { get; private set; }
+        public T Max { get; set; }
 
         /// <summary>Max minus Min.</summary>
         public T Diff
@@ -53,11 +53,13 @@ namespace Abt.Controls.SciChart
         IComparable IRange.Min
         {
             get { return Min; }
+            set { Min = (T)Convert.ChangeType(value, typeof(T)); }
         }
 
         IComparable IRange.Max
         {
             get { return Max; }
+            set { Max = (T)Convert.ChangeType(value, typeof(T)); }
         }
 
         IComparable IRange.Diff

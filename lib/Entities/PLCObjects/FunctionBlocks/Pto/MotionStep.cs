@@ -17,12 +17,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         private int _step;
         private MotionStepTypeEnum _type;
         private string _pto;
-        private int _pos;
-        private int _distance;
-        private int _vel;
-        private int _acc;
-        private int _dec;
-        private int _jerkRatio;
+        private string _pos;
+        private string _distance;
+        private string _vel;
+        private string _acc;
+        private string _dec;
+        private string _jerkRatio;
         private MotionStepNextEnum _next;
         private string _delay;
         private string _event;
@@ -82,7 +82,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the pos.
         /// </summary>
-        public int Pos
+        public string Pos
         {
             get { return _pos; }
             set
@@ -98,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the distance.
         /// </summary>
-        public int Distance
+        public string Distance
         {
             get { return _distance; }
             set
@@ -114,7 +114,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the vel.
         /// </summary>
-        public int Vel
+        public string Vel
         {
             get { return _vel; }
             set
@@ -130,7 +130,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the acc.
         /// </summary>
-        public int Acc
+        public string Acc
         {
             get { return _acc; }
             set
@@ -146,7 +146,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the dec.
         /// </summary>
-        public int Dec
+        public string Dec
         {
             get { return _dec; }
             set
@@ -162,7 +162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.
         /// <summary>
         /// Gets or sets the jerk ratio.
         /// </summary>
-        public int JerkRatio
+        public string JerkRatio
         {
             get { return _jerkRatio; }
             set

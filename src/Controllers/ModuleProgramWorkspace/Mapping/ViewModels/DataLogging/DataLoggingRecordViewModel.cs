@@ -142,7 +142,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 								SimpleOperandType operandType = OperandTypeHelpers.ItsOperandType(internalLdAddressAddress);
 								// A function block address with no member after a dot is rejected
 								// because the block itself cannot be logged.
-								if ((operandType == SimpleOperandType.Undefined) || ((OperandTypeHelpers.IsFunctionBlock(internalLdAddressAddress)) && !internalLdAddressAddress.Contains(".")))
+								if ((operandType == SimpleOperandType.None) || ((OperandTypeHelpers.IsFunctionBlock(internalLdAddressAddress)) && !internalLdAddressAddress.Contains(".")))
 								{
 									return String.Format(LocalizationResources.InvalidAddress, _address);
 								}

@@ -384,12 +384,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             _motionStep.Step = Step;
             _motionStep.Type = PtoType;
             _motionStep.Pto = SelectedPto != null ? SelectedPto.Address : string.Empty;
-            _motionStep.Pos = FromText(Pos, _motionStep.Pos);
-            _motionStep.Distance = FromText(Distance, _motionStep.Distance);
-            _motionStep.Vel = FromText(Vel, _motionStep.Vel);
-            _motionStep.Acc = FromText(Acc, _motionStep.Acc);
-            _motionStep.Dec = FromText(Dec, _motionStep.Dec);
-            _motionStep.JerkRatio = FromText(JerkRatio, _motionStep.JerkRatio);
+            _motionStep.Pos = Pos;
+            _motionStep.Distance = Distance;
+            _motionStep.Vel = Vel;
+            _motionStep.Acc = Acc;
+            _motionStep.Dec = Dec;
+            _motionStep.JerkRatio = JerkRatio;
             _motionStep.Next = NextStep;
             _motionStep.Event = Event;
             _motionStep.Delay = Delay;
@@ -403,12 +403,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             _step = _motionStep.Step;
             _ptoType = _motionStep.Type;
-            _pos = ToText(_motionStep.Pos);
-            _distance = ToText(_motionStep.Distance);
-            _vel = ToText(_motionStep.Vel);
-            _acc = ToText(_motionStep.Acc);
-            _dec = ToText(_motionStep.Dec);
-            _jerkRatio = ToText(_motionStep.JerkRatio);
+            _pos = _motionStep.Pos;
+            _distance = _motionStep.Distance;
+            _vel = _motionStep.Vel;
+            _acc = _motionStep.Acc;
+            _dec = _motionStep.Dec;
+            _jerkRatio = _motionStep.JerkRatio;
             _nextStep = _motionStep.Next;
             _event = _motionStep.Event;
             _delay = _motionStep.Delay;
@@ -538,27 +538,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             var digits = new string(address.Reverse().TakeWhile(char.IsDigit).Reverse().ToArray());
             int index;
             return int.TryParse(digits, NumberStyles.Integer, CultureInfo.InvariantCulture, out index) ? index : 0;
-        }
-
-        private static string ToText(object value)
-        {
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
-        }
-
-        private static T FromText<T>(string text, T current)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return typeof(T) == typeof(string) ? (T)(object)string.Empty : default(T);
-            }
-
-            int number;
-            if (typeof(T) != typeof(string) && !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
-            {
-                return current;
-            }
-
-            return (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
         }
 
         #endregion
