@@ -6,10 +6,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
     using Automation.SoMachineBasic.Common.CommonCore.UserNotification;
     using Automation.SoMachineBasic.Common.CommonResources;
     using Automation.SoMachineBasic.Entities;
-    using Automation.SoMachineBasic.Entities.EnumsAndHelpers;
     using Automation.SoMachineBasic.Entities.PLCObjects;
     using Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-    using Automation.SoMachineBasic.Entities.PLCObjects.FilteredAppStructure;
     using Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
     using Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
     using Automation.SoMachineBasic.Entities.PLCObjects.Network;

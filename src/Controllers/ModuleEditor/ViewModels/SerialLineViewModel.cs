@@ -22,7 +22,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
-    using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IO;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 
     using BaseSerialLineEntity = Entities.PLCObjects.SerialLine.BaseSerialLineEntity;
