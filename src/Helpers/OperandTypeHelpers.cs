@@ -8,6 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
     using Microsoft.Practices.ServiceLocation;
 
+    using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
     using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
     using JaldeMex.Automation.SoMachineBasic.Entities;
     using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
@@ -611,5 +612,42 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         }
 
         #endregion
+
+        /// <summary>
+        /// Tells whether an operand of <paramref name="operandType"/> can be found in the grid of <paramref name="mappingType"/>
+        /// (for the memory and constant grids, the one of <paramref name="memoryType"/>): the grid lists only its own objects.
+        /// </summary>
+        public static bool IsValuecompatible(SimpleOperandType operandType, ProgramTreeItemType mappingType, MemoryTypeEnum memoryType)
+        {
+            switch (mappingType)
+            {
+                case ProgramTreeItemType.MemoryBit:
+                    return operandType == SimpleOperandType.MemoryBit;
+                case ProgramTreeItemType.MemoryWord:
+                case ProgramTreeItemType.MemoryDoubleWord:
+                case ProgramTreeItemType.MemoryFloat:
+                    return operandType == (memoryType == MemoryTypeEnum.Words ? SimpleOperandType.MemoryWord
+                        : memoryType == MemoryTypeEnum.DoubleWords ? SimpleOperandType.MemoryDoubleWord : SimpleOperandType.MemoryFloatWord);
+                case ProgramTreeItemType.ConstantWord:
+                case ProgramTreeItemType.ConstantDoubleWord:
+                case ProgramTreeItemType.ConstantMemoryFloat:
+                    return operandType == (memoryType == MemoryTypeEnum.Words ? SimpleOperandType.ConstantWord
+                        : memoryType == MemoryTypeEnum.DoubleWords ? SimpleOperandType.ConstantDoubleWord : SimpleOperandType.ConstantFloatWord);
+                case ProgramTreeItemType.SystemBit:
+                    return operandType == SimpleOperandType.SystemBit;
+                case ProgramTreeItemType.SystemWord:
+                    return operandType == SimpleOperandType.SystemWord;
+                case ProgramTreeItemType.DigitalInput:
+                    return operandType == SimpleOperandType.DiscretInput;
+                case ProgramTreeItemType.DigitalOutput:
+                    return operandType == SimpleOperandType.DiscretOutput;
+                case ProgramTreeItemType.AnalogInput:
+                    return operandType == SimpleOperandType.AnalogInput;
+                case ProgramTreeItemType.AnalogOutput:
+                    return operandType == SimpleOperandType.AnalogOutput;
+                default:
+                    return true;
+            }
+        }
     }
 }

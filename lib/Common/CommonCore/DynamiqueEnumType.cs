@@ -17,6 +17,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore
         public int Value { get; set; }
 
         /// <inheritdoc />
+        /// <summary>
+        /// Tells whether <paramref name="other"/> stands for the same value.
+        /// </summary>
+        public bool IsSame(DynamiqueEnumType other)
+        {
+            return other != null && other.Value == Value;
+        }
+
+        /// <summary>
+        /// The name of the value.
+        /// </summary>
         public override string ToString()
         {
             return Name;

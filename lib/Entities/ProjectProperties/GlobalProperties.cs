@@ -21,6 +21,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
         private string _unitId;
 
         /// <summary>
+        /// Creates the global properties of a new project.
+        /// </summary>
+        public GlobalProperties()
+        {
+        }
+
+        /// <summary>
+        /// Creates global properties that start dirty or clean, as <paramref name="isDirty"/> says.
+        /// </summary>
+        public GlobalProperties(bool isDirty)
+        {
+            IsDirty = isDirty;
+        }
+
+        /// <summary>
         /// Gets or sets the protection of the project file.
         /// </summary>
         public ProjectProtection ProjectProtection

@@ -78,6 +78,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         }
 
         /// <summary>
+        /// Sizes the function blocks that the controller decides: the message blocks follow its serial lines.
+        /// </summary>
+        public static void UpdateFunctionBlocksNumber(ProjectDescriptor currentProject, DeviceObject cpu)
+        {
+            if (currentProject == null || cpu == null)
+            {
+                return;
+            }
+
+            UpdateMessageBlocks(currentProject);
+        }
+
+        /// <summary>
         /// Gives the project one message block per serial line of its controller (%MSG1 for the
         /// first line, %MSG2 for the second one, on the controller or on a cartridge).
         /// </summary>

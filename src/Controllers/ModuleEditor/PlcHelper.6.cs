@@ -17,6 +17,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
+using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor

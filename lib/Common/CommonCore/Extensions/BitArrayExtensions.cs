@@ -24,5 +24,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Extensions
             }
             return positions.ToArray();
         }
+    
+        /// <summary>
+        /// Gets the position of the first bit that has <paramref name="value"/>, or -1 where none has.
+        /// </summary>
+        public static int GetFirstBitWithValue(this BitArray bits, bool value)
+        {
+            for (int i = 0; i < bits.Length; i++)
+            {
+                if (bits[i] == value)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
     }
 }

@@ -16,6 +16,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public const int MaxRowCount = 255;
 
         /// <summary>
+        /// Height of a function block, in rows.
+        /// </summary>
+        public const int FUNCTION_BLOCK_HEIGHT = 4;
+
+        /// <summary>
         /// Min Row Count
         /// </summary>
         public const int MinRowCount = 1;
