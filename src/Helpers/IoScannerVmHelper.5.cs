@@ -77,11 +77,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                     return;
                 }
 
-                // Devices are updated concurrently, one per index, so UpdateDevice must tolerate
-                // parallel calls sharing the same entities and catalogue service. ElementAt is
-                // called per iteration, so a non-indexed sequence is walked again for each device.
-                Parallel.For(0, devices.Count(),
-                     i => IoScannerModifier.UpdateDevice(devices.ElementAt(i), entities, catalogueService));
+                // Devices and view models are paired by position; ElementAt is called per
+                // device, so a non-indexed sequence is walked again for each device.
+                ReBuildIoScannerDevice(devices, entities.ToList());
             }
         }
 

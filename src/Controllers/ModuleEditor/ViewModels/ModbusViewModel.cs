@@ -1546,7 +1546,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         {
                             return string.Empty;
                         }
-                        if (!IPAddressControl.IsValidIp(RemoteAddress))
+                        if (!string.IsNullOrEmpty(IpAddressHelper.GetErrorOnIpAddress(RemoteAddress, true)))
                         {
                             return LocalizationResources.RemoteAddressInvalidFormat;
                         }
