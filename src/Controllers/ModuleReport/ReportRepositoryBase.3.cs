@@ -102,7 +102,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         {
             HashSet<ReportCrossReferenceData> results = new HashSet<ReportCrossReferenceData>();
 
-            foreach (IlLadderPou pou in SoftwareConfigurationExtensions.GetAllIlLadderPous(SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration))
+            foreach (IlLadderPou pou in SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.GetAllIlLadderPous())
             {
                 foreach (RungEntity rung in pou.RungEntities)
                 {

@@ -121,7 +121,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
         /// Resolves the validator manager from the service locator, so a locator must be configured
         /// before this overload is used.
         /// </summary>
-        public BinaryInstruction(string expression, bool useSymbols = false) : this(ServiceLocator.Current.GetInstance<IInstructionValidatorManager>(), expression, useSymbols)
+        public BinaryInstruction(string expression, bool useSymbols = false, bool isParsing = true) : this(ServiceLocator.Current.GetInstance<IInstructionValidatorManager>(), expression, useSymbols, isParsing)
         {
         }
 
@@ -133,7 +133,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
         /// <param name="instructionValidatorManager"> The specific expression validation</param>
         /// <param name="expression">The expression.</param>
         /// <param name="useSymbols">if set to <c>true</c> [use symbols].</param>
-        public BinaryInstruction(IInstructionValidatorManager instructionValidatorManager, string expression, bool useSymbols = false)
+        /// <param name="isParsing">if set to <c>false</c>, the expression is only kept as written, not parsed into operands.</param>
+        public BinaryInstruction(IInstructionValidatorManager instructionValidatorManager, string expression, bool useSymbols = false, bool isParsing = true)
         {
             _instructionValidatorManager = instructionValidatorManager;
             _expression = expression;
@@ -143,9 +144,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
             _binaryInstructionOperator = BinaryInstructionOperator.None;
             _unaryInstructionOperator = UnaryInstructionOperator.None;
 
-            // Empty input leaves the instance with no operator, so it is neither valid binary nor
-            // valid unary.
-            if (string.IsNullOrEmpty(expression))
+            // Empty input, or an expression kept without parsing, leaves the instance with no
+            // operator, so it is neither valid binary nor valid unary.
+            if (string.IsNullOrEmpty(expression) || !isParsing)
             {
                 return;
             }

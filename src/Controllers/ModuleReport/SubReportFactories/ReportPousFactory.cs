@@ -1020,7 +1020,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
             private static SombDetailReportBand CreateLabelDetailReportBand(string text, int level, float width)
             {
                 var title = ReportControl.Label(
-                    CommonResources.StringExtensions.WithColon(text),
+                    StringExtensions.WithColon(text),
                     ReportFont.NormalUnderline,
                     new ReportRect(0, 0, width, 23),
                     TextAlignment.MiddleLeft);
