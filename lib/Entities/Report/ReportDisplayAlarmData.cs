@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
@@ -42,5 +44,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
 
         /// <summary>Gets what else the row tells.</summary>
         public EAlarmInfo Info { get; private set; }
+
+        /// <summary>
+        /// Returns the alarm as label/value rows: its bit, symbol, comment and message.
+        /// </summary>
+        public IEnumerable<TableListData> ToValues()
+        {
+            return new TableListData[]
+            {
+                new KeyValueData(LocalizationResources.Variable, Variable),
+                new KeyValueData(LocalizationResources.Symbol, Symbol),
+                new KeyValueData(LocalizationResources.Comment, Comment),
+                new KeyValueData(LocalizationResources.Text, Message)
+            };
+        }
     }
 }

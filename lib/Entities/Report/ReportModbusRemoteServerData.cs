@@ -14,8 +14,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportModbusRemoteServerData(object device)
             : base(device)
         {
-            IoScannerInitRequestData = ReportSettings.Rows(device, "InitRequests");
-            IoScannerChannelData = ReportSettings.Rows(device, "Channels");
+            IoScannerInitRequestData = ReportSettings.InitRequestRows(device);
+            IoScannerChannelData = ReportSettings.ChannelRows(device);
         }
 
         /// <summary>Gets the device's id.</summary>
@@ -25,10 +25,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         }
 
         /// <summary>Gets the rows of the device's init requests.</summary>
-        public List<TableListData> IoScannerInitRequestData { get; private set; }
+        public List<IoScannerInitRequestData> IoScannerInitRequestData { get; private set; }
 
         /// <summary>Gets the rows of the device's channels.</summary>
-        public List<TableListData> IoScannerChannelData { get; private set; }
+        public List<IoScannerChannelData> IoScannerChannelData { get; private set; }
 
         /// <summary>
         /// Returns the device's settings as label/value rows.

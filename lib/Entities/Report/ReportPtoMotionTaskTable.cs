@@ -53,7 +53,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         {
             return _table.MotionSteps == null
                 ? new TableListData[0]
-                : _table.MotionSteps.Select(s => (TableListData)new ReportPlcObjectData(s)).ToArray();
+                : _table.MotionSteps.Select(s => (TableListData)new ReportPtoMotionTaskStep(s)).ToArray();
         }
     }
 }

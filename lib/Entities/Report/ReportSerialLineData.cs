@@ -17,6 +17,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportSerialLineData(SerialLineEntity entity)
         {
             _entity = entity;
+            if (entity.Protocol == Protocol.IoScanner)
+            {
+                ProtocolSettings = new IoScannerProtocolSettingsData(entity);
+            }
         }
 
         /// <summary>
@@ -54,12 +58,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public class IoScannerProtocolSettingsData
         {
             /// <summary>
-            /// Creates the settings listing <paramref name="devices"/>.
+            /// Creates the settings listing the devices the I/O scanner of <paramref name="entity"/> scans.
             /// </summary>
-            public IoScannerProtocolSettingsData(IEnumerable<object> devices)
+            public IoScannerProtocolSettingsData(SerialLineEntity entity)
             {
                 IoScannerDeviceData = new List<IoScannerDeviceData>();
-                foreach (object device in devices)
+                if (entity == null || entity.IoScannerEntity == null || entity.IoScannerEntity.Devices == null)
+                {
+                    return;
+                }
+                foreach (object device in entity.IoScannerEntity.Devices)
                 {
                     IoScannerDeviceData.Add(new IoScannerDeviceData(device));
                 }
@@ -80,15 +88,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             public IoScannerDeviceData(object device)
                 : base(device)
             {
-                IoScannerInitRequestData = ReportSettings.Rows(device, "InitRequests");
-                IoScannerChannelData = ReportSettings.Rows(device, "Channels");
+                IoScannerInitRequestData = ReportSettings.InitRequestRows(device);
+                IoScannerChannelData = ReportSettings.ChannelRows(device);
             }
 
             /// <summary>Gets the rows of the device's init requests.</summary>
-            public List<TableListData> IoScannerInitRequestData { get; private set; }
+            public List<IoScannerInitRequestData> IoScannerInitRequestData { get; private set; }
 
             /// <summary>Gets the rows of the device's channels.</summary>
-            public List<TableListData> IoScannerChannelData { get; private set; }
+            public List<IoScannerChannelData> IoScannerChannelData { get; private set; }
 
             /// <summary>Gets the device's id.</summary>
             public string DeviceId

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
 {
@@ -52,6 +53,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             PropertyDescriptor property = entity == null ? null : TypeDescriptor.GetProperties(entity).Find(listName, false);
             var items = property == null ? null : property.GetValue(entity) as IEnumerable;
             return items == null ? new List<TableListData>() : items.Cast<object>().Select(i => (TableListData)new ReportPlcObjectData(i)).ToList();
+        }
+
+        /// <summary>
+        /// The init requests of the scanned device <paramref name="device"/>, one row each.
+        /// </summary>
+        internal static List<IoScannerInitRequestData> InitRequestRows(object device)
+        {
+            var entity = device as SerialLineIoScannerDeviceEntity;
+            return entity == null || entity.InitRequests == null
+                ? new List<IoScannerInitRequestData>()
+                : entity.InitRequests.Select(r => new IoScannerInitRequestData(r)).ToList();
+        }
+
+        /// <summary>
+        /// The channels of the scanned device <paramref name="device"/>, one row each.
+        /// </summary>
+        internal static List<IoScannerChannelData> ChannelRows(object device)
+        {
+            var entity = device as SerialLineIoScannerDeviceEntity;
+            return entity == null || entity.Channels == null
+                ? new List<IoScannerChannelData>()
+                : entity.Channels.Select(c => new IoScannerChannelData(c)).ToList();
         }
     }
 }

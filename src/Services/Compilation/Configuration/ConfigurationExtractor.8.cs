@@ -19,6 +19,7 @@ using Entities.PLCObjects;
 using Entities.PLCObjects.DeviceEntities;
 using Entities.PLCObjects.SerialLine;
 using Entities.Report;
+using static Entities.Report.ReportSerialLineData;
 
 
 using Services;
