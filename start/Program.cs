@@ -1,8 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
+using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using Stubs.CodeGenerator;
 
 namespace JaldeMex.Automation.SoMachineBasic.Start
@@ -20,7 +25,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
 
         /// <summary>
         /// Runs the bootstrapper, then opens the project file given as first argument, or starts as the program does.
-        /// Returns 0, or 1 where the controller reported an error.
+        /// Returns 0, or 1 where the project could not be opened.
         /// </summary>
         [STAThread]
         public static int Main(string[] args)
@@ -36,11 +41,36 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             ServiceRegistry container = ApplicationBootstrapper.Run();
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
+            JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
+            UserDataHelper.InitializeUserSettings();
+
+            // The shell creates the main controller and attaches the main window to it.
+            var view = new ConsoleMainView(output);
+            var mainController = new MainController { AttachedView = view };
+            try
+            {
+                if (args.Length > 0)
+                {
+                    mainController.Open(new FileInfo(args[0]));
+                }
+                else
+                {
+                    mainController.InitSwCompiler();
+                }
+            }
+            catch (FileNotFoundException e) when (e.FileName != null && e.FileName.StartsWith("Presentation"))
+            {
+                // The window's own parts (wait cursor, clipboard, drawing) need WPF, which this machine lacks.
+                output.WriteLine("Stopped where the window needs WPF: " + e.FileName.Split(',')[0]);
+            }
+
             ISoMachineBasicContext context = container.GetInstance<ISoMachineBasicContext>();
             output.WriteLine("Services registered: " + container.Count);
             output.WriteLine("Project: " + (string.IsNullOrEmpty(context.CurrentProject.Name) ? "(new project)" : context.CurrentProject.Name));
+            output.WriteLine("Controller: " + context.CurrentProject.HardwareConfiguration.Plc.Cpu.Reference);
+            output.WriteLine("POUs: " + context.CurrentProject.SoftwareConfiguration.GetAllIlLadderPous().Count());
             output.WriteLine("Connected: " + context.ApplicationContext.IsConnected);
-            return 0;
+            return view.OpenFailure.HasValue && view.OpenFailure != OpenFileResult.Ok ? 1 : 0;
         }
     }
 }

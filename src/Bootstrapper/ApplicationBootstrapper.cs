@@ -1,8 +1,16 @@
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.FunctionnalLevel;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.IndexedFunctionBlock;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Usages;
 using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
@@ -66,6 +74,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
 
             // Licence activation: the registration service refuses every key.
             container.Register<IApplicationActivationService>(ApplicationActivationService.CreateInstance);
+
+            // Notification and error lists.
+            container.Register<INotifyUser>(() => UserNotificationService.CreateInstance(container.GetInstance<ISoMachineBasicContext>()));
+            container.Register<IHardwareErrorManagementService>(() => new HardwareErrorManagementService());
+            container.Register<IScanListService>(() => new ScanListService());
+
+            // Program validation, bound to the current project, which is loaded in place.
+            ISoMachineBasicContext context = SoMachineBasicContext.Instance;
+            container.Register<IProgramValidationService>(() => ProgramValidationService.Instance);
+            container.Register<IDebugMessageService>(() => DebugMessageService.Instance);
+            container.Register<ValidationService>(() => new ValidationService());
+            container.Register<IValidationService>(() => container.GetInstance<ValidationService>());
+            container.Register<IInstructionValidatorManager>(() => new InstructionValidatorManager(context.CurrentProject));
+            container.Register<IInstructionParserEngine>(() => new InstructionParserEngine(context.CurrentProject, context.ApplicationContext));
+            container.Register<IRisingFallingHandler>(() => new RisingFallingHandler(context.CurrentProject));
+            container.Register<IUserFunctionObjectsRelation>(() => new UserFunctionObjectsRelation(context.CurrentProject, context.PlcObjects));
+            container.Register<IIndexedFunctionBlockService>(() => new IndexedFunctionBlockService(context.CurrentProject, context.PlcObjects));
+            container.Register<IProgramUsagesService>(() => new ProgramUsagesService(context));
+            container.Register<ILoopsAndConditionsIndexService>(() => new LoopsAndConditionsIndexService());
+
+            // The program workspace, which creates the editors' controllers.
+            container.Register<IProgramWorkspaceController>(() => new ProgramWorkspaceController());
         }
     }
 }
