@@ -34,15 +34,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         }
 
         /// <summary>
-        /// The start, writing what the main window would show to <paramref name="output"/>.
+        /// Registers the services with the simulated controller and loads the user settings, as the shell does first.
         /// </summary>
-        public static int Run(string[] args, TextWriter output)
+        public static ServiceRegistry StartServices()
         {
             ServiceRegistry container = ApplicationBootstrapper.Run();
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
             UserDataHelper.InitializeUserSettings();
+            return container;
+        }
+
+        /// <summary>
+        /// The start, writing what the main window would show to <paramref name="output"/>.
+        /// </summary>
+        public static int Run(string[] args, TextWriter output)
+        {
+            ServiceRegistry container = StartServices();
 
             // The shell creates the main controller and attaches the main window to it.
             var view = new ConsoleMainView(output);

@@ -4,7 +4,7 @@ using Microsoft.Practices.ServiceLocation;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
 {
     /// <summary>
-    /// Starts the program's container once for the tests, as the start does.
+    /// Starts the program's services once for the tests, as the start does.
     /// </summary>
     internal static class TestStart
     {
@@ -22,7 +22,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
                 {
                     if (_container == null)
                     {
-                        _container = ApplicationBootstrapper.Run();
+                        _container = Start.Program.StartServices();
                     }
                     ServiceRegistry container = _container;
                     ServiceLocator.SetLocatorProvider(() => container);
