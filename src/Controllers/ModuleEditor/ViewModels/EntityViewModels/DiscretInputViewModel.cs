@@ -428,10 +428,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 case "RunStop":
                     RunStop = BaseObject.RunStop;
                     break;
-                case "DiFiltering":
+                case "DIFiltering":
                     DIFiltering = BaseObject.DIFiltering;
                     break;
-                case "DiLatch":
+                case "DILatch":
                     DILatch = BaseObject.DILatch;
                     break;
             }
