@@ -70,13 +70,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
                 var plc = project == null || project.HardwareConfiguration == null ? null : project.HardwareConfiguration.Plc;
                 if (plc != null && (_plcViewModel == null || _plcViewModel.PlcEntity != plc))
                 {
-                    if (_plcViewModel != null)
-                    {
-                        _plcViewModel.PropertyChanged -= OnPlcViewModelPropertyChanged;
-                        _plcViewModel.UnsubscribeEvent();
-                    }
+                    // The new view model is in place before the old one empties its module list,
+                    // so a listener of that list that reads this property gets the new one.
+                    var previous = _plcViewModel;
                     _plcViewModel = new PlcViewModel(plc);
                     _plcViewModel.PropertyChanged += OnPlcViewModelPropertyChanged;
+                    if (previous != null)
+                    {
+                        previous.PropertyChanged -= OnPlcViewModelPropertyChanged;
+                        previous.UnsubscribeEvent();
+                    }
                     RaisePropertyChanged("PlcViewModel");
                 }
                 return _plcViewModel;

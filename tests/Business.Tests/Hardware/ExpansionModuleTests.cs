@@ -1,7 +1,7 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
-using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
@@ -43,6 +43,70 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal(new[] { "TM3DQ16T", "TM3DI16" }, project.HardwareConfiguration.Plc.Extensions.Select(e => e.Reference));
                 Assert.Equal("%I2.0", project.HardwareConfiguration.Plc.Extensions[1].DigitalInputs[0].Address);
                 Assert.Equal(0, controller.SelectedIndex);
+            }
+        }
+    
+        [Fact]
+        public void RemovesTheSelectedModuleAndRenumbersTheRest()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var controller = Open();
+                Add(controller, "TM3DI16", 0);
+                Add(controller, "TM3DQ16T", 1);
+
+                controller.SelectedIndex = 0;
+                Hw.Run(controller, "RemoveDeviceCommandExecute");
+
+                var module = controller.CurrentProject.HardwareConfiguration.Plc.Extensions.Single();
+                Assert.Equal("TM3DQ16T", module.Reference);
+                Assert.Equal(0, module.Index);
+                Assert.Equal("%Q1.0", module.DigitalOutputs[0].Address);
+            }
+        }
+
+        [Fact]
+        public void PlacesACartridgeWithItsIoAndRemovesIt()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var controller = Open();
+                var plc = controller.CurrentProject.HardwareConfiguration.Plc;
+
+                controller.DraggedDevice = new CartridgeObject { Reference = "TMC2AI2" };
+                controller.DragOverPosition = 100;
+                Hw.Run(controller, "PlaceCartridgeCommandExecute");
+
+                Assert.Equal("TMC2AI2", plc.Cartridge1.Reference);
+                Assert.Equal("%IW0.100", plc.Cartridge1.AnalogInputs[0].Address);
+
+                controller.SelectedIndex = 100;
+                Hw.Run(controller, "RemoveDeviceCommandExecute");
+
+                Assert.Null(plc.Cartridge1);
+                Assert.Equal(-1, controller.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void ReplacedSerialCartridgeKeepsTheSerialLineSettings()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var project = TestProject.Open();
+                PlcHelper.AddCartridge("TMC2SL1", project, 100, false);
+                var previous = project.HardwareConfiguration.Plc.Cartridge1;
+                previous.AdditionalSerialLineConfiguration.ResponseTime = 77;
+                var modifiedProject = new ProjectDescriptor(false);
+                PlcHelper.AddCartridge("TMC2SL1", modifiedProject, 100, false);
+                var modified = modifiedProject.HardwareConfiguration.Plc.Cartridge1;
+
+                var changing = new CartridgeChanging(previous, modified);
+                changing.Analyze();
+                changing.ApplyConversion(ConversionType.All);
+
+                Assert.True(changing.AtLeastOneConversion);
+                Assert.Equal(77, modified.AdditionalSerialLineConfiguration.ResponseTime);
             }
         }
     }
