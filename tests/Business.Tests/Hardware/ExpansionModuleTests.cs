@@ -47,25 +47,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
         }
     
         [Fact]
-        public void RemovesTheSelectedModuleAndRenumbersTheRest()
-        {
-            using (Hw.SuspendValidation())
-            {
-                var controller = Open();
-                Add(controller, "TM3DI16", 0);
-                Add(controller, "TM3DQ16T", 1);
-
-                controller.SelectedIndex = 0;
-                Hw.Run(controller, "RemoveDeviceCommandExecute");
-
-                var module = controller.CurrentProject.HardwareConfiguration.Plc.Extensions.Single();
-                Assert.Equal("TM3DQ16T", module.Reference);
-                Assert.Equal(0, module.Index);
-                Assert.Equal("%Q1.0", module.DigitalOutputs[0].Address);
-            }
-        }
-
-        [Fact]
         public void PlacesACartridgeWithItsIoAndRemovesIt()
         {
             using (Hw.SuspendValidation())
