@@ -1,3 +1,4 @@
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
@@ -95,7 +96,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 return null;
             }
 
-            return serialLine ?? new SerialLineEntity();
+            var line = serialLine ?? new SerialLineEntity();
+            // A line without polarization takes the first one the controller supports.
+            if (line.Polarization == null)
+            {
+                line.Polarization = device.SupportedPolarizations.FirstOrDefault();
+            }
+            return line;
         }
 
         /// <summary>

@@ -9,11 +9,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Network
     public class EthernetEntity : BaseEntity
     {
         private string _interfaceName;
-        private string _networkName;
+        private string _networkName = "M221";
         private IpAllocationModes _ipAllocationMode;
-        private string _ipAddress;
-        private string _subnetMask;
-        private string _gatewayAddress;
+        private string _ipAddress = "0.0.0.0";
+        private string _subnetMask = "0.0.0.0";
+        private string _gatewayAddress = "0.0.0.0";
         private TransfertRates _transfertRate;
         private EthernetProtocols _ethernetProtocol;
         private bool _programmingProtocolEnabled = true;

@@ -19,7 +19,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         private StopBits _stopBits = StopBits.One;
         private DynamiqueEnumType _polarization;
         private Protocol _protocol = Protocol.ModbusRtu;
-        private int _responseTime = 1000;
+        private int _responseTime = 10;
         private int _timeBetweenFrames = 10;
         private string _initCommand;
         private ModbusEntity _modbusEntity = new ModbusEntity();
@@ -140,7 +140,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine
         }
 
         /// <summary>
-        /// Gets or sets the response timeout (ms).
+        /// Gets or sets the response timeout (x 100 ms, 0 to 255).
         /// </summary>
         public int ResponseTime
         {
