@@ -66,5 +66,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal("255.0.0.0", ethernet.SubnetMask);
             }
         }
+    
+        [Fact]
+        public void ModbusServerStaysOffOnAControllerWithoutModbusMapping()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var cpu = TestProject.Open().HardwareConfiguration.Plc.Cpu;
+                var controller = new EthernetController(cpu.EthernetConfiguration.ModbusTcpSlave);
+                var viewModel = (ModbusViewModel)controller.ViewModel;
+
+                viewModel.ModbusMappingEnabled = true;
+                viewModel.UnitId = "7";
+                Assert.True(controller.ApplyCommandCanExecute());
+                controller.ApplyCommandExecute();
+
+                Assert.False(cpu.TechnicalConfiguration.SupportEthModbusMapping);
+                Assert.False(cpu.EthernetConfiguration.ModbusTcpSlave.ModbusServerEnabled);
+                Assert.Null(cpu.EthernetConfiguration.ModbusTcpSlave.UnitId);
+                Assert.False(viewModel.ModbusMappingEnabled);
+            }
+        }
     }
 }
