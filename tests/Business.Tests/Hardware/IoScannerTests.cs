@@ -1,8 +1,13 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardwareTree;
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
@@ -37,6 +42,42 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal(Protocol.IoScanner, plc.SerialLineConfiguration.Protocol);
                 var device = plc.SerialLineConfiguration.IoScannerEntity.Devices.Single();
                 Assert.Equal("Generic Device", device.DeviceTypeName);
+            }
+        }
+    
+        [Fact]
+        public void ModulesAreAddedBehindASerialBusCoupler()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var project = TestProject.Open();
+                var plc = project.HardwareConfiguration.Plc;
+                var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+                context.ApplicationContext.AllowProjectReload = true;
+                project.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
+                context.ApplicationContext.AllowProjectReload = false;
+                var tree = new ModuleHardwareTreeController();
+                var controller = ScanSerialLine(plc);
+                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
+                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
+                scanner.SelectedOtherDevice = "TM3BCSL";
+                Assert.True(scanner.AddDeviceCommand.CanExecute(null));
+                scanner.AddDeviceCommand.Execute(null);
+                Hw.Run(controller, "ApplyCommandExecute");
+                tree.HardwareTreeViewModel.ReloadSerialLineTreeView(true);
+                var errors = TestStart.Container.GetInstance<IHardwareErrorManagementService>();
+                var coupler = errors.PlcViewModel.SerialLineDevicesViewModel.Single();
+
+                var hardware = new HardwareConfigurationController { SelectedDeviceEntityViewModel = coupler };
+                hardware.DraggedDevice = new ModuleExtensionObject { Reference = "TM3DI16" };
+                hardware.DragOverPosition = 0;
+                hardware.AddExtensionCommandExecute();
+
+                Assert.True(hardware.ShowBusCoupler);
+                Assert.Empty(plc.Extensions);
+                var module = coupler.SerialLineIoScannerDeviceEntity.ModulesExtensionObject.Single();
+                Assert.Equal("TM3DI16", module.Reference);
+                Assert.Equal(16, module.DigitalInputs.Count);
             }
         }
     }
