@@ -46,6 +46,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
         }
     
         [Fact]
+        public void DeviceChannelsAndInitRequestsAreSavedWithTheirAddresses()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var plc = TestProject.Open().HardwareConfiguration.Plc;
+                var controller = ScanSerialLine(plc);
+                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
+                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
+                scanner.SelectedOtherDevice = "Generic Device";
+                scanner.AddDeviceCommand.Execute(null);
+                var device = scanner.Devices.Single();
+
+                Assert.True(device.ChannelsAssistantViewModel.AddChannelCommand.CanExecute(null));
+                device.ChannelsAssistantViewModel.AddChannelCommand.Execute(null);
+                device.ChannelsAssistantViewModel.ApplyChannelsAssistantCommand.Execute(null);
+                Assert.True(device.InitRequestsAssistantViewModel.AddInitRequestCommand.CanExecute(null));
+                device.InitRequestsAssistantViewModel.AddInitRequestCommand.Execute(null);
+                Hw.Run(controller, "ApplyCommandExecute");
+
+                var entity = plc.SerialLineConfiguration.IoScannerEntity;
+                Assert.Single(entity.Devices.Single().Channels);
+                Assert.Single(entity.Devices.Single().InitRequests);
+                Assert.NotEmpty(entity.RegisterInputsIoScanner);
+                Assert.StartsWith("%IWN", entity.RegisterInputsIoScanner[0].Address);
+            }
+        }
+
+        [Fact]
         public void ModulesAreAddedBehindASerialBusCoupler()
         {
             using (Hw.SuspendValidation())
