@@ -49,10 +49,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         }
 
         /// <summary>
-        /// Loads the cartridge slots of a controller.
+        /// Loads the cartridge slots of a controller, with how many cartridges it takes.
         /// </summary>
         private static void LoadCartridgeSlots(CpuDeviceObject cpu, Device item)
         {
+            cpu.MaxCartridge = GetDetail(item, "MaxCartridge");
             cpu.C1TranslationX = GetDetail(item, "C1TranslationX");
             cpu.C1TranslationY = GetDetail(item, "C1TranslationY");
             cpu.C1SizeX = GetDetail(item, "C1SizeX");

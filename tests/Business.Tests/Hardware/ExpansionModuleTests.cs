@@ -70,6 +70,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
         }
 
         [Fact]
+        public void ProjectWithACartridgeKeepsItWhenItsControllerIsChecked()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var controller = Open();
+                var project = controller.CurrentProject;
+                controller.DraggedDevice = new CartridgeObject { Reference = "TMC2AI2" };
+                controller.DragOverPosition = 100;
+                Hw.Run(controller, "PlaceCartridgeCommandExecute");
+
+                PlcHelper.CheckCpu(project.HardwareConfiguration.Plc.Cpu.Reference, project);
+
+                Assert.Equal("TMC2AI2", project.HardwareConfiguration.Plc.Cartridge1.Reference);
+                Assert.Equal(1, project.HardwareConfiguration.Plc.Cpu.MaxCartridge);
+            }
+        }
+
+        [Fact]
         public void ReplacedSerialCartridgeKeepsTheSerialLineSettings()
         {
             using (Hw.SuspendValidation())
