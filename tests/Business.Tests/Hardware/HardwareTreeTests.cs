@@ -72,5 +72,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.False(consumption.MainControllerNotEnoughtCapacity);
             }
         }
+    
+        [Fact]
+        public void EarlierRangeModuleBesideAnExpanderIsAConfigurationError()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var plc = TestProject.Open().HardwareConfiguration.Plc;
+                PlcHelper.AddExpansion(new ModuleExtensionObject { Reference = "TM2DDI8DT" }, 0, 0, plc.Extensions);
+                var errorService = TestStart.Container.GetInstance<IHardwareErrorManagementService>();
+                errorService.CheckHardwareConfigurationOffline();
+                Assert.False(errorService.HasHardwareConfigurationError);
+
+                PlcHelper.AddExpansion(new ModuleExtensionObject { Reference = "TM3XTRA1" }, 1, 0, plc.Extensions);
+                errorService.CheckHardwareConfigurationOffline();
+
+                Assert.True(plc.Extensions[1].IsExpander);
+                Assert.True(errorService.HasHardwareConfigurationError);
+                Assert.Contains(errorService.PlcViewModel.GlobalErrors, error => error.MessageContent.Contains("TM2"));
+            }
+        }
     }
 }
