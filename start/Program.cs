@@ -34,7 +34,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         }
 
         /// <summary>
-        /// Registers the services with the simulated controller and loads the user settings, as the shell does first.
+        /// Registers the services with the simulated controller, as the shell does first.
         /// </summary>
         public static ServiceRegistry StartServices()
         {
@@ -42,7 +42,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
-            UserDataHelper.InitializeUserSettings();
             return container;
         }
 
@@ -52,6 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         public static int Run(string[] args, TextWriter output)
         {
             ServiceRegistry container = StartServices();
+            UserDataHelper.InitializeUserSettings();
 
             // The shell creates the main controller and attaches the main window to it.
             var view = new ConsoleMainView(output);
