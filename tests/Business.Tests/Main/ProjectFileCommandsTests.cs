@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
+using JaldeMex.Automation.SoMachineBasic.Business.Services;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
+using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
+{
+    [Collection("Program")]
+    public class ProjectFileCommandsTests : IDisposable
+    {
+        private readonly IProgramValidationService _validation = TestStart.Container.GetInstance<IProgramValidationService>();
+
+        public ProjectFileCommandsTests()
+        {
+            _validation.UserSuspendValidation = true;
+        }
+
+        public void Dispose()
+        {
+            _validation.UserSuspendValidation = false;
+        }
+
+        private static string TempFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+        }
+
+        [Fact]
+        public void SaveAsRefusesToOverwriteAnExampleFile()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            string example = TempFile(".smbe");
+            File.WriteAllText(example, "example");
+            var controller = new TestMainController(new TestMainView { NewProjectFullName = example });
+            try
+            {
+                Assert.False(controller.SaveAs());
+
+                Assert.Equal("example", File.ReadAllText(example));
+                Assert.Equal("Test", project.Name);
+            }
+            finally
+            {
+                File.Delete(example);
+            }
+        }
+
+        [Fact]
+        public void OpeningAnUnreadableFileWarnsThatTheOpenFailed()
+        {
+            TestProject.Open();
+            string path = TempFile(".smbp");
+            File.WriteAllText(path, "not a project");
+            var view = new TestMainView();
+            _validation.UserSuspendValidation = false;
+            try
+            {
+                new TestMainController(view).Open(new FileInfo(path));
+
+                Assert.NotNull(view.OpenFailure);
+                Assert.NotEqual(OpenFileResult.Ok, view.OpenFailure.Value);
+                Assert.Equal("Test", TestStart.Container.GetInstance<ISoMachineBasicContext>().CurrentProject.Name);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ProtectedProjectAsksItsPasswordAndAWrongOneCancelsTheOpen()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            string path = TempFile(".smbp");
+            var view = new TestMainView { Password = "wrong" };
+            project.FullName = path;
+            project.GlobalProperties.ProjectProtection.Active = true;
+            try
+            {
+                EncryptionHelper.SetKey("secret");
+                TestStart.Container.GetInstance<IProjectPersistence>().OptimizedSave(project, null);
+                EncryptionHelper.ResetKey();
+                _validation.UserSuspendValidation = false;
+
+                new TestMainController(view).Open(new FileInfo(path));
+
+                Assert.Equal(PasswordType.Project, Assert.Single(view.PasswordsAsked));
+                Assert.Equal(OpenFileResult.OpenFileCanceled, view.OpenFailure);
+            }
+            finally
+            {
+                EncryptionHelper.ResetKey();
+                project.GlobalProperties.ProjectProtection.Active = false;
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void CloseIsCancelledWhenTheUserSaysNo()
+        {
+            TestProject.Open();
+            var view = new TestMainView { Answer = QuestionResponses.No };
+
+            Assert.False(new TestMainController(view).Close(new Controllers.ModuleCommissioning.Connection.ConnectionController()));
+            Assert.Single(view.Questions);
+            Assert.False(view.Exited);
+        }
+    }
+}
