@@ -1,0 +1,103 @@
+using System;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperties;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
+{
+    [Collection("Program")]
+    public class ProjectPropertiesTests : IDisposable
+    {
+        private readonly IProgramValidationService _validation = TestStart.Container.GetInstance<IProgramValidationService>();
+        private readonly ProjectDescriptor _project;
+
+        public ProjectPropertiesTests()
+        {
+            _validation.UserSuspendValidation = true;
+            _project = TestProject.Open();
+        }
+
+        public void Dispose()
+        {
+            _project.GlobalProperties.ApplicationProtection.Active = false;
+            _project.GlobalProperties.ApplicationProtection.Password = null;
+            _project.GlobalProperties.ProjectProtection.Active = false;
+            _project.IsPasswordLocked = false;
+            new ModulePropertiesController().Dispose();
+            _validation.UserSuspendValidation = false;
+        }
+
+        [Fact]
+        public void ApplyWritesProjectInformationAndCancelRestoresTheEdits()
+        {
+            var controller = new ModulePropertiesController();
+            controller.CurrentPropertiesViewModel = controller.ProjectInformationsViewModel;
+
+            controller.ProjectInformationsViewModel.Name = "Pump station";
+            controller.ApplyCommandExecute();
+            controller.ProjectInformationsViewModel.Name = "Other";
+            controller.CancelCommandExecute();
+
+            Assert.Equal("Pump station", _project.GlobalProperties.ProjectInformations.Name);
+            Assert.Equal("Pump station", controller.ProjectInformationsViewModel.Name);
+            Assert.False(controller.CancelCommandCanExecute());
+        }
+
+        [Fact]
+        public void NonAsciiNameOrOverlongDescriptionCannotBeApplied()
+        {
+            var controller = new ModulePropertiesController();
+            controller.CurrentPropertiesViewModel = controller.ProjectInformationsViewModel;
+
+            controller.ProjectInformationsViewModel.Name = "Café";
+            Assert.False(controller.ApplyCommandCanExecute());
+            controller.ProjectInformationsViewModel.Name = "Cafe";
+            controller.ProjectInformationsViewModel.Description = new string('x', 32000);
+            Assert.True(controller.ApplyCommandCanExecute());
+            controller.ProjectInformationsViewModel.Description = new string('x', 32001);
+            Assert.False(controller.ApplyCommandCanExecute());
+        }
+
+        [Fact]
+        public void ApplicationPasswordIsStoredSalted()
+        {
+            _project.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
+            var controller = new ModulePropertiesController();
+            controller.CurrentPropertiesViewModel = controller.ApplicationProtectionViewModel;
+
+            controller.ApplicationProtectionViewModel.Active = true;
+            controller.ApplicationProtectionViewModel.Password = "Secret12";
+            controller.ApplicationProtectionViewModel.PasswordConfirmation = "Secret12";
+            controller.ApplicationProtectionViewModel.WriteHasBeenSet = true;
+            controller.ApplyCommandExecute();
+
+            Assert.True(_project.GlobalProperties.ApplicationProtection.Active);
+            Assert.Equal(EncryptionHelper.EncryptSha256Salted("Secret12"), _project.GlobalProperties.ApplicationProtection.Password.Decode());
+        }
+
+        [Fact]
+        public void ProtectionOfALockedProjectChangesOnlyWithItsPassword()
+        {
+            _project.GlobalProperties.ProjectProtection.Active = true;
+            _project.GlobalProperties.ProjectProtection.Password = "Owner1".Initialize();
+            _project.GlobalProperties.ProjectProtection.EncryptionPassword = "Owner1".Initialize();
+            _project.IsPasswordLocked = true;
+            var view = new TestPropertiesView { Password = "wrong" };
+            var controller = new ModulePropertiesController { AttachedView = view };
+            controller.CurrentPropertiesViewModel = controller.ProjectProtectionViewModel;
+
+            controller.ProjectProtectionViewModel.Active = false;
+            controller.ApplyCommandExecute();
+            Assert.True(_project.GlobalProperties.ProjectProtection.Active);
+
+            view.Password = "Owner1";
+            controller.ApplyCommandExecute();
+            Assert.False(_project.GlobalProperties.ProjectProtection.Active);
+            Assert.Equal(2, view.Asked);
+        }
+    }
+}
