@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper;
@@ -43,6 +44,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
 
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
             UserDataHelper.InitializeUserSettings();
+
+            // The window runs in the preferred language when the program has it, else in its neutral language.
+            CultureInfo preferred = LanguageHelper.RetrievePreferedLanguage();
+            string language = LanguageHelper.AllLanguages.Any(l => l.Code == preferred.Name) ? preferred.Name : LanguageHelper.AllLanguages.First().Code;
+            container.GetInstance<ISoMachineBasicContext>().ApplicationContext.ApplicationCulture = CultureInfo.GetCultureInfo(language);
             return container;
         }
 

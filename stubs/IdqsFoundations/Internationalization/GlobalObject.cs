@@ -36,5 +36,19 @@ namespace JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization
             get { return _values[culture]; }
             set { _values[culture] = value; }
         }
+
+        /// <summary>
+        /// The value of the current UI culture, else the default value, as text.
+        /// </summary>
+        public override string ToString()
+        {
+            T value;
+            if (!_values.TryGetValue(CultureInfo.CurrentUICulture, out value))
+            {
+                value = Default;
+            }
+
+            return value == null ? string.Empty : value.ToString();
+        }
     }
 }
