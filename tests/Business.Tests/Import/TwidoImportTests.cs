@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
+using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
+{
+    [Collection("Program")]
+    public class TwidoImportTests : IDisposable
+    {
+        private readonly IProgramValidationService _validation = TestStart.Container.GetInstance<IProgramValidationService>();
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public TwidoImportTests()
+        {
+            _validation.UserSuspendValidation = true;
+            Directory.CreateDirectory(Path.Combine(_folder, "Line"));
+        }
+
+        public void Dispose()
+        {
+            _validation.UserSuspendValidation = false;
+            Directory.Delete(_folder, true);
+        }
+
+        private FileInfo ProjectFile(string content, string programFile)
+        {
+            string path = Path.Combine(_folder, "Line.xpr");
+            File.WriteAllText(path, content);
+            if (programFile != null)
+            {
+                File.WriteAllText(Path.Combine(_folder, "Line", "Twido1.xtwd"), programFile);
+            }
+
+            return new FileInfo(path);
+        }
+
+        private static ProjectDescriptor Load(FileInfo file)
+        {
+            // The project the open path prepares before converting: the default controller from the catalogue.
+            var project = new ProjectDescriptor(false);
+            project.HardwareConfiguration.Plc.Cpu.Reference = TestProject.DefaultCpu;
+            PlcHelper.CheckCpu(TestProject.DefaultCpu, project);
+            bool valid;
+            return TwidoProjectHelper.LoadProjectFromTwidoFile(file, out valid, project, true);
+        }
+
+        private static string Text(string name)
+        {
+            return new ResourceManager("JaldeMex.Automation.SoMachineBasic.Business.Resources.LocalizationResources", typeof(TwidoProjectHelper).Assembly).GetString(name);
+        }
+
+        private static IEnumerable<string> Failures()
+        {
+            return TwidoProjectHelper.ConversionReport.Where(m => m.Level == DeviceMessageLevel.Failed).Select(m => m.Message);
+        }
+
+        [Fact]
+        public void ProgramFileThatIsNotXmlIsReportedAsBadFormat()
+        {
+            FileInfo file = ProjectFile("<Project/>", "not xml <");
+
+            Assert.Null(Load(file));
+            Assert.Contains(string.Format(Text("XmlTwidoFileBadFormat"), Path.Combine(_folder, "Line", "Twido1.xtwd")), Failures());
+        }
+
+        [Fact]
+        public void ProgramFileOfAnotherApplicationIsReportedAsUnexpected()
+        {
+            FileInfo file = ProjectFile("<Project/>", "<OtherApplication/>");
+
+            Assert.Null(Load(file));
+            Assert.Contains(string.Format(Text("XmlTwidoFileUnexpectedFormat"), Path.Combine(_folder, "Line", "Twido1.xtwd")), Failures());
+        }
+
+        [Fact]
+        public void MissingProgramFileIsAnErrorAndTheProjectKeepsItsName()
+        {
+            FileInfo file = ProjectFile("<Project/>", null);
+
+            ProjectDescriptor project = Load(file);
+
+            Assert.Equal("Line", project.GlobalProperties.ProjectInformations.Name);
+            Assert.Contains(Text("XtwdNotFound"), Failures());
+            Assert.Contains(TwidoProjectHelper.ErrorsList, m => m.Message == Text("XtwdNotFound"));
+        }
+
+        [Fact]
+        public void ProjectDescriptionAndWatchListsComeAlong()
+        {
+            FileInfo file = ProjectFile(
+                "<Project><ProjectInfo><Comments>Pumps\r\nline 2</Comments><Author>Ann</Author><Owner>Water Co</Owner><Index>$</Index></ProjectInfo></Project>", null);
+            File.WriteAllText(Path.Combine(_folder, "Line", "Tank.tat"),
+                "<WatchList><DataObject><DataAddress>%MW10</DataAddress></DataObject><DataObject><DataAddress>$</DataAddress></DataObject></WatchList>");
+            var project = new ProjectDescriptor(false);
+
+            Dictionary<string, string> description = TwidoProjectHelper.RetrieveProjectDescription(file, project);
+            TwidoProjectHelper.RetrieveWatchLists(new FileInfo(Path.Combine(_folder, "Line", "Tank.tat")), project);
+
+            Assert.Equal("Pumps\nline 2", description["desc"]);
+            Assert.Equal("Ann", description["author"]);
+            Assert.Equal("Water Co", description["owner"]);
+            Assert.False(description.ContainsKey("index"));
+            WatchListEntity watchList = Assert.Single(project.SoftwareConfiguration.WatchLists);
+            Assert.Equal("Tank", watchList.Name);
+            Assert.Equal(new[] { "%MW10", string.Empty }, watchList.WatchListItemEntities.Select(i => i.Address));
+        }
+    }
+}
