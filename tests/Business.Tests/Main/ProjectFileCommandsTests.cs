@@ -103,6 +103,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
         }
 
         [Fact]
+        public void NewProjectAsksAboutTheChangesAndNoKeepsTheProject()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            project.ForceDirty();
+            _validation.UserSuspendValidation = false;
+            var view = new TestMainView { Answer = QuestionResponses.No };
+
+            new TestMainController(view).New();
+
+            Assert.Single(view.Questions);
+            Assert.Equal("Test", project.Name);
+            Assert.True(project.IsDirty);
+        }
+
+        [Fact]
         public void CloseIsCancelledWhenTheUserSaysNo()
         {
             TestProject.Open();

@@ -13,6 +13,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             AttachedView = view;
         }
 
+        public void New() => NewProjectExecute(null);
+
         public void Open(object file) => OpenExecute(file);
 
         public bool SaveAs() => SaveAsExecute(null);
