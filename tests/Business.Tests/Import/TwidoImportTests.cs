@@ -6,6 +6,7 @@ using System.Resources;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -91,6 +92,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
             Assert.Equal("Line", project.GlobalProperties.ProjectInformations.Name);
             Assert.Contains(Text("XtwdNotFound"), Failures());
             Assert.Contains(TwidoProjectHelper.ErrorsList, m => m.Message == Text("XtwdNotFound"));
+        }
+
+        [Fact]
+        public void ControllerUnknownToTheCatalogueIsReportedAfterTheApplicationTableIsRead()
+        {
+            FileInfo file = ProjectFile("<Project/>",
+                "<TwidoApplication><Resources><AppTable><GlobalFlags>5</GlobalFlags><AppSignature>1234</AppSignature>" +
+                "<HardwarePartNumber>TWDXXX99</HardwarePartNumber></AppTable></Resources></TwidoApplication>");
+
+            ProjectDescriptor project = Load(file);
+
+            Assert.Contains("TWDXXX99", project.HardwareNameError);
+            Assert.Contains(string.Format(Text("ErrorOpenProjectInvalidDevice"), "TWDXXX99"), Failures());
+            Assert.Equal(1234u, project.Signature);
+            Assert.True(project.SoftwareConfiguration.CpuBehavior.MaintainOnFallback);
+            Assert.Equal(StringEndChars.EndChars0Length, project.SoftwareConfiguration.CpuBehavior.StringEndChar);
         }
 
         [Fact]
