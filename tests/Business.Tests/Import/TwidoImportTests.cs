@@ -95,17 +95,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
         }
 
         [Fact]
-        public void ControllerUnknownToTheCatalogueIsReportedAfterTheApplicationTableIsRead()
+        public void ControllerUnknownToTheCatalogueIsReportedAfterTheProgramAndApplicationTableAreRead()
         {
             FileInfo file = ProjectFile("<Project/>",
                 "<TwidoApplication><Resources><AppTable><GlobalFlags>5</GlobalFlags><AppSignature>1234</AppSignature>" +
-                "<HardwarePartNumber>TWDXXX99</HardwarePartNumber></AppTable></Resources></TwidoApplication>");
+                "<HardwarePartNumber>TWDXXX99</HardwarePartNumber></AppTable></Resources>" +
+                "<Program><Section SType=\"0\" SectionNum=\"0\" /><Section SType=\"1\" SectionNum=\"1\" /><Section SType=\"2\" SectionNum=\"2\" /></Program>" +
+                "</TwidoApplication>");
 
             ProjectDescriptor project = Load(file);
 
             Assert.Contains("TWDXXX99", project.HardwareNameError);
             Assert.Contains(string.Format(Text("ErrorOpenProjectInvalidDevice"), "TWDXXX99"), Failures());
             Assert.Equal(1234u, project.Signature);
+            Assert.Single(project.SoftwareConfiguration.MastPous);
+            Assert.Single(project.SoftwareConfiguration.FreePous);
+            Assert.Equal(project.SoftwareConfiguration.PeriodicPous.Single().Name, project.SoftwareConfiguration.FastTask.FastTaskSubroutine);
             Assert.True(project.SoftwareConfiguration.CpuBehavior.MaintainOnFallback);
             Assert.Equal(StringEndChars.EndChars0Length, project.SoftwareConfiguration.CpuBehavior.StringEndChar);
         }
