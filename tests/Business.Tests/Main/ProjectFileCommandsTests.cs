@@ -62,7 +62,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             _validation.UserSuspendValidation = false;
             try
             {
-                new TestMainController(view).Open(new FileInfo(path));
+                new TestMainController(view).OpenCommand(new FileInfo(path));
 
                 Assert.NotNull(view.OpenFailure);
                 Assert.NotEqual(OpenFileResult.Ok, view.OpenFailure.Value);
@@ -71,6 +71,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void MissingFilesAndExportedFilesAreNotOpened()
+        {
+            TestProject.Open();
+            string exported = TempFile(".smbf");
+            File.WriteAllText(exported, "exported");
+            var view = new TestMainView();
+            var controller = new TestMainController(view);
+            _validation.UserSuspendValidation = false;
+            try
+            {
+                Assert.Equal(OpenFileResult.ErrorInvalidPath, controller.Open(new FileInfo(TempFile(".smbp"))));
+                Assert.Equal(OpenFileResult.ErrorOpenFileInvalidFormat, controller.Open(new FileInfo(exported)));
+
+                Assert.Equal(OpenFileResult.ErrorOpenFileInvalidFormat, view.OpenFailure);
+                Assert.Equal(2, view.Messages.Count);
+            }
+            finally
+            {
+                File.Delete(exported);
             }
         }
 
@@ -89,7 +112,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
                 EncryptionHelper.ResetKey();
                 _validation.UserSuspendValidation = false;
 
-                new TestMainController(view).Open(new FileInfo(path));
+                new TestMainController(view).OpenCommand(new FileInfo(path));
 
                 Assert.Equal(PasswordType.Project, Assert.Single(view.PasswordsAsked));
                 Assert.Equal(OpenFileResult.OpenFileCanceled, view.OpenFailure);

@@ -15,7 +15,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
 
         public void New() => NewProjectExecute(null);
 
-        public void Open(object file) => OpenExecute(file);
+        public void OpenCommand(object file) => OpenExecute(file);
 
         public bool SaveAs() => SaveAsExecute(null);
 
