@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperties;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
@@ -98,6 +99,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             controller.ApplyCommandExecute();
             Assert.False(_project.GlobalProperties.ProjectProtection.Active);
             Assert.Equal(2, view.Asked);
+        }
+
+        [Fact]
+        public void InvalidProjectProtectionBlocksSaveAsAndShowsItsPage()
+        {
+            var properties = new ModulePropertiesController();
+            properties.CurrentPropertiesViewModel = properties.ProjectProtectionViewModel;
+            properties.ProjectProtectionViewModel.Active = true;
+            properties.ProjectProtectionViewModel.Password = "Owner1";
+            properties.ProjectProtectionViewModel.PasswordConfirmation = "Other1";
+            Assert.False(properties.ApplyCommandCanExecute());
+            properties.ApplyCommandExecute();
+            string target = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".smbp");
+            var view = new TestMainView { NewProjectFullName = target };
+
+            Assert.False(new TestMainController(view).SaveAs());
+
+            Assert.Equal("Project protection", view.View);
+            Assert.False(File.Exists(target));
+            Assert.False(_project.GlobalProperties.ProjectProtection.Active);
         }
     }
 }

@@ -31,6 +31,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
 
         public bool Exited { get; private set; }
 
+        public string View { get; private set; }
+
         public new string GetNewProjectFullName()
         {
             return NewProjectFullName;
@@ -51,6 +53,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
         {
             PasswordsAsked.Add(type);
             return Password != null && verifyPassword(Password);
+        }
+
+        public new bool NavigateToProjectProtectionView()
+        {
+            View = "Project protection";
+            return true;
         }
 
         public new void ExitApplication(bool closeByExternalApplication = false)
