@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
+{
+    [Collection("Program")]
+    public class PouTests
+    {
+        [Fact]
+        public void AddsLadderAndIlMastPousAndDeletesOne()
+        {
+            var workspace = Workspace.Open(out ProjectDescriptor project);
+            int before = project.SoftwareConfiguration.MastPous.Count;
+
+            workspace.AddNewMastPou(LanguageType.Ladder);
+            workspace.AddNewMastPou(LanguageType.InstructionList);
+
+            Assert.Equal(before + 2, project.SoftwareConfiguration.MastPous.Count);
+            var il = project.SoftwareConfiguration.MastPous.Last();
+            Assert.Equal(LanguageType.InstructionList, ((IlLadderPou)il).LanguageType);
+            workspace.DeletePou(il);
+            Assert.Equal(before + 1, project.SoftwareConfiguration.MastPous.Count);
+        }
+
+        [Fact]
+        public void AddsGrafcetFastEventFreeAndUserFunctionPous()
+        {
+            var workspace = Workspace.Open(out ProjectDescriptor project);
+            SoftwareConfiguration software = project.SoftwareConfiguration;
+
+            workspace.AddNewGrafcetPou();
+            workspace.AddNewFastPou(LanguageType.Ladder);
+            workspace.AddNewEventPou(LanguageType.Ladder, "%I0.2");
+            workspace.AddNewFreePou(LanguageType.Ladder);
+            workspace.AddNewUserFunctionPou(LanguageType.Ladder);
+            workspace.AddNewUserFunctionBlockPou(LanguageType.Ladder);
+
+            Assert.Single(software.MastPous.OfType<Entities.Program.Pou.Grafcet.GrafcetPou>());
+            Assert.Single(software.PeriodicPous);
+            Assert.Equal("%I0.2", software.EventPous.Single().LinkedEvent);
+            Assert.Single(software.FreePous);
+            Assert.Single(software.UserFunctionPous);
+            Assert.Single(software.UserFunctionBlockPous);
+        }
+
+        [Fact]
+        public void MovesMastPousDownAndUp()
+        {
+            var workspace = Workspace.Open(out ProjectDescriptor project);
+            workspace.AddNewMastPou(LanguageType.Ladder);
+            var pous = project.SoftwareConfiguration.MastPous;
+            ProgramOrganizationUnits first = pous[0];
+
+            workspace.MoveDownMastPous(new List<ProgramOrganizationUnits> { first });
+            Assert.Same(first, pous[1]);
+            Assert.Equal(2, first.PouIndex);
+
+            workspace.MoveUpMastPous(new List<ProgramOrganizationUnits> { first });
+            Assert.Same(first, pous[0]);
+            Assert.Equal(1, first.PouIndex);
+        }
+
+        [Fact]
+        public void AssignsAFreePouToTheFastTaskAndAnEventAndBack()
+        {
+            var workspace = Workspace.Open(out ProjectDescriptor project);
+            SoftwareConfiguration software = project.SoftwareConfiguration;
+            workspace.AddNewFreePou(LanguageType.Ladder);
+
+            workspace.AssignPouToFast(software.FreePous.Single());
+            Assert.Empty(software.FreePous);
+            workspace.UnassignPouToFast(software.PeriodicPous.Single());
+            Assert.Empty(software.PeriodicPous);
+
+            workspace.AssignPouToEvent(software.FreePous.Single(), "%I0.3");
+            Assert.Equal("%I0.3", software.EventPous.Single().LinkedEvent);
+            workspace.UnassignPouToEvent(software.EventPous.Single());
+            Assert.Empty(software.EventPous);
+            Assert.Single(software.FreePous);
+        }
+
+        [Fact]
+        public void TreeAddsPousThatUndoRemovesAndRedoRestores()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var tree = new ProgramTreeController();
+            var undo = TestStart.Container.GetInstance<IUndoManager>();
+            undo.Clear();
+            var software = project.SoftwareConfiguration;
+            int mast = software.MastPous.Count;
+
+            tree.AddNewPouCommandExecute();
+            tree.AddNewFreePouCommandExecute();
+            Assert.Equal(mast + 1, software.MastPous.Count);
+            Assert.Single(software.FreePous);
+
+            undo.CurrentUndo.Undo();
+            Assert.Empty(software.FreePous);
+            undo.CurrentUndo.Undo();
+            Assert.Equal(mast, software.MastPous.Count);
+            undo.CurrentRedo.Redo();
+            Assert.Equal(mast + 1, software.MastPous.Count);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
+{
+    /// <summary>
+    /// Opens a project for the workspace tests with whole-program validation suspended, as the user option does.
+    /// </summary>
+    internal static class Workspace
+    {
+        /// <summary>
+        /// Makes a new project current and returns the workspace controller the bootstrapper creates.
+        /// </summary>
+        public static IProgramWorkspaceController Open(out ProjectDescriptor project, string cpu = TestProject.DefaultCpu)
+        {
+            TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
+            project = TestProject.Open(cpu);
+            return TestStart.Container.GetInstance<IProgramWorkspaceController>();
+        }
+    }
+}
