@@ -26,7 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         private bool _isStep;
         private bool _canWriteController = true;
         private bool _isLaunchedByExternalApplication;
-        private bool _allowProjectReload = true;
+        private bool _allowProjectReload;
         private bool _isValidationButtonEnabled = true;
         private bool _areMonitoredValuesInHexadecimal;
         private MessageLevel _hardwareStatus;
