@@ -81,6 +81,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         /// <summary>
+        /// Polls the simulated controller now, as the polling service does on its timer.
+        /// </summary>
+        public static void Poll()
+        {
+            ConnectionPollingService.Instance.UpdateConnectedDevices(false, false);
+        }
+
+        /// <summary>
         /// Disconnects the simulated controller and polls it once.
         /// </summary>
         public static void Disconnect()

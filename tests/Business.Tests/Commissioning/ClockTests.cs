@@ -1,0 +1,39 @@
+using System;
+using System.Globalization;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.RtcTime;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.RtcTimeManagement;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
+{
+    [Collection("Program")]
+    public class ClockTests
+    {
+        [Fact]
+        public void AppliedManualClockIsReadBackFromTheSystemWords()
+        {
+            Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
+            Commissioning.Connect();
+            try
+            {
+                var rtc = new RtcTimeController();
+                rtc.RtcTimeVm.IsAuto = AutomaticTypeEnum.Manual;
+                rtc.RtcTimeVm.PlcDate = new DateTime(2024, 7, 4);
+                rtc.RtcTimeVm.PlcTime = new DateTime(2000, 1, 1, 13, 5, 9);
+
+                rtc.ApplyCommandExecute();
+                Commissioning.WaitFor(() => !Commissioning.ApplicationContext.OperationInProgress);
+                Commissioning.Poll();
+
+                DateTime read = DateTime.Parse(PlcStatusHelper.GetDateTimeFromPlc(), CultureInfo.CurrentCulture);
+                Assert.InRange(read, new DateTime(2024, 7, 4, 13, 5, 9), new DateTime(2024, 7, 4, 13, 5, 30));
+                Assert.False(rtc.RtcTimeVm.Dirty);
+            }
+            finally
+            {
+                Commissioning.Disconnect();
+            }
+        }
+    }
+}

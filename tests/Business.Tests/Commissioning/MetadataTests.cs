@@ -1,0 +1,40 @@
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
+{
+    [Collection("Program")]
+    public class MetadataTests
+    {
+        [Fact]
+        public void MetadataBuiltForDownloadNameTheObjectsAndPousOfAnUploadedProject()
+        {
+            ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
+            project.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW3", Index = 3, Symbol = "Level", Comment = "tank level" });
+            var pou = (IlLadderPou)project.SoftwareConfiguration.MastPous.Last();
+            pou.Name = "Filling";
+            pou.RungEntities[0].Name = "Pump";
+            var levels = TestStart.Container.GetInstance<IManagementLevelService>();
+
+            byte[] metadata = MetadatasHelper.BuildMetadata(project);
+            var uploaded = new ProjectDescriptor("Uploaded", false) { ManagementLevel = project.ManagementLevel };
+            uploaded.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW3", Index = 3 });
+            var uploadedPou = new IlLadderPou("Pou") { SectionNumber = pou.SectionNumber };
+            uploadedPou.RungEntities.Add(new RungEntity());
+            uploaded.SoftwareConfiguration.MastPous.Add(uploadedPou);
+            MetadatasHelper.RestoreMetadatas(TestStart.Container.GetInstance<IMetadataPersistence>().ConvertMetadatasCompiloToPc(metadata), uploaded, levels);
+
+            MemoryWord word = uploaded.SoftwareConfiguration.MemoryWords.Single(w => w.Address == "%MW3");
+            Assert.Equal("Level", word.Symbol);
+            Assert.Equal("tank level", word.Comment);
+            Assert.Equal("Filling", uploadedPou.Name);
+            Assert.Equal("Pump", uploadedPou.RungEntities[0].Name);
+        }
+    }
+}
