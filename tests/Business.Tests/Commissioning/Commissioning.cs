@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
@@ -23,6 +24,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
     /// </summary>
     internal static class Commissioning
     {
+        private static ConnectionDevicesController _devices;
+        private static CommissioningView _view;
+
+        /// <summary>
+        /// The device list controller of the commissioning window (the connection controller creates it), with its view.
+        /// </summary>
+        public static ConnectionDevicesController Devices(out CommissioningView view)
+        {
+            if (_devices == null)
+            {
+                _view = new CommissioningView();
+                _devices = new ConnectionDevicesController { AttachedView = _view };
+            }
+            _view.Messages.Clear();
+            _view.SerialLineEdit = null;
+            view = _view;
+            return _devices;
+        }
+
         /// <summary>
         /// The simulated controller the start registers.
         /// </summary>
