@@ -4,6 +4,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
 
@@ -68,6 +69,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
             FirstLine(project).InstructionLine = "LDN %I0.0";
             compilation.DiscardLastCompilation();
             compilation.CommitAsLastCompilation(0);
+            Assert.True(compilation.IsCompilationRequired());
+        }
+
+        [Fact]
+        public void ConfigurationOrDownloadSettingChangeRequiresCompilation()
+        {
+            ProjectDescriptor project = Commissioning.OpenProject("LD %C0.D", "ST %Q0.0");
+            var counter = new Counter();
+            project.SoftwareConfiguration.Counters.Add(counter);
+            var compilation = new CompilationManager(project);
+            compilation.IsCompilationRequired();
+            compilation.CommitAsLastCompilation(0);
+
+            counter.Preset = 42;
+            Assert.True(compilation.IsCompilationRequired());
+            compilation.CommitAsLastCompilation(0);
+            Assert.False(compilation.IsCompilationRequired());
+
+            project.GlobalProperties.DownloadSettings.DownloadWatchLists = !project.GlobalProperties.DownloadSettings.DownloadWatchLists;
             Assert.True(compilation.IsCompilationRequired());
         }
     }
