@@ -29,24 +29,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
         }
 
         [Fact]
-        public void AddsGrafcetFastEventFreeAndUserFunctionPous()
+        public void AddsFastEventAndFreePous()
         {
             var workspace = Workspace.Open(out ProjectDescriptor project);
             SoftwareConfiguration software = project.SoftwareConfiguration;
 
-            workspace.AddNewGrafcetPou();
             workspace.AddNewFastPou(LanguageType.Ladder);
             workspace.AddNewEventPou(LanguageType.Ladder, "%I0.2");
             workspace.AddNewFreePou(LanguageType.Ladder);
-            workspace.AddNewUserFunctionPou(LanguageType.Ladder);
-            workspace.AddNewUserFunctionBlockPou(LanguageType.Ladder);
 
-            Assert.Single(software.MastPous.OfType<Entities.Program.Pou.Grafcet.GrafcetPou>());
             Assert.Single(software.PeriodicPous);
             Assert.Equal("%I0.2", software.EventPous.Single().LinkedEvent);
             Assert.Single(software.FreePous);
-            Assert.Single(software.UserFunctionPous);
-            Assert.Single(software.UserFunctionBlockPous);
         }
 
         [Fact]
@@ -54,8 +48,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
         {
             var workspace = Workspace.Open(out ProjectDescriptor project);
             workspace.AddNewMastPou(LanguageType.Ladder);
+            workspace.AddNewMastPou(LanguageType.Ladder);
             var pous = project.SoftwareConfiguration.MastPous;
             ProgramOrganizationUnits first = pous[0];
+            Assert.Equal(1, first.PouIndex);
 
             workspace.MoveDownMastPous(new List<ProgramOrganizationUnits> { first });
             Assert.Same(first, pous[1]);

@@ -1,0 +1,72 @@
+using System.IO;
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Symbols;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
+{
+    [Collection("Program")]
+    public class SymbolTests
+    {
+        private static SymbolListController AddSymbol(string address, string symbol, string comment)
+        {
+            var controller = new SymbolListController(null) { AttachedView = new SymbolListView() };
+            controller.CustomSymbolItemViewModel.CustomAddress = address;
+            controller.CustomSymbolItemViewModel.CustomSymbol = symbol;
+            controller.CustomSymbolItemViewModel.CustomComment = comment;
+            controller.AddCustomSymbolCommandExecute();
+            return controller;
+        }
+
+        [Fact]
+        public void AddsASymbolFindsItAndDissociatesIt()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+
+            SymbolListController controller = AddSymbol("%i0.0", "speed", "line speed");
+
+            Assert.Equal("SPEED", context.PlcObjects.GetSymbol("%I0.0"));
+            var row = controller.SymbolListItemViewModels.Single();
+            controller.CustomSymbolItemViewModel.CustomSymbol = "SPE";
+            controller.SearchSymbolCommandExecute();
+            Assert.Same(row, controller.SelectedSymbolItemViewModel);
+
+            controller.SelectedSymbolItemsViewModels.Add(row);
+            controller.DissociateSymbolCommandExecute();
+            Assert.True(string.IsNullOrEmpty(context.PlcObjects.GetSymbol("%I0.0")));
+            Assert.Empty(controller.SymbolListItemViewModels);
+        }
+
+        [Fact]
+        public void ExportsSymbolsToCsvAndImportsThemBack()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(directory);
+            try
+            {
+                SymbolListController controller = AddSymbol("%Q0.1", "LEVEL", "tank level");
+                controller.ExportDirectory = directory;
+                controller.ExportFile = "symbols";
+                controller.ExportCommandExecute();
+                string file = Path.Combine(directory, "symbols.csv");
+                Assert.Contains("LEVEL", File.ReadAllText(file));
+
+                context.PlcObjects.DissociateSymbolAndComment("%Q0.1");
+                controller.ImportFilePath = file;
+                controller.Backup = false;
+                controller.ImportCommandExecute();
+
+                Assert.Equal("LEVEL", context.PlcObjects.GetSymbol("%Q0.1"));
+                Assert.Equal("tank level", context.PlcObjects.GetPlcObject("%Q0.1", true, true).Comment);
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+    }
+}
