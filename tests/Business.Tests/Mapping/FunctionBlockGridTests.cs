@@ -1,0 +1,45 @@
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
+{
+    [Collection("Program")]
+    public class FunctionBlockGridTests
+    {
+        private static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, out ProjectDescriptor project)
+        {
+            TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
+            project = TestProject.Open();
+            project.SoftwareConfiguration.Timers.Add(new TimerTM { Index = 0 });
+            var workspace = (ProgramWorkspaceController)TestStart.Container.GetInstance<IProgramWorkspaceController>();
+            workspace.SelectedMappingType = type;
+            workspace.UpdateDataObjectsViewModel();
+            return workspace;
+        }
+
+        [Fact]
+        public void TimerPresetOutOfRangeIsRefusedAndAValidOneIsApplied()
+        {
+            var workspace = ShowGrid(ProgramTreeItemType.Timer, out ProjectDescriptor project);
+            var timer = workspace.AllDataObjectsVm.OfType<TimerViewModel>().First();
+            TimerTM entity = project.SoftwareConfiguration.Timers.Single(t => t.Address == timer.BaseObject.Address);
+
+            timer.Preset = "70000";
+            Assert.NotEqual(string.Empty, timer.Error);
+            Assert.False(workspace.ApplyAllCommandCanExecute());
+
+            timer.Preset = "50";
+            Assert.Equal(string.Empty, timer.Error);
+            workspace.ApplyAllCommandExecute(ProgramTreeItemType.Timer);
+
+            Assert.Equal(50, entity.Preset);
+            Assert.False(timer.DeepDirty);
+        }
+    }
+}
