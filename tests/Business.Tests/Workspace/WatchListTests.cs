@@ -1,5 +1,5 @@
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
@@ -11,8 +11,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
         [Fact]
         public void AddsAListWithObjectsAndRemovesThem()
         {
-            var workspace = (ProgramWorkspaceController)Workspace.Open(out ProjectDescriptor project);
-            var watchLists = workspace.WatchListController;
+            Workspace.Open(out ProjectDescriptor project);
+            var watchLists = new WatchListController(false);
 
             watchLists.AddWatchlistExecute();
             var list = project.SoftwareConfiguration.WatchLists.Single();
