@@ -1,3 +1,4 @@
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
@@ -96,6 +97,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
 
             // The program workspace, which creates the editors' controllers.
             container.Register<IProgramWorkspaceController>(() => new ProgramWorkspaceController());
+
+            // Workspace part: the program tree beside the workspace.
+            container.Register<ProgramTreeController>(() => new ProgramTreeController());
         }
     }
 }

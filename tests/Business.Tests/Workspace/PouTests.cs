@@ -85,7 +85,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
         public void TreeAddsPousThatUndoRemovesAndRedoRestores()
         {
             Workspace.Open(out ProjectDescriptor project);
-            var tree = new ProgramTreeController();
+            var tree = TestStart.Container.GetInstance<ProgramTreeController>();
             var undo = TestStart.Container.GetInstance<IUndoManager>();
             undo.Clear();
             var software = project.SoftwareConfiguration;
