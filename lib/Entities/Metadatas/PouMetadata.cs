@@ -15,7 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Metadatas
         /// <summary>Creates empty POU metadata.</summary>
         public PouMetadata()
         {
-            Id = Guid.NewGuid();
             Rungs = new List<RungMetadata>();
         }
 

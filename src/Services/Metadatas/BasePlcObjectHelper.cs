@@ -11,8 +11,8 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
 {
     /// <summary>
-    /// Copies controller objects into metadata lists and restores them. Objects are modified in
-    /// place by SetDefaultConfiguration and by clearing symbols and comments.
+    /// Copies controller objects into metadata lists and restores them. The copies, not the
+    /// project's objects, get SetDefaultConfiguration and the clearing of symbols and comments.
     /// </summary>
     internal static class BasePlcObjectHelper<T> where T : BasePlcObject
     {
@@ -25,8 +25,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             {
                 var list = source.Where(obj => obj.SetObjectLevel1InMetadata()).Select(obj =>
                                                                                             {
-                                                                                                obj.SetDefaultConfiguration();
-                                                                                                return obj;
+                                                                                                var copy = (T)obj.Clone();
+                                                                                                copy.SetDefaultConfiguration();
+                                                                                                return copy;
                                                                                             }).ToList();
                 // After blanking symbol and comment the filter runs again, because an object kept
                 // only for its texts may no longer need to be stored.
@@ -48,8 +49,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             {
                 var list = source.Where(obj => obj.SetObjectInMetadata()).Select(obj =>
                                                                                       {
-                                                                                          obj.SetDefaultConfiguration();
-                                                                                          return obj;
+                                                                                          var copy = (T)obj.Clone();
+                                                                                          copy.SetDefaultConfiguration();
+                                                                                          return copy;
                                                                                       }).ToList();
                 if (!downloadSymbolsComments)
                 {
@@ -81,8 +83,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             {
                 var list = source.Where(obj => obj.SetObjectLevel1InMetadata()).Select(obj =>
                                         {
-                                            obj.SetDefaultConfiguration();
-                                            return obj;
+                                            var copy = (T)obj.Clone();
+                                            copy.SetDefaultConfiguration();
+                                            return copy;
                                         }).ToList();
                 if (!downloadSymbolsComments)
                 {
@@ -106,8 +109,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                     // during iteration.
                     foreach (var obj in source.Where(obj => obj.Index < memoryAllocationEntity.ForcedCount).Select(obj =>
                                                                                                                        {
-                                                                                                                           obj.SetDefaultConfiguration();
-                                                                                                                           return obj;
+                                                                                                                           var copy = (T)obj.Clone();
+                                                                                                                           copy.SetDefaultConfiguration();
+                                                                                                                           return copy;
                                                                                                                        }))
                     {
                         if (obj.SetSymbolAndCommentInMetadata())
@@ -131,8 +135,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                     // Objects at or above ForcedCount follow the full metadata rule.
                     foreach (var obj in source.Where(obj => obj.Index >= memoryAllocationEntity.ForcedCount).Select(obj =>
                                                                                                                          {
-                                                                                                                             obj.SetDefaultConfiguration();
-                                                                                                                             return obj;
+                                                                                                                             var copy = (T)obj.Clone();
+                                                                                                                             copy.SetDefaultConfiguration();
+                                                                                                                             return copy;
                                                                                                                          }))
                     {
                         if (obj.SetObjectInMetadata())
@@ -156,8 +161,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                     // Before Level17 no allocation split applies; same logic as AddBasePlcObject.
                     var list = source.Where(obj => obj.SetObjectInMetadata()).Select(obj =>
                     {
-                        obj.SetDefaultConfiguration();
-                        return obj;
+                        var copy = (T)obj.Clone();
+                        copy.SetDefaultConfiguration();
+                        return copy;
                     }).ToList();
                     if (!downloadSymbolsComments)
                     {

@@ -1,5 +1,6 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
+using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
@@ -35,6 +36,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
             Assert.Equal("tank level", word.Comment);
             Assert.Equal("Filling", uploadedPou.Name);
             Assert.Equal("Pump", uploadedPou.RungEntities[0].Name);
+        }
+
+        [Fact]
+        public void LightMetadataLeaveOutCommentsWithoutTouchingTheProjectAndMetadataChecksumsAreStable()
+        {
+            ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
+            var word = new MemoryWord { Address = "%MW4", Index = 4, Symbol = "Speed", Comment = new string('c', 200) };
+            project.SoftwareConfiguration.MemoryWords.Add(word);
+            project.GlobalProperties.DownloadSettings.DownloadSymbolsComments = true;
+
+            byte[] full = MetadatasHelper.BuildMetadata(project);
+            byte[] light = MetadatasHelper.BuildLightMetadatas(project);
+
+            Assert.True(light.Length < full.Length);
+            Assert.True(project.GlobalProperties.DownloadSettings.DownloadSymbolsComments);
+            Assert.Equal("Speed", word.Symbol);
+            Assert.Equal(CodeGeneratorHelper.ComputeChecksum(full), CodeGeneratorHelper.ComputeChecksum(MetadatasHelper.BuildMetadata(project)));
         }
     }
 }
