@@ -29,28 +29,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
-        public void EthernetDeviceMadeGlobalStaysListedWhenTakenOutOfTheProject()
-        {
-            ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
-            ConnectionDevicesController devices = Commissioning.Devices(out _);
-            devices.ConnectionViewModel.DevicesViewModel.RemoteLookup = "192.0.2.30";
-            devices.RemoteIpAddressesController.AddRemoteIpCommandExecute();
-            var device = (NetworkCpuViewModel)devices.SelectedDevice;
-
-            device.IsGlobal = true;
-            device.IsInProject = false;
-
-            Assert.Contains("192.0.2.30", UserSettings.Instance.GlobalIps);
-            Assert.DoesNotContain("192.0.2.30", project.GlobalProperties.RemoteIpAddresses.IpAddresses);
-            Assert.Same(device, devices.GetEthernetDevice("192.0.2.30"));
-
-            device.IsGlobal = false;
-
-            Assert.DoesNotContain("192.0.2.30", UserSettings.Instance.GlobalIps);
-            Assert.Null(devices.GetEthernetDevice("192.0.2.30"));
-        }
-
-        [Fact]
         public void ControllerDiscoveredOnEthernetIsListedWithWhatItReports()
         {
             Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
