@@ -2,13 +2,16 @@ using System;
 using System.Globalization;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.RtcTime;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
+using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.RtcTimeManagement;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
 {
     [Collection("Program")]
-    public class ClockTests
+    public class ControllerStateTests
     {
         [Fact]
         public void AppliedManualClockIsReadBackFromTheSystemWords()
@@ -29,6 +32,33 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
                 DateTime read = DateTime.Parse(PlcStatusHelper.GetDateTimeFromPlc(), CultureInfo.CurrentCulture);
                 Assert.InRange(read, new DateTime(2024, 7, 4, 13, 5, 9), new DateTime(2024, 7, 4, 13, 5, 30));
                 Assert.False(rtc.RtcTimeVm.Dirty);
+            }
+            finally
+            {
+                Commissioning.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ControllerStateShowsTheApplicationSavedInBackupMemoryOnlyAfterABackup()
+        {
+            ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
+            Commissioning.Connect();
+            try
+            {
+                IAsyncCodeGeneratorService plc = Commissioning.Plc;
+                plc.EndSetCodeIl(plc.BeginSetCodeIl(project, null, null, null));
+                plc.EndCompileProject(plc.BeginCompileProject(project, MetadatasHelper.BuildMetadata(project), null, null, null));
+                Assert.True(plc.EndPcToPlcTransfert(plc.BeginPcToPlcTransfert(project, null, null, null)).Success);
+                Commissioning.Poll();
+                bool savedAfterDownload = PlcStatusHelper.GetIsRamSynchronized();
+
+                Assert.True(plc.EndBackUpPlc(plc.BeginBackUpPlc(null, null)).Success);
+                Commissioning.Poll();
+
+                Assert.False(savedAfterDownload);
+                Assert.True(PlcStatusHelper.GetIsRamSynchronized());
+                Assert.True(PlcStatusHelper.GetDeviceExecutable());
             }
             finally
             {
