@@ -34,8 +34,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         private HardwareConfiguration _hardwareConfiguration = new HardwareConfiguration();
         private GlobalProperties _globalProperties = new GlobalProperties();
         private KP_Application _displayConfiguration;
-        private DisplayUserLabelsConfiguration _displayUserLabelsConfiguration;
-        private ReportConfiguration _reportConfiguration;
+        private DisplayUserLabelsConfiguration _displayUserLabelsConfiguration = new DisplayUserLabelsConfiguration();
+        private ReportConfiguration _reportConfiguration = new ReportConfiguration();
         private uint _signature;
         private long _metadataChecksum;
         private long _metadataProgramChecksum;

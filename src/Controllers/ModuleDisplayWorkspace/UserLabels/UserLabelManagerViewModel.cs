@@ -385,8 +385,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             var mnemonicValuesAsInt = MnemonicValues.Where(item => defaultMnemonicRegex.IsMatch(item)).Select(item => Convert.ToInt32(item.Substring(3)));
 
             // Candidates are 0..9998, since Enumerable.Range(0, 9999) yields 9999 values. Except
-            // skips every number already used by a "KS-nnnn" mnemonic. FirstOrDefault on ints
-            // returns 0 when nothing is left, so the nullable here is always set.
+            // skips every number already used by a "KS-nnnn" mnemonic; null when nothing is left.
             int? firstInexistentMnemonic = Enumerable.Range(0, 9999).Except(mnemonicValuesAsInt).Cast<int?>().FirstOrDefault();
 
             if(!firstInexistentMnemonic.HasValue)
