@@ -144,6 +144,18 @@ namespace DevExpress.XtraReports.UI
         /// <summary>Version of the report layout.</summary>
         public string Version { get; set; }
 
+        /// <summary>
+        /// Writes the report to <paramref name="path"/>. Stand-in for the PDF export: the document is written as
+        /// plain text, one line per printed text and one line per data row of a band.
+        /// </summary>
+        public void ExportToPdf(string path)
+        {
+            using (var writer = new System.IO.StreamWriter(path, false, System.Text.Encoding.UTF8))
+            {
+                ReportTextWriter.Write(this, writer);
+            }
+        }
+
         /// <summary>Releases the report and its bands.</summary>
         protected override void Dispose(bool disposing)
         {

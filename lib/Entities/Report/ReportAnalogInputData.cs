@@ -13,6 +13,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             : base(io)
         {
             AddValue("IsUsed", true.Equals(GetValue("Used")) ? "X" : string.Empty);
+            AddValue("Range", string.Format("{0} - {1}", GetValue("Minimum"), GetValue("Maximum")));
+            AddValue("Filter", GetValue("InputFilter"));
         }
     }
 }

@@ -13,6 +13,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
             : base(io)
         {
             AddValue("IsUsed", true.Equals(GetValue("Used")) ? "X" : string.Empty);
+            var plcObject = io as PLCObjects.BasePlcObject;
+            AddValue("UsedBy", plcObject == null || plcObject.Usages == null ? string.Empty : string.Join(", ", plcObject.Usages));
         }
     }
 }

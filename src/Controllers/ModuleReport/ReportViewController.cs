@@ -240,6 +240,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         }
 
         /// <summary>
+        /// Builds the report of the current project and writes it to <paramref name="path"/> as PDF.
+        /// </summary>
+        public void ExportReport(string path)
+        {
+            SombReport report = GenerateReport();
+            report.ExportToPdf(path);
+            report.Dispose();
+        }
+
+        /// <summary>
         /// Builds the sections of <paramref name="subReports"/> the project prints, each followed by its children;
         /// a section that hides when empty is left out with its children when none of them prints anything.
         /// </summary>

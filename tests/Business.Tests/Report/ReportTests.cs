@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using DevExpress.XtraReports.UI;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
-using JaldeMex.Automation.SoMachineBasic.ReportTool;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
@@ -48,37 +47,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
             return (subReports ?? new List<SubReport>()).SelectMany(s => new[] { s }.Concat(Flatten(s.Children)));
         }
 
-        private static string AllText(XRControl control)
-        {
-            string text = control.Text ?? string.Empty;
-            var report = control as XtraReport;
-            if (report != null)
-            {
-                text += string.Concat(report.Bands.Cast<Band>().Select(AllText));
-            }
-            var subreport = control as XRSubreport;
-            if (subreport != null && subreport.ReportSource != null)
-            {
-                text += AllText(subreport.ReportSource);
-            }
-            return text + string.Concat(control.Controls.Cast<XRControl>().Select(AllText)) + "\n";
-        }
-
         [Fact]
-        public void ReportOfAProjectHoldsItsSectionsAndPous()
+        public void ReportOfTheProjectIsWrittenOutWithItsSectionsAndData()
         {
             ProjectDescriptor project = OpenProjectWithPous();
             var controller = new ReportViewController();
-            project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = Section(controller, "BillOfMaterial").Guid, IsSelected = false });
-            project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = Section(controller, "Pous").Guid, IsSelected = false });
+            foreach (string wpfSection in new[] { "BillOfMaterial", "Pous", "Pids" })
+            {
+                project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = Section(controller, wpfSection).Guid, IsSelected = false });
+            }
             project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = Section(controller, "Symbols").Guid, PrintOnlyUsedData = false });
+            string path = Path.GetTempFileName();
+            try
+            {
+                controller.ExportReport(path);
 
-            SombReport report = controller.GenerateReport();
-
-            string text = AllText(report);
-            Assert.Contains("Motor", text);
-            Assert.Contains("%I0.13", text);
-            Assert.Contains("Test", text);
+                string[] lines = File.ReadAllLines(path);
+                Assert.Contains(lines, l => l.Contains("%Q0.0") && l.Contains("Motor"));
+                Assert.Contains(lines, l => l.Contains("%I0.13"));
+                Assert.Contains("SYMBOLS", lines);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]
