@@ -94,14 +94,53 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
         }
 
         [Fact]
-        public void UnselectedSectionIsLeftOutAndUsedOnlyFollowsTheSetting()
+        public void ChosenSectionsAndPrintOnlyUsedDataDecideWhatIsPrinted()
         {
             ProjectDescriptor project = OpenProjectWithPous();
             var controller = new ReportViewController();
             SubReport bom = Section(controller, "BillOfMaterial");
+            SubReport symbols = Section(controller, "Symbols");
             project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = bom.Guid, IsSelected = false });
+            var usedOnly = new SubReportConfiguration { Id = symbols.Guid };
+            project.ReportConfiguration.SubReportConfigurations.Add(usedOnly);
+            IReportRepository repository = new ReportRepositoryBase();
 
             Assert.False(controller.IsSelected(bom));
+            Assert.True(controller.IsSelected(symbols));
+            Assert.DoesNotContain(repository.GetSymbolsData(symbols.Guid), s => s.Symbol == "Motor");
+            usedOnly.PrintOnlyUsedData = false;
+            Assert.Contains(repository.GetSymbolsData(symbols.Guid), s => s.Symbol == "Motor");
+        }
+
+        [Fact]
+        public void TitleThatHidesWhenEmptyIsLeftOutWithoutSections()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            var controller = new ReportViewController();
+            const string xml = "<ReportConfiguration><SubReports>"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000001' factoryId='Title' defaultTitle='Alpha' hideWhenEmpty='true'><Children>"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000002' factoryId='Behavior' defaultTitle='Behavior' /></Children></SubReport>"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000003' factoryId='Title' defaultTitle='Omega' hideWhenEmpty='true'><Children>"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000004' factoryId='Behavior' defaultTitle='Behavior' /></Children></SubReport>"
+                + "</SubReports></ReportConfiguration>";
+            Controllers.ModuleReport.ReportConfiguration configuration = ReportViewController.LoadConfiguration(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)));
+            configuration.Factories = controller.ReportConfiguration.Factories;
+            controller.ReportConfiguration = configuration;
+            project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = new Guid("00000000-0000-0000-0000-000000000002"), IsSelected = false });
+            string path = Path.GetTempFileName();
+            try
+            {
+                controller.ExportReport(path);
+
+                string text = File.ReadAllText(path).ToUpperInvariant();
+                Assert.True(configuration.SubReports[0].HideWhenEmpty);
+                Assert.DoesNotContain("ALPHA", text);
+                Assert.Contains("OMEGA", text);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
