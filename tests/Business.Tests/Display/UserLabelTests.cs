@@ -61,5 +61,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             Assert.Equal(new[] { UserLabelLanguageCode.fra }, activated.ToArray());
             Assert.Equal(2, manager.MainConfiguration.VisibleLanguages.Length);
         }
+
+        [Fact]
+        public void NoNameIsGivenOnceEveryNumberIsTaken()
+        {
+            TestStart.Container.GetInstance<IEventAggregator>();
+            var configuration = new DisplayUserLabelsConfiguration();
+            for (int i = 0; i < 9999; i++)
+            {
+                configuration.Translations.Add(string.Format("KS-{0:D4}", i));
+            }
+            UserLabelManagerViewModel manager = UserLabelManagerViewModel.Instance;
+            manager.LoadModel(configuration);
+
+            Assert.Throws<System.OverflowException>(() => manager.GetUniqueMnemonicName());
+            manager.LoadModel(NewConfiguration());
+        }
     }
 }
