@@ -12,8 +12,13 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
 {
     [Collection("Program")]
-    public class ReportTests
+    public class ReportTests : IDisposable
     {
+        public void Dispose()
+        {
+            TestProject.Open();
+        }
+
         private static ProjectDescriptor OpenProjectWithPous()
         {
             ProjectDescriptor project = TestProject.Open();
