@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport;
 using JaldeMex.Automation.SoMachineBasic.Entities;
-using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using Xunit;
@@ -84,9 +84,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
             ProjectDescriptor project = OpenProjectWithPous();
             var symbols = Guid.NewGuid();
             project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = symbols, PrintOnlyUsedData = false });
+            project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = new Guid("7B55F90C-731B-4864-9070-5B98F205D99E"), PrintOnlyUsedData = false });
+            project.SoftwareConfiguration.Timers.Add(new TimerTM { Address = "%TM0" });
             IReportRepository repository = new ReportRepositoryBase();
 
             Assert.Equal(new[] { "Start", "Stop" }, repository.GetMasterPOUsData().Select(p => p.Name).ToArray());
+            Assert.Equal("ST %Q0.0", ((IlLadderPou)repository.GetMasterPOUsData().First()).RungEntities[0].InstructionLines[1].InstructionLine);
+            Assert.Contains(repository.GetTimersData(Guid.Empty).ToValues(), row => "%TM0".Equals(((ReportPlcObjectData)row).GetValue("Address")));
             Assert.Contains(repository.GetSymbolsData(symbols), s => s.Address == "%Q0.0" && s.Symbol == "Motor");
             Assert.Equal(14, repository.GetDigitalInputFrom(ReportProjectPlc()).Count());
             Assert.NotEmpty(repository.GetSubReportElement("PLC"));
