@@ -1,4 +1,5 @@
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
@@ -30,6 +31,41 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             Assert.Equal("Alarms", ((KP_Navigation)action.DoAction).Name);
             Assert.Equal("Main", loaded.PageName);
             Assert.Equal("Alarms", ((NavigationViewModel)loaded.Events.Single(e => e.Event == EventType.Entry).Action).Destination);
+        }
+
+        [Fact]
+        public void ContentBoxKeepsItsKeyEventThroughTheModel()
+        {
+            TestProject.Open();
+            var page = new DisplayPage { PageName = "Main" };
+            var content = new ContentBoxViewModel { Top = 30, Left = 10, Width = 60, Height = 20 };
+            content.OfType<EventSelectorProperty>().Last().Event = EventType.onClick;
+            ((NavigationViewModel)content.Events.Single().Action).Destination = "Alarms";
+            page.AddElement(content);
+            var kpPage = new KP_Page();
+            var screen = new ScreenSummary();
+
+            page.SaveToModel(kpPage, screen);
+            var loaded = new DisplayPage(kpPage, screen);
+
+            ContentBoxViewModel loadedContent = loaded.Elements.OfType<ContentBoxViewModel>().Single();
+            Assert.Equal(EventType.onClick, loadedContent.Events.Single().Event);
+            Assert.Equal("Alarms", ((NavigationViewModel)loadedContent.Events.Single().Action).Destination);
+        }
+
+        [Fact]
+        public void ResizedRectangleIsSavedAsItsFourSides()
+        {
+            var page = new DisplayPage { PageName = "Main" };
+            var rectangle = new RectangleViewModel { Thickness = 2, Top = 40, Left = 20, Width = 50, Height = 30 };
+            page.AddElement(rectangle);
+            var screen = new ScreenSummary();
+
+            rectangle.ResizeObjet(100, 90, 3);
+            page.SaveToModel(new KP_Page(), screen);
+
+            Assert.Equal(new[] { 80, 80, 2, 2 }, screen.Screen.Configuration.BackgroundLines.Select(line => line.Width).ToArray());
+            Assert.Equal(new[] { 42, 90, 90, 90 }, screen.Screen.Configuration.BackgroundLines.Select(line => line.VerticalPosition).ToArray());
         }
     }
 }

@@ -93,7 +93,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         public override ContentType TypeContent
         {
-            get { return ContentType.Text; }
+            get { return ContentType.CustomString; }
         }
 
         /// <summary>

@@ -238,6 +238,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 case EventType.Entry: case EventType.Exit: case EventType.Timer1: case EventType.Timer2: case EventType.OpenPage: case EventType.OpenPopup:
                 case EventType.StopKey: case EventType.StopKeyAndReleaseHardware: case EventType.UpKey: case EventType.DownKey: case EventType.UpdateAlarm: case EventType.OnEnter:
                 case EventType.R1_FreeEvent: case EventType.R2_FreeEvent: case EventType.R3_FreeEvent: case EventType.R4_FreeEvent:
+                case EventType.onPressStart: case EventType.onClick: case EventType.onRelease: case EventType.onRepeat:
+                case EventType.onEnterFocus: case EventType.onExitFocus: case EventType.onChangedValue: case EventType.onCrossedValue:
                     // Adds a selector only when none exists, which keeps the rule of at most one
                     // sub-property that SaveToModel depends on.
                     if (!HasSubProperties)
