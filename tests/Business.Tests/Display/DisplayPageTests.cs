@@ -34,11 +34,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
         }
 
         [Fact]
-        public void ContentBoxKeepsItsKeyEventThroughTheModel()
+        public void TextBoxKeepsItsTextAndKeyEventThroughTheModel()
         {
             TestProject.Open();
             var page = new DisplayPage { PageName = "Main" };
-            var content = new ContentBoxViewModel { Top = 30, Left = 10, Width = 60, Height = 20 };
+            var content = new TextBoxViewModel { Text = "Hello", Top = 30, Left = 10, Width = 60, Height = 20 };
             content.OfType<EventSelectorProperty>().Last().Event = EventType.onClick;
             ((NavigationViewModel)content.Events.Single().Action).Destination = "Alarms";
             page.AddElement(content);
@@ -49,6 +49,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             var loaded = new DisplayPage(kpPage, screen);
 
             ContentBoxViewModel loadedContent = loaded.Elements.OfType<ContentBoxViewModel>().Single();
+            Assert.Equal("Hello", ((CustomTextViewModel)loadedContent.DataObject).Text);
             Assert.Equal(EventType.onClick, loadedContent.Events.Single().Event);
             Assert.Equal("Alarms", ((NavigationViewModel)loadedContent.Events.Single().Action).Destination);
         }

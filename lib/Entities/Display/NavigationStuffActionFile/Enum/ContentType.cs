@@ -88,7 +88,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         ScreenTemporaryStrVariable = 80,
         ScreenTemporaryVariable = 81,
         StrConf = 82,
-        String = 83,
+        String = CustomString,
         Symbol = 84,
         SymbolSetupApp = 85,
         TEMP_STR = 86,
