@@ -70,7 +70,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
                 string[] lines = File.ReadAllLines(path);
                 Assert.Contains(lines, l => l.Contains("%Q0.0") && l.Contains("Motor"));
                 Assert.Contains(lines, l => l.Contains("%I0.13"));
-                Assert.Contains("SYMBOLS", lines);
+                Assert.Contains(lines, l => l.StartsWith("Start |"));
+                Assert.Contains(lines, l => l.StartsWith("Stop |"));
+                Assert.InRange(Array.IndexOf(lines, "Symbols"), 0, Array.IndexOf(lines, "SYMBOLS") - 1);
             }
             finally
             {
