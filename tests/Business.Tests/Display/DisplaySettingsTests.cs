@@ -53,5 +53,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             Assert.False(valid);
             Assert.Single(errors);
         }
+
+        [Fact]
+        public void OnlyUserPagesCountTowardsTheLimitAndTheSetupPageMayRepeat()
+        {
+            var application = new KP_Application();
+            for (int i = 0; i < DisplayValidationHelper.PAGE_MAX; i++)
+            {
+                application.Pages.Add(new KP_Page { Name = "P" + i });
+            }
+            application.Pages.Add(new KP_Page { Name = "D#SUApp" });
+            application.Pages.Add(new KP_Page { Name = "D#SUApp" });
+            List<string> errors;
+
+            Assert.True(DisplayValidationHelper.IsValidKPApplication(application, new DisplayPage { PageName = "D#SUApp" }, out errors));
+            application.Pages.Add(new KP_Page { Name = "P100" });
+            Assert.False(DisplayValidationHelper.IsValidKPApplication(application, null, out errors));
+            Assert.Single(errors);
+        }
     }
 }
