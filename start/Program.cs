@@ -24,6 +24,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         private const int SimulatedProgramCapacity = 10000;
         private const int SimulatedMemorySize = 262144;
 
+        private static bool _userSettingsLoaded;
+
         /// <summary>
         /// Runs the bootstrapper, then opens the project file given as first argument, or starts as the program does.
         /// Returns 0, or 1 where the project could not be opened.
@@ -35,7 +37,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         }
 
         /// <summary>
-        /// Registers the services with the simulated controller, as the shell does first.
+        /// Registers the services with the simulated controller and loads the user settings, as the shell does first.
         /// </summary>
         public static ServiceRegistry StartServices()
         {
@@ -43,6 +45,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
+            if (!_userSettingsLoaded)
+            {
+                // Loaded once a process: the settings file is watched from then on.
+                UserDataHelper.InitializeUserSettings();
+                _userSettingsLoaded = true;
+            }
 
             // The window runs in the preferred language when the program has it, else in its neutral language.
             CultureInfo preferred = LanguageHelper.RetrievePreferedLanguage();
@@ -57,7 +65,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         public static int Run(string[] args, TextWriter output)
         {
             ServiceRegistry container = StartServices();
-            UserDataHelper.InitializeUserSettings();
 
             // The shell creates the main controller and attaches the main window to it.
             var view = new ConsoleMainView(output);

@@ -1,5 +1,7 @@
+using System;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 
@@ -19,9 +21,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
         public const string DefaultCpu = "TM221CE24T";
 
         /// <summary>
-        /// Makes a new project of <paramref name="cpuReference"/> the current project and returns it.
+        /// Makes a new project of <paramref name="cpuReference"/> the current project and returns it;
+        /// <paramref name="prepare"/> fills the project before it is loaded, as a file's content would.
         /// </summary>
-        public static ProjectDescriptor Open(string cpuReference = DefaultCpu)
+        public static ProjectDescriptor Open(string cpuReference = DefaultCpu, Action<ProjectDescriptor> prepare = null)
         {
             var context = (SoMachineBasicContext)TestStart.Container.GetInstance<ISoMachineBasicContext>();
             var project = new ProjectDescriptor("Test", false);
@@ -29,7 +32,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
             project.HardwareConfiguration.Plc.Cpu.Reference = cpuReference;
             PlcHelper.CheckCpu(cpuReference, project);
             PlcHelper.SetDefaultMasterTaskConfiguration(cpuReference, project);
-            ProjectHelper.LoadWithCheckConsistency(project, context);
+            prepare?.Invoke(project);
+            // Once the program workspace exists, a load validates the whole program, which shows the wait cursor.
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+            bool suspended = validation.UserSuspendValidation;
+            validation.UserSuspendValidation = true;
+            try
+            {
+                ProjectHelper.LoadWithCheckConsistency(project, context);
+            }
+            finally
+            {
+                validation.UserSuspendValidation = suspended;
+            }
             return context.CurrentProject;
         }
     }

@@ -21,18 +21,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
 
         private static ProjectDescriptor OpenProjectWithPous()
         {
-            ProjectDescriptor project = TestProject.Open();
-            project.SoftwareConfiguration.MastPous.Clear();
-            project.SoftwareConfiguration.MastPous.Add(NewPou("Start", "LD %I0.0", "ST %Q0.0"));
-            project.SoftwareConfiguration.MastPous.Add(NewPou("Stop", "LD %I0.1", "ST %M5"));
+            ProjectDescriptor project = TestProject.Open(prepare: p =>
+            {
+                p.SoftwareConfiguration.MastPous.Add(NewPou(1, "Start", "LD %I0.0", "ST %Q0.0"));
+                p.SoftwareConfiguration.MastPous.Add(NewPou(2, "Stop", "LD %I0.1", "ST %M5"));
+            });
             var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
             context.PlcObjects.Associate("%Q0.0", "Motor", "main motor");
             return project;
         }
 
-        private static IlLadderPou NewPou(string name, params string[] instructions)
+        private static IlLadderPou NewPou(int index, string name, params string[] instructions)
         {
-            var pou = new IlLadderPou(name);
+            var pou = new IlLadderPou(name) { PouIndex = index };
             var rung = new RungEntity();
             foreach (string instruction in instructions)
             {
