@@ -1,9 +1,7 @@
 using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
@@ -12,24 +10,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
     [Collection("Program")]
     public class MemoryGridTests
     {
-        private static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, out ProjectDescriptor project)
-        {
-            TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
-            project = TestProject.Open();
-            var cpu = project.HardwareConfiguration.Plc.Cpu;
-            cpu.TechnicalConfiguration.MemoryWordsMax = 4;
-            cpu.TechnicalConfiguration.MemoryConstantWordsMax = 4;
-            PlcHelper.UpdateSimpleObjectsNumber(project, cpu);
-            var workspace = (ProgramWorkspaceController)TestStart.Container.GetInstance<IProgramWorkspaceController>();
-            workspace.SelectedMappingType = type;
-            workspace.UpdateDataObjectsViewModel();
-            return workspace;
-        }
-
         [Fact]
         public void MemoryWordsAppliedFromTheGridMakeTheDoubleWordOverThem()
         {
-            var workspace = ShowGrid(ProgramTreeItemType.MemoryWord, out ProjectDescriptor project);
+            var workspace = Workspace.Workspace.ShowGrid(ProgramTreeItemType.MemoryWord, out ProjectDescriptor project);
             var words = workspace.AllDataObjectsVm.OfType<MemoryWordViewModel>().ToList();
             Assert.Equal(4, words.Count);
 

@@ -1,4 +1,6 @@
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 
@@ -17,6 +19,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
             TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
             project = TestProject.Open(cpu);
             return TestStart.Container.GetInstance<IProgramWorkspaceController>();
+        }
+
+        /// <summary>
+        /// Makes a new project current with four memory and four constant words, as the controller's capacities
+        /// make them, and shows the grid of <paramref name="type"/> in the workspace.
+        /// </summary>
+        public static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, out ProjectDescriptor project)
+        {
+            var workspace = (ProgramWorkspaceController)Open(out project);
+            var cpu = project.HardwareConfiguration.Plc.Cpu;
+            cpu.TechnicalConfiguration.MemoryWordsMax = 4;
+            cpu.TechnicalConfiguration.MemoryConstantWordsMax = 4;
+            PlcHelper.UpdateSimpleObjectsNumber(project, cpu);
+            workspace.SelectedMappingType = type;
+            workspace.UpdateDataObjectsViewModel();
+            return workspace;
         }
     }
 }
