@@ -17,6 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
             TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
             project = TestProject.Open();
             project.SoftwareConfiguration.Timers.Add(new TimerTM { Index = 0 });
+            project.SoftwareConfiguration.Drums.Add(new Drum { Index = 0 });
             var workspace = (ProgramWorkspaceController)TestStart.Container.GetInstance<IProgramWorkspaceController>();
             workspace.SelectedMappingType = type;
             workspace.UpdateDataObjectsViewModel();
@@ -40,6 +41,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
 
             Assert.Equal(50, entity.Preset);
             Assert.False(timer.DeepDirty);
+        }
+
+        [Fact]
+        public void DrumStepCountIsAppliedFromTheAdvancedViewAndCancelRestoresIt()
+        {
+            var workspace = ShowGrid(ProgramTreeItemType.Drum, out ProjectDescriptor project);
+            var drum = workspace.AllDataObjectsVm.OfType<DrumViewModel>().Single();
+            workspace.SelectedDrumVm = drum;
+
+            drum.DrumAdvancedViewModel.StepsNumber = "9";
+            Assert.False(workspace.ApplySelectedDrumCommandCanExecute());
+            drum.DrumAdvancedViewModel.StepsNumber = "4";
+            workspace.ApplySelectedDrumCommandExecute();
+            Assert.Equal(4, project.SoftwareConfiguration.Drums.Single().StepsNumber);
+
+            drum.DrumAdvancedViewModel.StepsNumber = "6";
+            workspace.CancelSelectedDrumCommandExecute();
+            Assert.Equal("4", drum.DrumAdvancedViewModel.StepsNumber);
+            Assert.False(drum.DeepDirty);
         }
     }
 }
