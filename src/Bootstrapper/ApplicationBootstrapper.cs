@@ -100,6 +100,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
 
             // Workspace part: the program tree beside the workspace.
             container.Register<ProgramTreeController>(() => new ProgramTreeController());
+            container.Register<IFbConfigurationViewModelFactoryManager>(() => FbConfigurationViewModelManager.Instance);
         }
     }
 }

@@ -18,6 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
             project = TestProject.Open();
             project.SoftwareConfiguration.Timers.Add(new TimerTM { Index = 0 });
             project.SoftwareConfiguration.Drums.Add(new Drum { Index = 0 });
+            project.SoftwareConfiguration.FunctionBlocks.Add(new RtcFunctionBlock());
             var workspace = (ProgramWorkspaceController)TestStart.Container.GetInstance<IProgramWorkspaceController>();
             workspace.SelectedMappingType = type;
             workspace.UpdateDataObjectsViewModel();
@@ -60,6 +61,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
             workspace.CancelSelectedDrumCommandExecute();
             Assert.Equal("4", drum.DrumAdvancedViewModel.StepsNumber);
             Assert.False(drum.DeepDirty);
+        }
+
+        [Fact]
+        public void RtcBlockShownThroughItsFactoryRefusesAnImpossibleDateAndAppliesAValidOne()
+        {
+            var workspace = ShowGrid(ProgramTreeItemType.RtcFunctionBlock, out ProjectDescriptor project);
+            var rtc = workspace.AllDataObjectsVm.OfType<RtcFunctionBlockViewModel>().Single();
+
+            rtc.Month = 4;
+            rtc.Day = 31;
+            Assert.NotEqual(string.Empty, rtc["Day"]);
+            Assert.False(workspace.ApplyAllCommandCanExecute());
+
+            rtc.Day = 30;
+            workspace.ApplyAllCommandExecute(ProgramTreeItemType.RtcFunctionBlock);
+
+            var entity = project.SoftwareConfiguration.FunctionBlocks.OfType<RtcFunctionBlock>().Single();
+            Assert.Equal(30, entity.Day.Value);
+            Assert.Equal(4, entity.Month.Value);
         }
     }
 }

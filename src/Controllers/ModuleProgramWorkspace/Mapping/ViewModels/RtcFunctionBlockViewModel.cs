@@ -182,6 +182,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         }
 
         #region Implementation of IDataErrorInfo
+        /// <summary>
+        /// The symbol error and the date error, so an impossible date makes the view model invalid.
+        /// </summary>
+        public override string Error
+        {
+            get { return base.Error + this["Day"]; }
+        }
+
         public override string this[string columnName]
         {
             get
