@@ -68,5 +68,33 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
                 Directory.Delete(directory, true);
             }
         }
+
+        [Fact]
+        public void DeltaImportKeepsAnAddressSymbolAndFullImportReplacesIt()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+            File.WriteAllText(file, "PUMP;%Q0.2;main pump\r\n");
+            try
+            {
+                SymbolListController controller = AddSymbol("%Q0.2", "VALVE", "");
+                controller.ImportFilePath = file;
+                controller.Backup = false;
+
+                controller.ImportMode = CsvImportMode.Delta;
+                controller.ImportCommandExecute();
+                Assert.Equal("VALVE", context.PlcObjects.GetSymbol("%Q0.2"));
+                Assert.Equal("main pump", context.PlcObjects.GetPlcObject("%Q0.2", true, true).Comment);
+
+                controller.ImportMode = CsvImportMode.Full;
+                controller.ImportCommandExecute();
+                Assert.Equal("PUMP", context.PlcObjects.GetSymbol("%Q0.2"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
