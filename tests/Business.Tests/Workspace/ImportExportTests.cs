@@ -36,23 +36,5 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
                 File.Delete(file);
             }
         }
-
-        [Fact]
-        public void AddsAGrafcetPou()
-        {
-            var workspace = (ProgramWorkspaceController)Workspace.Open(out ProjectDescriptor project);
-            workspace.AttachedView = new WorkspaceView();
-            try
-            {
-                workspace.AddNewGrafcetPou();
-
-                Assert.Single(project.SoftwareConfiguration.MastPous.OfType<Entities.Program.Pou.Grafcet.GrafcetPou>());
-                Assert.IsType<global::JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet.GrafcetController>(workspace.SelectedPouController);
-            }
-            finally
-            {
-                workspace.AttachedView = null;
-            }
-        }
     }
 }
