@@ -2,19 +2,18 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
 {
     [Collection("Program")]
-    public class FunctionBlockGridTests
+    public class FunctionBlockGridTests : SuspendedValidation
     {
         private static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, out ProjectDescriptor project)
         {
-            TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
             project = TestProject.Open();
             project.SoftwareConfiguration.Timers.Add(new TimerTM { Index = 0 });
             project.SoftwareConfiguration.Drums.Add(new Drum { Index = 0 });

@@ -3,12 +3,13 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
 {
     [Collection("Program")]
-    public class MemoryGridTests
+    public class MemoryGridTests : SuspendedValidation
     {
         [Fact]
         public void MemoryWordsAppliedFromTheGridMakeTheDoubleWordOverThem()

@@ -4,12 +4,13 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Enums;
+using JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
 {
     [Collection("Program")]
-    public class PidTests
+    public class PidTests : SuspendedValidation
     {
         [Fact]
         public void PidIsConfiguredInTheAdvancedViewRefusedOutOfRangeAndApplied()

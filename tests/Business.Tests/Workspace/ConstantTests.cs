@@ -8,7 +8,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class ConstantTests
+    public class ConstantTests : SuspendedValidation
     {
         [Fact]
         public void StringAssistantWritesTwoCharactersAWordAndTheEndCharacter()

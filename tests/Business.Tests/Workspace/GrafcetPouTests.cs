@@ -8,7 +8,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class GrafcetPouTests
+    public class GrafcetPouTests : SuspendedValidation
     {
         [Fact]
         public void AddsAGrafcetPou()

@@ -8,7 +8,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class ImportExportTests
+    public class ImportExportTests : SuspendedValidation
     {
         [Fact]
         public void ExportsMastPousToAFileAndImportsThemBack()

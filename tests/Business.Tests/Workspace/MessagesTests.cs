@@ -8,7 +8,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class MessagesTests
+    public class MessagesTests : SuspendedValidation
     {
         [Fact]
         public void ErrorMessageRaisesTheLevelAndBlocksCompilationUntilCleared()

@@ -10,7 +10,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class PouTests
+    public class PouTests : SuspendedValidation
     {
         [Fact]
         public void AddsLadderAndIlMastPousAndDeletesOne()

@@ -7,7 +7,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class SymbolTests
+    public class SymbolTests : SuspendedValidation
     {
         private static SymbolListController AddSymbol(string address, string symbol, string comment)
         {

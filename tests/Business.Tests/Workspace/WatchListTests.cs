@@ -6,7 +6,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class WatchListTests
+    public class WatchListTests : SuspendedValidation
     {
         [Fact]
         public void AddsAListWithObjectsAndRemovesThem()

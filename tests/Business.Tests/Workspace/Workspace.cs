@@ -1,13 +1,12 @@
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
-using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     /// <summary>
-    /// Opens a project for the workspace tests with whole-program validation suspended, as the user option does.
+    /// Opens a project for the workspace tests.
     /// </summary>
     internal static class Workspace
     {
@@ -16,7 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
         /// </summary>
         public static IProgramWorkspaceController Open(out ProjectDescriptor project, string cpu = TestProject.DefaultCpu)
         {
-            TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
             project = TestProject.Open(cpu);
             return TestStart.Container.GetInstance<IProgramWorkspaceController>();
         }
