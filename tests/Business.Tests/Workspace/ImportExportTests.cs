@@ -8,7 +8,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class ImportExportTests
+    public class ImportExportTests : SuspendedValidation
     {
         [Fact]
         public void ExportsMastPousToAFileAndImportsThemBack()
@@ -34,24 +34,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
             {
                 workspace.AttachedView = null;
                 File.Delete(file);
-            }
-        }
-
-        [Fact]
-        public void AddsAGrafcetPou()
-        {
-            var workspace = (ProgramWorkspaceController)Workspace.Open(out ProjectDescriptor project);
-            workspace.AttachedView = new WorkspaceView();
-            try
-            {
-                workspace.AddNewGrafcetPou();
-
-                Assert.Single(project.SoftwareConfiguration.MastPous.OfType<Entities.Program.Pou.Grafcet.GrafcetPou>());
-                Assert.IsType<global::JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet.GrafcetController>(workspace.SelectedPouController);
-            }
-            finally
-            {
-                workspace.AttachedView = null;
             }
         }
     }

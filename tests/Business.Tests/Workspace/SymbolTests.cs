@@ -7,7 +7,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
 {
     [Collection("Program")]
-    public class SymbolTests
+    public class SymbolTests : SuspendedValidation
     {
         private static SymbolListController AddSymbol(string address, string symbol, string comment)
         {
@@ -66,6 +66,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
             finally
             {
                 Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
+        public void DeltaImportKeepsAnAddressSymbolAndFullImportReplacesIt()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+            File.WriteAllText(file, "PUMP;%Q0.2;main pump\r\n");
+            try
+            {
+                SymbolListController controller = AddSymbol("%Q0.2", "VALVE", "");
+                controller.ImportFilePath = file;
+                controller.Backup = false;
+
+                controller.ImportMode = CsvImportMode.Delta;
+                controller.ImportCommandExecute();
+                Assert.Equal("VALVE", context.PlcObjects.GetSymbol("%Q0.2"));
+                Assert.Equal("main pump", context.PlcObjects.GetPlcObject("%Q0.2", true, true).Comment);
+
+                controller.ImportMode = CsvImportMode.Full;
+                controller.ImportCommandExecute();
+                Assert.Equal("PUMP", context.PlcObjects.GetSymbol("%Q0.2"));
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }
