@@ -81,10 +81,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         DescendingEdgeDetectionContact = 9,
         /// <summary>Coil.</summary>
         Coil = 10,
-        /// <summary>COIL.</summary>
-        COIL = 11,
-        /// <summary>Same as COIL.</summary>
-        SimpleCoil = COIL,
+        /// <summary>Same as Coil.</summary>
+        COIL = Coil,
+        /// <summary>SimpleCoil.</summary>
+        SimpleCoil = 11,
         /// <summary>Same as COIL.</summary>
         NormallyOpenCoil = COIL,
         /// <summary>Same as COIL.</summary>
@@ -328,7 +328,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>HorizontalConnector.</summary>
         HorizontalConnector = 50,
         /// <summary>Horizontal.</summary>
-        Horizontal = 51,
+        Horizontal = HorizontalConnector,
         /// <summary>Same as Horizontal.</summary>
         HorizontalConnection = Horizontal,
         /// <summary>WIRE_RIGHT.</summary>
@@ -612,7 +612,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Falling.</summary>
         Falling = 185,
         /// <summary>FallingEdge.</summary>
-        FallingEdge = 186,
+        FallingEdge = FallingEdgeContact,
         /// <summary>FallingEdgeComparator.</summary>
         FallingEdgeComparator = 187,
         /// <summary>FallingEdgeDetection.</summary>
@@ -838,7 +838,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Line.</summary>
         Line = 295,
         /// <summary>Link.</summary>
-        Link = 296,
+        Link = HorizontalConnector,
         /// <summary>LinkedNode.</summary>
         LinkedNode = 297,
         /// <summary>LoopBegin.</summary>
@@ -1052,7 +1052,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Rising.</summary>
         Rising = 401,
         /// <summary>RisingEdge.</summary>
-        RisingEdge = 402,
+        RisingEdge = RisingEdgeContact,
         /// <summary>RisingEdgeDetection.</summary>
         RisingEdgeDetection = 403,
         /// <summary>RisingEdgeDetectionV.</summary>
@@ -1146,13 +1146,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>StartInitInstance.</summary>
         StartInitInstance = 447,
         /// <summary>StartInput.</summary>
-        StartInput = 448,
+        StartInput = NormallyOpenContact,
         /// <summary>StartInputFalling.</summary>
-        StartInputFalling = 449,
+        StartInputFalling = FallingEdgeContact,
         /// <summary>StartInputNegated.</summary>
-        StartInputNegated = 450,
+        StartInputNegated = NormallyClosedContact,
         /// <summary>StartInputRising.</summary>
-        StartInputRising = 451,
+        StartInputRising = RisingEdgeContact,
         /// <summary>StartIo.</summary>
         StartIo = 452,
         /// <summary>StartIoD.</summary>
@@ -1166,13 +1166,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>StartOperation.</summary>
         StartOperation = 457,
         /// <summary>StartOutput.</summary>
-        StartOutput = 458,
+        StartOutput = Coil,
         /// <summary>StartOutputNegated.</summary>
-        StartOutputNegated = 459,
+        StartOutputNegated = NegatedCoil,
         /// <summary>StartOutputReset.</summary>
-        StartOutputReset = 460,
+        StartOutputReset = ResetCoil,
         /// <summary>StartOutputSet.</summary>
-        StartOutputSet = 461,
+        StartOutputSet = SetCoil,
         /// <summary>StartRising.</summary>
         StartRising = 462,
         /// <summary>StartThen.</summary>

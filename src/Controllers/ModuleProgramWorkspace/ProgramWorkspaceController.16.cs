@@ -264,6 +264,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         #endregion
 
         /// <summary>
+        /// Makes a configured motion task table coherent with its steps without marking the project modified.
+        /// Kept in its own method: the assistant view model holds its dialog window, a type that loads only
+        /// where the window library does.
+        /// </summary>
+        private static void ApplyMotionTaskTableSteps(Entities.PLCObjects.FunctionBlocks.Pto.MotionTaskTable motionTaskTable)
+        {
+            var motionTablesTask = new MotionTaskTablesAssistantViewModel(motionTaskTable);
+            motionTablesTask.ApplyStepViewModelIntoModel();
+            // Deep cleaning comes after the step models are applied, so the coherence changes
+            // do not mark the project as modified.
+            motionTaskTable.SetDeepClean();
+            // The view model existed only to apply its steps, so its subscriptions are
+            // released right away.
+            motionTablesTask.UnsubscribeEvent();
+        }
+
+        /// <summary>
         /// Initializes the project.
         /// </summary>
         /// <param name="clearUndoRedoStack">if set to <c>true</c> [clear undo redo stack].</param>
@@ -323,14 +340,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // but nothing should be changed in the device configuration
             foreach (var motionTaskTable in CurrentProject.SoftwareConfiguration.MotionTaskTables.Where(mt => mt.IsConfigured))
             {
-                var motionTablesTask = new MotionTaskTablesAssistantViewModel(motionTaskTable);
-                motionTablesTask.ApplyStepViewModelIntoModel();
-                // Deep cleaning comes after the step models are applied, so the coherence changes
-                // do not mark the project as modified.
-                motionTaskTable.SetDeepClean();
-                // The view model existed only to apply its steps, so its subscriptions are
-                // released right away.
-                motionTablesTask.UnsubscribeEvent();
+                ApplyMotionTaskTableSteps(motionTaskTable);
             }
 
             // The first mast unit becomes the selected one. With no mast units,

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
@@ -9,9 +11,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
     public class IlToLadderTests
     {
         [Fact]
+        public void ContactsAndCoilOfAnIlRungArePlacedAndTheGridWidenedWhenTooNarrow()
+        {
+            ConversionRung.OpenProject();
+            var longRung = new List<string> { "LD %M0" };
+            longRung.AddRange(Enumerable.Range(3, 10).Select(i => "AND %M" + i));
+            longRung.Add("ST %M2");
+
+            LadderConversionResult shortResult = ProgramConverter.ConvertILToLadder(new[] { "LD %M0", "ANDN %M1", "ST %M2" }, 11, false, null);
+            LadderConversionResult longResult = ProgramConverter.ConvertILToLadder(longRung, 11, false, null);
+
+            Assert.True(shortResult.Success);
+            Assert.False(shortResult.NeedExtraColumn);
+            Assert.Equal(ProgramElementTypes.ContactNO, shortResult.LadderEntities.Single(e => e.Descriptor == "%M0" && e.Column == 0).ElementType);
+            Assert.Equal(ProgramElementTypes.ContactNC, shortResult.LadderEntities.Single(e => e.Descriptor == "%M1" && e.Column == 1).ElementType);
+            Assert.Equal(ProgramElementTypes.Coil, shortResult.LadderEntities.Single(e => e.Descriptor == "%M2" && e.Column == 10).ElementType);
+            Assert.True(longResult.Success);
+            Assert.True(longResult.NeedExtraColumn);
+            Assert.Equal(12, longResult.MinColumnNeeded);
+            Assert.Equal(11, longResult.LadderEntities.Single(e => e.Descriptor == "%M2").Column);
+        }
+
+        [Fact]
         public void InstructionStringSplitsIntoOperatorsAndOperandsWithComparisonsKeptWhole()
         {
-            TestProject.Open();
+            ConversionRung.OpenProject();
 
             List<ILOperation> load = ILtoLadderConverter.TreatInstructionStringStatic("LDN %I0.3", false);
             List<ILOperation> compare = ILtoLadderConverter.TreatInstructionStringStatic("AND [ %MW0 > 5 ]", false);

@@ -15,7 +15,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         [Fact]
         public void RungsWithTheSameLogicAreEquivalentWhateverTheirWiring()
         {
-            TestProject.Open();
+            ConversionRung.OpenProject();
             var drawn = new List<LadderEntity>
             {
                 Cell(ProgramElementTypes.ContactNO, 0, 0, "%I0.0", Through | Connections.Down),

@@ -11,7 +11,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.Ladde
     {
         /// <summary>An unknown function block without pins.</summary>
         public LadderFunctionBlockProgramElement()
-            : this(ProgramElementTypes.UnusedFunctionBlock, string.Empty, string.Empty, new List<string>(), new List<string>())
+            : this(ProgramElementTypes.None, string.Empty, string.Empty, new List<string>(), new List<string>())
         {
         }
 
