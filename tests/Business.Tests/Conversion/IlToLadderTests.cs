@@ -33,6 +33,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         }
 
         [Fact]
+        public void BlockMarkersOutOfOrderAreRefusedAtTheirLineAndAnOpenBlockAsIncoherent()
+        {
+            ConversionRung.OpenProject();
+
+            LadderConversionResult outOfOrder = ProgramConverter.ConvertILToLadder(new[] { "LD %M0", "", "NOP", "OUT_BLK", "ST %M1" }, 11, false, null);
+            LadderConversionResult udfbClosedAsBlock = ProgramConverter.ConvertILToLadder(new[] { "BLK_UDFB 0", "LD %M0", "END_BLK" }, 11, false, null);
+            LadderConversionResult open = ProgramConverter.ConvertILToLadder(new[] { "BLK %TM0", "LD %M0", "IN" }, 11, false, null);
+
+            Assert.Equal(3, Assert.Single(outOfOrder.Errors).InstructionLine);
+            Assert.Equal(2, Assert.Single(udfbClosedAsBlock.Errors).InstructionLine);
+            Assert.False(udfbClosedAsBlock.Success);
+            Assert.Equal(-1, Assert.Single(open.Errors).InstructionLine);
+            Assert.Contains("END_BLK", open.Errors[0].Message);
+        }
+
+        [Fact]
         public void InstructionStringSplitsIntoOperatorsAndOperandsWithComparisonsKeptWhole()
         {
             ConversionRung.OpenProject();
