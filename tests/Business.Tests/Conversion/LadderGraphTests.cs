@@ -19,7 +19,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             var drawn = new List<LadderEntity>
             {
                 Cell(ProgramElementTypes.ContactNO, 0, 0, "%I0.0", Through | Connections.Down),
-                Cell(ProgramElementTypes.ContactNO, 1, 0, "%I0.2", Through | Connections.Up),
+                Cell(ProgramElementTypes.ContactNO, 1, 0, "%I0.2", Connections.Left | Connections.Up),
                 Cell(ProgramElementTypes.ContactNC, 0, 1, "%I0.1", Through),
                 Cell(ProgramElementTypes.CoilNO, 0, 2, "%Q0.0", Through)
             };

@@ -15,26 +15,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         private const Connections Through = Connections.Left | Connections.Right;
 
         [Fact]
-        public void SeriesContactsAndACoilConvertToLoadAndThenStore()
+        public void ParallelAndSeriesContactsAndACoilConvertToLoadOrAndThenStore()
         {
             RungController rung = ConversionRung.New();
             var drawn = new List<LadderEntity>
             {
-                Cell(ProgramElementTypes.ContactNO, 0, "%M0"),
+                Cell(ProgramElementTypes.ContactNO, 0, "%M0", Through | Connections.Down),
+                Cell(ProgramElementTypes.ContactNO, 0, "%M2", Connections.Left | Connections.Up, 1),
                 Cell(ProgramElementTypes.ContactNC, 1, "%M1")
             };
             drawn.AddRange(Enumerable.Range(2, 8).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null)));
-            drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M2"));
+            drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M3"));
 
             ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, false, false);
 
             Assert.True(result.Success);
-            Assert.Equal(new[] { "LD %M0", "ANDN %M1", "ST %M2" }, result.Instructions.Select(i => i.Instruction));
+            Assert.Equal(new[] { "LD %M0", "OR %M2", "ANDN %M1", "ST %M3" }, result.Instructions.Select(i => i.Instruction));
         }
 
-        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor)
+        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, Connections connections = Through, int row = 0)
         {
-            return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = Through };
+            return new LadderEntity { ElementType = type, Row = row, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = connections };
         }
     }
 }
