@@ -327,7 +327,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         ReturnPou = Return,
         /// <summary>HorizontalConnector.</summary>
         HorizontalConnector = 50,
-        /// <summary>Horizontal.</summary>
+        /// <summary>Same as HorizontalConnector.</summary>
         Horizontal = HorizontalConnector,
         /// <summary>Same as Horizontal.</summary>
         HorizontalConnection = Horizontal,
@@ -611,7 +611,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         FCNOperation = 184,
         /// <summary>Falling.</summary>
         Falling = 185,
-        /// <summary>FallingEdge.</summary>
+        /// <summary>Same as FallingEdgeContact.</summary>
         FallingEdge = FallingEdgeContact,
         /// <summary>FallingEdgeComparator.</summary>
         FallingEdgeComparator = 187,
@@ -837,7 +837,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         LimitTest = 294,
         /// <summary>Line.</summary>
         Line = 295,
-        /// <summary>Link.</summary>
+        /// <summary>Same as HorizontalConnector.</summary>
         Link = HorizontalConnector,
         /// <summary>LinkedNode.</summary>
         LinkedNode = 297,
@@ -1051,7 +1051,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         RightVerticalPowerRail = 400,
         /// <summary>Rising.</summary>
         Rising = 401,
-        /// <summary>RisingEdge.</summary>
+        /// <summary>Same as RisingEdgeContact.</summary>
         RisingEdge = RisingEdgeContact,
         /// <summary>RisingEdgeDetection.</summary>
         RisingEdgeDetection = 403,
@@ -1145,13 +1145,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartFalling = 446,
         /// <summary>StartInitInstance.</summary>
         StartInitInstance = 447,
-        /// <summary>StartInput.</summary>
+        /// <summary>Same as NormallyOpenContact.</summary>
         StartInput = NormallyOpenContact,
-        /// <summary>StartInputFalling.</summary>
+        /// <summary>Same as FallingEdgeContact.</summary>
         StartInputFalling = FallingEdgeContact,
-        /// <summary>StartInputNegated.</summary>
+        /// <summary>Same as NormallyClosedContact.</summary>
         StartInputNegated = NormallyClosedContact,
-        /// <summary>StartInputRising.</summary>
+        /// <summary>Same as RisingEdgeContact.</summary>
         StartInputRising = RisingEdgeContact,
         /// <summary>StartIo.</summary>
         StartIo = 452,
@@ -1165,13 +1165,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartJumpN = 456,
         /// <summary>StartOperation.</summary>
         StartOperation = 457,
-        /// <summary>StartOutput.</summary>
+        /// <summary>Same as Coil.</summary>
         StartOutput = Coil,
-        /// <summary>StartOutputNegated.</summary>
+        /// <summary>Same as NegatedCoil.</summary>
         StartOutputNegated = NegatedCoil,
-        /// <summary>StartOutputReset.</summary>
+        /// <summary>Same as ResetCoil.</summary>
         StartOutputReset = ResetCoil,
-        /// <summary>StartOutputSet.</summary>
+        /// <summary>Same as SetCoil.</summary>
         StartOutputSet = SetCoil,
         /// <summary>StartRising.</summary>
         StartRising = 462,
