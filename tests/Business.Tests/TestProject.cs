@@ -2,7 +2,6 @@ using System;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
@@ -11,7 +10,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
     /// Makes the current project of a controller. The program's own new and open paths set the controller
     /// through PlcHelper.SetCpu, which shows a WPF wait cursor that can't run here; this takes the check the
     /// open path runs after it (PlcHelper.CheckCpu), which configures the controller from the catalogue, and
-    /// loads the project at the highest management level as the new-project path does.
+    /// loads the project as the new-project path does.
     /// </summary>
     internal static class TestProject
     {
@@ -28,7 +27,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
         {
             var context = (SoMachineBasicContext)TestStart.Container.GetInstance<ISoMachineBasicContext>();
             var project = new ProjectDescriptor("Test", false);
-            project.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
             project.HardwareConfiguration.Plc.Cpu.Reference = cpuReference;
             PlcHelper.CheckCpu(cpuReference, project);
             PlcHelper.SetDefaultMasterTaskConfiguration(cpuReference, project);
