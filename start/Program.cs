@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
@@ -44,6 +45,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             ServiceRegistry container = ApplicationBootstrapper.Run();
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
+            // The shell creates the program workspace with the empty project it starts with; POU controllers ask for it.
+            container.GetInstance<IProgramWorkspaceController>();
+
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
             if (!_userSettingsLoaded)
             {
@@ -66,7 +70,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         {
             ServiceRegistry container = StartServices();
 
-            // The shell creates the main controller and attaches the main window to it.
+            // The shell watches the project's dirty state, creates the main controller and attaches the main window to it.
+            ISoMachineBasicContext context = container.GetInstance<ISoMachineBasicContext>();
+            IProjectDirtyService dirtyService = container.GetInstance<IProjectDirtyService>();
+            dirtyService.StartMonitoring(context.CurrentProject);
             var view = new ConsoleMainView(output);
             var mainController = new MainController { AttachedView = view };
             try
@@ -86,7 +93,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
                 output.WriteLine("Stopped where the window needs WPF: " + e.FileName.Split(',')[0]);
             }
 
-            ISoMachineBasicContext context = container.GetInstance<ISoMachineBasicContext>();
+            dirtyService.StopMonitoring();
             output.WriteLine("Services registered: " + container.Count);
             output.WriteLine("Project: " + (string.IsNullOrEmpty(context.CurrentProject.Name) ? "(new project)" : context.CurrentProject.Name));
             output.WriteLine("Controller: " + context.CurrentProject.HardwareConfiguration.Plc.Cpu.Reference);
