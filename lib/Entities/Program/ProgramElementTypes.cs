@@ -87,8 +87,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         SimpleCoil = COIL,
         /// <summary>Same as COIL.</summary>
         NormallyOpenCoil = COIL,
-        /// <summary>Same as COIL.</summary>
-        StraightCoil = COIL,
+        /// <summary>Same as Coil: the straight coil the ladder factory and the converter create.</summary>
+        StraightCoil = Coil,
         /// <summary>Same as COIL.</summary>
         CoilNO = COIL,
         /// <summary>NegatedCoil.</summary>

@@ -11,6 +11,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
     /// </summary>
     internal static class EditorPou
     {
+        private static bool _opened;
+
         /// <summary>
         /// The workspace controller of the start.
         /// </summary>
@@ -20,14 +22,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
         }
 
         /// <summary>
-        /// Opens a new project and adds a MAST POU of <paramref name="language"/>; returns its controller.
+        /// Opens a project (once: reopening it after the workspace controller exists rebuilds its data views, which
+        /// look for their factories through a reflection over the assembly that loads WPF types) and adds a MAST POU of <paramref name="language"/> (converted to IL for an IL POU: its first rung is made in ladder); returns its controller.
         /// </summary>
         public static IlLadderController NewIlLadderPou(LanguageType language = LanguageType.Ladder)
         {
             TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
-            TestProject.Open();
+            if (!_opened)
+            {
+                TestProject.Open();
+                _opened = true;
+            }
             Workspace.AddNewIlLadderMastPou(language, -1);
-            return (IlLadderController)Workspace.SelectedPouController;
+            var pou = (IlLadderController)Workspace.SelectedPouController;
+            if (language == LanguageType.InstructionList)
+            {
+                pou.ConvertSelectedPouExecute(RungController.Languages[RungController.IlIndex]);
+            }
+            return pou;
         }
     }
 }
