@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
@@ -17,12 +19,46 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         private FbConfigurationViewModelManager()
         {
-            _factories = typeof(FbConfigurationViewModelManager).Assembly.GetTypes()
-                .Where(t => t.IsClass && !t.IsAbstract && typeof(IFbConfigurationViewModelFactory).IsAssignableFrom(t)
-                            && t.GetConstructor(Type.EmptyTypes) != null)
+            _factories = FactoryTypes()
                 .OrderBy(t => t.FullName, StringComparer.Ordinal)
                 .Select(t => (IFbConfigurationViewModelFactory)Activator.CreateInstance(t))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// The factory classes of this assembly (with a parameterless constructor). A type that doesn't load,
+        /// because an assembly it names is absent where the program runs, is no factory and is passed over.
+        /// </summary>
+        private static IEnumerable<Type> FactoryTypes()
+        {
+            Type[] types;
+            try
+            {
+                types = typeof(FbConfigurationViewModelManager).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types;
+            }
+
+            foreach (Type type in types.Where(t => t != null))
+            {
+                bool isFactory;
+                try
+                {
+                    isFactory = type.IsClass && !type.IsAbstract && typeof(IFbConfigurationViewModelFactory).IsAssignableFrom(type)
+                                && type.GetConstructor(Type.EmptyTypes) != null;
+                }
+                catch (TypeLoadException)
+                {
+                    isFactory = false;
+                }
+
+                if (isFactory)
+                {
+                    yield return type;
+                }
+            }
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
         /// </summary>
         public EditorView()
         {
+            EditorPou.OpenOnce();
             var workspace = (ProgramWorkspaceController)EditorPou.Workspace;
             _previous = workspace.AttachedView;
             workspace.AttachedView = this;

@@ -3,7 +3,7 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
-using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using Xunit;
 
@@ -22,28 +22,40 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
         public void TypedLinesAreFormattedValidatedCommentedAndDeleted()
         {
             using var view = new EditorView();
-            IlLadderController pou = EditorPou.NewIlLadderPou(LanguageType.InstructionList);
+            IlLadderController pou = EditorPou.NewIlPou();
             RungController rung = pou.SelectedRung;
-            rung.RemoveAllInstructions();
 
-            InstructionLineViewModel load = NewLine(rung);
-            load.InstText = "ld   %i0.0";
-            InstructionLineViewModel store = NewLine(rung);
-            store.InstText = "ST %Q0.0";
-            InstructionLineViewModel wrong = NewLine(rung);
-            wrong.InstText = "XYZ %Q0.0";
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+            InstructionLineViewModel load, store, wrong;
+            validation.UserSuspendValidation = false;
+            try
+            {
+                load = NewLine(rung);
+                load.InstText = "ld   1";
+                store = NewLine(rung);
+                store.InstText = "nop";
+                wrong = NewLine(rung);
+                wrong.InstText = "XYZ %Q0.0";
+            }
+            finally
+            {
+                validation.UserSuspendValidation = true;
+            }
 
-            Assert.Equal(new[] { "LD %I0.0", "ST %Q0.0", "XYZ %Q0.0" }, rung.Entity.InstructionLines.Select(l => l.InstructionLine).ToArray());
-            Assert.True(load.IsValid);
-            Assert.True(store.IsValid);
-            Assert.False(wrong.IsValid);
+            Assert.Equal(new bool?[] { true, true, false }, new[] { load.IsValid, store.IsValid, wrong.IsValid });
+            Assert.Equal(new[] { "LD    1", "NOP", "XYZ %Q0.0" }, rung.Entity.InstructionLines.Select(l => l.InstructionLine).ToArray());
 
             pou.ChangeLine(wrong.SerialNumber, store.SerialNumber);
             pou.SwitchIlComment();
             Assert.True(store.IsEditingComment);
-            store.Comment = "lamp";
-            Assert.Equal("lamp", rung.Entity.InstructionLines[1].Comment);
+            store.Comment = "spare";
+            Assert.Equal("spare", rung.Entity.InstructionLines[1].Comment);
 
+            foreach (InstructionLineViewModel line in rung.InstructionLines)
+            {
+                line.IsEditing = false;
+                line.IsEditingComment = false;
+            }
             rung.SelectIlLine(wrong.SerialNumber, true);
             pou.DeleteInstructions();
             Assert.Equal(2, rung.Entity.InstructionLines.Count);

@@ -5,12 +5,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet
     /// </summary>
     public enum GrafcetElementType
     {
-        /// <summary>Simple.</summary>
-        Simple = 0,
-        /// <summary>Same as Simple.</summary>
-        Identity = Simple,
         /// <summary>Step.</summary>
         Step = 1,
+        /// <summary>Same as Step: the step node the chart links and copies.</summary>
+        Simple = Step,
+        /// <summary>Same as Step.</summary>
+        Identity = Step,
         /// <summary>Same as Step.</summary>
         GrafcetStep = Step,
         /// <summary>Same as Step.</summary>

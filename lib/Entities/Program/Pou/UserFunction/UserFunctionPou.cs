@@ -48,6 +48,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
             CopyUserFunction(source);
         }
 
+        /// <summary>
+        /// Moves the function to <paramref name="pouIndex"/>. The addresses of its objects carry the index (a block's
+        /// carry its block index), numbered per role in list order as the function's editor numbers them.
+        /// </summary>
+        public override void UpdatePouIndex(int pouIndex)
+        {
+            base.UpdatePouIndex(pouIndex);
+            var block = this as UserFunctionBlockPou;
+            int addressIndex = block == null ? pouIndex : block.UdfbPouIndex;
+            var roleCounts = new Dictionary<UserFunctionObjectType, int>();
+            foreach (UserFunctionObject userFunctionObject in _userFunctionObjects)
+            {
+                int count;
+                roleCounts.TryGetValue(userFunctionObject.Type, out count);
+                userFunctionObject.Address = UserFunctionObject.GetUdfAddress(addressIndex, userFunctionObject.Type, userFunctionObject.CompiledType, count);
+                roleCounts[userFunctionObject.Type] = count + 1;
+            }
+        }
+
         /// <summary>Parameters, return value and variables of the function.</summary>
         public ObservableCollection<UserFunctionObject> UserFunctionObjects
         {

@@ -142,7 +142,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBl
 
         private static UserFunctionObject NewWord(UserFunctionObjectType type)
         {
-            return new UserFunctionWordObject { Type = type, DisplayedAddress = string.Empty };
+            return new UserFunctionWordObject { Type = type, DisplayedAddress = UserFunctionObject.GetDisplayedAddress(type, 0) };
         }
 
         private void CopyBlock(UserFunctionBlockPou source)

@@ -222,7 +222,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // One counter per object type, each starting at 0, so indexes and addresses are
             // numbered separately per type in list order. Example: Input, Local, Input gives Input
             // 0, Local 0, Input 1.
-            var typesIndexes = Enum.GetValues(typeof(UserFunctionObjectType)).OfType<UserFunctionObjectType>().ToDictionary(type => type, count => 0);
+            var typesIndexes = Enum.GetValues(typeof(UserFunctionObjectType)).OfType<UserFunctionObjectType>().Distinct().ToDictionary(type => type, count => 0);
             for (int i = 0; i < _userFunctionObjects.Count; i++)
             {
                 UserFunctionObjectViewModel objectVm = _userFunctionObjects[i];
@@ -487,7 +487,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
             else
             {
-                foreach (UserFunctionObjectType type in Enum.GetValues(typeof(UserFunctionObjectType)))
+                foreach (UserFunctionObjectType type in Enum.GetValues(typeof(UserFunctionObjectType)).Cast<UserFunctionObjectType>().Distinct())
                 {
                     foreach (UserFunctionObjectViewModel udfObjectVm in _userFunctionObjects.Where(o => o.Type == type))
                     {

@@ -1,0 +1,67 @@
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
+{
+    [Collection("Program")]
+    public class UserFunctionTests
+    {
+        private static UserFunctionPouController NewUserFunction()
+        {
+            EditorPou.NewIlLadderPou();
+            EditorPou.Workspace.AddNewUserFunctionPou(LanguageType.Ladder, -1);
+            return (UserFunctionPouController)EditorPou.Workspace.SelectedPouController;
+        }
+
+        [Fact]
+        public void ParametersAndReturnValueAreAppliedOrCancelled()
+        {
+            using var view = new EditorView();
+            UserFunctionPouController function = NewUserFunction();
+
+            function.AddNewUserFunctionObjectExecute();
+            function.AddNewUserFunctionObjectExecute();
+            function.DeleteReturnValueExecute(0);
+            Assert.True(function.AddNewReturnValueCanExecute());
+            function.AddNewReturnValueExecute();
+
+            Assert.True(function.IsValid);
+            Assert.True(function.ApplyUserFunctionPropertiesCanExecute());
+            function.ApplyUserFunctionPropertiesExecute(false);
+            Assert.Equal(2, function.Pou.UserFunctionObjects.Count(o => o.Type == UserFunctionObjectType.Input));
+            Assert.Equal(1, function.Pou.UserFunctionObjects.Count(o => o.Type == UserFunctionObjectType.Output));
+            Assert.Equal(new[] { "%PARAM0", "%PARAM1" }, function.Pou.Parameters.Select(p => p.DisplayedAddress).ToArray());
+
+            function.AddNewUserFunctionObjectExecute();
+            Assert.True(function.CancelUserFunctionPropertiesCanExecute());
+            function.CancelUserFunctionPropertiesExecute();
+            Assert.Equal(2, function.Parameters.Count());
+            Assert.False(function.AddNewReturnValueCanExecute());
+        }
+
+        [Fact]
+        public void BlockInputsAndOutputsAreApplied()
+        {
+            using var view = new EditorView();
+            EditorPou.NewIlLadderPou();
+            EditorPou.Workspace.AddNewUserFunctionBlockPou(LanguageType.Ladder, -1);
+            var block = (UserFunctionBlockPouController)EditorPou.Workspace.SelectedPouController;
+
+            int inputs = block.UserFunctionInputs.Count;
+            int outputs = block.UserFunctionOutputs.Count;
+            block.AddNewFunctionBlockInputExecute();
+            block.AddNewFunctionBlockInputExecute();
+            block.AddNewFunctionBlockOutputExecute();
+
+            Assert.True(block.ApplyUserFunctionPropertiesCanExecute());
+            block.ApplyUserFunctionPropertiesExecute(false);
+            Assert.Equal(inputs + 2, block.Pou.Inputs.Count);
+            Assert.Equal(outputs + 1, block.Pou.Outputs.Count);
+            Assert.Equal(block.Pou.Inputs.Count, block.Pou.Inputs.Select(i => i.Name).Distinct().Count());
+        }
+    }
+}
