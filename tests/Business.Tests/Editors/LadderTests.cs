@@ -3,6 +3,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using Xunit;
@@ -53,6 +54,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
                 Undo.CurrentRedo.Redo();
             }
             Assert.Equal(pou.ColumnCount - 1, rung.Entity.LadderElements.Single(e => e.ElementType == ProgramElementTypes.Coil).Column);
+        }
+
+        [Fact]
+        public void LinesAndColumnsAreInsertedAndDeletedAroundTheSelectedElement()
+        {
+            using var view = new EditorView();
+            IlLadderController pou = EditorPou.NewIlLadderPou();
+            RungController rung = pou.SelectedRung;
+            rung.AddNewElement(new LadderProgramElement(ProgramElementTypes.ContactNO), Connections.Left);
+            pou.SwitchFloatingState(false);
+            LadderEntity contact = rung.Entity.LadderElements.Single(e => e.ElementType == ProgramElementTypes.ContactNO);
+
+            pou.InsertLadderColumnCommandExecute();
+            Assert.Equal(1, contact.Column);
+            pou.UpdateLadderSelection(rung.LadderElements.Single(e => e.ElementType == ProgramElementTypes.ContactNO));
+            pou.InsertLadderLineCommandExecute();
+            Assert.Equal(1, contact.Row);
+            Undo.CurrentUndo.Undo();
+            Assert.Equal(0, rung.Entity.LadderElements.Single(e => e.ElementType == ProgramElementTypes.ContactNO).Row);
+
+            pou.UpdateLadderSelection(rung.LadderElements.Single(e => e.ElementType == ProgramElementTypes.ContactNO));
+            pou.DeleteSelectedLadderItemsExecute();
+            Assert.Equal(0, Count(rung, ProgramElementTypes.ContactNO));
         }
     }
 }
