@@ -2,7 +2,11 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder.LadderProgram;
 using Xunit;
 
@@ -42,6 +46,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
             pou.GenerateBodyCode();
 
             Assert.Equal(new[] { "LD %I0.0", "ST %Q0.0", "LDN %I0.1", "ST %Q0.1" }, pou.Pou.BodyCompiledInstructions.ToArray());
+        }
+
+        [Fact]
+        public void UserFunctionBodyCodeAddressesItsObjectsByItsIndex()
+        {
+            using var view = new EditorView();
+            EditorPou.NewIlLadderPou();
+            var function = new UserFunctionPou("Scale") { LanguageType = LanguageType.InstructionList, ColumnCount = 11 };
+            function.UserFunctionObjects.Add(new UserFunctionWordObject { Type = UserFunctionObjectType.Output, DisplayedAddress = "%RETURN0" });
+            function.UserFunctionObjects.Add(new UserFunctionWordObject { Type = UserFunctionObjectType.Input, DisplayedAddress = "%PARAM0" });
+            var rung = new RungEntity { Name = string.Empty, IsLadderSelected = false };
+            rung.InstructionLines.Add(new InstructionLineEntity { InstructionLine = "LD %PARAM0" });
+            rung.InstructionLines.Add(new InstructionLineEntity { InstructionLine = "ST %RETURN0" });
+            function.RungEntities.Add(rung);
+            EditorPou.Workspace.AddUserFunctionPou(function, LanguageType.InstructionList, -1);
+
+            EditorPou.Workspace.GetPouController(function).GenerateBodyCode();
+
+            string udf = "%UDF" + function.PouIndex;
+            Assert.Equal(new[] { "LD " + udf + ".PARAMW0", "ST " + udf + ".RETURNW0" }, function.BodyCompiledInstructions.ToArray());
         }
     }
 }
