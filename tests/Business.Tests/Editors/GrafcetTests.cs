@@ -62,5 +62,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
             Assert.Equal("-*- " + second.StepIlLadderPou.StepNumber + " 2 3", second.CompiledInstructions[-1][0]);
             Assert.Empty(second.CompiledInstructions[-2]);
         }
+
+        [Fact]
+        public void StepsStayInsideTheGridOnFreeCellsAndLinkOnce()
+        {
+            using var view = new EditorView();
+            GrafcetController chart = NewGrafcet();
+
+            Assert.Null(chart.AddStep(32, 0));
+            Assert.Null(chart.AddStep(0, -1));
+            GrafcetNodeStep first = chart.AddStep(0, 0);
+            Assert.Null(chart.AddStep(0, 0));
+            GrafcetNodeStep second = chart.AddStep(2, 0);
+
+            chart.AddLinkStep(first, second);
+            chart.AddLinkStep(first, second);
+
+            GrafcetTransition transition = chart.Pou.Elements.OfType<GrafcetTransition>().Single();
+            Assert.True(chart.CanCopy(first));
+            Assert.False(chart.CanCopy(transition));
+            Assert.False(chart.CanLinkStep(first, second));
+        }
     }
 }
