@@ -78,5 +78,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             Assert.Equal("MotorSpeed", Assert.IsType<Label>(saved).Name);
             Assert.Equal("MotorSpeed", Assert.IsType<LabelTextViewModel>(loaded.DataObject).Label);
         }
+
+        [Fact]
+        public void IOBoxKeepsItsAnalogInputThroughTheModel()
+        {
+            TestProject.Open();
+            var box = new IOBoxViewModel { Top = 30, Left = 10, Width = 60, Height = 20, IO = IOType.InputAnalog, Module = 1, Channel = 2 };
+
+            ContentBoxViewModel loaded = SaveAndReload(box);
+
+            var io = Assert.IsType<IOVariableViewModel>(loaded.DataObject);
+            Assert.Equal(IOType.InputAnalog, io.IO);
+            Assert.Equal(1, io.Module);
+            Assert.Equal(2, io.Channel);
+        }
     }
 }
