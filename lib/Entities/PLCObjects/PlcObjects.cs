@@ -307,14 +307,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         }
 
         /// <summary>
-        /// Tells whether an object of the project has the address; <paramref name="isUsed"/>
-        /// tells whether that object is used.
+        /// Tells whether an object of the project has the address; <paramref name="isAllocated"/>
+        /// tells whether that object is allocated (the project's collections hold the allocated objects).
         /// </summary>
-        public bool ContainsAddress(string address, out bool isUsed)
+        public bool ContainsAddress(string address, out bool isAllocated)
         {
             BasePlcObject found = string.IsNullOrWhiteSpace(address) ? null : Lookup(Normalize(address));
-            isUsed = found != null && found.Used;
-            return found != null && !(found is CustomSymbol);
+            isAllocated = found != null && !(found is CustomSymbol);
+            return isAllocated;
         }
 
         /// <summary>
@@ -322,8 +322,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         /// </summary>
         public bool IsAddressUsed(string address)
         {
-            bool isUsed;
-            return ContainsAddress(address, out isUsed) && isUsed;
+            BasePlcObject found = string.IsNullOrWhiteSpace(address) ? null : Lookup(Normalize(address));
+            return found != null && !(found is CustomSymbol) && found.Used;
         }
 
         /// <summary>

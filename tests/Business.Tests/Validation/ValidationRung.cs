@@ -1,0 +1,43 @@
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
+{
+    /// <summary>
+    /// Opens a project and adds an IL POU through the workspace controller, as the new-POU command does.
+    /// </summary>
+    internal static class ValidationRung
+    {
+        private static bool _opened;
+
+        /// <summary>
+        /// The workspace controller of the start.
+        /// </summary>
+        public static IProgramWorkspaceController Workspace
+        {
+            get { return TestStart.Container.GetInstance<IProgramWorkspaceController>(); }
+        }
+
+        /// <summary>
+        /// Opens a project (once: the workspace follows it from then on), adds an IL MAST POU and returns its
+        /// first rung holding <paramref name="instructions"/>.
+        /// </summary>
+        public static RungController NewIlRung(params string[] instructions)
+        {
+            TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
+            if (!_opened)
+            {
+                TestProject.Open();
+                _opened = true;
+            }
+
+            Workspace.AddNewIlLadderMastPou(LanguageType.Il, -1);
+            RungController rung = ((IlLadderController)Workspace.SelectedPouController).Rungs.First();
+            rung.UpdateInstructions(instructions);
+            return rung;
+        }
+    }
+}
