@@ -158,6 +158,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
                                                                                                                                         ManagementLevel.Level5SCFbd,
                                                                                                                                         OperandBoundsSteps[2]
                                                                                                                                     },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel61,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel62,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel100,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel101,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel102,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel110,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
+                                                                                                                                    {
+                                                                                                                                        ManagementLevel.ManagementLevel120,
+                                                                                                                                        OperandBoundsSteps[2]
+                                                                                                                                    },
                                                                                                                                 };
 
         /// <summary>

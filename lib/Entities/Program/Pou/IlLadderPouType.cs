@@ -15,8 +15,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
         Free = 2,
         /// <summary>Same as Free.</summary>
         FreeIlLadderPou = Free,
-        /// <summary>MastAndFree.</summary>
-        MastAndFree = 3,
+        /// <summary>Same as Mast: the temporary words of the mast POUs (the parser's name for them).</summary>
+        MastAndFree = Mast,
         /// <summary>Event.</summary>
         Event = 4,
         /// <summary>Fast.</summary>
