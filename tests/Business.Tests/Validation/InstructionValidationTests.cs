@@ -32,7 +32,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 
             var messages = InstructionValidator.IsValidInstructionList(rung.InstructionLines.Select(l => l.InstText).ToList(), rung);
 
-            Assert.NotEmpty(messages);
+            Assert.Equal(new[] { "Invalid first instruction.", "The last instruction must be a storage instruction." }, messages.Select(m => m.Message).ToArray());
         }
 
         [Fact]

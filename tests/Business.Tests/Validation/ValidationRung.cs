@@ -24,7 +24,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 
         /// <summary>
         /// Opens a project of the highest level, as a new project is (once: the workspace follows it from then on), adds an IL MAST POU and returns its
-        /// first rung holding <paramref name="instructions"/>.
+        /// first rung, shown in IL, holding <paramref name="instructions"/>.
         /// </summary>
         public static RungController NewIlRung(params string[] instructions)
         {
@@ -37,6 +37,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 
             Workspace.AddNewIlLadderMastPou(LanguageType.Il, -1);
             RungController rung = ((IlLadderController)Workspace.SelectedPouController).Rungs.First();
+            rung.Entity.IsLadderSelected = false;
             rung.UpdateInstructions(instructions);
             return rung;
         }

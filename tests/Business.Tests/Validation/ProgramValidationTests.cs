@@ -1,0 +1,53 @@
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
+{
+    [Collection("Program")]
+    public class ProgramValidationTests
+    {
+        private static bool ValidateWithMessages(IProgramValidationService validation, RungController rung)
+        {
+            validation.UserSuspendValidation = false;
+            try
+            {
+                return validation.ValidateIlProgram(rung);
+            }
+            finally
+            {
+                validation.UserSuspendValidation = true;
+            }
+        }
+
+        [Fact]
+        public void RungValidationListsTheInstructionErrorsInTheDebugMessages()
+        {
+            RungController rung = ValidationRung.NewIlRung("ST %Q0.0", "LD %I0.0");
+            var debug = new ProgramDebugController();
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+
+            bool valid = ValidateWithMessages(validation, rung);
+
+            Assert.False(valid);
+            Assert.Contains(debug.Messages, m => m.MessageBase.Level == MessageLevel.Error && m.Rung == rung && m.MessageBase.Message == "Invalid first instruction.");
+            Assert.Equal(MessageLevel.Error, debug.GlobalLevel);
+        }
+
+        [Fact]
+        public void ValidRungLeavesNoDebugMessage()
+        {
+            RungController rung = ValidationRung.NewIlRung("LD %I0.0", "ST %Q0.0");
+            var debug = new ProgramDebugController();
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+
+            bool valid = ValidateWithMessages(validation, rung);
+
+            Assert.True(valid);
+            Assert.DoesNotContain(debug.Messages, m => m.Rung == rung);
+        }
+    }
+}
