@@ -662,6 +662,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             {
                 var validationResult = Business.ProgramValidation.ValidationService.IsValidInstruction(instructionLine, rungController, rungController.DisplaySymbols);
                 instructionLine.FormatValidationResult(validationResult);
+
+                // As for a ladder element, the usages follow the result: an invalid line uses nothing.
+                Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Services.Usages.IProgramUsagesService>().UpdateInstructionsUsages(instructionLine, instructionLine.IsValid == true ? instructionLine.InstText : string.Empty);
             }
         }
     }
