@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
@@ -13,8 +14,13 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 {
     [Collection("Program")]
-    public class ExpressionParserTests
+    public class ExpressionParserTests : IDisposable
     {
+        public void Dispose()
+        {
+            ValidationRung.RemoveAddedPous();
+        }
+
         [Fact]
         public void MultiOperandOperationIsDecomposedThroughATemporaryWord()
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
@@ -8,8 +9,13 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 {
     [Collection("Program")]
-    public class InstructionValidationTests
+    public class InstructionValidationTests : IDisposable
     {
+        public void Dispose()
+        {
+            ValidationRung.RemoveAddedPous();
+        }
+
         [Fact]
         public void LoadOfAnInputIsValidAndALoadWithTwoOperandsIsAnError()
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
@@ -8,8 +9,13 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 {
     [Collection("Program")]
-    public class ProgramValidationTests
+    public class ProgramValidationTests : IDisposable
     {
+        public void Dispose()
+        {
+            ValidationRung.RemoveAddedPous();
+        }
+
         private static bool ValidateWithMessages(IProgramValidationService validation, RungController rung)
         {
             validation.UserSuspendValidation = false;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
@@ -10,8 +11,13 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 {
     [Collection("Program")]
-    public class UsagesAndIndexesTests
+    public class UsagesAndIndexesTests : IDisposable
     {
+        public void Dispose()
+        {
+            ValidationRung.RemoveAddedPous();
+        }
+
         private static void Validate(RungController rung)
         {
             var validation = TestStart.Container.GetInstance<IProgramValidationService>();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
@@ -12,6 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
     /// </summary>
     internal static class ValidationRung
     {
+        private static readonly List<ProgramOrganizationUnits> AddedPous = new List<ProgramOrganizationUnits>();
         private static bool _opened;
 
         /// <summary>
@@ -36,10 +38,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             }
 
             Workspace.AddNewIlLadderMastPou(LanguageType.Il, -1);
-            RungController rung = ((IlLadderController)Workspace.SelectedPouController).Rungs.First();
+            var pou = (IlLadderController)Workspace.SelectedPouController;
+            AddedPous.Add(pou.Pou);
+            RungController rung = pou.Rungs.First();
             rung.Entity.IsLadderSelected = false;
             rung.UpdateInstructions(instructions);
             return rung;
+        }
+
+        /// <summary>
+        /// Deletes the POUs the tests added, as the delete command does, so the project is left as it was opened.
+        /// </summary>
+        public static void RemoveAddedPous()
+        {
+            foreach (ProgramOrganizationUnits pou in AddedPous)
+            {
+                Workspace.DeleteMastPou(pou);
+            }
+
+            AddedPous.Clear();
         }
     }
 }
