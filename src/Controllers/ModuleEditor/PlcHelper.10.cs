@@ -1,3 +1,4 @@
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
@@ -48,10 +49,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         }
 
         /// <summary>
-        /// Loads the cartridge slots of a controller.
+        /// Loads the cartridge slots of a controller, with how many cartridges it takes.
         /// </summary>
         private static void LoadCartridgeSlots(CpuDeviceObject cpu, Device item)
         {
+            cpu.MaxCartridge = GetDetail(item, "MaxCartridge");
             cpu.C1TranslationX = GetDetail(item, "C1TranslationX");
             cpu.C1TranslationY = GetDetail(item, "C1TranslationY");
             cpu.C1SizeX = GetDetail(item, "C1SizeX");
@@ -95,7 +97,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 return null;
             }
 
-            return serialLine ?? new SerialLineEntity();
+            var line = serialLine ?? new SerialLineEntity();
+            // A line without polarization takes the first one the controller supports.
+            if (line.Polarization == null)
+            {
+                line.Polarization = device.SupportedPolarizations.FirstOrDefault();
+            }
+            return line;
         }
 
         /// <summary>
