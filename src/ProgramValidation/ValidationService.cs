@@ -84,7 +84,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// </summary>
         public string ValidateComparison(string expression, bool useSymbols = false)
         {
-            return BuildMessage(ValidateComparisonExpression(new BinaryInstruction(expression, useSymbols)), expression);
+            return BuildMessage(ValidateComparisonExpression(new BinaryInstruction(BlockContent(expression), useSymbols)), expression);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// </summary>
         public string ValidateOperation(string expression, bool useSymbols = false)
         {
-            return BuildMessage(ValidateOperationExpression(new BinaryInstruction(expression, useSymbols)), expression);
+            return BuildMessage(ValidateOperationExpression(new BinaryInstruction(BlockContent(expression), useSymbols)), expression);
         }
 
         /// <summary>
@@ -299,6 +299,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         private static IEnumerable<TemplateFunctionBlock> AllTemplates()
         {
             return Context.CurrentProject.SoftwareConfiguration.UserFunctionBlockPous.SelectMany(pou => pou.TemplateFunctionBlocks);
+        }
+
+        /// <summary>
+        /// The expression of a block written between its square brackets ("[%MW0 := %MW1 + 2]", as an IL line
+        /// holds it), or the expression itself when it has none.
+        /// </summary>
+        private static string BlockContent(string expression)
+        {
+            string trimmed = (expression ?? string.Empty).Trim();
+            return trimmed.StartsWith("[", StringComparison.Ordinal) && trimmed.EndsWith("]", StringComparison.Ordinal)
+                ? trimmed.Substring(1, trimmed.Length - 2).Trim()
+                : expression;
         }
 
         private static string BuildMessage(List<RuleResult> results, string expression)
