@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using Xunit;
 
@@ -105,6 +106,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             var messages = InstructionValidator.IsValidInstructionList(lines, rung);
 
             Assert.Equal(new[] { MessageLevel.Warning }, messages.Select(m => m.Level).ToArray());
+        }
+        [Fact]
+        public void LineWithSymbolsIsShownWithSymbolsOrWithAddresses()
+        {
+            RungController rung = ValidationRung.NewIlRung("LD %I0.0");
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            context.PlcObjects.Associate("%MW7", "Speed", null);
+            try
+            {
+                InstructionValidationResult symbols = ValidationService.IsValidInstruction("[Speed := %MW1 + 2]", new[] { "LD %I0.0", "[Speed := %MW1 + 2]" }, 1, true, rung);
+                InstructionValidationResult addresses = ValidationService.IsValidInstruction("[Speed := %MW1 + 2]", new[] { "LD %I0.0", "[Speed := %MW1 + 2]" }, 1, false, rung);
+
+                Assert.Equal(MessageLevel.Info, symbols.Level);
+                Assert.Equal("[ !SPEED !:= !%MW1 !+ !2 !]", symbols.FormattedInstruction);
+                Assert.Equal("[ !%MW7 !:= !%MW1 !+ !2 !]", addresses.FormattedInstruction);
+            }
+            finally
+            {
+                context.PlcObjects.Associate("%MW7", string.Empty, null);
+            }
         }
     }
 }
