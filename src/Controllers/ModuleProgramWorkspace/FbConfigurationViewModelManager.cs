@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace
@@ -17,12 +18,39 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         private FbConfigurationViewModelManager()
         {
-            _factories = typeof(FbConfigurationViewModelManager).Assembly.GetTypes()
-                .Where(t => t.IsClass && !t.IsAbstract && typeof(IFbConfigurationViewModelFactory).IsAssignableFrom(t)
-                            && t.GetConstructor(Type.EmptyTypes) != null)
+            _factories = LoadableTypes()
+                .Where(IsFactory)
                 .OrderBy(t => t.FullName, StringComparer.Ordinal)
                 .Select(t => (IFbConfigurationViewModelFactory)Activator.CreateInstance(t))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// The types of this assembly that load; a type whose base is in an assembly the runtime lacks is left out.
+        /// </summary>
+        private static Type[] LoadableTypes()
+        {
+            try
+            {
+                return typeof(FbConfigurationViewModelManager).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null).ToArray();
+            }
+        }
+
+        private static bool IsFactory(Type t)
+        {
+            try
+            {
+                return t.IsClass && !t.IsAbstract && typeof(IFbConfigurationViewModelFactory).IsAssignableFrom(t)
+                       && t.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
