@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper;
@@ -23,6 +24,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
         private const int SimulatedProgramCapacity = 10000;
         private const int SimulatedMemorySize = 262144;
 
+        private static bool _userSettingsLoaded;
+
         /// <summary>
         /// Runs the bootstrapper, then opens the project file given as first argument, or starts as the program does.
         /// Returns 0, or 1 where the project could not be opened.
@@ -42,7 +45,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
-            UserDataHelper.InitializeUserSettings();
+            if (!_userSettingsLoaded)
+            {
+                // Loaded once a process: the settings file is watched from then on.
+                UserDataHelper.InitializeUserSettings();
+                _userSettingsLoaded = true;
+            }
+
+            // The window runs in the preferred language when the program has it, else in its neutral language.
+            CultureInfo preferred = LanguageHelper.RetrievePreferedLanguage();
+            string language = LanguageHelper.AllLanguages.Any(l => l.Code == preferred.Name) ? preferred.Name : LanguageHelper.AllLanguages.First().Code;
+            container.GetInstance<ISoMachineBasicContext>().ApplicationContext.ApplicationCulture = CultureInfo.GetCultureInfo(language);
             return container;
         }
 

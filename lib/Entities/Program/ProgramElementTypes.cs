@@ -81,10 +81,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         DescendingEdgeDetectionContact = 9,
         /// <summary>Coil.</summary>
         Coil = 10,
-        /// <summary>COIL.</summary>
-        COIL = 11,
-        /// <summary>Same as COIL.</summary>
-        SimpleCoil = COIL,
+        /// <summary>Same as Coil.</summary>
+        COIL = Coil,
+        /// <summary>SimpleCoil.</summary>
+        SimpleCoil = 11,
         /// <summary>Same as COIL.</summary>
         NormallyOpenCoil = COIL,
         /// <summary>Same as COIL.</summary>
@@ -327,8 +327,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         ReturnPou = Return,
         /// <summary>HorizontalConnector.</summary>
         HorizontalConnector = 50,
-        /// <summary>Horizontal.</summary>
-        Horizontal = 51,
+        /// <summary>Same as HorizontalConnector.</summary>
+        Horizontal = HorizontalConnector,
         /// <summary>Same as Horizontal.</summary>
         HorizontalConnection = Horizontal,
         /// <summary>WIRE_RIGHT.</summary>
@@ -611,8 +611,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         FCNOperation = 184,
         /// <summary>Falling.</summary>
         Falling = 185,
-        /// <summary>FallingEdge.</summary>
-        FallingEdge = 186,
+        /// <summary>Same as FallingEdgeContact.</summary>
+        FallingEdge = FallingEdgeContact,
         /// <summary>FallingEdgeComparator.</summary>
         FallingEdgeComparator = 187,
         /// <summary>FallingEdgeDetection.</summary>
@@ -837,8 +837,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         LimitTest = 294,
         /// <summary>Line.</summary>
         Line = 295,
-        /// <summary>Link.</summary>
-        Link = 296,
+        /// <summary>Same as HorizontalConnector.</summary>
+        Link = HorizontalConnector,
         /// <summary>LinkedNode.</summary>
         LinkedNode = 297,
         /// <summary>LoopBegin.</summary>
@@ -1051,8 +1051,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         RightVerticalPowerRail = 400,
         /// <summary>Rising.</summary>
         Rising = 401,
-        /// <summary>RisingEdge.</summary>
-        RisingEdge = 402,
+        /// <summary>Same as RisingEdgeContact.</summary>
+        RisingEdge = RisingEdgeContact,
         /// <summary>RisingEdgeDetection.</summary>
         RisingEdgeDetection = 403,
         /// <summary>RisingEdgeDetectionV.</summary>
@@ -1145,14 +1145,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartFalling = 446,
         /// <summary>StartInitInstance.</summary>
         StartInitInstance = 447,
-        /// <summary>StartInput.</summary>
-        StartInput = 448,
-        /// <summary>StartInputFalling.</summary>
-        StartInputFalling = 449,
-        /// <summary>StartInputNegated.</summary>
-        StartInputNegated = 450,
-        /// <summary>StartInputRising.</summary>
-        StartInputRising = 451,
+        /// <summary>Same as NormallyOpenContact.</summary>
+        StartInput = NormallyOpenContact,
+        /// <summary>Same as FallingEdgeContact.</summary>
+        StartInputFalling = FallingEdgeContact,
+        /// <summary>Same as NormallyClosedContact.</summary>
+        StartInputNegated = NormallyClosedContact,
+        /// <summary>Same as RisingEdgeContact.</summary>
+        StartInputRising = RisingEdgeContact,
         /// <summary>StartIo.</summary>
         StartIo = 452,
         /// <summary>StartIoD.</summary>
@@ -1165,14 +1165,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartJumpN = 456,
         /// <summary>StartOperation.</summary>
         StartOperation = 457,
-        /// <summary>StartOutput.</summary>
-        StartOutput = 458,
-        /// <summary>StartOutputNegated.</summary>
-        StartOutputNegated = 459,
-        /// <summary>StartOutputReset.</summary>
-        StartOutputReset = 460,
-        /// <summary>StartOutputSet.</summary>
-        StartOutputSet = 461,
+        /// <summary>Same as Coil.</summary>
+        StartOutput = Coil,
+        /// <summary>Same as NegatedCoil.</summary>
+        StartOutputNegated = NegatedCoil,
+        /// <summary>Same as ResetCoil.</summary>
+        StartOutputReset = ResetCoil,
+        /// <summary>Same as SetCoil.</summary>
+        StartOutputSet = SetCoil,
         /// <summary>StartRising.</summary>
         StartRising = 462,
         /// <summary>StartThen.</summary>
