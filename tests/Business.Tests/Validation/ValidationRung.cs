@@ -3,6 +3,7 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
@@ -24,7 +25,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
         }
 
         /// <summary>
-        /// Opens a project (once: the workspace follows it from then on), adds an IL MAST POU and returns its
+        /// Opens a project of the highest level, as a new project is (once: the workspace follows it from then on), adds an IL MAST POU and returns its
         /// first rung, shown in IL, holding <paramref name="instructions"/>.
         /// </summary>
         public static RungController NewIlRung(params string[] instructions)
@@ -32,7 +33,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             TestStart.Container.GetInstance<IProgramValidationService>().UserSuspendValidation = true;
             if (!_opened)
             {
-                TestProject.Open();
+                TestProject.Open().ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
                 _opened = true;
             }
 
