@@ -4,6 +4,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities.CliCatalogEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 
 namespace JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog
 {
@@ -39,6 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog
             AssociatedTemplates = new List<string>();
             Connectors = new List<Connector>();
             TwidoReferences = new List<string>();
+            PtoMappings = new List<PulseTrainOutputMapping>();
         }
 
         #endregion
@@ -125,6 +127,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog
 
         /// <summary>Gets the legacy references that this device replaces when a legacy project is converted.</summary>
         public List<string> TwidoReferences { get; private set; }
+
+        /// <summary>Gets the I/O mappings of the pulse generators of a controller, one for each generator and type.</summary>
+        public List<PulseTrainOutputMapping> PtoMappings { get; private set; }
 
         #endregion
 

@@ -11,7 +11,9 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.CliCatalogEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.CustomerSoftware.Pace.ShellToolkit.ViewModel;
 
 namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
@@ -192,7 +194,46 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog
                 device.ConfForSpecialModule = new ConfForSpecialModule { OperationModeSetting = setting };
             }
 
+            device.PtoMappings.AddRange(element.Elements("PtoMapping").Select(ReadPtoMapping));
+
             return device;
+        }
+
+        private static PulseTrainOutputMapping ReadPtoMapping(XElement element)
+        {
+            var type = (PtoTypeEnum)Enum.Parse(typeof(PtoTypeEnum), Attribute(element, "Type"));
+            PulseTrainOutputMapping mapping;
+            switch (type)
+            {
+                case PtoTypeEnum.Pto:
+                    mapping = new PtoMapping();
+                    break;
+                case PtoTypeEnum.Pls:
+                    mapping = new PlsMapping();
+                    break;
+                case PtoTypeEnum.Pwm:
+                    mapping = new PwmMapping();
+                    break;
+                default:
+                    mapping = new FreqGenMapping();
+                    break;
+            }
+            mapping.Type = type;
+            mapping.Index = IntAttribute(element, "Index");
+            mapping.SharedIndex = IntAttribute(element, "SharedIndex");
+            foreach (XElement io in element.Elements("Io"))
+            {
+                string name = Attribute(io, "Name");
+                mapping.GetType().GetProperty(name).SetValue(mapping, new PropertyMapping
+                {
+                    Mask = IntAttribute(io, "Mask"),
+                    Access = (AccessRight)Enum.Parse(typeof(AccessRight), Attribute(io, "Access") ?? "Write"),
+                    Required = string.Equals(Attribute(io, "Required"), "true", StringComparison.OrdinalIgnoreCase),
+                    DefaultValue = IntAttribute(io, "Default")
+                }, null);
+                mapping.Properties.Add(name);
+            }
+            return mapping;
         }
 
         private static List<DynamiqueEnumType> GetSupportedList(Device device, string list)

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using JaldeMex.Automation.SoMachineBasic.Catalog.EntitiesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Internationalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
@@ -133,6 +135,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 {
                     property.SetValue(technicalConfiguration, Convert.ChangeType(text, property.PropertyType, CultureInfo.InvariantCulture), null);
                 }
+            }
+
+            if (catalogItem.PtoMappings.Count > 0)
+            {
+                technicalConfiguration.PtoIoMappingCollection = new PtoIoMappingCollection { PtoMappings = catalogItem.PtoMappings.ToList() };
             }
 
             device.TechnicalConfiguration = technicalConfiguration;

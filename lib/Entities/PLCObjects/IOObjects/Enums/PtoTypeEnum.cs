@@ -15,8 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums
         PLS = Pls,
         /// <summary>Pls.</summary>
         PlsOnly = Pls,
-        /// <summary>Pls.</summary>
-        Pulse = Pls,
         /// <summary>Pwm.</summary>
         Pwm = 2,
         /// <summary>Pwm.</summary>
@@ -31,6 +29,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums
         PtoOnly = Pto,
         /// <summary>Pto.</summary>
         PulseDirection = Pto,
+        /// <summary>Pto (a pulse train output).</summary>
+        Pulse = Pto,
         /// <summary>Pto.</summary>
         Stepper = Pto,
         /// <summary>FreqGen.</summary>
@@ -45,7 +45,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums
         FrequencyGenerator = FreqGen,
         /// <summary>FreqGen.</summary>
         FreqGenOnly = FreqGen,
-        /// <summary>Mixed.</summary>
-        Mixed = 5
+        /// <summary>Not configured yet: the generator may still take any type its index allows (mixed address).</summary>
+        Mixed = None
     }
 }
