@@ -2,6 +2,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
+using System.Linq;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
@@ -68,7 +69,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
         }
     
         [Fact]
-        public void ModbusServerStaysOffOnAControllerWithoutModbusMapping()
+        public void ModbusServerTakesItsRegistersAndSizesTheirObjectsOnApply()
         {
             using (Hw.SuspendValidation())
             {
@@ -78,13 +79,62 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
 
                 viewModel.ModbusMappingEnabled = true;
                 viewModel.UnitId = "7";
+                viewModel.HoldingRegister = 12;
+                viewModel.InputRegister = 8;
                 Assert.True(controller.ApplyCommandCanExecute());
                 controller.ApplyCommandExecute();
 
-                Assert.False(cpu.TechnicalConfiguration.SupportEthModbusMapping);
-                Assert.False(cpu.EthernetConfiguration.ModbusTcpSlave.ModbusServerEnabled);
-                Assert.Null(cpu.EthernetConfiguration.ModbusTcpSlave.UnitId);
-                Assert.False(viewModel.ModbusMappingEnabled);
+                var modbus = cpu.EthernetConfiguration.ModbusTcpSlave;
+                Assert.True(modbus.ModbusServerEnabled);
+                Assert.Equal(7, modbus.UnitId);
+                Assert.Equal(12, modbus.HoldingRegister);
+                Assert.Equal(12, cpu.HoldingRegisters.Count);
+                Assert.Equal("%QWM7", cpu.InputRegisters.Last().Address);
+            }
+        }
+
+        [Fact]
+        public void EthernetIpTakesItsAssembliesAndSizesTheirObjectsOnApply()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var cpu = TestProject.Open().HardwareConfiguration.Plc.Cpu;
+                var controller = new EthernetController(cpu.EthernetConfiguration.EthernetIpEntity);
+                var viewModel = (EthernetIpViewModel)controller.ViewModel;
+
+                viewModel.EthernetIpEnabled = true;
+                viewModel.InputAssemblySize = 4;
+                viewModel.OutputAssemblySize = 6;
+                Assert.True(controller.ApplyCommandCanExecute());
+                controller.ApplyCommandExecute();
+
+                var ethernetIp = cpu.EthernetConfiguration.EthernetIpEntity;
+                Assert.True(ethernetIp.EthernetIpEnabled);
+                Assert.Equal(4, ethernetIp.InputAssemblySize);
+                Assert.Equal(4, cpu.InputAssemblys.Count);
+                Assert.Equal("%QWE5", cpu.OutputAssemblys.Last().Address);
+            }
+        }
+
+        [Fact]
+        public void ModbusTcpIoScannerAddsAGenericDeviceOnApply()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var cpu = TestProject.Open().HardwareConfiguration.Plc.Cpu;
+                var controller = new EthernetController(cpu.EthernetConfiguration.ModbusTcpSlave) { AttachedView = new RecordingView() };
+                var viewModel = (ModbusViewModel)controller.ViewModel;
+
+                viewModel.IsTcpIoScanner = true;
+                viewModel.NewDeviceType = RemoteServerDeviceType.GenericDevice;
+                viewModel.RemoteAddress = "10.0.0.20";
+                Assert.True(viewModel.AddDeviceCommand.CanExecute(null));
+                viewModel.AddDeviceCommand.Execute(null);
+                controller.ApplyCommandExecute();
+
+                var device = cpu.EthernetConfiguration.ModbusTcpSlave.Devices.Single();
+                Assert.Equal(23, device.DeviceTypeId);
+                Assert.Equal("Generic device", device.DeviceTypeName);
             }
         }
     }
