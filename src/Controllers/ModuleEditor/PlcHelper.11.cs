@@ -117,7 +117,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
         /// <summary>
         /// Gives the device the technical characteristics (memory sizes, object counts, network
-        /// ranges) that its catalogue item states, each detail under the name of the property.
+        /// ranges) that its catalogue item states, each detail under the name of the property, and
+        /// the I/O mappings of its pulse generators.
         /// </summary>
         public static void SetCustomTechnicalConfiguration(DeviceObject device, Device catalogItem)
         {
