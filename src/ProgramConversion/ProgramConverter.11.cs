@@ -127,8 +127,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             Row = functionBlockViewModel.Row + inputIndex,
                             ChosenConnection = Connections.East,
                             Descriptor = input,
-                            ElementType = ProgramElementTypes.Contact,
-                            ElementName = ProgramElementTypes.Contact.ToString().ToUpperInvariant()
+                            ElementType = ProgramElementTypes.ContactOrCoil,
+                            ElementName = ProgramElementTypes.ContactOrCoil.ToString().ToUpperInvariant()
                         };
 
                         // The contact joins both the item list to finalize and the input's own

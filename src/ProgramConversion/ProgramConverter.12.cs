@@ -92,7 +92,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // The walk starts at the block's own column and moves left by element widths. It stops
             // at column 0 or at the first empty cell.
             var col = blockColumn;
-            while (col > 0)
+            while (col >= 0)
             {
                 var currentItem = items.FirstOrDefault(i => i.Row == row && i.Column == col);
                 if (currentItem == null)

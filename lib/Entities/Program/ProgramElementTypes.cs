@@ -39,8 +39,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         LadderContact = NormallyOpenContact,
         /// <summary>NormallyOpenedContact.</summary>
         NormallyOpenedContact = 2,
-        /// <summary>Contact.</summary>
-        Contact = 3,
+        /// <summary>Same as NormallyOpenContact: the plain contact the converter and drag-and-drop name.</summary>
+        Contact = NormallyOpenContact,
         /// <summary>NormallyClosedContact.</summary>
         NormallyClosedContact = 4,
         /// <summary>Same as NormallyClosedContact.</summary>
@@ -331,8 +331,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Horizontal = HorizontalConnector,
         /// <summary>Same as Horizontal.</summary>
         HorizontalConnection = Horizontal,
-        /// <summary>WIRE_RIGHT.</summary>
-        WIRE_RIGHT = 52,
+        /// <summary>Same as HorizontalConnector.</summary>
+        WIRE_RIGHT = HorizontalConnector,
         /// <summary>VerticalConnector.</summary>
         VerticalConnector = 53,
         /// <summary>Same as VerticalConnector.</summary>
@@ -493,18 +493,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         ConditionalJump = 126,
         /// <summary>ConnAddiction.</summary>
         ConnAddiction = 127,
-        /// <summary>Connection.</summary>
-        Connection = 128,
-        /// <summary>Connector.</summary>
-        Connector = 129,
+        /// <summary>Same as HorizontalConnector.</summary>
+        Connection = HorizontalConnector,
+        /// <summary>Same as HorizontalConnector.</summary>
+        Connector = HorizontalConnector,
         /// <summary>ConnectorEmpty.</summary>
         ConnectorEmpty = 130,
         /// <summary>ContactEdge.</summary>
         ContactEdge = 131,
         /// <summary>ContactNOToContactNC.</summary>
         ContactNOToContactNC = 132,
-        /// <summary>ContactOrCoil.</summary>
-        ContactOrCoil = 133,
+        /// <summary>Same as Coil: the store the converter closes a block input rung with.</summary>
+        ContactOrCoil = Coil,
         /// <summary>CounterDown.</summary>
         CounterDown = 134,
         /// <summary>CounterLoop.</summary>
@@ -1087,8 +1087,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         SaveExpression = 417,
         /// <summary>SaveNExpression.</summary>
         SaveNExpression = 418,
-        /// <summary>Sc.</summary>
-        Sc = 419,
+        /// <summary>Same as StepCounterBlock.</summary>
+        Sc = StepCounterBlock,
         /// <summary>Select.</summary>
         Select = 420,
         /// <summary>SendRecvMsgBasic.</summary>
@@ -1109,8 +1109,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         SharpRCPR = 428,
         /// <summary>ShiftLeft.</summary>
         ShiftLeft = 429,
-        /// <summary>ShiftRegister.</summary>
-        ShiftRegister = 430,
+        /// <summary>Same as ShiftBitRegisterBlock.</summary>
+        ShiftRegister = ShiftBitRegisterBlock,
         /// <summary>ShiftRight.</summary>
         ShiftRight = 431,
         /// <summary>Short.</summary>
@@ -1233,34 +1233,34 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         UO_NORM_X = 489,
         /// <summary>UO_SCALE_X.</summary>
         UO_SCALE_X = 490,
-        /// <summary>UdfCounter.</summary>
-        UdfCounter = 491,
-        /// <summary>UdfDrum.</summary>
-        UdfDrum = 492,
-        /// <summary>UdfFastCounter.</summary>
-        UdfFastCounter = 493,
-        /// <summary>UdfFrequencyGenerator.</summary>
-        UdfFrequencyGenerator = 494,
-        /// <summary>UdfHighSpeedCounter.</summary>
-        UdfHighSpeedCounter = 495,
-        /// <summary>UdfMessage.</summary>
-        UdfMessage = 496,
-        /// <summary>UdfPlsFunctionBlock.</summary>
-        UdfPlsFunctionBlock = 497,
-        /// <summary>UdfPwmFunctionBlock.</summary>
-        UdfPwmFunctionBlock = 498,
-        /// <summary>UdfRegister.</summary>
-        UdfRegister = 499,
-        /// <summary>UdfShiftRegister.</summary>
-        UdfShiftRegister = 500,
-        /// <summary>UdfStepCounter.</summary>
-        UdfStepCounter = 501,
+        /// <summary>Same as CounterBlock.</summary>
+        UdfCounter = CounterBlock,
+        /// <summary>Same as DrumBlock.</summary>
+        UdfDrum = DrumBlock,
+        /// <summary>Same as FastCounterBlock.</summary>
+        UdfFastCounter = FastCounterBlock,
+        /// <summary>Same as FrequencyGeneratorBlock.</summary>
+        UdfFrequencyGenerator = FrequencyGeneratorBlock,
+        /// <summary>Same as HighSpeedCounterBlock.</summary>
+        UdfHighSpeedCounter = HighSpeedCounterBlock,
+        /// <summary>Same as MessageBlock.</summary>
+        UdfMessage = MessageBlock,
+        /// <summary>Same as PulseBlock.</summary>
+        UdfPlsFunctionBlock = PulseBlock,
+        /// <summary>Same as PulseWidthModulationBlock.</summary>
+        UdfPwmFunctionBlock = PulseWidthModulationBlock,
+        /// <summary>Same as RegisterBlock.</summary>
+        UdfRegister = RegisterBlock,
+        /// <summary>Same as ShiftBitRegisterBlock.</summary>
+        UdfShiftRegister = ShiftBitRegisterBlock,
+        /// <summary>Same as StepCounterBlock.</summary>
+        UdfStepCounter = StepCounterBlock,
         /// <summary>UdfTemplateFunctionBlock.</summary>
         UdfTemplateFunctionBlock = 502,
-        /// <summary>UdfTimerFunctionBlock.</summary>
-        UdfTimerFunctionBlock = 503,
-        /// <summary>UdfUserDefineFunctionBlock.</summary>
-        UdfUserDefineFunctionBlock = 504,
+        /// <summary>Same as TimerBlock.</summary>
+        UdfTimerFunctionBlock = TimerBlock,
+        /// <summary>Same as UserFunctionBlock.</summary>
+        UdfUserDefineFunctionBlock = UserFunctionBlock,
         /// <summary>UnusedFunctionBlock.</summary>
         UnusedFunctionBlock = 505,
         /// <summary>UserFunction.</summary>
@@ -1307,8 +1307,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         VerticalUpRight = 526,
         /// <summary>Virtual.</summary>
         Virtual = 527,
-        /// <summary>WIRE_AFTER.</summary>
-        WIRE_AFTER = 528,
+        /// <summary>Same as HorizontalConnector.</summary>
+        WIRE_AFTER = HorizontalConnector,
         /// <summary>While.</summary>
         While = 529,
         /// <summary>WhileLabel.</summary>
