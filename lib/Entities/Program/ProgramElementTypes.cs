@@ -1039,8 +1039,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Relay = 394,
         /// <summary>RepeatUntil.</summary>
         RepeatUntil = 395,
-        /// <summary>RightHorizontalPowerRail.</summary>
-        RightHorizontalPowerRail = 396,
+        /// <summary>Same as HorizontalConnector: the link the IL to ladder converter draws.</summary>
+        RightHorizontalPowerRail = HorizontalConnector,
         /// <summary>RightPowerRail.</summary>
         RightPowerRail = 397,
         /// <summary>RightVerticalConnection.</summary>
