@@ -89,8 +89,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             }
 
             var row = inputRow;
-            // The walk starts at the block's own column and moves left by element widths. It stops
-            // at column 0 or at the first empty cell.
+            // The walk starts at the block's own column and moves left by element widths. It ends
+            // after column 0 or at the first empty cell.
             var col = blockColumn;
             while (col >= 0)
             {

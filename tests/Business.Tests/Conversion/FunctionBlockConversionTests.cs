@@ -6,7 +6,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionRe
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
 {
@@ -14,21 +13,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
     public class FunctionBlockConversionTests
     {
         private const Connections Through = Connections.Left | Connections.Right;
-        private readonly ITestOutputHelper _out;
-        public FunctionBlockConversionTests(ITestOutputHelper o) { _out = o; }
 
         [Fact]
-        public void TimerRungConvertsToLadder()
-        {
-            ConversionRung.OpenProject();
-            LadderConversionResult result = ProgramConverter.ConvertILToLadder(new[] { "BLK %TM0", "LD %M0", "IN", "OUT_BLK", "LD Q", "ST %M1", "END_BLK" }, 11, false, null);
-            foreach (var e in result.Errors) _out.WriteLine("ERR " + e.Message + " @" + e.InstructionLine);
-            foreach (var e in result.LadderEntities) _out.WriteLine(e.Row + "," + e.Column + " " + e.ElementType + " " + e.ElementName + " " + e.Descriptor + " " + e.ChosenConnection);
-            Assert.True(result.Success);
-        }
-
-        [Fact]
-        public void TimerRungConvertsToIl()
+        public void TimerRungConvertsToTheInputAndOutputSectionsOfItsBlock()
         {
             RungController rung = ConversionRung.New();
             var drawn = new List<LadderEntity>
@@ -39,17 +26,32 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             drawn.AddRange(Enumerable.Range(3, 7).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null)));
             drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M1"));
 
-            var vms = rung.GenerateViewModels(drawn, false, true);
-            foreach (var v in vms) _out.WriteLine(v.GetType().Name + " " + v.ElementType + " c" + v.Column + " w" + v.Width + " h" + v.Height + " " + v.Connections + (v is Controllers.ModuleProgramWorkspace.Ladder.ViewModels.LadderFunctionBlockViewModel f ? " in:" + string.Join("/", f.Inputs) + " out:" + string.Join("/", f.Outputs) : ""));
-            ILConversionResult result = ProgramConverter.ConvertLadderToIL(vms, rung.PouController.Pou.ColumnCount, rung, false, false);
-            foreach (var e in result.Errors) _out.WriteLine("ERR " + e.Message);
-            foreach (var i in result.Instructions) _out.WriteLine(i.Instruction);
+            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, false, false);
+
             Assert.True(result.Success);
+            Assert.Equal(new[] { "BLK %TM0", "LD %M0", "IN", "OUT_BLK", "LD Q", "ST %M1", "END_BLK" }, result.Instructions.Select(i => i.Instruction.Trim()).ToArray());
         }
 
-        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, Connections connections = Through, int row = 0)
+        [Fact]
+        public void TimerRungInIlIsDrawnWithItsInputBeforeTheBlockAndItsCoilInTheLastColumn()
         {
-            return new LadderEntity { ElementType = type, Row = row, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = connections };
+            ConversionRung.OpenProject();
+
+            LadderConversionResult result = ProgramConverter.ConvertILToLadder(new[] { "BLK %TM0", "LD %M0", "IN", "OUT_BLK", "LD Q", "ST %M1", "END_BLK" }, 11, false, null);
+
+            Assert.True(result.Success);
+            Assert.False(result.NeedExtraColumn);
+            Assert.Equal(0, result.LadderEntities.Single(e => e.Descriptor == "%M0").Column);
+            Assert.Equal(ProgramElementTypes.TimerBlock, result.LadderEntities.Single(e => e.Descriptor == "%TM0" && e.Column == 1).ElementType);
+            LadderEntity coil = result.LadderEntities.Single(e => e.Descriptor == "%M1");
+            Assert.Equal(ProgramElementTypes.Coil, coil.ElementType);
+            Assert.Equal(10, coil.Column);
+            Assert.Equal(Enumerable.Range(3, 7), result.LadderEntities.Where(e => e.ElementType == ProgramElementTypes.HorizontalConnector).Select(e => e.Column).OrderBy(c => c));
+        }
+
+        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor)
+        {
+            return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = Through };
         }
     }
 }
