@@ -499,8 +499,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Connector = HorizontalConnector,
         /// <summary>ConnectorEmpty.</summary>
         ConnectorEmpty = 130,
-        /// <summary>ContactEdge.</summary>
-        ContactEdge = 131,
+        /// <summary>Same as NormallyOpenContact: the plain contact closing a branch on its right.</summary>
+        ContactEdge = NormallyOpenContact,
         /// <summary>ContactNOToContactNC.</summary>
         ContactNOToContactNC = 132,
         /// <summary>Same as Coil: the store the converter closes a block input rung with.</summary>

@@ -49,6 +49,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(Enumerable.Range(3, 7), result.LadderEntities.Where(e => e.ElementType == ProgramElementTypes.HorizontalConnector).Select(e => e.Column).OrderBy(c => c));
         }
 
+        [Fact]
+        public void ContactOfAnOrBranchStaysAPlainContactInTheLadder()
+        {
+            ConversionRung.OpenProject();
+
+            LadderConversionResult result = ProgramConverter.ConvertILToLadder(new[] { "LD %M0", "OR %M2", "ST %M3" }, 11, false, null);
+
+            Assert.True(result.Success);
+            LadderEntity branch = result.LadderEntities.Single(e => e.Descriptor == "%M2");
+            Assert.Equal(new[] { 1, 0 }, new[] { branch.Row, branch.Column });
+            Assert.Equal(ProgramElementTypes.ContactNO, branch.ElementType);
+        }
+
         private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor)
         {
             return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = Through };
