@@ -89,10 +89,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             }
 
             var row = inputRow;
-            // The walk starts at the block's own column and moves left by element widths. It stops
-            // at column 0 or at the first empty cell.
+            // The walk starts at the block's own column and moves left by element widths. It ends
+            // after column 0 or at the first empty cell.
             var col = blockColumn;
-            while (col > 0)
+            while (col >= 0)
             {
                 var currentItem = items.FirstOrDefault(i => i.Row == row && i.Column == col);
                 if (currentItem == null)
