@@ -76,11 +76,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             dirtyService.StartMonitoring(context.CurrentProject);
             var view = new ConsoleMainView(output);
             var mainController = new MainController { AttachedView = view };
+            OpenFileResult opened = OpenFileResult.Ok;
             try
             {
                 if (args.Length > 0)
                 {
-                    mainController.Open(new FileInfo(args[0]));
+                    opened = mainController.Open(new FileInfo(args[0]));
                 }
                 else
                 {
@@ -99,7 +100,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             output.WriteLine("Controller: " + context.CurrentProject.HardwareConfiguration.Plc.Cpu.Reference);
             output.WriteLine("POUs: " + context.CurrentProject.SoftwareConfiguration.GetAllIlLadderPous().Count());
             output.WriteLine("Connected: " + context.ApplicationContext.IsConnected);
-            return view.OpenFailure.HasValue && view.OpenFailure != OpenFileResult.Ok ? 1 : 0;
+            return opened == OpenFileResult.Ok ? 0 : 1;
         }
     }
 }

@@ -16,11 +16,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         /// </summary>
         public static void Sort<T>(this ObservableCollection<T> collection, Comparison<T> comparison)
         {
-            var sorted = collection.Select((item, index) => new { item, index })
-                .OrderBy(x => x.item, Comparer<T>.Create(comparison))
-                .ThenBy(x => x.index)
-                .Select(x => x.item)
-                .ToList();
+            // OrderBy is a stable sort.
+            var sorted = collection.OrderBy(item => item, Comparer<T>.Create(comparison)).ToList();
             for (int target = 0; target < sorted.Count; target++)
             {
                 int current = target;

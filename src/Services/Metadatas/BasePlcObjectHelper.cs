@@ -16,6 +16,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
     /// </summary>
     internal static class BasePlcObjectHelper<T> where T : BasePlcObject
     {
+        /// <summary>
+        /// A copy of the object in its default configuration, for the metadata.
+        /// </summary>
+        private static T DefaultCopy(T obj)
+        {
+            var copy = (T)obj.Clone();
+            copy.SetDefaultConfiguration();
+            return copy;
+        }
+
 
         internal static void AddBasePlcObject(List<T> dest, IEnumerable<T> source, IManagementLevelService managementLevelService, System.Version projectVersion, bool downloadSymbolsComments = true)
         {
@@ -23,12 +33,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             // filter.
             if (projectVersion == managementLevelService.GetProjectVersion(ManagementLevel.Level10))
             {
-                var list = source.Where(obj => obj.SetObjectLevel1InMetadata()).Select(obj =>
-                                                                                            {
-                                                                                                var copy = (T)obj.Clone();
-                                                                                                copy.SetDefaultConfiguration();
-                                                                                                return copy;
-                                                                                            }).ToList();
+                var list = source.Where(obj => obj.SetObjectLevel1InMetadata()).Select(DefaultCopy).ToList();
                 // After blanking symbol and comment the filter runs again, because an object kept
                 // only for its texts may no longer need to be stored.
                 if (!downloadSymbolsComments)
@@ -47,12 +52,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             }
             else
             {
-                var list = source.Where(obj => obj.SetObjectInMetadata()).Select(obj =>
-                                                                                      {
-                                                                                          var copy = (T)obj.Clone();
-                                                                                          copy.SetDefaultConfiguration();
-                                                                                          return copy;
-                                                                                      }).ToList();
+                var list = source.Where(obj => obj.SetObjectInMetadata()).Select(DefaultCopy).ToList();
                 if (!downloadSymbolsComments)
                 {
                     list.ForEach(obj =>
@@ -81,12 +81,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
         {
             if (projectVersion == managementLevelService.GetProjectVersion(ManagementLevel.Level10))
             {
-                var list = source.Where(obj => obj.SetObjectLevel1InMetadata()).Select(obj =>
-                                        {
-                                            var copy = (T)obj.Clone();
-                                            copy.SetDefaultConfiguration();
-                                            return copy;
-                                        }).ToList();
+                var list = source.Where(obj => obj.SetObjectLevel1InMetadata()).Select(DefaultCopy).ToList();
                 if (!downloadSymbolsComments)
                 {
                     list.ForEach(obj =>
@@ -107,12 +102,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                 {
                     // The query is lazy, so SetDefaultConfiguration runs as each object is reached
                     // during iteration.
-                    foreach (var obj in source.Where(obj => obj.Index < memoryAllocationEntity.ForcedCount).Select(obj =>
-                                                                                                                       {
-                                                                                                                           var copy = (T)obj.Clone();
-                                                                                                                           copy.SetDefaultConfiguration();
-                                                                                                                           return copy;
-                                                                                                                       }))
+                    foreach (var obj in source.Where(obj => obj.Index < memoryAllocationEntity.ForcedCount).Select(DefaultCopy))
                     {
                         if (obj.SetSymbolAndCommentInMetadata())
                         {
@@ -133,12 +123,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                     }
 
                     // Objects at or above ForcedCount follow the full metadata rule.
-                    foreach (var obj in source.Where(obj => obj.Index >= memoryAllocationEntity.ForcedCount).Select(obj =>
-                                                                                                                         {
-                                                                                                                             var copy = (T)obj.Clone();
-                                                                                                                             copy.SetDefaultConfiguration();
-                                                                                                                             return copy;
-                                                                                                                         }))
+                    foreach (var obj in source.Where(obj => obj.Index >= memoryAllocationEntity.ForcedCount).Select(DefaultCopy))
                     {
                         if (obj.SetObjectInMetadata())
                         {
@@ -159,12 +144,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                 else
                 {
                     // Before Level17 no allocation split applies; same logic as AddBasePlcObject.
-                    var list = source.Where(obj => obj.SetObjectInMetadata()).Select(obj =>
-                    {
-                        var copy = (T)obj.Clone();
-                        copy.SetDefaultConfiguration();
-                        return copy;
-                    }).ToList();
+                    var list = source.Where(obj => obj.SetObjectInMetadata()).Select(DefaultCopy).ToList();
                     if (!downloadSymbolsComments)
                     {
                         list.ForEach(obj =>
