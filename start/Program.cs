@@ -76,6 +76,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             dirtyService.StartMonitoring(context.CurrentProject);
             var view = new ConsoleMainView(output);
             var mainController = new MainController { AttachedView = view };
+
+            // The shell saves a project that has its file while the user settings' AutoSave is on.
+            AutoSaveProjectService.Instance.Start(() =>
+            {
+                if (!string.IsNullOrEmpty(context.CurrentProject.FullName) && dirtyService.IsDirty)
+                {
+                    mainController.SaveExecute(null, false);
+                }
+            });
             OpenFileResult opened = OpenFileResult.Ok;
             try
             {
@@ -94,6 +103,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
                 output.WriteLine("Stopped where the window needs WPF: " + e.FileName.Split(',')[0]);
             }
 
+            AutoSaveProjectService.Instance.Stop();
             dirtyService.StopMonitoring();
             output.WriteLine("Services registered: " + container.Count);
             output.WriteLine("Project: " + (string.IsNullOrEmpty(context.CurrentProject.Name) ? "(new project)" : context.CurrentProject.Name));
