@@ -8,12 +8,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
         /// <summary>
         /// The strategy field is overwritten on every call, so the result depends only on the
-        /// context passed here for any listed value.
+        /// context passed here for any listed value; a label no template gave a context (a free
+        /// content box) has no width limit until a strategy is set.
         /// </summary>
         public static bool ValidateTranslation(UserLabelValidationContext context, string value)
         {
             SetLabelValidationContext(context);
-            return _validationContext.IsValid(value);
+            return _validationContext == null || _validationContext.IsValid(value);
         }
 
         private static void SetLabelValidationContext(UserLabelValidationContext context)
