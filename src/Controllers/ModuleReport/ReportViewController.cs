@@ -31,6 +31,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         public IDirtyViewModel CurrentReportViewModel { get; set; }
         #endregion
 
+        /// <summary>
+        /// Creates the controller with the current project's report settings as the view model that
+        /// Apply and Cancel act on.
+        /// </summary>
+        public ReportViewController()
+        {
+            CurrentReportViewModel = new ReportSettingsViewModel(ReportConfiguration.SubReports);
+        }
+
         #region Apply commands
 
         /// <summary>
