@@ -10,6 +10,7 @@ using DevExpress.XtraReports.UI;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReportFactories;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.Utils;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.Report;
 using JaldeMex.Automation.SoMachineBasic.ReportTool;
 
@@ -38,6 +39,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         public ReportViewController()
         {
             CurrentReportViewModel = new ReportSettingsViewModel(ReportConfiguration.SubReports);
+        }
+
+        /// <summary>
+        /// Reads the report settings of the project just loaded.
+        /// </summary>
+        protected override void OnCurrentProjectLoaded(object sender, ProjectLoadedEventArgs args)
+        {
+            if (CurrentReportViewModel != null)
+            {
+                CurrentReportViewModel.CleanCurrentViewModel();
+            }
         }
 
         #region Apply commands

@@ -18,22 +18,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
         public void ApplyKeepsTheChosenSectionsAndCancelDropsUnappliedChoices()
         {
             TestProject.Open();
-            var controller = new ReportViewController();
-            var settings = (ReportSettingsViewModel)controller.CurrentReportViewModel;
-            SubReportSettingViewModel symbols = Flatten(settings.Sections).Single(s => s.SubReport.FactoryId == "Symbols");
-            SubReportSettingViewModel constants = Flatten(settings.Sections).Single(s => s.SubReport.FactoryId == "ConstantWords");
-            Assert.False(controller.ApplyCommandCanExecute());
+            using (var controller = new ReportViewController())
+            {
+                var settings = (ReportSettingsViewModel)controller.CurrentReportViewModel;
+                SubReportSettingViewModel symbols = Flatten(settings.Sections).Single(s => s.SubReport.FactoryId == "Symbols");
+                SubReportSettingViewModel constants = Flatten(settings.Sections).Single(s => s.SubReport.FactoryId == "ConstantWords");
+                Assert.False(controller.ApplyCommandCanExecute());
 
-            symbols.IsSelected = false;
-            constants.PrintOnlyUsedData = false;
-            controller.ApplyCommandExecute();
-            symbols.IsSelected = true;
-            controller.CancelCommandExecute();
+                symbols.IsSelected = false;
+                constants.PrintOnlyUsedData = false;
+                controller.ApplyCommandExecute();
+                symbols.IsSelected = true;
+                controller.CancelCommandExecute();
 
-            Assert.False(controller.IsSelected(symbols.SubReport));
-            Assert.False(symbols.IsSelected);
-            Assert.False(settings.DeepDirty);
-            Assert.False(new ReportRepositoryBase().GetSubreportConfiguration(constants.SubReport.Guid).PrintOnlyUsedData);
+                Assert.False(controller.IsSelected(symbols.SubReport));
+                Assert.False(symbols.IsSelected);
+                Assert.False(settings.DeepDirty);
+                Assert.False(new ReportRepositoryBase().GetSubreportConfiguration(constants.SubReport.Guid).PrintOnlyUsedData);
+                TestProject.Open();
+                Assert.True(symbols.IsSelected);
+            }
         }
     }
 }
