@@ -8,13 +8,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
         /// <summary>
         /// The strategy field is overwritten on every call, so the result depends only on the
-        /// context passed here for any listed value; a label no template gave a context (a free
-        /// content box) has no width limit until a strategy is set.
+        /// context passed here for any listed value.
         /// </summary>
         public static bool ValidateTranslation(UserLabelValidationContext context, string value)
         {
             SetLabelValidationContext(context);
-            return _validationContext == null || _validationContext.IsValid(value);
+            return _validationContext.IsValid(value);
         }
 
         private static void SetLabelValidationContext(UserLabelValidationContext context)
