@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
@@ -495,8 +497,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         #region Loading
 
         /// <summary>
-        /// Replaces the content of this project with the content of <paramref name="project"/>,
-        /// raising NewProjectLoading before and NewProjectLoaded after.
+        /// Loads the content of <paramref name="project"/> into this project (its software and hardware
+        /// configuration objects stay, see <see cref="LoadInPlace"/>), raising NewProjectLoading before
+        /// and NewProjectLoaded after.
         /// </summary>
         public void Load(ProjectDescriptor project)
         {
@@ -567,8 +570,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
             _fullName = project._fullName;
             _projectId = project._projectId;
             _managementLevel = project._managementLevel;
-            _softwareConfiguration = project._softwareConfiguration ?? new SoftwareConfiguration();
-            _hardwareConfiguration = project._hardwareConfiguration ?? new HardwareConfiguration();
+            LoadInPlace(_softwareConfiguration, project._softwareConfiguration ?? new SoftwareConfiguration());
+            LoadInPlace(_hardwareConfiguration, project._hardwareConfiguration ?? new HardwareConfiguration());
             _globalProperties = project._globalProperties ?? new GlobalProperties();
             _displayConfiguration = project._displayConfiguration;
             _displayUserLabelsConfiguration = project._displayUserLabelsConfiguration;
@@ -591,6 +594,47 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
             foreach (string name in new[] { "Name", "FullName", "ManagementLevel", "SoftwareConfiguration", "HardwareConfiguration", "GlobalProperties", "DisplayConfiguration", "IsBuilt", "IsPasswordLocked" })
             {
                 OnPropertyChanged(name);
+            }
+        }
+
+        /// <summary>
+        /// Loads the serialized properties of <paramref name="source"/> into <paramref name="target"/>:
+        /// its lists are refilled and its child entities of the same type loaded in turn, so what
+        /// subscribed to them once (task settings, watch lists, controller, pulse outputs) sees the
+        /// loaded project.
+        /// </summary>
+        private static void LoadInPlace(object target, object source)
+        {
+            foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0
+                    || property.IsDefined(typeof(XmlIgnoreAttribute), true))
+                {
+                    continue;
+                }
+
+                object current = property.GetValue(target, null);
+                object value = property.GetValue(source, null);
+                var list = current as IList;
+                if (ReferenceEquals(current, value))
+                {
+                    continue;
+                }
+
+                if (list != null && !list.IsFixedSize && value is IEnumerable)
+                {
+                    var items = ((IEnumerable)value).Cast<object>().ToList();
+                    list.Clear();
+                    items.ForEach(item => list.Add(item));
+                }
+                else if (value != null && current != null && current.GetType() == value.GetType() && (current is BaseEntity || current is EntityId))
+                {
+                    LoadInPlace(current, value);
+                }
+                else
+                {
+                    property.SetValue(target, value, null);
+                }
             }
         }
 
