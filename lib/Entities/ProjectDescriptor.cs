@@ -570,8 +570,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
             _fullName = project._fullName;
             _projectId = project._projectId;
             _managementLevel = project._managementLevel;
-            LoadInPlace(_softwareConfiguration, project._softwareConfiguration ?? new SoftwareConfiguration());
+            // Hardware first: what reacts to a controller change (schedule blocks without RTC) then
+            // acts on the outgoing software, not on the one loaded.
             LoadInPlace(_hardwareConfiguration, project._hardwareConfiguration ?? new HardwareConfiguration());
+            LoadInPlace(_softwareConfiguration, project._softwareConfiguration ?? new SoftwareConfiguration());
             _globalProperties = project._globalProperties ?? new GlobalProperties();
             _displayConfiguration = project._displayConfiguration;
             _displayUserLabelsConfiguration = project._displayUserLabelsConfiguration;
@@ -615,12 +617,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
 
                 object current = property.GetValue(target, null);
                 object value = property.GetValue(source, null);
-                var list = current as IList;
                 if (ReferenceEquals(current, value))
                 {
                     continue;
                 }
 
+                var list = current as IList;
                 if (list != null && !list.IsFixedSize && value is IEnumerable)
                 {
                     var items = ((IEnumerable)value).Cast<object>().ToList();
