@@ -574,7 +574,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
             // acts on the outgoing software, not on the one loaded.
             LoadInPlace(_hardwareConfiguration, project._hardwareConfiguration ?? new HardwareConfiguration());
             LoadInPlace(_softwareConfiguration, project._softwareConfiguration ?? new SoftwareConfiguration());
-            _globalProperties = project._globalProperties ?? new GlobalProperties();
+            LoadInPlace(_globalProperties, project._globalProperties ?? new GlobalProperties());
             _displayConfiguration = project._displayConfiguration;
             _displayUserLabelsConfiguration = project._displayUserLabelsConfiguration;
             _reportConfiguration = project._reportConfiguration;

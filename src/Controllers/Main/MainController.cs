@@ -331,9 +331,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
                 _isSoCloudExportAllowed = resultAuthorized;
             }
 
-            // These subscriptions are made on the project objects that exist at construction time.
-            // If a later load replaces the Cpu or ProjectProtection instance, those handlers stay
-            // attached to the old objects.
+            // These subscriptions are made on the project objects that exist at construction time;
+            // a load fills those objects in place.
             CurrentProject.PropertyChanged += OnCurrentProjectPropertyChanged;
             CurrentProject.HardwareConfiguration.Plc.Cpu.PropertyChanged += OnCpuPropertyChanged;
             CurrentProject.GlobalProperties.ProjectProtection.PropertyChanged +=
