@@ -4,7 +4,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
 {
     /// <summary>
     /// Instructions written as an operator alone, without operand: negation, stack operations,
-    /// closing parenthesis, end and return of program.
+    /// closing parenthesis, end and return of program, edges (RISING/FALLING, with the index the
+    /// program gives them), subroutine calls and starts (SRn, SRn:); and the jumps to a label
+    /// (JMP/JMPC/JMPCN %Ln) with the label starts (%Ln:).
     /// </summary>
     public sealed class SingleInstructionFactory : InstructionsBaseFactory
     {
@@ -27,6 +29,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
 
             AddPart(OnlyOneOperator, @"\)", false);
             MemorizeRegex();
+
+            AddPart(OnlyOneOperator, "(" + InstructionConstants.RisingEdgeBlockInstruction + "|" + InstructionConstants.FallingEdgeBlockInstruction + @")(\d+)?", false);
+            MemorizeRegex();
+
+            AddPart(OnlyOneOperator, InstructionConstants.SubroutineStartText + "(" + InstructionConstants.SubroutineRange + ")(" + InstructionConstants.SubroutineEndText + ")?", false);
+            MemorizeRegex();
+
+            AddPart(UnaryOperator, "(" + InstructionConstants.JumpConditionalNotInstruction + "|" + InstructionConstants.JumpConditionalInstruction + "|" + InstructionConstants.JumpInstruction + @")\s", false);
+            AddPart(Label, InstructionConstants.StartLabelText + "(" + InstructionConstants.JumpLabelRange + ")", false);
+            MemorizeRegex();
+
+            AddPart(Label, InstructionConstants.StartLabelText + "(" + InstructionConstants.JumpLabelRange + ")" + InstructionConstants.SubroutineEndText, false);
+            MemorizeRegex();
         }
 
         protected override void BuildOperatorEntities()
@@ -37,6 +52,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
             }
 
             OperatorEntities.Add(new BasicOperatorEntity(")", true));
+            OperatorEntities.Add(new BasicOperatorEntity(InstructionConstants.RisingEdgeBlockInstruction, true));
+            OperatorEntities.Add(new BasicOperatorEntity(InstructionConstants.FallingEdgeBlockInstruction, true));
+            OperatorEntities.Add(new BasicOperatorEntity(InstructionConstants.JumpInstruction));
+            OperatorEntities.Add(new BasicOperatorEntity(InstructionConstants.JumpConditionalInstruction));
+            OperatorEntities.Add(new BasicOperatorEntity(InstructionConstants.JumpConditionalNotInstruction));
         }
 
         #endregion
