@@ -80,7 +80,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
         }
 
         /// <summary>
-        /// Sizes the function blocks that the controller decides: the message blocks follow its serial lines.
+        /// Sizes the function blocks that the controller decides: timers, counters, registers, drums,
+        /// shift bit registers, step counters and fast counters as many as its catalogue item
+        /// states (none when it states none), schedule blocks only with a real-time clock, and the
+        /// message blocks after its serial lines.
         /// </summary>
         public static void UpdateFunctionBlocksNumber(ProjectDescriptor currentProject, DeviceObject cpu)
         {
@@ -89,7 +92,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 return;
             }
 
+            var software = currentProject.SoftwareConfiguration;
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "TimersMax"), software.Timers, i => new TimerTM { Index = i });
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "CountersMax"), software.Counters, i => new Counter { Index = i });
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "RegistersMax"), software.Registers, i => new Register { Index = i });
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "DrumsMax"), software.Drums, i => new Drum { Index = i });
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "ShiftBitRegistersMax"), software.ShiftBitRegisters, i => new ShiftBitRegister { Index = i });
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "StepCountersMax"), software.StepCounters, i => new StepCounter { Index = i });
+            PlcObjects.UpdateCollection(FunctionBlocksMax(cpu, "FastCountersMax"), software.FastCounters, i => new FastCounter { Index = i });
+            PlcObjects.UpdateCollection(cpu.TechnicalConfiguration.InternalRtc ? FunctionBlocksMax(cpu, "ScheduleBlocksMax") : 0, software.ScheduleBlocks,
+                i => new ScheduleBlock { Index = i, Address = "%SCH" + i.ToString(CultureInfo.InvariantCulture) });
             UpdateMessageBlocks(currentProject);
+        }
+
+        /// <summary>
+        /// Gives the number of blocks of one kind that the controller's catalogue item states (0 when it states none).
+        /// </summary>
+        private static int FunctionBlocksMax(DeviceObject cpu, string detailName)
+        {
+            int count = 0;
+            CliCatalogService.GetIntProperty(cpu.Reference, detailName, ref count);
+            return count;
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.IndexedFunctionBlock;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using Xunit;
 
@@ -12,6 +14,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
         public void Dispose()
         {
             ValidationRung.RemoveAddedPous();
+        }
+
+        [Fact]
+        public void TimerBlockOfARungIsTheLastTimerTheProgramUses()
+        {
+            RungController rung = ValidationRung.NewIlRung("BLK %TM1", "LD %I0.0", "IN", "OUT_BLK", "LD Q", "ST %Q0.0", "END_BLK");
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+            var indexes = TestStart.Container.GetInstance<IIndexedFunctionBlockService>();
+
+            validation.UserSuspendValidation = false;
+            try
+            {
+                validation.ValidateIlProgram(rung);
+            }
+            finally
+            {
+                validation.UserSuspendValidation = true;
+            }
+            indexes.CommitLastIndexes();
+
+            Assert.Equal(1, indexes.LastIndexInProgramInPlc(ProgramElementTypes.Timer));
+            Assert.Equal(-1, indexes.LastIndexInProgramInPlc(ProgramElementTypes.Counter));
         }
 
         [Fact]
