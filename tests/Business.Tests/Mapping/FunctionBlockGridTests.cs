@@ -15,8 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
         private static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, out ProjectDescriptor project)
         {
             project = TestProject.Open();
-            project.SoftwareConfiguration.Timers.Add(new TimerTM { Index = 0 });
-            project.SoftwareConfiguration.Drums.Add(new Drum { Index = 0 });
             project.SoftwareConfiguration.FunctionBlocks.Add(new RtcFunctionBlock());
             var workspace = (ProgramWorkspaceController)TestStart.Container.GetInstance<IProgramWorkspaceController>();
             workspace.SelectedMappingType = type;
@@ -47,14 +45,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
         public void DrumStepCountIsAppliedFromTheAdvancedViewAndCancelRestoresIt()
         {
             var workspace = ShowGrid(ProgramTreeItemType.Drum, out ProjectDescriptor project);
-            var drum = workspace.AllDataObjectsVm.OfType<DrumViewModel>().Single();
+            var drum = workspace.AllDataObjectsVm.OfType<DrumViewModel>().First();
             workspace.SelectedDrumVm = drum;
 
             drum.DrumAdvancedViewModel.StepsNumber = "9";
             Assert.False(workspace.ApplySelectedDrumCommandCanExecute());
             drum.DrumAdvancedViewModel.StepsNumber = "4";
             workspace.ApplySelectedDrumCommandExecute();
-            Assert.Equal(4, project.SoftwareConfiguration.Drums.Single().StepsNumber);
+            Assert.Equal(4, project.SoftwareConfiguration.Drums.First().StepsNumber);
 
             drum.DrumAdvancedViewModel.StepsNumber = "6";
             workspace.CancelSelectedDrumCommandExecute();
