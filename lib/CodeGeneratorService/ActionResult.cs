@@ -6,7 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.CodeGeneratorService
     /// Outcome of one call to the code generator: whether it succeeded, the value it produced, and the
     /// errors and messages it reported.
     /// </summary>
-    public class ActionResult
+    public class ActionResult : ITemporaryActionResult
     {
         private readonly List<System.Exception> _executionErrors = new List<System.Exception>();
         private readonly List<CompilationError> _executionMessages = new List<CompilationError>();
@@ -52,6 +52,20 @@ namespace JaldeMex.Automation.SoMachineBasic.CodeGeneratorService
         public List<CompilationError> CompilationErrors
         {
             get { return _compilationErrors; }
+        }
+
+        /// <summary>
+        /// Gets the messages of the errors and of the reported messages, to show to the user.
+        /// </summary>
+        public List<string> UserMessages
+        {
+            get
+            {
+                var messages = new List<string>();
+                _executionErrors.ForEach(e => messages.Add(e.Message));
+                _executionMessages.ForEach(m => messages.Add(m.Message));
+                return messages;
+            }
         }
 
         /// <summary>

@@ -85,6 +85,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
             ISoMachineBasicContext context = SoMachineBasicContext.Instance;
             container.Register<IProgramValidationService>(() => ProgramValidationService.Instance);
             container.Register<IDebugMessageService>(() => DebugMessageService.Instance);
+            container.Register<IModelUpdaterService>(() => new LadderRungModelUpdater());
+            container.Register<Controllers.ModuleOnlineDebugging.IUpdateRungErrorReporter>(() => new Controllers.ModuleOnlineDebugging.UpdateRungErrorReporter());
             container.Register<ValidationService>(() => new ValidationService());
             container.Register<IValidationService>(() => container.GetInstance<ValidationService>());
             container.Register<IInstructionValidatorManager>(() => new InstructionValidatorManager(context.CurrentProject));

@@ -6,7 +6,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff
     /// Records a change to a single program line. Line and Progress are fixed at construction,
     /// while Type and Instruction can still be changed.
     /// </summary>
-    public class InstructionModification : IInstructionModification
+    public class InstructionModification : IInstructionModification, Commissioning.OnlineProject.IEntityOnlineChange
     {
         private readonly int _line;
         private readonly ModificationProgress _progress;

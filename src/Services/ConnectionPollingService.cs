@@ -103,6 +103,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
         }
 
         /// <summary>
+        /// Gets or sets whether the refresh of the controller's signals is paused (a while after an online change).
+        /// </summary>
+        public bool PauseRefreshSignal { get; set; }
+
+        /// <summary>
         /// Gets or sets the controller whose status is shown.
         /// </summary>
         public ConnectedCpuViewModel CpuToMonitor
@@ -213,7 +218,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
 
         private void Poll()
         {
-            if (!Monitor.TryEnter(_pollLock))
+            if (PauseRefreshSignal || !Monitor.TryEnter(_pollLock))
             {
                 return;
             }

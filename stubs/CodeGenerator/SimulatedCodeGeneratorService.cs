@@ -13,6 +13,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
@@ -135,7 +136,9 @@ namespace Stubs.CodeGenerator
         }
 
         /// <summary>
-        /// Applies an online change of a rung: the changes are counted, the metadata kept.
+        /// Applies an online change of a rung: each change (insert, delete or replace of a line, counted
+        /// from the start of the rung) goes into the section of the POU in the running application, all
+        /// or none; the metadata given is kept.
         /// </summary>
         public bool UpdateOnlineIlLadderRung(IEnumerable<object> changes, byte[] metadatas, int rungSize, object platformVersion, bool readyToRun, string pouName, object rungId, out int lastChangeIndex)
         {
@@ -147,7 +150,50 @@ namespace Stubs.CodeGenerator
                     return false;
                 }
 
-                _onlineChangeIndex += changes == null ? 0 : changes.Count();
+                var pou = _pouSectionsOrdering.FirstOrDefault(p => p.Name == pouName) as IlLadderPou;
+                var code = _controller.Application.Code;
+                int sectionIndex = pou == null ? -1 : code.FindIndex(section => section.PouId == pou.Id);
+                int rungStart = sectionIndex < 0 ? -1 : RungStart(pou, rungId);
+                if (rungStart < 0)
+                {
+                    return false;
+                }
+
+                var old = code[sectionIndex];
+                var lines = new List<string>(old.Lines);
+                var applied = (changes ?? Enumerable.Empty<object>()).Cast<IInstructionModification>().ToList();
+                foreach (var change in applied)
+                {
+                    int index = rungStart + change.Line;
+                    string message;
+                    if (change.Type != ModificationType.Delete && !_compiler.CheckLine(change.Instruction, out message))
+                    {
+                        _lastMessages = new List<CompilationError> { new CompilationError(IlCompiler.UnknownInstructionId, ErrorLevel.Error, message) { PouId = old.PouId, PouIndex = old.PouIndex, Line = index + IlCompiler.HeaderLines } };
+                        return false;
+                    }
+
+                    if (index < 0 || index > lines.Count || (change.Type != ModificationType.Insert && index == lines.Count))
+                    {
+                        return false;
+                    }
+
+                    if (change.Type == ModificationType.Insert)
+                    {
+                        lines.Insert(index, change.Instruction);
+                    }
+                    else if (change.Type == ModificationType.Delete)
+                    {
+                        lines.RemoveAt(index);
+                    }
+                    else
+                    {
+                        lines[index] = change.Instruction;
+                    }
+                }
+
+                _controller.ReplaceSection(sectionIndex, new IlSection(old.PouId, old.PouIndex, old.Name, old.IsFast, lines));
+                _lastMessages = new List<CompilationError>();
+                _onlineChangeIndex += applied.Count;
                 if (metadatas != null)
                 {
                     _controller.Metadata = metadatas;
@@ -1490,6 +1536,28 @@ namespace Stubs.CodeGenerator
             }
 
             return pous;
+        }
+
+        /// <summary>
+        /// Gives the first line of the rung in the section of its POU, counted as <see cref="ToSection"/>
+        /// lays the section out; -1 when the POU has no such rung.
+        /// </summary>
+        private static int RungStart(IlLadderPou pou, object rungId)
+        {
+            bool fromBody = pou.BodyCompiledInstructions != null && pou.BodyCompiledInstructions.Count > 0;
+            int start = 0;
+            foreach (var rung in pou.RungEntities)
+            {
+                if (Equals(rung.Id, rungId))
+                {
+                    return start;
+                }
+
+                start += fromBody ? rung.BodyCompiledInstructions.Count
+                    : rung.CompiledInstructionList != null && rung.CompiledInstructionList.Count > 0 ? rung.CompiledInstructionList.Count : rung.InstructionLines.Count;
+            }
+
+            return -1;
         }
 
         private static IlSection ToSection(ProgramOrganizationUnits pou)

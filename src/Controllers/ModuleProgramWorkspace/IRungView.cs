@@ -210,6 +210,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         void DisplayCompilationFailureMessage(bool forceDisplayMessage = false);
 
         /// <summary>
+        /// Displays the messages of the compilation of an online change the controller accepted.
+        /// </summary>
+        void DisplayCompilationModificationMessages();
+
+        /// <summary>
         /// Shows the error.
         /// </summary>
         /// <param name="message">The message.</param>

@@ -41,5 +41,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.IndexedFunctionBl
         int LastIndexInProgramInPlc(ProgramElementTypes fbType);
 
         int LastIndexInInstanceInPlc(ProgramElementTypes fbType);
+
+        /// <summary>
+        /// Gives the addresses of the user function block instances the rungs of the POU use.
+        /// </summary>
+        IEnumerable<string> ListUsedUdfbInstance(Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder.IlLadderController pouController);
     }
 }

@@ -264,6 +264,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.IndexedFunctionBl
             return -1;
         }
 
+        /// <summary>
+        /// <see cref="IIndexedFunctionBlockService.ListUsedUdfbInstance"/>
+        /// </summary>
+        public IEnumerable<string> ListUsedUdfbInstance(Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder.IlLadderController pouController)
+        {
+            var lines = pouController.Pou.RungEntities.SelectMany(r => r.InstructionLines).Select(l => (l.InstructionLine ?? string.Empty).Replace(" ", string.Empty)).ToList();
+            return _projectDescriptor.SoftwareConfiguration.UserDefineFunctionBlocks
+                .Where(u => lines.Any(l => l.Equals("BLK_UDFB" + u.UdfbIndex) || l.Contains(u.Address + ".")))
+                .Select(u => u.Address)
+                .ToList();
+        }
+
         #region - Initialization -
 
         /// <summary>

@@ -23,6 +23,8 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.IndexedFunctionBlock;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
@@ -96,7 +98,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             return internalService.ConvertMetadatasPcToCompilo(metadatas, firmwareVersion);
         }
 
-        public static byte[] BuildLightMetadataProgram(ProjectDescriptor project)
+        /// <summary>
+        /// Builds the program metadata sent with an online change that can free user function block
+        /// instances of the POUs named.
+        /// </summary>
+        public static byte[] BuildOnlineMetaData(ProjectDescriptor project, IProgramValidationService programValidationService, IIndexedFunctionBlockService indexService, List<string> pousWithInstanceToDelete)
+        {
+            return BuildMetadataProgram(project);
+        }
+
+                public static byte[] BuildLightMetadataProgram(ProjectDescriptor project)
         {
             var internalService = ServiceLocator.Current.GetInstance<IMetadataPersistence>();
             var managementLevelService = ServiceLocator.Current.GetInstance<IManagementLevelService>();

@@ -227,6 +227,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
         List<string> GetUdfbUnusedAddresses(UserFunctionPouController userFunctionPouController, IEnumerable<Guid> exludedRungIds);
 
         /// <summary>
+        /// Gets the unused addresses of a user function that are not among the given used instances
+        /// (none when there is no user function).
+        /// </summary>
+        List<string> GetUdfbUnusedAddresses(UserFunctionPouController userFunctionPouController, IEnumerable<string> usedUdfbInstances);
+
+        /// <summary>
         /// Gets unused UFBI addresses liste from a specified instaneID.
         /// </summary>
         /// <param name="modifiedRung">modified a rung (diff)</param>

@@ -85,6 +85,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
         }
 
         /// <summary>
+        /// <see cref="IProgramValidationService.GetUdfbUnusedAddresses(UserFunctionPouController, IEnumerable{string})"/>
+        /// </summary>
+        public List<string> GetUdfbUnusedAddresses(UserFunctionPouController userFunctionPouController, IEnumerable<string> usedUdfbInstances)
+        {
+            if (userFunctionPouController == null)
+            {
+                return new List<string>();
+            }
+
+            return GetUdfbUnusedAddresses(userFunctionPouController, new List<Guid>()).Where(a => !usedUdfbInstances.Contains(a)).ToList();
+        }
+
+        /// <summary>
         /// Gets unused udfb addresses
         /// </summary>
         /// <param name="modifiedRung">The modified rung</param>

@@ -5,6 +5,8 @@ using System.Linq;
 using System.ComponentModel;
 using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
+using JaldeMex.Automation.SoMachineBasic.Business.Commissioning.OnlineProject;
+using JaldeMex.Automation.SoMachineBasic.Common.Foundations;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
@@ -499,10 +501,204 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 // afterwards could otherwise leave the editor out of step with the running
                 // controller.
                 undoManager.ClearStack(); // We don't want the undo manager to interfere with online changes
-                // Operations are locked while the changes are applied; ApplyRungOnlineModifications
-                // unlocks them, or leaves the unlock to onCompletedAction.
+                int lastChangeIndex = -1;
+
+                BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+                worker.DoWork += (s, e) =>
+                    {
+                        IEnumerable<InstructionModification> changesToSend = changes;
+
+                        // When the rung to select afterwards belongs to another POU, the changes
+                        // are rewritten against that rung before they are sent.
+                        if (rungToSelect != null && rung.Pou.Id != rungToSelect.PouController.Pou.Id)
+                        {
+                            changesToSend = ChangeRungEntitiesForOtherRungOfChanges(changes, rungToSelect);
+                        }
+
+                        // Convert internal changes to general changes
+                        IEnumerable<IEntityOnlineChange> changesToApply = ConvertTempToEntityChanges(changesToSend).ToList();
+
+                        // A UDF delete change can remove unused UDFB instances on the controller.
+                        // Every program POU that could lose an instance is collected so that the
+                        // online metadata covers them. The edited POU is always included.
+                        bool sent;
+                        if (changesToApply.Any(x => x is UserFunctionDeleteOnlineChange))
+                        {
+                            // #93446 VT2 - New BA for online modifications: Remove addresses used and not set - Keep usefull ones
+                            // Case is handled above for instance UDFB and program UDFB
+                            // Remaining case is when a calling UDFB (a program or a UDFB) have a non empty UDFB instance which is not used in ladder.
+                            // In this case, it will be removed on plc and on controller side (even if not associated to any connector)
+
+                            List<string> listPouWithInstanceToDelete = new List<string>();
+                            listPouWithInstanceToDelete.Add(rung.PouController.Name);
+                            IEnumerable<string> listUsedUdfbInstance = null;
+
+                            foreach (ProgramOrganizationUnits pou in CurrentProject.SoftwareConfiguration.ProgramPous)
+                            {
+                                // A protected POU cannot be inspected, so it is always listed as
+                                // one whose instances may be deleted.
+                                if (pou.IsProtected)
+                                {
+                                    // Cannot check!!!
+                                    listPouWithInstanceToDelete.Add(pou.Name);
+                                }
+                                else
+                                {
+                                    // The used instance list is computed only once, on the first
+                                    // unprotected POU, and then reused for the rest.
+                                    if (listUsedUdfbInstance == null)
+                                    {
+                                        listUsedUdfbInstance = _indexService.ListUsedUdfbInstance(rung.PouController);
+                                    }
+
+                                    // Get other debug message reporting errors
+                                    List<string> instancesDeleted = _programValidationService.GetUdfbUnusedAddresses(
+                                        _programController.GetPouController(pou) as UserFunctionPouController,
+                                        listUsedUdfbInstance);
+                                    if (instancesDeleted.Any())
+                                    {
+                                        listPouWithInstanceToDelete.Add(pou.Name);
+                                    }
+                                }
+                            }
+
+                            worker.ReportProgress(20);
+
+                            sent = _codeGeneratorService.UpdateOnlineIlLadderRung(
+                                changesToApply,
+                                listUsedUdfbInstance.Any()
+                                    ? MetadatasHelper.BuildOnlineMetaData(CurrentProject, _programValidationService, _indexService, listPouWithInstanceToDelete)
+                                    : null,
+                                modifiedRungSize,
+                                _managementLevelService.GetCatalogVersionFromMntLevel(CurrentProject.ManagementLevel),
+                                true,
+                                rung.PouController.Name,
+                                rung.LocalId,
+                                out lastChangeIndex);
+                        }
+                        else
+                        {
+                            sent = _codeGeneratorService.UpdateOnlineIlLadderRung(
+                                changesToApply,
+                                null,
+                                modifiedRungSize,
+                                _managementLevelService.GetCatalogVersionFromMntLevel(CurrentProject.ManagementLevel),
+                                true,
+                                rung.PouController.Name,
+                                rung.LocalId,
+                                out lastChangeIndex);
+                        }
+
+                        var sendResult = new ActionResult();
+                        if (!sent)
+                        {
+                            sendResult.SetFailure(Event.RuntimeCallFailed, LocalizationResources.OnlineModification_ConfirmMessage_UnableToSend);
+                        }
+
+                        e.Result = sendResult;
+                    };
+                worker.RunWorkerCompleted += (sender, e) =>
+                    {
+                        // lastChangeIndex is written by the worker through its out argument and is
+                        // read here once the work has finished. AcceptOnlineChanges below relies
+                        // on this value.
+                        this._onlineChangelastChangeIndex = lastChangeIndex;
+                        UnhandledExceptionHeadlessManager.PerformedCatchOperation(
+                            "Send ladder changes: done",
+                            () =>
+                                {
+                                    UnlockOperation();
+                                    this.LogDebug(string.Format("<<< Send ladder changes End {0} >>>", rung.RungIndex));
+                                    var actionResult = new ActionResult();
+                                    if (e.Cancelled)
+                                    {
+                                        actionResult.SetFailure(Event.RuntimeCallFailed, LocalizationResources.ModificationsCancelledMessage);
+                                        AsyncHelper.TestActionResult(actionResult, false);
+                                    }
+                                    else
+                                    {
+                                        actionResult = e.Result as ActionResult;
+                                        AsyncHelper.TestActionResult(actionResult, false);
+                                        AsyncHelper.ExecuteActionInMainThread(
+                                            () =>
+                                                {
+                                                    // On failure the rung is flagged invalid and any
+                                                    // partial changes already applied by the runtime are
+                                                    // undone locally, so that the model keeps matching
+                                                    // the controller. The method returns before the
+                                                    // entity accepts the changes.
+                                                    if (!actionResult.Success)
+                                                    {
+                                                        rung.RungViewModel.HasPendingChanges = false;
+                                                        rung.RungViewModel.HasInvalidChanges = true;
+                                                        errorAlreadyDisplayed = true;
+                                                        rung.AttachedView.DisplayOnlineModificationErrors(((ITemporaryActionResult)actionResult).UserMessages);
+                                                        var updateRungErrorReporter = ServiceLocator.Current.GetInstance<JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleOnlineDebugging.IUpdateRungErrorReporter>();
+                                                        updateRungErrorReporter.DisplayOnlineModificationErrors();
+
+                                                        // Undo all partial modifications done by run time
+                                                        ServiceLocator.Current.GetInstance<JaldeMex.Automation.SoMachineBasic.Business.Services.IModelUpdaterService>().UndoLocally(rung.PouController.Pou.Id);
+                                                        return;
+                                                    }
+
+                                                    // This point is reached only after a successful
+                                                    // send. The rung is marked as having online changes
+                                                    // and is recorded both in the updater's list and in
+                                                    // the local list of modified rungs.
+                                                    rung.Entity.HasOnlineChanges = true;
+
+                                                    ILadderRungModelUpdater ladderRungModelUpdater = _modelUpdaterServicePlugin.Services.FirstOrDefault() as ILadderRungModelUpdater;
+                                                    if (ladderRungModelUpdater != null)
+                                                    {
+                                                        ladderRungModelUpdater.RungsOnLocalModifications.Add(Tuple.Create(rung.PouController.Pou.Id, rung.LocalId));
+                                                        listModifiedRungs.Add(Tuple.Create(rung.PouController.Pou.Id, rung.LocalId));
+                                                    }
+
+                                                    RungEntity idlLadderRung = rung.Entity;
+                                                    idlLadderRung.AcceptOnlineChanges(lastChangeIndex);
+
+                                                    // After acceptance, the current lines become the new
+                                                    // baseline for pending change detection. The
+                                                    // compiled list is refilled from the accepted lines,
+                                                    // so that the next online diff starts from what the
+                                                    // controller now holds.
+                                                    rung.InitialInstructionLineList = CreateStringListWithInstructionLines(idlLadderRung.InstructionLines);
+                                                    rung.Entity.CompiledInstructionList.Clear();
+                                                    idlLadderRung.InstructionLines.ToList().ForEach(item => rung.Entity.CompiledInstructionList.Add(item.InstructionLine));
+                                                    UnSubscribeRungEntity(rung.Entity);
+                                                    SubscribeRungEntity(rung.Entity);
+                                                    rung.RungViewModel.HasInvalidChanges = false;
+                                                    rung.RungViewModel.HasPendingChanges = false;
+
+                                                    // The project holds an online change not backed up yet.
+                                                    CurrentProject.HasOnlineChange = true;
+                                                    CurrentProject.OnlineChangeSentNotBackup = true;
+                                                    if (rung.AttachedView != null)
+                                                    {
+                                                        rung.AttachedView.DisplayCompilationModificationMessages();
+                                                    }
+                                                });
+
+                                        // Indexes are committed only when the operation was not
+                                        // cancelled. A cancelled run leaves them uncommitted.
+                                        _indexService.CommitLastIndexes();
+                                    }
+
+                                    if (onCompletedAction != null)
+                                    {
+                                        AsyncHelper.ExecuteActionInMainThread(onCompletedAction, true);
+                                    }
+                                });
+                    };
+
+                worker.ProgressChanged +=
+                    (s, e) => this.UpdateProgress(new ProgressChangeEventArgs(e.ProgressPercentage, ProgressMode.Normal));
+
+                // Operations are locked while the worker runs. The completed handler unlocks them
+                // on every path, whether the send failed, succeeded or was cancelled.
                 LockOperation(true);
-                ApplyRungOnlineModifications(rung, newIlProgram, rungToSelect, onCompletedAction, changes, modifiedRungSize);
+                // Start the asynchronous operation.
+                worker.RunWorkerAsync();
             }
             else
             {

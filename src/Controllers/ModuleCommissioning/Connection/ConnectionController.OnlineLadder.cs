@@ -271,6 +271,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 }
             }
 
+            var validChanges = true;
+            var errorAlreadyDisplayed = false;
 
             var maxLabelUsed = ProjectDescriptorUtils.GetMaxLabelUsed(CurrentProject);
 
@@ -311,10 +313,123 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // The undo stack is cleared before the device is changed, because earlier local undo
             // frames no longer match the PLC program.
             ServiceLocator.Current.GetInstance<IUndoManager>().ClearStack();
-            // Operations are locked while the deletion is applied; ApplyPendingOnlineModifications
-            // runs the completion actions and unlocks them.
+            var lastChangeIndex = -1;
+
+            var worker = new System.ComponentModel.BackgroundWorker() { WorkerReportsProgress = true };
+            worker.DoWork += (s, e) =>
+                {
+                    if (validChanges)
+                    {
+                        // lastChangeIndex is passed by ref so the bridge can record how far it got
+                        // through the change list.
+                        var editResult = PlcBridgeProcedures.DeleteRungs(rung, changes, ref lastChangeIndex);
+                        if (editResult.Success)
+                        {
+                            e.Result = new { UpdatedPous = new List<BasePlcObject>(), ModifiedRungsToSend = rung.Entity };
+                        }
+                        else
+                        {
+                            e.Result = editResult.Status;
+                        }
+                    }
+                    else
+                    {
+                        e.Result = DeviceEditStatus.ApplicationInvalid;
+                    }
+                };
+            worker.RunWorkerCompleted += (s, e) =>
+                {
+                    // Unlocks the UI before handling the result, whether the change succeeded or
+                    // failed.
+                    UnlockOperation();
+
+                    var result = e.Result;
+                    // The worker returns either a DeviceEditStatus on failure or an anonymous
+                    // object on success. Any non-status result therefore counts as Success.
+                    var error = result is DeviceEditStatus ? (DeviceEditStatus)result : DeviceEditStatus.Success;
+                    // The success payload is an anonymous type, so its members are reached through
+                    // dynamic. The compiler cannot check the names UpdatedPous and
+                    // ModifiedRungsToSend, so they must match the DoWork lambda exactly.
+                    var successResult = result as dynamic;
+                    if (!(result is DeviceEditStatus))
+                    {
+                        var updatedPous = successResult.UpdatedPous as List<BasePlcObject>;
+
+                        ResetOnlineModifErrors();
+
+                        // The local program is updated only after the device accepted the change.
+                        // If this step fails, the change objects are never applied.
+                        bool succeeded = PlcBridgeProcedures.UpdateApplicationProgram(rung, successResult.ModifiedRungsToSend);
+                        if (succeeded)
+                        {
+                            if (rung.IsLadderSelected)
+                            {
+                                rung.RungViewModel.HasInvalidChanges = false;
+                                rung.RungViewModel.HasInvalidPlcChanges = false;
+                                rung.RungViewModel.HasPendingChanges = false;
+                            }
+                            else
+                            {
+                                //Needed to rebuild the FB IL
+                                rung.BuildLadder(false, false);
+                                rung.ComputeElementsForViewModel();
+                                rung.UpdateInstructions(rung.GetInstructionsForViewModel());
+                            }
+
+                            // Refreshes the PLC index cache, because the indexes used by the
+                            // checks above may have changed.
+                            _indexService.CommitLastIndexes();
+
+                            MainController.DirtyService.RequestMonitorDirty();
+
+                            // The pause is applied when any updated POU is a user-defined
+                            // function block. In this path the list is always empty.
+                            if (updatedPous.Exists(p => p is UserDefineFunctionBlock))
+                            {
+                                JaldeMex.Automation.SoMachineBasic.Business.Services.ConnectionPollingService wpfAppStatusService = JaldeMex.Automation.SoMachineBasic.Business.Services.ConnectionPollingService.Instance;
+                                if (wpfAppStatusService != null)
+                                {
+                                    wpfAppStatusService.PauseRefreshSignal = true;
+                                    new Thread(() =>
+                                    {
+                                        // Keeps the status service's signal refresh paused for
+                                        // three seconds after the online change before letting it
+                                        // resume. The sleep runs on a separate thread so the UI
+                                        // thread is not blocked.
+                                        Thread.Sleep(3000);
+                                        wpfAppStatusService.PauseRefreshSignal = false;
+                                    }).Start();
+                                }
+                            }
+
+                            // The rung is removed from the local program (and what else the caller
+                            // asked for) once the controller holds the change.
+                            foreach (var action in onCompletedActions)
+                            {
+                                AsyncHelper.ExecuteActionInMainThread(action, true);
+                            }
+                        }
+                        else
+                        {
+                            ShowOnlineChangeConfirmationDialog(
+                                OnlineModificationEditErrors.UnableToSend,
+                                LocalizationResources.OnlineModification_ConfirmMessage_UnableToSend);
+                        }
+                    }
+                    else if (error == DeviceEditStatus.ApplicationInvalid)
+                    {
+                        rung.RungViewModel.HasInvalidChanges = true;
+                        _debugMessageService.AddOnlineModifErrorsMessage();
+                    }
+                    else
+                    {
+                        rung.RungViewModel.HasInvalidPlcChanges = true;
+                        ShowOnlineChangeConfirmationDialog(GetOnlineModificationEditErrorsFromStatus(error));
+                    }
+                };
+            worker.ProgressChanged += (s, e) => UpdateProgress(new ProgressChangeEventArgs(e.ProgressPercentage));
             LockOperation(true);
-            ApplyPendingOnlineModifications(rung, changes, modifiedRungSize, onCompletedActions);
+            worker.RunWorkerAsync();
         }
 
         public void AddRungOnlineModifErrors()
