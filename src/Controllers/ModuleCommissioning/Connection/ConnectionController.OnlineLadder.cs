@@ -408,6 +408,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                             {
                                 AsyncHelper.ExecuteActionInMainThread(action, true);
                             }
+
+                            AnalyseMetadataSynchronization();
                         }
                         else
                         {
