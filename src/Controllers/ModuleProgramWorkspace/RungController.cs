@@ -7,6 +7,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings.Ladder;
+using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Collections;
@@ -64,6 +65,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private double _rungHeight;
         private bool _isDisposed;
         private bool _bigFont;
+        private IInstructionParserEngine _instructionParserEngine;
 
         #endregion
 
@@ -136,6 +138,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 _displaySymbols = pouController.DisplaySymbols;
                 _displayComments = pouController.DisplayComments;
+            }
+
+            // A rung of the program (not a static copy) is known to the parser engine, which keeps its multi-function-block handler.
+            if (!_isStaticController)
+            {
+                _instructionParserEngine = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IInstructionParserEngine>();
+                _instructionParserEngine.RegisterRungController(this);
             }
 
             BuildLadder(validate, false);
@@ -640,6 +649,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             foreach (InstructionLineViewModel line in _instructionLines)
             {
                 UnregisterInstructionLine(line);
+            }
+            if (_instructionParserEngine != null)
+            {
+                _instructionParserEngine.UnRegisterRungController(this);
+                _instructionParserEngine = null;
             }
         }
 
