@@ -65,7 +65,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 			var outputRowItems = new List<LadderElementViewModel> { sibling };
 
 			// Next incremental search for the output support
-			IncrementalRightSearch(convertedElements, outputRowItems, sibling, Connections.Right, false, writeTempAddress);
+			IncrementalRightSearch(convertedElements, outputRowItems, sibling, Connections.Left, false, writeTempAddress);
 
 			var outputCoordinates = new List<Point>();
 

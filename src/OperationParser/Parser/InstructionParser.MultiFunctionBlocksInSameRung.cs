@@ -89,6 +89,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser {
 			{ ManagementLevel.FL5, MultiFbBoundsSteps[0]},
 			{ ManagementLevel.FL6, MultiFbBoundsSteps[0]},
 			{ ManagementLevel.FL7, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel33, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel41, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel51, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel61, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel62, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel101, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel102, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel110, MultiFbBoundsSteps[0]},
+			{ ManagementLevel.ManagementLevel120, MultiFbBoundsSteps[0]},
 			
 		};
 

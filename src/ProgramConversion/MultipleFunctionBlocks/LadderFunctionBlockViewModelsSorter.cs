@@ -238,13 +238,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 allItems,
                                 hierarchyRight,
                                 e,
-                                Connections.Right,
+                                Connections.Left,
                                 false, false);
                             ProgramConverter.IncrementalRightSearch(
                                 allItems,
                                 hierarchyRightAllParallal,
                                 e,
-                                Connections.Right,
+                                Connections.Left,
                                 true, false);
                         }
 
