@@ -96,8 +96,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         DownUp = 16,
         /// <summary>DownwardFlow.</summary>
         DownwardFlow = 32,
-        /// <summary>Ending.</summary>
-        Ending = 64,
+        /// <summary>Same as Right: the link a branch walk follows to the next cell on the row.</summary>
+        Ending = Right,
         /// <summary>ExecutionControlFlow.</summary>
         ExecutionControlFlow = 128,
         /// <summary>FirstConnectionPresent.</summary>
@@ -112,8 +112,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         InputOrLowerInput = 4096,
         /// <summary>InputOutput.</summary>
         InputOutput = 8192,
-        /// <summary>IsLastValidatedRung.</summary>
-        IsLastValidatedRung = 16384,
+        /// <summary>Same as Left: an action drawn from IL is joined on its left, as every ordinary element is.</summary>
+        IsLastValidatedRung = Left,
         /// <summary>LeftAbove.</summary>
         LeftAbove = 32768,
         /// <summary>LeftBelow.</summary>
@@ -146,8 +146,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         SecondConnectionPresent = 536870912,
         /// <summary>SignalFlow.</summary>
         SignalFlow = 1073741824,
-        /// <summary>Starting.</summary>
-        Starting = 2147483648,
+        /// <summary>Same as Up: the link a branch walk follows to the cell above.</summary>
+        Starting = Up,
         /// <summary>ThirdConnectionPresent.</summary>
         ThirdConnectionPresent = 4294967296,
         /// <summary>TypeForAll.</summary>

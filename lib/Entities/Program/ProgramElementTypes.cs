@@ -697,8 +697,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         GreaterOrEqual = 227,
         /// <summary>GreaterThan.</summary>
         GreaterThan = 228,
-        /// <summary>HidingVariable.</summary>
-        HidingVariable = 229,
+        /// <summary>Same as NormallyOpenContact: the contact that reads a multi-function-block temp variable.</summary>
+        HidingVariable = NormallyOpenContact,
         /// <summary>HorizontalConnectorClosed.</summary>
         HorizontalConnectorClosed = 230,
         /// <summary>HorizontalSelector.</summary>
@@ -933,8 +933,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         McWriteParameterPTO = 341,
         /// <summary>MotionTaskTableWait.</summary>
         MotionTaskTableWait = 342,
-        /// <summary>Move.</summary>
-        Move = 343,
+        /// <summary>Same as HorizontalConnector: the wire the multi-function-block merge moves or adds (its line follows its connections).</summary>
+        Move = HorizontalConnector,
         /// <summary>MoveAbsoluteConf.</summary>
         MoveAbsoluteConf = 344,
         /// <summary>MoveAdditiveConf.</summary>

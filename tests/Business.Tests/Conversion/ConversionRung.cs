@@ -15,14 +15,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
     internal static class ConversionRung
     {
         /// <summary>
-        /// Opens a new project and returns the controller of the rung of an 11-column ladder POU.
+        /// Opens a new project and returns the controller of the rung of an 11-column ladder POU; a controller that is
+        /// not static is made as the workspace makes it, and its rung registers in the services (drop it through its POU's UnsubscribeEvent).
         /// </summary>
-        public static RungController New()
+        public static RungController New(bool isStaticController = true)
         {
             OpenProject();
             var pou = new IlLadderPou("Conversion") { LanguageType = LanguageType.Ladder, ColumnCount = 11 };
             pou.RungEntities.Add(new RungEntity { IsLadderSelected = true });
-            return ((IlLadderController)PouController.Create(PouType.IlLadder, pou, null, true)).Rungs.Single();
+            return ((IlLadderController)PouController.Create(PouType.IlLadder, pou, null, isStaticController)).Rungs.Single();
         }
 
         /// <summary>
