@@ -1326,6 +1326,56 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>forLblelment.</summary>
         forLblelment = 536,
         /// <summary>lad_Discrete.</summary>
-        lad_Discrete = 537
+        lad_Discrete = 537,
+        /// <summary>McPowerPto (name of the mapping tree).</summary>
+        McPowerPto = Fb_McPowerPto,
+        /// <summary>McMoveVelocityPto (name of the mapping tree).</summary>
+        McMoveVelocityPto = Fb_McMoveVelocityPto,
+        /// <summary>McMoveRelativePto (name of the mapping tree).</summary>
+        McMoveRelativePto = Fb_McMoveRelativePto,
+        /// <summary>McMoveAbsolutePto (name of the mapping tree).</summary>
+        McMoveAbsolutePto = Fb_McMoveAbsolutePto,
+        /// <summary>McHomePto (name of the mapping tree).</summary>
+        McHomePto = Fb_McHomePto,
+        /// <summary>McSetPositionPto (name of the mapping tree).</summary>
+        McSetPositionPto = Fb_McSetPositionPto,
+        /// <summary>McStopPto (name of the mapping tree).</summary>
+        McStopPto = Fb_McStopPto,
+        /// <summary>McHaltPto (name of the mapping tree).</summary>
+        McHaltPto = Fb_McHaltPto,
+        /// <summary>McReadActualPositionPto (name of the mapping tree).</summary>
+        McReadActualPositionPto = Fb_McReadActualPositionPto,
+        /// <summary>McReadActualVelocityPto (name of the mapping tree).</summary>
+        McReadActualVelocityPto = Fb_McReadActualVelocityPto,
+        /// <summary>McReadStsPto (name of the mapping tree).</summary>
+        McReadStsPto = Fb_McReadStsPto,
+        /// <summary>McReadMotionStatePto (name of the mapping tree).</summary>
+        McReadMotionStatePto = Fb_McReadMotionStatePto,
+        /// <summary>McReadAxisErrorPto (name of the mapping tree).</summary>
+        McReadAxisErrorPto = Fb_McReadAxisErrorPto,
+        /// <summary>McResetPto (name of the mapping tree).</summary>
+        McResetPto = Fb_McResetPto,
+        /// <summary>McTouchProbePto (name of the mapping tree).</summary>
+        McTouchProbePto = Fb_McTouchProbePto,
+        /// <summary>McReadParameterPto (name of the mapping tree).</summary>
+        McReadParameterPto = Fb_McReadParameterPto,
+        /// <summary>McWriteParameterPto (name of the mapping tree).</summary>
+        McWriteParameterPto = Fb_McWriteParameterPto,
+        /// <summary>McJogAtv (name of the mapping tree).</summary>
+        McJogAtv = McJogAtvFunctionBlock,
+        /// <summary>McMoveVelAtv (name of the mapping tree).</summary>
+        McMoveVelAtv = McMoveVelAtvFunctionBlock,
+        /// <summary>McPowerAtv (name of the mapping tree).</summary>
+        McPowerAtv = McPowerAtvFunctionBlock,
+        /// <summary>McStopAtv (name of the mapping tree).</summary>
+        McStopAtv = McStopAtvFunctionBlock,
+        /// <summary>McResetAtv (name of the mapping tree).</summary>
+        McResetAtv = McResetAtvFunctionBlock,
+        /// <summary>McReadStatusAtv (name of the mapping tree).</summary>
+        McReadStatusAtv = McReadStatusAtvFunctionBlock,
+        /// <summary>McReadMotionStateAtv (name of the mapping tree).</summary>
+        McReadMotionStateAtv = McReadMotionStateAtvFunctionBlock,
+        /// <summary>DataLoggingBlock (name of the mapping tree).</summary>
+        DataLoggingBlock = DataLoggingFunctionBlock
     }
 }
