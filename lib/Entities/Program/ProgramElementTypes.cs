@@ -516,7 +516,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>DataLogging.</summary>
         DataLogging = 138,
         /// <summary>DataLoggingFunctionBlock.</summary>
-        DataLoggingFunctionBlock = 139,
+        DataLoggingFunctionBlock = DataLogging,
         /// <summary>Different.</summary>
         Different = 140,
         /// <summary>ET_CONV.</summary>
