@@ -5,7 +5,6 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Mapping.ViewModels.Pto;
 using JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
-using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Drive;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.Pto;
@@ -17,9 +16,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
     [Collection("Program")]
     public class MotionBlockTests : SuspendedValidation
     {
-        private static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, out ProjectDescriptor project, params IFunctionBlock[] blocks)
+        private static ProgramWorkspaceController ShowGrid(ProgramTreeItemType type, params IFunctionBlock[] blocks)
         {
-            project = TestProject.Open(prepare: p =>
+            TestProject.Open(prepare: p =>
             {
                 // A new project gets the highest functional level, as the main controller's new project does.
                 p.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
@@ -40,7 +39,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
         [Fact]
         public void HomeBlockOfAPulseOutputWithoutZPhaseIsRefusedThenAppliedAndCounted()
         {
-            var workspace = ShowGrid(ProgramTreeItemType.McHomePto, out ProjectDescriptor project,
+            var workspace = ShowGrid(ProgramTreeItemType.McHomePto,
                 new McHomePto { Index = 0 }, new McHomePto { Index = 1 }, new McStopPto { Index = 0 });
             var home = workspace.AllDataObjectsVm.OfType<McHomePtoViewModel>().First();
 
@@ -63,7 +62,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
         [Fact]
         public void JogDriveBlockRefusesAVelocityOutOfRangeAndAppliesAValidOne()
         {
-            var workspace = ShowGrid(ProgramTreeItemType.McJogAtv, out ProjectDescriptor project, new McJogAtv { Index = 0 });
+            var workspace = ShowGrid(ProgramTreeItemType.McJogAtv, new McJogAtv { Index = 0 });
             var jog = workspace.AllDataObjectsVm.OfType<McJogAtvViewModel>().Single();
 
             jog.Vel = "40000";
