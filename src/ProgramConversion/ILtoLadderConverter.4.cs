@@ -757,7 +757,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 ladderElements.RemoveAt(0);
                                 if (!ladderElements.Any(ld => ld.Row == row && ld.Column == matrixColumnsForCurrentLd - 1))
                                 {
-                                    ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 1, ProgramElementTypes.Link, string.Empty, Connections.Up | Connections.Right, ConversionFlag.Id));
+                                    // The row is wired from its logic to the link before the coil, as the other cases wire it.
+                                    for (var linkColumn = matrixColumnsForCurrentLd - 2; !ladderElements.Any(ld => ld.Row == row && ld.Column == linkColumn) && linkColumn >= column; linkColumn--)
+                                    {
+                                        ladderElements.Add(CreateLadderEntity(row, linkColumn, ProgramElementTypes.Link, string.Empty, Connections.Left | Connections.Right));
+                                    }
+                                    ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 1, ProgramElementTypes.Link, string.Empty, Connections.Up | Connections.Left | Connections.Right, ConversionFlag.Id));
                                 }
                                 else if (ladderElements.First(ld1 => ld1.Row == row && ld1.Column == matrixColumnsForCurrentLd - 1).ElementType == ProgramElementTypes.Null)
                                 {

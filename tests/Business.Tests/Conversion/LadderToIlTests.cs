@@ -33,6 +33,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(new[] { "LD %M0", "OR %M2", "ANDN %M1", "ST %M3" }, result.Instructions.Select(i => i.Instruction));
         }
 
+        [Fact]
+        public void AContactWiredToACoilConvertsWithTheRoundTripGraphCheckAsTheOnlineSendConvertsIt()
+        {
+            RungController rung = ConversionRung.New();
+            var drawn = Enumerable.Range(1, 9).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null)).ToList();
+            drawn.Add(Cell(ProgramElementTypes.ContactNO, 0, "%M0"));
+            drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M1"));
+
+            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung);
+
+            Assert.Empty(result.Errors.Select(e => e.Message));
+            Assert.Equal(new[] { "LD %M0", "ST %M1" }, result.Instructions.Select(i => i.Instruction));
+        }
+
         private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, Connections connections = Through, int row = 0)
         {
             return new LadderEntity { ElementType = type, Row = row, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = connections };
