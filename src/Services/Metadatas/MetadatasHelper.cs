@@ -107,7 +107,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             return BuildMetadataProgram(project);
         }
 
-                public static byte[] BuildLightMetadataProgram(ProjectDescriptor project)
+        public static byte[] BuildLightMetadataProgram(ProjectDescriptor project)
         {
             var internalService = ServiceLocator.Current.GetInstance<IMetadataPersistence>();
             var managementLevelService = ServiceLocator.Current.GetInstance<IManagementLevelService>();
