@@ -595,8 +595,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                         loadFound = false;
                         var fbName = GetBlockName(Utils.FormatInstruction(cleanedOriginInstruction), rungController);
                         // A null result means the name is not a predefined FB. In that case it is
-                        // handled below as a user-defined FB.
+                        // handled below as a classic block or a user-defined FB.
                         var functionBlock = FunctionBlockFactoryManager.Instance.CreateSingle(fbName);
+                        // The classic blocks (%TM, %C, %R …) are known by the instruction factory registered under their base address.
+                        var classicBlock = ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().AllRegisteredFunctionBlockInstructions.FirstOrDefault(fb => fb.BaseAddress == fbName.TrimEnd("0123456789".ToCharArray()) && fb.ProgramElementType != ProgramElementTypes.UserDefineFunctionBlock && fb.ProgramElementType != ProgramElementTypes.InstanceUserDefineFunctionBlock);
 
                         // Check if we have a predefined fb
                         if (functionBlock != null)
@@ -618,6 +620,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                                 OrderedFbOutputs.Add("LD " + fbOutput.VisibleName.ToUpperInvariant());
                             }
 
+                            blockNames.Add(fbName);
+                        }
+                        else if (classicBlock != null)
+                        {
+                            OrderedFbInputs = classicBlock.Inputs.Select(input => input.ToUpperInvariant()).ToList();
+                            OrderedFbOutputs = classicBlock.Outputs.Select(output => "LD " + output.ToUpperInvariant()).ToList();
                             blockNames.Add(fbName);
                         }
 

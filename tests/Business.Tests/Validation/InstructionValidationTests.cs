@@ -100,12 +100,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
         [Fact]
         public void BlockWithAnUnconnectedInputIsOnlyAWarning()
         {
-            var lines = new List<string> { "BLK %TM0", "LD %I0.0", "IN", "OUT_BLK", "LD Q", "ST %Q0.0", "END_BLK" };
+            var lines = new List<string> { "BLK %TM0", "LD %I0.0", "OUT_BLK", "LD Q", "ST %Q0.0", "END_BLK" };
             RungController rung = ValidationRung.NewIlRung(lines.ToArray());
 
             var messages = InstructionValidator.IsValidInstructionList(lines, rung);
 
-            Assert.Equal(new[] { MessageLevel.Warning }, messages.Select(m => m.Level).ToArray());
+            Assert.Equal(new[] { MessageLevel.Warning, MessageLevel.Warning }, messages.Select(m => m.Level).ToArray());
         }
         [Fact]
         public void LineWithSymbolsIsShownWithSymbolsOrWithAddresses()

@@ -29,7 +29,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             var swapped = InstructionValidator.IsValidInstructionList(MultiFb(temp, "IN", "LD " + temp), rung);
 
             Assert.DoesNotContain(valid, m => m.Level == MessageLevel.Error);
-            Assert.Equal(new[] { "A block cannot follow a load instruction." }, swapped.Where(m => m.Level == MessageLevel.Error).Select(m => m.Message).ToArray());
+            Assert.Equal(new[] { "A block cannot follow a load instruction.", "A function block input needs a load instruction." }, swapped.Where(m => m.Level == MessageLevel.Error).Select(m => m.Message).ToArray());
         }
 
         private static List<string> MultiFb(string temp, string secondBlockLine1, string secondBlockLine2)
