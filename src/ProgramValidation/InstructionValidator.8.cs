@@ -597,7 +597,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                         // A null result means the name is not a predefined FB. In that case it is
                         // handled below as a classic block or a user-defined FB.
                         var functionBlock = FunctionBlockFactoryManager.Instance.CreateSingle(fbName);
-                        // The classic blocks (%TM, %C, %R …) are known by the instruction factory registered under their base address.
+                        // The classic blocks (%TM, %C, %R …) are known by the instruction factory
+                        // registered under their base address.
                         var classicBlock = ServiceLocator.Current.GetInstance<IInstructionValidatorManager>().AllRegisteredFunctionBlockInstructions.FirstOrDefault(fb => fb.BaseAddress == fbName.TrimEnd("0123456789".ToCharArray()) && fb.ProgramElementType != ProgramElementTypes.UserDefineFunctionBlock && fb.ProgramElementType != ProgramElementTypes.InstanceUserDefineFunctionBlock);
 
                         // Check if we have a predefined fb
