@@ -42,6 +42,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             }
 
             Action uploadAction = null;
+            ProjectDescriptor plcProject = null;
             Action retrieveOldPlcAppCompatibilityAction = () =>
                                                           {
                                                               // The catalog that matches the project's management
@@ -70,6 +71,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                                                                                                                                   // only after the disconnect has completed.
                                                                                                                                                   UnlockOperation(true);
                                                                                                                                                   _versioningController.SubscribeAllEventHandlers();
+                                                                                                                                                  if (plcProject != null) AttachedView.DisplayPcAndPlcDifferences(CurrentProject, plcProject);
                                                                                                                                             });
                                                                                                                 },
                                                                                                                 null);
@@ -81,6 +83,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                                                                            {
                                                                                             UnlockOperation(true);
                                                                                             _versioningController.SubscribeAllEventHandlers();
+                                                                                            if (plcProject != null) AttachedView.DisplayPcAndPlcDifferences(CurrentProject, plcProject);
                                                                                             }
                                                                                );
                                                               }
@@ -88,14 +91,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
             
             
-            // The application is read from the controller, then the controller's catalogue is left and
-            // the controller disconnected.
+            // The application is read from the controller and rebuilt (on the main thread, while still
+            // connected and on the controller's catalogue) into a project of its own; then the catalogue
+            // is left, the controller disconnected and both projects shown side by side (main thread).
             uploadAction = () => _codeGeneratorService.BeginPlcToPcTransfert(
                 _versioningController.LevelPlcApplication,
                 iar =>
                 {
                     uploadTask = _codeGeneratorService.EndPlcToPcTransfert(iar);
                     AsyncHelper.TestActionResult(uploadTask);
+                    if (uploadTask.Success)
+                    {
+                        tempFile = new System.IO.FileInfo(System.IO.Path.GetTempFileName());
+                        plcProject = new ProjectDescriptor(false);
+                        AsyncHelper.ExecuteActionInMainThread(() => RestaureUploadedProjectForCompare(plcProject, tempFile, uploadTask, _versioningController.LevelPlcApplication));
+                        tempFile.Delete();
+                    }
                     retrieveOldPlcAppCompatibilityAction.Invoke();
                 },
                 null,
