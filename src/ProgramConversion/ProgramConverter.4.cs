@@ -18,7 +18,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             var row = entity.Row;
             var column = entity.Column;
             
-            if ((entity.ChosenConnection & Connections.NorthWest) == Connections.NorthWest)
+            if ((entity.ChosenConnection & Connections.Up) == Connections.Up)
             {
                 // Elements above are matched by their right edge, not their start column: an
                 // element of width 2 at column 3 ends at 5, so it matches an entity of width 1 at
@@ -37,12 +37,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                         foreach (var elementOnLeft in elementsOnLeft)
                         {
-                            elementOnLeft.ChosenConnection |= Connections.NorthEast;
+                            elementOnLeft.ChosenConnection |= Connections.Down;
                         }
                     }
                     else
                     {
-                        elementOnTop.ChosenConnection |= Connections.NorthEast;
+                        elementOnTop.ChosenConnection |= Connections.Down;
                     }
                 }
             }
