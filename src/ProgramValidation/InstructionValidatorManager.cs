@@ -447,6 +447,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             _staticLadderProgramElement.Add(ProgramElementTypes.NegatedCoil, new LadderProgramElement(ProgramElementTypes.NegatedCoil));
             _staticLadderProgramElement.Add(ProgramElementTypes.Set, new LadderProgramElement(ProgramElementTypes.Set));
             _staticLadderProgramElement.Add(ProgramElementTypes.Reset, new LadderProgramElement(ProgramElementTypes.Reset));
+            _staticLadderProgramElement.Add(ProgramElementTypes.CompareBlock, new LadderProgramElement(ProgramElementTypes.CompareBlock));
+            _staticLadderProgramElement.Add(ProgramElementTypes.OperateBlock, new LadderProgramElement(ProgramElementTypes.OperateBlock));
 
             _staticLadderProgramElement.Add(ProgramElementTypes.CalEnd, new LadderProgramElement(ProgramElementTypes.CalEnd));
             _staticLadderProgramElement.Add(ProgramElementTypes.Jmpend, new LadderProgramElement(ProgramElementTypes.Jmpend));

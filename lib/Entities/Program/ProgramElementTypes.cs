@@ -1131,8 +1131,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartBlockRisingXor = 439,
         /// <summary>StartBlockXor.</summary>
         StartBlockXor = 440,
-        /// <summary>StartComparison.</summary>
-        StartComparison = 441,
+        /// <summary>Same as CompareBlock.</summary>
+        StartComparison = CompareBlock,
         /// <summary>StartEnd.</summary>
         StartEnd = 442,
         /// <summary>StartEndC.</summary>
@@ -1163,8 +1163,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartJump = 455,
         /// <summary>StartJumpN.</summary>
         StartJumpN = 456,
-        /// <summary>StartOperation.</summary>
-        StartOperation = 457,
+        /// <summary>Same as OperateBlock.</summary>
+        StartOperation = OperateBlock,
         /// <summary>Same as Coil.</summary>
         StartOutput = Coil,
         /// <summary>Same as NegatedCoil.</summary>
