@@ -50,6 +50,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         /// <summary>Columns an element of the kind takes.</summary>
         public static int GetWidth(this ProgramElementTypes elementType)
         {
+            if (elementType == ProgramElementTypes.None)
+            {
+                return 0;
+            }
             return WideBlocks.Contains(elementType) || IsFunctionBlock(elementType) ? BlockWidth : 1;
         }
 
