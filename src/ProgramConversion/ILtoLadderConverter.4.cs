@@ -575,11 +575,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             matrixColumnsForCurrentLd = column + addedColumn + 1;
                         }
 
-                        // This placeholder has no row or column set. It stays in the returned list
+                        // This placeholder sits at row 0, column 0, made as the assignment case makes it
+                        // (with a name, which the overlap pass hands to the element factory). It stays in the returned list
                         // and is only one entry, because Distinct runs at the end. Because it
                         // comes first, the later Last() searches never land on it unless nothing
                         // else matches.
-                        ladderElements.Insert(0, new LadderEntity() { ElementType = ProgramElementTypes.Null, Descriptor = string.Empty });
+                        ladderElements.Insert(0, CreateLadderEntity(0, 0, ProgramElementTypes.Null, string.Empty, Connections.None, ConversionFlag.None));
 
                         var shiftToBeDone = 0;
                         // The closing link depends on the last non-link element. Last() throws if
@@ -622,6 +623,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 // Avoids the addition of the same element to the LdList
                                 if (!ladderElements.Any(ld => ld.Row == row && ld.Column == matrixColumnsForCurrentLd - 2 + shiftToBeDone))
                                 {
+                                    // The row is wired from its logic to the link before the output, as the ST case wires it.
+                                    for (var linkColumn = matrixColumnsForCurrentLd - 3 + shiftToBeDone; !ladderElements.Any(ld => ld.Row == row && ld.Column == linkColumn) && linkColumn >= column; linkColumn--)
+                                    {
+                                        ladderElements.Add(CreateLadderEntity(row, linkColumn, ProgramElementTypes.Link, string.Empty, Connections.Left | Connections.Right));
+                                    }
                                     ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 2 + shiftToBeDone, ProgramElementTypes.Link, string.Empty, Connections.Up | Connections.Right, ConversionFlag.Id));
                                 }
                                 else
