@@ -46,7 +46,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks
         /// <summary>
         /// Names of the input pins of the block type.
         /// </summary>
-        public static readonly IList<string> HighSpeedCounterInputs = Names("IN_EN", "IN_SYNC", "S", "R");
+        public static readonly IList<string> HighSpeedCounterInputs = Names("IN", "S");
 
         /// <summary>
         /// Names of the output pins of the block type.
