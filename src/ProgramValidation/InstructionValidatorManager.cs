@@ -454,6 +454,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             _staticLadderProgramElement.Add(ProgramElementTypes.Jmpend, new LadderProgramElement(ProgramElementTypes.Jmpend));
             _staticLadderProgramElement.Add(ProgramElementTypes.Lbend, new LadderProgramElement(ProgramElementTypes.Lbend));
             _staticLadderProgramElement.Add(ProgramElementTypes.Horizontal, new LadderProgramElement(ProgramElementTypes.Horizontal));
+            _staticLadderProgramElement.Add(ProgramElementTypes.VerticalConnector, new LadderProgramElement(ProgramElementTypes.VerticalConnector));
 
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalUp, new LadderProgramElement(ProgramElementTypes.VerticalUp));
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalUpLeft, new LadderProgramElement(ProgramElementTypes.VerticalUpLeft));

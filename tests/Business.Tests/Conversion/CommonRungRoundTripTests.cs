@@ -30,10 +30,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(new[] { "BLK %TM0", "LD %M0", "IN", "OUT_BLK", "LD Q", "AND %M2", "ST %M1", "END_BLK" }, Convert(drawn));
         }
 
-        private static string[] Convert(List<LadderEntity> drawn)
+        [Fact]
+        public void AContactDrivingTwoCoilsInParallelConvertsToTwoStoresThroughItsVerticalWire()
+        {
+            // With the round-trip check off: IL to ladder draws the second coil's row from the left rail (open).
+            var drawn = Links(0, 1, 8);
+            drawn.Add(Cell(ProgramElementTypes.ContactNO, 0, 0, "%M0"));
+            drawn.Add(Cell(ProgramElementTypes.HorizontalConnector, 0, 9, null, Through | Connections.Down));
+            drawn.Add(Cell(ProgramElementTypes.Coil, 0, 10, "%M1"));
+            drawn.Add(Cell(ProgramElementTypes.VerticalConnector, 1, 9, null, Connections.Up | Connections.Right));
+            drawn.Add(Cell(ProgramElementTypes.Coil, 1, 10, "%M2"));
+
+            Assert.Equal(new[] { "LD %M0", "ST %M1", "ST %M2" }, Convert(drawn, false));
+        }
+
+        private static string[] Convert(List<LadderEntity> drawn, bool roundTripCheck = true)
         {
             RungController rung = ConversionRung.New();
-            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung);
+            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, roundTripCheck, roundTripCheck);
             Assert.Empty(result.Errors.Select(e => e.Message));
             return result.Instructions.Select(i => i.Instruction.Trim()).ToArray();
         }
