@@ -669,12 +669,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                                     SubscribeRungEntity(rung.Entity);
                                                     rung.RungViewModel.HasInvalidChanges = false;
                                                     rung.RungViewModel.HasPendingChanges = false;
-                                                    rung.PouController.GenerateBodyCode();
+                                                    PlcBridgeProcedures.UpdateApplicationProgram(rung, idlLadderRung);
                                                     AnalyseMetadataSynchronization();
-
-                                                    // The project holds an online change not backed up yet.
-                                                    CurrentProject.HasOnlineChange = true;
-                                                    CurrentProject.OnlineChangeSentNotBackup = true;
                                                     if (rung.AttachedView != null)
                                                     {
                                                         rung.AttachedView.DisplayCompilationModificationMessages();
