@@ -175,18 +175,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
                 return;
             }
 
-            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (PropertyInfo property in SerializedProperties(GetType()).Where(p => p.DeclaringType.IsInstanceOfType(source)))
             {
-                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0
-                    || property.GetSetMethod() == null
-                    || property.IsDefined(typeof(XmlIgnoreAttribute), true)
-                    || !property.DeclaringType.IsInstanceOfType(source))
-                {
-                    continue;
-                }
-
                 property.SetValue(this, property.GetValue(source, null), null);
             }
+        }
+
+        /// <summary>
+        /// Gives the public properties of <paramref name="type"/> that are read and set when it is
+        /// serialized (no indexer, none marked <see cref="XmlIgnoreAttribute"/>).
+        /// </summary>
+        internal static IEnumerable<PropertyInfo> SerializedProperties(Type type)
+        {
+            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(property => property.CanRead && property.CanWrite && property.GetSetMethod() != null
+                    && property.GetIndexParameters().Length == 0 && !property.IsDefined(typeof(XmlIgnoreAttribute), true));
         }
 
         #endregion

@@ -607,14 +607,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         /// </summary>
         private static void LoadInPlace(object target, object source)
         {
-            foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (PropertyInfo property in BaseEntity.SerializedProperties(target.GetType()))
             {
-                if (!property.CanRead || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0
-                    || property.IsDefined(typeof(XmlIgnoreAttribute), true))
-                {
-                    continue;
-                }
-
                 object current = property.GetValue(target, null);
                 object value = property.GetValue(source, null);
                 if (ReferenceEquals(current, value))
