@@ -17,9 +17,9 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Objects;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Xml;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
@@ -626,7 +626,7 @@ namespace Stubs.CodeGenerator
                         };
                         ar.ReportProgress(80);
                         _controller.Download(stored);
-                        _controller.Metadata = null;
+                        _controller.Metadata = _compiledMetadata == null ? null : (byte[])_compiledMetadata.Clone();
                         _controller.MetadataDesynchronized = true;
                         ar.ReportProgress(100);
                     }
@@ -661,7 +661,11 @@ namespace Stubs.CodeGenerator
             return End(asyncResult);
         }
 
-        /// <summary>Uploads the application: the result is the project that was downloaded.</summary>
+        /// <summary>
+        /// Uploads the application: the result is the metadata the controller keeps with it (compiled
+        /// with the application or downloaded after it), as metadata of the program; none kept gives
+        /// empty metadata.
+        /// </summary>
         public AsyncResultWithProgress<object> BeginPlcToPcTransfert(ManagementLevel level, AsyncCallback callback, object state, EventHandler<ProgressChangeEventArgs> progressChanged)
         {
             return Run(callback, state, progressChanged, (ar, result) =>
@@ -674,14 +678,15 @@ namespace Stubs.CodeGenerator
                     }
 
                     ar.ReportProgress(50);
-                    var project = DeserializeProject(_controller.Application.Project);
-                    if (project == null)
+                    result.Result = _controller.Metadata == null
+                        ? new MetaDataEntity()
+                        : new MetadataPersistence(_serializerProvider).ConvertMetadatasCompiloToPc(_controller.Metadata);
+                    if (result.Result == null)
                     {
-                        Fail(result, NoApplicationError, "The application in the controller can't be read back");
+                        Fail(result, NoApplicationError, "The metadata in the controller can't be read back");
                         return;
                     }
 
-                    result.Result = project;
                     ar.ReportProgress(100);
                 }
             });
@@ -1600,18 +1605,6 @@ namespace Stubs.CodeGenerator
 
                 return stream.ToArray();
             }
-        }
-
-        private ProjectDescriptor DeserializeProject(byte[] project)
-        {
-            var adapter = _serializerProvider.GetSerializerAdapter(typeof(ProjectDescriptor), null, false);
-            using (var reader = new XmlTextReaderSecure(new MemoryStream(project)))
-            {
-                reader.MoveToContent();
-                adapter.ReadXml(reader);
-            }
-
-            return adapter.Value as ProjectDescriptor;
         }
 
         private void WriteApplicationFile(string path)
