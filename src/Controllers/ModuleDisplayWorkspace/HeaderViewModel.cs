@@ -4,6 +4,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Display;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels;
 using System.ComponentModel;
 using System.Windows;
 using System.Dynamic;
@@ -134,6 +135,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     if (_isLabel.Value)
                     {
                         _titleViewModel.TypeContent = ContentType.ContentLabel;
+                        ((LabelTextViewModel)_titleViewModel.DataObject).SetLabelValidationContext(UserLabelValidationContext.Title);
                         ((LabelTextViewModel)_titleViewModel.DataObject).Label = _titleProperty.Value;
                     }
                     else
@@ -157,7 +159,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 {
                     if (_isLabel.Value)
                     {
-                        _titleViewModel.DataObject = new LabelTextViewModel(_titleProperty.Value);
+                        var title = new LabelTextViewModel(_titleProperty.Value);
+                        title.SetLabelValidationContext(UserLabelValidationContext.Title);
+                        _titleViewModel.DataObject = title;
                     }
                     else
                     {
