@@ -21,7 +21,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // taken by a lower one.
             for (var inputIndex = functionBlock.Inputs.Count - 1; inputIndex >= 0; inputIndex--)
             {
-                var inputBranchItem = GetFunctionBlockInputRowItems(sourceItems, blockColumn, blockRow + inputIndex);
+                var inputBranchItem = GetFunctionBlocksInputRowItems(sourceItems, blockColumn, blockRow + inputIndex, false);
                 foreach (var item in inputBranchItem)
                 {
                     sourceItems.Remove(item);
@@ -60,7 +60,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // inputs.
             foreach (var compliantItem in compliantItems.OrderByDescending(i => i.Row))
             {
-                var branchItems = GetFunctionBlockInputRowItems(sourceItems, compliantItem.Column, compliantItem.Row);
+                var branchItems = GetFunctionBlocksInputRowItems(sourceItems, compliantItem.Column, compliantItem.Row, false);
                 branchItems.Add(compliantItem);
                 foreach (var item in branchItems)
                 {
@@ -89,10 +89,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             }
 
             var row = inputRow;
-            // The walk starts at the block's own column and moves left by element widths. It ends
-            // after column 0 or at the first empty cell.
+            // The walk starts at the block's own column and moves left by element widths. It stops
+            // at column 0 or at the first empty cell.
             var col = blockColumn;
-            while (col >= 0)
+            while (col > 0)
             {
                 var currentItem = items.FirstOrDefault(i => i.Row == row && i.Column == col);
                 if (currentItem == null)

@@ -199,7 +199,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // descriptor would make Add throw.
             foreach (var coil in coils.OrderByDescending(i => i.Row))
             {
-                var blockInputItems = GetFunctionBlockInputRowItems(allItems, coil.Column, coil.Row);
+                var blockInputItems = GetFunctionBlocksInputRowItems(allItems, coil.Column, coil.Row, true);
                 blockInputItems.Add(coil);
                 foreach (var blockInputItem in blockInputItems)
                 {
