@@ -758,17 +758,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             case ProgramElementTypes.FunctionBlockNegatedOutput:
                             case ProgramElementTypes.UserFunctionBlock:
                             case ProgramElementTypes.UserFunction:
+                            case ProgramElementTypes.Coil:
+                            case ProgramElementTypes.NegatedCoil:
+                            case ProgramElementTypes.SetCoil:
+                            case ProgramElementTypes.ResetCoil:
                                 // The sentinel is removed before any search, so it never counts as
                                 // an occupied cell at row 0, column 0.
                                 ladderElements.RemoveAt(0);
                                 if (!ladderElements.Any(ld => ld.Row == row && ld.Column == matrixColumnsForCurrentLd - 1))
                                 {
-                                    // The row is wired from its logic to the link before the coil, as the other cases wire it.
-                                    for (var linkColumn = matrixColumnsForCurrentLd - 2; !ladderElements.Any(ld => ld.Row == row && ld.Column == linkColumn) && linkColumn >= column; linkColumn--)
+                                    // The row is wired from its logic to the link before the coil, as the other cases wire it; a coil
+                                    // after a coil gets only the editor's vertical wire, joined up to the link before the coil above.
+                                    var afterCoil = ProgramElementTypeHelper.IsAction(lastElementType);
+                                    for (var linkColumn = matrixColumnsForCurrentLd - 2; !afterCoil && !ladderElements.Any(ld => ld.Row == row && ld.Column == linkColumn) && linkColumn >= column; linkColumn--)
                                     {
                                         ladderElements.Add(CreateLadderEntity(row, linkColumn, ProgramElementTypes.Link, string.Empty, Connections.Left | Connections.Right));
                                     }
-                                    ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 1, ProgramElementTypes.Link, string.Empty, Connections.Up | Connections.Left | Connections.Right, ConversionFlag.Id));
+                                    ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 1, afterCoil ? ProgramElementTypes.VerticalConnector : ProgramElementTypes.Link, string.Empty, afterCoil ? Connections.Up | Connections.Right : Connections.Left | Connections.Right, ConversionFlag.Id));
                                 }
                                 else if (ladderElements.First(ld1 => ld1.Row == row && ld1.Column == matrixColumnsForCurrentLd - 1).ElementType == ProgramElementTypes.Null)
                                 {

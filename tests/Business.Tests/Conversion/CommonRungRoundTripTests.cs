@@ -33,7 +33,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         [Fact]
         public void AContactDrivingTwoCoilsInParallelConvertsToTwoStoresThroughItsVerticalWire()
         {
-            // With the round-trip check off: IL to ladder draws the second coil's row from the left rail (open).
             var drawn = Links(0, 1, 8);
             drawn.Add(Cell(ProgramElementTypes.ContactNO, 0, 0, "%M0"));
             drawn.Add(Cell(ProgramElementTypes.HorizontalConnector, 0, 9, null, Through | Connections.Down));
@@ -41,7 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             drawn.Add(Cell(ProgramElementTypes.VerticalConnector, 1, 9, null, Connections.Up | Connections.Right));
             drawn.Add(Cell(ProgramElementTypes.Coil, 1, 10, "%M2"));
 
-            Assert.Equal(new[] { "LD %M0", "ST %M1", "ST %M2" }, Convert(drawn, false));
+            Assert.Equal(new[] { "LD %M0", "ST %M1", "ST %M2" }, Convert(drawn));
         }
 
         private static string[] Convert(List<LadderEntity> drawn, bool roundTripCheck = true)
