@@ -441,7 +441,7 @@ namespace Stubs.CodeGenerator
             return End(asyncResult);
         }
 
-        /// <summary>Writes the compiled application (its IL sections) into a file of the directory.</summary>
+        /// <summary>Writes the compiled application (its IL sections) into the directory's binaryFile.dat, the file the cloud export reads.</summary>
         public AsyncResultWithProgress<object> BeginGenerateBinaryFile(string directory, AsyncCallback callback, object state)
         {
             return Run(callback, state, null, (ar, result) =>
@@ -450,8 +450,7 @@ namespace Stubs.CodeGenerator
                 {
                     if (RequireCompiled(result))
                     {
-                        string name = _openedProject == null || string.IsNullOrEmpty(_openedProject.Name) ? "Application" : _openedProject.Name;
-                        string path = Path.Combine(directory, name + ".app");
+                        string path = Path.Combine(directory, "binaryFile.dat");
                         WriteApplicationFile(path);
                         result.Result = path;
                         result.ExecutionMessages.Add(new CompilationError(0, ErrorLevel.Info, string.Format("Application written to {0}", path)));

@@ -1123,28 +1123,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         SimulatedCoil = 435,
         /// <summary>SourceStep.</summary>
         SourceStep = 436,
-        /// <summary>StartBlockFallingXor.</summary>
-        StartBlockFallingXor = 437,
-        /// <summary>StartBlockNXor.</summary>
-        StartBlockNXor = 438,
-        /// <summary>StartBlockRisingXor.</summary>
-        StartBlockRisingXor = 439,
-        /// <summary>StartBlockXor.</summary>
-        StartBlockXor = 440,
+        /// <summary>Same as Xorf.</summary>
+        StartBlockFallingXor = Xorf,
+        /// <summary>Same as Xorn.</summary>
+        StartBlockNXor = Xorn,
+        /// <summary>Same as Xorr.</summary>
+        StartBlockRisingXor = Xorr,
+        /// <summary>Same as Xor.</summary>
+        StartBlockXor = Xor,
         /// <summary>Same as CompareBlock.</summary>
         StartComparison = CompareBlock,
-        /// <summary>StartEnd.</summary>
-        StartEnd = 442,
-        /// <summary>StartEndC.</summary>
-        StartEndC = 443,
-        /// <summary>StartEndFor.</summary>
-        StartEndFor = 444,
-        /// <summary>StartEndST.</summary>
-        StartEndST = 445,
-        /// <summary>StartFalling.</summary>
-        StartFalling = 446,
-        /// <summary>StartInitInstance.</summary>
-        StartInitInstance = 447,
+        /// <summary>Same as End.</summary>
+        StartEnd = End,
+        /// <summary>Same as EndCn.</summary>
+        StartEndC = EndCn,
+        /// <summary>Same as EndFor.</summary>
+        StartEndFor = EndFor,
+        /// <summary>Same as EndTransition.</summary>
+        StartEndST = EndTransition,
+        /// <summary>Same as Falling.</summary>
+        StartFalling = Falling,
+        /// <summary>Same as InitInstances.</summary>
+        StartInitInstance = InitInstances,
         /// <summary>Same as NormallyOpenContact.</summary>
         StartInput = NormallyOpenContact,
         /// <summary>Same as FallingEdgeContact.</summary>
@@ -1153,16 +1153,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartInputNegated = NormallyClosedContact,
         /// <summary>Same as RisingEdgeContact.</summary>
         StartInputRising = RisingEdgeContact,
-        /// <summary>StartIo.</summary>
-        StartIo = 452,
-        /// <summary>StartIoD.</summary>
-        StartIoD = 453,
-        /// <summary>StartIsEqual.</summary>
-        StartIsEqual = 454,
-        /// <summary>StartJump.</summary>
-        StartJump = 455,
-        /// <summary>StartJumpN.</summary>
-        StartJumpN = 456,
+        /// <summary>Same as GrafcetTransitionCoil.</summary>
+        StartIo = GrafcetTransitionCoil,
+        /// <summary>Same as GrafcetDiagnosisTransitionCoil.</summary>
+        StartIoD = GrafcetDiagnosisTransitionCoil,
+        /// <summary>Same as Nomp.</summary>
+        StartIsEqual = Nomp,
+        /// <summary>Same as Jump.</summary>
+        StartJump = Jump,
+        /// <summary>Same as JUMPCN.</summary>
+        StartJumpN = JUMPCN,
         /// <summary>Same as OperateBlock.</summary>
         StartOperation = OperateBlock,
         /// <summary>Same as Coil.</summary>
@@ -1173,10 +1173,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartOutputReset = ResetCoil,
         /// <summary>Same as SetCoil.</summary>
         StartOutputSet = SetCoil,
-        /// <summary>StartRising.</summary>
-        StartRising = 462,
-        /// <summary>StartThen.</summary>
-        StartThen = 463,
+        /// <summary>Same as Rising.</summary>
+        StartRising = Rising,
+        /// <summary>Same as Then.</summary>
+        StartThen = Then,
         /// <summary>StartVerticalDashDot.</summary>
         StartVerticalDashDot = 464,
         /// <summary>StartVerticalLineDotted.</summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
@@ -23,6 +24,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
         {
             ProjectDescriptor project = TestProject.Open(prepare: p =>
             {
+                // A project always has a level (the metadata figures of the memory section read it).
+                p.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
                 p.SoftwareConfiguration.MastPous.Add(NewPou(1, "Start", "LD %I0.0", "ST %Q0.0"));
                 p.SoftwareConfiguration.MastPous.Add(NewPou(2, "Stop", "LD %I0.1", "ST %M5"));
             });
