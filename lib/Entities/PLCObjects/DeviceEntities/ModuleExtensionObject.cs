@@ -131,20 +131,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities
         }
 
         /// <summary>
-        /// Takes the module-level settings (functional mode, hold-up time) of another module.
-        /// </summary>
-        public void LightLoad(ModuleExtensionObject source)
-        {
-            if (source == null)
-            {
-                return;
-            }
-
-            DIOFunctionalMode = source.DIOFunctionalMode;
-            HoldupTime = source.HoldupTime;
-        }
-
-        /// <summary>
         /// Disposes the objects of this module that the replacing module does not carry on
         /// (compared by address).
         /// </summary>
