@@ -11,10 +11,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Foundation
         public void SymbolFindsItsAddressAndIsRefusedOnASecondAddress()
         {
             var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
-            var project = new ProjectDescriptor("Symbols", false);
-            project.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW0", Index = 0 });
-            project.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW1", Index = 1 });
-            context.CurrentProject.Load(project);
+            TestProject.Open(prepare: project =>
+            {
+                project.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW0", Index = 0 });
+                project.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW1", Index = 1 });
+            });
 
             Assert.True(context.PlcObjects.Associate("%MW0", "Speed", "line speed"));
             Assert.Equal("%MW0", context.PlcObjects.GetAddress("Speed"));

@@ -5,15 +5,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums
     /// </summary>
     public enum DIOFunctionalMode
     {
-        /// <summary>Standard mode.</summary>
+        /// <summary>Standard mode, the default of a module.</summary>
         Normal = 0,
-        /// <summary>Standard mode.</summary>
-        Independent = Normal,
+        /// <summary>Same as Normal: NPN or PNP source, the default of a module.</summary>
+        NPNOrPNPSource = Normal,
         /// <summary>Positive logic (sink inputs).</summary>
         PositiveLogic = 1,
         /// <summary>All channels used as inputs.</summary>
         Input = 2,
-        /// <summary>NPN or PNP source.</summary>
-        NPNOrPNPSource = 3
+        /// <summary>Outputs independent, with a hold-up time.</summary>
+        Independent = 3
     }
 }
