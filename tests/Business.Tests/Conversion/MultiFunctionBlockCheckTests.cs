@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
+{
+    /// <summary>
+    /// A rung with one block at the highest level (a new project's) takes the multi-function-block path; its IL, MULTIFB
+    /// lines included, passes the IL check of the conversion.
+    /// </summary>
+    [Collection("Program")]
+    public class MultiFunctionBlockCheckTests
+    {
+        [Fact]
+        public void ContactTimerCoilAtTheHighestLevelConvertsWithTheIlCheckOn()
+        {
+            RungController rung = ConversionRung.New(false);
+            try
+            {
+                TestStart.Container.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
+                var drawn = new List<LadderEntity> { Cell(ProgramElementTypes.ContactNO, 0, "%M0", string.Empty), Cell(ProgramElementTypes.TimerBlock, 1, "%TM0", "TIMER") };
+                drawn.AddRange(Enumerable.Range(3, 7).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null, string.Empty)));
+                drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M1", string.Empty));
+
+                ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, true, false);
+
+                string temp = TestStart.Container.GetInstance<IInstructionParserEngine>().GetMultiFbTempMemoryAddresses.First();
+                Assert.Empty(result.Errors.Select(e => e.Message));
+                Assert.Equal(new[] { "LD 1", "MULTIFB", "BLK %TM0", "LD 1", "AND %M0", "IN", "OUT_BLK", "LD Q", "ST " + temp, "END_BLK", "LD " + temp, "ST %M1", "MULTIFB" }, result.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+            }
+            finally
+            {
+                rung.PouController.UnsubscribeEvent();
+            }
+        }
+
+        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, string name)
+        {
+            return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = name, ChosenConnection = Connections.Left | Connections.Right };
+        }
+    }
+}
