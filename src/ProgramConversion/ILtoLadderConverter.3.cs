@@ -502,9 +502,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 }
                 else
                 {
-                    // These keyword tokens are added only when their regex matches. On a mismatch,
-                    // instructionIndex does not advance, so the outer loop repeats this token with
-                    // no limit.
+                    // These keyword tokens are added only when their regex matches. A token that
+                    // does not match is dropped, as unrecognised tokens are below.
                     if (instructionsArray[instructionIndex].StartsWith("RISING"))
                     {
                         if(InstructionConstants.RisingInstructionRegex.IsMatch(instructionsArray[instructionIndex]))
@@ -515,8 +514,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = string.Empty
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("FALLING"))
                     {
@@ -528,8 +527,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = string.Empty
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("IF"))
                     {
@@ -541,8 +540,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = string.Empty
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("THEN"))
                     {
@@ -554,8 +553,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = instructionsArray[instructionIndex]
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("ELSE"))
                     {
@@ -567,8 +566,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = string.Empty
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("ENDIF"))
                     {
@@ -580,8 +579,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = instructionsArray[instructionIndex]
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("FOR"))
                     {
@@ -593,8 +592,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = string.Empty
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else if (instructionsArray[instructionIndex].StartsWith("ENDFOR"))
                     {
@@ -606,8 +605,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                     Operator = instructionsArray[instructionIndex],
                                     Operand = instructionsArray[instructionIndex]
                                 });
-                            instructionIndex++;
                         }
+                        instructionIndex++;
                     }
                     else
                     {

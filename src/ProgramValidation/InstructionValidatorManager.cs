@@ -455,6 +455,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             _staticLadderProgramElement.Add(ProgramElementTypes.Lbend, new LadderProgramElement(ProgramElementTypes.Lbend));
             _staticLadderProgramElement.Add(ProgramElementTypes.Horizontal, new LadderProgramElement(ProgramElementTypes.Horizontal));
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalConnector, new LadderProgramElement(ProgramElementTypes.VerticalConnector));
+            foreach (ProgramElementTypes type in new[] { ProgramElementTypes.Xor, ProgramElementTypes.Xorr, ProgramElementTypes.Xorf, ProgramElementTypes.Xorn, ProgramElementTypes.Nomp, ProgramElementTypes.End, ProgramElementTypes.EndCn,
+                                                         ProgramElementTypes.EndTransition, ProgramElementTypes.Rising, ProgramElementTypes.Falling, ProgramElementTypes.JumpCN, ProgramElementTypes.JumpCNC })
+            {
+                _staticLadderProgramElement.Add(type, new LadderProgramElement(type));
+            }
 
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalUp, new LadderProgramElement(ProgramElementTypes.VerticalUp));
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalUpLeft, new LadderProgramElement(ProgramElementTypes.VerticalUpLeft));

@@ -343,8 +343,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         V_LINE_CONNECTION = 54,
         /// <summary>Not.</summary>
         Not = 55,
-        /// <summary>Same as Not.</summary>
-        NotOperator = Not,
+        /// <summary>Same as Nomp.</summary>
+        NotOperator = Nomp,
         /// <summary>Negation.</summary>
         Negation = 56,
         /// <summary>ACOS.</summary>
@@ -575,8 +575,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Equal = 166,
         /// <summary>ErrorNode.</summary>
         ErrorNode = 167,
-        /// <summary>ExclusifOrEdgeDetectionBoth.</summary>
-        ExclusifOrEdgeDetectionBoth = 168,
+        /// <summary>Same as Xorn.</summary>
+        ExclusifOrEdgeDetectionBoth = Xorn,
         /// <summary>ExtendedComparator.</summary>
         ExtendedComparator = 169,
         /// <summary>FBD_ADD.</summary>
@@ -623,10 +623,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         FallingEdgeDetectionZ = 190,
         /// <summary>FallingEdgeXorContact.</summary>
         FallingEdgeXorContact = 191,
-        /// <summary>FallingOperator.</summary>
-        FallingOperator = 192,
-        /// <summary>FallingTrigger.</summary>
-        FallingTrigger = 193,
+        /// <summary>Same as Falling.</summary>
+        FallingOperator = Falling,
+        /// <summary>Same as Falling.</summary>
+        FallingTrigger = Falling,
         /// <summary>False.</summary>
         False = 194,
         /// <summary>FbContact.</summary>
@@ -757,18 +757,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         InstanceUserDefineFunctionBlock = 257,
         /// <summary>InvertedPower.</summary>
         InvertedPower = 258,
-        /// <summary>JUMPCN.</summary>
-        JUMPCN = 259,
-        /// <summary>Same as JUMPCN.</summary>
-        JumpCN = JUMPCN,
+        /// <summary>JumpCN: the conditional jump, written JMPC.</summary>
+        JumpCN = 259,
         /// <summary>JUMP_TARGET.</summary>
         JUMP_TARGET = 260,
         /// <summary>Jmpend.</summary>
         Jmpend = 261,
         /// <summary>JumpBackward.</summary>
         JumpBackward = 262,
-        /// <summary>JumpCNC.</summary>
+        /// <summary>JumpCNC: the negated conditional jump, written JMPCN.</summary>
         JumpCNC = 263,
+        /// <summary>Same as JumpCNC.</summary>
+        JUMPCN = JumpCNC,
         /// <summary>KEYWORD_OUTPUT.</summary>
         KEYWORD_OUTPUT = 264,
         /// <summary>LClosedHorizontalButton.</summary>
@@ -1061,10 +1061,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         RisingEdgeDetectionZ = 405,
         /// <summary>RisingEdgeXorContact.</summary>
         RisingEdgeXorContact = 406,
-        /// <summary>RisingOperator.</summary>
-        RisingOperator = 407,
-        /// <summary>RisingTrigger.</summary>
-        RisingTrigger = 408,
+        /// <summary>Same as Rising.</summary>
+        RisingOperator = Rising,
+        /// <summary>Same as Rising.</summary>
+        RisingTrigger = Rising,
         /// <summary>Rotate.</summary>
         Rotate = 409,
         /// <summary>RtcFunctionBlock.</summary>
@@ -1159,10 +1159,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartIoD = GrafcetDiagnosisTransitionCoil,
         /// <summary>Same as Nomp.</summary>
         StartIsEqual = Nomp,
-        /// <summary>Same as Jump.</summary>
-        StartJump = Jump,
-        /// <summary>Same as JUMPCN.</summary>
-        StartJumpN = JUMPCN,
+        /// <summary>Same as JumpCN.</summary>
+        StartJump = JumpCN,
+        /// <summary>Same as JumpCNC.</summary>
+        StartJumpN = JumpCNC,
         /// <summary>Same as OperateBlock.</summary>
         StartOperation = OperateBlock,
         /// <summary>Same as Coil.</summary>

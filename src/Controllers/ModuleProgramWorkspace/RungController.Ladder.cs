@@ -151,7 +151,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     element = new LadderRisingOrFallingViewModel(entity, this, register);
                     break;
                 case ProgramElementTypes.Jump:
-                case ProgramElementTypes.JUMPCN:
+                case ProgramElementTypes.JumpCN:
                 case ProgramElementTypes.JumpCNC:
                 case ProgramElementTypes.Call:
                 case ProgramElementTypes.SubRoutine:

@@ -1,0 +1,40 @@
+using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using Xunit;
+
+namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
+{
+    /// <summary>
+    /// IL rungs with XOR, NOT, edge, end and jump instructions converted to ladder and back (the round-trip check on).
+    /// </summary>
+    [Collection("Program")]
+    public class IlInstructionRoundTripTests
+    {
+        [Fact]
+        public void XorNotEdgeEndAndJumpInstructionsComeBackFromLadderAsTheyWere()
+        {
+            RungController rung = ConversionRung.New();
+            // Edges need a functional level that supports them.
+            TestStart.Container.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel = ManagementLevel.ManagementLevel30;
+            string[][] rungs =
+            {
+                new[] { "LD %M0", "XOR %M1", "ST %M2" }, new[] { "LD %M0", "XORN %M1", "ST %M2" }, new[] { "LD %M0", "N", "ST %M2" },
+                new[] { "LD %M0", "RISING0", "ST %M2" }, new[] { "LD %M0", "FALLING0", "ST %M2" }, new[] { "LD %M0", "ENDC" },
+                new[] { "LD %M0", "ENDCN" }, new[] { "LD %M0", "JMPC %L1" }, new[] { "LD %M0", "JMPCN %L1" }
+            };
+
+            foreach (string[] il in rungs)
+            {
+                LadderConversionResult ladder = ProgramConverter.ConvertILToLadder(il, 11, false, null);
+                ILConversionResult back = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(ladder.LadderEntities.ToList(), false, true), 11, rung, true, true);
+
+                Assert.Empty(back.Errors.Select(e => e.Message));
+                Assert.Equal(il, back.Instructions.Select(i => i.Instruction.Trim()));
+            }
+        }
+    }
+}
