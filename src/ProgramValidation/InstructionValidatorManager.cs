@@ -456,7 +456,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             _staticLadderProgramElement.Add(ProgramElementTypes.Horizontal, new LadderProgramElement(ProgramElementTypes.Horizontal));
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalConnector, new LadderProgramElement(ProgramElementTypes.VerticalConnector));
             foreach (ProgramElementTypes type in new[] { ProgramElementTypes.Xor, ProgramElementTypes.Xorr, ProgramElementTypes.Xorf, ProgramElementTypes.Xorn, ProgramElementTypes.Nomp, ProgramElementTypes.End, ProgramElementTypes.EndCn,
-                                                         ProgramElementTypes.EndTransition, ProgramElementTypes.Rising, ProgramElementTypes.Falling, ProgramElementTypes.JumpCN, ProgramElementTypes.JumpCNC })
+                                                         ProgramElementTypes.EndTransition, ProgramElementTypes.Rising, ProgramElementTypes.Falling, ProgramElementTypes.JumpCN, ProgramElementTypes.JumpCNC,
+                                                         ProgramElementTypes.If, ProgramElementTypes.Then, ProgramElementTypes.Else, ProgramElementTypes.EndIf, ProgramElementTypes.For, ProgramElementTypes.EndFor, ProgramElementTypes.InitInstances,
+                                                         ProgramElementTypes.GrafcetTransitionCoil, ProgramElementTypes.GrafcetDiagnosisTransitionCoil })
             {
                 _staticLadderProgramElement.Add(type, new LadderProgramElement(type));
             }
