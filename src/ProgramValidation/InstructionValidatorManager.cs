@@ -455,6 +455,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             _staticLadderProgramElement.Add(ProgramElementTypes.Lbend, new LadderProgramElement(ProgramElementTypes.Lbend));
             _staticLadderProgramElement.Add(ProgramElementTypes.Horizontal, new LadderProgramElement(ProgramElementTypes.Horizontal));
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalConnector, new LadderProgramElement(ProgramElementTypes.VerticalConnector));
+            foreach (ProgramElementTypes type in new[] { ProgramElementTypes.Xor, ProgramElementTypes.Xorr, ProgramElementTypes.Xorf, ProgramElementTypes.Xorn, ProgramElementTypes.Nomp, ProgramElementTypes.End, ProgramElementTypes.EndCn,
+                                                         ProgramElementTypes.EndTransition, ProgramElementTypes.Rising, ProgramElementTypes.Falling, ProgramElementTypes.JumpCN, ProgramElementTypes.JumpCNC,
+                                                         ProgramElementTypes.If, ProgramElementTypes.Then, ProgramElementTypes.Else, ProgramElementTypes.EndIf, ProgramElementTypes.For, ProgramElementTypes.EndFor, ProgramElementTypes.InitInstances,
+                                                         ProgramElementTypes.GrafcetTransitionCoil, ProgramElementTypes.GrafcetDiagnosisTransitionCoil })
+            {
+                _staticLadderProgramElement.Add(type, new LadderProgramElement(type));
+            }
 
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalUp, new LadderProgramElement(ProgramElementTypes.VerticalUp));
             _staticLadderProgramElement.Add(ProgramElementTypes.VerticalUpLeft, new LadderProgramElement(ProgramElementTypes.VerticalUpLeft));
