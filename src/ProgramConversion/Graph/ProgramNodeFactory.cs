@@ -64,8 +64,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph
                         case ProgramElementTypes.CoilNotConservedSet:
                         case ProgramElementTypes.CoilNO:
                         case ProgramElementTypes.CoilNC:
-                        case ProgramElementTypes.CoilNSet:
-                        case ProgramElementTypes.CoilNReset:
+                        case ProgramElementTypes.SetCoil:
+                        case ProgramElementTypes.ResetCoil:
                         case ProgramElementTypes.CoilRE:
                         case ProgramElementTypes.CoilFE:
                         case ProgramElementTypes.ContactFE:
