@@ -497,8 +497,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Connection = HorizontalConnector,
         /// <summary>Same as HorizontalConnector.</summary>
         Connector = HorizontalConnector,
-        /// <summary>ConnectorEmpty.</summary>
-        ConnectorEmpty = 130,
+        /// <summary>Same as VerticalConnector: the editor's wire cell with no left link (only the right bar), as the converter and the neighbourhood check read it.</summary>
+        ConnectorEmpty = VerticalConnector,
         /// <summary>Same as NormallyOpenContact: the plain contact closing a branch on its right.</summary>
         ContactEdge = NormallyOpenContact,
         /// <summary>ContactNOToContactNC.</summary>

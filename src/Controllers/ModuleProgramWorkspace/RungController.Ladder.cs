@@ -159,7 +159,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     break;
                 case ProgramElementTypes.HorizontalConnector:
                 case ProgramElementTypes.VerticalConnector:
-                case ProgramElementTypes.ConnectorEmpty:
                 case ProgramElementTypes.Empty:
                 case ProgramElementTypes.Virtual:
                     element = new LadderConnectorViewModel(entity, this, register);

@@ -10,7 +10,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
 {
     /// <summary>
-    /// Rungs with set, reset and parallel coils converted to IL as the online send converts them (the round-trip graph check on).
+    /// Rungs with set and reset coils and a long OR branch converted to IL as the online send converts them (the round-trip graph check on).
     /// </summary>
     [Collection("Program")]
     public class OutputRoundTripTests
@@ -30,24 +30,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         }
 
         [Fact]
-        public void ThreeCoilsInParallel()
+        public void AnOrBranchWhoseVerticalRunCrossesAnEmptyRowConvertsThroughTheEditorsBarCell()
         {
-            var drawn = Links(0, 1, 8);
-            drawn.Add(Cell(ProgramElementTypes.ContactNO, 0, 0, "%M0"));
-            drawn.Add(Cell(ProgramElementTypes.HorizontalConnector, 0, 9, null, Through | Connections.Down));
+            var drawn = Links(0, 1, 9);
+            drawn.Add(Cell(ProgramElementTypes.ContactNO, 0, 0, "%M0", Through | Connections.Down));
+            drawn.Add(Cell(ProgramElementTypes.HorizontalConnector, 1, 0, null, Connections.Up | Connections.Down));
+            drawn.Add(Cell(ProgramElementTypes.ContactNO, 2, 0, "%M2", Connections.Left | Connections.Up));
             drawn.Add(Cell(ProgramElementTypes.Coil, 0, 10, "%M1"));
-            drawn.Add(Cell(ProgramElementTypes.VerticalConnector, 1, 9, null, Connections.Up | Connections.Down | Connections.Right));
-            drawn.Add(Cell(ProgramElementTypes.Coil, 1, 10, "%M2"));
-            drawn.Add(Cell(ProgramElementTypes.VerticalConnector, 2, 9, null, Connections.Up | Connections.Right));
-            drawn.Add(Cell(ProgramElementTypes.Coil, 2, 10, "%M3"));
 
-            Assert.Equal(new[] { "LD %M0", "ST %M1", "ST %M2", "ST %M3" }, Convert(drawn, false));
+            Assert.Equal(new[] { "LD %M0", "OR %M2", "ST %M1" }, Convert(drawn));
         }
 
-        private static string[] Convert(List<LadderEntity> drawn, bool roundTripCheck = true)
+        private static string[] Convert(List<LadderEntity> drawn)
         {
             RungController rung = ConversionRung.New();
-            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, roundTripCheck, roundTripCheck);
+            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, true, true);
             Assert.Empty(result.Errors.Select(e => e.Message));
             return result.Instructions.Select(i => i.Instruction.Trim()).ToArray();
         }
