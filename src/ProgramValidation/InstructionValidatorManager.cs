@@ -458,7 +458,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             foreach (ProgramElementTypes type in new[] { ProgramElementTypes.Xor, ProgramElementTypes.Xorr, ProgramElementTypes.Xorf, ProgramElementTypes.Xorn, ProgramElementTypes.Nomp, ProgramElementTypes.End, ProgramElementTypes.EndCn,
                                                          ProgramElementTypes.EndTransition, ProgramElementTypes.Rising, ProgramElementTypes.Falling, ProgramElementTypes.JumpCN, ProgramElementTypes.JumpCNC,
                                                          ProgramElementTypes.If, ProgramElementTypes.Then, ProgramElementTypes.Else, ProgramElementTypes.EndIf, ProgramElementTypes.For, ProgramElementTypes.EndFor, ProgramElementTypes.InitInstances,
-                                                         ProgramElementTypes.GrafcetTransitionCoil, ProgramElementTypes.GrafcetDiagnosisTransitionCoil })
+                                                         ProgramElementTypes.GrafcetTransitionCoil, ProgramElementTypes.GrafcetDiagnosisTransitionCoil, ProgramElementTypes.Short, ProgramElementTypes.Open })
             {
                 _staticLadderProgramElement.Add(type, new LadderProgramElement(type));
             }

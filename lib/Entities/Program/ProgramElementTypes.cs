@@ -627,8 +627,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         FallingOperator = Falling,
         /// <summary>Same as Falling.</summary>
         FallingTrigger = Falling,
-        /// <summary>False.</summary>
-        False = 194,
+        /// <summary>Same as Open.</summary>
+        False = Open,
         /// <summary>FbContact.</summary>
         FbContact = 195,
         /// <summary>FbDecomposition.</summary>
@@ -1005,8 +1005,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         NormallyOpenSystemContact = 377,
         /// <summary>Open.</summary>
         Open = 378,
-        /// <summary>OpenPath.</summary>
-        OpenPath = 379,
+        /// <summary>Same as Open.</summary>
+        OpenPath = Open,
         /// <summary>OpenSubRoutine.</summary>
         OpenSubRoutine = 380,
         /// <summary>Or.</summary>
@@ -1115,8 +1115,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         ShiftRight = 431,
         /// <summary>Short.</summary>
         Short = 432,
-        /// <summary>ShortPath.</summary>
-        ShortPath = 433,
+        /// <summary>Same as Short.</summary>
+        ShortPath = Short,
         /// <summary>SimpleComparator.</summary>
         SimpleComparator = 434,
         /// <summary>SimulatedCoil.</summary>
@@ -1177,10 +1177,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         StartRising = Rising,
         /// <summary>Same as Then.</summary>
         StartThen = Then,
-        /// <summary>StartVerticalDashDot.</summary>
-        StartVerticalDashDot = 464,
-        /// <summary>StartVerticalLineDotted.</summary>
-        StartVerticalLineDotted = 465,
+        /// <summary>Same as Open.</summary>
+        StartVerticalDashDot = Open,
+        /// <summary>Same as Short.</summary>
+        StartVerticalLineDotted = Short,
         /// <summary>StateContact.</summary>
         StateContact = 466,
         /// <summary>StateFallingEdgeContact.</summary>
@@ -1225,8 +1225,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         TransitionFallingEdge = 485,
         /// <summary>TransitionRisingEdge.</summary>
         TransitionRisingEdge = 486,
-        /// <summary>True.</summary>
-        True = 487,
+        /// <summary>Same as Short.</summary>
+        True = Short,
         /// <summary>UO_FBD_HIGH.</summary>
         UO_FBD_HIGH = 488,
         /// <summary>UO_NORM_X.</summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
 {
     /// <summary>
-    /// IL rungs with XOR, NOT, edge, end and jump instructions converted to ladder and back (the round-trip check on).
+    /// IL rungs with XOR, NOT, edge, end, jump and constant load instructions converted to ladder and back (the round-trip check on).
     /// </summary>
     [Collection("Program")]
     public class IlInstructionRoundTripTests
@@ -24,7 +24,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             {
                 new[] { "LD %M0", "XOR %M1", "ST %M2" }, new[] { "LD %M0", "XORN %M1", "ST %M2" }, new[] { "LD %M0", "N", "ST %M2" },
                 new[] { "LD %M0", "RISING0", "ST %M2" }, new[] { "LD %M0", "FALLING0", "ST %M2" }, new[] { "LD %M0", "ENDC" },
-                new[] { "LD %M0", "ENDCN" }, new[] { "LD %M0", "JMPC %L1" }, new[] { "LD %M0", "JMPCN %L1" }
+                new[] { "LD %M0", "ENDCN" }, new[] { "LD %M0", "JMPC %L1" }, new[] { "LD %M0", "JMPCN %L1" },
+                new[] { "LD 1", "ST %M2" }, new[] { "LD 0", "ST %M2" }
             };
 
             foreach (string[] il in rungs)
