@@ -210,7 +210,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 
                     if (pairValue.StartsWith("ENDT", StringComparison.OrdinalIgnoreCase))
                     {
-                        if (rungController != null && rungController.ParentPouType != PouType.Grafcet)
+                        if (rungController != null && rungController.ParentPouType != PouType.Transition)
                         {
                             result.AddError(LocalizationResources.InvalidGrafcetEndtTransitionUsage, false);
                             return result;
@@ -438,9 +438,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                         }
                     }
 
-                    // Inside a Grafcet POU, instructions that end a rung, such as NOP, END, S, R,
+                    // Inside a transition rung, instructions that end a rung, such as NOP, END, S, R,
                     // JMP, step actions or bracketed assignments, may only appear as ENDT.
-                    bool isTransitionRungRestrictedInstruction = rungController != null && rungController.ParentPouType == PouType.Grafcet;
+                    bool isTransitionRungRestrictedInstruction = rungController != null && rungController.ParentPouType == PouType.Transition;
 
                     if (isTransitionRungRestrictedInstruction)
                     {

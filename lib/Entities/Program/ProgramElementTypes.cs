@@ -565,8 +565,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         EndOfSubRoutine = 161,
         /// <summary>EndSubroutine.</summary>
         EndSubroutine = 162,
-        /// <summary>EndT.</summary>
-        EndT = 163,
+        /// <summary>Same as EndTransition.</summary>
+        EndT = EndTransition,
         /// <summary>EndTransition.</summary>
         EndTransition = 164,
         /// <summary>EndWhileLabel.</summary>
@@ -1013,8 +1013,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Or = 381,
         /// <summary>OrBranchMerge.</summary>
         OrBranchMerge = 382,
-        /// <summary>Output.</summary>
-        Output = 383,
+        /// <summary>Same as EndTransition: the end coil of a grafcet transition's rung.</summary>
+        Output = EndTransition,
         /// <summary>ParallelBlockConnection.</summary>
         ParallelBlockConnection = 384,
         /// <summary>Paste.</summary>

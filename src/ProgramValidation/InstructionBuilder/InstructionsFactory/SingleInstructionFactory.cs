@@ -4,14 +4,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
 {
     /// <summary>
     /// Instructions written as an operator alone, without operand: negation, stack operations,
-    /// closing parenthesis, end and return of program, the MULTIFB lines that bound a rung's
+    /// closing parenthesis, end and return of program, the end of a grafcet transition (ENDT), the MULTIFB lines that bound a rung's
     /// several function blocks, edges (RISING/FALLING, with the index the
     /// program gives them), subroutine calls and starts (SRn, SRn:); and the jumps to a label
     /// (JMP/JMPC/JMPCN %Ln) with the label starts (%Ln:).
     /// </summary>
     public sealed class SingleInstructionFactory : InstructionsBaseFactory
     {
-        private static readonly string[] SingleInstructions = { "N", "MPS", "MRD", "MPP", "NOP", "END", "ENDC", "ENDCN", "RET", "RETC", "RETCN", InstructionConstants.MultiFb };
+        private static readonly string[] SingleInstructions = { "N", "MPS", "MRD", "MPP", "NOP", "END", "ENDC", "ENDCN", "RET", "RETC", "RETCN", InstructionConstants.MultiFb, InstructionConstants.EndTransition };
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SingleInstructionFactory"/> class.
