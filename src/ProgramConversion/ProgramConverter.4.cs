@@ -47,16 +47,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 }
             }
 
-            if ((entity.ChosenConnection & Connections.East) == Connections.East)
+            if ((entity.ChosenConnection & Connections.West) == Connections.West)
             {
-                // The left neighbour is whatever ends exactly at this column on the same row; no
-                // match means nothing is flagged.
+                // A left link joins the left neighbour's right link. The left neighbour is whatever ends
+                // exactly at this column on the same row; no match means nothing is flagged.
                 var elementsOnLeft = elements.Where(e => e.Row == row && ((e.Column +
                     ProgramElementTypeHelper.GetWidth(e.ElementType)) == column));
 
                 foreach (var elementOnLeft in elementsOnLeft)
                 {
-                    elementOnLeft.ChosenConnection |= Connections.West;
+                    elementOnLeft.ChosenConnection |= Connections.East;
                 }
             }
         }
