@@ -223,9 +223,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     }
                 }
 
-                if (((Connections)currentEntity.ChosenConnection & Connections.Top) == Connections.Top)
+                if (((Connections)currentEntity.ChosenConnection & Connections.Left) == Connections.Left)
                 {
-                    // Top links to the element on the same row whose last column is just left of
+                    // Left links to the element on the same row whose last column is just left of
                     // the current element's first column.
                     var topEntity =
                         allEntites.SingleOrDefault(ladderEntity => ladderEntity.Column + ladderEntity.ElementType.GetWidth() - 1 == currentEntity.Column - 1 && ladderEntity.Row == currentEntity.Row);

@@ -14,13 +14,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
 {
     /// <summary>
     /// A rung with one block at the highest level (a new project's) takes the multi-function-block path; its IL, MULTIFB
-    /// lines included, passes the IL check of the conversion.
+    /// lines included, passes the IL check and the round-trip graph check of the conversion (IL back to ladder, the part
+    /// after END_BLK merged behind the block).
     /// </summary>
     [Collection("Program")]
     public class MultiFunctionBlockCheckTests
     {
         [Fact]
-        public void ContactTimerCoilAtTheHighestLevelConvertsWithTheIlCheckOn()
+        public void ContactTimerCoilAtTheHighestLevelConvertsWithTheChecksOn()
         {
             RungController rung = ConversionRung.New(false);
             try
@@ -30,7 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
                 drawn.AddRange(Enumerable.Range(3, 7).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null, string.Empty)));
                 drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M1", string.Empty));
 
-                ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, true, false);
+                ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung);
 
                 string temp = TestStart.Container.GetInstance<IInstructionParserEngine>().GetMultiFbTempMemoryAddresses.First();
                 Assert.Empty(result.Errors.Select(e => e.Message));

@@ -605,12 +605,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 }
             }
 
+            // The placeholder stands as a timer (named %TM-n below), so the element factory gives it
+            // the one input and one output its branches are found from.
             var ladderEntity = new LadderEntity
             {
                 ChosenConnection = Connections.ConnectionLeft | Connections.ConnectionRight,
                 Row = insertionRow,
                 Column = insertionColumn + 1,
-                ElementType = ProgramElementTypes.FunctionBlock,
+                ElementType = ProgramElementTypes.TimerBlock,
                 ElementName = ProgramElementTypes.FunctionBlock.ToString().ToUpperInvariant()
             };
 

@@ -242,7 +242,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 
             var ladderEltsFound = new List<LadderElementViewModel> {startingElementViewModel};
             ProgramConverter.IncrementalRightSearch(allLadderElements, 
-                ladderEltsFound, startingElementViewModel, Connections.Right, false, false);
+                ladderEltsFound, startingElementViewModel, Connections.Left, false, false);
             // Output item connections are adjusted on the found elements before their ids are
             // collected.
             ProgramConverter.FixOutputItemsConnections(ladderEltsFound);
