@@ -307,8 +307,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         McMotionTaskPto = 46,
         /// <summary>Same as McMotionTaskPto.</summary>
         McMotionTaskPTO = McMotionTaskPto,
-        /// <summary>Jump.</summary>
-        Jump = 47,
+        /// <summary>Same as JumpCN: the jump coil the ladder editor places (its view model writes it JMPC).</summary>
+        Jump = JumpCN,
         /// <summary>Same as Jump.</summary>
         JumpLabel = Jump,
         /// <summary>Same as Jump.</summary>

@@ -150,7 +150,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 case ProgramElementTypes.Falling:
                     element = new LadderRisingOrFallingViewModel(entity, this, register);
                     break;
-                case ProgramElementTypes.Jump:
                 case ProgramElementTypes.JumpCN:
                 case ProgramElementTypes.JumpCNC:
                 case ProgramElementTypes.Call:

@@ -95,8 +95,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph
                         case ProgramElementTypes.CoilNOTNoToReset:
                         case ProgramElementTypes.CoilNOTNcToSet:
                         case ProgramElementTypes.CoilNOTNcToReset:
-                            // All contact and coil variants share one node kind; the element type
-                            // passed in keeps them apart.
+                        case ProgramElementTypes.Source_JUMP:
+                            // All contact and coil variants, the jump coil too, share one node
+                            // kind; the element type passed in keeps them apart.
                             node = new ContactOrCoilNode(id, entity.Symbol, entity.Descriptor, entity.ElementType);
                             break;
                         case ProgramElementTypes.ComparisonBlock:

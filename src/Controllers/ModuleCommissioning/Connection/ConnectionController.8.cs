@@ -391,7 +391,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // Jump and End elements cannot be changed while the controller is running.
             if (_projectContext.ApplicationContext.IsRunning)
             {
-                if (rung.LadderElements.Any(e => e.ElementType == ProgramElementTypes.Jump || e.ElementType == ProgramElementTypes.End))
+                if (rung.LadderElements.Any(e => e.ElementType == ProgramElementTypes.Jump || e.ElementType == ProgramElementTypes.JUMPCN || e.ElementType == ProgramElementTypes.End))
                 {
                     rung.RungViewModel.HasInvalidChanges = true;
                     if (rung.AttachedView != null)
