@@ -522,7 +522,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 }
                 if (rungController != null)
                 {
-                    List<LadderElementViewModel> newVM = rungController.GenerateViewModels(finalResult.LadderEntities, false, false);
+                    List<LadderElementViewModel> newVM = rungController.GenerateViewModels(finalResult.LadderEntities, false, true);
                     // The regenerated ladder is converted again with IL validation and graph
                     // checks turned off, which keeps this recursive call from recursing further.
                     // Its failure means the round trip is not stable.

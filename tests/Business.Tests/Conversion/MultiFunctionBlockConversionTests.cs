@@ -36,7 +36,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
                 drawn.AddRange(Enumerable.Range(6, 4).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null)));
                 drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M1"));
 
-                ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, false, false);
+                ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung);
 
                 string[] temp = Engine.GetMultiFbTempMemoryAddresses.Take(2).ToArray();
                 Assert.True(result.Success);
