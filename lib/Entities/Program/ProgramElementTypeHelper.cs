@@ -12,7 +12,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
     /// </summary>
     public static class ProgramElementTypeHelper
     {
-        /// <summary>Columns taken by comparison and operation blocks and by function blocks.</summary>
+        /// <summary>Columns taken by comparison and operation blocks, the FOR block and function blocks.</summary>
         public const int BlockWidth = 2;
 
         private static readonly HashSet<ProgramElementTypes> FunctionBlocks = Collect(IsFunctionBlockName);
@@ -20,7 +20,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         private static readonly HashSet<ProgramElementTypes> WideBlocks = new HashSet<ProgramElementTypes>
         {
             ProgramElementTypes.CompareBlock, ProgramElementTypes.ComparisonBlock, ProgramElementTypes.Comparison,
-            ProgramElementTypes.OperateBlock, ProgramElementTypes.OperationBlock
+            ProgramElementTypes.OperateBlock, ProgramElementTypes.OperationBlock, ProgramElementTypes.For
         };
 
         /// <summary>

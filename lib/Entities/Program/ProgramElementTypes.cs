@@ -533,8 +533,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         EdgeRising = 145,
         /// <summary>ElementComparator.</summary>
         ElementComparator = 146,
-        /// <summary>ElseCondition.</summary>
-        ElseCondition = 147,
+        /// <summary>Same as Else (the ladder-to-IL converter's name).</summary>
+        ElseCondition = Else,
         /// <summary>ElseIfLabel.</summary>
         ElseIfLabel = 148,
         /// <summary>ElseIlLineElement.</summary>
@@ -671,8 +671,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Fb_McWriteParameterPto = 214,
         /// <summary>Fbkend.</summary>
         Fbkend = 215,
-        /// <summary>ForCondition.</summary>
-        ForCondition = 216,
+        /// <summary>Same as For (the ladder-to-IL converter's name).</summary>
+        ForCondition = For,
         /// <summary>ForEndIteration.</summary>
         ForEndIteration = 217,
         /// <summary>ForIlLineElement.</summary>
@@ -737,8 +737,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         INVERSE_FALLING_CONTACT = 247,
         /// <summary>INVERSE_RISING_CONTACT.</summary>
         INVERSE_RISING_CONTACT = 248,
-        /// <summary>IfCondition.</summary>
-        IfCondition = 249,
+        /// <summary>Same as If (the ladder-to-IL converter's name).</summary>
+        IfCondition = If,
         /// <summary>IfElseCondition.</summary>
         IfElseCondition = 250,
         /// <summary>IfIlLineElement.</summary>
