@@ -553,8 +553,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         EndElse = 155,
         /// <summary>EndForIlLineElement.</summary>
         EndForIlLineElement = 156,
-        /// <summary>EndIfCondition.</summary>
-        EndIfCondition = 157,
+        /// <summary>Same as EndIf.</summary>
+        EndIfCondition = EndIf,
         /// <summary>EndIfIlLineElement.</summary>
         EndIfIlLineElement = 158,
         /// <summary>EndIfLabel.</summary>
@@ -673,12 +673,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         Fbkend = 215,
         /// <summary>Same as For (the ladder-to-IL converter's name).</summary>
         ForCondition = For,
-        /// <summary>ForEndIteration.</summary>
-        ForEndIteration = 217,
+        /// <summary>Same as EndFor.</summary>
+        ForEndIteration = EndFor,
         /// <summary>ForIlLineElement.</summary>
         ForIlLineElement = 218,
-        /// <summary>ForIteration.</summary>
-        ForIteration = 219,
+        /// <summary>Same as For.</summary>
+        ForIteration = For,
         /// <summary>Function.</summary>
         Function = 220,
         /// <summary>FunctionBlock.</summary>
@@ -739,8 +739,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         INVERSE_RISING_CONTACT = 248,
         /// <summary>Same as If (the ladder-to-IL converter's name).</summary>
         IfCondition = If,
-        /// <summary>IfElseCondition.</summary>
-        IfElseCondition = 250,
+        /// <summary>Same as Else.</summary>
+        IfElseCondition = Else,
         /// <summary>IfIlLineElement.</summary>
         IfIlLineElement = 251,
         /// <summary>IfLabel.</summary>
@@ -1217,8 +1217,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
         TestSuperiorityOrEq = 481,
         /// <summary>Then.</summary>
         Then = 482,
-        /// <summary>ThenClause.</summary>
-        ThenClause = 483,
+        /// <summary>Same as Then.</summary>
+        ThenClause = Then,
         /// <summary>ThenIlLineElement.</summary>
         ThenIlLineElement = 484,
         /// <summary>TransitionFallingEdge.</summary>
