@@ -2,6 +2,7 @@ using System;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
@@ -27,6 +28,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests
         {
             var context = (SoMachineBasicContext)TestStart.Container.GetInstance<ISoMachineBasicContext>();
             var project = new ProjectDescriptor("Test", false);
+            // The level a new project gets (MainController.NewProject).
+            project.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
             project.HardwareConfiguration.Plc.Cpu.Reference = cpuReference;
             PlcHelper.CheckCpu(cpuReference, project);
             PlcHelper.SetDefaultMasterTaskConfiguration(cpuReference, project);
