@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Mapping;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
 using Xunit;
@@ -51,6 +53,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
 
             Assert.Contains(page.Messages, m => m.MessageContent.Contains("Main"));
             Assert.False(valid);
+            Assert.Single(errors);
+        }
+
+        [Fact]
+        public void HelpTextMayBreakIntoLinesButATitleMayNot()
+        {
+            TestProject.Open();
+            var page = new DisplayPage { PageName = "Pump", HelpText = "Pump page\r\nPress F1 to start" };
+            List<Tuple<DeviceMessageLevel, string>> errors;
+
+            page.Valid();
+
+            Assert.Empty(page.Messages);
+            Assert.False(DisplayValidationHelper.IsValidHelpText(string.Join("\n", Enumerable.Repeat("line", 16)), page, out errors));
+            Assert.Equal(DeviceMessageLevel.Error, Assert.Single(errors).Item1);
+            Assert.False(DisplayValidationHelper.IsValidTitle("Pump\nPage", page, out errors));
             Assert.Single(errors);
         }
 

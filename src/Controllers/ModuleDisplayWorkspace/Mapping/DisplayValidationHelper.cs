@@ -409,7 +409,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 }
 
                 //find first char non ASCII
-                var searchCount = helpText.IsSerializable(!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel));
+                var searchCount = helpText.IsSerializable(!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsDisplayStep3(DisplayHelper.CurrentFunctionalLevel), '\r', '\n');
                 if (searchCount != -1)
                 {
                     // Only the first unsupported character is quoted in the message.

@@ -8,9 +8,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// <summary>
         /// Gives the index of the first character the terminal can't show, or -1 when it can show
         /// them all: with <paramref name="asciiOnly"/> only printable ASCII (space to '~') is
-        /// accepted, otherwise any character but control characters and lone surrogates.
+        /// accepted, otherwise any character but control characters and lone surrogates. The
+        /// <paramref name="allowed"/> characters (the line breaks of a text shown on several lines) pass.
         /// </summary>
-        public static int IsSerializable(this string text, bool asciiOnly)
+        public static int IsSerializable(this string text, bool asciiOnly, params char[] allowed)
         {
             if (string.IsNullOrEmpty(text))
             {
@@ -19,6 +20,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             for (int i = 0; i < text.Length; i++)
             {
                 char character = text[i];
+                if (System.Array.IndexOf(allowed, character) >= 0)
+                {
+                    continue;
+                }
                 if (asciiOnly)
                 {
                     if (character < ' ' || character > '~')
