@@ -202,8 +202,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff
                                 // copied to both sides.
                                 if (firstLineModified != -1)
                                 {
-                                    // The unchanged span that ends the program is left out.
-                                    if (result.SourceIndex + result.Length != oldIlProgram.Count())
+                                    // The unchanged span that ends both programs is left out.
+                                    if (result.SourceIndex + result.Length != oldIlProgram.Count() || result.DestIndex + result.Length != newIlProgram.Count())
                                     {
                                         for(var i = 0; i < result.Length; i++)
                                         {
@@ -389,7 +389,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff
                             case DiffResultSpanStatus.NoChange:
                                 if (firstLineModified != -1)
                                 {
-                                    if (result.SourceIndex + result.Length != oldIlDecomposition.Count())
+                                    if (result.SourceIndex + result.Length != oldIlDecomposition.Count() || result.DestIndex + result.Length != newIlDecomposition.Count())
                                     {
                                         for (var i = 0; i < result.Length; i++)
                                         {

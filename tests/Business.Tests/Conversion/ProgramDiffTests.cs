@@ -77,6 +77,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(new[] { "LD %I0.5", "ST %Q0.5", "LD %I0.0", "AND %I0.2", "AND %I0.1", "ST %Q0.0", "END" }, Replay(program, changes));
         }
 
+        [Fact]
+        public void LinesAddedAfterAnUnchangedLastLineStayAfterIt()
+        {
+            int size;
+            var oldRung = new[] { "LD %I0.2", "AND %M4", "ST %Q0.2" };
+            var newRung = new[] { "LD %I0.2", "ANDN %M4", "ST %Q0.2", "ANDN %I0.7", "ST %Q0.4" };
+
+            List<InstructionModification> ladder = ProgramComparator.ComputeLadderChanges(TransactionType.UpdateLadderRung, oldRung, newRung, false, 7, out size);
+            List<InstructionModification> il = ProgramComparator.ComputeIlChanges(TransactionType.UpdateIlMultiOp, 1, oldRung, newRung, false, 7, out size);
+
+            Assert.Equal(newRung, Replay(oldRung, ladder));
+            Assert.Equal(new[] { "LD %I0.5" }.Concat(newRung).Concat(new[] { "END" }), Replay(new[] { "LD %I0.5" }.Concat(oldRung).Concat(new[] { "END" }), il));
+        }
+
         private static List<string> Replay(IEnumerable<string> program, IEnumerable<InstructionModification> changes)
         {
             var lines = program.ToList();
