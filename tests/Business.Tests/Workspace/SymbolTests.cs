@@ -1,6 +1,12 @@
+using System;
 using System.IO;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Symbols;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
@@ -90,6 +96,45 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
                 controller.ImportMode = CsvImportMode.Full;
                 controller.ImportCommandExecute();
                 Assert.Equal("PUMP", context.PlcObjects.GetSymbol("%Q0.2"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ImportedSymbolsShowInTypedIlLinesAndSwitchingBackShowsAddresses()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            using var view = new EditorView();
+            IlLadderController pou = EditorPou.NewIlPou();
+            RungController rung = pou.SelectedRung;
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+            validation.UserSuspendValidation = false;
+            try
+            {
+                foreach (string text in new[] { "LD %I0.0", "ST %Q0.0" })
+                {
+                    rung.InsertNewLineCommand.Execute(Tuple.Create((InstructionLineViewModel)null, rung.InstructionLines.Count));
+                    rung.InstructionLines.Last().InstText = text;
+                }
+            }
+            finally
+            {
+                validation.UserSuspendValidation = true;
+            }
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+            File.WriteAllText(file, "START;%I0.0;\r\nLAMP;%Q0.0;\r\n");
+            try
+            {
+                var controller = new SymbolListController(null) { AttachedView = new SymbolListView(), ImportFilePath = file, Backup = false };
+                controller.ImportCommandExecute();
+
+                Assert.True(rung.DisplaySymbols);
+                Assert.Equal(new[] { "LD    START", "ST    LAMP" }, rung.InstructionLines.Select(l => l.SourceWithoutSeparators).ToArray());
+                pou.DisplaySymbols = false;
+                Assert.Equal(new[] { "LD    %I0.0", "ST    %Q0.0" }, rung.InstructionLines.Select(l => l.SourceWithoutSeparators).ToArray());
             }
             finally
             {

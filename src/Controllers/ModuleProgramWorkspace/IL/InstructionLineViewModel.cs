@@ -680,8 +680,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             if (_validationResult != null && _validationResult.Level == MessageLevel.Information)
             {
-                var builder = new OperationParser.Builder(useSymbol);
-                _validationResult.SetFormattedExpression(builder.BuildFormattedExpression(_validationResult.IlTexts, _validationResult.InstructionType));
+                _validationResult.SetFormattedExpression(InstructionValidator.FormatInstruction(InstructionValidator.SymbolConversion(_validationResult.IlText, useSymbol)));
                 FormatValidationResult(_validationResult);
             }
         }
