@@ -48,6 +48,38 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
         }
 
         [Fact]
+        public void ANamedModuleKeepsItsNameAndClearingItGivesTheGeneratedName()
+        {
+            using (Hw.SuspendValidation())
+            {
+                TestProject.Open();
+                var hardware = new HardwareConfigurationController { DraggedDevice = new ModuleExtensionObject { Reference = "TM3DI16" }, DragOverPosition = 0 };
+                hardware.AddExtensionCommandExecute();
+                hardware.DraggedDevice = new ModuleExtensionObject { Reference = "TM3DI16" };
+                hardware.DragOverPosition = 1;
+                hardware.AddExtensionCommandExecute();
+                var extensions = hardware.CurrentProject.HardwareConfiguration.Plc.Extensions;
+                extensions[0].Name = "Inputs";
+                extensions[1].Name = "Analogs";
+                var controller = new ModuleHardwareTreeController();
+                var modules = Find(controller.HardwareTreeViewModel.Items.Single(item => item.Type == ModuleHardwareTreeItemType.Cpu), ModuleHardwareTreeItemType.PlcIoBus).Children;
+
+                foreach (var module in modules)
+                {
+                    controller.HardwareTreeViewModel.SelectedItem = module;
+                    Hw.Run(controller, "RenameDeviceExecute");
+                }
+                modules[1].Name = "Analogs";
+                modules[0].Name = "";
+
+                Assert.Equal("Analogs", extensions[1].Name);
+                Assert.Null(extensions[0].Name);
+                Assert.Equal("Module 1", modules[0].Name);
+                Assert.Equal("Module 1", Find(new ModuleHardwareTreeController().HardwareTreeViewModel.Items.Single(item => item.Type == ModuleHardwareTreeItemType.Cpu), ModuleHardwareTreeItemType.Extension).Name);
+            }
+        }
+
+        [Fact]
         public void TooManyModulesGiveAConfigurationErrorAndTheBusConsumption()
         {
             using (Hw.SuspendValidation())

@@ -773,14 +773,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleHardware
                             extensionNode.Name = String.Format(CommonResources.LocalizationResources.TreeItemNameExtensionTemplate, extensionCount);
                             extensionCount++;
                         }
+                        extensionNode.DefaultName = extensionNode.Name;
                     }
                     else
                     {
                         extensionNode.Name = moduleDeviceViewModel.DeviceObject.Name;
+                        // The user's name is not the default: clearing it gives back the name
+                        // the module gets when it has none.
+                        extensionNode.DefaultName = moduleDeviceViewModel.DeviceObject.IsExpander ? CommonResources.LocalizationResources.TreeItemNameExpanderTemplate : String.Format(CommonResources.LocalizationResources.TreeItemNameExtensionTemplate, extensionCount);
                         extensionCount++;
                     }
-
-                    extensionNode.DefaultName = extensionNode.Name;
 
                     AddIosToNode(extensionNode, moduleDeviceViewModel, selectedModbusScannerDevice, portNumber);
                     ioBusNode.Children.Add(extensionNode);
