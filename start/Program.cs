@@ -5,6 +5,7 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
@@ -45,8 +46,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Start
             ServiceRegistry container = ApplicationBootstrapper.Run();
             container.Register<IAsyncCodeGeneratorService>(() => new SimulatedCodeGeneratorService(SimulatedProgramCapacity, SimulatedMemorySize));
 
-            // The shell creates the program workspace with the empty project it starts with; POU controllers ask for it.
+            // The shell creates the program workspace with the empty project it starts with (POU controllers ask for it),
+            // and the debug panel with it, which tells the compilation whether the program is valid.
             container.GetInstance<IProgramWorkspaceController>();
+            container.GetInstance<ProgramDebugController>();
 
             JaldeMex.Platform.DigitalSignatures.Logging.SetLogger(new DigitalSignaturesLogger());
             if (!_userSettingsLoaded)

@@ -1,5 +1,7 @@
+using System.IO;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunctionObjectsRelations;
@@ -12,10 +14,12 @@ using JaldeMex.Automation.SoMachineBasic.Catalog.ServicesCatalog;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UndoRedo;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using JaldeMex.Automation.SoMachineBasic.Services.ProductVersionProviderService;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
+using JaldeMex.Platform.DigitalSignatures.Common;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 
@@ -76,6 +80,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
             // Licence activation: the registration service refuses every key.
             container.Register<IApplicationActivationService>(ApplicationActivationService.CreateInstance);
 
+            // Digital signatures: the allowed-keys files beside the program list the additional files (help files) with
+            // their allowed hashes. A file counts only when signed with the maker's key, which isn't part of this code,
+            // and none ships: no additional file is allowed.
+            container.Register<IDigitalSignaturesService>(() => new DigitalSignaturesService(new string[0],
+                Directory.GetFiles(ApplicationPathHelper.GetApplicationPath(), "*.AllowedPublicKeys.xml")));
+
             // Notification and error lists.
             container.Register<INotifyUser>(() => UserNotificationService.CreateInstance(container.GetInstance<ISoMachineBasicContext>()));
             container.Register<IHardwareErrorManagementService>(() => new HardwareErrorManagementService());
@@ -99,6 +109,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Bootstrapper
 
             // The program workspace, which creates the editors' controllers.
             container.Register<IProgramWorkspaceController>(() => new ProgramWorkspaceController());
+            // The debug panel (error list): it keeps IDebugMessageService.IsValidForCompilation.
+            container.Register<ProgramDebugController>(() => new ProgramDebugController());
 
             // Workspace part: the program tree beside the workspace.
             container.Register<ProgramTreeController>(() => new ProgramTreeController());

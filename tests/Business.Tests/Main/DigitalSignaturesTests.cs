@@ -3,8 +3,10 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Platform.DigitalSignatures;
+using JaldeMex.Platform.DigitalSignatures.Common;
 using JaldeMex.Platform.DigitalSignatures.Tools;
 using Xunit;
 
@@ -18,7 +20,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             "<AllowedCertificates><Certificate><PublicKey>AA11</PublicKey><Subject>CN=Maker</Subject></Certificate>" +
             "<Certificate><PublicKey>BB22</PublicKey><Subject>CN=Old</Subject></Certificate></AllowedCertificates>" +
             "<RevokedCertificates><Certificate><PublicKey>BB22</PublicKey></Certificate></RevokedCertificates>" +
-            "<AdditionalFiles><File Name=\"help.chm\" Hash=\"{0}\" /></AdditionalFiles>" +
+            "<AdditionalFiles><File Name=\"help.chm\" Hash=\"{0}\" /><File Name=\"SoMBasic.chm\" Hash=\"{0}\" /></AdditionalFiles>" +
             "<CoreSystem><File Name=\"Core.dll\" /></CoreSystem>" +
             "</DigitalCertificates>";
 
@@ -70,6 +72,36 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
                 {
                     File.Delete(store);
                     File.Delete(help);
+                }
+            }
+        }
+
+        [Fact]
+        public void HelpFileListedWithItsHashInAnAllowedKeysFileIsTrustedAndAChangedOneIsNot()
+        {
+            string folder = ApplicationPathHelper.GetHelpFilePath("en", false);
+            string help = Path.Combine(folder, "SoMBasic.chm");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(help, "help");
+            var controller = new TestMainController(new TestMainView());
+            var shipped = TestStart.Container.GetInstance<IDigitalSignaturesService>();
+            using (var key = new RSACryptoServiceProvider(1024))
+            {
+                string store = SignedKeyStore(key, VerifySignedFile.ComputeSha256FileHash(help), false);
+                try
+                {
+                    // The service as the bootstrapper makes it, over an allowed-keys file signed with a key it accepts.
+                    TestStart.Container.RegisterInstance<IDigitalSignaturesService>(new DigitalSignaturesService(new[] { key.ToXmlString(false) }, new[] { store }));
+                    Assert.True(controller.HelpFilesTrusted(false));
+
+                    File.AppendAllText(help, " changed");
+                    Assert.False(controller.HelpFilesTrusted(false));
+                }
+                finally
+                {
+                    TestStart.Container.RegisterInstance(shipped);
+                    File.Delete(store);
+                    Directory.Delete(ApplicationPathHelper.GetMainHelpFilePath(false), true);
                 }
             }
         }

@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using Xunit;
 
@@ -54,6 +56,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
 
             Assert.True(valid);
             Assert.DoesNotContain(debug.Messages, m => m.Rung == rung);
+        }
+
+        [Fact]
+        public void ValidProgramCompilesFromTheWindowAndAnInvalidRungBlocksIt()
+        {
+            TestProject.Open();
+            RungController rung = ValidationRung.NewIlRung("LD %I0.0", "ST %Q0.0");
+            ProjectDescriptor project = TestStart.Container.GetInstance<ISoMachineBasicContext>().CurrentProject;
+            var debugMessages = TestStart.Container.GetInstance<IDebugMessageService>();
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+            var connection = new ConnectionController();
+            bool compiled = false;
+
+            Assert.True(debugMessages.IsValidForCompilation);
+            connection.CompileProgram(false, true, () => compiled = true, null);
+            Commissioning.Commissioning.WaitFor(() => compiled && project.IsBuilt);
+
+            rung.UpdateInstructions(new[] { "ST %Q0.0", "LD %I0.0" });
+            ValidateWithMessages(validation, rung);
+            compiled = false;
+            connection.CompileProgram(false, true, () => compiled = true, null);
+
+            Assert.False(debugMessages.IsValidForCompilation);
+            Assert.True(compiled);
+            Assert.False(project.IsBuilt);
         }
     }
 }
