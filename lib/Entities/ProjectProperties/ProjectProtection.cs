@@ -12,7 +12,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties
         private bool _active;
         private SecureString _password = new SecureString();
         private SecureString _encryptionPassword = new SecureString();
-        private bool _canView;
+        private bool _canView = true;
         private bool _checkCase = true;
 
         /// <summary>

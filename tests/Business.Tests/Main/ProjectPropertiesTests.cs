@@ -1,11 +1,14 @@
 using System;
 using System.IO;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperties;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonHelper;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
+using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
@@ -99,6 +102,40 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             controller.ApplyCommandExecute();
             Assert.False(_project.GlobalProperties.ProjectProtection.Active);
             Assert.Equal(2, view.Asked);
+        }
+
+        [Fact]
+        public void ProtectionTurnedOnInANewProjectEncryptsTheSavedFileAndItsOpenAsksThePassword()
+        {
+            var properties = new ModulePropertiesController();
+            properties.CurrentPropertiesViewModel = properties.ProjectProtectionViewModel;
+            properties.ProjectProtectionViewModel.Active = true;
+            properties.ProjectProtectionViewModel.EncryptionPassword = "Owner1";
+            properties.ProjectProtectionViewModel.EncryptionPasswordConfirmation = "Owner1";
+            Assert.True(properties.ApplyCommandCanExecute());
+            properties.ApplyCommandExecute();
+            Assert.True(_project.GlobalProperties.ProjectProtection.Active);
+            Assert.Equal("Owner1", _project.GlobalProperties.ProjectProtection.EncryptionPassword.Decode());
+            _project.FullName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".smbp");
+            var view = new TestMainView { Password = "wrong" };
+            try
+            {
+                // The key the main controller's save sets; the rest of its save shows the WPF wait cursor.
+                EncryptionHelper.SetKey("Owner1");
+                TestStart.Container.GetInstance<IProjectPersistence>().OptimizedSave(_project, null);
+                EncryptionHelper.ResetKey();
+                _validation.UserSuspendValidation = false;
+
+                new TestMainController(view).OpenCommand(new FileInfo(_project.FullName));
+
+                Assert.Equal(PasswordType.Project, Assert.Single(view.PasswordsAsked));
+                Assert.Equal(OpenFileResult.OpenFileCanceled, view.OpenFailure);
+            }
+            finally
+            {
+                EncryptionHelper.ResetKey();
+                File.Delete(_project.FullName);
+            }
         }
 
         [Fact]
