@@ -81,7 +81,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 {
                     newValue = value;
                 }
-                else if (property.PropertyType == typeof(bool) && (value == "0" || value == "1"))
+                else if ((Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) == typeof(bool) && (value == "0" || value == "1"))
                 {
                     // Bits come from the controller as 0 or 1.
                     newValue = value == "1";

@@ -64,7 +64,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
         #region Methods
 
         /// <summary>
-        /// Sets the objects to read; the next scan hands them to the controller first.
+        /// Sets the objects to read and starts scanning when it doesn't run; the next scan hands them to
+        /// the controller first.
         /// </summary>
         /// <param name="scanList">The descriptors (addresses) to read.</param>
         public void SetScanList(IList<string> scanList)
@@ -74,6 +75,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
                 _scanList = scanList == null ? new List<string>() : scanList.ToList();
                 _scanListChanged = true;
             }
+            Start();
         }
 
         /// <summary>

@@ -234,6 +234,42 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         }
 
         /// <summary>
+        /// Gets the name of the property that holds the monitored value.
+        /// </summary>
+        public virtual string MonitorableObjectPropertyName
+        {
+            get { return "Value"; }
+        }
+
+        /// <summary>
+        /// Gets the monitored value as the controller takes it (a bit as 0 or 1), empty when unknown.
+        /// </summary>
+        public virtual string GetRuntimeValue()
+        {
+            PropertyInfo property = GetType().GetProperty(MonitorableObjectPropertyName, BindingFlags.Public | BindingFlags.Instance);
+            object value = property == null ? null : property.GetValue(this, null);
+            if (value is bool)
+            {
+                return (bool)value ? "1" : "0";
+            }
+
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Forgets the monitored value (the expression, a bit extraction or block parameter, is the
+        /// whole value here).
+        /// </summary>
+        public virtual void ResetRuntimeValues(string expression)
+        {
+            PropertyInfo property = GetType().GetProperty(MonitorableObjectPropertyName, BindingFlags.Public | BindingFlags.Instance);
+            if (property != null && property.CanWrite && Nullable.GetUnderlyingType(property.PropertyType) != null)
+            {
+                property.SetValue(this, null, null);
+            }
+        }
+
+        /// <summary>
         /// Sets the monitored value of the object from its text (the "Value" property); returns
         /// whether the value changed.
         /// </summary>

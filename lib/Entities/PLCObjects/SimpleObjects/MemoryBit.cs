@@ -1,4 +1,5 @@
 using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
 {
@@ -6,7 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
     /// A memory bit (%M); its value is known while monitoring.
     /// </summary>
     [Serializable]
-    public class MemoryBit : MemoryObject
+    public class MemoryBit : MemoryObject, IMonitorableSingleObject
     {
         private bool? _value;
 

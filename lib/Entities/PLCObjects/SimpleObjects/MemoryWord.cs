@@ -1,4 +1,5 @@
 using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
 {
@@ -6,7 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
     /// A memory word (%MW); its value is known while monitoring.
     /// </summary>
     [Serializable]
-    public class MemoryWord : MemoryObject
+    public class MemoryWord : MemoryObject, IMonitorableSingleObject
     {
         private short? _value;
 

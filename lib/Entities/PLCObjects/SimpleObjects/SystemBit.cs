@@ -1,5 +1,6 @@
 using System;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
 {
@@ -7,7 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
     /// A system bit (%S); its value is known while monitoring.
     /// </summary>
     [Serializable]
-    public class SystemBit : BasePlcObject
+    public class SystemBit : BasePlcObject, IMonitorableSingleObject
     {
         private bool? _value;
 
