@@ -124,7 +124,7 @@ namespace Stubs.CodeGenerator
                 status.CpuReference = _controller.CpuReference;
                 status.IsApplicationSynchronized = application != null && _isCompiled && SameCode(application.Code, _sections);
                 status.IsHardwareConsistent = GetExpanderIndex() == -1;
-                foreach (var word in _controller.ClockWords())
+                foreach (var word in _controller.ClockWords().Concat(_controller.StatusWords()))
                 {
                     status.SystemWords[word.Key] = word.Value;
                 }

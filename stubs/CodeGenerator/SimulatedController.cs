@@ -7,6 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
@@ -317,17 +319,43 @@ namespace Stubs.CodeGenerator
         }
 
         /// <summary>
-        /// Reads an object: its forced value, else its written value, else 0.
+        /// Gets the status words the program reads besides the clock: the scan times as held (%SW30/%SW31/%SW32
+        /// current/max/min in ms, %SW70/%SW71/%SW72 the µs below) and the IP address of the Ethernet link
+        /// (%SW33 high word, %SW34 low word).
+        /// </summary>
+        public IDictionary<string, string> StatusWords()
+        {
+            var words = new[] { "%SW30", "%SW31", "%SW32", "%SW70", "%SW71", "%SW72" }.ToDictionary(word => word, word => Read(word));
+            IPAddress ip;
+            if (Link == LinkKind.Ethernet && IPAddress.TryParse(LinkAddress.Split(':')[0], out ip) && ip.AddressFamily == AddressFamily.InterNetwork)
+            {
+                byte[] bytes = ip.GetAddressBytes();
+                words["%SW33"] = (bytes[0] << 8 | bytes[1]).ToString(CultureInfo.InvariantCulture);
+                words["%SW34"] = (bytes[2] << 8 | bytes[3]).ToString(CultureInfo.InvariantCulture);
+            }
+
+            return words;
+        }
+
+        /// <summary>
+        /// Reads an object: its forced value, else its written value, else 0; an I/O (which may be forced)
+        /// as "value;force", force 1 while it is forced, else 0.
         /// </summary>
         public string Read(string address)
         {
             string value;
-            if (_forced.TryGetValue(address, out value) || _memory.TryGetValue(address, out value))
+            bool forced = _forced.TryGetValue(address, out value);
+            if (!forced && !_memory.TryGetValue(address, out value))
             {
-                return value;
+                value = "0";
             }
 
-            return "0";
+            if (address.StartsWith("%I", StringComparison.OrdinalIgnoreCase) || address.StartsWith("%Q", StringComparison.OrdinalIgnoreCase))
+            {
+                return value + (forced ? ";1" : ";0");
+            }
+
+            return value;
         }
 
         private static int FromBcd(string bcd)
