@@ -43,8 +43,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // converted.
             var memoryFinderResult = ServiceLocator.Current.GetInstance<IInstructionParserEngine>()
                                                           .GetMultiFunctionBlocksInSameRung(rungController.Entity.Id)
-                                                          .HasAfreeAddress();
-            if (!memoryFinderResult.Success)
+                                                          ?.HasAfreeAddress();
+            if (memoryFinderResult != null && !memoryFinderResult.Success)
             {
                 // An infinite loop found by the memory finder is reported as a compilation
                 // message, any other failure as a conversion message.

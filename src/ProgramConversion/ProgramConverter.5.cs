@@ -123,11 +123,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 colCount = newLadderElements.Max(i => i.Column + i.Width);
             }
             // Exactly one function block. The single-block converter is used unless the management
-            // level always requires multi-block conversion and a rung controller is present.
+            // level always requires multi-block conversion and the rung controller is registered with
+            // the parser engine (a static controller registers nothing, so its rung has no multi-block handler).
             if (newLadderElements.Count(i => i.IsFunctionBlock) == 1)
             {
                 if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel) ||
-                     rungController == null)
+                     rungController == null || ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id) == null)
                 {
                     result = ConvertFunctionBlockToIL(newLadderElements, colCount, useGraph);
                     // An input wired in parallel into the block cannot be handled by the
@@ -209,9 +210,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     isConverted = true;
                 }
             }
-            if (!isConverted && rungController != null)
+            if (!isConverted && rungController != null && ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id) != null)
             {
-                // This path needs a rung controller. It is taken for more than one function block,
+                // This path needs a rung controller with its multi-block handler. It is taken for more than one function block,
                 // or for any rung when the management level always uses multi-block conversion.
                 if ((newLadderElements.Count(i => i.IsFunctionBlock) > 1) || JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel))
                 {
