@@ -191,13 +191,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             case ProgramElementTypes.XorOperator:
                             case ProgramElementTypes.SimpleComparator:
                             case ProgramElementTypes.ExtendedComparator:
-                            case ProgramElementTypes.Comparator:
                                 result.AddMainInstruction(new LadderInstruction(topLeft.Entity.Id, topLeft.ToIL(false)));
                                 break;
                             case ProgramElementTypes.FunctionBlock:
                                 // Function blocks, and any type not listed above, are chained onto
-                                // the "LD 1" with AND, while operators and comparators carry their
-                                // own IL keyword from ToIL.
+                                // the "LD 1" with AND (a ladder comparison block too: its ToIL is
+                                // the bare bracket), while operators carry their own IL keyword from ToIL.
                                 result.AddMainInstruction(new LadderInstruction(topLeft.Entity.Id, string.Format(CultureInfo.InvariantCulture, "{0}{1}", "AND", topLeft.ToIL(false))));
                                 break;
                             default:

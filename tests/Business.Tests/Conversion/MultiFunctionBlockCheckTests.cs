@@ -43,6 +43,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             }
         }
 
+        [Fact]
+        public void AComparisonWiredToACoilAtTheHighestLevelConvertsToAnAndAfterTheLoadOneWithTheChecksOn()
+        {
+            RungController rung = ConversionRung.New(false);
+            try
+            {
+                var drawn = new List<LadderEntity> { Cell(ProgramElementTypes.CompareBlock, 0, null, string.Empty) };
+                drawn[0].ComparisonExpression = "%MW0 > 10";
+                drawn.AddRange(Enumerable.Range(2, 8).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null, string.Empty)));
+                drawn.Add(Cell(ProgramElementTypes.Coil, 10, "%M1", string.Empty));
+
+                ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung);
+
+                Assert.Empty(result.Errors.Select(e => e.Message));
+                Assert.Equal(new[] { "LD 1", "MULTIFB", "LD 1", "AND [%MW0 > 10]", "ST %M1", "MULTIFB" }, result.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+            }
+            finally
+            {
+                rung.PouController.UnsubscribeEvent();
+            }
+        }
+
         private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, string name)
         {
             return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = name, ChosenConnection = Connections.Left | Connections.Right };
