@@ -29,7 +29,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
             ILConversionResult refused = ProgramConverter.ConvertLadderToIL(program.GenerateViewModels(rung.Entity.LadderElements, false, true), rung.PouController.Pou.ColumnCount, program, true, true);
 
             Assert.Empty(result.Errors.Select(e => e.Message));
-            Assert.Equal(new[] { "LD %M0", "ENDT" }, result.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+            // At the level a new project gets, a registered rung is written as a multi-function-block rung (LD 1 / MULTIFB … MULTIFB).
+            Assert.Equal(new[] { "LD 1", "MULTIFB", "LD 1", "AND %M0", "ENDT", "MULTIFB" }, result.Instructions.Select(i => i.Instruction.Trim()).ToArray());
             Assert.Contains(refused.Errors, e => e.Message.Contains("END transition"));
         }
     }
