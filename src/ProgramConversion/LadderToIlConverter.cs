@@ -167,12 +167,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     var tempMultiFbAddresses = ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFbTempMemoryAddresses;
                     // The multi-FB case forces a "LD 1" start only when the project's management
                     // level supports it, several function blocks are present, the first element is
-                    // not an open path, and no left-column normal contact already uses one of the
-                    // temporary multi-FB addresses.
+                    // not the short path that a part's own "LD 1" is drawn as, and no left-column normal
+                    // contact already uses one of the temporary multi-FB addresses.
                     var hasMultiFbInParallel =
                             ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel.SupportsMultiFbInParallal() &&
                             isSeveralFunctionBlocks &&
-                            topLeft.ElementType != ProgramElementTypes.OpenPath &&
+                            topLeft.ElementType != ProgramElementTypes.ShortPath &&
                             allItems.OfType<DeviceBasedLadderElementViewModel>().Count(it => it.Column == minCol && it.ElementType == ProgramElementTypes.NormalContact && tempMultiFbAddresses.Contains(it.Descriptor)) == 0;
                     // NOT, edge, XOR, multi-FB and multi-operand comparator elements cannot begin
                     // a load. So the rung opens with "LD 1", and the element is then applied to

@@ -65,6 +65,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             }
         }
 
+        [Fact]
+        public void AnOrRungFromIlComesBackAsTheSameMultiFbRungAtTheHighestLevel()
+        {
+            RungController rung = ConversionRung.New(false);
+            try
+            {
+                LadderConversionResult ladder = ProgramConverter.ConvertILToLadder(new[] { "LD %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1" }, 11, false, rung);
+                ILConversionResult il = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(ladder.LadderEntities.ToList(), false, true), 11, rung);
+                LadderConversionResult back = ProgramConverter.ConvertILToLadder(il.Instructions.Select(i => i.Instruction).ToList(), 11, false, rung);
+                ILConversionResult again = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(back.LadderEntities.ToList(), false, true), 11, rung);
+
+                string[] expected = { "LD 1", "MULTIFB", "LD 1", "AND %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1", "MULTIFB" };
+                Assert.Empty(il.Errors.Concat(again.Errors).Select(e => e.Message));
+                Assert.Equal(expected, il.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+                Assert.Equal(expected, again.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+            }
+            finally
+            {
+                rung.PouController.UnsubscribeEvent();
+            }
+        }
+
         private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, string name)
         {
             return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = name, ChosenConnection = Connections.Left | Connections.Right };

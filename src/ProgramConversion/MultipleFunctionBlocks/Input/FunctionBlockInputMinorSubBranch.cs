@@ -49,9 +49,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             // Null when no element carries an internal connection descriptor; the column shift
             // below then takes the path without a merge connector.
             MergeConnector = LadderElementsViewModel.FirstOrDefault(l => internalDescriptors.Contains(l.Entity.Descriptor));
-            // The connector is the element with both input and output connections whose type width
-            // ends on the rightmost column; First throws if none matches.
-            MinorSubBranchConnector = LadderElementsViewModel.First(l => l.Column + l.ElementType.GetWidth() - 1 == maxColumn && (l.Connections & Connections.Output) == Connections.Output && (l.Connections & Connections.Input) == Connections.Input);
+            // The connector is the element with an input connection whose type width ends on the
+            // rightmost column and that goes on to the right or, closing an OR branch, up (as the
+            // editor and IL to ladder draw the last cell of a lower branch); First throws if none matches.
+            MinorSubBranchConnector = LadderElementsViewModel.First(l => l.Column + l.ElementType.GetWidth() - 1 == maxColumn && (l.Connections & (Connections.Output | Connections.Up)) != 0 && (l.Connections & Connections.Input) == Connections.Input);
             // Elements ending on the same rightmost column but above the connector are its
             // vertical connectors.
             var vConnectors = LadderElementsViewModel.Where(l => l.Column + l.Width - 1 == maxColumn && l.Row < MinorSubBranchConnector.Row);
