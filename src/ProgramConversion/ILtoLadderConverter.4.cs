@@ -623,12 +623,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 // Avoids the addition of the same element to the LdList
                                 if (!ladderElements.Any(ld => ld.Row == row && ld.Column == matrixColumnsForCurrentLd - 2 + shiftToBeDone))
                                 {
-                                    // The row is wired from its logic to the link before the output (which takes the left link), as the ST case wires it.
+                                    // The row is wired from its logic to the link before the output (which takes the left link), as the ST case wires it;
+                                    // the link joins up only below the top row, where the vertical link below is drawn.
                                     for (var linkColumn = matrixColumnsForCurrentLd - 3 + shiftToBeDone; !ladderElements.Any(ld => ld.Row == row && ld.Column == linkColumn) && linkColumn >= column; linkColumn--)
                                     {
                                         ladderElements.Add(CreateLadderEntity(row, linkColumn, ProgramElementTypes.Link, string.Empty, Connections.Left | Connections.Right));
                                     }
-                                    ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 2 + shiftToBeDone, ProgramElementTypes.Link, string.Empty, Connections.Up | Connections.Left | Connections.Right, ConversionFlag.Id));
+                                    ladderElements.Add(CreateLadderEntity(row, matrixColumnsForCurrentLd - 2 + shiftToBeDone, ProgramElementTypes.Link, string.Empty, (row > 0 ? Connections.Up : Connections.None) | Connections.Left | Connections.Right, ConversionFlag.Id));
                                 }
                                 else
                                 {

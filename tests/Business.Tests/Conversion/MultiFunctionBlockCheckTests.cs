@@ -13,9 +13,9 @@ using Xunit;
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
 {
     /// <summary>
-    /// A rung with one block at the highest level (a new project's) takes the multi-function-block path; its IL, MULTIFB
-    /// lines included, passes the IL check and the round-trip graph check of the conversion (IL back to ladder, the part
-    /// after END_BLK merged behind the block).
+    /// At the highest level (a new project's) a rung of the program, with a block or none, takes the multi-function-block
+    /// path; its IL, MULTIFB lines included, passes the IL check and the round-trip graph check of the conversion (IL back
+    /// to ladder, the parts merged into one rung), and IL written by hand comes back from ladder as the same MULTIFB rung.
     /// </summary>
     [Collection("Program")]
     public class MultiFunctionBlockCheckTests
@@ -66,20 +66,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         }
 
         [Fact]
-        public void AnOrRungFromIlComesBackAsTheSameMultiFbRungAtTheHighestLevel()
+        public void OrAndOperationRungsFromIlComeBackAsTheSameMultiFbRungsAtTheHighestLevel()
         {
             RungController rung = ConversionRung.New(false);
             try
             {
-                LadderConversionResult ladder = ProgramConverter.ConvertILToLadder(new[] { "LD %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1" }, 11, false, rung);
-                ILConversionResult il = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(ladder.LadderEntities.ToList(), false, true), 11, rung);
-                LadderConversionResult back = ProgramConverter.ConvertILToLadder(il.Instructions.Select(i => i.Instruction).ToList(), 11, false, rung);
-                ILConversionResult again = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(back.LadderEntities.ToList(), false, true), 11, rung);
+                var rungs = new Dictionary<string[], string[]>
+                {
+                    { new[] { "LD %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1" }, new[] { "LD 1", "MULTIFB", "LD 1", "AND %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1", "MULTIFB" } },
+                    { new[] { "LD %M0", "[%MW0 := %MW1 + 2]" }, new[] { "LD 1", "MULTIFB", "LD 1", "AND %M0", "[ %MW0 := %MW1 + 2]", "MULTIFB" } }
+                };
 
-                string[] expected = { "LD 1", "MULTIFB", "LD 1", "AND %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1", "MULTIFB" };
-                Assert.Empty(il.Errors.Concat(again.Errors).Select(e => e.Message));
-                Assert.Equal(expected, il.Instructions.Select(i => i.Instruction.Trim()).ToArray());
-                Assert.Equal(expected, again.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+                foreach (KeyValuePair<string[], string[]> source in rungs)
+                {
+                    LadderConversionResult ladder = ProgramConverter.ConvertILToLadder(source.Key, 11, false, rung);
+                    ILConversionResult il = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(ladder.LadderEntities.ToList(), false, true), 11, rung);
+                    LadderConversionResult back = ProgramConverter.ConvertILToLadder(il.Instructions.Select(i => i.Instruction).ToList(), 11, false, rung);
+                    ILConversionResult again = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(back.LadderEntities.ToList(), false, true), 11, rung);
+
+                    Assert.Empty(il.Errors.Concat(again.Errors).Select(e => e.Message));
+                    Assert.Equal(source.Value, il.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+                    Assert.Equal(source.Value, again.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+                }
             }
             finally
             {
