@@ -35,7 +35,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
             return FunctionBlocks.Contains(elementType);
         }
 
-        /// <summary>True for the elements that end a rung on its right side (coils, operation blocks, jumps, returns, the transition end).</summary>
+        /// <summary>True for the elements that end a rung on its right side (coils, operation blocks, jumps, returns, the ends of the program and of a transition).</summary>
         public static bool IsAction(this ProgramElementTypes elementType)
         {
             return Actions.Contains(elementType);
@@ -108,7 +108,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program
                    || new[]
                       {
                           "SetCoil", "ResetCoil", "OperateBlock", "OperationBlock", "Jump", "JumpCN", "JumpCNC", "JUMPCN",
-                          "ConditionalJump", "Return", "ReturnPou", "EndTransition"
+                          "ConditionalJump", "Return", "ReturnPou", "End", "EndCn", "EndTransition"
                       }.Contains(name);
         }
     }

@@ -66,7 +66,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         }
 
         [Fact]
-        public void OrAndOperationRungsFromIlComeBackAsTheSameMultiFbRungsAtTheHighestLevel()
+        public void OrOperationAndEndRungsFromIlComeBackAsTheSameMultiFbRungsAtTheHighestLevel()
         {
             RungController rung = ConversionRung.New(false);
             try
@@ -74,7 +74,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
                 var rungs = new Dictionary<string[], string[]>
                 {
                     { new[] { "LD %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1" }, new[] { "LD 1", "MULTIFB", "LD 1", "AND %I0.0", "OR %I0.1", "AND %M3", "ST %Q0.1", "MULTIFB" } },
-                    { new[] { "LD %M0", "[%MW0 := %MW1 + 2]" }, new[] { "LD 1", "MULTIFB", "LD 1", "AND %M0", "[ %MW0 := %MW1 + 2]", "MULTIFB" } }
+                    { new[] { "LD %M0", "[%MW0 := %MW1 + 2]" }, new[] { "LD 1", "MULTIFB", "LD 1", "AND %M0", "[ %MW0 := %MW1 + 2]", "MULTIFB" } },
+                    { new[] { "LD %M0", "ENDC" }, new[] { "LD 1", "MULTIFB", "LD 1", "AND %M0", "ENDC", "MULTIFB" } }
                 };
 
                 foreach (KeyValuePair<string[], string[]> source in rungs)
