@@ -196,6 +196,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                         resultMultiFb.FindSharedInstruction();
                                         hasSharedInstruction = resultMultiFb.HasSharedInstructions();
                                     }
+                                    else
+                                    {
+                                        // A static controller's rung has no handler to give a descriptor.
+                                        break;
+                                    }
                                 }
                                 else
                                 {

@@ -33,6 +33,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         }
 
         [Fact]
+        public void StaticControllersRungWithARungBesideItsBlockTakesTheMultiFbPathWithNoHandler()
+        {
+            // The single-block converter refuses a rung that begins beside the block and hands it to the multi-block
+            // converter, which a static controller reaches with no handler registered for its rung.
+            RungController rung = ConversionRung.New();
+            var drawn = new List<LadderEntity>
+            {
+                Cell(ProgramElementTypes.ContactNO, 0, "%M0"),
+                new LadderEntity { ElementType = ProgramElementTypes.TimerBlock, Row = 0, Column = 1, Descriptor = "%TM0", ElementName = "TIMER" },
+                Cell(ProgramElementTypes.ContactNO, 0, "%M1", 2),
+                Cell(ProgramElementTypes.Coil, 10, "%M2", 2)
+            };
+            drawn.AddRange(Enumerable.Range(1, 9).Select(column => Cell(ProgramElementTypes.HorizontalConnector, column, null, 2)));
+
+            ILConversionResult result = ProgramConverter.ConvertLadderToIL(rung.GenerateViewModels(drawn, false, true), rung.PouController.Pou.ColumnCount, rung, false, false);
+
+            Assert.True(result.Success);
+            Assert.Equal(new[] { "LD 1", "MULTIFB", "BLK %TM0", "LD 1", "AND %M0", "IN", "END_BLK", "LD 1", "AND %M1", "ST %M2", "MULTIFB" }, result.Instructions.Select(i => i.Instruction.Trim()).ToArray());
+        }
+
+        [Fact]
         public void TimerRungInIlIsDrawnWithItsInputBeforeTheBlockAndItsCoilInTheLastColumn()
         {
             ConversionRung.OpenProject();
@@ -62,9 +83,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(ProgramElementTypes.ContactNO, branch.ElementType);
         }
 
-        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor)
+        private static LadderEntity Cell(ProgramElementTypes type, int column, string descriptor, int row = 0)
         {
-            return new LadderEntity { ElementType = type, Row = 0, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = Through };
+            return new LadderEntity { ElementType = type, Row = row, Column = column, Descriptor = descriptor, ElementName = string.Empty, ChosenConnection = Through };
         }
     }
 }
