@@ -2,8 +2,6 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
-using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
@@ -18,8 +16,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         public void ConditionAndLoopRungsComeBackFromLadderAsTheyWere()
         {
             RungController rung = ConversionRung.New();
-            // Loops and conditions need functional level 4.0.
-            TestStart.Container.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel = ManagementLevel.ManagementLevel40;
             string[][] rungs =
             {
                 new[] { "IF0", "AND %M0", "THEN0" }, new[] { "ELSE0", "ST %M1" }, new[] { "LD 1", "ENDIF0" },

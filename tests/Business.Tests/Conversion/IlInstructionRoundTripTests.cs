@@ -2,8 +2,6 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
-using JaldeMex.Automation.SoMachineBasic.Entities;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
@@ -18,8 +16,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         public void XorNotEdgeEndAndJumpInstructionsComeBackFromLadderAsTheyWere()
         {
             RungController rung = ConversionRung.New();
-            // Edges need a functional level that supports them.
-            TestStart.Container.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel = ManagementLevel.ManagementLevel30;
             string[][] rungs =
             {
                 new[] { "LD %M0", "XOR %M1", "ST %M2" }, new[] { "LD %M0", "XORN %M1", "ST %M2" }, new[] { "LD %M0", "N", "ST %M2" },
