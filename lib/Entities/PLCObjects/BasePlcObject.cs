@@ -5,7 +5,9 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Monitoring;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
 {
@@ -24,6 +26,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         private string _comment = string.Empty;
         private ObservableCollection<string> _usages = new ObservableCollection<string>();
         private bool _eqUsed;
+        private ForceIoEnum _force;
 
         #endregion
 
@@ -267,6 +270,43 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
             {
                 property.SetValue(this, null, null);
             }
+        }
+
+        /// <summary>
+        /// Gets or sets the forcing state of an object that can be forced (the I/O that declare IForcableValue);
+        /// the watch list sends a change to the controller.
+        /// </summary>
+        [XmlIgnore]
+        public ForceIoEnum Force
+        {
+            get { return _force; }
+            set
+            {
+                if (_force != value)
+                {
+                    _force = value;
+                    RaisePropertyChanged("Force");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets whether the object may be forced: not while a block of the configuration (a counter, a pulse
+        /// output …) uses it; the program's use doesn't stop it.
+        /// </summary>
+        public bool CanForce
+        {
+            get { return Usages.All(usage => usage == LocalizationResources.UserLogicUsage); }
+        }
+
+        /// <summary>
+        /// Takes the forcing state the controller reports (nothing is sent back); returns whether it changed.
+        /// </summary>
+        public bool SetForce(ForceIoEnum force)
+        {
+            bool changed = _force != force;
+            _force = force;
+            return changed;
         }
 
         /// <summary>

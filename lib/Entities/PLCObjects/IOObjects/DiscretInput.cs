@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
-using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Monitoring;
@@ -17,7 +15,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
     public class DiscretInput : BasePlcObject, IMonitorableSingleObject, IForcableValue, IForcableObject
     {
         private bool? _value;
-        private ForceIoEnum _force;
         private Filterings _filtering = Filterings.Filter_3_ms;
         private DIFilterings _dIFiltering;
         private DILatch _dILatch;
@@ -41,42 +38,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
                     RaisePropertyChanged("Value");
                 }
             }
-        }
-
-        /// <summary>
-        /// Gets or sets the forcing state; the watch list sends a change to the controller.
-        /// </summary>
-        [System.Xml.Serialization.XmlIgnore]
-        public ForceIoEnum Force
-        {
-            get { return _force; }
-            set
-            {
-                if (_force != value)
-                {
-                    _force = value;
-                    RaisePropertyChanged("Force");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets whether the input may be forced: not while a block of the configuration (a counter, a pulse
-        /// output …) uses it; the program's use doesn't stop it.
-        /// </summary>
-        public bool CanForce
-        {
-            get { return Usages.All(usage => usage == LocalizationResources.UserLogicUsage); }
-        }
-
-        /// <summary>
-        /// Takes the forcing state the controller reports (nothing is sent back); returns whether it changed.
-        /// </summary>
-        public bool SetForce(ForceIoEnum force)
-        {
-            bool changed = _force != force;
-            _force = force;
-            return changed;
         }
 
         /// <summary>
