@@ -122,13 +122,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 // is used only when there are no elements.
                 colCount = newLadderElements.Max(i => i.Column + i.Width);
             }
+            // The multi-block paths need a rung controller registered with the parser engine (a static
+            // controller registers nothing, so its rung has no multi-block handler).
+            bool hasMultiFbHandler = rungController != null && ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id) != null;
             // Exactly one function block. The single-block converter is used unless the management
-            // level always requires multi-block conversion and the rung controller is registered with
-            // the parser engine (a static controller registers nothing, so its rung has no multi-block handler).
+            // level always requires multi-block conversion and the rung has its multi-block handler.
             if (newLadderElements.Count(i => i.IsFunctionBlock) == 1)
             {
                 if (!JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel.Supports.SupportsAlwaysMultiFbConversion(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject.ManagementLevel) ||
-                     rungController == null || ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id) == null)
+                     !hasMultiFbHandler)
                 {
                     result = ConvertFunctionBlockToIL(newLadderElements, colCount, useGraph);
                     // An input wired in parallel into the block cannot be handled by the
@@ -215,7 +217,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     isConverted = true;
                 }
             }
-            if (!isConverted && rungController != null && ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id) != null)
+            if (!isConverted && hasMultiFbHandler)
             {
                 // This path needs a rung controller with its multi-block handler. It is taken for more than one function block,
                 // or for any rung when the management level always uses multi-block conversion.
