@@ -1,7 +1,7 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
@@ -9,7 +9,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
     /// <summary>
     /// Puts the values read from the controller into the properties of the monitored objects: the
     /// property a single object names, or the property of a function block marked with the
-    /// <see cref="MonitorableAttribute"/> of the parameter.
+    /// <see cref="MonitorableAttribute"/> of the parameter; quietly, as
+    /// <see cref="BasePlcObject.SetValueRead"/> sets them (no write back, project left unchanged).
     /// </summary>
     public static class MonitorableValueHelper
     {
@@ -27,19 +28,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
         /// <summary>
         /// Sets the value of a monitored single object (the property its
-        /// <see cref="IMonitorableSingleObject.MonitorableObjectPropertyName"/> names).
+        /// <see cref="IMonitorableSingleObject.MonitorableObjectPropertyName"/> names) through its
+        /// <see cref="BasePlcObject.SetMonitorablePropertyValue"/>, which a kind may override.
         /// </summary>
         /// <param name="plcObject">The object.</param>
         /// <param name="value">The value read, as text.</param>
         /// <returns>True when the property took a new value.</returns>
         public static bool SetMonitorablePropertyValue(object plcObject, string value)
         {
-            var singleObject = plcObject as IMonitorableSingleObject;
-            if (singleObject == null || string.IsNullOrEmpty(singleObject.MonitorableObjectPropertyName))
-            {
-                return false;
-            }
-            return SetValue(plcObject, plcObject.GetType().GetProperty(singleObject.MonitorableObjectPropertyName), value);
+            var singleObject = plcObject as BasePlcObject;
+            return singleObject is IMonitorableSingleObject && singleObject.SetMonitorablePropertyValue(value);
         }
 
         /// <summary>
@@ -51,7 +49,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// <returns>True when the property took a new value.</returns>
         public static bool SetMonitorablePropertyValue(object plcObject, string descriptor, string value)
         {
-            return SetValue(plcObject, FindParameterProperty(plcObject, descriptor), value);
+            var functionBlock = plcObject as BasePlcObject;
+            return functionBlock != null && functionBlock.SetValueRead(FindParameterProperty(plcObject, descriptor), value);
         }
 
         private static PropertyInfo FindParameterProperty(object plcObject, string descriptor)
@@ -66,42 +65,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 var attribute = property.GetCustomAttribute<MonitorableAttribute>();
                 return attribute != null && string.Equals(attribute.ParameterName, parameterName, StringComparison.OrdinalIgnoreCase);
             });
-        }
-
-        private static bool SetValue(object target, PropertyInfo property, string value)
-        {
-            if (property == null || !property.CanWrite)
-            {
-                return false;
-            }
-            object newValue;
-            try
-            {
-                if (property.PropertyType == typeof(string))
-                {
-                    newValue = value;
-                }
-                else if ((Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) == typeof(bool) && (value == "0" || value == "1"))
-                {
-                    // Bits come from the controller as 0 or 1.
-                    newValue = value == "1";
-                }
-                else
-                {
-                    newValue = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value);
-                }
-            }
-            catch (Exception)
-            {
-                // A value the property's type can't hold (such as "invalid") leaves the property as it is.
-                return false;
-            }
-            if (Equals(property.GetValue(target, null), newValue))
-            {
-                return false;
-            }
-            property.SetValue(target, newValue, null);
-            return true;
         }
     }
 }

@@ -27,6 +27,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         private ObservableCollection<string> _usages = new ObservableCollection<string>();
         private bool _eqUsed;
         private ForceIoEnum _force;
+        [NonSerialized]
+        private bool _settingValueRead;
 
         #endregion
 
@@ -261,15 +263,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
 
         /// <summary>
         /// Forgets the monitored value (the expression, a bit extraction or block parameter, is the
-        /// whole value here).
+        /// whole value here) as a value read is set: the project isn't marked changed.
         /// </summary>
         public virtual void ResetRuntimeValues(string expression)
         {
-            PropertyInfo property = GetType().GetProperty(MonitorableObjectPropertyName, BindingFlags.Public | BindingFlags.Instance);
-            if (property != null && property.CanWrite && Nullable.GetUnderlyingType(property.PropertyType) != null)
-            {
-                property.SetValue(this, null, null);
-            }
+            SetMonitorablePropertyValue(string.Empty);
         }
 
         /// <summary>
@@ -310,32 +308,84 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         }
 
         /// <summary>
-        /// Sets the monitored value of the object from its text (the "Value" property); returns
-        /// whether the value changed.
+        /// Sets the monitored value of the object (the property <see cref="MonitorableObjectPropertyName"/> names)
+        /// from the text read from the controller, as <see cref="SetValueRead"/> does, then refreshes its display;
+        /// returns whether the value changed.
         /// </summary>
         public virtual bool SetMonitorablePropertyValue(string value)
         {
-            PropertyInfo property = GetType().GetProperty("Value", BindingFlags.Public | BindingFlags.Instance);
+            if (!SetValueRead(GetType().GetProperty(MonitorableObjectPropertyName, BindingFlags.Public | BindingFlags.Instance), value))
+            {
+                return false;
+            }
+
+            RaisePropertyChanged(string.Empty, false, true);
+            return true;
+        }
+
+        /// <summary>
+        /// Sets a property of the object to a value read from the controller, given as text (a bit as 0 or 1, empty
+        /// text as null), without marking the project changed and without the property's own notification, so it
+        /// isn't sent back as a write. A text the property's type can't hold leaves it as it is. Returns whether the
+        /// value changed.
+        /// </summary>
+        public bool SetValueRead(PropertyInfo property, string value)
+        {
             if (property == null || !property.CanWrite)
             {
                 return false;
             }
 
-            Type targetType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-            object converted = string.IsNullOrEmpty(value)
-                ? null
-                : targetType == typeof(bool) && (value == "0" || value == "1")
-                    ? value == "1"
-                    : Convert.ChangeType(value, targetType, CultureInfo.InvariantCulture);
-            object current = property.GetValue(this, null);
-            if (Equals(current, converted))
+            object newValue;
+            try
+            {
+                if (property.PropertyType == typeof(string))
+                {
+                    newValue = value;
+                }
+                else if ((Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) == typeof(bool) && (value == "0" || value == "1"))
+                {
+                    newValue = value == "1";
+                }
+                else
+                {
+                    newValue = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value);
+                }
+            }
+            catch (Exception)
+            {
+                // A value the property's type can't hold (such as "invalid") leaves the property as it is.
+                return false;
+            }
+
+            if (Equals(property.GetValue(this, null), newValue))
             {
                 return false;
             }
 
-            property.SetValue(this, converted, null);
-            RaisePropertyChanged("Value", false, true);
+            _settingValueRead = true;
+            try
+            {
+                property.SetValue(this, newValue, null);
+            }
+            finally
+            {
+                _settingValueRead = false;
+            }
+
             return true;
+        }
+
+        /// <summary>
+        /// Marks the entity dirty and raises PropertyChanged as asked, except while a value read from the controller
+        /// is set.
+        /// </summary>
+        public override void RaisePropertyChanged(string propertyName, bool setDirty, bool notify)
+        {
+            if (!_settingValueRead)
+            {
+                base.RaisePropertyChanged(propertyName, setDirty, notify);
+            }
         }
 
         #endregion

@@ -55,6 +55,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
+        public void ValueReadGoesBackToNoWriteAndLeavesTheProjectClean()
+        {
+            Monitor((watchList, rung) =>
+            {
+                var tankLevel = (MemoryWord)Item(watchList, "%MW7").BaseObject;
+                Commissioning.WaitFor(() => tankLevel.Value == 1234 && ((MemoryBit)Item(watchList, "%M1").BaseObject).Value == true);
+                ProjectDescriptor project = SoMachineBasicContext.Instance.CurrentProject;
+                project.SetDeepClean();
+
+                // Written as the list never writes it: a value read and sent back would leave "2222" in the controller.
+                Write("%MW7", "+2222");
+                Commissioning.WaitFor(() => tankLevel.Value == 2222);
+                Write("%M1", "0");
+                Commissioning.WaitFor(() => ((MemoryBit)Item(watchList, "%M1").BaseObject).Value == false);
+
+                Assert.Equal("+2222", Commissioning.Plc.Controller.Read("%MW7"));
+                Assert.False(project.IsDeepDirty());
+            });
+        }
+
+        [Fact]
         public void InputForcedFromTheWatchListIsForcedInTheController()
         {
             Monitor((watchList, rung) =>
