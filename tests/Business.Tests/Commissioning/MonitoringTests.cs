@@ -85,6 +85,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
+        public void WatchListShowsTheAnalogInput()
+        {
+            Monitor((watchList, rung) =>
+            {
+                // The channel reads 512 (an input isn't written online: its value is the controller's own).
+                lock (Commissioning.Plc.Controller.SyncRoot)
+                {
+                    Commissioning.Plc.Controller.Memory["%IW0.0"] = "512";
+                }
+
+                Commissioning.WaitFor(() => Equals(Item(watchList, "%IW0.0").BaseObject.GetRuntimeValue(), "512"));
+            }, "%IW0.0");
+        }
+
+        [Fact]
         public void ScanFiguresAndIpAddressAreTheControllers()
         {
             Monitor((watchList, rung) =>
@@ -98,9 +113,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         /// Makes the project and the running controller (%M1 = 1, %MW7 = 1234, %Q0.0 = 1, %I0.0 forced, scan times
         /// 2.9/3.25/4.1 ms), starts monitoring the program with a watch list of PumpOn, TankLevel, %I0.0 and %I0.1 and
         /// the second rung shown, runs <paramref name="check"/>, and stops, resets the controller (no I/O left forced) and
-        /// disconnects.
+        /// disconnects. <paramref name="watched"/> are added to the watch list after those four.
         /// </summary>
-        private static void Monitor(Action<WatchListController, RungController> check)
+        private static void Monitor(Action<WatchListController, RungController> check, params string[] watched)
         {
             ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %M1");
             var pou = (IlLadderPou)project.SoftwareConfiguration.MastPous.Last();
@@ -141,7 +156,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
                 Commissioning.Poll();
 
                 watchLists.AddWatchlistExecute();
-                foreach (string expression in new[] { "PumpOn", "TankLevel", "%I0.0", "%I0.1" })
+                foreach (string expression in new[] { "PumpOn", "TankLevel", "%I0.0", "%I0.1" }.Concat(watched))
                 {
                     watchLists.AddNewObjectToWatchListCommandExecute(expression);
                 }

@@ -1,14 +1,15 @@
 using System;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects
 {
     /// <summary>
-    /// An analog input (%IW) or output (%QW) with its range and sensor settings.
+    /// An analog input (%IW) or output (%QW) with its range and sensor settings; its value is known while monitoring.
     /// </summary>
     [Serializable]
-    public class AnalogIO : BasePlcObject
+    public class AnalogIO : BasePlcObject, IMonitorableSingleObject
     {
         private bool _isInput;
         private short? _value;
