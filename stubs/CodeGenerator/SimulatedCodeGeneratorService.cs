@@ -1463,7 +1463,7 @@ namespace Stubs.CodeGenerator
                 return false;
             }
 
-            _controller.Memory[address] = value;
+            _controller.Write(address, value);
             return true;
         }
 

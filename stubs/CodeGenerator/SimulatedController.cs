@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService.Helpers;
 using JaldeMex.Automation.SoMachineBasic.Entities;
@@ -356,6 +357,27 @@ namespace Stubs.CodeGenerator
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// Writes an object; a double word (%MDn) or a float (%MFn, as its IEEE bits) goes into the two words its
+        /// reads answer with, %MWn the low word and %MWn+1 the high word.
+        /// </summary>
+        public void Write(string address, string value)
+        {
+            Match wide = Regex.Match(address, @"^%M([DF])(\d+)$", RegexOptions.IgnoreCase);
+            if (!wide.Success)
+            {
+                _memory[address] = value;
+                return;
+            }
+
+            int bits = string.Equals(wide.Groups[1].Value, "F", StringComparison.OrdinalIgnoreCase)
+                ? BitConverter.ToInt32(BitConverter.GetBytes(float.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture)), 0)
+                : int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture);
+            int index = int.Parse(wide.Groups[2].Value, CultureInfo.InvariantCulture);
+            _memory["%MW" + index] = ((short)bits).ToString(CultureInfo.InvariantCulture);
+            _memory["%MW" + (index + 1)] = ((short)(bits >> 16)).ToString(CultureInfo.InvariantCulture);
         }
 
         private static int FromBcd(string bcd)

@@ -106,6 +106,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
+        public void DoubleWordAndFloatShowTheControllersWordsAndTypedValuesReachThem()
+        {
+            Monitor((watchList, rung) =>
+            {
+                var doubleWord = (MemoryDoubleWord)Item(watchList, "%MD20").BaseObject;
+                var memoryFloat = (MemoryFloat)Item(watchList, "%MF10").BaseObject;
+                Commissioning.WaitFor(() => doubleWord.GetRuntimeValue() + " " + memoryFloat.GetRuntimeValue() == "65541 1.5");
+
+                doubleWord.Value = 7;
+                memoryFloat.Value = 2.5f;
+
+                Commissioning.WaitFor(() => string.Join(" ", new[] { "%MW20", "%MW21", "%MW10", "%MW11" }.Select(Commissioning.Plc.Controller.Read)) == "7 0 0 16416");
+            }, "%MD20", "%MF10");
+        }
+
+        [Fact]
         public void ScanFiguresAndIpAddressAreTheControllers()
         {
             Monitor((watchList, rung) =>
@@ -116,12 +132,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         /// <summary>
-        /// Makes the project and the running controller (%M1 = 1, %MW7 = 1234, %Q0.0 = 1, %I0.0 forced, scan times
-        /// 2.9/3.25/4.1 ms), starts monitoring the program with a watch list of PumpOn, TankLevel, %I0.0 and %I0.1 and
-        /// the second rung shown, runs <paramref name="check"/>, and stops, resets the controller (no I/O left forced) and
-        /// disconnects.
+        /// Makes the project and the running controller (%M1 = 1, %MW7 = 1234, %Q0.0 = 1, %MW20/%MW21 = 5/1, %MW10/%MW11 =
+        /// 0/16320 (the bits of 1.5), %I0.0 forced, scan times 2.9/3.25/4.1 ms), starts monitoring the program with a watch
+        /// list of PumpOn, TankLevel, %I0.0, %I0.1 and <paramref name="expressions"/> and the second rung shown, runs
+        /// <paramref name="check"/>, and stops, resets the controller (no I/O left forced) and disconnects.
         /// </summary>
-        private static void Monitor(Action<WatchListController, RungController> check)
+        private static void Monitor(Action<WatchListController, RungController> check, params string[] expressions)
         {
             ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %M1");
             var pou = (IlLadderPou)project.SoftwareConfiguration.MastPous.Last();
@@ -154,7 +170,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
                 plc.EndCompileProject(plc.BeginCompileProject(project, MetadatasHelper.BuildMetadata(project), null, null, null));
                 Assert.True(plc.EndPcToPlcTransfert(plc.BeginPcToPlcTransfert(project, null, null, null)).Success);
                 Assert.True(Commissioning.Plc.Controller.Run());
-                foreach (var word in new[] { "%M1=1", "%MW7=1234", "%Q0.0=1", "%SW30=3", "%SW70=250", "%SW31=4", "%SW71=100", "%SW32=2", "%SW72=900" })
+                foreach (var word in new[] { "%M1=1", "%MW7=1234", "%Q0.0=1", "%MW20=5", "%MW21=1", "%MW10=0", "%MW11=16320", "%SW30=3", "%SW70=250", "%SW31=4", "%SW71=100", "%SW32=2", "%SW72=900" })
                 {
                     Write(word.Split('=')[0], word.Split('=')[1]);
                 }
@@ -162,7 +178,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
                 Commissioning.Poll();
 
                 watchLists.AddWatchlistExecute();
-                foreach (string expression in new[] { "PumpOn", "TankLevel", "%I0.0", "%I0.1" })
+                foreach (string expression in new[] { "PumpOn", "TankLevel", "%I0.0", "%I0.1" }.Concat(expressions))
                 {
                     watchLists.AddNewObjectToWatchListCommandExecute(expression);
                 }

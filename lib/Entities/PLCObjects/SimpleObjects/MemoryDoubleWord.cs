@@ -1,4 +1,5 @@
 using System;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
 {
@@ -6,7 +7,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
     /// A memory double word (%MD); its value is known while monitoring.
     /// </summary>
     [Serializable]
-    public class MemoryDoubleWord : MemoryObject
+    public class MemoryDoubleWord : MemoryObject, IMonitorableSingleObject
     {
         private int? _value;
 
