@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
 {
@@ -24,6 +25,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects
                     RaisePropertyChanged("Value");
                 }
             }
+        }
+
+        /// <summary>Gets the float whose 32 bits the integer text holds, as invariant text that reads back the same
+        /// float; empty text stays empty.</summary>
+        internal static string FloatFromBits(string bits)
+        {
+            if (string.IsNullOrEmpty(bits))
+            {
+                return bits;
+            }
+
+            float value = BitConverter.ToSingle(BitConverter.GetBytes(int.Parse(bits, NumberStyles.Integer, CultureInfo.InvariantCulture)), 0);
+            return value.ToString("R", CultureInfo.InvariantCulture);
         }
     }
 }

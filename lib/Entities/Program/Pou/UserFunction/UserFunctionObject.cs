@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Xml.Serialization;
 using JaldeMex.Automation.SoMachineBasic.Entities.Events;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Tools;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
 {
@@ -10,13 +11,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
     /// A parameter, return value or variable of a user function (or an input, output or
     /// internal object of a user function block). Its displayed address is the name the user
     /// writes (%PARAM0 …); its address is the one in the business program (%UDF1.PARAMW0 …);
-    /// its compiled address the one the compiler gets (%UDFPARAMW0 …).
+    /// its compiled address the one the compiler gets (%UDFPARAMW0 …), by which the controller reads its value
+    /// while monitoring.
     /// </summary>
     [Serializable]
     [XmlInclude(typeof(UserFunctionWordObject))]
     [XmlInclude(typeof(UserFunctionDoubleObject))]
     [XmlInclude(typeof(UserFunctionFloatObject))]
-    public abstract class UserFunctionObject : BasePlcObject
+    public abstract class UserFunctionObject : BasePlcObject, IMonitorableSingleObject
     {
         private string _displayedAddress;
         private string _compiledAddress;
