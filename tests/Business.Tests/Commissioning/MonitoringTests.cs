@@ -13,7 +13,9 @@ using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
@@ -91,6 +93,33 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
             {
                 Assert.Equal(new[] { 2900, 3250, 4100 }, new[] { PlcStatusHelper.GetScanMin(), PlcStatusHelper.GetScanCurrent(), PlcStatusHelper.GetScanMax() });
                 Assert.Equal("192.0.2.10", PlcStatusHelper.GetIpAddressFromPlc());
+            });
+        }
+
+        [Fact]
+        public void UserFunctionParameterShowsItsLiveValue()
+        {
+            Monitor((watchList, rung) =>
+            {
+                var function = new UserFunctionPou("Scale") { LanguageType = LanguageType.InstructionList, ColumnCount = 11 };
+                function.UserFunctionObjects.Add(new UserFunctionFloatObject { Type = UserFunctionObjectType.Input, DisplayedAddress = "%PARAM0" });
+                var body = new RungEntity { IsLadderSelected = false };
+                body.InstructionLines.Add(new InstructionLineEntity { InstructionLine = "LD 1" });
+                body.InstructionLines.Add(new InstructionLineEntity { InstructionLine = "[%MF5 := %PARAM0]" });
+                function.RungEntities.Add(body);
+                var workspace = TestStart.Container.GetInstance<IProgramWorkspaceController>();
+                IlLadderController editor = workspace.GetPouController(workspace.AddUserFunctionPou(function, LanguageType.InstructionList, -1));
+                var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+                validation.UserSuspendValidation = false;
+                editor.Rungs.Single().InstructionLines.ToList().ForEach(line => validation.ValidateInstruction(editor.Rungs.Single(), line));
+                validation.UserSuspendValidation = true;
+                validation.ComputeUdfCompilatorAddress(SoMachineBasicContext.Instance.CurrentProject, false); // as the connection's compile check does
+                Write(function.Parameters.Single().CompiledAddress, "1069547520"); // the bits of 1.5
+
+                WatchListHelper.Instance.DynamicallyAddItemsToScanList(workspace.GetIlLadderControllerDescriptors(editor, new Guid[0]).ToList(), false);
+
+                var parameter = editor.Rungs.Single().InstructionLines.SelectMany(l => l.MonitoredObjects).Single(m => m.BaseObject is UserFunctionObject);
+                Commissioning.WaitFor(() => parameter.BaseObject.GetRuntimeValue() == "1.5");
             });
         }
 
