@@ -569,7 +569,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
 
             if (found == null)
             {
-                return null;
+                // The objects of user functions stand in their POUs, which the index doesn't walk; the controller
+                // reads them by their compiled address.
+                return _project == null ? null : _project.SoftwareConfiguration.UserFunctionPous.SelectMany(p => p.UserFunctionObjects)
+                    .FirstOrDefault(o => key == Normalize(o.Address ?? string.Empty) || key == Normalize(o.CompiledAddress ?? string.Empty));
             }
 
             // The object was readdressed since the index was built.

@@ -44,10 +44,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
         /// <summary>Bool.</summary>
         Bool = 3,
         /// <summary>POU.</summary>
-        POU = 4,
+        POU = Word,
         /// <summary>UDFB_Part.</summary>
-        UDFB_Part = 5,
+        UDFB_Part = DoubleWord,
         /// <summary>UFB.</summary>
-        UFB = 6
+        UFB = Float
     }
 }
