@@ -47,8 +47,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
             Monitor((watchList, rung) =>
             {
                 var tankLevel = (MemoryWord)Item(watchList, "%MW7").BaseObject;
-                Commissioning.WaitFor(() => tankLevel.Value == 1234);
-                Assert.True(Item(watchList, "%MW7").CanEdit);
+                Commissioning.WaitFor(() => tankLevel.Value == 1234 && Item(watchList, "%MW7").CanEdit); // valid once the read is through
 
                 tankLevel.Value = 321;
 
@@ -108,22 +107,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
-        public void DoubleWordAndFloatShowTheControllersWordsAndTypedValuesReachThem()
-        {
-            Monitor((watchList, rung) =>
-            {
-                var doubleWord = (MemoryDoubleWord)Item(watchList, "%MD20").BaseObject;
-                var memoryFloat = (MemoryFloat)Item(watchList, "%MF10").BaseObject;
-                Commissioning.WaitFor(() => doubleWord.GetRuntimeValue() + " " + memoryFloat.GetRuntimeValue() == "65541 1.5");
-
-                doubleWord.Value = 7;
-                memoryFloat.Value = 2.5f;
-
-                Commissioning.WaitFor(() => string.Join(" ", new[] { "%MW20", "%MW21", "%MW10", "%MW11" }.Select(Commissioning.Plc.Controller.Read)) == "7 0 0 16416");
-            }, "%MD20", "%MF10");
-        }
-
-        [Fact]
         public void ScanFiguresAndIpAddressAreTheControllers()
         {
             Monitor((watchList, rung) =>
@@ -134,10 +117,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
-        public void UserFunctionParameterShowsItsLiveValue()
+        public void OtherObjectKindsShowTheControllersValuesAndTypedOnesReachIt()
         {
             Monitor((watchList, rung) =>
             {
+                lock (Commissioning.Plc.Controller.SyncRoot)
+                {
+                    Commissioning.Plc.Controller.Memory["%IW0.0"] = "512"; // an input isn't written online
+                }
+
                 var function = new UserFunctionPou("Scale") { LanguageType = LanguageType.InstructionList, ColumnCount = 11 };
                 function.UserFunctionObjects.Add(new UserFunctionFloatObject { Type = UserFunctionObjectType.Input, DisplayedAddress = "%PARAM0" });
                 var body = new RungEntity { IsLadderSelected = false };
@@ -152,12 +140,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
                 validation.UserSuspendValidation = true;
                 validation.ComputeUdfCompilatorAddress(SoMachineBasicContext.Instance.CurrentProject, false); // as the connection's compile check does
                 Write(function.Parameters.Single().CompiledAddress, "1069547520"); // the bits of 1.5
-
                 WatchListHelper.Instance.DynamicallyAddItemsToScanList(workspace.GetIlLadderControllerDescriptors(editor, new Guid[0]).ToList(), false);
-
                 var parameter = editor.Rungs.Single().InstructionLines.SelectMany(l => l.MonitoredObjects).Single(m => m.BaseObject is UserFunctionObject);
-                Commissioning.WaitFor(() => parameter.BaseObject.GetRuntimeValue() == "1.5");
-            });
+
+                Commissioning.WaitFor(() => string.Join(" ", new[] { "%MD20", "%MF10", "%IW0.0" }.Select(a => Item(watchList, a).BaseObject.GetRuntimeValue())) + " " + parameter.BaseObject.GetRuntimeValue() == "65541 1.5 512 1.5");
+
+                ((MemoryDoubleWord)Item(watchList, "%MD20").BaseObject).Value = 7;
+                ((MemoryFloat)Item(watchList, "%MF10").BaseObject).Value = 2.5f;
+
+                Commissioning.WaitFor(() => string.Join(" ", new[] { "%MW20", "%MW21", "%MW10", "%MW11" }.Select(Commissioning.Plc.Controller.Read)) == "7 0 0 16416");
+            }, "%MD20", "%MF10", "%IW0.0");
         }
 
         /// <summary>
