@@ -1,7 +1,7 @@
 namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
 {
     /// <summary>
-    /// Compiled type of an object of a user function or function block, and the kind of unit it is compiled in (POU, UFB, UDFB part).
+    /// Compiled type of an object of a user function or function block (the address computer names the three POU, UDFB_Part and UFB).
     /// </summary>
     public enum UserFunctionObjectCompiledType
     {
@@ -43,11 +43,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction
         Real = Float,
         /// <summary>Bool.</summary>
         Bool = 3,
-        /// <summary>POU.</summary>
+        /// <summary>Same as Word.</summary>
         POU = Word,
-        /// <summary>UDFB_Part.</summary>
+        /// <summary>Same as DoubleWord.</summary>
         UDFB_Part = DoubleWord,
-        /// <summary>UFB.</summary>
+        /// <summary>Same as Float.</summary>
         UFB = Float
     }
 }
