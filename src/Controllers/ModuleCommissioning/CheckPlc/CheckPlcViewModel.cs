@@ -7,6 +7,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 
@@ -325,13 +326,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // context must be registered before this view model is built.
             var soMashineBasicContext = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ISoMachineBasicContext>();
             _applicationContext = soMashineBasicContext.ApplicationContext;
-            // Only words added to the collection after this point get the OnSwChanged
-            // subscription; words already in the collection are not subscribed here.
+            // Words added to the collection after this point get the OnSwChanged subscription
+            // through the collection events; words already in the collection are subscribed here.
             _currentProject.SoftwareConfiguration.SystemWords.CollectionChanged += SystemWordsCollectionChanged;
             _currentProject.SoftwareConfiguration.SystemWords.CollectionCleared += SystemWordsCollectionCleared;
+            SystemWordsCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<SystemWord>(_currentProject.SoftwareConfiguration.SystemWords)));
 
             _currentProject.SoftwareConfiguration.SystemBits.CollectionChanged += SystemBitsCollectionChanged;
             _currentProject.SoftwareConfiguration.SystemBits.CollectionCleared += SystemBitsCollectionCleared;
+            SystemBitsCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<MemoryBit>(_currentProject.SoftwareConfiguration.SystemBits)));
             // The view model subscribes to long-lived sources, including the
             // ConnectionPollingService singleton, and never unsubscribes, so those sources keep it
             // alive.
@@ -354,9 +357,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // means all properties changed, throws here instead of refreshing.
             if (e.PropertyName == "IsConnected" || e.PropertyName.Equals("IsSyncWithPlc"))
             {
-                // These four getters depend on the connection or sync state, so they are re-read
+                // These getters depend on the connection or sync state, so they are re-read
                 // whenever either changes.
                 OnCleanPropertyChanged("IsExecutableRam");
+                OnCleanPropertyChanged("LastStoppedReason");
+                OnCleanPropertyChanged("EthernetStatus");
                 OnCleanPropertyChanged("IsProtectedRam");
                 OnCleanPropertyChanged("IsRamSynchronized");
                 OnCleanPropertyChanged("PlcState");
