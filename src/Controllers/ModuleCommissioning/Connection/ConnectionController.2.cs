@@ -260,8 +260,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     errorMessages.Add(new ReportMessage(DeviceMessageLevel.Error,
                                         LocalizationResources.CompilationError,
                                         true));
-
-                    UnlockOperation(true, true);
                 }
                 _codeGeneratorService.BeginGenerateSimulatorExchangeFile(
                 SimulatorHelper.ExchangeFilePath(), 
