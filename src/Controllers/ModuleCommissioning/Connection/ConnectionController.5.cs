@@ -780,6 +780,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     configConnectionWithoutCompilationAction();
                     return;
                 }
+
+                configConnectionWithoutCompilationAction();
             }
             else
             {
