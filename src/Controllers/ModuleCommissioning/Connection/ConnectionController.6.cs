@@ -153,12 +153,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 // IsConnected is still the old value here because SetIsConnected
                                 // runs after this, so the running state is read from the polling
                                 // service only on the transition into a successful connection.
-                                if (!ApplicationContext.IsConnected && status.Success)
+                                if (!ApplicationContext.IsConnected && status != null && status.Success)
                                 {
                                     this.SetIsRunning(this.PollingService.PlcState == PlcStates.Run);
                                 }
 
-                                this.SetIsConnected(status.Success);
+                                this.SetIsConnected(status != null && status.Success);
                                 // The undo history is cleared once the online state changes, so no
                                 // edit made offline can be undone against the controller.
                                 _undoManager.ClearStack();
@@ -360,7 +360,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 CommonLocalizationResources.PopupMetadataDesynchronizedUploadMessage,
                                 CommonLocalizationResources.PopupConfirmationTitleMessage,
                                 InformationLevel.Question,
-                                QuestionResponses.Yes | QuestionResponses.OK) == QuestionResponses.Yes;
+                                QuestionResponses.Yes | QuestionResponses.No) == QuestionResponses.Yes;
                         }
                     }
                 }
