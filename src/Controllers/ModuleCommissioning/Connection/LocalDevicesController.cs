@@ -15,6 +15,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
     {
         private ConnectionDevicesController _connectionDevicesController;
         private System.Timers.Timer _timer;
+        private bool _disposed;
 
         /// <summary>
         /// Constructor
@@ -47,6 +48,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // so a slow scan does not get a second scan queued behind it.
             AsyncHelper.ExecuteActionInMainThread(() =>
             {
+                if (_disposed)
+                {
+                    return;
+                }
                 _timer.Enabled = false;
                 UpdateUsbDevices();
                 UpdateComPortDevices();
@@ -83,6 +88,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 {
                     //Remove device from remove List because it was still detected.
                     usbDevicesToRemoveFromList.Remove(foundDeviceViewModel);
+                    foundDeviceViewModel.IsUsb = true;
                 }
             }
 
@@ -139,6 +145,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         #region IDisposable Pattern
         public void Dispose()
         {
+            _disposed = true;
             if (_timer != null)
             {
                 // The timer is disabled before disposal so no further ticks start. A tick already
