@@ -173,7 +173,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                     if (_modemViewModel.IsInProject)
                     {
                         // Search if the modem view model entity already exists in the modem configurations.
-                        SerialLineConfigurationEntity previousEntity =
+                        SerialLineConfigurationEntity previousEntity = (CurrentProject.GlobalProperties.ModemConfigurations == null) ? null :
                             CurrentProject.GlobalProperties.ModemConfigurations.ModemConfigurationEntities.FirstOrDefault(d => d.Id == modemEntity.Id);
 
                         // Is the Modem configurations already find in the modem configuration data
