@@ -126,10 +126,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         /// </summary>
         public RtcTimeViewModel()
         {
-            // Only items added after construction get their PropertyChanged hooked; words already
-            // present in the collection are not subscribed here.
+            // Words already present in the collection are hooked here; items added after
+            // construction get their PropertyChanged hooked through the collection events.
             SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords.CollectionChanged += SystemWordsCollectionChanged;
             SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords.CollectionCleared += SystemWordsCollectionCleared;
+            foreach (SystemWord SW in SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords)
+            {
+                switch (SW.Address)
+                {
+                    case "%SW50":
+                    case "%SW51":
+                    case "%SW52":
+                    case "%SW53":
+                        SW.PropertyChanged += OnSwChanged;
+                        break;
+                }
+            }
 
             // Both fields start from the same PC instant; PlcDate supplies only the date parts and
             // PlcTime only the time parts when the values are sent.
