@@ -532,10 +532,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         {
             // save graph if any
             int nbGraph = SaveGraphToModel(kpPage, screen, contentBoxes.Where(cb => cb.IsVisible && cb.IsGraph));
-            // Graphs always take zones first. Only the zones left after the graphs can be used for
-            // text and image rows, and if there are more graphs than zones this value is zero or
+            // All graphs share one zone, which is taken first. Only the zones left after it can be
+            // used for text and image rows, and if no zone is left this value is zero or
             // negative.
-            int nbChar = nbZones - nbGraph;
+            int nbChar = nbZones - (nbGraph > 0 ? 1 : 0);
 
             // get ContentBox classify by attributes
             List<ContentGroup> cGroups = contentBoxes
@@ -879,6 +879,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
                     //remove ContentBox data
                     group.ContentBoxes.RemoveAt(0);
+                    ++this.NbContents;
                 }
             }
 
@@ -907,6 +908,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     this.Zone.ObjectZone = this._objZone;
                 }
                 
+                this.Zone.ZoneId = this._screen.Screen.Zones.Count;
+                this.KpZone.Id = this.Zone.ZoneId;
                 this._screen.Screen.Zones.Add(this.Zone);
                 this._screen.Screen.Configuration.ForegroundZones.Add(new ForegroundZone(0, this.zoneTop + this.zoneHeight, 240, this.zoneHeight, 0));
                 this._kpPage.Zones.Add(this.KpZone);
@@ -1023,11 +1026,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             int relativeTop, relativeLeft;
             foreach (KP_Object kpObj in kpZone.Objects)
             {
-                // Each object's position is paired with an ObjectsInfo entry by index. This only
-                // works if ObjectsInfo has at least as many entries as there are objects in the KP
-                // zone.
-                relativeTop = height - zone.ObjectsInfo[iPosition].VerticalOffset;
-                relativeLeft = width + zone.ObjectsInfo[iPosition].HorizontalOffset;
+                // Each object's position is paired with an ObjectsInfo entry by index. Objects
+                // beyond the last entry use the last entry.
+                int iInfo = Math.Min(iPosition, zone.ObjectsInfo.Count - 1);
+                relativeTop = height - zone.ObjectsInfo[iInfo].VerticalOffset;
+                relativeLeft = width + zone.ObjectsInfo[iInfo].HorizontalOffset;
                 ContentBoxViewModel contentBox = new ContentBoxViewModel();
 
                 if (kpZone.Type != ScrollType.ScrollCollecGraph)
