@@ -76,7 +76,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             int i = 0;
             foreach (var functionParameter in obj._parameters)
             {
-                this.SetParameter(i++, functionParameter.DataObject.GetCopy());
+                this.SetParameter(i++, functionParameter.DataObject != null ? functionParameter.DataObject.GetCopy() : null);
             }
         }
 
