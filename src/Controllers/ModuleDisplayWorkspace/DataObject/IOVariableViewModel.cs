@@ -51,6 +51,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             _hexFlag                    = new BoolProperty("HexFlag", false) { IgnorePropertyChanged = true };
 
             AddAbstractProperty(_hexFlag);
+
+            SoMachineBasicContext.Instance.CurrentProject.HardwareConfiguration.Plc.Cpu.PropertyChanged += Cpu_PropertyChanged;
+            SoMachineBasicContext.Instance.CurrentProject.HardwareConfiguration.Plc.Extensions.CollectionChanged += Extensions_CollectionChanged;
         }
 
         public IOVariableViewModel(IOVariableViewModel obj)
@@ -68,6 +71,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             _hexFlag                    = new BoolProperty(obj._hexFlag) { IgnorePropertyChanged = true };
 
             AddAbstractProperty(_hexFlag);
+
+            SoMachineBasicContext.Instance.CurrentProject.HardwareConfiguration.Plc.Cpu.PropertyChanged += Cpu_PropertyChanged;
+            SoMachineBasicContext.Instance.CurrentProject.HardwareConfiguration.Plc.Extensions.CollectionChanged += Extensions_CollectionChanged;
         }
 
         /// <summary>
