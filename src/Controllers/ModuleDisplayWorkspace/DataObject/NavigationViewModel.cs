@@ -101,7 +101,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             //et avec quels paramètres
             _parameters = new ObservableCollection<PageParameterSelectorProperty>();
             foreach (PageParameterSelectorProperty item in obj._parameters)
-                _parameters.Add(new PageParameterSelectorProperty(item));
+            {
+                var prop = new PageParameterSelectorProperty(item);
+                prop.PropertyChanged += ParameterChanged;
+                _parameters.Add(prop);
+            }
+
+            if (DisplayConstant.MaxPageParameter > _parameters.Count)
+                CreateNewParameterSelector();
 
             _listOfAllNVMInstances.Add(this);
         }
@@ -333,6 +340,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             _parameters.Add(prop);
 
             prop.PropertyChanged += ParameterChanged;
+            if ((DisplayConstant.MaxPageParameter <= _parameters.Count) && (_newParameterSelector != null))
+            {
+                _newParameterSelector.PropertyChanged -= AddParameterChanged;
+                RemoveItem(_newParameterSelector);
+                _newParameterSelector = null;
+            }
             return true;
         }
 
