@@ -234,9 +234,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 var prop3 = kpObject.IsEditable as BitValue;
                 if (prop3 != null)
                 {
-                    // This replaces the field without calling AddAbstractProperty, so the
-                    // registered "Edit" property and _edit are then different objects.
-                    result._edit = new BoolProperty("Edit", prop3.Value);
+                    // This sets the value on the registered "Edit" property held in _edit.
+                    result._edit.Value = prop3.Value;
                 }
 
                 var atts = kpObject.Attributes;
