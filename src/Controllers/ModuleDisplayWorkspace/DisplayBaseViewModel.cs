@@ -156,11 +156,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             if (indexProperty >= 0)
             {
-                // RemoveItem detaches the handlers and the plain Insert does not attach them
-                // again, so after the first visibility change this property's changes are no
-                // longer passed on.
+                // RemoveItem detaches the handlers, so they are attached again after the
+                // property is put back.
                 RemoveItem((AbstractProperty)sender);
                 Insert(indexProperty, (AbstractProperty)sender);
+                ((AbstractProperty)sender).PropertyChanged += ViewModelChanged;
+                ((AbstractProperty)sender).VisibilityChanged += VisibilityChanged;
             }
         }
         /// <summary>
