@@ -109,9 +109,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 es.PropertyChanged -= AddEventChanged;
                 _events.Add(es);
                 es.PropertyChanged += EventChanged;
-                // This runs after the Add, so the promoted selector gets Count + 1, one past its
-                // own place in the list.
-                es.EventPosition = _events.Count + 1;
+                // This runs after the Add, so Count is the promoted selector's own place in the
+                // list.
+                es.EventPosition = _events.Count;
                 _addEventSelector = new EventSelectorProperty(_listEvents);
                 _addEventSelector.SetValidatorOwner(Page, this);
                 _addEventSelector.PropertyChanged += AddEventChanged;
