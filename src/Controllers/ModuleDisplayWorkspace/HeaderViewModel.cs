@@ -29,8 +29,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
     /// </summary>
     public class HeaderViewModel : DisplayGraphicsClusterViewModel
     {
-        private static KP_Object _kpObjectDate;
-        private static KP_Object _kpObjectTime;
+        private KP_Object _kpObjectDate;
+        private KP_Object _kpObjectTime;
         protected ContentBoxViewModel _alarmViewModel;
         protected ContentBoxViewModel _titleViewModel;
         protected ContentBoxViewModel _dateViewModel;
