@@ -870,10 +870,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 {
                     // For a bit of a word, e.g. "%MW12:X3", realBitIndex becomes "3" and
                     // realAddress becomes "%MW12", so the address is 12 and the bit index is 3.
-                    if (tempAdd.Contains(":X"))
+                    if (tempAdd.ToUpperInvariant().Contains(":X"))
                     {
-                        var realBitIndex = Regex.Replace(tempAdd, @"^%MW[0-9]{1,4}\:X", "");
-                        var realAddress = Regex.Replace(tempAdd, @"\:X[0-9]{1,2}$", "");
+                        var realBitIndex = Regex.Replace(tempAdd, @"^%MW[0-9]{1,4}\:X", "", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+                        var realAddress = Regex.Replace(tempAdd, @"\:X[0-9]{1,2}$", "", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
                         UInt16 parsedBit = 0;
                         // A bit index that does not parse stays 0.
                         UInt16.TryParse(realBitIndex, out parsedBit);
