@@ -51,8 +51,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         public ActionSelectorProperty(ActionSelectorProperty actionSelector)
             : base(actionSelector)
         {
-            // The copy shares the same action object as the source rather than cloning it.
-            this.Action = actionSelector.Action;
+            // The copy gets its own copy of the source's action object.
+            this.Action = (ActionBaseViewModel) actionSelector.Action.GetCopy();
             this.ActionBaseChanged(Action, null);
             Action.ActionBaseChanged += ActionBaseChanged;
         }
