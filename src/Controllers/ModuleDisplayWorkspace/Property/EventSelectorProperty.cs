@@ -60,15 +60,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         }
 
         /// <summary>
-        /// The copy gets its own ActionSelectorProperty built from the source's selector, so the
-        /// two do not share one.
+        /// When the source has a selector, the copy gets its own ActionSelectorProperty built from
+        /// it, so the two do not share one.
         /// </summary>
         public EventSelectorProperty(EventSelectorProperty eventSelector)
             : base(eventSelector)
         {
             ClearSubProperties();
-            ActionSelector = new ActionSelectorProperty(eventSelector.ActionSelector);
-            AddSubProperty(ActionSelector);
+            ActionSelector = eventSelector.ActionSelector == null ? null : new ActionSelectorProperty(eventSelector.ActionSelector);
+            if (ActionSelector != null)
+                AddSubProperty(ActionSelector);
         }
 
         #endregion
