@@ -81,9 +81,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 // The base copy may have brought over sub properties. They are cleared so that the
                 // copied editor is the only one.
                 ClearSubProperties();
-                // Only the text handler is wired here. A copied function editor gets no
+                // The text handler is wired here, and a copied function editor also gets its
                 // ActionBaseChanged handler.
                 _dataObject.DisplayedTextChanged += OnDisplayedTextChanged;
+                var function = _dataObject as ActionBaseViewModel;
+                if (function != null)
+                {
+                    function.ActionBaseChanged += FunctionChanged;
+                }
                 AddSubProperty(_dataObject);
             }
         }
@@ -210,16 +215,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 _dataObject.Dispose();
             }
             _dataObject = value;
-            // Unlike the DataObject setter, sub properties are not cleared here, and validator
-            // messages are not muted.
+            // Unlike the DataObject setter, validator messages are not muted here.
             if (_dataObject != null)
             {
                 _dataObject.SetValidatorOwner(Page, this, OwnerType);
                 _dataObject.DisplayedTextChanged += OnDisplayedTextChanged;
                 var v = IgnorePropertyChanged;
-                // The sub property is added silently. The single notification comes from the
+                // The sub properties are replaced silently. The single notification comes from the
                 // OnDisplayedTextChanged call that follows.
                 IgnorePropertyChanged = true;
+                ClearSubProperties();
                 AddSubProperty(_dataObject);
                 IgnorePropertyChanged = v;
                 _dataObject.OnDisplayedTextChanged();
@@ -335,7 +340,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     {
                         if (DataObject != null)
                             DataObject.Dispose();
-                        DataObject = new Business.Controllers.ModuleDisplayWorkspace.DataObject.IOVariableViewModel();
+                        var io = new Business.Controllers.ModuleDisplayWorkspace.DataObject.IOVariableViewModel();
+                        io.SetAvailableIOType(_availableIOType);
+                        DataObject = io;
                     }
                     break;
 
@@ -398,9 +405,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     {
                         if (DataObject != null)
                             DataObject.Dispose();
-                        // Assigns the field directly and so skips the DataObject setter. No owner
-                        // or handlers are set, and it is not added as a sub property.
-                        _dataObject = new Business.Controllers.ModuleDisplayWorkspace.DataObject.DateSystemViewModel();
+                        DataObject = new Business.Controllers.ModuleDisplayWorkspace.DataObject.DateSystemViewModel();
                     }
                     break;
                 case ContentType.FunctionResult:
