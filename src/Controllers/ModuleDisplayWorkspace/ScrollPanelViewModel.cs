@@ -193,7 +193,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             }
 
             // Check consistency between the given zone and attributes
-            if (zone.ZoneId > screen.Configuration.ForegroundZones.Count)
+            if (zone.ZoneId >= screen.Configuration.ForegroundZones.Count)
             {
                 return;
             }
@@ -305,10 +305,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                                         if (-1 != thirdElementOffset && -1 == secondElementOffset)
                                         {
                                             // Here the second column is centred between its own
-                                            // start and the third position. Its start is the
-                                            // stored centre minus half of the third position,
-                                            // using integer division.
-                                            secondElementOffset = zone.Attributes.Offsets[1].HorizontalOffset - thirdElementOffset / 2;
+                                            // start and the third position. Its start is twice
+                                            // the stored centre minus the third position.
+                                            secondElementOffset = 2 * zone.Attributes.Offsets[1].HorizontalOffset - thirdElementOffset;
                                         }
 
                                         if (-1 == thirdElementOffset && -1 != secondElementOffset)
@@ -317,8 +316,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                                             // already known. The third position is placed so that
                                             // the stored centre falls halfway between them. For
                                             // example, a centre of 50 and a start of 30 give 2 *
-                                            // (50 - 30) = 40.
-                                            thirdElementOffset = 2 * (zone.Attributes.Offsets[1].HorizontalOffset - secondElementOffset);
+                                            // 50 - 30 = 70.
+                                            thirdElementOffset = 2 * zone.Attributes.Offsets[1].HorizontalOffset - secondElementOffset;
                                         }
 
                                         break;
