@@ -324,6 +324,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             // Dispose runs only after the renumbering loop, because the loop still reads panel
             // objects that belong to other items.
+            alarmItem.AssociatedPanelObject = null;
             alarmItem.Dispose();
             alarmItem_AlarmChanged();
         }
@@ -893,6 +894,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             internal void Refresh()
             {
+                _variableMonitored = null;
                 var propertyChangedLoc = PropertyChanged;
                 if (propertyChangedLoc != null)
                 {
@@ -930,6 +932,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     _associatedPanelObject.Page,
                     _associatedPanelObject.Page,
                     ApplicationOwnerType.Items);
+                TextOnChanged();
             }
 
             private void OnTranslationItemGridViewModelValueChanged(TranslationItemViewModelValueChangedEventArgs eventArgs)
