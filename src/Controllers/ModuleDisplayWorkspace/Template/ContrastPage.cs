@@ -125,7 +125,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             softKeyR4Event.Event = EventType.SoftKey_R4;
             ActionSelectorProperty softKeyR4Action = softKeyR4Event.SubProperties[0] as ActionSelectorProperty;
             softKeyR4Action.TypeAction = ActionType.Function;
-            (softKeyR4Action.Action[0] as ComboBoxProperty).Value = FunctionType.Set_ValueInNumVariable;
+            (softKeyR4Action.Action[0] as ComboBoxProperty).Value = FunctionType.Decrease_ValueInNumVariable;
             FunctionParameterSelectorProperty softKeyR4Variable = softKeyR4Action.Action[1] as FunctionParameterSelectorProperty;
             softKeyR4Variable.Parameter = ContentType.TemporaryVariable;
             (softKeyR4Variable.SubProperties[0] as TextProperty).Value = "contras";

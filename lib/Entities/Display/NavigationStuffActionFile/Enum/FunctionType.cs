@@ -45,6 +45,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffAct
         DISPLAY_TOUCH_SWITCH_BUTTON_KEYPAD_IS_OPEN = 36,
         DataEntry = 37,
         DataLog = 38,
+        Decrease_ValueInNumVariable = 188,
         Decrement = 39,
         DecrementArrayItem = 40,
         DecrementLimited = 41,
