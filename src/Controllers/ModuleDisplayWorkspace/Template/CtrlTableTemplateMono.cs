@@ -343,9 +343,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// <returns>DisplayPage elements</returns>
         public override DisplayPage ConvertToPage()
         {
-            // An Appears event is added each time the page is converted, so converting the same
-            // template more than once adds it again.
-            AddEventSelector(new KP_Action { Event = EventType.eAppears });
+            // An Appears event is added when the page is converted, unless the template already
+            // has one.
+            if (!_events.Any(item => item.Event == EventType.eAppears))
+            {
+                AddEventSelector(new KP_Action { Event = EventType.eAppears });
+            }
             return new DisplayPage(this);
         }
 
