@@ -592,12 +592,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         private void InitOne()
         {
-            // Full-width box, 240 wide, spanning y 25 to 140. It is not selectable, so the
+            // Full-width box, 240 wide, spanning y 25 to 82. It is not selectable, so the
             // operator edits it only through the properties below.
             _graphBox1 = new ContentBoxViewModel
             {
                 Top = 25,
-                Height = 115,
+                Height = 57,
                 Left = 0,
                 Width = 240,
                 IsSelectable = false,
