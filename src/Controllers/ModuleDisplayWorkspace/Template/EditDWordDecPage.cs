@@ -406,14 +406,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             EventSelectorProperty Release_R1
                      = new EventSelectorProperty(new KP_Action(), true);
-            // R1 (Apply) uses the same parameter order as X, then pops the history.
+            // R1 (Apply) uses the same parameter order as OK, then pops the history.
             Release_R1.Event = EventType.ReleaseR1;
             (Release_R1.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.Function;
             ((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.ACTION1_COPY_VALUE;
-            ((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.ContentIndex;
-            (((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 1;
-            ((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.FunctionParameter;
-            (((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
+            ((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.FunctionParameter;
+            (((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
+            ((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.ContentIndex;
+            (((Release_R1.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 1;
             // The copy must stay ahead of the Pop entry that follows.
             _events.Add(Release_R1);
             _events.Add(new EventSelectorProperty(new KP_Action { Event = EventType.ReleaseR1, DoAction = new KP_Navigation { History = NavigationHistoryType.Pop } }, true));
