@@ -89,7 +89,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             (ForceOn.SubProperties[0] as ActionSelectorProperty).TypeAction = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.ActionType.Function;
 
             // Iolist : mode IO (0->..)
-            ((ForceOn.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F_IO_DataValue_Read;
+            ((ForceOn.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F_IO_DataValue_Write;
             ((ForceOn.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.Page_param;
             (((ForceOn.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 1;
 
@@ -116,7 +116,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             (Apply.SubProperties[0] as ActionSelectorProperty).TypeAction = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.ActionType.Function;
 
             // Iolist : mode IO (0->..)
-            ((Apply.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F_IO_DataValue_Read;
+            ((Apply.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F_IO_DataValue_Write;
             ((Apply.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.Page_param;
             (((Apply.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 1;
 
