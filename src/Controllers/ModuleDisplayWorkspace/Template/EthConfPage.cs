@@ -116,16 +116,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             _events.Add(show);
 
-            // BackHistory here takes the page back along the history that the rows record with
-            // StoreHistory.
-            _events.Add(new EventSelectorProperty(
-                new KP_Action()
-                {
-                    Event = EventType.Show,
-                    DoAction = new KP_Navigation() { History = NavigationHistoryType.BackHistory }
-                },
-                true));
-
 
             // Event on exit
             EventSelectorProperty exit = new EventSelectorProperty(new KP_Action(), true);
