@@ -97,9 +97,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
     public Entities.Display.NavigationStuffActionFile.KP_Page getKPPage()
     {
-      // The operating destination is cleared before the model is returned, so the page returned
-      // never carries an operating-application link. This also changes the state of this instance.
-      this.OperatingApplicationHomePage = "";
+      // The page's elements are written back to the model before it is returned, so the page returned
+      // carries the current operating-application link.
+      this.SaveInternalElementsToModel();
       return this._kpPage;
     }
 
