@@ -140,9 +140,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         {
             get
             {
-                // This cast assumes a CustomTextViewModel. CreateDescription's last branch may
-                // store another type, and this getter then throws.
-                return ((CustomTextViewModel)DescriptionDataObject).Text;
+                // This expects a CustomTextViewModel. CreateDescription's last branch may
+                // store another type, and this getter then returns an empty string.
+                CustomTextViewModel customText = DescriptionDataObject as CustomTextViewModel;
+                return customText != null ? customText.Text : string.Empty;
             }
 
             set
