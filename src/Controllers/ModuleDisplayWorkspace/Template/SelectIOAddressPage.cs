@@ -227,14 +227,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             _events.Add(new Property.EventSelectorProperty(new KP_Action { Event = EventType.EnterButtonPressed, DoAction = new KP_Navigation { History = NavigationHistoryType.Delete } }, true));
 
             Property.EventSelectorProperty eventCancel = new Property.EventSelectorProperty(new KP_Action(), true);
-            // The cancel handler passes the same function and the same four parameters as the OK
-            // handler.
+            // The cancel handler passes the same function and parameters as the OK handler,
+            // except that the first parameter is 0 so the changes are not committed.
             eventCancel.Event = EventType.CancelButtonPressed;
 
             ((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).TypeAction) = ActionType.function;
             ((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[0]) as Property.ComboBoxProperty).Value) = FunctionType.CODESYS_IO_ADDRESS_SETUP;
             ((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[1]) as Property.FunctionParameterSelectorProperty).Parameter) = ContentType.Msb;
-            ((((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[1]) as Property.FunctionParameterSelectorProperty).SubProperties[0]) as Property.IntProperty).Value) = 1;
+            ((((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[1]) as Property.FunctionParameterSelectorProperty).SubProperties[0]) as Property.IntProperty).Value) = 0;
             ((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[2]) as Property.FunctionParameterSelectorProperty).Parameter) = ContentType.Alpha;
             ((((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[2]) as Property.FunctionParameterSelectorProperty).SubProperties[0]) as Property.TextProperty).Value) = "Module";
             ((((eventCancel.SubProperties[0] as Property.ActionSelectorProperty).Action[3]) as Property.FunctionParameterSelectorProperty).Parameter) = ContentType.Alpha;
