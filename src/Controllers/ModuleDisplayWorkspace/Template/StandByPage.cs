@@ -51,7 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     Top = 30, Left = 75, Width = 55, Height = 60, Alignment = DBEntitiesScreenDefinitionEnum.AlignmentType.CENTER,
                     FontSize = DBEntitiesScreenDefinitionEnum.FontSize.MEDIUM, IsSelectable = false, DataObject = new Trans("standby") });
                 AddElement(new TextBoxViewModel() {
-                    Top = 30, Left = 100, Width = 55, Height = 60, Alignment = DBEntitiesScreenDefinitionEnum.AlignmentType.LEFT,
+                    Top = 30, Left = 130, Width = 55, Height = 60, Alignment = DBEntitiesScreenDefinitionEnum.AlignmentType.LEFT,
                     FontSize = DBEntitiesScreenDefinitionEnum.FontSize.MEDIUM, IsSelectable = false, Text = "min"});
             } else {
                 AddElement(new ContentBoxViewModel() {
@@ -63,10 +63,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             }
             #region Event
             {
-                // The save runs on SLIDEOUT. This makes the value persist when the operator leaves
-                // the page, not only when Apply is pressed.
+                // The save runs on APPLY. This makes the value persist only when Apply is pressed,
+                // not when the operator leaves the page.
                 PropHelper.EventSelectorProperty saveEvent = new PropHelper.EventSelectorProperty(new KP_Action(), true);
-                saveEvent.Event = EventType.SLIDEOUT;
+                saveEvent.Event = EventType.APPLY;
                 // The casts use "as", so a slot of another type gives null, and the next
                 // assignment throws NullReferenceException.
                 PropHelper.ActionSelectorProperty saveAction = saveEvent.SubProperties[0] as PropHelper.ActionSelectorProperty;
@@ -143,7 +143,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 }
             }
 
-            // Apply only clears the navigation history. Saving is done by the SLIDEOUT handler
+            // Apply also clears the navigation history. Saving is done by the APPLY handler
             // above.
             _events.Add(new PropHelper.EventSelectorProperty(new KP_Action() {
                 Event = EventType.APPLY,
