@@ -146,7 +146,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             {
                 if (propertyName == string.Format("[{0}]", keyValuePair.Key))
                 {
-                    _translationValuesByLanguageCode[keyValuePair.Key] = keyValuePair.Value;
+                    _translationValuesByLanguageCode[keyValuePair.Key] = entity[keyValuePair.Key];
                     break;
                 }
             }
