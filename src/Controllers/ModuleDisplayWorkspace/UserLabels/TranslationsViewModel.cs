@@ -206,9 +206,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         {
             get
             {
-                // True when at least one row is valid, not when all rows are; an empty list is
+                // True when all rows are valid; an empty list is
                 // invalid.
-                return Items.Any(item => item.IsValid);
+                return Items.Any() && Items.All(item => item.IsValid);
             }
         }
 
