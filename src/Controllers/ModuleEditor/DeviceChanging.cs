@@ -464,8 +464,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor {
 
         /// <summary>
         /// A configured channel is kept only if its index fits the new module and the new catalog
-        /// supports its type. Channels that do fit but have an unsupported type go into neither
-        /// set.
+        /// supports its type. Channels that do fit but have an unsupported type are recorded as
+        /// lost.
         /// </summary>
         private void AnalogIoConfigured(List<AnalogIO> oldPlcObjects, List<AnalogIO> newPlcObjects, Func<AnalogIO, bool> predicate) {
             if (!oldPlcObjects.Any()) {
@@ -479,7 +479,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor {
                 ResetSymbolAndComment(clone);
                 ClonedConfigurationKept.Add(clone);
             }
-            var analogInputsLost = oldPlcObjects.Where(predicate).Where(analogIo => analogIo.Index >= newPlcObjects.Count);
+            var analogInputsLost = oldPlcObjects.Where(predicate).Where(analogIo => analogIo.Index >= newPlcObjects.Count || !ContainsCurrentAnalogIoType(analogIo));
             foreach (var analogIo in analogInputsLost) {
                 var clone = analogIo.Clone() as AnalogIO;
                 ResetSymbolAndComment(clone);
