@@ -384,8 +384,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                         return;
                     }
 
-                    // The removal skips validation so that the count check is done once, by the
-                    // add, against the list as it will end up.
+                    // The replacement is checked on a simulated list first, so the old module
+                    // stays when the check fails. The removal then skips validation and the add
+                    // checks the list as it will end up.
+                    var replacedList = PlcHelper.SimulateReplaceExpansion(DragOverPosition, Extensions, extension);
+                    if (!CheckPlc(MainReference, replacedList))
+                    {
+                        return;
+                    }
+
                     RemoveExtension(DragOverPosition, false, false);
                     // AddExtension inserts at DragOverPosition, the slot the removal just freed.
                     AddExtension(extension, true);
@@ -971,15 +978,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             // We check input only if we are not simply replacing the one on its original position
             if (SelectedIndex != DragOverPosition)
             {
-                var modulesList = PlcHelper.SimulateMoveForReplacementExpansion(SelectedIndex, DragOverPosition+1, Extensions);
-                if (!CheckPlc(MainReference, modulesList))
+                //The expansion after SelectedIndex is xecluded in the count. So at the moment, it seems to be at the end of the list..
+                //We have to see if a new position and the dragged slot seems to be higher than the number of hardware slots
+                if (Extensions.Count <= DragOverPosition + 1)
                 {
                     return false;
                 }
 
-                //The expansion after SelectedIndex is xecluded in the count. So at the moment, it seems to be at the end of the list..
-                //We have to see if a new position and the dragged slot seems to be higher than the number of hardware slots
-                if (Extensions.Count < DragOverPosition + 1)
+                var modulesList = PlcHelper.SimulateMoveForReplacementExpansion(SelectedIndex, DragOverPosition+1, Extensions);
+                if (!CheckPlc(MainReference, modulesList))
                 {
                     return false;
                 }
@@ -1052,7 +1059,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             }
 
             // For an external launch, dirty tracking is stacked off around the simulated add. A
-            // failed check returns before the unstack, leaving the deactivation in place.
+            // failed check unstacks it before returning.
             if (SoMachineBasicContext.Instance.ApplicationContext.IsLaunchedByExternalApplication)
             {
                 _dirtyService.StackDeactivation(false);
@@ -1065,6 +1072,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 var modulesList = PlcHelper.SimulateAddExpansion(moduleExtension, DragOverPosition, MainIndex, Extensions);
                 if (!CheckPlc(MainReference, modulesList))
                 {
+                    if (SoMachineBasicContext.Instance.ApplicationContext.IsLaunchedByExternalApplication)
+                    {
+                        _dirtyService.UnStackDeactivation(false);
+                    }
                     return;
                 }
             }
