@@ -303,8 +303,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             if (hsc.Index == 0 || hsc.Index == 1)
             {
                 currentHscAdvancedViewModel.IsEnable =
-                    hscAdvancedViewModel.ViewModelType == HscViewModelTypeEnum.Position ||
-                    hscAdvancedViewModel.ViewModelType == HscViewModelTypeEnum.Counter;
+                    (hscAdvancedViewModel.ViewModelType == HscViewModelTypeEnum.Position ||
+                    hscAdvancedViewModel.ViewModelType == HscViewModelTypeEnum.Counter) &&
+                    !(currentViewModel.BaseObject.Index == 3 && _ptoObjects != null && _ptoObjects.Count >= 4 &&
+                    _ptoObjects.Any(pto => pto.Index == 3 && pto.Type == PtoTypeEnum.Stepper));
             }
             else
             {
