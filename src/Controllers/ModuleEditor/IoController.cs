@@ -210,9 +210,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 case ConfigurationViewType.TM2ARI8HTAnalogInputs:
                 case ConfigurationViewType.TM3TI8TAnalogInputs:
                 case ConfigurationViewType.CartridgeAnalogInput:
-                    // Inputs and outputs both restore the selected module from InputModule. When
-                    // InputModule is null, the current selection is kept.
-                    if (_deviceSource.InputModule != null)
+                    // Outputs restore the selected module from OutputModule, inputs from
+                    // InputModule. When that module is null, the current selection is kept.
+                    if (CurrentViewType == ConfigurationViewType.AnalogOutputs)
+                    {
+                        if (_deviceSource.OutputModule != null)
+                        {
+                            this._device.SelectedModule = moduleCatalogObject.ConfigurationMapping.Modules[_deviceSource.OutputModule.Name];
+                        }
+                    }
+                    else if (_deviceSource.InputModule != null)
                     {
                         // The indexer on Modules is keyed by module name, so a name that is
                         // missing from the catalogue mapping fails here.
