@@ -399,9 +399,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             // Find all serial lines in controller and in expansions modules
             Dictionary<int, SerialLineEntity> serialLines = new Dictionary<int, SerialLineEntity>();
 
-            // The keys are 1 and 2, and they name the other port relative to the edited one. When
+            // The keys 1 and 2 name the other port relative to the edited one. When
             // port 1 of the CPU is edited, the CPU's additional line is listed as 2. When port 2
-            // is edited, the main line is listed as 1. Cartridge lines also use key 2.
+            // is edited, the main line is listed as 1. Cartridge lines use keys 3 and 4.
             if (_device is CpuDeviceObject)
             {
 
@@ -427,7 +427,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     SerialLineEntity cartridge1SecondSerialLine = CurrentProject.HardwareConfiguration.Plc.Cartridge1.AdditionalSerialLineConfiguration;
                     if (cartridge1SecondSerialLine != null)
                     {
-                        serialLines.Add(2, cartridge1SecondSerialLine);
+                        serialLines.Add(3, cartridge1SecondSerialLine);
                     }
                 }
 
@@ -436,7 +436,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     SerialLineEntity cartridge2SecondSerialLine = CurrentProject.HardwareConfiguration.Plc.Cartridge2.AdditionalSerialLineConfiguration;
                     if (cartridge2SecondSerialLine != null)
                     {
-                        serialLines.Add(2, cartridge2SecondSerialLine);
+                        serialLines.Add(4, cartridge2SecondSerialLine);
                     }
                 }
             }
@@ -541,7 +541,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = oldValidationState;
 
             // Update the serial line to recreate new views model encapsulate device entity
-            SerialLineConfiguration = new SerialLineProtocolIoScannerViewModel(_device, _source, CurrentProject.ManagementLevel, CurrentProject.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration, this, false);
+            if (_source.Protocol == Protocol.IoScanner)
+                SerialLineConfiguration = new SerialLineProtocolIoScannerViewModel(_device, _source, CurrentProject.ManagementLevel, CurrentProject.HardwareConfiguration.Plc.Cpu.TechnicalConfiguration, this, false);
+            else
+                SerialLineConfiguration = new SerialLineViewModel(_device, _source, _portNumber, CurrentProject.ManagementLevel);
 
 
             //Apply modification for io scanner and display branch to update memory map and program decomposition
