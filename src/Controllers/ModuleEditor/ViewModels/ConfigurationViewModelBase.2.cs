@@ -124,8 +124,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             {
                 Comment = _baseObject.Comment;
             }
-            // This runs for every model property, including ones not copied here.
-            SetClean();
+            // Only the model properties copied here mark the view model clean.
+            if (e.PropertyName == "Symbol" || e.PropertyName == "Comment")
+            {
+                SetClean();
+            }
         }
 
         public virtual void SaveCurrentViewModel()
