@@ -158,9 +158,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             {
                 Comment = _baseObject.Comment;
             }
+            else
+            {
+                return;
+            }
 
-            // Every model notification marks the view model clean, including ones for unrelated
-            // properties, which also discards dirty state from pending edits.
+            // Only symbol and comment notifications mark the view model clean; unrelated
+            // properties leave the dirty state of pending edits alone.
             SetClean();
         }
         #endregion
