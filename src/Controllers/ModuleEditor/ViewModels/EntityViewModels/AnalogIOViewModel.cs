@@ -1018,8 +1018,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         }
 
         /// <summary>
-        /// When the type has no samplings, the old SelectedSampling is left unchanged and
-        /// IsSamplingEnabled is not re-notified.
+        /// When the type has no samplings, SelectedSampling is cleared and IsSamplingEnabled is
+        /// re-notified.
         /// </summary>
         private void UpdateSamplings()
         {
@@ -1035,8 +1035,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
                     // Get default name value from type _samplings Model
                     SelectedSampling = _selectedType.Samplings[_selectedType.DefaultSamplingName];
-                    OnCleanPropertyChanged("IsSamplingEnabled");
                 }
+                else
+                {
+                    SelectedSampling = null;
+                }
+
+                OnCleanPropertyChanged("IsSamplingEnabled");
             }
         }
 
@@ -1348,15 +1353,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         }
 
         /// <summary>
-        /// Converts a displayed temperature back to a storage unit. By default that is Celsius for
-        /// TM3TI8T and Kelvin for other devices, and the result is rounded to two decimals.
+        /// Converts a displayed temperature back to a storage unit. By default that is Kelvin for
+        /// TM2ARI8HT or a Kelvin display, and Celsius otherwise; the result is rounded to two decimals.
         /// </summary>
         protected double ConvertBackTemperature(double temperature, TemperatureUnit toUnit=TemperatureUnit.None)
         {
             var currentUnit = GetCurrentUnit();
             if (toUnit == TemperatureUnit.None)
             {
-                toUnit = IsTm3Ti8T() ? TemperatureUnit.Celsius : TemperatureUnit.Kelvin;
+                toUnit = IsTm2Ari8Ht() || currentUnit == TemperatureUnit.Kelvin ? TemperatureUnit.Kelvin : TemperatureUnit.Celsius;
             }
 
             double convertedTemperature = TemperatureConversionHelper.ConvertTemperature(temperature, currentUnit, toUnit);
