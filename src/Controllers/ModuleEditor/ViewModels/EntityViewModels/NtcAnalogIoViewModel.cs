@@ -858,10 +858,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         this._t1 = TemperatureConversionHelper.ConvertTemperature(this.SelectedScope.T1Value, TemperatureUnit.Kelvin, this.GetCurrentUnit()).ToString(CultureInfo.CurrentCulture);
                         this._t2 = TemperatureConversionHelper.ConvertTemperature(this.SelectedScope.T2Value, TemperatureUnit.Kelvin, this.GetCurrentUnit()).ToString(CultureInfo.CurrentCulture);
                     }
-                    else
+                    else if (IsTm2Ari8Ht())
                     {
                         this._t1 = TemperatureConversionHelper.ConvertTemperature(this.SelectedScope.T1Value * 0.01, TemperatureUnit.Fahrenheit, this.GetCurrentUnit()).ToString(CultureInfo.CurrentCulture);
                         this._t2 = TemperatureConversionHelper.ConvertTemperature(this.SelectedScope.T2Value * 0.01, TemperatureUnit.Fahrenheit, this.GetCurrentUnit()).ToString(CultureInfo.CurrentCulture);
+                    }
+                    else
+                    {
+                        this._t1 = this.ConvertTemperatureIntoCurrentUnit(this.SelectedScope.T1Value).ToString(CultureInfo.CurrentCulture);
+                        this._t2 = this.ConvertTemperatureIntoCurrentUnit(this.SelectedScope.T2Value).ToString(CultureInfo.CurrentCulture);
                     }
                     // An empty property name tells WPF bindings that every property changed. This
                     // refreshes all fields and their validation in one pass.
