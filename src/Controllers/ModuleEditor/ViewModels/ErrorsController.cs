@@ -55,6 +55,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             _plcViewModel = plcViewModel;
             _plcViewModel.PropertyChanged += OnPlcViewModelPropertyChanged;
             _plcViewModel.ModuleDeviceViewModels.CollectionChanged += OnModuleDeviceViewModelsCollectionChanged;
+            foreach (var shadowModuleDevice in _plcViewModel.ModuleDeviceViewModels.Where(m => m.DeviceType == DeviceType.ShadowModule))
+            {
+                shadowModuleDevice.PropertyChanged += OnErrorsChanged;
+            }
             _errors = new ObservableCollection<ErrorMessage>();
             _errors.CollectionChanged += OnErrorsCollectionChanged;
             RefreshErrors();
