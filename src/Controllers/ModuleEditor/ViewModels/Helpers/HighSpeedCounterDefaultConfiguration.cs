@@ -435,7 +435,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         /// <summary>
         /// The current project.
         /// </summary>
-        private static readonly ProjectDescriptor CurrentProject = SoMachineBasicContext.Instance.CurrentProject;
+        private static ProjectDescriptor CurrentProject
+        {
+            get { return SoMachineBasicContext.Instance.CurrentProject; }
+        }
 
         #region Public methods
 
@@ -622,8 +625,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
         /// <summary>
         /// Tells whether the digital input behind a dedicated input is taken by some other
-        /// function. It looks in the CPU digital inputs of CurrentProject. That field is read once,
-        /// when the class is initialized, not on each call. An input with no usages, with only
+        /// function. It looks in the CPU digital inputs of CurrentProject. That property is read
+        /// on each call. An input with no usages, with only
         /// counter usages, or with only filtering usages counts as free.
         /// </summary>
         private static bool IsInputAlreadyUsed(DedicatedInputViewModel dedicatedInputViewModel)
