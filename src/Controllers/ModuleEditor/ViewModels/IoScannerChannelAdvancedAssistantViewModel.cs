@@ -185,6 +185,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                     // Raised by hand because the allowed read length range depends on the access
                     // type (1..128 or 1..125), so its error must be checked again.
                     OnPropertyChanged("ReadLength");
+                    OnPropertyChanged("WriteLength");
                     // Single-register and single-coil writes take exactly one item, so the length
                     // is forced to 1 before the field is disabled.
                     if (!IsWriteLengthEnabled)
@@ -215,6 +216,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                     // MemoryBit is raised first because its validation is skipped unless the
                     // trigger is MemoryBit, so switching the trigger changes its error.
                     OnPropertyChanged("MemoryBit");
+                    OnPropertyChanged("CyclingTime");
                     OnPropertyChanged("Trigger");
                     OnPropertyChanged("TriggerInfo");
                 }
@@ -500,7 +502,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             if (ViewModelBase != null)
             {
                 // Cleans first, then restores each field through its setter. Each restored value
-                // that differs raises change notification again, so the model can end up dirty.
+                // that differs raises change notification again, so the model is cleaned again
+                // once all fields are restored.
                 SetClean();
                 Name = ViewModelBase.Name;
                 // AccessType is restored before the offsets and lengths because its setter may
@@ -516,6 +519,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 WriteOffset = ViewModelBase.WriteOffset;
                 WriteLength = ViewModelBase.WriteLength;
                 ErrorHandling = ViewModelBase.ErrorHandling;
+                SetClean();
             }
         }
 
