@@ -488,15 +488,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         return _initRequestsAssistantViewModel.Error;
                     case "ChannelsAssistantViewModel":
                         // Device types 38 and 39 limit the third channel to 120 for both read and
-                        // write length. int.Parse throws if either length is not numeric.
+                        // write length. A length that is not numeric is left to the channels assistant.
                         if ((DeviceTypeId == 38) || (DeviceTypeId == 39))
                         {
                             if (_channelsAssistantViewModel.Channels.Count >= 3)
                             {
                                 // Channels[2] is the third channel, and the Count >= 3 check above
                                 // keeps this index inside the list.
-                                if ((int.Parse(_channelsAssistantViewModel.Channels[2].ChannelAdvancedAssistantViewModel.ReadLength) > 120)
-                                    || (int.Parse(_channelsAssistantViewModel.Channels[2].ChannelAdvancedAssistantViewModel.WriteLength) > 120))
+                                int readLength, writeLength;
+                                if ((int.TryParse(_channelsAssistantViewModel.Channels[2].ChannelAdvancedAssistantViewModel.ReadLength, out readLength) && readLength > 120)
+                                    || (int.TryParse(_channelsAssistantViewModel.Channels[2].ChannelAdvancedAssistantViewModel.WriteLength, out writeLength) && writeLength > 120))
                                 {
                                     return LocalizationResources.BusCouplerChannelToolargeErrorMsg;
                                 }
