@@ -1311,9 +1311,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                     IoScannerVmHelper.AddIoScannerDevice(remoteServer, device);
                     remoteServer.PropertyChanged += DeviceOnPropertyChanged;
 
-                    // Entity change handlers are attached only while the serial-line singleton's
+                    // Entity change handlers are attached only while the singleton's
                     // main instance exists.
-                    if (this._isSingleton && SerialLineProtocolIoScannerViewModelSingleton.MainInstanceSerialLine != null)
+                    if (this._isSingleton && ModbusViewModelSingleton.MainInstance != null)
                     {
                         IoScannerVmHelper.SubscribeRemoteServer(remoteServer.ModuleExtensionObjects, EntityListOnPropertyChanged, EntityOnPropertyChanged);
                     }
@@ -1622,7 +1622,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             this._source.UseTimeout = this._useTimeout;
             // The IO scanner devices are rebuilt through DeviceIoScannerFactory, one entity per
             // view model.
-            IoScannerVmHelper.SaveIoScannerEntity(this._source, rs, this._controller.AttachedView as IModuleEditorView, this.DeviceIoScannerFactory);
+            IoScannerVmHelper.SaveIoScannerEntity(this._source, rs, this._controller != null ? this._controller.AttachedView as IModuleEditorView : null, this.DeviceIoScannerFactory);
 
             // Update modbus mapping objects in PLC
             PlcHelper.UpdateModbusMappingObjects(this._cpuDevice);
@@ -1676,6 +1676,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             // with 247 or null. A missing entity unit ID becomes an empty string here.
             this.UnitId = this._source.UnitId.HasValue ? this._source.UnitId.ToString() : string.Empty;
             this.UseTimeout = this._source.UseTimeout;
+            this.Timeout = this._source.Timeout;
             // The field is set directly so the IsTcpIoScanner setter's validation, confirmation
             // prompt and device removal do not run during a reload.
             this._isTcpIoScanner = this._source.IsIoScanner;
