@@ -32,8 +32,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         protected override void OnPulseGeneratorObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // The generator is shared among output types; changes are mirrored only while its type
-            // is PTO.
-            if (pulseGeneratorAdvancedVm.PulseGenerator.Type != PtoTypeEnum.PTO)
+            // is PLS.
+            if (pulseGeneratorAdvancedVm.PulseGenerator.Type != PtoTypeEnum.PLS)
             {
                 return;
             }
@@ -55,7 +55,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
         protected override void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (pulseGeneratorAdvancedVm.PulseGenerator.Type != PtoTypeEnum.PTO)
+            if (pulseGeneratorAdvancedVm.PulseGenerator.Type != PtoTypeEnum.PLS)
             {
                 return;
             }
