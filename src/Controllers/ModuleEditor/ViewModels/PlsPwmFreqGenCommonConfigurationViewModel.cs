@@ -72,8 +72,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 throw new InvalidOperationException("There is not assignable mapping for the pto provider");
             }
 
-            // With an empty or null mapping _reservedOutput stays null, while IsIoMappingValid and
-            // the indexer dereference it without a check.
+            // With an empty or null mapping _reservedOutput stays null.
             if (_ptoIoProvider.AssignableIos.Any() && _ptoIoProvider.AssignableIos[pulseGeneratorAdvancedViewModel.PulseGenerator] != null)
             {
                 // First throws if no assignable IO has the given id.
@@ -111,7 +110,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         {
             // The mapping is valid when the output is not reserved, or when it is reserved but
             // still available.
-            get { return !this._reservedOutput.IsReserved || this._reservedOutput.IsAvailable; }
+            get { return this._reservedOutput == null || !this._reservedOutput.IsReserved || this._reservedOutput.IsAvailable; }
         }
         
         /// <summary>
@@ -289,7 +288,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         {
             get
             {
-                if (columnName == "ReservedOutput" && !this._reservedOutput.IsAvailable)
+                if (columnName == "ReservedOutput" && this._reservedOutput != null && !this._reservedOutput.IsAvailable)
                 {
                     BasePlcObject ioObject = this._reservedOutput.GetDiscretIo();
                     if (ioObject == null)
