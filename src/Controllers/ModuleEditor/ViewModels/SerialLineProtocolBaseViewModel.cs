@@ -65,6 +65,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
           // Availability only drives the view, so it is raised as a clean change and never marks
           // the model dirty.
           OnCleanPropertyChanged("IsModemAvailable");
+          OnCleanPropertyChanged("CanEditInitCommand");
+          OnCleanPropertyChanged("InitCommand");
         }
       }
     }
