@@ -462,6 +462,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         private void OnDevicesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             UpdateDevicesList();
+            ValidateDeviceNameUnicity();
             ValidateDeviceAddressUnicity();
         }
 
@@ -808,10 +809,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         /// <returns>True if it can be paste, otherwise false</returns>
         protected bool PasteDeviceCommandCanExecute()
         {
-            // Pasting is blocked whenever a bus coupler could not be added, even when the
-            // clipboard holds a different device type. Unlike copy and delete, this does not check
-            // editing rights.
-            return _devices.Count < _technicalConfiguration.ModbusIoScanManagerMax && IoScannerVmHelper.GetDeviceFromClipboard(SerialLineProtocolIoScannerClipboard) != null && CanAddBusCoupler;
+            // Pasting a bus coupler is blocked whenever a bus coupler could not be added. Like copy
+            // and delete, this checks editing rights.
+            SerialLineProtocolIoScannerLightViewModel clipboardDevice = IoScannerVmHelper.GetDeviceFromClipboard(SerialLineProtocolIoScannerClipboard);
+            return Context.ApplicationContext.CanEditConfiguration && _devices.Count < _technicalConfiguration.ModbusIoScanManagerMax && clipboardDevice != null
+                && (!IoScannerVmHelper.IsBusCoupler(clipboardDevice.DeviceTypeName) || CanAddBusCoupler);
         }
 
         /// <summary>
@@ -1034,7 +1036,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 }
             }
             // Each Clear and Add fires OnDevicesCollectionChanged, which refreshes the combo lists
-            // and address validation during the reload.
+            // and name and address validation during the reload.
             Devices.Clear();
 
             foreach (SerialLineIoScannerDeviceEntity deviceConfig in _serialLineEntity.IoScannerEntity.Devices)
@@ -1117,7 +1119,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 Devices.Add(deviceViewModel);
             }
 
-            // Name uniqueness is not rechecked on reload. Only the address flags are refreshed.
+            // The address flags are refreshed once more after all devices are loaded.
             ValidateDeviceAddressUnicity();
             _isCleaning = false;
             // SetClean comes last so that the property sets above leave no dirty state.
