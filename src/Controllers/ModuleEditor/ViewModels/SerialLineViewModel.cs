@@ -80,6 +80,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
         private readonly ObservableCollection<string> _displaysList;
 
+        private bool _isSavingPhysicalMedium;
+
         public ObservableCollection<string> DisplaysList
         {
             get
@@ -599,10 +601,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         /// <summary>
         /// A medium change on the entity, for example from UpdateSerialLinePhysicalMedium,
         /// re-applies the default values of the stored modem and overwrites the panel values.
+        /// The copy of the panel medium during save does not re-apply them.
         /// </summary>
         private void OnSerialLinePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "PhysicalMedium")
+            if (e.PropertyName == "PhysicalMedium" && !_isSavingPhysicalMedium)
             {
                 ManageDefaultParametersValues(false, _serialLineEntity.ModemReference);
             }
@@ -777,9 +780,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
                             break;
                         case "Protocol":
-                            if (!isFromInitialize)
+                            var protocol = ProtocolValueConverter(propertyValueAccess.Value);
+                            if (!isFromInitialize && protocol != _protocol)
                             {
-                                Protocol = ProtocolValueConverter(propertyValueAccess.Value);
+                                Protocol = protocol;
                             }
 
                             IsTransmissionModeEnabled = IsValueEditable(propertyValueAccess.Access);
@@ -1051,7 +1055,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             _serialLineEntity.Baud = Baud;
             _serialLineEntity.DataBits = DataBits;
             _serialLineEntity.Parity = Parity;
+            _isSavingPhysicalMedium = true;
             _serialLineEntity.PhysicalMedium = PhysicalMedium;
+            _isSavingPhysicalMedium = false;
             _serialLineEntity.StopBits = StopBits;
             _serialLineEntity.Polarization = SelectedPolarization;
 
