@@ -218,8 +218,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramT
             var clipboardType = ClipboardHelper.GetClipboardType();
 
             // Pasting needs a watch list clipboard. With no controller, the right-hand side of the
-            // OR dereferences the null controller.
-            return (_programController.WatchListController != null || DeleteSelectedWatchListCommandCanExecute())
+            // AND is not evaluated.
+            return (_programController.WatchListController != null && DeleteSelectedWatchListCommandCanExecute())
                 && clipboardType == typeof(WatchListCopyPaste);
         }
 
