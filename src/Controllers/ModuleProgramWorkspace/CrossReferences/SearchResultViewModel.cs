@@ -74,11 +74,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             get
             {
                 // Flips the shared flag only for the length of one DisplayedCode read, then
-                // restores false rather than the earlier value, so reading this property resets
-                // UseSymbols to false.
+                // restores the earlier value.
+                var previousUseSymbols = _useSymbols;
                 _useSymbols = true;
                 var code = DisplayedCode;
-                _useSymbols = false;
+                _useSymbols = previousUseSymbols;
                 return code;
             }
         }
