@@ -493,7 +493,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private void UpdateStartingModesAvailability(bool allowStartWithAutoRunForced)
         {
             // If starting mode AutoRunForced is selected but is not available for the currunt Cpu, then set the starting mode as default.
-            if (!allowStartWithAutoRunForced && _startingMode == StartingModes.AutoRunForced)
+            if (!allowStartWithAutoRunForced && (_startingMode == StartingModes.AutoRunForced || _behaviorConfiguration.StartingMode == StartingModes.AutoRunForced))
             {
                 _behaviorConfiguration.StartingMode = StartingModes.Default;
             }
