@@ -294,9 +294,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 else if (element is IGrafcetMultipleOutputsElement)
                 {
-                    // Unlike the recursive searches, null entries are not filtered here and are
-                    // handed to FindElementsTo.
-                    foreach (var next in ((IGrafcetMultipleOutputsElement)element).To)
+                    // As in the recursive searches, null entries are skipped.
+                    foreach (var next in ((IGrafcetMultipleOutputsElement)element).To.Where(e => e != null))
                     {
                         nextLinkedElement.AddRange(FindElementsTo(next, typeToFind));
                     }
@@ -327,7 +326,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 else if (element is IGrafcetMultipleInputsElement)
                 {
-                    foreach (var next in ((IGrafcetMultipleInputsElement)element).From)
+                    foreach (var next in ((IGrafcetMultipleInputsElement)element).From.Where(e => e != null))
                     {
                         previousLinkedElement.AddRange(FindElementsFrom(next, typeToFind));
                     }
@@ -412,8 +411,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         if (nextStaticElement.Row < maxRow)
                         {
-                            // Returns at once, so outputs after this one are not visited.
-                            return linkedElement;
+                            // Ends this output only; the remaining outputs are still visited.
+                            continue;
                         }
                         linkedElement.AddRange(FindAllLinkedElementsBellow(next, nextStaticElement.Row, elementsTreated));
                     }
