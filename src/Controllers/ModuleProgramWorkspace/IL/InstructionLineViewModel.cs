@@ -466,7 +466,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                     {
                                         newconditionIndex = match.Groups["loopOrConditionIndex"].Value;
                                     }
-                                    Match previousMatch = InstructionConstants.IfRegex.Match(instructionString);
+                                    Match previousMatch = InstructionConstants.IfRegex.Match(instructionString ?? string.Empty);
                                     if (previousMatch.Success)
                                     {
                                         oldconditionIndex = previousMatch.Groups["loopOrConditionIndex"].Value;
@@ -972,17 +972,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             var newstring = obj.Address.Replace(analogio.IsInput ? "%IW" : "%QW", analogio.IsInput ? "%IWS" : "%QWS");
                             // Assigning through InstText runs the full edit path, including change
                             // events and validation coloring. This is not a silent update.
-                            InstText = _instText.Replace(oldstring, newstring);
+                            InstText = ReplaceAddress(_instText, oldstring, newstring);
                         }
                         else
                         {
-                            InstText = _instText.Replace(oldAddress, obj.Address);
+                            InstText = ReplaceAddress(_instText, oldAddress, obj.Address);
                         }
                     }
                     else
                     {
                         //other use case
-                        InstText = _instText.Replace(oldAddress, obj.Address);
+                        InstText = ReplaceAddress(_instText, oldAddress, obj.Address);
                     }
 
                     if (_baseObjectsIdentifiers.ContainsKey(obj))
@@ -1016,6 +1016,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
         }
         
+        private static string ReplaceAddress(string text, string oldAddress, string newAddress)
+        {
+            return Regex.Replace(text, Regex.Escape(oldAddress) + @"(?![0-9A-Za-z_])", m => newAddress);
+        }
+
         private void HandleCustomSymbolChange()
         {
             if (!_displaySymbols) return;
