@@ -38,13 +38,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return false;
             }
 
-            // These element types only accept a move that leaves them on row 0, whatever the
-            // column delta.
+            // These element types accept a move on any row, as long as they stay inside the grid.
             if (element.ElementType == ProgramElementTypes.DirectContact
                 || element.ElementType == ProgramElementTypes.Coil
                 || element.ElementType == ProgramElementTypes.LClosedHorizontalButton)
             {
-                return (element.Row + deltaRow) == 0;
+                return numberOfColumns <= columnCount
+                       && (element.Column + deltaColumn) >= 0 && ((element.Row + deltaRow) >= 0)
+                       && (((element.Row + element.Height) + deltaRow) <= maxRow);
             }
             if (element.ElementType == ProgramElementTypes.Jump
                 || element.ElementType == ProgramElementTypes.ReturnPou)
