@@ -862,6 +862,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 _baseObject.Disposed -= OnBaseObjectDisposed;
             }
 
+            if (_additionalObject != null)
+            {
+                _additionalObject.PropertyChanged -= OnAdditionalObjectPropertyChanged;
+                _additionalObject.Disposed -= OnAdditionalObjectDisposed;
+            }
+
             if (_register)
             {
                 ServiceLocator.Current.GetInstance<IProgramUsagesService>().UpdateDeviceBasedLadderElementViewModelUsages(this, new List<string>());
@@ -1061,7 +1067,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                     ServiceLocator.Current.GetInstance<IDebugMessageService>().UpdateLadderMessage(_parentRung, this);
                 }
-                else if (e.PropertyName.Equals("IsConfigured", StringComparison.OrdinalIgnoreCase))
+                else if (string.Equals(e.PropertyName, "IsConfigured", StringComparison.OrdinalIgnoreCase))
                 {
                     var configureObject = sender as IConfigurableObject;
 
@@ -1135,7 +1141,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         ServiceLocator.Current.GetInstance<IDebugMessageService>().UpdateLadderMessage(_parentRung, this);
                     }
                 }
-                else if (e.PropertyName.Equals("Defined", StringComparison.OrdinalIgnoreCase))
+                else if (string.Equals(e.PropertyName, "Defined", StringComparison.OrdinalIgnoreCase))
                 {
                     var configureObject = sender as GrafcetStep;
 
@@ -1152,7 +1158,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         ServiceLocator.Current.GetInstance<IDebugMessageService>().UpdateLadderMessage(_parentRung, this);
                     }
                 }
-                else if (e.PropertyName.Equals("ReflexOutputs", StringComparison.OrdinalIgnoreCase))
+                else if (string.Equals(e.PropertyName, "ReflexOutputs", StringComparison.OrdinalIgnoreCase))
                 {
                     if (_descriptor.EndsWith(".R") || _descriptor.EndsWith(".S"))
                     {
@@ -1172,7 +1178,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         ServiceLocator.Current.GetInstance<IDebugMessageService>().UpdateLadderMessage(_parentRung, this);
                     }
                 }
-                else if (e.PropertyName.Equals("Type", StringComparison.OrdinalIgnoreCase) &&
+                else if (string.Equals(e.PropertyName, "Type", StringComparison.OrdinalIgnoreCase) &&
                  _descriptor.EndsWith(".M"))
                 {
                     var highSpeedCounter = sender as HighSpeedCounter;
@@ -1186,11 +1192,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     }
                     ServiceLocator.Current.GetInstance<IDebugMessageService>().UpdateLadderMessage(_parentRung, this);
                 }
-                else if (e.PropertyName.Equals("Force"))
+                else if (string.Equals(e.PropertyName, "Force"))
                 {
                     OnCleanPropertyChanged("Force");
                 }
-                else if (e.PropertyName.Equals("CustomSymbol"))
+                else if (string.Equals(e.PropertyName, "CustomSymbol"))
                 {
                     CheckCustomSymbol();
                     OnCleanPropertyChanged("CustomSymbol");
