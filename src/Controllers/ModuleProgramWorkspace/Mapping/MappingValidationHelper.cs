@@ -58,7 +58,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 foreach (DiscretOutput controllerOutput in moduleExtensionObject.DigitalOutputs)
                 {
                     if (controllerOutput.Address == output && controllerOutput.Used &&
-                        !controllerOutput.Usages.Contains("%PLS") && !controllerOutput.Usages.Contains("%PWM"))
+                        (controllerOutput.Usages.Contains("%PLS") || controllerOutput.Usages.Contains("%PWM")))
                     {
                         errorMessage = string.Format(LocalizationResources.InvalidUsedOutputBit, output,
                             controllerOutput.Usages.Contains("%PLS") ? "%PLS" : "%PWM");
