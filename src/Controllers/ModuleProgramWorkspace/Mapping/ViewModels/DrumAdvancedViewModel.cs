@@ -166,7 +166,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // a later valid entry can compute the range of newly added steps.
             if (!string.IsNullOrEmpty(Error))
             {
-                _lastStepValueValid = oldStepValue;
+                int oldParsed;
+                if (int.TryParse(oldStepValue, out oldParsed) && oldParsed >= MinStepsNumber && oldParsed <= MaxStepsNumber)
+                {
+                    _lastStepValueValid = oldStepValue;
+                }
 
                 // Deactivate all StepsViewModel
                 foreach (BitForDrumViewModel bit in Bits)
