@@ -1219,7 +1219,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             // Usages must be computed before SaveProperties. The "previous" list is read from the
             // model, and would equal the current values once the model is overwritten.
-            this.UpdateUsages();
+            if (this.IsValid)
+            {
+                this.UpdateUsages();
+            }
+
             // An unconfigured block is wiped to defaults. The indexer reports no errors while Type
             // is None, so IsValid is then true and the wiped values are saved to the model as
             // well.
@@ -1230,7 +1234,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
 
             // When any field has an error, nothing is written to the model and the view model
-            // stays dirty. Usages were still updated above from the unsaved values.
+            // stays dirty. Usages are not updated either.
             if (this.IsValid)
             {
                 this.SaveProperties();
@@ -1335,8 +1339,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             this._pid.SamplingPeriod = this.SamplingPeriod;
 
             // Corrector dynamic and the measure range are written only in AT mode. With AT off,
-            // only the word and the trigger are emptied; the stored dynamic, range flag and range
-            // values keep their old model values.
+            // the word, the trigger and the range values are emptied; the stored dynamic and range
+            // flag keep their old model values.
             this._pid.AtModeAuthorized = this.AtModeAuthorized;
             if (this.AtModeAuthorized)
             {
@@ -1359,6 +1363,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             else
             {
                 this._pid.CorrectorDynamicWord = this._pid.Trigger = string.Empty;
+                this._pid.MeasureRangeMaxValue = this._pid.MeasureRangeMinValue = string.Empty;
             }
 
             this._pid.ActionType = this.ActionType;
@@ -1649,12 +1654,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     currentUsages.Add(this.Trigger);
                 }
 
-                if (this.AtModeAuthorized && !string.IsNullOrEmpty(this.MeasureRangeMinValue) && this.MeasureRangeMinValue.StartsWith("%", StringComparison.OrdinalIgnoreCase))
+                if (this.AtModeAuthorized && this.MeasureRangeAuthorized && !string.IsNullOrEmpty(this.MeasureRangeMinValue) && this.MeasureRangeMinValue.StartsWith("%", StringComparison.OrdinalIgnoreCase))
                 {
                     currentUsages.Add(this.MeasureRangeMinValue);
                 }
 
-                if (this.AtModeAuthorized && !string.IsNullOrEmpty(this.MeasureRangeMaxValue) && this.MeasureRangeMaxValue.StartsWith("%", StringComparison.OrdinalIgnoreCase))
+                if (this.AtModeAuthorized && this.MeasureRangeAuthorized && !string.IsNullOrEmpty(this.MeasureRangeMaxValue) && this.MeasureRangeMaxValue.StartsWith("%", StringComparison.OrdinalIgnoreCase))
                 {
                     currentUsages.Add(this.MeasureRangeMaxValue);
                 }
