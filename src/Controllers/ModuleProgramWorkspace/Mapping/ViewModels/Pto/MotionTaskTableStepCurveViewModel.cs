@@ -256,7 +256,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                     _step.GetAcc() : _step.GetDec(),
                                 jerkParameter,
                                 delay,
-                                Math.Abs(_step.GetVel()) >= Math.Abs(_lastStep.Velocity));
+                                _step.GetVel() >= velocityStart);
                         }
 
                         break;
@@ -932,7 +932,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             else
             {
                 // Compute the new mvt according to the constraint to reach the targeted velocity.
-                stepTargetVelocity = (float)Math.Sqrt((2 * acc * dec * Math.Abs(distance) + dec * Math.Pow(startVelocity, 2) + acc * Math.Pow(stopVelocity, 2)) / (acc + dec));
+                stepTargetVelocity = (float)Math.Sqrt((2.0 * acc * dec * Math.Abs(distance) + dec * Math.Pow(startVelocity, 2) + acc * Math.Pow(stopVelocity, 2)) / (acc + dec));
                 
                 // Compute the deceleration distance.
                 if (stepTargetVelocity > stopVelocity)
