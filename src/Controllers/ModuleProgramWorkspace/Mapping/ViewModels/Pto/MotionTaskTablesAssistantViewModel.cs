@@ -1428,7 +1428,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                     // Only one step may wait on the input event. If another step already does, the
                     // pasted step gets NoEvent instead.
-                    _selectedStep.NextStep = _steps.Any(s => s.NextStep == MotionStepNextEnum.InputEvent) ?
+                    _selectedStep.NextStep = copiedStepConfiguration.NextStep == MotionStepNextEnum.InputEvent && _steps.Any(s => s != _selectedStep && s.NextStep == MotionStepNextEnum.InputEvent) ?
                                                 MotionStepNextEnum.NoEvent : copiedStepConfiguration.NextStep;
                 }
             }
