@@ -90,6 +90,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     }
                     break;
             }
+
+            ComputeFunctionBlockLinks();
         }
 
         private void SubscribeAll(IEnumerable<InstanceFunctionBlock> instanceFunctionBlocks)
