@@ -150,8 +150,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			// Update range member values with parameter
 			StartRange = index;
 
-			// Build string value
-			var stringBuilder = new StringBuilder();
+			// Collect the string's bytes, decoded with the code page they are written with
+			var stringBytes = new System.Collections.Generic.List<byte>();
 
 			// Select all memory objects from selected index with a depth of 255 objects limitation
 			var memoryObjects = _programWorkspaceController.AllDataObjectsVm.Skip(StartRange).Take(0xFF).ToList();
@@ -169,20 +169,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				var bytes = BitConverter.GetBytes(value);
 
 				// Check first byte
-				var nextChar = (char)bytes[0];
+				var nextChar = bytes[0];
 				// Reading stops at the first control character, which is taken as the string end,
 				// and also at a non-numeric word.
 				if (nextChar < 0x1F) break;
-				stringBuilder.Append(nextChar);
+				stringBytes.Add(nextChar);
 
 				// Check second byte
-				nextChar = (char)bytes[1];
+				nextChar = bytes[1];
 				if (nextChar < 0x1F) break;
-				stringBuilder.Append(nextChar);
+				stringBytes.Add(nextChar);
 			}
 
 			// Update string member with build string
-			ConstantString = stringBuilder.ToString();
+			ConstantString = Encoding.GetEncoding(CultureInfo.CurrentUICulture.TextInfo.ANSICodePage).GetString(stringBytes.ToArray());
 
 			// Update end range
 			UpdateEndRange();
@@ -294,7 +294,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		private void UpdateEndRange()
 		{
 			if (!string.IsNullOrEmpty(_constantString))
-				EndRange = StartRange + (int)Math.Round((double)(_constantString.Length + 1) / 2, MidpointRounding.AwayFromZero) - 1;
+				EndRange = StartRange + (int)Math.Round((double)(Encoding.GetEncoding(CultureInfo.CurrentUICulture.TextInfo.ANSICodePage).GetByteCount(_constantString) + 1) / 2, MidpointRounding.AwayFromZero) - 1;
 			else
 				EndRange = StartRange;
 		}
