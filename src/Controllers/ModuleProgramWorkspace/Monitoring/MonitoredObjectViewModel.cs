@@ -416,7 +416,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             // Only the Force property is forwarded; other changes on the base object are ignored
             // here.
-            if (forcableObject != null && e.PropertyName.Equals("Force"))
+            if (forcableObject != null && e.PropertyName == "Force")
             {
                 // OnPropertyChanged("Force") not working in this context because "Force" is encapsulated in IForceable interface
                 // So we use a signal to be detected by ForceUsage class and sent to inheriting classes
