@@ -266,7 +266,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             foreach (WatchListEntity wl in CurrentProject.SoftwareConfiguration.WatchLists)
             {
-                this._watchLists.Add(new WatchListViewModel(wl));
+                var wlvm = new WatchListViewModel(wl);
+                wlvm.HasWatchListChanged += OnWatchListHasBeenChanged;
+                this._watchLists.Add(wlvm);
             }
 
             // This subscription keeps _watchLists in step with the project's watch lists. Dispose
@@ -348,6 +350,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
 
                 this._watchLists.Clear();
+                this.SelectedWatchedObject = null;
+                this.SelectedWatchList = null;
             }
             else
             {
