@@ -458,6 +458,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if (_expression != value)
                 {
                     UnsubscribeBasePlcObjectHandlers();
+                    _baseObject = null;
 
                     // The value is trimmed and upper-cased before it is stored, so every later
                     // comparison against _expression (parameter lists, value status events, symbol
@@ -468,10 +469,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     // would come back through OnWatchListItemEntityPropertyChanged into this
                     // setter while it is still running.
                     _watchListItemEntity.PropertyChanged -= this.OnWatchListItemEntityPropertyChanged;
-                    _watchListItemEntity.Address = PlcObjects.ConvertInstructionFromBusCoupler(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject, _expression);
-                    // Re-attach only after Address is set, so later address changes made directly
-                    // on the entity still reach this view model.
-                    _watchListItemEntity.PropertyChanged += this.OnWatchListItemEntityPropertyChanged;
+                    try
+                    {
+                        _watchListItemEntity.Address = PlcObjects.ConvertInstructionFromBusCoupler(ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject, _expression);
+                    }
+                    finally
+                    {
+                        // Re-attach only after Address is set, so later address changes made directly
+                        // on the entity still reach this view model.
+                        _watchListItemEntity.PropertyChanged += this.OnWatchListItemEntityPropertyChanged;
+                    }
                     // Initialize must run after _expression and the entity address are updated. It
                     // resolves the base object, type and representation from the new expression.
                     this.Initialize();
@@ -1143,21 +1150,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
 
             // Enumeration value change
-            if (e.PropertyName.Contains("RuntimeValue") && (ValueRepresentation == ValueRepresentationTypeEnum.Enumeration))
+            if (e.PropertyName != null && e.PropertyName.Contains("RuntimeValue") && (ValueRepresentation == ValueRepresentationTypeEnum.Enumeration))
             {
                 this.OnPropertyChanged("IsValidEnumValue");
                 return;
             }
 
             // Force value change
-            if (e.PropertyName.Equals("Force") && _baseObject is IForcableValue)
+            if (string.Equals(e.PropertyName, "Force") && _baseObject is IForcableValue)
             {
                 OnPropertyChanged("Force");
                 return;
             }
 
             // Custom symbol / comment
-            if (e.PropertyName.Equals("CustomSymbol"))
+            if (string.Equals(e.PropertyName, "CustomSymbol"))
             {
                 OnPropertyChanged("Symbol");
                 OnPropertyChanged("Comment");
