@@ -117,11 +117,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         private List<IGrafcetElement> GetImpactedElements(IGrafcetElement startElement)
         {
             List<IGrafcetElement> orderedStepAndTransitions = startElement.FindAllLinkedElementsBellow(((IGrafcetStaticElement)startElement).Row).ToList();
-            // Reversing the list visits elements from the far end first, so an element is checked
-            // only against the elements already added to impactedElements.
-            orderedStepAndTransitions.Reverse();
-
-            List<IGrafcetElement> impactedElements = new List<IGrafcetElement>();
+            // Elements are visited from the start element downward, so an element is checked
+            // against its source elements already added to impactedElements.
+            List<IGrafcetElement> impactedElements = new List<IGrafcetElement> { startElement };
             foreach (IGrafcetElement element in orderedStepAndTransitions)
             {
                 GrafcetNodeStep step = element as GrafcetNodeStep;
