@@ -76,18 +76,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // When the list ends with ENDT, only that one line is removed.
             if (compiledInstruction.Last().Equals("ENDT"))
             {
-                // Remove takes out the first entry equal to ENDT. If ENDT also appears earlier in
-                // the list, that earlier entry is the one removed.
-                compiledInstruction.Remove(compiledInstruction.Last());
+                // Only the final entry is removed; any earlier ENDT entry stays in the list.
+                compiledInstruction.RemoveAt(compiledInstruction.Count - 1);
                 return false;
             }
 
             if (compiledInstruction.Last().Equals("END_BLK"))
             {
-                compiledInstruction.Remove(compiledInstruction.Last());
+                compiledInstruction.RemoveAt(compiledInstruction.Count - 1);
                 // The second removal also drops the line that preceded END_BLK, so two lines are
                 // removed in total.
-                compiledInstruction.Remove(compiledInstruction.Last());
+                compiledInstruction.RemoveAt(compiledInstruction.Count - 1);
                 return true;
             }
             throw new InvalidOperationException("The transition rung must finished with 'ENDT' or 'END_BLK'");
