@@ -102,6 +102,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                     orFork.To.Add(andJunction);
                     andJunction.From.Add(orFork);
+                    source.To = orFork;
                 }
 
                 GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
