@@ -94,10 +94,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 {GrafcetElementType.OrStep, 5}
             };
 
-            elements = elements.OrderBy( e => orderMap[e.ElementType] ).ToList();
+            elements = elements.Where(e => !(e is GrafcetNodeStep)).OrderBy( e => orderMap[e.ElementType] ).ToList();
 
-            // OrStep elements are skipped, so they never enter copyPou here.
-            foreach (var e in elements.Where(e => e.ElementType != GrafcetElementType.OrStep))
+            // Steps are left out here and are handled in the loop further below.
+            foreach (var e in elements)
             {
                 var isOperator = true;
                 var transition = e as GrafcetTransition;
