@@ -150,8 +150,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             if (!Pou.Elements.OfType<GrafcetNodeStep>().Any())
                 return false;
 
-            // First throws an InvalidOperationException when no step lies in currentColumn.
-            var impactedElement = Pou.Elements.OfType<GrafcetNodeStep>().First(n => n.Column == currentColumn); //we have to check the impact of inserting a cell in its current column
+            // With no step in currentColumn, the column-local check fails.
+            var impactedElement = Pou.Elements.OfType<GrafcetNodeStep>().FirstOrDefault(n => n.Column == currentColumn); //we have to check the impact of inserting a cell in its current column
+            if (impactedElement == null)
+                return false;
             var impactedElements = GetImpactedElements(impactedElement);
             if (impactedElements.Any()) //there are elements after cell to grow
             {
