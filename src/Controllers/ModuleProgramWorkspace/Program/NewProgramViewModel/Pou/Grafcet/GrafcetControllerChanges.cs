@@ -298,9 +298,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             var newPou = action.GetFromContext<IlLadderPou>("newPouEntity");
             var oldPou = action.GetFromContext<IlLadderPou>("oldPouEntity");
-            // The new entity's Id is used as the target. This is the Pou whose content was
+            // The old entity's Id is used as the target. This is the Pou whose content was
             // replaced on redo.
-            ReplaceTransitionPouContent(newPou.Id, oldPou);
+            ReplaceTransitionPouContent(oldPou.Id, oldPou);
         }
 
         /// <summary>
