@@ -746,8 +746,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                         _rungLanguageSelectionCancelled = true;
                         rungController.AttachedView.SelectLanguage(e.OldLanguage);
-                        // This early return skips UnStackDeactivation, so the deactivation taken
-                        // at the top stays stacked.
+                        // The deactivation taken at the top is undone before this early return.
+                        _dirtyService.UnStackDeactivation(true);
                         return;
                     }
 
@@ -1230,7 +1230,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         else if (oldRung.RungViewModel.HasInvalidChanges)
                         {
                             sendForbiden = true;
-                            if (AttachedView != null)
+                            if (oldRung.AttachedView != null)
                             {
                                 oldRung.AttachedView.DisplayInvalidOnlineModification();
                             }
