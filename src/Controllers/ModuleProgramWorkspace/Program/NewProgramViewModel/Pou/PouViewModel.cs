@@ -93,9 +93,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 {
                     _pouIndex = value;
                     // Prefix and DisplayedName are computed from the model, which gets the new
-                    // index only when the PouIndex notification reaches OnPropertyChanged; since
-                    // PouIndex itself is not raised here, the model is not updated from this
-                    // setter.
+                    // index when the PouIndex notification reaches OnPropertyChanged; PouIndex
+                    // is therefore raised first.
+                    OnPropertyChanged("PouIndex");
                     OnPropertyChanged("Prefix");
                     OnPropertyChanged("DisplayedName");
                 }
@@ -279,9 +279,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 else if (e.PropertyName.Equals("PouIndex"))
                 {
-                    // Index and section number are assigned to fields, bypassing the setters, so
-                    // no notification is raised for them.
-                    _pouIndex = model.PouIndex;
+                    // Index and section number are assigned through the setters, so their
+                    // notifications are raised.
+                    PouIndex = model.PouIndex;
                 }
                 else if (e.PropertyName.Equals("Comment"))
                 {
@@ -289,7 +289,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 else if (e.PropertyName.Equals("SectionNumber"))
                 {
-                    _sectionNumber = model.SectionNumber;
+                    SectionNumber = model.SectionNumber;
                 }
                 else if (e.PropertyName.Equals("Number"))
                 {
