@@ -117,7 +117,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             
           
             // Update event object link
-            var plcObject = ProjectContext.PlcObjects.GetPlcObject(eventAddress, false);
+            var plcObjects = new PlcObjects(project);
+            var plcObject = plcObjects.GetPlcObject(eventAddress.StartsWith("%HSC") ? eventAddress.Split('.')[0] : eventAddress, false);
             EventPou oldAssociatedEvent = null;
             if (plcObject != null)
             {
@@ -133,7 +134,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                 if (hsc != null)
                 {
-                    // Unlike the rename path, the counter here is found from the full address, and
+                    // As in the rename path, the counter is found from the part before the dot, and
                     // its threshold index comes from the part after the dot.
                     var hscConditions = eventPou.LinkedEvent.Split('.');
                     if (hscConditions.Count() == 2)
@@ -161,6 +162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
+            plcObjects.Dispose();
             return eventPou;
         }
 
