@@ -169,9 +169,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return false;
             }
 
-            // First throws if no step sits exactly at the given row and column, so callers must
-            // only ask about a cell that holds a step.
-            GrafcetNodeStep srcNode = Pou.Elements.OfType<GrafcetNodeStep>().First(node => node.Row == currentRow && node.Column == currentColumn);
+            // If no step sits exactly at the given row and column, the cell insertion is
+            // refused.
+            GrafcetNodeStep srcNode = Pou.Elements.OfType<GrafcetNodeStep>().FirstOrDefault(node => node.Row == currentRow && node.Column == currentColumn);
+            if (srcNode == null)
+            {
+                return false;
+            }
             List<IGrafcetElement> impactedElements = GetImpactedElements(srcNode);
 
             if (impactedElements.Any())
