@@ -95,6 +95,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         ((IGrafcetMultipleInputsElement)source.To).From.Add(or);
                     }
               
+                    source.To = or;
                     or.To.Add(and);
                     and.From.Add(or);
                 }
