@@ -233,6 +233,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                 List<GrafcetNodeStep> stepsFrom = GrafcetHelper.FindElementsFrom(t, GrafcetElementType.Simple, true).Cast<GrafcetNodeStep>().ToList();
                                 List<GrafcetNodeStep> stepsTo = GrafcetHelper.FindElementsTo(t, GrafcetElementType.Simple, true).Cast<GrafcetNodeStep>().ToList();
 
+                                if (!stepsFrom.Any() || !stepsTo.Any())
+                                {
+                                    continue;
+                                }
+
                                 //Get the column for transitions from of the step that we are moving
                                 int minFromColumn = stepsFrom.Min(s => s.Column);
                                 int maxFromColumn = stepsFrom.Max(s => s.Column);
