@@ -73,7 +73,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         // The second StartsWith test is covered by the first, since "BLK_UDFB"
                         // also starts with "BLK".
                         var lastBlockInstruction = tempInstructions.LastOrDefault(i => i.StartsWith("BLK") || i.StartsWith("BLK_UDFB"));
-                        var lastBlockIndex = tempInstructions.IndexOf(lastBlockInstruction);
+                        var lastBlockIndex = tempInstructions.LastIndexOf(lastBlockInstruction);
                         // The move happens only when the block instruction directly precedes an
                         // ELSE or FOR line and is a plain BLK, never a BLK_UDFB.
                         if (lastBlockInstruction != null && (
@@ -84,10 +84,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             // position 0.
                             int lastInstructionIndex = tempInstructions.FindLastIndex(i => i.StartsWith("%L"));
                             tempInstructions.Insert(lastInstructionIndex + 1, lastBlockInstruction);
-                            // Removing at the old index is correct only while the insert point
-                            // lies after it. An insert at or before that index shifts the
-                            // original, and a different entry is removed.
-                            tempInstructions.RemoveAt(lastBlockIndex);
+                            // An insert at or before the old index shifts the original one place
+                            // on, so the removal index follows it.
+                            tempInstructions.RemoveAt(lastInstructionIndex + 1 <= lastBlockIndex ? lastBlockIndex + 1 : lastBlockIndex);
                         }
                     }
                 }
