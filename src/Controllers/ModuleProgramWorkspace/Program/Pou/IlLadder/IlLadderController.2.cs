@@ -279,8 +279,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <summary>
         /// Handles a rung switching between ladder and IL. Each Begin call on the rising/falling
         /// handler must be matched by the End call at the bottom of this method. The same goes for
-        /// dirty-tracking deactivation. Every path below must reach the closing block except the
-        /// early return in online mode, which skips both the End call and UnStackDeactivation.
+        /// dirty-tracking deactivation. Every path below must reach the closing block, and the
+        /// early return in online mode makes both the End call and UnStackDeactivation itself.
         /// </summary>
         private void OnLanguageSelectionChanged(object sender, LanguageEventArgs e)
         {
@@ -323,6 +323,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                         _rungLanguageSelectionCancelled = true;
                         rung.AttachedView.SelectLanguage(e.OldLanguage, false);
+                        if (e.OldLanguage == RungController.Languages[0]) // From ladder
+                        {
+                            ServiceLocator.Current.GetInstance<IRisingFallingHandler>().EndTranslationFromLadder();
+                        }
+                        else
+                        {
+                            ServiceLocator.Current.GetInstance<IRisingFallingHandler>().EndTranslationFromIl();
+                        }
+                        _dirtyService.UnStackDeactivation(true);
                         return;
                     }
 
