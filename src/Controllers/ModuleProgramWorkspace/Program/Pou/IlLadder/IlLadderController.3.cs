@@ -38,9 +38,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				// element is refused without any message.
 				if (rungCopyPaste.Rungs.Any((RungEntity rung) => rung.InstructionLines.Any((InstructionLineEntity il) => il.InstructionLine.Equals("ENDT")) || rung.LadderElements.Any((LadderEntity l) => l.ElementType == ProgramElementTypes.EndSubroutine)))
 				{
-					// Every early return must unlock the operation. Note that EndPasteRungs is not
-					// reached on these paths, although BeginPasteRungs was called.
+					// Every early return must unlock the operation and end the paste batch opened
+					// by BeginPasteRungs.
 					AsyncHelper.UnlockOperation();
+					ProgramTreeControllerChanges.EndPasteRungs();
 					return;
 				}
 				string risingFallingPasteError = _programController.GetRisingFallingPasteError(rungCopyPaste.Rungs);
@@ -49,6 +50,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				if (!string.IsNullOrEmpty(risingFallingPasteError) && AttachedView != null)
 				{
 					AsyncHelper.UnlockOperation();
+					ProgramTreeControllerChanges.EndPasteRungs();
 					AttachedView.Display(risingFallingPasteError, LocalizationResources.Error, InformationLevel.Error);
 					return;
 				}
@@ -192,7 +194,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 		public virtual bool DeleteRungCommandCanExecute(RungController rung)
 		{
-			if (rung != null && !rung.IsInitTemplateFunctionBlocks && _rungControllers.Any((RungController r) => r.Entity.Id == rung.Entity.Id) && _programController.SelectedPouController != null && !SelectedRung.LadderElements.Any((LadderElementViewModel e) => e.IsFloating) && ApplicationContext.CanEditProgram)
+			if (rung != null && !rung.IsInitTemplateFunctionBlocks && _rungControllers.Any((RungController r) => r.Entity.Id == rung.Entity.Id) && _programController.SelectedPouController != null && !rung.LadderElements.Any((LadderElementViewModel e) => e.IsFloating) && ApplicationContext.CanEditProgram)
 			{
 				// While connected and in sync, deleting also needs the online checks to pass.
 				return !ApplicationContext.ConnectedAndSync || (ApplicationContext.ConnectedAndSync && DeleteRungOnlineCanExecute(rung));
