@@ -43,10 +43,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             if (!SelectedRung.TryInsertColumn(selectedLadderLine))
             {
                 bool isConfirmed = _programController.AttachedView.ConfirmIncreaseColumnCount();
-                if (isConfirmed)
+                if (isConfirmed && IncreaseColumnCountCanExecute())
                 {
-                    // This goes through the Execute guard, so it throws once the grid already has
-                    // 30 columns.
+                    // This goes through the Execute guard, which throws once the grid already has
+                    // 30 columns, so that guard is checked first.
                     IncreaseColumnCountExecute();
                     SelectedRung.TryInsertColumn(selectedLadderLine);
                 }
@@ -412,8 +412,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             else
                 ServiceLocator.Current.GetInstance<IRisingFallingHandler>().BeginTranslationFromIl();
 
-            // Dirty tracking is paused for the whole conversion. The early returns below leave it
-            // paused and skip the End translation call.
+            // Dirty tracking is paused for the whole conversion. The early returns below resume it
+            // and make the End translation call.
             _dirtyService.StackDeactivation(true);
 
             // Flush the undo stack because we don't want the user to undo a rung conversion
@@ -452,6 +452,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if (neededColumnCount > 30) // Conversion to ladder may require more space that exist actually
                 {
                     AttachedView.Display(LocalizationResources.dlgNotEnoughColumnForConversion, LocalizationResources.dlgRemarkTitle, InformationLevel.ErrorInformation);
+                    _dirtyService.UnStackDeactivation(true);
+                    ServiceLocator.Current.GetInstance<IRisingFallingHandler>().EndTranslationFromIl();
                     return false;
                 }
                 // Every rung is padded up to the new width. Example: with 11 columns and a need
@@ -469,7 +471,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         }
                     }
                     else
+                    {
+                        _dirtyService.UnStackDeactivation(true);
+                        ServiceLocator.Current.GetInstance<IRisingFallingHandler>().EndTranslationFromIl();
                         return false;
+                    }
                 }
 
 
