@@ -53,8 +53,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 ladderEntitiesToCopy.Add(elementToCopy.Entity);
 
                 // When an output is copied, every label on every selected rung is copied with it,
-                // except vertical unconnected ones. Two selected outputs on selected rungs add the
-                // same labels twice.
+                // except vertical unconnected ones. A label reached more than once is kept only
+                // once on the clipboard.
                 if (elementToCopy.ElementType == ProgramElementTypes.KEYWORD_OUTPUT)
                 {
                     var labelsOfSelectedOutputs = Rungs.Where(r => r.IsRungSelected).SelectMany(rung => rung.LadderElements.Where(l => l.ElementType == ProgramElementTypes.INSTRUCTION_LABEL));
@@ -68,7 +68,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            ClipboardHelper.SetDataFromClipboard(ladderEntitiesToCopy);
+            ClipboardHelper.SetDataFromClipboard(ladderEntitiesToCopy.Distinct().ToList());
         }
         #endregion
 
