@@ -131,7 +131,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                 }
                             }
                             // On remove les éléments qui ne sont plus sélectionnés
-                            foreach (var element in SelectedRung.SelectedElements)
+                            foreach (var element in SelectedRung.SelectedElements.ToList())
                             {
                                 // Cells selected earlier that now fall outside the rectangle are
                                 // cleared, so the selection shrinks when the drag moves back
