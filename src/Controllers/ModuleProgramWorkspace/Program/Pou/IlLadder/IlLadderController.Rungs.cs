@@ -316,7 +316,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         else if (unselectController.RungViewModel.HasInvalidChanges)
                         {
                             displayError = true;
-                            if (AttachedView != null)
+                            if (AttachedView != null && unselectController.AttachedView != null)
                             {
                                 unselectController.AttachedView.DisplayInvalidOnlineModification();
                             }
