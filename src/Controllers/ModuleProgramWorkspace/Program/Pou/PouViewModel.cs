@@ -111,6 +111,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 if (_pouIndex != value)
                 {
                     this._pouIndex = value;
+                    OnPropertyChanged("PouIndex");
                     OnPropertyChanged("Prefix");
                     OnPropertyChanged("DisplayedName");
                 }
