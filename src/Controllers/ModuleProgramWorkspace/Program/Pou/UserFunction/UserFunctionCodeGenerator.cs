@@ -85,10 +85,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             // there is none, FindLastIndex gives -1 and the call goes to the front
                             // of the rung.
                             tempRungBodyCompiledInstructions.Insert(lastIndexOfTempVar + 1, lastCompiledUdfbCall);
-                            // The insert happens at or before idx, so the old copy has moved one
-                            // slot down; the removal at idx relies on that shift and on IndexOf
+                            // When the insert happens at or before idx, the old copy has moved one
+                            // slot down; the removal accounts for that shift and relies on IndexOf
                             // having found the first equal string.
-                            tempRungBodyCompiledInstructions.RemoveAt(idx);
+                            tempRungBodyCompiledInstructions.RemoveAt(lastIndexOfTempVar + 1 <= idx ? idx + 1 : idx);
                         }
                     }
                 }
@@ -152,10 +152,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                     if (regex.IsMatch(instruction))
                     {
-                        // This returns right after the first kind of replacement, so on a function
-                        // block the input/output replacement below never runs for an instruction
-                        // that also contains a parameter, variable or return address.
-                        return regex.Replace(
+                        // The result of this replacement is then passed to the function block
+                        // input/output replacement below.
+                        instruction = regex.Replace(
                             instruction,
                             match =>
                             {
