@@ -255,12 +255,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Each compiled type maps to its own model class, so changing the type builds a new
             // model that keeps only the name and comment; index, type and address are not copied
             // here. A compiled type with no case keeps the current model.
+            UserFunctionObject.PropertyChanged -= OnUserFunctionObjectPropertyChanged;
             switch (CompiledType)
             {
                 case UserFunctionObjectCompiledType.Word:
                     // Assigning through the property moves the name-change subscription to the new
-                    // model, but the PropertyChanged handler attached in the constructor stays on
-                    // the old one.
+                    // model; the PropertyChanged handler is moved around the switch.
                     UserFunctionObject = new UserFunctionWordObject
                     {
                         DisplayedAddress = UserFunctionObject.DisplayedAddress,
@@ -282,6 +282,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     };
                     break;
             }
+            UserFunctionObject.PropertyChanged += OnUserFunctionObjectPropertyChanged;
 
             //The CompiledType validation rule needs to be updated when a new 
             //model is built
