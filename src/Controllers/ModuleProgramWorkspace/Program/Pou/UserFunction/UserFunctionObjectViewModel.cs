@@ -366,10 +366,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             var userObject = sender as UserFunctionObject;
             if (userObject != null)
             {
-                // Single throws unless exactly one object has the new name, so the null check
-                // below never returns false; the event's new name is stored without the "%"
-                // prefix.
-                var newModel = _userFunctionPouController.Pou.UserFunctionObjects.Single(udfObj => udfObj.DisplayedAddress == "%" + e.NewUdfObj);
+                // A temporary name that no object has leaves the model unchanged; the event's new
+                // name is stored without the "%" prefix.
+                var newModel = _userFunctionPouController.Pou.UserFunctionObjects.SingleOrDefault(udfObj => udfObj.DisplayedAddress == "%" + e.NewUdfObj);
                 if (newModel != null)
                 {
                     UserFunctionObject = newModel;

@@ -504,16 +504,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 // Pick an entry whose new name is not still the old name of another untreated
                 // entry, so a rename never lands on a name that is still in use. Example: for a
-                // swap a->b and b->a, neither entry qualifies and the loop stops without renaming
-                // either.
+                // swap a->b and b->a, neither entry qualifies, so one of them is first moved to a
+                // temporary name.
                 var notTreated = obsoleteUserFunctionObjects.Where(eltKvp1 => (!(treatedObsoleteObjects[eltKvp1.Key.Address]) &&
                                                                               obsoleteUserFunctionObjects.Where(eltKvp2 => !(treatedObsoleteObjects[eltKvp2.Key.Address])).All(eltKvp2 => eltKvp2.Value.Item1 != eltKvp1.Value.Item2)));
                 UserFunctionObject obj = notTreated.Select(eltKvp => eltKvp.Key).FirstOrDefault();
-                // No eligible entry means the remaining renames form a cycle; breaking here leaves
-                // them unrenamed instead of looping forever.
+                // No eligible entry means the remaining renames form a cycle, or only unrenamed
+                // entries are left; in a cycle one entry is moved to a temporary name so that the
+                // others can proceed.
                 if (obj == null)
                 {
-                    break;
+                    obj = obsoleteUserFunctionObjects.Keys.FirstOrDefault(k => !treatedObsoleteObjects[k.Address] && obsoleteUserFunctionObjects[k].Item1 != obsoleteUserFunctionObjects[k].Item2);
+                    if (obj == null)
+                    {
+                        break;
+                    }
+                    obj.RaiseNameChanged(Pou, obsoleteUserFunctionObjects[obj].Item1, "_toto_");
+                    obsoleteUserFunctionObjects[obj] = new Tuple<string, string>("_toto_", obsoleteUserFunctionObjects[obj].Item2);
+                    continue;
                 }
 
                 string oldName = obsoleteUserFunctionObjects[obj].Item1;
