@@ -146,9 +146,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     Confirmation = userFunctionPouObject.Password;
                 }
 
-                // Any outside change to the function resets the dirty state, even when only one
-                // field was refreshed from it.
-                SetClean();
+                // An outside change to the function's description or password resets the dirty
+                // state, even when only one field was refreshed from it.
+                if (e.PropertyName == "Description" || e.PropertyName == "Password")
+                    SetClean();
             }
         }
 
