@@ -288,11 +288,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 // For a POU with no clash in the project, its own name is kept unless another
                 // pasted definition or an earlier proposal already uses it. Only then does it fall
-                // back to a numbered default name, starting after the project count. The project
-                // list is not checked in this loop.
+                // back to a numbered default name, starting after the project count. Numbered
+                // names are also checked against the project list.
                 int count = _soMachineBasicContext.CurrentProject.SoftwareConfiguration.UserFunctionBlockPous.Count + 1;
                 string userFunctionBlockName = userFunctionBlockPou.Name;
-                while (_programCopyPaste.UserFunctionBlockDefinitionPous.Any(nestedUdfbPou => nestedUdfbPou != nestedUdfb && nestedUdfbPou.UserFunctionBlockPou.Name.Equals(userFunctionBlockName)) ||
+                while ((!userFunctionBlockName.Equals(userFunctionBlockPou.Name) && _soMachineBasicContext.CurrentProject.SoftwareConfiguration.UserFunctionBlockPous.Any(p => p.Name.Trim().Equals(userFunctionBlockName))) ||
+                    _programCopyPaste.UserFunctionBlockDefinitionPous.Any(nestedUdfbPou => nestedUdfbPou != nestedUdfb && nestedUdfbPou.UserFunctionBlockPou.Name.Equals(userFunctionBlockName)) ||
                     _existingPousOptionViewModel.Any(existingVm => existingVm.NewPouName.Equals(userFunctionBlockName)) ||
                     _newPousOptionViewModel.Any(newVm => newVm.PouName.Equals(userFunctionBlockName)))
                 {
@@ -356,7 +357,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // The original name is kept when no other pasted user function and no earlier
                 // proposal uses it.
                 string userFunctionPouName = userFunctionPou.Name;
-                while (_programCopyPaste.UserFunctionDefinitionPous.Any(nestedUdfPou => nestedUdfPou != nestedUdf && nestedUdfPou.UserFunctionPou.Name.Equals(userFunctionPouName)) ||
+                while ((!userFunctionPouName.Equals(userFunctionPou.Name) && _soMachineBasicContext.CurrentProject.SoftwareConfiguration.UserFunctionPous.Any(p => p.Name.Trim().Equals(userFunctionPouName))) ||
+                    _programCopyPaste.UserFunctionDefinitionPous.Any(nestedUdfPou => nestedUdfPou != nestedUdf && nestedUdfPou.UserFunctionPou.Name.Equals(userFunctionPouName)) ||
                     _existingPousOptionViewModel.Any(existingVm => existingVm.NewPouName.Equals(userFunctionPouName)) ||
                     _newPousOptionViewModel.Any(newVm => newVm.PouName.Equals(userFunctionPouName)))
                 {
