@@ -401,8 +401,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            // Unsubscribe UF/UFB generation handlers again after UF/UFB fully updated.
-            iceMgr.PlcObjects.UnsubscribeAllUserFunctionHandlers();
+            // Subscribe UF/UFB generation handlers again after UF/UFB fully updated.
+            iceMgr.PlcObjects.SubscribeAllUserFunctionHandlers();
 
             // Controllers are rebuilt from the refilled collections.
             this.InitializeProject(false);
