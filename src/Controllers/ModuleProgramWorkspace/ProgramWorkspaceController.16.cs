@@ -429,6 +429,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             if (pouEntity is GrafcetPou)
                             {
                                 pouController = PouController.Create(PouType.Grafcet, pouEntity, null, false);
+                                pouController.AttachedView = AttachedView;
                             }
                             else
                             {
