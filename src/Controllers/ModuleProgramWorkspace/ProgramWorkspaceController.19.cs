@@ -43,11 +43,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             try
             {
 
-                foreach (IDataConfigurationViewModel objectVm in _allDataObjectsVm.Where(o => o.DeepDirty))
+                foreach (IDataConfigurationViewModel objectVm in _allDataObjectsVm.Where(o => o.DeepDirty && o.IsValid))
                 {
 
-                    // Saving happens for every dirty object whether or not it is later queued for
-                    // the online push.
+                    // Saving happens for every valid dirty object whether or not it is later queued for
+                    // the online push. Invalid dirty objects are left dirty.
                     objectVm.SaveCurrentViewModel();
 
                     if (MemoryAllocationViewModel.MemoryAllocationEntity != null)
