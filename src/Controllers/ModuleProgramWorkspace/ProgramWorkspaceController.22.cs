@@ -226,6 +226,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 // Only watch list clipboard content is accepted. Anything else, or an empty list,
                 // throws before the paste batch begins.
+                AsyncHelper.UnlockOperation();
                 throw new NotSupportedException("Unable to paste watch list");
             }
 
