@@ -81,15 +81,39 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					foreach (var highSpeedCounter in hscModified)
 					{
 						reportMessages.Add(new ReportMessage(DeviceMessageLevel.Warning, string.Format(LocalizationResources.lblHscForbiddenTypeInThisFL, highSpeedCounter.Address), true));
-						// The action resets counters on the live Cpu that match by Index, because
-						// highSpeedCounter belongs to the clone. Counters found on a cartridge
-						// only reset a Cpu counter that has the same Index.
+						// The action resets counters on the live owner (Cpu or cartridge) that match
+						// by Index, because highSpeedCounter belongs to the clone.
+						var onCartridge1 = virtualizePlcEntity.Cartridge1 != null && virtualizePlcEntity.Cartridge1.HighSpeedCounters.Any(h => h == highSpeedCounter);
+						var onCartridge2 = !onCartridge1 && virtualizePlcEntity.Cartridge2 != null && virtualizePlcEntity.Cartridge2.HighSpeedCounters.Any(h => h == highSpeedCounter);
 						actionsIfContinue.Add(() =>
 						{
-							foreach (var hsc in
-														currentPlcEntity.Cpu.HighSpeedCounters.Where(hsc => hsc.Index == highSpeedCounter.Index))
+							if (onCartridge1)
 							{
-								hsc.Type = HscTypeEnum.NotUsed;
+								if (currentPlcEntity.Cartridge1 != null)
+								{
+									foreach (var hsc in currentPlcEntity.Cartridge1.HighSpeedCounters.Where(hsc => hsc.Index == highSpeedCounter.Index))
+									{
+										hsc.Type = HscTypeEnum.NotUsed;
+									}
+								}
+							}
+							else if (onCartridge2)
+							{
+								if (currentPlcEntity.Cartridge2 != null)
+								{
+									foreach (var hsc in currentPlcEntity.Cartridge2.HighSpeedCounters.Where(hsc => hsc.Index == highSpeedCounter.Index))
+									{
+										hsc.Type = HscTypeEnum.NotUsed;
+									}
+								}
+							}
+							else
+							{
+								foreach (var hsc in
+															currentPlcEntity.Cpu.HighSpeedCounters.Where(hsc => hsc.Index == highSpeedCounter.Index))
+								{
+									hsc.Type = HscTypeEnum.NotUsed;
+								}
 							}
 						});
 					}
