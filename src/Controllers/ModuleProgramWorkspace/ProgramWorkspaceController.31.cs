@@ -91,8 +91,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Warning displayed even if the read protection is not active
             if (!Supports.SupportsCaliforniaRules(managementLevelNew) && Supports.SupportsCaliforniaRules(managementLevelOld) && SStringHelper.IsSet(CurrentProject.GlobalProperties.ApplicationProtection.Password))
             {
-                // Info level, not Warning, because nothing in the project is changed on this path.
-                reportMessages.Add(new ReportMessage(DeviceMessageLevel.Info, string.Format(LocalizationResources.WarningDowngradeFlReadPasswordProtected, managementLevelNewAsString), true));
+                // Warning level, like the other management level messages.
+                reportMessages.Add(new ReportMessage(DeviceMessageLevel.Warning, string.Format(LocalizationResources.WarningDowngradeFlReadPasswordProtected, managementLevelNewAsString), true));
             }
 
             return reportMessages;
