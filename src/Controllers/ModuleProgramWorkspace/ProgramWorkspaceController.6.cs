@@ -253,13 +253,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // AttachedView is used without a null check, so this method needs a view to be
                 // attached.
                 var userNotificationTest = AttachedView.AskUserBeforePaste(programViewModel);
-                // Only Cancel reverts the registration. Any other answer keeps it. On Cancel the
-                // cloned units are still built and returned, so the caller must not rely on empty
-                // lists to detect a cancel.
+                // Only Cancel reverts the registration. Any other answer keeps it. On Cancel no
+                // units are cloned and the three returned lists are empty.
                 if (userNotificationTest == QuestionResponses.Cancel)
                 {
                     // Cancel or close, revert changes.
                     Program.CopyPasteHelper.RestoreProgramCopyPaste(copyOfProgram, programViewModel);
+                    return new Tuple<List<IlLadderPou>, List<GrafcetPou>, List<IlLadderPou>>(clonedIlPousToImport,
+                        clonedGrafcetPousToImport, clonedLastPousToImport);
                 }
                 // Clone the pous to import.
                 foreach (IlLadderPou pou in firstPous)
