@@ -429,8 +429,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public void DeleteFreePou(FreePou freePou)
         {
             var freePouController = GetPouController(freePou);
-            // The deletion is skipped when nothing is selected.
-            if (SelectedPouController != null)
+            // The deletion is skipped when the pou has no controller.
+            if (freePouController != null)
             {
                 ProgramTreeControllerChanges.RemoveFreePou(freePou);
 
