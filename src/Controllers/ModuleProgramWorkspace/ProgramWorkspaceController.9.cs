@@ -462,7 +462,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             if (i >= minimumIndex)
             {
                CurrentProject.SoftwareConfiguration.UserFunctionPous[i].UpdatePouIndex(
-                  CurrentProject.SoftwareConfiguration.UserFunctionPous[i].PouIndex - deletionIndexes.Count(x=> x<i));
+                  CurrentProject.SoftwareConfiguration.UserFunctionPous[i].PouIndex - deletionIndexes.Count(x=> x<CurrentProject.SoftwareConfiguration.UserFunctionPous[i].PouIndex));
             }
          }
 
