@@ -266,9 +266,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             IlLadderController freePouController;
             // BeginImportPous and LockOperation are matched by UnlockOperation and EndImportPous
-            // at the end, in reverse order, but only when the method runs to completion.
+            // at the end, in reverse order, also when an exception occurs.
             ProgramTreeControllerChanges.BeginImportPous(true);
             AsyncHelper.LockOperation();
+            try
+            {
             var freePous = this.PrepareImportIlLadderPou<FreePou>(fileName);
             // if index == -1, this is an import of one free pou.
             if (index == -1)
@@ -282,8 +284,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // by one for each unit.
             var initialIndex = index;
             // Transactions are turned off while each unit is pasted, so the pastes are not
-            // recorded one by one. They must be turned back on afterwards, and an exception in the
-            // loop leaves them off.
+            // recorded one by one. They are turned back on afterwards, also when an exception
+            // occurs.
             ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = false;
             List<FreePou> pous = new List<FreePou>();
             FreePou pou = null;
@@ -304,8 +306,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             freePouController.DisplayComments = true;
             SelectedPouController = freePouController;
             ProgramValidationService.RunMainValidation();
-            AsyncHelper.UnlockOperation();
-            ProgramTreeControllerChanges.EndImportPous();
+            }
+            finally
+            {
+                ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = true;
+                AsyncHelper.UnlockOperation();
+                ProgramTreeControllerChanges.EndImportPous();
+            }
         }
 
         /// <summary>
