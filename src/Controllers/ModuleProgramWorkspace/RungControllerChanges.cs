@@ -137,8 +137,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
 
             // Remove empty row on bottom if exists
-            rungController.RemoveEmptyCells();
-            ControllerChanges.UpdateRungHeight(rungController);
+            if (rungController != null)
+            {
+                rungController.RemoveEmptyCells();
+                ControllerChanges.UpdateRungHeight(rungController);
+            }
         }
 
         private static void RedoAddLadderElements(ReversibleChange action)
