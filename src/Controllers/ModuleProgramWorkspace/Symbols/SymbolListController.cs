@@ -639,9 +639,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             if (!_addressSearchResults.Any())
             {
                 // Get the results.
-                _addressSearchResults.AddRange(SymbolListItemViewModels.Where(e => Regex.IsMatch(e.BaseObject.Address,
-                                                                                                 _customSymbolItemViewModel.CustomAddress,
-                                                                                                 RegexOptions.IgnoreCase)));
+                try
+                {
+                    _addressSearchResults.AddRange(SymbolListItemViewModels.Where(e => Regex.IsMatch(e.BaseObject.Address,
+                                                                                                     _customSymbolItemViewModel.CustomAddress,
+                                                                                                     RegexOptions.IgnoreCase)));
+                }
+                catch (ArgumentException)
+                {
+                    return;
+                }
             }
 
             var res = _addressSearchResults.FirstOrDefault();
@@ -670,7 +677,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             if (!_symbolSearchResults.Any())
             {
                 // Get the results.
-                _symbolSearchResults.AddRange(SymbolListItemViewModels.Where(e => Regex.IsMatch(e.Symbol, _customSymbolItemViewModel.CustomSymbol, RegexOptions.IgnoreCase)));
+                try
+                {
+                    _symbolSearchResults.AddRange(SymbolListItemViewModels.Where(e => Regex.IsMatch(e.Symbol, _customSymbolItemViewModel.CustomSymbol, RegexOptions.IgnoreCase)));
+                }
+                catch (ArgumentException)
+                {
+                    return;
+                }
             }
 
             var res = _symbolSearchResults.FirstOrDefault();
@@ -895,8 +909,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                             if ((record.Fields.Count == 3) && (!string.IsNullOrEmpty(record.Fields[2].Value)))
                                             {
                                                 var item = PlcObjects.GetPlcObject(address, true, true);
-                                                item.Comment = record.Fields[2].Value;
-                                                AddResult(MsgResultType.Creation, string.Format(CultureInfo.CurrentCulture, LocalizationResources.CsvCreation, address, LocalizationResources.CsvCommentLabel, record.Fields[2].Value), record.Position, record.Fields[0].Position);
+                                                if (string.IsNullOrEmpty(item.Comment))
+                                                {
+                                                    item.Comment = record.Fields[2].Value;
+                                                    AddResult(MsgResultType.Creation, string.Format(CultureInfo.CurrentCulture, LocalizationResources.CsvCreation, address, LocalizationResources.CsvCommentLabel, record.Fields[2].Value), record.Position, record.Fields[0].Position);
+                                                }
                                             }
                                             continue;
                                         }
