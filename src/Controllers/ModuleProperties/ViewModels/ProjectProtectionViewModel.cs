@@ -329,10 +329,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProperti
         {
             if (e.PropertyName == "Active")
             {
-                OnPropertyChanged("ShouldWarnUser");
+                OnCleanPropertyChanged("ShouldWarnUser");
             }
-            // SetClean runs for every application protection change, not only for Active.
-            SetClean();
+            // Application protection changes refresh the warning only and leave the edit state as it is.
         }
         #endregion
 
