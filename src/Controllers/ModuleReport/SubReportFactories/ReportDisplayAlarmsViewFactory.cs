@@ -94,14 +94,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
                 // Build a title
                 this.Data = reportRepository.GetDisplayAlarms();
-                // Data.Page is read here before the null check further down, so Data must already
-                // be set at this point.
-                ImageFromPathBuilder picture = new ImageFromPathBuilder(Data.Page.ImagePath);
-                PictureBoxBuilder screenPicture = new PictureBoxBuilder(picture, new Rect(new Point(0, 25.5), new Size(22, 22)), ImageSizeMode.ZoomImage, BorderSide.None);
+                // The page picture is built only when Data is set; otherwise the heading has the
+                // title alone.
+                ImageFromPathBuilder picture = Data != null ? new ImageFromPathBuilder(Data.Page.ImagePath) : null;
+                PictureBoxBuilder screenPicture = picture != null ? new PictureBoxBuilder(picture, new Rect(new Point(0, 25.5), new Size(22, 22)), ImageSizeMode.ZoomImage, BorderSide.None) : null;
                 // The title is 26 narrower than the width to leave room for the 22 wide picture
                 // placed beside it, so the row fits within the width.
                 TitleBuilder title = new TitleBuilder(LocalizationResources.SetupAppAlarmVizu, (uint)level, 20f, width - 26f, tocParent, true, true, true);
-                HorizontalFlowLayoutBuilder layout = new HorizontalFlowLayoutBuilder(new AbstractXrControlBuilder[] { screenPicture, title }, width);
+                HorizontalFlowLayoutBuilder layout = new HorizontalFlowLayoutBuilder(screenPicture != null ? new AbstractXrControlBuilder[] { screenPicture, title } : new AbstractXrControlBuilder[] { title }, width);
                 DetailBandBuilder detail = new DetailBandBuilder(layout);
                 DetailBand detailBand = detail.CreateDetailBand();
                 // The contents entry comes from the heading, so the section is listed even when
@@ -157,7 +157,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
             /// <summary>
             /// Data belongs to this report and is disposed with it only when disposing is true;
-            /// base.Dispose is not called here.
+            /// base.Dispose is then called.
             /// </summary>
             protected override void Dispose(bool disposing)
             {
@@ -168,6 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                         Data.Dispose();
                     }
                 }
+                base.Dispose(disposing);
             }
 
         }
