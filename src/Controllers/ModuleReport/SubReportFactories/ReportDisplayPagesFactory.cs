@@ -177,11 +177,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
 
 			protected override void Dispose(bool disposing)
 			{
-				// Only Data is released here; the base class Dispose is not called.
+				// Data is released here, then the base class releases the report resources.
 				if (disposing && Data != null)
 				{
 					Data.Dispose();
 				}
+
+				base.Dispose(disposing);
 			}
 		}
 	}
