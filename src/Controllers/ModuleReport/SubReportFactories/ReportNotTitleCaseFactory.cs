@@ -14,7 +14,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
             string title;
             try
             {
-                title = LocalizationResources.ResourceManager.GetString(subReport.KeyName);
+                title = LocalizationResources.ResourceManager.GetString(subReport.KeyName) ?? subReport.DefaultTitle;
             }
             catch
             {
