@@ -106,11 +106,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                         TitleOptions titleOptionsPid = new TitleOptions(pidGroup.Address, level + 1, null, hasTocParent: false) { WidthF = width };
                         TitleBandOptions titleBandPid = new TitleBandOptions(titleOptionsPid);
 
-                        // This overwrites the tocTitle out parameter on every PID, so the caller
-                        // receives the title of the last non auto-tuning PID. If there is no such
-                        // PID, the caller keeps the section title made from the band options
-                        // above.
-                        Band detailTitle = titleBandPid.CreateBand(out tocTitle);
+                        // The PID title goes to a local, so the caller keeps the section title
+                        // made from the band options above.
+                        XRControl pidTocTitle;
+                        Band detailTitle = titleBandPid.CreateBand(out pidTocTitle);
                         // Pre-increment, so the level is raised before it is assigned; with
                         // nextDetailLevel starting at 3, the first detail band is at level 4.
                         SombDetailReportBand detailPid = new SombDetailReportBand { Level = ++nextDetailLevel };
