@@ -315,6 +315,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {
