@@ -164,7 +164,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 tocTitle = null;
                 // Each later line is wrapped in its own detail band so its title and groups repeat
                 // separately from the first line's.
-                var serialLineBand = new SombDetailReportBand { WidthF = width, Height = 1, Level = 3 };
+                int nextLevel = 1;
+                foreach (Band existingBand in Bands)
+                {
+                    var existingDetail = existingBand as SombDetailReportBand;
+                    if (existingDetail != null && existingDetail.Level >= nextLevel)
+                    {
+                        nextLevel = existingDetail.Level + 1;
+                    }
+                }
+
+                var serialLineBand = new SombDetailReportBand { WidthF = width, Height = 1, Level = nextLevel };
                 serialLineBand.Bands.AddRange(bands);
 
                 Bands.AddRange(new Band[] { serialLineBand });
