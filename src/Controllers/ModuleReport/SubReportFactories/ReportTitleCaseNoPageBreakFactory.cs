@@ -30,8 +30,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
             try
             {
                 // Any exception from the lookup falls back to the sub report's default title. A
-                // missing key does not throw and yields null here, not the default title.
-                title = LocalizationResources.ResourceManager.GetString(subReport.KeyName);
+                // missing key does not throw and also falls back to the default title.
+                title = LocalizationResources.ResourceManager.GetString(subReport.KeyName) ?? subReport.DefaultTitle;
             }
             catch
             {
