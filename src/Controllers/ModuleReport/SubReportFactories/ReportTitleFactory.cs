@@ -21,7 +21,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
             {
                 // The title is looked up in the localized resources by the subreport's key; any
                 // exception from the lookup falls back to the subreport's default title.
-                title = LocalizationResources.ResourceManager.GetString(subReport.KeyName);
+                title = LocalizationResources.ResourceManager.GetString(subReport.KeyName) ?? subReport.DefaultTitle;
             }
             catch 
             {
