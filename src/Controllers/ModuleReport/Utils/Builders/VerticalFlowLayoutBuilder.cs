@@ -26,6 +26,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
             foreach(var builder in ControlBuilders)
             {
                 var control = builder.Create();
+                if(control == null)
+                {
+                    continue;
+                }
                 control.TopF = _top;
                 controls.Add(control);
 
