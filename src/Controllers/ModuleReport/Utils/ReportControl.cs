@@ -719,8 +719,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
                     // Since we're using the same resizeImage method, we need to use a temporary bitmap
                     var newImage = new BitmapImage();
                     newImage.BeginInit();
-                    // A string that is not valid base64 throws FormatException, which is not
-                    // caught here.
+                    // A string that is not valid base64 throws FormatException, which gives an
+                    // empty picture box.
                     newImage.StreamSource = new MemoryStream(Convert.FromBase64String(imagePath));
                     newImage.EndInit();
                     using (var outStream = new MemoryStream())
@@ -738,6 +738,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
                 }
             }
             catch (OutOfMemoryException)
+            {
+                image = new Bitmap((int)rect.Width, (int)rect.Height);
+            }
+            catch (FormatException)
             {
                 image = new Bitmap((int)rect.Width, (int)rect.Height);
             }
@@ -822,13 +826,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         /// <returns> True if the rects intersect.</returns>
         public static bool IsIntersecting(this Rect me, Rect other)
         {
-            // The positions are compared against the other rect's Width and Height fields, not its
-            // right and bottom edges.
-            if (me.Width < other.X || me.X > other.Width)
+            // The positions are compared against the other rect's right and bottom edges.
+            if (me.X + me.Width < other.X || me.X > other.X + other.Width)
             {
                 return false;
             }
-            if (me.Height < other.Y || me.Y > other.Height)
+            if (me.Y + me.Height < other.Y || me.Y > other.Y + other.Height)
             {
                 return false;
             }
