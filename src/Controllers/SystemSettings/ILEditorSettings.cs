@@ -13,7 +13,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings
         /// <summary>
         /// Total size of an instruction container minus the 2 lines that create instructions container border outlines
         /// </summary>
-        public static readonly double InstructionContainerHeight = 2;
+        public static readonly double InstructionContainerHeight = InstructionLineHeight - 2;
 
         /// <summary>
         /// Minimum size for instruction list line
