@@ -150,10 +150,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 if (isInput)
                 {
                     SetAnalogIoConfiguration(io, catalogueDevice.SupportedInputScopes, catalogueDevice.SupportedInputTypes, typeValue, min, max);
+                    io.Scope = catalogueDevice.SupportedInputScopes.Find(s => s.Value == scopeValue);
                 }
                 else
                 {
                     SetAnalogIoConfiguration(io, catalogueDevice.SupportedOutputScopes, catalogueDevice.SupportedOutputTypes, typeValue, min, max);
+                    io.Scope = catalogueDevice.SupportedOutputScopes.Find(s => s.Value == scopeValue);
                 }
 
                 if (catalogueDevice.ConfigurationMapping != null && catalogueDevice.ConfigurationMapping.Modules.Any())
