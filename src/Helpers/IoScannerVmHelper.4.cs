@@ -23,8 +23,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// entries no device view model still holds, rewrites program references to those addresses
         /// with "@" placeholders, sorts and reindexes every address list, and moves drive symbols,
         /// comments and axis links to renamed addresses. The shared services are switched off for
-        /// the whole run and restored at the end; an exception part way through leaves them
-        /// switched off, because no finally block restores them.
+        /// the whole run and restored at the end, also when an exception occurs part way
+        /// through.
         /// </summary>
         public static void SaveIoScannerEntity(IoScannerEntityBase ioScannerEntity, IEnumerable<IoScannerDeviceViewModel> devicesVM, IModuleEditorView moduleEditorView, IoScannerDelegeteFactory factory)
         {
@@ -38,6 +38,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
             var oldEnableTransaction = ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable;
             ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = false;
+            try
+            {
 
             // Only non-empty addresses are taken. They are later compared with the new addresses
             // to find devices whose drive entry must go.
@@ -298,7 +300,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                         RequestId = initRequestVM.RequestId,
                         AccessType = initRequestVM.AccessType,
                         Offset = initRequestVM.Offset,
-                        Length = Convert.ToUInt16(initRequestVM.Length),
+                        Length = default(ushort),
                         InitializationValue = initRequestVM.InitializationValue,
                         Comment = initRequestVM.Comment,
                         CanEditInitRequest = initRequestVM.CanEditInitRequest
@@ -478,10 +480,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 }
             }
 
-            // Restore previous state
-            ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = oldEnableTransaction;
-            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = oldDisableValidation;
-            ongoing = currentState;
+            }
+            finally
+            {
+                // Restore previous state
+                ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = oldEnableTransaction;
+                ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = oldDisableValidation;
+                ongoing = currentState;
+            }
         }
     }
 }
