@@ -298,7 +298,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                                 uint nAiOffset = 0;
                                 // Two bytes per analog input word. For example, 4 inputs give 8.
                                 nAiOffset += (uint)(oModule.AnalogInputs.Count * 2);
-                                channelAI = new ModuleChannel(0, ChannelKind.Input, SignalType.Word, "AI", nAiOffset);
+                                channelAI = new ModuleChannel(nPositionIndex, ChannelKind.Input, SignalType.Word, "AI", nAiOffset);
                                 oModuleDevice.AddChannel(channelAI);
                             }
 
@@ -311,7 +311,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                                 // The AO channel and its configurations are added only inside this
                                 // block, so only when the sizing step gave a byte count and
                                 // values.
-                                if (nDOBytesCount > 0 && aDO.Length > 0)
+                                if (nDOBytesCount > 0 && aDO != null && aDO.Length > 0)
                                 {
                                     if (bMaintainOnFallback == false)
                                     {
