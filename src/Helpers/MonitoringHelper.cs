@@ -813,7 +813,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 // conversion, which would replace that address with the raw token.
                 if (!isLocalSymbol)
                 {
-                    realInstructionPart = InstructionValidator.UserToInternalUdfFormat(instructionPart, udfRelations, true);
+                    realInstructionPart = InstructionValidator.UserToInternalUdfFormat(realInstructionPart, udfRelations, true);
                 }
 
                 if (realInstructionPart.StartsWith("%") || isPID)
@@ -821,9 +821,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                     // this is an address
                     if (!isLocalSymbol)
                     {
-                        // Same conversion as above, repeated on the raw token; it overwrites a
-                        // "%X" value built from a "#" prefix with the converted original token.
-                        realInstructionPart = InstructionValidator.UserToInternalUdfFormat(instructionPart, udfRelations, true);
+                        // Same conversion as above, repeated on the value built so far, so a "%X"
+                        // step address or a PID line is kept.
+                        realInstructionPart = InstructionValidator.UserToInternalUdfFormat(realInstructionPart, udfRelations, true);
                     }
 
                     var simpleOperand = new SimpleOperand(realInstructionPart);
