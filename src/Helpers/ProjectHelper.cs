@@ -159,12 +159,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                     SevenZipHelper.Uncompress(file, expandFileStore);
                     var files = Directory.GetFiles(expandFileStore.FullName);
                     // The first .xpr file in the archive is used. If there is none, Path.Combine
-                    // receives null and throws ArgumentNullException, which the IOException catch
-                    // does not handle.
+                    // receives null and throws ArgumentNullException, which the catch below
+                    // handles.
                     projectFile = files.FirstOrDefault(f => f.EndsWith(".xpr"));
                     projectFileInfo = new FileInfo(Path.Combine(expandFileStore.FullName, projectFile));
                 }
-                catch (IOException)
+                catch (Exception)
                 {
                     AsyncHelper.UnlockOperation();
                     return OpenFileResult.ErrorOpenFile;
@@ -1036,6 +1036,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 {
                     AttachedView.Display(LocalizationResources.DtdProhibitedErrorMessage, LocalizationResources.ErrorMessageTitle, InformationLevel.Error);
                 }
+
+                throw;
             }
 
             // Validate the project and report errors
