@@ -867,9 +867,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                                 // The force state comes from the second field after ';'. A "1"
                                 // there means the input is forced, and the first field tells
                                 // whether it is forced to false or to true. A value with no ';'
-                                // throws IndexOutOfRangeException, which the general catch below
-                                // logs.
-                                if (valueStr.Split(';')[1] == "1")
+                                // counts as not forced.
+                                if (valueStr.Contains(";") && valueStr.Split(';')[1] == "1")
                                 {
                                     forceIoEnum = (valueStr.Split(';')[0] == "0") ? ForceIoEnum.ForceFalse : ForceIoEnum.ForceTrue;
                                 }
