@@ -63,12 +63,11 @@ namespace JaldeMex.Platform.DigitalSignatures
                   var codeBase = inProcServerKey.GetValue("CodeBase");
                   if (codeBase != null)
                   {
-                    // A CodeBase that is not an absolute URI makes this constructor throw, and
-                    // nothing here catches it, so the whole scan stops.
-                    var uri = new Uri(codeBase.ToString());
+                    // A CodeBase that is not an absolute URI is skipped.
+                    Uri uri;
                     // Drops non-file URIs and files that are gone, so every returned AssemblyFile
                     // existed at scan time.
-                    if (uri.IsFile && File.Exists(uri.LocalPath))
+                    if (Uri.TryCreate(codeBase.ToString(), UriKind.Absolute, out uri) && uri.IsFile && File.Exists(uri.LocalPath))
                     {
                       var comServer = new ComServerConfig { ProgId = progId.ToString(), CLSID = clsid, AssemblyFile = uri.LocalPath };
                       // CLSID and path are compared ignoring case; the first entry found for a
