@@ -90,9 +90,11 @@ namespace JaldeMex.Platform.DigitalSignatures
         private static Task Delay(int milliseconds)
         {
             var tcs = new TaskCompletionSource<object>();
-            // A period of -1 makes the timer fire only once. The timer object is referenced only
-            // by this expression.
-            new Timer(_ => tcs.SetResult(null)).Change(milliseconds, -1);
+            // A period of -1 makes the timer fire only once. The callback holds the timer until it
+            // fires and disposes it.
+            Timer timer = null;
+            timer = new Timer(_ => { tcs.SetResult(null); timer.Dispose(); });
+            timer.Change(milliseconds, -1);
             return tcs.Task;
         }
     }
