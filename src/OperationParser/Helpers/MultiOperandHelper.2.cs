@@ -123,7 +123,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
                                     // This overwrites the token already added for the previous
                                     // piece with the rejoined literal, so the preceding piece is
                                     // replaced rather than duplicated.
-                                    tokens[i - 1] = MultiOperandHelper.BuildToken(subResultOperand);
+                                    tokens[tokens.Count - 1] = MultiOperandHelper.BuildToken(subResultOperand);
                                     tokenStringParsed = true;
                                     break;
                                 }
