@@ -401,13 +401,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
             // One part means unary, two means assignment, and three or more is rejected below.
             var strs        = twoChars.Instruction.Split(new [] { ":=" }, StringSplitOptions.RemoveEmptyEntries);
 
-            // Unary path. The whole original expression is passed to ManageExpression, and each
+            // Unary path. The whole converted instruction is passed to ManageExpression, and each
             // piece is converted back using the converted form from the same call.
             if (strs.Count() == 1) { // if no alias, a unary operation
                 var return1 = new UnaryInstructionResult {Success = true};
 
                 // Create symmetric expression from resulting string
-                var expressionSymmetry  = expressionFull;
+                var expressionSymmetry  = twoChars.Instruction;
 
                 // Convert converted text for subinstructions into list of tokens
                 // Each individual result(token) contains the instructions with lia into {OP, Result}
