@@ -72,6 +72,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
                                         returnedInstructions.Add(string.Format("{0}", instruction));
                                     }
                                 }
+                                else
+                                {
+                                    throw new InvalidOperationException();
+                                }
                             }
                             else if ((Type & InstructionType.Operation) == InstructionType.Operation ||
                                      (Type & InstructionType.OperationEveryWhere) == InstructionType.OperationEveryWhere)
@@ -157,6 +161,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
                                     {
                                         returnedInstructions.Add(string.Format("{0}", instruction));
                                     }
+                                }
+                                else
+                                {
+                                    throw new InvalidOperationException();
                                 }
                             }
                             else
