@@ -141,6 +141,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph
 
                         // Find related input
                         int inputIndex = inputConnectedNode.PosY - inputConnectedNode.Entity.Row;
+
+                        // Skip an input index out of bounds
+                        if (inputIndex >= inputNode.InputNames.Count)
+                        {
+                            continue;
+                        }
+
                         // The input pin is found the same way as for block outputs: the reached
                         // row minus the block's top row.
                         string inputName = inputNode.GetInputName(inputIndex);
@@ -149,7 +156,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph
                         inputNode.AddInput(inputName, _nodeFactory.GetProgramNode(currentNodeEntity));
                     }
 
-                    // Each node reached by a wire gets a link from the current node.
+                    // Each node reached by a wire gets a link from the current node, unless the
+                    // wire reaches a row below a block's last input.
                     _builder.AddLink(currentNodeEntity, inputConnectedNode.Entity);
                 }
             }
