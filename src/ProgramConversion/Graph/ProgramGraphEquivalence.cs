@@ -36,9 +36,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph
 
             if (_graph1 == null || _graph2 == null)
             {
-                // One null graph is treated as equivalent here, unlike the null handling in
+                // One null graph is not equivalent, matching the null handling in
                 // ProgramGraph.AreEquivalent.
-                return true;
+                return false;
             }
 
             // Ouput Nodes are those can either have outputs or not (e.g. connector, energize) : not use to decide.
