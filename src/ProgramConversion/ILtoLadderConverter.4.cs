@@ -381,9 +381,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                                 {
                                                     // When the cell holds a Null filler, the real
                                                     // element sharing that cell receives the
-                                                    // connections. The First() call expects that element
-                                                    // to exist.
-                                                    ladderElements.First(isNotNullAtPosition).ChosenConnection = verticalConnections;
+                                                    // connections. If there is none, the filler itself
+                                                    // receives them.
+                                                    (ladderElements.FirstOrDefault(isNotNullAtPosition) ?? existingElement).ChosenConnection = verticalConnections;
                                                 }
                                                 else
                                                 {
@@ -540,7 +540,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                             var existingElement = ladderElements.First(isAtPosition);
                                             if (existingElement.ElementType == ProgramElementTypes.Null)
                                             {
-                                                ladderElements.First(isNotNullAtPosition).ChosenConnection = branchConnections;
+                                                (ladderElements.FirstOrDefault(isNotNullAtPosition) ?? existingElement).ChosenConnection = branchConnections;
                                             }
                                             else
                                             {
@@ -786,7 +786,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 }
                                 else
                                 {
-                                    ladderElements.First(ld1 => ld1.Row == row && ld1.Column == matrixColumnsForCurrentLd - 1).ChosenConnection += (int)Connections.Right;
+                                    ladderElements.First(ld1 => ld1.Row == row && ld1.Column == matrixColumnsForCurrentLd - 1).ChosenConnection |= Connections.Right;
                                 }
                                 break;
 
