@@ -403,6 +403,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // the first ')' that follows it closes that same group.
                     int startPosition = tempString.LastIndexOf('(');
                     int indexClose = tempString.Substring(startPosition).IndexOf(')');
+                    if (indexClose < 0) indexClose = tempString.Length - startPosition - 1;
                     int endPosition = startPosition + indexClose;
                     string currentParenthesis = tempString.Substring(startPosition, endPosition - startPosition + 1).TrimEnd(')');
                     string noParenthesisString = currentParenthesis.TrimStart('(');
