@@ -1130,7 +1130,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             }
                             else if (item.Instruction == "MRD")
                             {
-                                lastMrdIndex = result.IndexOfFirstInstruction("MRD");
+                                lastMrdIndex = result.StackInstructions.Count() - 1;
                                 if (unpairedMps <= 0 && firstMpsIndex != -1)
                                 {
                                     hasMrdWithoutMps = true;
