@@ -356,7 +356,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 // The amount is enough to put the moved block exactly one row
                                 // below the previous one, for example a previous row of 3 and a
                                 // current row of 2 give 2 and move it to row 4.
-                                var difference = bottomConstraintFb.VerticalLevel - previous.VerticalLevel + 1;
+                                var difference = previous.VerticalLevel - bottomConstraintFb.VerticalLevel + 1;
                                 var blocksOnTheRight = this._functionBlockIoConstraints.Where(fb => fb.HorizontalLevel == bottomConstraintFb.HorizontalLevel && fb.VerticalLevel > bottomConstraintFb.VerticalLevel);
                                 foreach (var fb in blocksOnTheRight)
                                 {
@@ -411,7 +411,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                             var bottomConstraintFb = this._functionBlockIoConstraints.Single(fb => fb.DecompositionNumber == currentFbConstraint.OutputConstraintsList.ElementAt(ref2));
                             if (previous.VerticalLevel >= bottomConstraintFb.VerticalLevel)
                             {
-                                var difference = bottomConstraintFb.VerticalLevel - previous.VerticalLevel + 1;
+                                var difference = previous.VerticalLevel - bottomConstraintFb.VerticalLevel + 1;
                                 var blocksOnTheRight = this._functionBlockIoConstraints.Where(fb => fb.HorizontalLevel == bottomConstraintFb.HorizontalLevel && fb.VerticalLevel > bottomConstraintFb.VerticalLevel);
                                 foreach (var fb in blocksOnTheRight)
                                 {
