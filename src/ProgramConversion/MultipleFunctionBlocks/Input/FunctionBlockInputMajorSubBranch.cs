@@ -184,9 +184,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             {
                 foreach (var c in this.SubBranchHorizontalConnectors)
                 {
-                    // Each top branch connector moves down a row before the new connector is
+                    // Each top branch connector moves one column right before the new connector is
                     // placed on the top connector's row.
-                    c.Row += 1;
+                    c.Column += 1;
                 }
 
                 LadderEntity le = new LadderEntity
@@ -415,9 +415,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 
                     this.MergeConnector.Column = minColumn + this.MainInput.ViewModel.Width;
                     // The two masks are applied one after the other, so Top and Bottom both drop
-                    // out and only Right remains afterwards.
-                    this.MergeConnector.Connections &= Connections.Top;
-                    this.MergeConnector.Connections &= Connections.Bottom;
+                    // out while the other links stay, and Right is added afterwards.
+                    this.MergeConnector.Connections &= ~Connections.Top;
+                    this.MergeConnector.Connections &= ~Connections.Bottom;
                     this.MergeConnector.Connections |= Connections.Right;
 
                     // Fills the gap between the moved merge connector and the copy left in its old
@@ -470,11 +470,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 
                 this.MainInput.ViewModel.Column = minColumn;
 
-                // As with the merge connector, the two masks together clear every flag, leaving
-                // the moved main input with only a Right connection.
-                this.MainInput.ViewModel.Connections &= Connections.Top;
+                // As with the merge connector, the two masks clear Top and Bottom, leaving the
+                // moved main input with its other links plus a Right connection.
+                this.MainInput.ViewModel.Connections &= ~Connections.Top;
 
-                this.MainInput.ViewModel.Connections &= Connections.Bottom;
+                this.MainInput.ViewModel.Connections &= ~Connections.Bottom;
 
                 this.MainInput.ViewModel.Connections |= Connections.Right;
             }
