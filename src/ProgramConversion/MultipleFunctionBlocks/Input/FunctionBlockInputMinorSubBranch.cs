@@ -162,10 +162,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                     // minColumn 2 and input width 1 put it at column 3, and a copy is left at its
                     // old column.
                     MergeConnector.Column = minColumn + MainInput.ViewModel.Width;
-                    // Each &= masks the current flags, so after both lines only flags common to
-                    // Input and OutputLeft remain before Right is added.
-                    MergeConnector.Connections &= Connections.Input;
-                    MergeConnector.Connections &= Connections.OutputLeft;
+                    // Each &= clears one vertical flag, as in the major sub-branch, so Top and
+                    // Bottom are removed before Right is added and the other flags are kept.
+                    MergeConnector.Connections &= ~Connections.Top;
+                    MergeConnector.Connections &= ~Connections.Bottom;
                     MergeConnector.Connections |= Connections.Right;
 
                     // Fills the gap on the merge row between the moved connector and its old
@@ -219,8 +219,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 // Moves the main input to the shared minimum column last, because the filler loops
                 // above read its old column and width first.
                 MainInput.ViewModel.Column = minColumn;
-                MainInput.ViewModel.Connections &= Connections.Input;
-                MainInput.ViewModel.Connections &= Connections.OutputLeft;
+                MainInput.ViewModel.Connections &= ~Connections.Top;
+                MainInput.ViewModel.Connections &= ~Connections.Bottom;
                 MainInput.ViewModel.Connections |= Connections.Right;
             }
         }
