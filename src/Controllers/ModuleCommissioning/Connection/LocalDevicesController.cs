@@ -132,6 +132,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 {
                     //Remove device from remove List because it was still detected.
                     serialDevicesToRemoveFromList.Remove(foundDeviceViewModel);
+                    foundDeviceViewModel.IsComPort = true;
                 }
             }
 
