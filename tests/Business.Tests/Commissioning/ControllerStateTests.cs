@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.CheckPlc;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.RtcTime;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas;
 using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
@@ -63,6 +67,38 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
             finally
             {
                 Commissioning.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ClockAndCheckPanelsFollowTheProjectsSystemWordsAndTheConnection()
+        {
+            ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
+            var connection = new ConnectionController();
+            try
+            {
+                var rtc = new RtcTimeController().RtcTimeVm;
+                var check = new CheckPlcController(connection).CheckPlcVm;
+                var changed = new List<string>();
+                rtc.PropertyChanged += (s, e) => changed.Add("clock " + e.PropertyName);
+                check.PropertyChanged += (s, e) => changed.Add("check " + e.PropertyName);
+
+                project.SoftwareConfiguration.SystemWords.Single(w => w.Address == "%SW50").Value = 3;
+                project.SoftwareConfiguration.SystemWords.Single(w => w.Address == "%SW30").Value = 2;
+
+                Assert.Contains("clock CurrentPlcTime", changed);
+                Assert.Contains("check CurrentScan", changed);
+
+                changed.Clear();
+                Commissioning.ApplicationContext.IsConnected = true;
+
+                Assert.Contains("check LastStoppedReason", changed);
+                Assert.Contains("check EthernetStatus", changed);
+            }
+            finally
+            {
+                connection.VersioningController.UnsubscribeAllEventHandlers();
+                Commissioning.ApplicationContext.IsConnected = false;
             }
         }
     }

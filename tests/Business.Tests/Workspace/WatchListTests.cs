@@ -1,6 +1,8 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Monitoring;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
@@ -26,6 +28,46 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
             watchLists.RemoveWatchlistExecute(list.Id);
             Assert.Empty(project.SoftwareConfiguration.WatchLists);
             Assert.Null(watchLists.SelectedWatchList);
+        }
+
+        [Fact]
+        public void ListTheProjectAlreadyHoldsReportsItsEditsAndClearedListsLeaveNoSelection()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var tank = new WatchListEntity { Name = "Tank" };
+            tank.WatchListItemEntities.Add(new WatchListItemEntity { Address = "%MW7" });
+            project.SoftwareConfiguration.WatchLists.Add(tank);
+            var watchLists = new WatchListController(false);
+            int changes = 0;
+            watchLists.WatchListsChanged += (s, e) => changes++;
+            watchLists.SelectedWatchList = watchLists.WatchLists.Single();
+
+            watchLists.SelectedWatchList.WatchListItemsViewModel.Single().Expression = "%MW8";
+
+            Assert.Equal("%MW8", tank.WatchListItemEntities.Single().Address);
+            Assert.NotEqual(0, changes);
+
+            project.SoftwareConfiguration.WatchLists.Clear();
+
+            Assert.Empty(watchLists.WatchLists);
+            Assert.Null(watchLists.SelectedWatchList);
+        }
+
+        [Fact]
+        public void ItemRetypedInOtherCaseStillFollowsItsObject()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var watchLists = new WatchListController(false);
+            watchLists.AddWatchlistExecute();
+            watchLists.AddNewObjectToWatchListCommandExecute("%MW7");
+            WatchListItemViewModel item = watchLists.SelectedWatchList.WatchListItemsViewModel.Single();
+            BasePlcObject word = item.BaseObject;
+
+            item.Expression = "%mw7";
+            word.NotifyInvalidValue("%MW7");
+
+            Assert.Same(word, item.BaseObject);
+            Assert.True(item.IsInvalidValue);
         }
     }
 }
