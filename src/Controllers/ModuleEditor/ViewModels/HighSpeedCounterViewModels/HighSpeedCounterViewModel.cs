@@ -62,11 +62,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
         void ModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e == null)
+            // Only symbol and comment changes made directly to the model object mark this view
+            // model clean again; unrelated properties leave pending edits alone.
+            if (e == null || (e.PropertyName != "Symbol" && e.PropertyName != "Comment"))
             {
                 return;
             }
-            // Any change made directly to the model object marks this view model clean again.
             SetClean();
         }
 
