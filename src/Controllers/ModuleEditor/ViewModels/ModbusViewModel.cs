@@ -1409,14 +1409,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             var remoteServer = IoScannerVmHelper.GetDeviceFromClipboard(SerialLineProtocolIoScannerClipboard);
 
             // The type check lets every paste through when IO scanning is on, and otherwise only
-            // type 23. Every paste that gets past it is also limited by the bus-coupler rules.
-            if (this._remoteServers.Count < ModbusViewModel.MaxDevices &&
+            // type 23. A bus coupler that gets past it is also limited by the bus-coupler rules.
+            // Like copy and delete, this checks editing rights.
+            if (Context.ApplicationContext.CanEditConfiguration && this._remoteServers.Count < ModbusViewModel.MaxDevices &&
                 remoteServer != null)
             {
                 // BusCouplers are pasted only with Ethernet modbus IOScanning
                 if ((!this.IsTcpIoScanner && remoteServer.DeviceTypeId == 23) || this.IsTcpIoScanner)
                 {
-                    return this.CanAddBusCoupler;
+                    return !IoScannerVmHelper.IsBusCoupler(remoteServer.DeviceTypeName) || this.CanAddBusCoupler;
                 }
             }
 
