@@ -911,6 +911,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
         private void CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             UpdateDevicesList();
+            this.ValidateDeviceNameUnicity();
             OnPropertyChanged("RemoteServers");
             OnPropertyChanged("AddDeviceButtonTooltip");
             OnPropertyChanged("AddBusCouplerTooltip");
