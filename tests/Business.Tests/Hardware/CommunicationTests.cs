@@ -67,6 +67,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal("255.0.0.0", ethernet.SubnetMask);
             }
         }
+
+        [Fact]
+        public void ModbusTimeoutIsKeptWhenTheEditorIsOpenedAgain()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var modbus = TestProject.Open().HardwareConfiguration.Plc.Cpu.EthernetConfiguration.ModbusTcpSlave;
+                var controller = new EthernetController(modbus) { AttachedView = new RecordingView() };
+                var viewModel = (ModbusViewModel)controller.ViewModel;
+
+                viewModel.UseTimeout = true;
+                viewModel.Timeout = 10;
+                controller.ApplyCommandExecute();
+                var reopened = (ModbusViewModel)new EthernetController(modbus) { AttachedView = new RecordingView() }.ViewModel;
+
+                Assert.Equal(10, modbus.Timeout);
+                Assert.True(reopened.UseTimeout);
+                Assert.Equal(10, reopened.Timeout);
+            }
+        }
     
         [Fact]
         public void ModbusServerTakesItsRegistersAndSizesTheirObjectsOnApply()

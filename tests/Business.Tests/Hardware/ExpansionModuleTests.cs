@@ -45,6 +45,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal(0, controller.SelectedIndex);
             }
         }
+
+        [Fact]
+        public void MovingAModuleOntoTheLastModuleLeavesTheChainWhole()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var controller = Open();
+                var extensions = controller.CurrentProject.HardwareConfiguration.Plc.Extensions;
+                Add(controller, "TM3DI16", 0);
+                Add(controller, "TM3DQ16T", 1);
+
+                controller.SelectedIndex = 0;
+                controller.DraggedDevice = extensions[0];
+                controller.DragOverPosition = 1;
+                controller.ReplaceExpansion(true, extensions[1]);
+
+                Assert.Equal(new[] { "TM3DI16", "TM3DQ16T" }, extensions.Select(e => e.Reference));
+            }
+        }
     
         [Fact]
         public void PlacesACartridgeWithItsIoAndRemovesIt()

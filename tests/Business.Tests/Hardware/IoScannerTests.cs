@@ -44,6 +44,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal("Generic Device", device.DeviceTypeName);
             }
         }
+
+        [Fact]
+        public void DeletingOneOfTwoDevicesOfTheSameNameLetsTheOtherBeApplied()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var plc = TestProject.Open().HardwareConfiguration.Plc;
+                var controller = ScanSerialLine(plc);
+                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
+                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
+                scanner.SelectedOtherDevice = "Generic Device";
+                scanner.AddDeviceCommand.Execute(null);
+                scanner.AddDeviceCommand.Execute(null);
+                scanner.Devices[1].DeviceName = scanner.Devices[0].DeviceName;
+                Assert.False(scanner.IsValid);
+
+                scanner.SelectedDevice = scanner.Devices[1];
+                scanner.DeleteDeviceCommand.Execute(null);
+
+                Assert.True((bool)Hw.Run(controller, "ApplyCommandCanExecute"));
+                Hw.Run(controller, "ApplyCommandExecute");
+                Assert.Single(plc.SerialLineConfiguration.IoScannerEntity.Devices);
+            }
+        }
     
         [Fact]
         public void DeviceChannelsAndInitRequestsAreSavedWithTheirAddresses()

@@ -36,5 +36,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 Assert.Equal(4, replacement.AnalogInputs.Count);
             }
         }
+
+        [Fact]
+        public void TemperatureModuleInPlaceOfAnAnalogModuleWarnsThatTheChannelTypesAreLost()
+        {
+            using (Hw.SuspendValidation())
+            {
+                TestProject.Open();
+                ModuleExtensionObject previous = Module("TM3AI4");
+                ModuleExtensionObject replacement = Module("TM3TI8T");
+
+                var changing = new ModuleExtensionChanging(previous, replacement);
+                changing.Analyze();
+
+                Assert.True(changing.ConfigurationLost);
+            }
+        }
     }
 }
