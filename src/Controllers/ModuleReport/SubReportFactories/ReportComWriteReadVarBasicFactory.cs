@@ -75,7 +75,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 // title Band
                 TitleOptions commObjectTitle = new TitleOptions(LocalizationResources.lblWriteReadVarBasic, level, tocParent, true, false) { WidthF = width };
                 TitleBandOptions commObjectTitleBandOptions = new TitleBandOptions(commObjectTitle, false);
-                // The section title becomes the table of contents parent of the first object title
+                // The section title becomes the table of contents parent of each object title
                 // in the loop.
                 Band tableTitle = commObjectTitleBandOptions.CreateBand(out tocTitle);
                 Bands.AddRange(new Band[] { tableTitle });
@@ -99,11 +99,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 {
                     // create title band
                     TitleOptions commTitle = new TitleOptions(value.Address, level + 1, tocTitle, true) { WidthF = width, BookmarkText = string.Empty};
-                    // The parent is the current tocTitle, which CreateBand then replaces, so each
-                    // object title nests under the one before it. The caller receives the last
-                    // one.
+                    // The title is parented to the section title, so every object title sits
+                    // under it. The caller receives the section title.
                     TitleBandOptions commTitleBandOptions = new TitleBandOptions(commTitle, false);
-                    Band commTitleBand = commTitleBandOptions.CreateBand(out tocTitle);
+                    XRControl commTocTitle;
+                    Band commTitleBand = commTitleBandOptions.CreateBand(out commTocTitle);
 
                     // write var detail Band
                     tableBandOptions = new TableBandOptions
