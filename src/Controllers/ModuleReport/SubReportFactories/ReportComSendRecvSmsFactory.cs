@@ -101,12 +101,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 {
                     // create title band
                     TitleOptions ioChannelTitle = new TitleOptions(value.Address, level + 1, tocTitle, true) { WidthF = width, BookmarkText = string.Empty};
-                    // The parent passed to this title is the value tocTitle holds now, and
-                    // CreateBand then overwrites tocTitle, so after the first channel each title
-                    // is parented to the previous channel's title rather than to the section
-                    // title. The last channel title is what the caller receives.
+                    // Every channel title is parented to the section title, which is what the
+                    // caller receives.
                     TitleBandOptions ioChannelTitleBandOptions = new TitleBandOptions(ioChannelTitle, false);
-                    Band ioChannelTitleBand = ioChannelTitleBandOptions.CreateBand(out tocTitle);
+                    XRControl ioChannelTocTitle;
+                    Band ioChannelTitleBand = ioChannelTitleBandOptions.CreateBand(out ioChannelTocTitle);
 
                     // detail band of the Send/Recv SMS object
                     tableBandOptions = new TableBandOptions
