@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main;
 using JaldeMex.Automation.SoMachineBasic.Business.Services;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
@@ -71,6 +73,39 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ArchiveWithoutAProjectFileIsNotOpenedAndTheOperationIsReleased()
+        {
+            TestProject.Open();
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Notes.txt"), "no project here");
+            string[] unpackedBefore = Directory.GetDirectories(Path.GetTempPath(), "xar_*");
+            _validation.UserSuspendValidation = false;
+            try
+            {
+                using (Process zip = Process.Start(new ProcessStartInfo("7z", "a -tzip Line.xar Notes.txt") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true }))
+                {
+                    zip.StandardOutput.ReadToEnd();
+                    zip.WaitForExit();
+                }
+
+                Assert.Equal(OpenFileResult.ErrorOpenFile, new TestMainController(new TestMainView()).Open(new FileInfo(Path.Combine(folder, "Line.xar"))));
+
+                Assert.False(context.ApplicationContext.OperationInProgress);
+                Assert.Equal("Test", context.CurrentProject.Name);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                foreach (string unpacked in Directory.GetDirectories(Path.GetTempPath(), "xar_*").Except(unpackedBefore))
+                {
+                    Directory.Delete(unpacked, true);
+                }
             }
         }
 

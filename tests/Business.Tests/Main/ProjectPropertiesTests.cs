@@ -84,6 +84,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
         }
 
         [Fact]
+        public void ProjectProtectionEditsStayPendingWhenApplicationProtectionIsApplied()
+        {
+            _project.ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax();
+            var properties = new ModulePropertiesController();
+            properties.CurrentPropertiesViewModel = properties.ProjectProtectionViewModel;
+            properties.ProjectProtectionViewModel.Active = true;
+            properties.ProjectProtectionViewModel.EncryptionPassword = "Owner1";
+            properties.ProjectProtectionViewModel.EncryptionPasswordConfirmation = "Owner1";
+
+            properties.CurrentPropertiesViewModel = properties.ApplicationProtectionViewModel;
+            properties.ApplicationProtectionViewModel.Active = true;
+            properties.ApplicationProtectionViewModel.Password = "Secret12";
+            properties.ApplicationProtectionViewModel.PasswordConfirmation = "Secret12";
+            properties.ApplicationProtectionViewModel.WriteHasBeenSet = true;
+            properties.ApplyCommandExecute();
+            Assert.True(_project.GlobalProperties.ApplicationProtection.Active);
+
+            properties.CurrentPropertiesViewModel = properties.ProjectProtectionViewModel;
+            Assert.True(properties.ApplyCommandCanExecute());
+            properties.ApplyCommandExecute();
+            Assert.True(_project.GlobalProperties.ProjectProtection.Active);
+            Assert.Equal("Owner1", _project.GlobalProperties.ProjectProtection.EncryptionPassword.Decode());
+        }
+
+        [Fact]
         public void ProtectionOfALockedProjectChangesOnlyWithItsPassword()
         {
             _project.GlobalProperties.ProjectProtection.Active = true;

@@ -157,5 +157,37 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void TitleWhoseKeyHasNoResourceIsPrintedWithItsDefaultTitle()
+        {
+            TestProject.Open();
+            var controller = new ReportViewController();
+            const string factories = "JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.SubReportFactories.";
+            const string xml = "<ReportConfiguration><SubReports>"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000011' factoryId='Title' keyName='NoSuchTitleKey' defaultTitle='Alpha' />"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000012' factoryId='NotTitleCase' keyName='NoSuchTitleKey' defaultTitle='Beta' />"
+                + "<SubReport guid='00000000-0000-0000-0000-000000000013' factoryId='TitleCaseNoPageBreak' keyName='NoSuchTitleKey' defaultTitle='Gamma' />"
+                + "</SubReports><Factories>"
+                + "<Factory id='Title' typeName='" + factories + "ReportTitleFactory' />"
+                + "<Factory id='NotTitleCase' typeName='" + factories + "ReportNotTitleCaseFactory' />"
+                + "<Factory id='TitleCaseNoPageBreak' typeName='" + factories + "ReportTitleCaseNoPageBreakFactory' />"
+                + "</Factories></ReportConfiguration>";
+            controller.ReportConfiguration = ReportViewController.LoadConfiguration(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)));
+            string path = Path.GetTempFileName();
+            try
+            {
+                controller.ExportReport(path);
+
+                string text = File.ReadAllText(path).ToUpperInvariant();
+                Assert.Contains("ALPHA", text);
+                Assert.Contains("BETA", text);
+                Assert.Contains("GAMMA", text);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
