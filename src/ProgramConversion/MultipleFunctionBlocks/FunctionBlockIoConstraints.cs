@@ -377,7 +377,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                             // this one.
                             if (previous.HorizontalLevel <= bottomConstraintFb.HorizontalLevel && previous.VerticalLevel >= bottomConstraintFb.VerticalLevel)
                             {
-                                var difference = bottomConstraintFb.VerticalLevel - previous.VerticalLevel + 1;
+                                var difference = previous.VerticalLevel - bottomConstraintFb.VerticalLevel + 1;
                                 var blocksOnTheRight = this._functionBlockIoConstraints.Where(fb => fb.HorizontalLevel == bottomConstraintFb.HorizontalLevel && fb.VerticalLevel > bottomConstraintFb.VerticalLevel);
                                 foreach (var fb in blocksOnTheRight)
                                 {
@@ -431,7 +431,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                             // to the right of their producer.
                             if (previous.HorizontalLevel >= bottomConstraintFb.HorizontalLevel && previous.VerticalLevel >= bottomConstraintFb.VerticalLevel)
                             {
-                                var difference = bottomConstraintFb.VerticalLevel - previous.VerticalLevel + 1;
+                                var difference = previous.VerticalLevel - bottomConstraintFb.VerticalLevel + 1;
                                 var blocksOnTheRight = this._functionBlockIoConstraints.Where(fb => fb.HorizontalLevel == bottomConstraintFb.HorizontalLevel && fb.VerticalLevel > bottomConstraintFb.VerticalLevel);
                                 foreach (var fb in blocksOnTheRight)
                                 {
