@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
@@ -65,6 +66,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal("%MW0 > 5", compare[0].Operand.Trim());
             Assert.Equal("AND", nested.Single().Operator);
             Assert.Equal("%I0.1", nested[0].Operand);
+        }
+
+        [Fact]
+        public void AnIlRungWithAnUnclosedParenthesisIsConvertedWithoutAnException()
+        {
+            ConversionRung.OpenProject();
+
+            Exception error = Record.Exception(() => ProgramConverter.ConvertILToLadder(new[] { "LD %M0", "AND( %M1", "OR %M3", "ST %M2" }, 11, false, null));
+
+            Assert.Null(error);
         }
     }
 }
