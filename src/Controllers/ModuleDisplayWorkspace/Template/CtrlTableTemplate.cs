@@ -340,9 +340,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// <returns>display page</returns>
         public override DisplayPage ConvertToPage()
         {
-            // A Stub event is added every time ConvertToPage runs, so converting the same template
-            // twice adds it twice.
-            AddEventSelector(new KP_Action { Event = EventType.Stub });
+            // A Stub event is added when the page is converted, unless the template already has
+            // one.
+            if (!_events.Any(item => item.Event == EventType.Stub))
+            {
+                AddEventSelector(new KP_Action { Event = EventType.Stub });
+            }
             return new DisplayPage(this);
         }
 
