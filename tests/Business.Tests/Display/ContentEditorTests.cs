@@ -1,11 +1,14 @@
+using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.UserLabels;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.SystemSettings.Display;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile;
+using JaldeMex.Automation.SoMachineBasic.Entities.Display.ScreenDefinitionFile.Enum;
 using JaldeMex.Automation.SoMachineBasic.Entities.Display.UserLabels;
 using Microsoft.Practices.Prism.Events;
 using Xunit;
@@ -29,6 +32,66 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
         {
             TestProject.Open();
             return new ContentBoxViewModel { TypeContent = type, Top = 30, Left = 10, Width = 60, Height = 20 };
+        }
+
+        private static ContentBoxViewModel NewGraph()
+        {
+            var graph = new ValueGraphViewModel
+            {
+                Graph = Graph.Analog,
+                Min = new WordValueViewModel(0),
+                Max = new WordValueViewModel(100),
+                Value = new WordValueViewModel(50),
+                Unit = new CustomTextViewModel("%", 40),
+            };
+            return new ContentBoxViewModel { DataObject = graph, Top = 30, Left = 10, Width = 100, Height = 30 };
+        }
+
+        [Fact]
+        public void GraphsAndTextRowsSavedIntoZonesComeBackFromTheModel()
+        {
+            TestProject.Open();
+            var boxes = new List<ContentBoxViewModel> { NewGraph(), NewGraph() };
+            var texts = new List<string>();
+            for (int i = 0; i < 4; i++)
+            {
+                texts.Add("Row" + i);
+                boxes.Add(new TextBoxViewModel { Text = "Row" + i, Top = 30 + 20 * i, Left = 120, Width = 40 + 10 * i, Height = 20 });
+            }
+            for (int i = 0; i < DisplaySettings.NbObjectsPerZone + 1; i++)
+            {
+                texts.Add("Cell" + i);
+                boxes.Add(new TextBoxViewModel { Text = "Cell" + i, Top = 110, Left = 10 + 25 * i, Width = 25, Height = 20 });
+            }
+            var kpPage = new KP_Page();
+            var screen = new ScreenSummary { Screen = new Screen() };
+
+            bool fits = ContentBoxViewModel.SaveToModel(kpPage, screen, boxes, 3);
+            var loaded = new DisplayPage(kpPage, screen);
+
+            Assert.True(fits);
+            Assert.Equal(Enumerable.Range(0, screen.Screen.Zones.Count), screen.Screen.Zones.Select(zone => zone.ZoneId));
+            Assert.Equal(screen.Screen.Zones.Select(zone => zone.ZoneId), kpPage.Zones.Select(zone => zone.Id));
+            Assert.All(kpPage.Zones, zone => Assert.InRange(zone.Objects.Count, 1, DisplaySettings.NbObjectsPerZone));
+            List<ContentBoxViewModel> contents = loaded.Elements.OfType<ContentBoxViewModel>().ToList();
+            Assert.Equal(2, contents.Count(content => content.IsGraph));
+            Assert.Equal(texts.OrderBy(text => text), contents.Where(content => !content.IsGraph).Select(content => ((CustomTextViewModel)content.DataObject).Text).OrderBy(text => text));
+        }
+
+        [Fact]
+        public void FontChosenAfterTheContentWasAnImageReachesThePageModel()
+        {
+            ContentBoxViewModel content = NewContentBox(ContentType.CustomString);
+            var page = new DisplayPage { PageName = "Main" };
+            page.AddElement(content);
+            var screen = new ScreenSummary();
+            page.SaveToModel(new KP_Page(), screen);
+
+            content.TypeContent = ContentType.Image;
+            content.TypeContent = ContentType.CustomString;
+            content.FontSize = FontSize.Large;
+
+            Assert.Equal(FontSize.Large, screen.Screen.Zones.Single().Attributes.FontsSize.Single().FontSize);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.DataObject;
@@ -52,6 +53,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             Assert.Equal("Hello", ((CustomTextViewModel)loadedContent.DataObject).Text);
             Assert.Equal(EventType.onClick, loadedContent.Events.Single().Event);
             Assert.Equal("Alarms", ((NavigationViewModel)loadedContent.Events.Single().Action).Destination);
+        }
+
+        [Fact]
+        public void CopiedEventsKeepActionsOfTheirOwn()
+        {
+            TestProject.Open();
+            var navigation = new EventSelectorProperty(new KP_Action { Event = EventType.onClick, DoAction = new KP_Navigation { Name = "Alarms" } });
+            var function = new EventSelectorProperty(new List<EventType> { EventType.onClick }) { Event = EventType.onClick, Action = new FunctionViewModel(FunctionType.Copy) };
+
+            var navigationCopy = new EventSelectorProperty(navigation);
+            var functionCopy = new EventSelectorProperty(function);
+            ((NavigationViewModel)navigationCopy.Action).Destination = "Main";
+            navigationCopy.Dispose();
+
+            Assert.Equal("Alarms", ((NavigationViewModel)navigation.Action).Destination);
+            Assert.Contains((NavigationViewModel)navigation.Action, NavigationViewModel.ViewModelInstances);
+            FunctionViewModel copied = Assert.IsType<FunctionViewModel>(functionCopy.Action);
+            Assert.Equal(FunctionType.Copy, copied.Id);
+            Assert.Null(copied[0].DataObject);
         }
 
         [Fact]
