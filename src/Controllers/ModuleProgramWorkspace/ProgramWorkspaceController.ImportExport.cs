@@ -44,11 +44,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			}
 
 			// BeginImportPous and LockOperation are paired with UnlockOperation and EndImportPous
-			// at the end; any early return after this point would leave the tree in import mode
-			// and operations locked.
+			// at the end, also when an exception occurs.
 			ProgramTreeControllerChanges.BeginImportPous(false);
 			AsyncHelper.LockOperation();
-
+			try
+			{
 			var result = this.PrepareImportMastPou(path);
 			var ladderPouList = result.Item1;
 			var grafcetPouList = result.Item2;
@@ -169,9 +169,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			{
 				grafcetPouController.DoValidateChart();
 			}
-
-			AsyncHelper.UnlockOperation();
-			ProgramTreeControllerChanges.EndImportPous();
+			}
+			finally
+			{
+				ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = true;
+				AsyncHelper.UnlockOperation();
+				ProgramTreeControllerChanges.EndImportPous();
+			}
 		}
 		#region Moving
 		public void MoveDownMastPous(List<ProgramOrganizationUnits> mastPous)
