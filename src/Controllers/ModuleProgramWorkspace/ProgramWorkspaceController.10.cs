@@ -185,6 +185,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             ProgramTreeControllerChanges.BeginImportPous(false);
 
             AsyncHelper.LockOperation();
+            try
+            {
             List<UserFunctionPou> ilLadderPous = PrepareImportIlLadderPou<UserFunctionPou>(fileName);
 
             if (index == -1)
@@ -242,10 +244,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             ServiceLocator.Current.GetInstance<IInstructionParserEngine>().ClearAllDecomposition();
 
             _programValidationService.RunMainValidation();
-            AsyncHelper.UnlockOperation();
+            }
+            finally
+            {
+                ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = true;
+                AsyncHelper.UnlockOperation();
 
-            //// Restore tree selection management
-            ProgramTreeControllerChanges.EndImportPous();
+                //// Restore tree selection management
+                ProgramTreeControllerChanges.EndImportPous();
+            }
         }
 
         
