@@ -178,7 +178,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             ProgramTreeControllerChanges.BeginImportPous(false);
             AsyncHelper.LockOperation();
-
+            try
+            {
             AttachedView.ShowUdfbGlobalVariableWarning(ilLadderPous);
 
             // A value of -1 means "insert at the selected block". If the selected controller does
@@ -250,11 +251,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                 ServiceLocator.Current.GetInstance<IInstructionParserEngine>().ClearAllDecomposition();
                 _programValidationService.RunMainValidation();
-
+            } // end scope tree changing
+            }
+            finally
+            {
+                ServiceLocator.Current.GetInstance<ITransactionManager>().IsEnable = true;
                 AsyncHelper.UnlockOperation();
                 ProgramTreeControllerChanges.EndImportPous();
-            } // end scope tree changing
-            
+            }
         }
 
         /// <summary>
