@@ -938,7 +938,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             // On an address rename, the old address stored in the map is replaced by the new one
             // throughout the line text, and the map entry is then updated.
-            if (e.PropertyName.Equals("Address", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(e.PropertyName, "Address", StringComparison.OrdinalIgnoreCase))
             {
                 var obj = sender as BasePlcObject;
                 if (obj != null && _baseObjectsIdentifiers.ContainsKey(obj) && _baseObjectsIdentifiers[obj].Length >= 1 )
@@ -993,7 +993,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     }
                 }
             }
-            else if (e.PropertyName.Equals("Symbol", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(e.PropertyName, "Symbol", StringComparison.OrdinalIgnoreCase))
             {
                 //1) handle symbol change
                 if (DisplaySymbols)
@@ -1010,7 +1010,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     _baseObjectsIdentifiers[obj][1] = obj.Symbol;
                 }
             }
-            else if (e.PropertyName.Equals("CustomSymbol"))
+            else if (string.Equals(e.PropertyName, "CustomSymbol"))
             {
                 HandleCustomSymbolChange();
             }
