@@ -205,7 +205,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
         private void OnBaseObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals("Address", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(e.PropertyName, "Address", StringComparison.OrdinalIgnoreCase))
             {
                 // Address changes on user function objects never rewrite the instruction; their
                 // renames go through UserFunctionObjectNameChanged instead.
@@ -301,13 +301,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            else if (e.PropertyName.Equals("Symbol", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(e.PropertyName, "Symbol", StringComparison.OrdinalIgnoreCase))
             {
                 // A symbol change leaves the instructions as they are but sends them through
                 // UpdateBinaryInstruction again so overrides can redraw labels.
                 UpdateBinaryInstruction(_binaryInstruction);
             }
-            else if (e.PropertyName.Equals("CustomSymbol", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(e.PropertyName, "CustomSymbol", StringComparison.OrdinalIgnoreCase))
             {
                 OnCleanPropertyChanged("CustomSymbol");
             }
