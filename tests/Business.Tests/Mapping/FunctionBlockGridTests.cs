@@ -78,5 +78,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
             Assert.Equal(30, entity.Day.Value);
             Assert.Equal(4, entity.Month.Value);
         }
+
+        [Fact]
+        public void DrumStepCountTypedWrongTwiceThenRightIsApplied()
+        {
+            var workspace = ShowGrid(ProgramTreeItemType.Drum, out ProjectDescriptor project);
+            var drum = workspace.AllDataObjectsVm.OfType<DrumViewModel>().First();
+            workspace.SelectedDrumVm = drum;
+
+            drum.DrumAdvancedViewModel.StepsNumber = "x";
+            drum.DrumAdvancedViewModel.StepsNumber = "xy";
+            drum.DrumAdvancedViewModel.StepsNumber = "5";
+            workspace.ApplySelectedDrumCommandExecute();
+
+            Assert.Equal(5, project.SoftwareConfiguration.Drums.First().StepsNumber);
+        }
     }
 }

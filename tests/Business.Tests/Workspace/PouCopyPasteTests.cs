@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
@@ -42,6 +43,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
             {
                 workspace.AttachedView = null;
             }
+        }
+
+        [Fact]
+        public void PastingWatchListsWithoutWatchListsOnTheClipboardIsRefusedAndReleasesTheOperationLock()
+        {
+            var workspace = (ProgramWorkspaceController)Workspace.Open(out ProjectDescriptor project);
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+
+            Assert.Throws<NotSupportedException>(() => workspace.PasteWatchLists());
+
+            Assert.False(context.ApplicationContext.OperationInProgress);
+            Assert.Empty(project.SoftwareConfiguration.WatchLists);
         }
     }
 }

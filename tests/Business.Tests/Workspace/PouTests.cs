@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramTree;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
 using JaldeMex.CustomerSoftware.IdqsFoundations.Undo;
 using Xunit;
 
@@ -102,6 +104,41 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
             Assert.Equal(mast, software.MastPous.Count);
             undo.CurrentRedo.Redo();
             Assert.Equal(mast + 1, software.MastPous.Count);
+        }
+
+        [Fact]
+        public void DeletingTheFirstOfTwoUserFunctionsRenumbersTheOther()
+        {
+            ProjectDescriptor project = TestProject.Open(prepare: p =>
+            {
+                p.SoftwareConfiguration.UserFunctionPous.Add(new UserFunctionPou("UF_A") { PouIndex = 1 });
+                p.SoftwareConfiguration.UserFunctionPous.Add(new UserFunctionPou("UF_B") { PouIndex = 2 });
+            });
+            var workspace = TestStart.Container.GetInstance<IProgramWorkspaceController>();
+            var software = project.SoftwareConfiguration;
+            var first = software.UserFunctionPous[0];
+            var second = software.UserFunctionPous[1];
+            var deleted = new List<int> { first.PouIndex - 1 };
+
+            workspace.PrepareUserFunctionRemoving(deleted);
+            workspace.DeleteUserFunctionPou(first);
+            workspace.FinalizeUserFunctionRemoving(deleted);
+
+            Assert.Same(second, software.UserFunctionPous.Single());
+            Assert.Equal(1, second.PouIndex);
+        }
+
+        [Fact]
+        public void DeletesAFreePouWhileNoPouIsSelected()
+        {
+            var workspace = Workspace.Open(out ProjectDescriptor project);
+            workspace.AddNewFreePou(LanguageType.Ladder);
+            var free = project.SoftwareConfiguration.FreePous.Single();
+
+            workspace.SelectedPouController = null;
+            workspace.DeleteFreePou(free);
+
+            Assert.Empty(project.SoftwareConfiguration.FreePous);
         }
     }
 }

@@ -141,5 +141,41 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Workspace
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void SearchTextThatIsNoRegularExpressionFindsNothingAndDoesNotThrow()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            SymbolListController controller = AddSymbol("%i0.0", "speed", "");
+
+            controller.CustomSymbolItemViewModel.CustomSymbol = "SPE(";
+            controller.SearchSymbolCommandExecute();
+            controller.CustomSymbolItemViewModel.CustomAddress = "%I0[";
+            controller.SearchAddressCommandExecute();
+
+            Assert.Null(controller.SelectedSymbolItemViewModel);
+        }
+
+        [Fact]
+        public void DeltaImportAddsTheSymbolAndKeepsAnExistingComment()
+        {
+            Workspace.Open(out ProjectDescriptor project);
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            context.PlcObjects.GetPlcObject("%Q0.3", true, true).Comment = "spare output";
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+            File.WriteAllText(file, "HORN;%Q0.3;alarm horn\r\n");
+            try
+            {
+                var controller = new SymbolListController(null) { AttachedView = new SymbolListView(), ImportFilePath = file, Backup = false, ImportMode = CsvImportMode.Delta };
+                controller.ImportCommandExecute();
+
+                Assert.Equal("HORN", context.PlcObjects.GetSymbol("%Q0.3"));
+                Assert.Equal("spare output", context.PlcObjects.GetPlcObject("%Q0.3", true, true).Comment);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
