@@ -104,12 +104,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 GrafcetHelper.FindAllLinkedElementsBellow(startElement, ((IGrafcetStaticElement) startElement).Row)
                     .ToList();
 
-            //Very important !
-            //Impacted elements need to be turned around to begin to update from the last to the first one
-            //And avoid unnecessary collisions
-            impactedElements.Reverse();
-
-            List<IGrafcetElement> optimizedImpactedElements = new List<IGrafcetElement>();
+            // Elements are visited from the start element downward, so each one is checked
+            // against its source elements already kept.
+            List<IGrafcetElement> optimizedImpactedElements = new List<IGrafcetElement> { startElement };
 
             foreach (IGrafcetElement element in impactedElements)
             {
