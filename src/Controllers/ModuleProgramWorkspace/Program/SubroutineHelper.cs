@@ -97,8 +97,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 throw new ArgumentNullException("eventAddress");
             }
 
-            // Without a descriptor the current project is used; the PLC object lookup below always
-            // goes through the shared context.
+            // Without a descriptor the current project is used; the PLC object lookup below goes
+            // through an object set built over that project.
             ProjectDescriptor project = projectDescriptor ?? ProjectContext.CurrentProject;
 
             var eventPou = new EventPou(freePou)
@@ -113,7 +113,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             // Set the name of subroutine on the linked PLC object.
             // Update the corresponding %I i.x object.
-            var discretPlcObject = ProjectContext.PlcObjects.GetPlcObject(eventAddress, false, true);
+            var plcObjects = new PlcObjects(project, null);
+            var discretPlcObject = plcObjects.GetPlcObject(eventAddress.StartsWith("%HSC") ? eventAddress.Split('.')[0] : eventAddress, false, true);
+            plcObjects.Dispose();
             // Stays null when the address matches no PLC object, so the pou already linked to that
             // object is then left in place.
             EventPou previousEventPou = null;
