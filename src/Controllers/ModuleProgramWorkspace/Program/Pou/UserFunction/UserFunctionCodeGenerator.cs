@@ -73,7 +73,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         // StartsWith("BLK") already covers "BLK_UDFB"; the separate BLK_UDFB check
                         // matters only in the condition below.
                         var lastCompiledUdfbCall = tempRungBodyCompiledInstructions.LastOrDefault(i => i.StartsWith("BLK") || i.StartsWith("BLK_UDFB"));
-                        var idx = tempRungBodyCompiledInstructions.IndexOf(lastCompiledUdfbCall);
+                        var idx = tempRungBodyCompiledInstructions.LastIndexOf(lastCompiledUdfbCall);
 
                         // Only an ELSE or FOR line whose own expansion began right after that BLK
                         // call triggers the move, and only for plain BLK calls; BLK_UDFB calls are
@@ -86,8 +86,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             // of the rung.
                             tempRungBodyCompiledInstructions.Insert(lastIndexOfTempVar + 1, lastCompiledUdfbCall);
                             // When the insert happens at or before idx, the old copy has moved one
-                            // slot down; the removal accounts for that shift and relies on IndexOf
-                            // having found the first equal string.
+                            // slot down; the removal accounts for that shift.
                             tempRungBodyCompiledInstructions.RemoveAt(lastIndexOfTempVar + 1 <= idx ? idx + 1 : idx);
                         }
                     }
