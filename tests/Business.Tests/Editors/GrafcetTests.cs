@@ -83,5 +83,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
             Assert.False(chart.CanCopy(transition));
             Assert.False(chart.CanLinkStep(first, second));
         }
+
+        [Fact]
+        public void InsertedCellMovesAStepWithItsTransitionAndAnEmptyCellIsRefusedWhenTheLastRowIsTaken()
+        {
+            using var view = new EditorView();
+            GrafcetController chart = NewGrafcet();
+            GrafcetNodeStep first = chart.AddStep(0, 0);
+            GrafcetNodeStep second = chart.AddStep(2, 0);
+            chart.AddLinkStep(first, second);
+            GrafcetTransition transition = chart.Pou.Elements.OfType<GrafcetTransition>().Single();
+
+            chart.InsertCellCommandExecute(0, 0);
+            Assert.Equal(1, first.Row);
+            Assert.Equal(first.Row, transition.Row);
+
+            chart.AddStep(31, 3);
+            Assert.False(chart.InsertCellCommandCanExecute(5, 5));
+        }
     }
 }

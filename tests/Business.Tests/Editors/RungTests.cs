@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
@@ -34,6 +35,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
             pou.DeleteRungCommandExecute(pou.GetRungController(first), false);
             Assert.Equal(new[] { inserted, added }, pou.Pou.RungEntities.ToArray());
             Assert.Equal(new[] { 0, 1 }, pou.Rungs.Select(r => r.Entity.RungIndex).ToArray());
+        }
+
+        [Fact]
+        public void ARungCanBeDeletedWhileNoRungIsSelected()
+        {
+            using var view = new EditorView();
+            IlLadderController pou = EditorPou.NewIlLadderPou();
+            RungController rung = pou.SelectedRung;
+
+            pou.SelectRung(null);
+
+            Assert.True(pou.DeleteRungCommandCanExecute(rung));
         }
     }
 }
