@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Timers;
@@ -130,18 +131,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             // construction get their PropertyChanged hooked through the collection events.
             SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords.CollectionChanged += SystemWordsCollectionChanged;
             SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords.CollectionCleared += SystemWordsCollectionCleared;
-            foreach (SystemWord SW in SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords)
-            {
-                switch (SW.Address)
-                {
-                    case "%SW50":
-                    case "%SW51":
-                    case "%SW52":
-                    case "%SW53":
-                        SW.PropertyChanged += OnSwChanged;
-                        break;
-                }
-            }
+            SystemWordsCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<SystemWord>(SoMachineBasicContext.Instance.CurrentProject.SoftwareConfiguration.SystemWords)));
 
             // Both fields start from the same PC instant; PlcDate supplies only the date parts and
             // PlcTime only the time parts when the values are sent.
