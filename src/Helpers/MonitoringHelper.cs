@@ -819,13 +819,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 if (realInstructionPart.StartsWith("%") || isPID)
                 {
                     // this is an address
-                    if (!isLocalSymbol)
-                    {
-                        // Same conversion as above, repeated on the value built so far, so a "%X"
-                        // step address or a PID line is kept.
-                        realInstructionPart = InstructionValidator.UserToInternalUdfFormat(realInstructionPart, udfRelations, true);
-                    }
-
                     var simpleOperand = new SimpleOperand(realInstructionPart);
                     if (simpleOperand.IsVariable)
                     {
