@@ -228,8 +228,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 {
                     Row = BottomSubBranchConnector.Row,
                     Column = BottomSubBranchConnector.Column,
-                    ElementType = ProgramElementTypes.NegativeDetectionHorizontalPowerRail,
-                    ElementName = ProgramElementTypes.NegativeDetectionHorizontalPowerRail.ToString().ToUpperInvariant(),
+                    ElementType = ProgramElementTypes.HorizontalConnector,
+                    ElementName = ProgramElementTypes.HorizontalConnector.ToString().ToUpperInvariant(),
                     ChosenConnection = Connections.TOP | Connections.BOTTOM
                 };
                 LadderElementsViewModel.Add(new LadderConnectorViewModel(connectorEntity, null, false));
