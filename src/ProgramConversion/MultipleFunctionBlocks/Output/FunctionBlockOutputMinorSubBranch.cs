@@ -146,8 +146,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 				{
 					Row = this.MinorSubBranchConnector.Row,
 					Column = this.MinorSubBranchConnector.Column,
-					ElementType = ProgramElementTypes.Action,
-					ElementName = ProgramElementTypes.Action.ToString().ToUpperInvariant(),
+					ElementType = ProgramElementTypes.Branch,
+					ElementName = ProgramElementTypes.Branch.ToString().ToUpperInvariant(),
 					ChosenConnection = Connections.LeftVertical | Connections.RightVertical
 				};
 				this.LadderElementsViewModel.Add(new LadderConnectorViewModel(newSubBranchLadder, null, false));
