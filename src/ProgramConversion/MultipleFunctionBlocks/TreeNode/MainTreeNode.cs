@@ -602,6 +602,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
         private void FirstPlacement()
         {
             var maxHLevel = _allNodes.Max(n => n.HorizontalLevel);
+            _maxColumn = maxHLevel;
             for (var i = 1; i <= maxHLevel; i++)
             {
                 var notPlacedNodesOfColumn = from n in _allNodes where n.HorizontalLevel == i orderby n.VerticalLevel select n;
@@ -1023,7 +1024,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
 
                         // Added columns widen this node. The other nodes in the same level get the
                         // same number of output columns so the level keeps one width. Nodes
-                        // further left are shifted by the same amount.
+                        // further right are shifted by the same amount.
                         if (decompositionOffset.ColumnAdded != 0)
                         {
                             var nodesAtRow = from n in _allNodes where n.HorizontalLevel == functionBlockTreeNode.HorizontalLevel && n.VerticalLevel != functionBlockTreeNode.VerticalLevel select n;
@@ -1032,7 +1033,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 node.FbDecomposition.AddOutputColumns(decompositionOffset.ColumnAdded);
                             }
 
-                            var allNodesToTheRight = from n in _allNodes where n.HorizontalLevel < functionBlockTreeNode.HorizontalLevel select n;
+                            var allNodesToTheRight = from n in _allNodes where n.HorizontalLevel > functionBlockTreeNode.HorizontalLevel select n;
                             foreach (var node in allNodesToTheRight)
                             {
                                 node.MoveTo(decompositionOffset.ColumnAdded, 0);
@@ -1345,7 +1346,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                                 node.FbDecomposition.AddOutputColumns(decompositionOffset3.ColumnAdded);
                             }
 
-                            var allNodesToTheRight = from n in _allNodes where n.HorizontalLevel < rightFunctionBlockTreeNode.HorizontalLevel select n;
+                            var allNodesToTheRight = from n in _allNodes where n.HorizontalLevel > rightFunctionBlockTreeNode.HorizontalLevel select n;
                             foreach (var node in allNodesToTheRight)
                             {
                                 node.MoveTo(decompositionOffset3.ColumnAdded, 0);
