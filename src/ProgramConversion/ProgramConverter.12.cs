@@ -89,9 +89,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             }
 
             var row = inputRow;
-            // The walk starts at the block's own column and moves left by element widths. It stops
+            // The walk starts in the column just left of the block and moves left by element widths. It stops
             // at column 0 or at the first empty cell.
-            var col = blockColumn;
+            var col = blockColumn - 1;
             while (col > 0)
             {
                 var currentItem = items.FirstOrDefault(i => i.Row == row && i.Column == col);
