@@ -111,6 +111,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             var firstMultipleFBBeforeFinalItem = items.OfType<LadderFunctionBlockViewModel>().Where(fb => fb.Row <= maxRow && fb.Row + fb.Height - 1 >= minRow && fb.Column + fb.Width - 1 == i);
                             foreach (var id in firstMultipleFBBeforeFinalItem.Select(fb => fb.Entity.Id))
                             {
+                                functionBlockDecompositionsAfter.Remove(id);
                                 if (!functionBlockDecompositionsBefore.Contains(id))
                                     functionBlockDecompositionsBefore.Add(id);
                             }
