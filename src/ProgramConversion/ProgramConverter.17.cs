@@ -78,10 +78,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 				outputCoordinates.Add(outputCoordinate);
 			}
 
-			// Outputs count as wired together when at least two output coordinates each have more
-			// than one collected item starting there. With 3 outputs, one shared item starting at
-			// two points is not enough; two points each with two items is.
-			bool functionBlocksOutputsConnectedTogether = outputCoordinates.Count(outputCoordinate => outputRowItems.Count(item => item.IsStartAt(outputCoordinate)) > 1) > 1;
+			// Outputs count as wired together when at least two output coordinates each have at
+			// least one collected item starting there. With 3 outputs, one item starting at each
+			// of two points is enough.
+			bool functionBlocksOutputsConnectedTogether = outputCoordinates.Count(outputCoordinate => outputRowItems.Count(item => item.IsStartAt(outputCoordinate)) > 0) > 1;
 			if (functionBlocksOutputsConnectedTogether)
 			{
 				errorMessage = LocalizationResources.LadderFunctionBlockOutputsConnectedTogether;
