@@ -177,7 +177,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 resultMultiFb.ResetSharedInstructions();
                                 resultMultiFb.FindSharedInstruction();
                                 resultMultiFb.AssociateSharedInstructions();
-                                if (resultMultiFb.Success && resultMultiFb.HasSharedInstructions())
+                                if (resultMultiFb.Success && resultMultiFb.HasSharedInstructions() && rungController != null)
                                 {
                                     IMultiFunctionBlocksInSameRung multiFbInRung = ServiceLocator.Current.GetInstance<IInstructionParserEngine>().
                                     GetMultiFunctionBlocksInSameRung(rungController.Entity.Id);
