@@ -112,7 +112,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             {
                                 needAConnectorAfterItem = false;
 
-                                foreach (var itemAbove in cpy.Where(i => i.Column == item.Column && i.Row < item.Row).OrderBy(i => i.Row))
+                                foreach (var itemAbove in cpy.Where(i => i.Column == item.Column && i.Row < item.Row).OrderByDescending(i => i.Row))
                                 {
                                     if (!itemAbove.IsUpConnected)
                                         break;
@@ -279,7 +279,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                     if (itemsThatNeedAConnectorOnTop.Contains(item))
                     {
-                        var itemOnLeft = cpy.FirstOrDefault(i => i.Row == item.Row && i.Column + i.Width == item.Column);
+                        var itemOnLeft = cpy.FirstOrDefault(i => i.Row == item.Row && i.Column + i.Width == formerColumn);
                         if (itemOnLeft != null)
                         {
                             // The left neighbour must link down into the new connector.
