@@ -185,9 +185,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             int row = firstColumnIndex;
                             for (int x = 0; x < secondTotalByDelta; x++)
                             {
-                                // Row advances by x, not by one, so the filler rows are
-                                // firstColumnIndex, +1, +2, +4 and so on rather than consecutive.
-                                row += x;
+                                // The cell was lifted, so the fillers go up one row each from
+                                // firstColumnIndex and bridge the rows it left.
+                                row = firstColumnIndex - x;
                                 var connector = new LadderEntity() { ElementType = ProgramElementTypes.Connector, ElementName = ProgramElementTypes.Connector.ToString().ToUpperInvariant(), Row = row, Column = column, ChosenConnection = Connections.Up | Connections.Down };
                                 CreateAndAddConnectorViewModel(connector, ladderItems);
                             }
@@ -315,9 +315,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     int downLimitRow = connectionToTransform.Row;
                     int maxRow = ladderItems.Max(i => i.Row);
 
-                    // Uses < maxRow, unlike the two-source scan, so the last row is never scanned
-                    // here.
-                    for (int rowIndex = connectionToTransform.Row; rowIndex < maxRow; rowIndex++)
+                    // Same scan downward, up to and including the last row.
+                    for (int rowIndex = connectionToTransform.Row; rowIndex <= maxRow; rowIndex++)
                     {
                         downLimitRow = rowIndex;
 
@@ -394,9 +393,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             int row = firstUpRow;
                             for (int x = 0; x < totalByDelta; x++)
                             {
-                                // Row grows by x, so the filler rows are not consecutive, as in
-                                // the two-source case.
-                                row += x;
+                                // Row grows by one per filler, so the filler rows are consecutive
+                                // from firstUpRow, as in the two-source case.
+                                row = firstUpRow + x;
                                 var connector = new LadderEntity() { ElementType = ProgramElementTypes.Connector, ElementName = ProgramElementTypes.Connector.ToString().ToUpperInvariant(), Row = row, Column = column, ChosenConnection = Connections.Up | Connections.Down };
                                 CreateAndAddConnectorViewModel(connector, ladderItems);
                             }
