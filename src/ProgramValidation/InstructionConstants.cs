@@ -1360,12 +1360,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 							var beginSubIndex = subIndex - 1;
 							// These characters end the backward scan. "E" plus "-" on its own is
 							// not in the list, so "1E-2-3" scans back over the digits only.
-							var strValues = new string[] { "+", "-", "*", "/", " " };
-							// The test is beginSubIndex - 1 > 0, so the scan never examines
-							// position 0. A token starting at index 0 keeps its first character
-							// out of the scanned range, and beginSubIndex stops at 1. Example:
-							// "1E-2" with dash at 2 gives begin = end = 1 and an empty substring.
-							while (beginSubIndex - 1 > 0 && !strValues.Contains(newExpression[beginSubIndex - 1].ToString(CultureInfo.InvariantCulture)))
+							var strValues = new string[] { "+", "-", "*", "/", " ", "(" };
+							// The test is beginSubIndex - 1 >= 0, so the scan also examines
+							// position 0. A token starting at index 0 is scanned whole, and
+							// beginSubIndex stops at 0. Example:
+							// "1E-2" with dash at 2 gives begin = 0, end = 1 and the substring "1".
+							while (beginSubIndex - 1 >= 0 && !strValues.Contains(newExpression[beginSubIndex - 1].ToString(CultureInfo.InvariantCulture)))
 							{
 								beginSubIndex--;
 							}
