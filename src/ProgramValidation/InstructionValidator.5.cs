@@ -233,9 +233,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 // at least one entry, so the builder is never empty here.
                 sb.Remove(0, 1);
                 // The trailing group requires end of text or a character outside [A-Za-z0-9_]
-                // after the name, so "FB" inside "FB2" is not replaced. Names are inserted
+                // after the name, so "FB" inside "FB2" is not replaced. The leading lookbehind
+                // likewise keeps "FB" inside "XFB" from being replaced. Names are inserted
                 // unescaped, so regex metacharacters in them change the pattern.
-                var rgx = new Regex(string.Format("(?<{1}>({0}))($|[^A-Za-z0-9_])", sb.ToString(), "address"));
+                var rgx = new Regex(string.Format("(?<![A-Za-z0-9_])(?<{1}>({0}))($|[^A-Za-z0-9_])", sb.ToString(), "address"));
 
                 if (rgx.IsMatch(instructionvalue))
                 {
