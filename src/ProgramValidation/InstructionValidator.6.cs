@@ -546,7 +546,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                             string[] bitFunctionTokens = word.Split(new[] { ":X" }, StringSplitOptions.RemoveEmptyEntries);
                             string address = bitFunctionTokens[0];
 
-                            if (int.TryParse(bitFunctionTokens[1], out int bitFunctionIndex))
+                            if (bitFunctionTokens.Length > 1 && int.TryParse(bitFunctionTokens[1], out int bitFunctionIndex))
                             {
                                 BasePlcObject bitFunctionAddress = validation.GetPlcObject(address);
                                 if (bitFunctionAddress == null)
