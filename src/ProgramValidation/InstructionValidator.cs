@@ -48,7 +48,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                         {
                             break;
                         }
-                        lastindex = value.IndexOf(splitstring, state, StringComparison.Ordinal);
+                        lastindex = value.IndexOf(splitstring, state + i.Length, StringComparison.Ordinal);
                         lastindex = lastindex < 0 ? value.Length : lastindex;
                         string res = value.Substring(state, lastindex - state);
                         words.Add(res);
