@@ -217,7 +217,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
                     aStringList.AddRange(_rightOperand.ToList(useSymbol));
                 }
             }
-            else if (_singleOperand != null)
+            else if (_singleOperand != null && _unaryExpressionOperatorEntity != null)
             {
                 if (_unaryExpressionOperatorEntity.BaseOperatorType == BaseOperatorType.FunctionWithoutParenthesis)
                 {
