@@ -83,7 +83,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                 // type, double word or float.
                                 if (Operand1DWord.Contains(binaryInstruction.LeftOperand.OperandType))
                                 {
-                                    CheckWordExtensionOnly(binaryInstruction.LeftOperand);
+                                    CheckDoubleExtensionOnly(binaryInstruction.LeftOperand);
                                 }
 
                                 if (Operand1FWord.Contains(binaryInstruction.LeftOperand.OperandType))
