@@ -94,9 +94,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                 {
                     object intValue = null;
                     TypeClass outType = (TypeClass)(-1);
-                    // The literal is parsed again with its hexadecimal flag so the enumeration
-                    // check receives the integer value the user wrote.
-                    LanguageModelManager.Instance.TypeConverter.GetInteger(rightOperand.Value.Integer.ToString(), rightOperand.Value.IsHexadecimal, out intValue, out outType);
+                    // A hexadecimal literal keeps its text (its Integer is 0), so it is parsed from
+                    // that text; the enumeration check receives the integer value the user wrote.
+                    LanguageModelManager.Instance.TypeConverter.GetInteger(rightOperand.Value.IsHexadecimal ? rightOperand.Value.Hexadecimal : rightOperand.Value.Integer.ToString(), rightOperand.Value.IsHexadecimal, out intValue, out outType);
 
                     var funcBlockData = OperandHelper.GetFunctionBlock(this.AnalyzingInstruction.LeftOperand.FunctionBlock);
                     // The block must be allowed in the program before its enumeration values can
