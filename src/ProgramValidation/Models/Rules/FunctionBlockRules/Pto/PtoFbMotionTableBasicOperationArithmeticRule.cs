@@ -16,8 +16,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
 
         internal override bool IsActive(BinaryInstruction binaryInstruction)
         {
-            // Active only when one of the three operands resolves to a parameter named Table; the
-            // first function block operand found decides, so later operands are not looked at.
+            // Active only when one of the three operands resolves to a parameter named Table; each
+            // function block operand is looked at until a Table is found.
             if (base.IsActive(binaryInstruction) && !binaryInstruction.IsValidComparison && OperandHelper.IsBasicOperationArithmetic(binaryInstruction.RightOperand))
             {
                 IFunctionBlockParameterElement fbParameter = null;
@@ -25,18 +25,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                 {
                     fbParameter = OperandHelper.FindFunctionBlockParameter(binaryInstruction.LeftOperand.FunctionBlock);
                 }
-                else if (binaryInstruction.RightOperand.Expression.LeftOperand.IsFunctionBlock)
+                if (!IsTableParameter(fbParameter) && binaryInstruction.RightOperand.Expression.LeftOperand.IsFunctionBlock)
                 {
                     fbParameter = OperandHelper.FindFunctionBlockParameter(binaryInstruction.RightOperand.Expression.LeftOperand.FunctionBlock);
                 }
-                else if (binaryInstruction.RightOperand.Expression.RightOperand.IsFunctionBlock)
+                if (!IsTableParameter(fbParameter) && binaryInstruction.RightOperand.Expression.RightOperand.IsFunctionBlock)
                 {
                     fbParameter = OperandHelper.FindFunctionBlockParameter(binaryInstruction.RightOperand.Expression.RightOperand.FunctionBlock);
                 }
 
-                return fbParameter != null && string.Equals(fbParameter.VisibleName, "Table", System.StringComparison.InvariantCultureIgnoreCase);
+                return IsTableParameter(fbParameter);
             }
             return false;
+        }
+
+        private static bool IsTableParameter(IFunctionBlockParameterElement fbParameter)
+        {
+            return fbParameter != null && string.Equals(fbParameter.VisibleName, "Table", System.StringComparison.InvariantCultureIgnoreCase);
         }
 
         /// <summary>
