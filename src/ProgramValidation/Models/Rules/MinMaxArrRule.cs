@@ -135,24 +135,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                 ResultsHelper.AddResult(LadderValidationStates.InvalidTypeOp2RightOperand, op.ToString(UseSymbols));
                             }
 
-                            // The family check applies only to variable targets, so a
-                            // function-block target is never tested against the source family.
-                            if (binaryInstruction.LeftOperand.IsVariable)
+                            // The family check applies to variable and function-block targets,
+                            // so both are tested against the source family. A function-block
+                            // target takes the family of its extension, as its extension check
+                            // above does (a block type can stand in both lists).
+                            if (binaryInstruction.LeftOperand.IsVariable || binaryInstruction.LeftOperand.IsFunctionBlock)
                             {
                                 // A double-word target with a float range is reported as
                                 // incompatible here, although each operand passed its own type
                                 // check. Example: a DWORD target with a float-range source.
-                                if (Operand1DWord.Contains(binaryInstruction.LeftOperand.OperandType))
+                                if (Operand1DWord.Contains(binaryInstruction.LeftOperand.OperandType) && IfBlkWithDoubleExtension(binaryInstruction.LeftOperand))
                                 {
                                     if (op.IsVariable && !Operand2DWordTable.Contains(op.OperandType))
                                     {
                                         ResultsHelper.AddResult(LadderValidationStates.IncompatibleLeftRightOperands, new string[] { binaryInstruction.LeftOperand.ToString(UseSymbols), binaryInstruction.RightOperand.ToString(UseSymbols) });
                                     }
                                 }
-                                else if (Operand1FWord.Contains(binaryInstruction.LeftOperand.OperandType))
+                                else if (Operand1FWord.Contains(binaryInstruction.LeftOperand.OperandType) && IfBlkWithFloatExtension(binaryInstruction.LeftOperand))
                                 {
-                                    // The else-if lets a target in both lists be checked against
-                                    // the double-word family only.
+                                    // The else-if lets a variable target in both lists be checked
+                                    // against the double-word family only.
                                     if (op.IsVariable && !Operand2FWordTable.Contains(op.OperandType))
                                     {
                                         ResultsHelper.AddResult(LadderValidationStates.IncompatibleLeftRightOperands, new string[] { binaryInstruction.LeftOperand.ToString(UseSymbols), binaryInstruction.RightOperand.ToString(UseSymbols) });
