@@ -243,9 +243,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                 {
                     if (Integer.IsMatch(simpleOperand.Value.StringNumber))
                     {
-                        uint val;
+                        long val;
 
-                        if (!uint.TryParse(simpleOperand.Value.StringNumber, NumberStyles.Integer, CultureInfo.CurrentCulture, out val))
+                        if (!long.TryParse(simpleOperand.Value.StringNumber, NumberStyles.Integer, CultureInfo.CurrentCulture, out val))
                         {
                             ResultsHelper.AddResult(LadderValidationStates.ValueOutOfBounds, new[] { simpleOperand.Value.ToString(), lowerBound.ToString(), upperBound.ToString() });
                         }
