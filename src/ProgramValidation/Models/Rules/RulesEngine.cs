@@ -197,10 +197,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
         public void RebuildRules()
         {
             // Only the category lists are cleared. User function call rules in _udfCallRules are
-            // not re-added by InitializeRules, so after a rebuild they remain in the dictionary
-            // but no longer run until they are removed and added again.
+            // not re-added by InitializeRules, so they are registered again after it.
             _rules.Clear();
             InitializeRules();
+            foreach (Rule rule in _udfCallRules.Values) AddRule(rule);
         }
 
         /// <summary>
