@@ -197,7 +197,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                                 // A function-block member can receive the result only if its
                                 // extension matches the return type. A compiled type outside the
                                 // three cases adds no result.
-                                if (simpleReturnOperand.IsFunctionBlock) {
+                                if (simpleReturnOperand.IsFunctionBlock && _userFunctionPou.ReturnValue != null) {
                                     switch (_userFunctionPou.ReturnValue.CompiledType) {
                                         case UserFunctionObjectCompiledType.Eword:
                                             this.CheckWordExtensionOnly(simpleReturnOperand);
