@@ -533,18 +533,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                     foreach (SimpleOperand operand in binaryInstruction.RightOperand.ArithmeticExpression.Operands)
                     {
                         if (operand.IsVariable &&
-                            !WordOperand2.Contains(binaryInstruction.RightOperand.OperandType) &&
-                            !DoubleWordOperand2.Contains(binaryInstruction.RightOperand.OperandType) &&
-                            !FloatOperand2.Contains(binaryInstruction.RightOperand.OperandType) &&
-                            !WordTableOperand2.Keys.Contains(binaryInstruction.RightOperand.OperandType) &&
-                            !DoubleWordTableOperand2.Contains(binaryInstruction.RightOperand.OperandType) &&
-                            !FloatTableOperand2.Contains(binaryInstruction.RightOperand.OperandType))
+                            !WordOperand2.Contains(operand.OperandType) &&
+                            !DoubleWordOperand2.Contains(operand.OperandType) &&
+                            !FloatOperand2.Contains(operand.OperandType) &&
+                            !WordTableOperand2.Keys.Contains(operand.OperandType) &&
+                            !DoubleWordTableOperand2.Contains(operand.OperandType) &&
+                            !FloatTableOperand2.Contains(operand.OperandType))
                         {
                             ResultsHelper.AddResult(LadderValidationStates.InvalidTypeRightOperand, operand.ToString(UseSymbols));
                         }
                         else if (operand.IsFunctionBlock &&
-                                 !WordOperand2.Contains(binaryInstruction.RightOperand.OperandType) &&
-                                 !WordTableOperand2.Keys.Contains(binaryInstruction.RightOperand.OperandType))
+                                 !WordOperand2.Contains(operand.OperandType) &&
+                                 !WordTableOperand2.Keys.Contains(operand.OperandType))
                         {
                             ResultsHelper.AddResult(LadderValidationStates.InvalidTypeRightOperand, operand.ToString(UseSymbols));
                         }
