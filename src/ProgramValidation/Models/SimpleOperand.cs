@@ -398,10 +398,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
             {
                 return this._symbol == null ? string.Empty : this._symbol;
             }
-            else if (this.IsArithmeticExpression)
+            else if (this.IsArithmeticExpression && this._arithmeticExpression != null)
             {
-                // Assumes _arithmeticExpression is set whenever the type is ArithmeticExpression;
-                // no constructor here assigns it, so a null would throw.
+                // Used only when _arithmeticExpression is set; no constructor here assigns it, so
+                // otherwise the next representation is tried.
                 return this._arithmeticExpression.ToString();
             }
             else if (this._isVariable && this._variable != null)
@@ -442,7 +442,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
             {
                 return new List<string> { this._symbol };
             }
-            else if (this.IsArithmeticExpression)
+            else if (this.IsArithmeticExpression && this._arithmeticExpression != null)
             {
                 return new List<string> { this._arithmeticExpression.ToString() };
             }
