@@ -615,12 +615,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.UserFunc
         }
 
         /// <summary>
-        /// Dispose only runs CleanService. Calling it a second time walks the project collections
-        /// again after the tables are already empty.
+        /// Dispose detaches the collection events and runs CleanService only while the tables still
+        /// hold entries, so a second call or a call after CleanService does nothing more.
         /// </summary>
         public void Dispose()
         {
-            this.CleanService();
+            this.UnsubscribeCollectionEvent();
+
+            if (this._userFunctionPouRelations.Any() || this._userFunctionBlockPouRelations.Any() || this._userFunctionBlockRelations.Any())
+            {
+                this.CleanService();
+            }
         }
     }
 }
