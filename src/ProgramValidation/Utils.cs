@@ -196,6 +196,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 
                 var tmpStr = ConvertToIEEE(Decimal.Parse(newValue, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
                 if (!tmpStr.Contains('.')) tmpStr += ".0";
+                tmpStr = match.Value.Substring(0, match.Value.Length - match.Value.TrimStart().Length) + tmpStr;
                 // Replaces every occurrence of the matched text, including its leading whitespace,
                 // so "1,5" followed by " 1,5" both change in the first pass.
                 finalValue = finalValue.Replace(match.Value, tmpStr);
