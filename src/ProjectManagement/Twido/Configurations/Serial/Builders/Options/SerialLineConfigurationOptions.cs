@@ -348,7 +348,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
 
             private static Entities.PLCObjects.SerialLine.Baud ParseBaud(int value)
             {
-                return ParseForSerial<int, Entities.PLCObjects.SerialLine.Baud>("Baud", value);
+                return ParseForSerial<string, Entities.PLCObjects.SerialLine.Baud>("Baud", value >= 19200 ? (value / 1000) + "K" : value.ToString());
             }
 
             private static Entities.PLCObjects.SerialLine.DataBits ParseDataBits(int value)
@@ -358,14 +358,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
 
             private static Entities.PLCObjects.SerialLine.StopBits ParseStopBits(int value)
             {
-                return ParseForSerial<int, Entities.PLCObjects.SerialLine.StopBits>("StopBits", value);
+                return ParseForSerial<int, Entities.PLCObjects.SerialLine.StopBits>("SerialStopBits", value);
             }
 
             private static Entities.PLCObjects.SerialLine.Parity ParseParity(string value)
             {
                 // The file value is normalized to a capitalized word before parsing, for example
-                // "EVEN" becomes "Parity" plus "Even". A null parity string throws here.
-                return ParseForSerial<string, Entities.PLCObjects.SerialLine.Parity>("Parity", JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.StringExt.CapitalizeFirstLetter(value.ToLower()));
+                // "EVEN" becomes "Even". A null parity string throws here.
+                return ParseForSerial<string, Entities.PLCObjects.SerialLine.Parity>(string.Empty, JaldeMex.Automation.SoMachineBasic.Common.CommonHelper.StringExt.CapitalizeFirstLetter(value.ToLower()));
             }
         }
 
