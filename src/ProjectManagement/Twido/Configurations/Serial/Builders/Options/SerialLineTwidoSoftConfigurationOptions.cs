@@ -43,8 +43,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
 
             if (!File.Exists(twidoFilePath))
             {
-                // If no file is found, Twido1Xml stays null, and Initialize then throws a
-                // NullReferenceException on DocumentElement.
+                // If no file is found, Twido1Xml stays null, and Initialize then throws an
+                // InvalidOperationException.
                 return;
             }
 
@@ -99,6 +99,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
             if (descriptor == null)
             {
                 throw new ArgumentNullException("descriptor");
+            }
+
+            if (Twido1Xml == null)
+            {
+                throw new InvalidOperationException("Impossible to load Twido soft serial line configuration");
             }
 
             TwidoConfiguration = new TwidoSerialConfig();
