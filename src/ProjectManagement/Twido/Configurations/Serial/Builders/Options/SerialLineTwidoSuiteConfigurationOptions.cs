@@ -22,8 +22,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
 
             if (!File.Exists(dscFilepath))
             {
-                // If the dsc file is missing, GlobalDscXml stays null, and Initialize then throws
-                // on SelectNodes.
+                // If the dsc file is missing, GlobalDscXml stays null, and Initialize then keeps
+                // the project values only.
                 return;
             }
 
@@ -61,6 +61,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
             base.Initialize(descriptor, loadTwoSerialConfiguration);
 
             GlobalConfiguration = new GlobalDscSerialConfig();
+
+            if (GlobalDscXml == null)
+            {
+                return;
+            }
 
             XmlNodeList xmlNodeListAnchorPoint = GlobalDscXml.SelectNodes("//anchorPoint");
             foreach (XmlNode xmlNodeAnchorPoint in xmlNodeListAnchorPoint)
