@@ -497,9 +497,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                 // We remove comments to not uploaded them as normal instructions
                 for (int i = 0; i < comments.Count; i++)
                 {
-                    // Removing at a fixed index deletes the collected comments one after another,
-                    // which assumes they follow each other directly after any leading label.
-                    rung.InstructionLines.RemoveAt(indexFirstComment);
+                    // Each pass removes the first remaining comment line after any leading label,
+                    // so label and null lines between the comments are kept.
+                    int commentIndex = indexFirstComment;
+                    while (rung.InstructionLines[commentIndex].InstructionLine == null || !rung.InstructionLines[commentIndex].InstructionLine.StartsWith(CommentStartString, StringComparison.Ordinal))
+                    {
+                        commentIndex++;
+                    }
+                    rung.InstructionLines.RemoveAt(commentIndex);
                 }
             }
         }
