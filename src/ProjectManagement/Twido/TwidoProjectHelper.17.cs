@@ -346,8 +346,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                 // j is the position in the live collection, which
                                                 // grows by two for each MPS/MPP pair inserted. So j
                                                 // - 1 is the line before the macro. If the last line
-                                                // is the first line, j - 1 is -1.
-                                                var il = ILtoLadderConverter.TreatInstructionStringStatic(rung.InstructionLines[j - 1].InstructionLine, true).FirstOrDefault();
+                                                // is the first line, there is no line before it.
+                                                var il = j > 0 ? ILtoLadderConverter.TreatInstructionStringStatic(rung.InstructionLines[j - 1].InstructionLine, true).FirstOrDefault() : null;
                                                 // Does the last operation need to be move first (Affectation or math operation). STAND_ALONE hack!
                                                 if (il != null && (il.InstructionType == Business.ProgramConversion.ILInstructions.Assignement ||
                                                     (il.InstructionType == Business.ProgramConversion.ILInstructions.Operation && !il.IsComparison)))
