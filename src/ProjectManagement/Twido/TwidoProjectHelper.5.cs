@@ -325,7 +325,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     // that selects the mode, and it is kept in WordAddress.
                     case "PID":
                         pid.Type = PidTypeEnum.Pid;
-                        pid.CorrectorType = PidCorrectorTypeEnum.PD;
+                        pid.CorrectorType = PidCorrectorTypeEnum.Pid;
                         break;
                     case "PI":
                         pid.Type = PidTypeEnum.Pid;
@@ -701,12 +701,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     return true;
             }
 
-            // When limits are on or driven by an input, LimitsMin and LimitsMax are read without a
-            // presence check.
+            // When limits are on or driven by an input, LimitsMin and LimitsMax are read when
+            // present.
             if (pid.LimitsModeType != PidGenericTypeEnum.Off)
             {
-                pid.MinLimit = node["LimitsMin"].InnerText;
-                pid.MaxLimit = node["LimitsMax"].InnerText;
+                if (node["LimitsMin"] != null)
+                {
+                    pid.MinLimit = node["LimitsMin"].InnerText;
+                }
+                if (node["LimitsMax"] != null)
+                {
+                    pid.MaxLimit = node["LimitsMax"].InnerText;
+                }
             }
 
             return true;
