@@ -219,9 +219,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
         {
             int intFastPeriod;
 
-            // Unlike ParsePeriodicEvent, this step applies any integer period without a range
-            // check.
-            if (node["TimerTrigger"] != null && int.TryParse(node["TimerTrigger"].InnerText, out intFastPeriod))
+            // Like ParsePeriodicEvent, this step applies the period only when it lies between 5
+            // and 255.
+            if (node["TimerTrigger"] != null && int.TryParse(node["TimerTrigger"].InnerText, out intFastPeriod) && intFastPeriod >= 5 && intFastPeriod <= 255)
             {
                 projectDescriptor.SoftwareConfiguration.FastTask.Period = intFastPeriod;
             }
