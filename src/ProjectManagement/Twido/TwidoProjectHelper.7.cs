@@ -188,26 +188,27 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
             if (node["HighPriorityEvent"] != null && int.TryParse(node["HighPriorityEvent"].InnerText, out valueFromXml))
             {
                 int sourceValue = Convert.ToInt32(node["HighPriorityEvent"].InnerText);
-                // The XML value is used directly as the index into DigitalInputs.
-                projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs[sourceValue].Priority = 0;
+                // A value below 6 that is a valid index is used directly as the index into DigitalInputs.
+                if (sourceValue >= 0 && sourceValue < 6 && sourceValue < projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count)
+                    projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs[sourceValue].Priority = 0;
 
                 // Only one branch of this chain runs. Values 2 to 5 select the digital input with
                 // that index. Values 6 to 9 select a counter threshold: 6 is counter 0 threshold
                 // 0, 7 is counter 0 threshold 1, 8 is counter 1 threshold 0, and 9 is counter 1
                 // threshold 1. Any other value reaches no branch.
-                if (valueFromXml == 2 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 0)
+                if (valueFromXml == 2 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 2)
                 {
                     projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs[2].Priority = 0;
                 }
-                else if (valueFromXml == 3 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 1)
+                else if (valueFromXml == 3 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 3)
                 {
                     projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs[3].Priority = 0;
                 }
-                else if (valueFromXml == 4 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 2)
+                else if (valueFromXml == 4 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 4)
                 {
                     projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs[4].Priority = 0;
                 }
-                else if (valueFromXml == 5 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 3)
+                else if (valueFromXml == 5 && projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs.Count > 5)
                 {
                     projectDescriptor.HardwareConfiguration.Plc.Cpu.DigitalInputs[5].Priority = 0;
                 }
