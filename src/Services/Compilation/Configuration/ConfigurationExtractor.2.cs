@@ -179,12 +179,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Confi
             }
 
             // Mapping runs after removal, so x is the position among the remaining counters and
-            // the catalogue is queried with that position, not the original Index.
+            // the catalogue is queried with the counter's original Index, not that position.
             for (var x = 0; x < projectDescriptor.HardwareConfiguration.Plc.Cpu.HighSpeedCounters.Count; x++)
             {
-                for (var reflexIndex = 0; reflexIndex < CatalogHelper.GetHscReflexOutputNumber(tm3bc, x); reflexIndex++)
+                var hscIndex = (int)projectDescriptor.HardwareConfiguration.Plc.Cpu.HighSpeedCounters[x].Index;
+                for (var reflexIndex = 0; reflexIndex < CatalogHelper.GetHscReflexOutputNumber(tm3bc, hscIndex); reflexIndex++)
                 {
-                    var mapping = CatalogHelper.GetHscReflexOutputMapping(tm3bc, x, reflexIndex);
+                    var mapping = CatalogHelper.GetHscReflexOutputMapping(tm3bc, hscIndex, reflexIndex);
                     if (mapping != null)
                     {
                         // Only counters whose catalogue entry gives a mapping are updated; other
