@@ -440,10 +440,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.IlCod
         {
             int stepIndex = 0;
             bool isFirstInstruction = true;
-            // The last MAST POU by PouIndex decides where END is placed. This throws when the
-            // project has no MAST POU, even though GetAllSections adds a placeholder in that case,
-            // because the placeholder is not part of MastPous.
-            ProgramOrganizationUnits mastPou = projectDescriptor.SoftwareConfiguration.MastPous.OrderBy(pou => pou.PouIndex).Last();
+            // The last MAST POU by PouIndex decides where END is placed. When the project has no
+            // MAST POU, the placeholder that GetAllSections puts first in the list is used instead.
+            ProgramOrganizationUnits mastPou = projectDescriptor.SoftwareConfiguration.MastPous.OrderBy(pou => pou.PouIndex).LastOrDefault() ?? pous[0];
 
             GrafcetNodeStep lastGrafcetStep = null;
             var grafcetPou = mastPou as GrafcetPou;
