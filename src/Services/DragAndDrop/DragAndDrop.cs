@@ -106,12 +106,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.DragAndDrop
                 else
                 {
                     _isDraggingFunctionBlock = false;
+                    _isDraggingConfiguration = false;
                     var otherFunctionBlock = _plcObject as IOtherFunctionBlock;
                     if (otherFunctionBlock != null)
                     {
                         _newDescriptor = address;
-                        // If the object is neither kind of block, _isDraggingConfiguration keeps
-                        // its value from the previous drag.
+                        // If the object is neither kind of block, _isDraggingConfiguration stays
+                        // false.
                         _isDraggingConfiguration = otherFunctionBlock.GetFunctionBlockReadableOutputs.Contains(address);
                     }
 
