@@ -521,11 +521,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.FunctionnalLevel
         /// <summary>
         /// ManagementLevelCatalogVersion list.
         /// </summary>
-        private static IList<ManagementLevelVersions> _managementLevelCatalogVersion;
+        private IList<ManagementLevelVersions> _managementLevelCatalogVersion;
         /// <summary>
         /// ManagementLevelVersion list.
         /// </summary>
-        private static IList<ManagementLevelVersion> _managementLevelProjectVersion;
+        private IList<ManagementLevelVersion> _managementLevelProjectVersion;
         #endregion
     }
 }
