@@ -149,9 +149,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                     subroutinePouMetadata.Name = entity.Name;
                 }
 
-                // SrNumber is set only when the project version equals the ExecutionEvents version
-                // exactly; in every other version it is left unset.
-                if (projectVersion == managementLevelService.GetProjectVersion(ManagementLevel.ExecutionEvents))
+                // SrNumber is set from the ExecutionEvents version onward; in older versions it is
+                // left unset.
+                if (projectVersion >= managementLevelService.GetProjectVersion(ManagementLevel.ExecutionEvents))
                 {
                     subroutinePouMetadata.SrNumber = entity.Number;
                 }
