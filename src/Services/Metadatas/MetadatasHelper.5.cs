@@ -237,11 +237,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             if (projectIoScanner != null)
             {
                 //Resolve devices
-                for (int i = 0; i < projectIoScanner.Devices.Count; i++)
+                for (int i = 0; i < projectIoScanner.Devices.Count && i < metadataIoScanner.Devices.Count; i++)
                 {
-                    // Devices are paired by position, not by identity, so this assumes the
-                    // metadata scanner has at least as many devices as the project scanner; a
-                    // shorter metadata device list makes this indexer throw.
+                    // Devices are paired by position, not by identity, and only up to the
+                    // shorter of the two device lists; extra project devices are left as they are.
                     projectIoScanner.Devices[i].Name = metadataIoScanner.Devices[i].Name;
 
                     #region Relations management
