@@ -19,6 +19,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
 
         private ProjectDescriptor _projectDescriptor;
 
+        private HashSet<UserDefineFunctionBlock> _clearedBlocks = new HashSet<UserDefineFunctionBlock>();
+
         private SoftwareConfiguration SoftwareConfiguration { get { return _projectDescriptor.SoftwareConfiguration; } }
 
         private int UdfbInstanceMax
@@ -66,6 +68,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
         {
             IDictionary<Guid, int> lastAllocatedIndexes = UserDefinedFunctionBlockHelper.LastAllocatedIndexes(
                 SoftwareConfiguration.UserDefineFunctionBlocks);
+            _clearedBlocks = new HashSet<UserDefineFunctionBlock>();
 
             foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks)
             {
@@ -75,6 +78,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
                 && lastAllocatedIndexes[udfBlock.UserDefineFunctionPouId] >= udfBlock.Index)
                     continue;
 
+                _clearedBlocks.Add(udfBlock);
                 foreach (var userFunctionObject in udfBlock.UserFunctionObjects)
                     userFunctionObject.CompiledAddress = null;
 
@@ -104,7 +108,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
             {
                 ComputeAllAndCheckLimitations(userFunctionBlockPou.InputObjects);
             }
-            foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks)
+            foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks.Where(b => !_clearedBlocks.Contains(b)))
             {
                 ComputeAllAndCheckLimitations(udfBlock.InputObjects);
             }
@@ -116,7 +120,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
                 ComputeAllAndCheckLimitations(userFunctionBlockPou.OutputObjects);
             }
 
-            foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks)
+            foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks.Where(b => !_clearedBlocks.Contains(b)))
             {
                 ComputeAllAndCheckLimitations(udfBlock.OutputObjects);
             }
@@ -128,7 +132,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
                 ComputeAllAndCheckLimitations(userFunctionBlockPou.UserFunctionObjects);
             }
 
-            foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks)
+            foreach (var udfBlock in SoftwareConfiguration.UserDefineFunctionBlocks.Where(b => !_clearedBlocks.Contains(b)))
             {
                 ComputeAllAndCheckLimitations(udfBlock.UserFunctionObjects);
             }
@@ -154,7 +158,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
                     SetCompiledAddressAndCheckLimitation(userFunctionBlockPou.TemplateFunctionBlocks[i].IndexedUserFunctionObject);
                 }
 
-                foreach (var udfBlock in ordered)
+                foreach (var udfBlock in ordered.Where(b => !_clearedBlocks.Contains(b)))
                 {
                     for (int i = 0; i < udfBlock.InstanceFunctionBlocks.Count; ++i)
                     {
