@@ -83,7 +83,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
 
             // The check runs after the increment, so it compares the count of objects already
             // placed. With a limit of 10, the tenth object gets index 9, the count becomes 10, and
-            // the result fails.
+            // the result still passes; the eleventh object fails it.
             if (IsOutOfBounds(userFunctionObject))
             {
                 Result = new AddressCompilationResult(false);
@@ -106,7 +106,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressCo
 
             return
                 typeCount
-                >=
+                >
                 PlcObjectLimitationConstants.UserFunctionPouObjectsLimitation;
         }
 
