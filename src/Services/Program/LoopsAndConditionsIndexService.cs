@@ -160,8 +160,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // Get all relations which are related to this controller (check on rungController Ids)
                     List<IlLadderIndexRelations> ifOrForRelations =
                         currentPouRelations.Where(relation => relation.InstructionType ==
-                        (programElementType == ProgramElementTypes.ForEndIteration ? InstructionType.For : InstructionType.If)).ToList()
-                        .OrderByDescending(relation => relation.Index).ToList();
+                        (programElementType == ProgramElementTypes.ForEndIteration ? InstructionType.For : InstructionType.If))
+                        .Reverse().ToList();
 
                     // If if or for not found, return 0
                     if (!ifOrForRelations.Any())
