@@ -362,7 +362,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             }
 
             //Warns use uf unauthorized descriptors in subroutine
-            if (rung.PouController.Pou is EventPou ep && string.IsNullOrEmpty(ep.LinkedEvent) == false)
+            if (rung.PouController?.Pou is EventPou ep && string.IsNullOrEmpty(ep.LinkedEvent) == false)
             {
                 foreach (var le in rung.LadderElements)
                 {
