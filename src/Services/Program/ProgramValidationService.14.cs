@@ -170,7 +170,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
                             // A call to a subroutine number not found in the project gets no
                             // message from this block.
-                            if (subroutine != null)
+                            if (subroutine != null && rungController.PouController != null)
                             {
                                 // A subroutine may not call another subroutine, except when it is
                                 // also a periodic POU.
