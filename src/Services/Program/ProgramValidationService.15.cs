@@ -267,7 +267,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
                 if (isValid)
                 {
-                    return false;
+                    continue;
                 }
 
                 if (_udfCalls.ContainsKey(userFunctionPou))
