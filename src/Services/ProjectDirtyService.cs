@@ -194,7 +194,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services
             // Wakes the worker if it is blocked in WaitOne so it can see the stop flag.
             _monitoringSynchronizer.Set();
             
-            if (!_worker.Join(JoinTimeout))
+            if (_worker.IsAlive && !_worker.Join(JoinTimeout))
             {
                 _worker.Abort();
             }
