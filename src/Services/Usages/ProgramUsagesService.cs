@@ -159,7 +159,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Usages
             {
                 plcObject.UnSubscribe();
             }
-            ClearUsedAndEqUsedDescriptors();
+            foreach (string descriptor in GetAllDescriptorUsedInProgram())
+            {
+                _soMachineBasicContext.PlcObjects.UseDescriptor(descriptor, LocalizationResources.UserLogicUsage, false);
+            }
             _suspendUsagesUpdate = true;
         }
 
