@@ -59,6 +59,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
         }
 
         [Fact]
+        public void InvalidLineKeepsTheSpaceBeforeItsDecimalConstant()
+        {
+            RungController rung = ValidationRung.NewIlRung("LD %I0.0", "[%MF0 := %MF1 1.5]");
+
+            ValidateWithMessages(TestStart.Container.GetInstance<IProgramValidationService>(), rung);
+
+            Assert.Equal("[%MF0 := %MF1 1.5]", rung.Entity.InstructionLines[1].InstructionLine);
+        }
+
+        [Fact]
         public void ValidProgramCompilesFromTheWindowAndAnInvalidRungBlocksIt()
         {
             TestProject.Open();
