@@ -33,26 +33,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
             if (base.IsActive(binaryInstruction) && binaryInstruction.IsValidComparison == false && OperandHelper.IsBasicOperationArithmetic(binaryInstruction.RightOperand))
             {
                 IFunctionBlockParameterElement fbParameter = null;
-                // Only the first function block operand found is checked, in the order result,
-                // operand 2, operand 3, so a later Axis operand is ignored when an earlier one is
-                // a function block.
+                // Each function block operand is looked at, in the order result, operand 2,
+                // operand 3, until an Axis is found.
                 if (binaryInstruction.LeftOperand.IsFunctionBlock)
                 {
                     fbParameter = OperandHelper.FindFunctionBlockParameter(binaryInstruction.LeftOperand.FunctionBlock);
                 }
-                else if (binaryInstruction.RightOperand.Expression.LeftOperand.IsFunctionBlock)
+                if (!IsAxisParameter(fbParameter) && binaryInstruction.RightOperand.Expression.LeftOperand.IsFunctionBlock)
                 {
                     fbParameter = OperandHelper.FindFunctionBlockParameter(binaryInstruction.RightOperand.Expression.LeftOperand.FunctionBlock);
                 }
-                else if (binaryInstruction.RightOperand.Expression.RightOperand.IsFunctionBlock)
+                if (!IsAxisParameter(fbParameter) && binaryInstruction.RightOperand.Expression.RightOperand.IsFunctionBlock)
                 {
                     fbParameter = OperandHelper.FindFunctionBlockParameter(binaryInstruction.RightOperand.Expression.RightOperand.FunctionBlock);
                 }
-                // The name check ignores case, so "axis" and "AXIS" also activate the rule.
-                return fbParameter != null &&
-                       String.Equals(fbParameter.VisibleName, "Axis", StringComparison.InvariantCultureIgnoreCase);
+                return IsAxisParameter(fbParameter);
             }
             return false;
+        }
+
+        private static bool IsAxisParameter(IFunctionBlockParameterElement fbParameter)
+        {
+            // The name check ignores case, so "axis" and "AXIS" also activate the rule.
+            return fbParameter != null &&
+                   String.Equals(fbParameter.VisibleName, "Axis", StringComparison.InvariantCultureIgnoreCase);
         }
 
         /// <summary>
