@@ -292,7 +292,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models
             {
                 // Whether the literal is parsed as unsigned depends on the target type, so a value
                 // that fits only as unsigned can still be accepted for USInt or UDInt.
-                LanguageModelManager.Instance.TypeConverter.GetInteger( operandValue.Integer.ToString( CultureInfo.InvariantCulture ), IsUnsignedType( usedType ), out value, out actualType );
+                LanguageModelManager.Instance.TypeConverter.GetInteger( operandValue.Integer.ToString( CultureInfo.InvariantCulture ), false, IsUnsignedType( usedType ), out value, out actualType );
             }
             else if ( operandValue.IsHexadecimal )
             {
