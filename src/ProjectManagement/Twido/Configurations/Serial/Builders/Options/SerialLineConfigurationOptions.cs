@@ -353,7 +353,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido.Co
 
             private static Entities.PLCObjects.SerialLine.DataBits ParseDataBits(int value)
             {
-                return ParseForSerial<int, Entities.PLCObjects.SerialLine.DataBits>("DataBits", value);
+                return ParseForSerial<int, Entities.PLCObjects.SerialLine.DataBits>("Data", value);
             }
 
             private static Entities.PLCObjects.SerialLine.StopBits ParseStopBits(int value)
