@@ -10,6 +10,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
@@ -134,6 +135,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
             WatchListEntity watchList = Assert.Single(project.SoftwareConfiguration.WatchLists);
             Assert.Equal("Tank", watchList.Name);
             Assert.Equal(new[] { "%MW10", string.Empty }, watchList.WatchListItemEntities.Select(i => i.Address));
+        }
+
+        [Fact]
+        public void CommentsAroundARungLabelBecomeItsTitleAndTheLabelLineStays()
+        {
+            // The first rung's trailing comment moves to the next rung, ahead of its label.
+            string lines = string.Concat(new[] { "LD %I0.0", "ST %Q0.0", "(* Pump *)", "%L1:", "(* Starts the pump *)", "LD %I0.1", "ST %Q0.1", "END" }
+                .Select(l => "<ListInstruction>" + l + "</ListInstruction>"));
+            FileInfo file = ProjectFile("<Project/>",
+                "<TwidoApplication><Resources><AppTable><HardwarePartNumber>TWDXXX99</HardwarePartNumber></AppTable></Resources>" +
+                "<Program><Section SType=\"0\" SectionNum=\"0\">" + lines + "</Section></Program></TwidoApplication>");
+
+            var pou = (IlLadderPou)Load(file).SoftwareConfiguration.MastPous.Single();
+
+            RungEntity rung = pou.RungEntities[1];
+            Assert.Equal("Pump", rung.Name);
+            Assert.Equal("Starts the pump", rung.MainComment);
+            Assert.Equal(new[] { "%L1:", "LD %I0.1", "ST %Q0.1" }, rung.InstructionLines.Select(l => l.InstructionLine));
         }
     }
 }
