@@ -185,5 +185,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             Assert.Single(view.Questions);
             Assert.False(view.Exited);
         }
+
+        [Fact]
+        public void ClosingBeforeTheDirtyStateIsMonitoredStillExits()
+        {
+            TestProject.Open();
+            TestStart.Container.GetInstance<IProjectDirtyService>();
+            var view = new TestMainView();
+
+            new TestMainController(view).CloseWithoutConfirmation();
+
+            Assert.True(view.Exited);
+        }
     }
 }

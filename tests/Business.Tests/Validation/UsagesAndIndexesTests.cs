@@ -5,6 +5,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Usages;
+using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using Xunit;
 
@@ -78,6 +79,40 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             Assert.Equal(InstructionType.If, parsed.Type);
             Assert.Equal(0, before);
             Assert.Equal(1, loops.GetIndexUsedFollowingProgramElementType(ProgramElementTypes.IfCondition, rung.PouController));
+        }
+
+        [Fact]
+        public void EndIfTakesTheIndexOfTheInnermostOpenIf()
+        {
+            var loops = TestStart.Container.GetInstance<ILoopsAndConditionsIndexService>();
+            var engine = TestStart.Container.GetInstance<IInstructionParserEngine>();
+            RungController rung = ValidationRung.NewIlRung("IF1", "IF0");
+
+            try
+            {
+                engine.Run(rung.InstructionLines[0].InstructionLineEntity.Id);
+                engine.Run(rung.InstructionLines[1].InstructionLineEntity.Id);
+
+                Assert.Equal(0, loops.GetIndexUsedFollowingProgramElementType(ProgramElementTypes.EndIfCondition, rung.PouController));
+            }
+            finally
+            {
+                rung.UpdateInstructions(new string[0]);
+            }
+        }
+
+        [Fact]
+        public void UsagesAreMarkedAgainWhenTheServiceResumes()
+        {
+            RungController rung = ValidationRung.NewIlRung("LD %I0.3", "ST %Q0.4");
+            var usages = TestStart.Container.GetInstance<IProgramUsagesService>();
+            Validate(rung);
+
+            usages.SuspendService();
+            usages.ResumeService();
+
+            Assert.True(usages.IsUsedInProgram("%Q0.4"));
+            Assert.True(TestStart.Container.GetInstance<ISoMachineBasicContext>().PlcObjects.GetPlcObject("%Q0.4", false, true).Used);
         }
     }
 }
