@@ -146,9 +146,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
 				{
 					subroutine.Name = pouMetadata.Name;
 					subroutine.Comment = pouMetadata.Comment;
-					// The saved subroutine number is applied only when the project is exactly at
-					// the v3_00 level.
-					if (currentVersion == managementLevelService.GetProjectVersion(ManagementLevel.v3_00))
+					// The saved subroutine number is applied from the ExecutionEvents level onward,
+					// the levels whose metadata holds it.
+					if (currentVersion >= managementLevelService.GetProjectVersion(ManagementLevel.ExecutionEvents))
 					{
 						subroutine.Number = pouMetadata.SrNumber;
 					}
