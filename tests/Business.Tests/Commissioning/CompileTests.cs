@@ -73,6 +73,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
         }
 
         [Fact]
+        public void ProjectWithoutMastPouCanBeCheckedForCompilation()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            Assert.Empty(project.SoftwareConfiguration.MastPous);
+
+            Assert.True(new CompilationManager(project).IsCompilationRequired());
+        }
+
+        [Fact]
         public void ConfigurationOrDownloadSettingChangeRequiresCompilation()
         {
             ProjectDescriptor project = Commissioning.OpenProject("LD %C0.D", "ST %Q0.0");

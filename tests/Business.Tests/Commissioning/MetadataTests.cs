@@ -4,6 +4,7 @@ using JaldeMex.Automation.SoMachineBasic.CodeGeneratorService;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using Xunit;
@@ -36,6 +37,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Commissioning
             Assert.Equal("tank level", word.Comment);
             Assert.Equal("Filling", uploadedPou.Name);
             Assert.Equal("Pump", uploadedPou.RungEntities[0].Name);
+        }
+
+        [Fact]
+        public void SubroutineNumberOfANewProjectComesBackFromItsMetadata()
+        {
+            ProjectDescriptor project = Commissioning.OpenProject("LD %I0.0", "ST %Q0.0");
+            project.SoftwareConfiguration.FreePous.Add(new FreePou(5) { SectionNumber = 7 });
+            var levels = TestStart.Container.GetInstance<IManagementLevelService>();
+
+            byte[] metadata = MetadatasHelper.BuildMetadata(project);
+            var uploaded = new ProjectDescriptor("Uploaded", false) { ManagementLevel = project.ManagementLevel };
+            var subroutine = new FreePou(0) { SectionNumber = 7 };
+            uploaded.SoftwareConfiguration.FreePous.Add(subroutine);
+            MetadatasHelper.RestoreMetadatas(TestStart.Container.GetInstance<IMetadataPersistence>().ConvertMetadatasCompiloToPc(metadata), uploaded, levels);
+
+            Assert.Equal(5, subroutine.Number);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorks
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.ProjectComparison;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
@@ -45,6 +47,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(DiffResultSpanStatus.Replace, reference.Status);
             Assert.Equal("TM221CE40T", reference.ConfigurationTarget.ConfigurationPropertyValue);
             Assert.All(comparison.DisplayConfigurationDiffs.SelectMany(d => d.Value), d => Assert.Equal(DiffResultSpanStatus.NoChange, d.Status));
+        }
+
+        [Fact]
+        public void CounterAfterAnUnconfiguredOneIsComparedWithItsOwnReflexOutputs()
+        {
+            ConversionRung.OpenProject();
+            ProjectDescriptor pc = Project("TM221CE24T");
+            ProjectDescriptor plc = Project("TM221CE24T");
+            foreach (ProjectDescriptor project in new[] { pc, plc })
+            {
+                HighSpeedCounter counter = project.HardwareConfiguration.Plc.Cpu.HighSpeedCounters[1];
+                counter.Type = HscTypeEnum.FrequencyMeter;
+                counter.ReflexOutputs[0].Activated = true;
+            }
+            plc.HardwareConfiguration.Plc.Cpu.HighSpeedCounters[0].Type = HscTypeEnum.FrequencyMeter;
+            var comparison = new ProjectComparisonManager(pc, plc);
+
+            comparison.ComputeHardwareConfiguration();
+
+            Assert.Empty(comparison.HardwareConfigurationDiffs.CpuConfiguration[ConfigurationViewType.HighSpeedCounter]);
         }
 
         private static ProjectDescriptor Project(string cpu, params string[] instructions)

@@ -1,8 +1,13 @@
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunction;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.UserFunctionBlock;
+using JaldeMex.Automation.SoMachineBasic.Business.Services.Program.AddressComputation;
+using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.FunctionBlocks.UserDefineFunctionBlock;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunctionBlock;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
@@ -41,6 +46,48 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
             function.CancelUserFunctionPropertiesExecute();
             Assert.Equal(2, function.Parameters.Count());
             Assert.False(function.AddNewReturnValueCanExecute());
+        }
+
+        private static ProjectDescriptor NewProjectOfLatestLevel()
+        {
+            return new ProjectDescriptor("Udf", false) { ManagementLevel = TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax() };
+        }
+
+        [Fact]
+        public void UserFunctionWithAsManyParametersAsTheLimitGetsItsAddresses()
+        {
+            ProjectDescriptor project = NewProjectOfLatestLevel();
+            var function = new UserFunctionPou("Full");
+            for (int i = 0; i < 64; i++)
+            {
+                function.UserFunctionObjects.Add(new UserFunctionWordObject { Type = UserFunctionObjectType.Input });
+            }
+            project.SoftwareConfiguration.UserFunctionPous.Add(function);
+
+            Assert.True(UdfCompilatorAddressComputer.Execute(project).IsSuccess);
+            Assert.Equal("%UDFPARAMW63", function.UserFunctionObjects[63].CompiledAddress);
+
+            function.UserFunctionObjects.Add(new UserFunctionWordObject { Type = UserFunctionObjectType.Input });
+            Assert.True(UdfCompilatorAddressComputer.Execute(project).IsFailed);
+        }
+
+        [Fact]
+        public void UnusedBlockInstancesAfterTheLastUsedOneGetNoAddress()
+        {
+            ProjectDescriptor project = NewProjectOfLatestLevel();
+            var pou = new UserFunctionBlockPou("Ufb", project.ManagementLevel);
+            pou.InputObjects.Add(new UserFunctionWordObject { Type = UserFunctionObjectType.Input });
+            project.SoftwareConfiguration.UserFunctionBlockPous.Add(pou);
+            var used = new UserDefineFunctionBlock(pou, project.ManagementLevel) { Index = 0 };
+            used.AddUsage("%SR0");
+            var unused = new UserDefineFunctionBlock(pou, project.ManagementLevel) { Index = 1 };
+            project.SoftwareConfiguration.UserDefineFunctionBlocks.Add(used);
+            project.SoftwareConfiguration.UserDefineFunctionBlocks.Add(unused);
+
+            UdfCompilatorAddressComputer.Execute(project);
+
+            Assert.NotNull(used.InputObjects[0].CompiledAddress);
+            Assert.Null(unused.InputObjects[0].CompiledAddress);
         }
 
         [Fact]
