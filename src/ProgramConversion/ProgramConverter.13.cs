@@ -41,7 +41,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // Before any conversion the rung must have a free address for its several function
             // blocks; on failure the rule error is reported under rung index "0" and nothing is
             // converted.
-            var memoryFinderResult = ServiceLocator.Current.GetInstance<IInstructionParserEngine>()
+            var memoryFinderResult = rungController == null ? null : ServiceLocator.Current.GetInstance<IInstructionParserEngine>()
                                                           .GetMultiFunctionBlocksInSameRung(rungController.Entity.Id)
                                                           ?.HasAfreeAddress();
             if (memoryFinderResult != null && !memoryFinderResult.Success)
