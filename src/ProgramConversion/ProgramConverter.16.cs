@@ -376,10 +376,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     }
 
                     // Get free temp address
-                    var ruleType99H = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id);
+                    var ruleType99H = rungController == null ? null : Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IInstructionParserEngine>().GetMultiFunctionBlocksInSameRung(rungController.Entity.Id);
                     // An empty descriptor means no memory word is free for this rung, which is
                     // reported as an error.
-                    var freeDescriptor = ruleType99H.GetFreeDescriptor();
+                    var freeDescriptor = ruleType99H?.GetFreeDescriptor();
 
                     if (string.IsNullOrEmpty(freeDescriptor))
                     {
