@@ -311,7 +311,7 @@ namespace Stubs.CodeGenerator
             var now = Now;
             return new Dictionary<string, string>
             {
-                { "%SW49", ((int)now.DayOfWeek == 0 ? 7 : (int)now.DayOfWeek).ToString(CultureInfo.InvariantCulture) },
+                { "%SW49", (now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek).ToString(CultureInfo.InvariantCulture) },
                 { "%SW50", ToBcd(now.Second) },
                 { "%SW51", ToBcd(now.Hour * 100 + now.Minute) },
                 { "%SW52", ToBcd(now.Month * 100 + now.Day) },
