@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SerialLine;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 
 namespace JaldeMex.Automation.SoMachineBasic.Entities
 {
@@ -15,7 +16,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities
         private int _autoSaveInterval = 5;
         private string _dllVerifierLevel = null;
         private bool _invertHelpShortcut = false;
-        private int _ladderColumnCount = 11;
+        private int _ladderColumnCount = IlLadderPou.DefaultColumnCount;
         private string _ladderGridLinesStyle = null;
         private bool _ladderResetPointer = false;
         private string _ladderShortcutSet = null;
