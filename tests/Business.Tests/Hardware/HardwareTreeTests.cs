@@ -97,7 +97,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
                 var consumption = new BusConsumptionController(errorService.PlcViewModel.LocalIoBusConsumption);
 
                 Assert.Equal(DeviceMessageLevel.Error, errors.MaxErrorLevel);
-                Assert.Contains(errors.Errors, error => error.MessageContent.Contains("TM221CE24T"));
+                Assert.Contains(errors.Errors, error => error.MessageContent.Contains(TestProject.DefaultCpu));
                 Assert.True(errorService.HasHardwareConfigurationError);
                 Assert.Equal(8 * 40, consumption.Power5VTotalConsumption);
                 Assert.Equal(520, consumption.Power5VCapacities);
