@@ -1093,8 +1093,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                         if (Orientation.Horizontal == this.Orientation)
                         {
                             // subsequent offsets calculated based on the objZone.Width
-                            zone.Attributes.Offsets.Add(new AttributeOffset((int)(this.Width / this.NbDisplayedElements), this.SecondColumnAlignment, this.SecondColumnFontSize, 0, this.SecondElementPosition));
-                            zone.Attributes.Offsets.Add(new AttributeOffset((int)(this.Width / this.NbDisplayedElements), this.ThirdColumnAlignment, this.ThirdColumnFontSize, 0, this.ThirdElementPosition));
+                            zone.Attributes.Offsets.Add(new AttributeOffset(this.Width / this.NbDisplayedElements, this.SecondColumnAlignment, this.SecondColumnFontSize, 0, this.SecondElementPosition));
+                            zone.Attributes.Offsets.Add(new AttributeOffset(this.Width / this.NbDisplayedElements, this.ThirdColumnAlignment, this.ThirdColumnFontSize, 0, this.ThirdElementPosition));
                         }
                         else
                         {
@@ -1116,7 +1116,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                         if (Orientation.Horizontal == this.Orientation)
                         {
                             // subsequent offsets calculated based on objZone.Width
-                            zone.Attributes.Offsets.Add(new AttributeOffset((int)(this.Width / this.NbDisplayedElements), this.SecondColumnAlignment, this.SecondColumnFontSize, 0, this.SecondElementPosition));
+                            zone.Attributes.Offsets.Add(new AttributeOffset(this.Width / this.NbDisplayedElements, this.SecondColumnAlignment, this.SecondColumnFontSize, 0, this.SecondElementPosition));
                         }
                         else
                         {
@@ -1139,7 +1139,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                         if (Orientation.Horizontal == this.Orientation)
                         {
                             // subsequent offsets calculated based on objZone.Width
-                            zone.Attributes.Offsets.Add(new AttributeOffset((int)(this.Width / this.NbDisplayedElements), this.SecondColumnAlignment, this.SecondColumnFontSize, 0, this.SecondElementPosition));
+                            zone.Attributes.Offsets.Add(new AttributeOffset(this.Width / this.NbDisplayedElements, this.SecondColumnAlignment, this.SecondColumnFontSize, 0, this.SecondElementPosition));
                         }
                         else
                         {
@@ -1196,7 +1196,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
             // The divisor 0 is replaced by 1 only here. The offsets written above still divide by
             // the raw count.
-            zone.ObjectZone.Height = (int)(this.Height / ((this.NbDisplayedElements != 0) ? this.NbDisplayedElements : 1));
+            zone.ObjectZone.Height = this.Height / ((this.NbDisplayedElements != 0) ? this.NbDisplayedElements : 1);
             zone.ObjectZone.Width = this.Width - ScrollBarWidth;
 
             // DisplayMode model

@@ -104,7 +104,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       // decrement functions.
       EventSelectorProperty eventSelectorProperty1 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.KP_RefNbrPLus };
       (eventSelectorProperty1.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty1.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.F17_SetSign;
+      ((eventSelectorProperty1.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F17_SetSign;
       ((eventSelectorProperty1.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
       (((eventSelectorProperty1.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
       ((eventSelectorProperty1.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.ConstantContent;
@@ -118,7 +118,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       contentBoxViewModel2.AddOrInsertEvent(eventSelectorProperty1, -1);
       EventSelectorProperty eventSelectorProperty2 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.KP_RefNbrMinus };
       (eventSelectorProperty2.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty2.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.F17_SetSign;
+      ((eventSelectorProperty2.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F17_SetSign;
       ((eventSelectorProperty2.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
       (((eventSelectorProperty2.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
       ((eventSelectorProperty2.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.ConstantContent;
@@ -133,7 +133,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       // rather than an empty buffer.
       EventSelectorProperty eventSelectorProperty3 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.OnCreate };
       (eventSelectorProperty3.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty3.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.Move;
+      ((eventSelectorProperty3.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.Move;
       ((eventSelectorProperty3.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
       (((eventSelectorProperty3.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
       ((eventSelectorProperty3.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
@@ -146,11 +146,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       // matching the sign events.
       EventSelectorProperty eventSelectorProperty4 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.KP_RefNbrPLus };
       (eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.F44_IncrementDigit;
+      ((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F44_IncrementDigit;
       ((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
       (((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
       ((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.LblTextContent;
-      (((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).SubProperties[0] as ComboBoxProperty).Value = (object) FunctionType.SelectedKeyValue;
+      (((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).SubProperties[0] as ComboBoxProperty).Value = FunctionType.SelectedKeyValue;
       ((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[3] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
       (((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[3] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 3;
       ((eventSelectorProperty4.SubProperties[0] as ActionSelectorProperty).Action[4] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
@@ -160,11 +160,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       // Keep the two parameter lists identical so plus and minus act on the same digit.
       EventSelectorProperty eventSelectorProperty5 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.KP_RefNbrMinus };
       (eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.F45_DecrementDigit;
+      ((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.F45_DecrementDigit;
       ((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
       (((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as TextProperty).Value = "DecVal";
       ((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.LblTextContent;
-      (((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).SubProperties[0] as ComboBoxProperty).Value = (object) FunctionType.SelectedKeyValue;
+      (((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).SubProperties[0] as ComboBoxProperty).Value = FunctionType.SelectedKeyValue;
       ((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[3] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
       (((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[3] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 3;
       ((eventSelectorProperty5.SubProperties[0] as ActionSelectorProperty).Action[4] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
@@ -174,7 +174,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       // event for R1, so the value is written before the page is left.
       EventSelectorProperty eventSelectorProperty6 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.KP_KeyR1 };
       (eventSelectorProperty6.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty6.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.Move;
+      ((eventSelectorProperty6.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.Move;
       ((eventSelectorProperty6.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
       (((eventSelectorProperty6.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 1;
       ((eventSelectorProperty6.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
@@ -187,7 +187,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
       // navigate back.
       EventSelectorProperty eventSelectorProperty7 = new EventSelectorProperty(new KP_Action(), true) { Event = EventType.KP_EditValidated };
       (eventSelectorProperty7.SubProperties[0] as ActionSelectorProperty).TypeAction = ActionType.KP_Instruction;
-      ((eventSelectorProperty7.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = (object) FunctionType.Move;
+      ((eventSelectorProperty7.SubProperties[0] as ActionSelectorProperty).Action[0] as ComboBoxProperty).Value = FunctionType.Move;
       ((eventSelectorProperty7.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).Parameter = ContentType.AddressType_IntoW;
       (((eventSelectorProperty7.SubProperties[0] as ActionSelectorProperty).Action[1] as FunctionParameterSelectorProperty).SubProperties[0] as IntProperty).Value = 1;
       ((eventSelectorProperty7.SubProperties[0] as ActionSelectorProperty).Action[2] as FunctionParameterSelectorProperty).Parameter = ContentType.InstanceRefContent;
