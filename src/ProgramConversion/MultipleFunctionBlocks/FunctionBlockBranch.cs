@@ -108,7 +108,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             int maxRow = 0;
             foreach (var entity in ladderElts)
             {
-                maxRow = Math.Max(maxRow, entity.Row + (int)entity.Height);
+                maxRow = Math.Max(maxRow, entity.Row + entity.Height);
             }
             return maxRow;
         }
@@ -118,7 +118,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             int maxCol = 0;
             foreach (var entity in ladderElts)
             {
-                maxCol = Math.Max(maxCol, entity.Column + (int)entity.Width);
+                maxCol = Math.Max(maxCol, entity.Column + entity.Width);
             }
             return maxCol;
         }
