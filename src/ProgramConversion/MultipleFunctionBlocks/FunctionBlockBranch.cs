@@ -131,11 +131,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             if (affected.Any())
             {
                 // A column can be removed only if every element spanning it is an FbDecomposition
-                // with neither connection bit 1 nor bit 2 set; any other element type blocks
+                // with neither an Up nor a Down connection; any other element type blocks
                 // removal, and an empty column is always removable.
                 if (affected.All(l => l.ElementType == Entities.Program.ProgramElementTypes.FbDecomposition))
                 {
-                    if (affected.Any(l => ((int)l.Connections & 1) == 1 || ((int)l.Connections & 2) == 2))
+                    if (affected.Any(l => (l.Connections & Entities.Program.Connections.Up) == Entities.Program.Connections.Up || (l.Connections & Entities.Program.Connections.Down) == Entities.Program.Connections.Down))
                     {
                         return false;
                     }
@@ -154,10 +154,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
             if (affected.Any())
             {
                 // Rows follow the same rule as columns, but FbContact elements are also accepted
-                // and the blocking connection bits are 4 and 8.
+                // and the blocking connections are Left and Right.
                 if (affected.All(l => l.ElementType == Entities.Program.ProgramElementTypes.FbContact || l.ElementType == Entities.Program.ProgramElementTypes.FbDecomposition))
                 {
-                    if (affected.Any(l => ((int)l.Connections & 4) == 4 || ((int)l.Connections & 8) == 8))
+                    if (affected.Any(l => (l.Connections & Entities.Program.Connections.Left) == Entities.Program.Connections.Left || (l.Connections & Entities.Program.Connections.Right) == Entities.Program.Connections.Right))
                     {
                         return false;
                     }
