@@ -83,8 +83,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 return 0;
             }
 
-            int minRow = ladderElts.Min(entity => entity.Row);
-            return minRow;
+            return ladderElts.Min(entity => entity.Row);
         }
 
         protected int GetMinCol(IEnumerable<LadderElementViewModel> ladderElts)
@@ -94,8 +93,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
                 return 0;
             }
 
-            var minCol = ladderElts.Min(entity => entity.Column);
-            return minCol;
+            return ladderElts.Min(entity => entity.Column);
         }
 
 

@@ -167,14 +167,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Multiple
         {
             // Elements are matched by EntityId.Id rather than by reference, so two view models for
             // the same entity count as shared; elements whose EntityId is null are never matched.
-            var areInputInParallal = AllParents.Any(p => p.EntityId != null && functionBlockHierarchy.AllParents.Any(pa => pa.EntityId != null && pa.EntityId.Id == p.EntityId.Id));
-            return areInputInParallal;
+            return AllParents.Any(p => p.EntityId != null && functionBlockHierarchy.AllParents.Any(pa => pa.EntityId != null && pa.EntityId.Id == p.EntityId.Id));
         }
 
         bool AreOutputInParallal(FunctionBlockHierarchy functionBlockHierarchy)
         {
-            var areOutputInParallal = AllChildren.Any(c => c.EntityId != null && functionBlockHierarchy.AllChildren.Any(ch => ch.EntityId != null && ch.EntityId.Id == c.EntityId.Id));
-            return areOutputInParallal;
+            return AllChildren.Any(c => c.EntityId != null && functionBlockHierarchy.AllChildren.Any(ch => ch.EntityId != null && ch.EntityId.Id == c.EntityId.Id));
         }
 
         #endregion

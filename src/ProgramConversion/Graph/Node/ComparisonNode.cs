@@ -34,9 +34,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph.No
 
             // Both expressions have had their spaces stripped and are compared ignoring case. For
             // example, "A > 5" matches "a>5".
-            bool isEqual = string.Equals(_comparisonExpression, node.ComparisonExpression, StringComparison.OrdinalIgnoreCase);
-
-            return isEqual;
+            return string.Equals(_comparisonExpression, node.ComparisonExpression, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -34,9 +34,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph.No
 
             // Both expressions have had their spaces stripped and are compared ignoring case. For
             // example, "X := Y + 1" matches "x:=y+1".
-            bool isEqual = string.Equals(_operationExpression, node.OperationExpression, StringComparison.OrdinalIgnoreCase);
-
-            return isEqual;
+            return string.Equals(_operationExpression, node.OperationExpression, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
