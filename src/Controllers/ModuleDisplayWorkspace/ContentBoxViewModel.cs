@@ -997,8 +997,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
         private static ContentBoxViewModel LoadGraphFromModel(KP_Page kpPage, ScreenSummary screen, Configuration configuration)
         {
-            ContentBoxViewModel contentBoxRet = new ContentBoxViewModel();
-            return contentBoxRet;
+            return new ContentBoxViewModel();
         }
 
         /// <summary>

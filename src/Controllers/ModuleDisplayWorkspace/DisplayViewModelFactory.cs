@@ -33,17 +33,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 case ToolsType.Rectangle:
                     return new RectangleViewModel(){Thickness= 2};
                 case ToolsType.TextBox:
-                    TextBoxViewModel textBoxViewModel =new TextBoxViewModel();
-                    return textBoxViewModel;
+                    return new TextBoxViewModel();
                 case ToolsType.IO:
-                    IOBoxViewModel ioBoxViewModel = new IOBoxViewModel();
-                    return ioBoxViewModel;
+                    return new IOBoxViewModel();
                 case ToolsType.Memory:
-                    MemoryBoxViewModel memoryBoxViewModel = new MemoryBoxViewModel();
-                    return memoryBoxViewModel;
+                    return new MemoryBoxViewModel();
                 case ToolsType.Content:
-                    ContentBoxViewModel contentBoxViewModel =new ContentBoxViewModel();
-                    return contentBoxViewModel;
+                    return new ContentBoxViewModel();
                 case ToolsType.Scroll:
                     // A new scroll panel starts vertical, shows 5 elements at a time and holds one
                     // text or image per entry.

@@ -162,8 +162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
         public static AlarmVizuPage LoadFromPage(DisplayPage page)
         {
-            var alarmHistoryPage = new AlarmVizuPage();
-            return alarmHistoryPage;
+            return new AlarmVizuPage();
         }
 
 

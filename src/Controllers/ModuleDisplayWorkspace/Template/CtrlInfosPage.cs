@@ -175,8 +175,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
     {
       // The stored page is ignored and the page is always rebuilt from its fixed definition, so
       // any edits saved in the model are dropped.
-      CtrlInfosPage ctrInfosPage = new CtrlInfosPage();
-      return ctrInfosPage;
+      return new CtrlInfosPage();
     }
 
     /// <summary>

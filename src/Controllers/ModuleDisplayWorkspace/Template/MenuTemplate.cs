@@ -230,8 +230,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         private MenuItemTemplate CreateItem(String description, String destination, Boolean isLabel)
         {
-            MenuItemTemplate objItem = new MenuItemTemplate(this, description, destination, isLabel);
-            return objItem;
+            return new MenuItemTemplate(this, description, destination, isLabel);
         }
 
         /**

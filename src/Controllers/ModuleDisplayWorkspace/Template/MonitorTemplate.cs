@@ -271,9 +271,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
         private MonitorItemTemplate CreateItem(string variableValue, string description, bool isLabel)
         {
-            var item = new MonitorItemTemplate(this, description, isLabel, variableValue);
-
-            return item;
+            return new MonitorItemTemplate(this, description, isLabel, variableValue);
         }
 
         private void AddItem(MonitorItemTemplate obj)
@@ -668,8 +666,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 {
                     return null;
                 }
-                var thirdElementFlagProperty = functionParameterSelectorProperty.DataObject.FirstOrDefault(item => item.Name == "HexFlag") as BoolProperty;
-                return thirdElementFlagProperty;
+                return functionParameterSelectorProperty.DataObject.FirstOrDefault(item => item.Name == "HexFlag") as BoolProperty;
             }
 
             /// <summary>

@@ -268,9 +268,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         public override DisplayPage ConvertToPage()
         {
-            DisplayPage page = this;
-
-            return page;
+            return this;
         }
 
         /// <summary>
@@ -279,9 +277,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         public static PwdPage LoadFromPage(DisplayPage page)
         {
-            PwdPage templ = new PwdPage();
-
-            return templ;
+            return new PwdPage();
         }
         #endregion
     }

@@ -305,8 +305,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         {
             // The layout is fixed by the constructor, so loading always builds a new default page.
             // The page argument is not read.
-            SelectIOAddressPage editPage = new SelectIOAddressPage();
-            return editPage;
+            return new SelectIOAddressPage();
         }
     }
 }

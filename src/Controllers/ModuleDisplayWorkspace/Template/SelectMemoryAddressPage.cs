@@ -295,9 +295,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         public static SelectMemoryAddressPage LoadFromPage(DisplayPage page)
         {
             // Whatever the page passed in contains, a new default template is returned.
-            SelectMemoryAddressPage template = new SelectMemoryAddressPage();
-
-            return template;
+            return new SelectMemoryAddressPage();
         }
     }
 }

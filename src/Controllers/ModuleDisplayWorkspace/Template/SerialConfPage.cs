@@ -371,9 +371,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         /// </summary>
         public static SerialConfPage LoadFromPage(DisplayPage page)
         {
-            SerialConfPage me = new SerialConfPage();
-
-            return me;
+            return new SerialConfPage();
         }
 
         public override void Dispose()

@@ -143,8 +143,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
     public static SetupAppPage LoadFromPage(DisplayPage page)
     {
       // The stored page is ignored and the menu is always rebuilt from this fixed definition.
-      SetupAppPage setupAppPage = new SetupAppPage();
-      return setupAppPage;
+      return new SetupAppPage();
     }
   }
 }

@@ -335,9 +335,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
         {
             get
             {
-                string message = ValidateParameter(propertyName);
-
-                return message;
+                return ValidateParameter(propertyName);
             }
         }
 
