@@ -31,21 +31,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 return;
             }
 
-            for (int index1 = 1; index1 < inputItems.Count; index1++)
+            for (int index = 1; index < inputItems.Count; index++)
             {
-                LadderElementViewModel inputItem6 = inputItems.ElementAt(index1);
+                LadderElementViewModel inputItem = inputItems.ElementAt(index);
 
                 // Only elements whose connections are exactly Up plus Right are checked. Any extra
                 // or missing flag skips the element.
-                if (inputItem6.Connections != (Connections.Up | Connections.Right))
+                if (inputItem.Connections != (Connections.Up | Connections.Right))
                 {
                     continue;
                 }
 
                 // Finds the cell just right of the element's bottom-right cell. The -1 and +1
                 // cancel, so Column 3 with Width 2 looks at column 5.
-                int expectedRightColumn = inputItem6.Column + inputItem6.Width - 1 + 1;
-                int expectedRightRow = inputItem6.Row + inputItem6.Height - 1;
+                int expectedRightColumn = inputItem.Column + inputItem.Width - 1 + 1;
+                int expectedRightRow = inputItem.Row + inputItem.Height - 1;
 
                 // Matches an element that covers the cell, so wide or tall elements are found by
                 // any of their cells, not only their origin.
@@ -57,8 +57,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 {
                     // No right neighbour, so the wire going up from the bottom-right corner is
                     // followed to see whether it reaches an anchored element.
-                    int expectedUpColumn = inputItem6.Column + inputItem6.Width - 1;
-                    int expectedUpRow = inputItem6.Row + inputItem6.Height - 1 - 1;
+                    int expectedUpColumn = inputItem.Column + inputItem.Width - 1;
+                    int expectedUpRow = inputItem.Row + inputItem.Height - 1 - 1;
                     bool keepRunning = true;
                     // Climbs one row per pass. Each element passed that is not anchored is marked
                     // for deletion. Reaching an anchor clears its Down link and marks the starting
@@ -98,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         {
                             upItem.Connections &= ~Connections.Down;
                             keepRunning = false;
-                            toDelete.Add(inputItem6);
+                            toDelete.Add(inputItem);
                         }
                         else
                         {
@@ -128,9 +128,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 return;
             }
 
-            for (int index1 = 1; index1 < inputItems.Count; index1++)
+            for (int index = 1; index < inputItems.Count; index++)
             {
-                LadderElementViewModel inputItem = inputItems.ElementAt(index1);
+                LadderElementViewModel inputItem = inputItems.ElementAt(index);
 
                 // If it is right connected but it is the last element to the right in the block, need to remove the right connection.
                 if (inputItem.IsRightConnected)
@@ -223,11 +223,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
         /// <returns></returns>
         private static List<LadderElementViewModel> GetFunctionBlocksInputRowItems(IEnumerable<LadderElementViewModel> items, int blockColumn, int inputRow, bool readTempAddress)
         {
-            List<LadderElementViewModel> list = items.ToList();
+            List<LadderElementViewModel> allItems = items.ToList();
 
             // Finds the element that spans the input row and whose right edge touches the block.
             // Column 2 with Width 3 ends at 4 and touches a block at column 5.
-            LadderElementViewModel leftmostItem = list.FirstOrDefault(
+            LadderElementViewModel leftmostItem = allItems.FirstOrDefault(
                 i => i.Row <= inputRow
                      && i.Row + i.Height > inputRow
                      && i.Column + i.Width == blockColumn);
@@ -285,7 +285,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
             List<LadderElementViewModel> res = new List<LadderElementViewModel> { leftmostItem };
             // Grows the chain leftward from the element touching the block.
-            IncrementalLeftSearch(list, res, leftmostItem, Connections.Left, false, readTempAddress);
+            IncrementalLeftSearch(allItems, res, leftmostItem, Connections.Left, false, readTempAddress);
 
             return res;
         }
