@@ -254,7 +254,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
         /// <returns></returns>
         private static Dictionary<string, IEnumerable<int>> GetPassiveDecompositions(IEnumerable<LadderConversionResult> results, IEnumerable<string> tempAddressToMerge)
         {
-            var result = new Dictionary<string, IEnumerable<int>>();
+            var readersByAddress = new Dictionary<string, IEnumerable<int>>();
 
             foreach (var tempAddress in tempAddressToMerge)
             {
@@ -273,13 +273,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 var decomp = simpleDecompositions.Where(d => d.LadderEntities.Any(l => l.ElementType == ProgramElementTypes.NormallyOpenContact && l.Descriptor == tempAddress));
 
                 //Save index 
-                result.Add(tempAddress, decomp.Select(i => i.Order));
+                readersByAddress.Add(tempAddress, decomp.Select(i => i.Order));
             }
 
             /// Storing all the decompositios we need to get
-            var result2 = new Dictionary<string, IEnumerable<int>>();
+            var passiveDecompositions = new Dictionary<string, IEnumerable<int>>();
 
-            foreach (var tempAddressStore in result)
+            foreach (var tempAddressStore in readersByAddress)
             {
                 var tempAddress = tempAddressStore.Key;
 
@@ -292,7 +292,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 // and B → {0}.
                 foreach (var decompToAdd in decomps)
                 {
-                    foreach (var otherDecomposition in result)
+                    foreach (var otherDecomposition in readersByAddress)
                     {
                         if (otherDecomposition.Value.Contains(decompToAdd))
                         {
@@ -303,10 +303,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                 decompCopy = decompCopy.Except(decomps).Distinct().ToList();
 
-                result2.Add(tempAddress, decompCopy);
+                passiveDecompositions.Add(tempAddress, decompCopy);
             }
 
-            return result2;
+            return passiveDecompositions;
         }
 
         #endregion AppendLocalLadderConversionResult
