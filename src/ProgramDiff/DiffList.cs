@@ -36,8 +36,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramDiff
                     {
                         var part1 = stringSep[0].Replace(" ", string.Empty);
                         var part2 = stringSep[2].Replace(" ", string.Empty);
-                        var result = part1 + "\"" + stringSep[1] + "\"" + part2;
-                        newString = result.Trim();
+                        newString = (part1 + "\"" + stringSep[1] + "\"" + part2).Trim();
                     }
                     else 
                     {
