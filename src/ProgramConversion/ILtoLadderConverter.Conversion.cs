@@ -249,9 +249,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             var rows = ladderEntities.Max(ld => ld.Row) + 1;
             // Rows are counted from zero, so the highest row index 254 gives 255 rows, which is
             // still allowed.
-            if (rows > 255)
+            if (rows > Controllers.ModuleProgramWorkspace.Ladder.LadderConstants.MaxRowCount)
             {
-                _errors.Add(new DebugMessageViewModelBase(string.Format(CultureInfo.CurrentCulture, LocalizationResources.ILtoLadderConversionError_LadderExceedsMaxHeight, rows, 255), -1, MessageLevel.Output, MessageSource.Conversion, false, true));
+                _errors.Add(new DebugMessageViewModelBase(string.Format(CultureInfo.CurrentCulture, LocalizationResources.ILtoLadderConversionError_LadderExceedsMaxHeight, rows, Controllers.ModuleProgramWorkspace.Ladder.LadderConstants.MaxRowCount), -1, MessageLevel.Output, MessageSource.Conversion, false, true));
             }
 
             _conversionResult.Errors.AddRange(_errors);
