@@ -737,7 +737,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                 Int16 resultShort;
                 if (!Int16.TryParse(_variableMonitored, out resultShort))
                     return false;
-                if (resultShort > 32767 || resultShort < -32768)
+                if (resultShort > Int16.MaxValue || resultShort < Int16.MinValue)
                     return false;
 
                 csp.SetDataObject(new WordValueViewModel(resultShort));
