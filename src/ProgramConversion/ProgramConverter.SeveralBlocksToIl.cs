@@ -198,9 +198,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                 var projectDescriptor = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().CurrentProject;
                 var baseFunctionBlock = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().PlcObjects.GetPlcObject(functionBlockVm.Descriptor);
 
-                // result2 gathers the block header, its inputs, outputs and end marker as a single
+                // functionBlockResult gathers the block header, its inputs, outputs and end marker as a single
                 // result added to result.
-                var result2 = new FunctionBlockILConversionResult(baseFunctionBlock);
+                var functionBlockResult = new FunctionBlockILConversionResult(baseFunctionBlock);
 
                 // Adjust the IL and LD conversion behavior according to nature of Function Block (physical or standard)
                 if (functionBlockVm.ElementType == ProgramElementTypes.UserFunctionBlock)
@@ -229,11 +229,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // element.
                     var userDefineFunctionBlockInstruction = new LadderInstruction(functionBlockVm.Entity.Id, string.Format("{0} {1}", "BLK_UDFB", userFunctionBlock.UdfbIndex));
                     userDefineFunctionBlockInstruction.UnsetToValid();
-                    result2.AddMainInstruction(userDefineFunctionBlockInstruction);
+                    functionBlockResult.AddMainInstruction(userDefineFunctionBlockInstruction);
                 }
                 else
                 {
-                    result2.AddMainInstruction(new LadderInstruction(functionBlockVm.Entity.Id, functionBlockVm.ToIL(false)));
+                    functionBlockResult.AddMainInstruction(new LadderInstruction(functionBlockVm.Entity.Id, functionBlockVm.ToIL(false)));
                 }
 
                 //if elements are connected to the function block inputs
@@ -334,9 +334,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         // from FinalizeIecCompliancy would fail in ToList first.
                         if (intermediateLayout == null)
                         {
-                            result2 = new FunctionBlockILConversionResult(userFunctionBlock);
-                            result2.AddLadderError(LocalizationResources.LadderFunctionBlockInputInvalid);
-                            result.AddConversionResult(result2);
+                            functionBlockResult = new FunctionBlockILConversionResult(userFunctionBlock);
+                            functionBlockResult.AddLadderError(LocalizationResources.LadderFunctionBlockInputInvalid);
+                            result.AddConversionResult(functionBlockResult);
                             break;
                         }
 
@@ -347,9 +347,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         var reversibilityCheckResult = CheckReversibility(finalLayout);
                         if (reversibilityCheckResult != null)
                         {
-                            result2 = new FunctionBlockILConversionResult(userFunctionBlock);
-                            result2.AddLadderError(LocalizationResources.LadderToIlConversionError_NotReversible, reversibilityCheckResult);
-                            result.AddConversionResult(result2);
+                            functionBlockResult = new FunctionBlockILConversionResult(userFunctionBlock);
+                            functionBlockResult.AddLadderError(LocalizationResources.LadderToIlConversionError_NotReversible, reversibilityCheckResult);
+                            result.AddConversionResult(functionBlockResult);
                             break;
                         }
 
@@ -424,7 +424,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 // other instructions keep their ladder entity id.
                                 var addedInstruction = isParameterFunctionBlock ? new LadderInstruction(instructionToAdd, true) : new LadderInstruction(instruction.LadderEntityId, instructionToAdd);
 
-                                result2.AddMainInstruction(addedInstruction);
+                                functionBlockResult.AddMainInstruction(addedInstruction);
                                 if (!instruction.ToValid)
                                 {
                                     addedInstruction.UnsetToValid();
@@ -452,7 +452,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                                     var paramToSetname = paramToSet.Key;
 
-                                    result2.AddMainInstruction(new LadderInstruction(paramToSetname, false));
+                                    functionBlockResult.AddMainInstruction(new LadderInstruction(paramToSetname, false));
                                     addedFunctionBlockParameters.Add(paramToSetname);
                                 }
                             }
@@ -482,7 +482,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             //one of the rung should be splitted in several lines.
                             if (finalLayout.Count == oldLayoutCount)
                             {
-                                result2.AddLadderError(LocalizationResources.LadderToIlConversionError_TooComplexFunctionBlockInput);
+                                functionBlockResult.AddLadderError(LocalizationResources.LadderToIlConversionError_TooComplexFunctionBlockInput);
                                 break;
                             }
 
@@ -504,12 +504,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // optional preamble that sets the inputs.
                     var loadInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "{0} 1", "LD"), true);
                     loadInstruction.UnsetToValid();
-                    result2.AddOptionnalMainInstruction(loadInstruction);
+                    functionBlockResult.AddOptionnalMainInstruction(loadInstruction);
                     foreach (var userDefineFunctionBlockInput in userFunctionBlockPou.Inputs)
                     {
                         var inputInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "{0} {1}", "ST", userDefineFunctionBlockInput.MinorIoName), true);
                         inputInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(inputInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(inputInstruction);
                     }
                     // Each POU parameter is bound to the instance's parameter by position, e.g. "[
                     // p := FB1.x ]" from "FB1" and displayed address "%x"; the first character of
@@ -520,7 +520,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         var parameterPouName = string.Format("{0}.{1}", userFunctionBlock.Address, userFunctionBlock.Parameters.ElementAt(i).DisplayedAddress.Substring(1));
                         var parameterInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", parameterCommonName, parameterPouName), true);
                         parameterInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(parameterInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(parameterInstruction);
                     }
                     // Variables are bound the same way as parameters, by the same position in both
                     // lists, so the POU and instance lists must have the same length and order.
@@ -530,7 +530,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         var variablePouName = string.Format("{0}.{1}", userFunctionBlock.Address, userFunctionBlock.Variables.ElementAt(i).DisplayedAddress.Substring(1));
                         var variableInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", variableCommonName, variablePouName), true);
                         variableInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(variableInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(variableInstruction);
                     }
 
                     var outputNumCpt = 0;
@@ -540,7 +540,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     {
                         var outputInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", outputNum.Address, userFunctionBlock.OutputObjects[outputNumCpt].Address), true);
                         outputInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(outputInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(outputInstruction);
                         outputNumCpt++;
                     }
 
@@ -550,7 +550,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     {
                         var templateInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", templateFunctionBlock.IndexedUserFunctionObject.Address, userFunctionBlock.InstanceFunctionBlocks[templateFunctionBlockCpt].IndexedUserFunctionObject.Address), true);
                         templateInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(templateInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(templateInstruction);
                         templateFunctionBlockCpt++;
                     }
 
@@ -558,13 +558,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // UdfbPouIndex 1 gives "UDF0" and "OUT_BLK_UDFB0".
                     var callInstruction = new LadderInstruction(string.Concat("UDF", userFunctionBlockPou.UdfbPouIndex - 1), true);
                     callInstruction.UnsetToValid();
-                    result2.AddMainInstruction(callInstruction);
+                    functionBlockResult.AddMainInstruction(callInstruction);
 
                     var outputBlockInstruction = new LadderInstruction(string.Concat("OUT_BLK_UDFB", userFunctionBlockPou.UdfbPouIndex - 1), true);
                     outputBlockInstruction.UnsetToValid();
                     // The block output replaces the last significant instruction, so it must
                     // follow the call added just above.
-                    result2.ReplaceSignficantMainInstruction(result2.SignificantInstructions.Count() - 1, outputBlockInstruction);
+                    functionBlockResult.ReplaceSignficantMainInstruction(functionBlockResult.SignificantInstructions.Count() - 1, outputBlockInstruction);
                     outputNumCpt = 0;
                     // After the call, instance outputs are copied back from the POU outputs, then
                     // variables and parameters, mirroring the bindings made before the call in
@@ -573,7 +573,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     {
                         var outputInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", ouput.Address, userFunctionBlockPou.OutputObjects[outputNumCpt].Address), true);
                         outputInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(outputInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(outputInstruction);
                         outputNumCpt++;
                     }
 
@@ -583,7 +583,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         var variablePouName = userFunctionBlockPou.Variables.ElementAt(i).Address;
                         var variableInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", variableCommonName, variablePouName), true);
                         variableInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(variableInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(variableInstruction);
                     }
 
                     for (int i = 0; i < userFunctionBlockPou.Parameters.Count(); i++)
@@ -592,7 +592,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         var parameterPouName = userFunctionBlockPou.Parameters.ElementAt(i).Address;
                         var parameterInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "[ {0} := {1} ]", parameterCommonName, parameterPouName), true);
                         parameterInstruction.UnsetToValid();
-                        result2.AddOptionnalMainInstruction(parameterInstruction);
+                        functionBlockResult.AddOptionnalMainInstruction(parameterInstruction);
                     }
                 }
                 else
@@ -602,7 +602,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     if (items.Any(i => i.Column == functionBlockVm.Column + functionBlockVm.Width && i.Row >= functionBlockVm.Row && i.Row <= functionBlockVm.Row + functionBlockVm.Height - 1 && (i.Connections & Connections.left) == Connections.left))
                     {
                         //write the function block in IL
-                        result2.AddMainInstruction(new LadderInstruction(
+                        functionBlockResult.AddMainInstruction(new LadderInstruction(
                             "OUT_BLK", true));
                     }
                 }
@@ -639,8 +639,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         // block's partial result.
                         if (!string.IsNullOrEmpty(outputErrorResult))
                         {
-                            result2.AddLadderError(outputErrorResult, functionBlockVm);
-                            result.AddConversionResult(result2);
+                            functionBlockResult.AddLadderError(outputErrorResult, functionBlockVm);
+                            result.AddConversionResult(functionBlockResult);
 
                             return result;
                         }
@@ -657,9 +657,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
 
                             if (finalLayout == null)
                             {
-                                result2 = new FunctionBlockILConversionResult(userFunctionBlock);
-                                result2.AddLadderError(string.Format(CultureInfo.CurrentCulture, LocalizationResources.LadderFunctionBlockOutputInvalid, output));
-                                result.AddConversionResult(result2);
+                                functionBlockResult = new FunctionBlockILConversionResult(userFunctionBlock);
+                                functionBlockResult.AddLadderError(string.Format(CultureInfo.CurrentCulture, LocalizationResources.LadderFunctionBlockOutputInvalid, output));
+                                result.AddConversionResult(functionBlockResult);
                                 break;
                             }
 
@@ -667,9 +667,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                             var outputCheck = CheckReversibility(finalLayoutAsList);
                             if (outputCheck != null)
                             {
-                                result2 = new FunctionBlockILConversionResult(userFunctionBlock);
-                                result2.AddLadderError(LocalizationResources.LadderToIlConversionError_NotReversible, outputCheck);
-                                result.AddConversionResult(result2);
+                                functionBlockResult = new FunctionBlockILConversionResult(userFunctionBlock);
+                                functionBlockResult.AddLadderError(LocalizationResources.LadderToIlConversionError_NotReversible, outputCheck);
+                                result.AddConversionResult(functionBlockResult);
                                 break;
                             }
                             //convert function block in IL code
@@ -691,11 +691,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 {
                                     var loadOutputInstruction = new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "{0} {1}", "LD", userFunctionBlockPou.Outputs.SingleOrDefault(io => io.Name.Equals(output)).Name), true);
                                     loadOutputInstruction.UnsetToValid();
-                                    result2.AddMainInstruction(loadOutputInstruction);
+                                    functionBlockResult.AddMainInstruction(loadOutputInstruction);
                                 }
                                 else
                                 {
-                                    result2.AddMainInstruction(new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "{0} {1}", "LD", output), true));
+                                    functionBlockResult.AddMainInstruction(new LadderInstruction(string.Format(CultureInfo.InvariantCulture, "{0} {1}", "LD", output), true));
                                 }
 
                                 //the first instruction of the output is prefixed with AND
@@ -748,7 +748,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                         }
                                     }
                                 }
-                                result2.AddMainInstructions(convertedFunctionBlock.Instructions);
+                                functionBlockResult.AddMainInstructions(convertedFunctionBlock.Instructions);
                             }
                         }
                     }
@@ -759,18 +759,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     // A user block ends with "END_BLK_UDFB" and the same index that opened it.
                     var endUdfbInstruction = new LadderInstruction(string.Format("{0} {1}", "END_BLK_UDFB", userFunctionBlock.UdfbIndex), true);
                     endUdfbInstruction.UnsetToValid();
-                    result2.AddMainInstruction(endUdfbInstruction);
+                    functionBlockResult.AddMainInstruction(endUdfbInstruction);
                 }
                 else
                 {
-                    result2.AddMainInstruction(new LadderInstruction("END_BLK", true));
+                    functionBlockResult.AddMainInstruction(new LadderInstruction("END_BLK", true));
                 }
 
                 #endregion
 
                 // The block's result is added even when an input or output step stopped early with
                 // an error.
-                result.AddConversionResult(result2);
+                result.AddConversionResult(functionBlockResult);
 
                 functionBlockIdTreated.Add(functionBlockVm.EntityId.Id);
 
