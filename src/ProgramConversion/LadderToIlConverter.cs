@@ -228,11 +228,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         // stops.
                         if (ot == SimpleOperandType.StepCounterFunctionBlock)
                         {
-                            var error1 = string.Format(CultureInfo.CurrentCulture,
+                            var error = string.Format(CultureInfo.CurrentCulture,
                                                     LocalizationResources.LadderStepCounterInternalBitOnlyForFirstContact,
                                                     ProgramElementTypeFormatter.ToString(topLeft.ElementType),
                                                     topLeft.Entity.Descriptor);
-                            result.AddLadderError(error1, topLeft, true);
+                            result.AddLadderError(error, topLeft, true);
                             return result;
                         }
                     }
@@ -276,14 +276,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                         {
                             // The step-counter check is repeated here because such a contact
                             // further along the row would never reach the topLeft check above.
-                            var ot1 = OperandTypeHelpers.ItsOperandType(item.Entity.Descriptor);
-                            if (ot1 == SimpleOperandType.StepCounterFunctionBlock)
+                            var ot = OperandTypeHelpers.ItsOperandType(item.Entity.Descriptor);
+                            if (ot == SimpleOperandType.StepCounterFunctionBlock)
                             {
-                                var error4 = string.Format(CultureInfo.CurrentCulture,
+                                var error = string.Format(CultureInfo.CurrentCulture,
                                                         LocalizationResources.LadderStepCounterInternalBitOnlyForFirstContact,
                                                         ProgramElementTypeFormatter.ToString(item.ElementType),
                                                         item.Entity.Descriptor);
-                                result.AddLadderError(error4, item, true);
+                                result.AddLadderError(error, item, true);
                                 return result;
                             }
                         }
