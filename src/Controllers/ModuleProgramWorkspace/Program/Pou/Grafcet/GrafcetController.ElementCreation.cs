@@ -256,14 +256,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 				this._grafcetElementControllers.Add(controller);
 
-				/* Start INT2-5425 switch of controller mode to symbol/comment */
+				/* Switch of controller mode to symbol/comment */
 				if (displaySymbolsComments && !this._isStaticController)
 				{
 					controller.DisplaySymbols = true;
 					controller.DisplayComments = true;
 				}
-
-				/* End INT2-5425 */
 
 				int column = ProgramWorkspaceController.FindIlLadderPouMaxColumn(s.StepIlLadderPou);
 				ProgramWorkspaceController.UpdateIlLadderPouMaxColumn(controller, column);
@@ -319,14 +317,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					this._grafcetElementControllers.Add(controller);
 				}
 
-				/* Start INT2-5425 switch of controller mode to symbol/comment */
+				/* Switch of controller mode to symbol/comment */
 				if (displaySymbolsComments && !this._isStaticController)
 				{
 					controller.DisplaySymbols = true;
 					controller.DisplayComments = true;
 				}
-
-				/* End INT2-5425 */
 
 				int column = ProgramWorkspaceController.FindIlLadderPouMaxColumn(t.TransitionPou);
 				ProgramWorkspaceController.UpdateIlLadderPouMaxColumn(controller, column);

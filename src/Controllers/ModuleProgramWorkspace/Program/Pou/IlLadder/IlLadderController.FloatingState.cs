@@ -325,7 +325,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Suspends dirty-stack changes while the selection or floating elements move. Each
             // path out of this method must reach an UnStackDeactivation call, at the end or before
             // the early return.
-            _dirtyService.StackDeactivation(); // CI-30665 - Perf degradation : StackDeactivation => prevent stack change ! 
+            _dirtyService.StackDeactivation(); // Performance: prevent stack change
 
             if (SelectedRung != null)
             {
@@ -471,7 +471,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                 // Every early exit must undo the StackDeactivation made on entry;
                                 // returning here without this call would leave the dirty-stack
                                 // change suspended.
-                                _dirtyService.UnStackDeactivation(); // CI-30665 - Perf degradation : UnStackDeactivation => restart stack change ! 
+                                _dirtyService.UnStackDeactivation(); // Performance: restart stack change
                                 return;
                             }
                         }
@@ -491,7 +491,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
             }
 
-            _dirtyService.UnStackDeactivation(); // CI-30665 - Perf degradation : UnStackDeactivation => restart stack change ! 
+            _dirtyService.UnStackDeactivation(); // Performance: restart stack change
         }
 
         public bool IsBranchingEnabled()
