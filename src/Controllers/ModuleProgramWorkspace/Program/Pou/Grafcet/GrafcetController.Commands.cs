@@ -253,8 +253,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             // Row and column must lie within the 32x32 grid, so valid indexes are 0 to 31.
             bool enableInsertColumn = ApplicationContext.CanEditConfiguration
-                                      && currentRow >= 0 && currentRow < 32
-                                      && currentColumn >= 0 && currentColumn < 32;
+                                      && currentRow >= 0 && currentRow < GrafcetConstants.MaxGrafcetRow
+                                      && currentColumn >= 0 && currentColumn < GrafcetConstants.MaxGrafcetColumn;
             if (!enableInsertColumn)
                 return false;
 
@@ -272,7 +272,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
 
                 // we are limited by Grafcet size
-                return (maxColumnUsed + 1 < 32);
+                return (maxColumnUsed + 1 < GrafcetConstants.MaxGrafcetColumn);
             }
 
             return false;

@@ -70,7 +70,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		{
 			// Both indices must lie inside the 32 by 32 grid, and editing must be allowed in the
 			// current context.
-			bool isValid = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < 32 && currentColumn >= 0 && currentColumn < 32;
+			bool isValid = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < GrafcetConstants.MaxGrafcetRow && currentColumn >= 0 && currentColumn < GrafcetConstants.MaxGrafcetColumn;
 			if (!isValid)
 			{
 				return false;

@@ -26,8 +26,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // cell and a free step number.
             return row >= 0 && //Check position validation
                    column >= 0 &&
-                   row < 32 &&
-                   column < 32 &&
+                   row < GrafcetConstants.MaxGrafcetRow &&
+                   column < GrafcetConstants.MaxGrafcetColumn &&
                    IsCellFree(row, column) && //Check if the cell is free
                    GrafcetHelper.GetFirstAvailableStep(null) != null; //Check if there is an available step step
         }
@@ -124,8 +124,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 (step.Column != newColumn || step.Row != newRow) && //Check if step must bu moved or not
                 newRow >= 0 && //Check position validation
                 newColumn >= 0 &&
-                newRow < 32 &&
-                newColumn < 32 &&
+                newRow < GrafcetConstants.MaxGrafcetRow &&
+                newColumn < GrafcetConstants.MaxGrafcetColumn &&
                 IsCellFree(newRow, newColumn); //Check if the cell is free
         }
 
@@ -137,8 +137,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 (grafcetTransition.Column != newColumn || grafcetTransition.Row != newRow) && //Check if step must bu moved or not
                 newRow >= 0 && //Check position validation
                 newColumn >= 0 &&
-                newRow < 32 &&
-                newColumn < 32 && 
+                newRow < GrafcetConstants.MaxGrafcetRow &&
+                newColumn < GrafcetConstants.MaxGrafcetColumn && 
                 !Pou.Elements.OfType<GrafcetTransition>().Any(s=>s.Row == newRow && s.Column == newColumn); //Check if the cell is free
           }
 

@@ -155,7 +155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         public bool DeleteColumnCommandCanExecute(int currentRow, int currentColumn)
         {
             // Rows and columns are limited to 0 to 31.
-            bool canExecute = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < 32 && currentColumn >= 0 && currentColumn < 32;
+            bool canExecute = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < GrafcetConstants.MaxGrafcetRow && currentColumn >= 0 && currentColumn < GrafcetConstants.MaxGrafcetColumn;
 
             if (!canExecute)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonResources;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.Grafcet;
 
@@ -88,7 +89,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             // Row and column must each lie in 0..31, the bounds of the 32×32 grid, and editing
             // must be allowed by the application context.
-            bool canExecute = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < 32 && currentColumn >= 0 && currentColumn < 32;
+            bool canExecute = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < GrafcetConstants.MaxGrafcetRow && currentColumn >= 0 && currentColumn < GrafcetConstants.MaxGrafcetColumn;
             return canExecute && CanInsertRow();
         }
         private bool CanInsertRow()
@@ -154,7 +155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns> true if a cell can be inserted at the given position</returns>
         public bool InsertCellCommandCanExecute(int currentRow, int currentColumn)
         {
-            bool canExecute = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < 32 && currentColumn >= 0 && currentColumn < 32;
+            bool canExecute = ApplicationContext.CanEditConfiguration && currentRow >= 0 && currentRow < GrafcetConstants.MaxGrafcetRow && currentColumn >= 0 && currentColumn < GrafcetConstants.MaxGrafcetColumn;
             // A cell insertion is offered when either a whole row can be shifted or the narrower
             // cell shift fits; the row check is tried first.
             return canExecute && (CanInsertRow() || CanInsertCell(currentRow, currentColumn));
@@ -220,7 +221,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         foreach (GrafcetNodeStep step in impactedElements.OfType<GrafcetNodeStep>().Where(el => el.Row == (i)).ToList())
                         {
                             int newStepPosition = step.Row + 1;
-                            if (newStepPosition >= 32)
+                            if (newStepPosition >= GrafcetConstants.MaxGrafcetRow)
                             {
                                 return false;
                             }
