@@ -41,7 +41,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 CallStartDrawAction(item);
                 // The element list is captured before and after the shift, so the whole move is
                 // recorded as one undoable change.
-                GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), ((EntityId)this.Pou).Id, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesDeleteColumn);
+                GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesDeleteColumn);
                 // Shifting runs upward from the column after the deleted one, so each element
                 // moves left by exactly one. Example: deleting column 2 with content up to column
                 // 5 moves columns 3, 4 and 5 to 2, 3 and 4. If the loop started at currentColumn,
@@ -60,7 +60,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     }
                 }
                 
-                GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), ((EntityId)this.Pou).Id);
+                GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
                 CallEndDrawAction(item, false);
 
             }
@@ -108,7 +108,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 				var item = new GrafcetNodeStep(-1, -1, -1);
 				CallStartDrawAction(item);
-				GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), ((EntityId)this.Pou).Id, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesDeleteRow);
+				GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesDeleteRow);
 				// Rows are walked downward from the row under the deleted one, and each row moves
 				// up by one. Example: deleting row 4 with content down to row 7 moves rows 5, 6
 				// and 7 to 4, 5 and 6.
@@ -125,7 +125,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 						transition.Row -= 1;
 					}
 				}
-				GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), ((EntityId)this.Pou).Id);
+				GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
 				CallEndDrawAction(item, false);
 			}
 		}
@@ -141,7 +141,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			{
 				var item = new GrafcetNodeStep(-1, -1, -1);
 				CallStartDrawAction(item);
-				GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), ((EntityId)this.Pou).Id,
+				GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id,
 					JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesInsertStepAbove);
 
 				var selectedStep = this.AttachedGrafcetView.GetSelectedElements().First() as GrafcetNodeStep;
@@ -181,7 +181,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				selectedStep.From = null;
 
 				AddLinkStep(newStep, selectedStep);
-				GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), ((EntityId)this.Pou).Id);
+				GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
 				CallEndDrawAction(item, false);
 			}
 		}

@@ -107,8 +107,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                     {
                                         // Then it is a paste link operation...
                                         var output = multiOutput.To.First();
-                                        SetOrReplaceFrom(output, (IGrafcetElement)singleInput.From, element);
-                                        SetOrReplaceTo((IGrafcetElement)singleInput.From, output);
+                                        SetOrReplaceFrom(output, singleInput.From, element);
+                                        SetOrReplaceTo(singleInput.From, output);
                                         multiOutput.To.Remove(output);
                                         singleInput.From = null;
                                         isAddElement = false;
@@ -128,7 +128,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                         // Then it is a paste link operation...
                                         var inPut = multiInput.From.First();
                                         SetOrReplaceTo(inPut, singleOutput.To, element);
-                                        SetOrReplaceFrom((IGrafcetElement)singleOutput.To, inPut);
+                                        SetOrReplaceFrom(singleOutput.To, inPut);
                                         multiInput.From.Remove(inPut);
                                         singleOutput.To = null;
                                         isAddElement = false;
@@ -191,13 +191,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                 if (replacedElement.From != null)
                                 {
                                     var fromElement = allElementsClone.FirstOrDefault(e => e.Id == replacedElement.From.Id);
-                                    SetOrReplaceTo(fromElement, (IGrafcetElement)null, replacedElement);
+                                    SetOrReplaceTo(fromElement, null, replacedElement);
                                     replacedElement.From = null;
                                 }
                                 if (replacedElement.To != null)
                                 {
                                     var toElement = allElementsClone.FirstOrDefault(e => e.Id == replacedElement.To.Id);
-                                    SetOrReplaceFrom(toElement, (IGrafcetElement)null, replacedElement);
+                                    SetOrReplaceFrom(toElement, null, replacedElement);
                                     replacedElement.To = null;
                                 }
                                 allElementsClone.Remove(replacedElement);
