@@ -133,10 +133,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         #region CopyTransitionRungContentCommand
         public bool CopyTransitionRungContentCommandCanExecute()
         {
-            bool enable = ApplicationContext.CanEditConfiguration && AttachedGrafcetView != null
+            return ApplicationContext.CanEditConfiguration && AttachedGrafcetView != null
                 && AttachedGrafcetView.GetSelectedElements().Count() == 1
                 && AttachedGrafcetView.GetSelectedElements().All(e => e is GrafcetTransition);
-            return enable;
         }
 
         public void CopyTransitionRungContentCommandExecute()

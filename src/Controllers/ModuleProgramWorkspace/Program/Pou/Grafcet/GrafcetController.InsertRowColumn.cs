@@ -204,8 +204,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     // scan stops at row 6 and rowMax becomes 5, since row 6 is already a gap.
                     for (int i = currentRow + 1; i <= rowMax; ++i)
                     {
-                        List<GrafcetNodeStep> grafcetSteps = stepLst;
-                        if (grafcetSteps.All(s => s.Row != i))
+                        if (stepLst.All(s => s.Row != i))
                         {
                             rowMax = i - 1;
                             break;

@@ -53,10 +53,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
 
                 case GrafcetElementType.Transition:
-                    GrafcetTransition transition;
-                    transition = (GrafcetTransition)grafcetElement;
                     // A transition that lost one of its links is removed.
-                    RemoveTransition(transition);
+                    RemoveTransition((GrafcetTransition)grafcetElement);
                     break;
                 case GrafcetElementType.Divergence:
                 case GrafcetElementType.DivergenceSelectBranch:

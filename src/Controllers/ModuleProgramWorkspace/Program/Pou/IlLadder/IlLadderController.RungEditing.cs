@@ -254,8 +254,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					return true;
 				}
 				IEnumerable<IlLadderIndexRelations> relations = ServiceLocator.Current.GetInstance<ILoopsAndConditionsIndexService>().GetRelations(rungController2.Entity);
-				bool flag = relations.Any((IlLadderIndexRelations l) => l.InstructionType == InstructionType.For);
-				return flag;
+				return relations.Any((IlLadderIndexRelations l) => l.InstructionType == InstructionType.For);
 			}
 			return false;
 		}
