@@ -21,24 +21,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             {
                 var steps = Pou.Elements.OfType<GrafcetNodeStep>().Where(s => s.Column >= currentColumn).ToList();
                 var transitions = Pou.Elements.OfType<GrafcetTransition>().Where(s => s.Column >= currentColumn).ToList();
-                var maxRows = 0;
+                var maxColumn = 0;
 
                 if (steps.Any())
                 {
-                    // Although named maxRows, this holds the highest column in use at or right of
+                    // This holds the highest column in use at or right of
                     // currentColumn. It stays 0 when nothing lies there, and the shift loop then
                     // runs until the counter wraps, so this path relies on the can-execute check.
-                    maxRows = steps.Select(s => s.Column).Max();
+                    maxColumn = steps.Select(s => s.Column).Max();
                 }
                 if (transitions.Any())
                 {
-                    maxRows = Math.Max(maxRows, transitions.Select(s => s.Column).Max());
+                    maxColumn = Math.Max(maxColumn, transitions.Select(s => s.Column).Max());
                 }
 
                 // This placeholder step with -1 indices brackets the redraw. It is never added to
                 // the diagram.
-                var item = new GrafcetNodeStep(-1, -1, -1);
-                CallStartDrawAction(item);
+                var drawStep = new GrafcetNodeStep(-1, -1, -1);
+                CallStartDrawAction(drawStep);
                 // The element list is captured before and after the shift, so the whole move is
                 // recorded as one undoable change.
                 GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesDeleteColumn);
@@ -46,7 +46,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // moves left by exactly one. Example: deleting column 2 with content up to column
                 // 5 moves columns 3, 4 and 5 to 2, 3 and 4. If the loop started at currentColumn,
                 // that column's content would also shift and collide with the column before it.
-                for (int i = currentColumn + 1; i != maxRows + 1; i++)
+                for (int i = currentColumn + 1; i != maxColumn + 1; i++)
                 {
                     var movingSteps = this.Pou.Elements.OfType<GrafcetNodeStep>().Where(s => s.Column == i).ToList();
                     foreach (var step in movingSteps)
@@ -61,7 +61,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
                 
                 GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
-                CallEndDrawAction(item, false);
+                CallEndDrawAction(drawStep, false);
 
             }
 		}
@@ -106,8 +106,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					maxRows = Math.Max(maxRows, transitions.Select(s => s.Row).Max());
 				}
 
-				var item = new GrafcetNodeStep(-1, -1, -1);
-				CallStartDrawAction(item);
+				var drawStep = new GrafcetNodeStep(-1, -1, -1);
+				CallStartDrawAction(drawStep);
 				GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id, JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesDeleteRow);
 				// Rows are walked downward from the row under the deleted one, and each row moves
 				// up by one. Example: deleting row 4 with content down to row 7 moves rows 5, 6
@@ -126,7 +126,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					}
 				}
 				GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
-				CallEndDrawAction(item, false);
+				CallEndDrawAction(drawStep, false);
 			}
 		}
 
@@ -139,8 +139,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		{
 			if (InsertStepAboveCommandCanExecute())
 			{
-				var item = new GrafcetNodeStep(-1, -1, -1);
-				CallStartDrawAction(item);
+				var drawStep = new GrafcetNodeStep(-1, -1, -1);
+				CallStartDrawAction(drawStep);
 				GrafcetControllerChanges.BeginGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id,
 					JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.GrafcetControllerChangesInsertStepAbove);
 
@@ -182,7 +182,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 				AddLinkStep(newStep, selectedStep);
 				GrafcetControllerChanges.EndGrafcetTransaction(this.Pou.Elements.ToList(), this.Pou.Id);
-				CallEndDrawAction(item, false);
+				CallEndDrawAction(drawStep, false);
 			}
 		}
 
@@ -193,11 +193,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			{
 				return false;
 			}
-			var item = this.AttachedGrafcetView.GetSelectedElements().First() as GrafcetNodeStep;
+			var selectedStep = this.AttachedGrafcetView.GetSelectedElements().First() as GrafcetNodeStep;
 			// Insertion also needs a free step number, a single selected step (not a transition),
 			// and room to open a cell at its position.
-			return GrafcetHelper.GetFirstAvailableStep(null).HasValue && item != null
-				   && InsertCellCommandCanExecute(item.Row, item.Column);
+			return GrafcetHelper.GetFirstAvailableStep(null).HasValue && selectedStep != null
+				   && InsertCellCommandCanExecute(selectedStep.Row, selectedStep.Column);
 		}
 
 		public bool InsertStepBellowCommandCanExecute()

@@ -226,9 +226,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 }
 
                 StepPouController stepController = CreateController(grafcetNodeStep, true, false, true);
-                foreach (var rController in stepController.Rungs)
+                foreach (var rungController in stepController.Rungs)
                 {
-                    rController.UpdatePositionInPou();
+                    rungController.UpdatePositionInPou();
                 }
 
                 CallStartDrawAction(grafcetNodeStep);

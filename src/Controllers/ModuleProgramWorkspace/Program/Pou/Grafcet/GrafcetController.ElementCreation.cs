@@ -242,16 +242,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 		{
 			IProgramWorkspaceController workspaceController = ServiceLocator.Current.GetInstance<IProgramWorkspaceController>();
 
-			GrafcetNodeStep s = grafcetElement as GrafcetNodeStep;
-			if (s != null)
+			GrafcetNodeStep step = grafcetElement as GrafcetNodeStep;
+			if (step != null)
 			{
-				s.StepIlLadderPou.ColumnCount = UserDataHelper.RetrieveLadderColumnCount();
+				step.StepIlLadderPou.ColumnCount = UserDataHelper.RetrieveLadderColumnCount();
 
-				s.StepIlLadderPou.UpdateRungIndexes();
+				step.StepIlLadderPou.UpdateRungIndexes();
 
 				// The cast to StepPouController applies to transitions as well. Both element kinds
 				// are handled by a StepPouController.
-				var controller = (StepPouController)PouController.Create(PouType.Step, s.StepIlLadderPou, this, usedInReport);
+				var controller = (StepPouController)PouController.Create(PouType.Step, step.StepIlLadderPou, this, usedInReport);
 				controller.AttachedView = workspaceController.AttachedView;
 
 				this._grafcetElementControllers.Add(controller);
@@ -263,18 +263,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					controller.DisplayComments = true;
 				}
 
-				int column = ProgramWorkspaceController.FindIlLadderPouMaxColumn(s.StepIlLadderPou);
+				int column = ProgramWorkspaceController.FindIlLadderPouMaxColumn(step.StepIlLadderPou);
 				ProgramWorkspaceController.UpdateIlLadderPouMaxColumn(controller, column);
 
 				return controller;
 			}
 
-			GrafcetTransition t = grafcetElement as GrafcetTransition;
-			if (t != null)
+			GrafcetTransition transition = grafcetElement as GrafcetTransition;
+			if (transition != null)
 			{
-				t.TransitionPou.ColumnCount = UserDataHelper.RetrieveLadderColumnCount();
+				transition.TransitionPou.ColumnCount = UserDataHelper.RetrieveLadderColumnCount();
 
-				var controller = (StepPouController)PouController.Create(PouType.Transition, t.TransitionPou, this, usedInReport);
+				var controller = (StepPouController)PouController.Create(PouType.Transition, transition.TransitionPou, this, usedInReport);
 				controller.AttachedView = workspaceController.AttachedView;
 				controller.IsTransitionPou = true;
 
@@ -324,7 +324,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					controller.DisplayComments = true;
 				}
 
-				int column = ProgramWorkspaceController.FindIlLadderPouMaxColumn(t.TransitionPou);
+				int column = ProgramWorkspaceController.FindIlLadderPouMaxColumn(transition.TransitionPou);
 				ProgramWorkspaceController.UpdateIlLadderPouMaxColumn(controller, column);
 
 				return controller;

@@ -140,17 +140,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     // The new fork goes after the last operator below the transition, or directly
                     // after the transition when none exist. The cast throws if that operator has
                     // more than one output.
-                    IGrafcetSingleOutputElement oldStep = (IGrafcetSingleOutputElement)operators.LastOrDefault() ?? transition;
+                    IGrafcetSingleOutputElement forkPredecessor = (IGrafcetSingleOutputElement)operators.LastOrDefault() ?? transition;
                     and = new GrafcetAndFork();
                     Pou.Elements.Add(and);
 
                     // The fork takes over the existing downstream element, which the cast requires
                     // to be a GrafcetNodeStep.
-                    and.To.Add(oldStep.To);
-                    ((GrafcetNodeStep)oldStep.To).From = and;
+                    and.To.Add(forkPredecessor.To);
+                    ((GrafcetNodeStep)forkPredecessor.To).From = and;
 
-                    oldStep.To = and;
-                    and.From = oldStep;
+                    forkPredecessor.To = and;
+                    and.From = forkPredecessor;
                 }
 
                 // A step with no incoming link is attached directly as a parallel branch of the

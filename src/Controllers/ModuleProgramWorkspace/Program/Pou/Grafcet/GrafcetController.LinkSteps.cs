@@ -53,16 +53,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 GrafcetTransition newTransition = null;
 
                 // This flag is true when the source has no outgoing link. The next flag is true
-                // when the destination has no incoming link. Read both by their code, not their
-                // names.
-                bool isSourceHaveSucessor = source.To == null;
-                bool isDestinationHavePredecessor = destination.From == null;
+                // when the destination has no incoming link.
+                bool sourceHasNoSuccessor = source.To == null;
+                bool destinationHasNoPredecessor = destination.From == null;
 
                 // Case 1 : both element are free without any link
                 // [  source  ]
                 //
                 // [destination]
-                if (isSourceHaveSucessor && isDestinationHavePredecessor)
+                if (sourceHasNoSuccessor && destinationHasNoPredecessor)
                 {
                     // The transition sits under the source column when the destination is not
                     // lower, and under the destination column otherwise.
@@ -90,7 +89,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // 
                 // [ operator ]
                 // [destination] 
-                else if (!isSourceHaveSucessor)
+                else if (!sourceHasNoSuccessor)
                 {
                     IList<IGrafcetElement> operatorsLinkedTo = source.GetOperatorsLinkedTo();
                     // An existing OR fork below the source is reused, so a new branch is added
@@ -99,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     newTransition = CreateTransition(source.Row, destination.Column);
                     CreateController(newTransition, true, false,true);
                     Pou.Elements.Add(newTransition);
-                    if (isDestinationHavePredecessor)
+                    if (destinationHasNoPredecessor)
                     {
                         newTransition.To = destination;
                     }
@@ -112,7 +111,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         Pou.Elements.Add(orFork);
                         newTransition.From = orFork;
 
-                        if (isDestinationHavePredecessor)
+                        if (destinationHasNoPredecessor)
                         {
                             destination.From = newTransition;
                         }
@@ -132,7 +131,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         newTransition.From = lastOrPredecessor;
 
-                        if (isDestinationHavePredecessor)
+                        if (destinationHasNoPredecessor)
                         {
                             destination.From = newTransition;
                         }
@@ -153,14 +152,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 // [transition]
                 // [ operator ]
                 // [destination]
-                if (!isDestinationHavePredecessor)
+                if (!destinationHasNoPredecessor)
                 {
                     IList<IGrafcetElement> operatorsLinkedFrom = destination.GetOperatorsLinkedFrom();
 
                     GrafcetOrJunction firstOrSuccessor = operatorsLinkedFrom.OfType<GrafcetOrJunction>().FirstOrDefault();
 
                     // If from was null, it's avoid simple link case already done
-                    if(isSourceHaveSucessor)
+                    if(sourceHasNoSuccessor)
                     {
                         newTransition = CreateTransition(source.Row, source.Column);
                         newTransition.From = source;

@@ -37,9 +37,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         // Every pasted element is shifted by the same offset, so the layout is
                         // kept. For example, an anchor at (2,1) pasted at (5,3) gives a delta of
                         // (+3,+2).
-                        var firstCutStep = pastedSteps.OrderBy(e => e.Row).ThenBy(e => e.Column).First();
-                        var deltaRow = row - firstCutStep.Row;
-                        var deltaColumn = column - firstCutStep.Column;
+                        var anchorStep = pastedSteps.OrderBy(e => e.Row).ThenBy(e => e.Column).First();
+                        var deltaRow = row - anchorStep.Row;
+                        var deltaColumn = column - anchorStep.Column;
 
                         // The current elements are deep-copied by a binary serialize and
                         // deserialize round trip. Edits are made on this copy and applied in one
@@ -126,10 +126,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                     if (multiInput.From.Count == 1)
                                     {
                                         // Then it is a paste link operation...
-                                        var inPut = multiInput.From.First();
-                                        SetOrReplaceTo(inPut, singleOutput.To, element);
-                                        SetOrReplaceFrom(singleOutput.To, inPut);
-                                        multiInput.From.Remove(inPut);
+                                        var input = multiInput.From.First();
+                                        SetOrReplaceTo(input, singleOutput.To, element);
+                                        SetOrReplaceFrom(singleOutput.To, input);
+                                        multiInput.From.Remove(input);
                                         singleOutput.To = null;
                                         isAddElement = false;
                                     }
