@@ -75,11 +75,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				// Starts non-null so that an empty clipboard list still selects a controller
 				// looked up by this fresh entity's id.
 				RungEntity rungEntity = new RungEntity();
-				foreach (RungEntity rung2 in rungCopyPaste.Rungs)
+				foreach (RungEntity clipboardRung in rungCopyPaste.Rungs)
 				{
 					// A null result stops the loop, leaving the rungs pasted so far in place. The
 					// final selection is then skipped because rungEntity is null.
-					rungEntity = PasteRung(rung2, index);
+					rungEntity = PasteRung(clipboardRung, index);
 					if (rungEntity == null)
 					{
 						break;
@@ -204,8 +204,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 		private bool DeleteRungOnlineCanExecute(RungController rungController)
 		{
-			bool flag = false;
-			bool flag2 = true;
+			bool secondRungBlocksDeletion = false;
+			bool isRungDeletable = true;
 			// Only the first rung has extra limits. In a FunctionBlock it can never be deleted
 			// online, and in Program, ActionProgram or TransitionProgram it needs at least one
 			// other rung.
@@ -219,25 +219,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 				case PouType.TransitionProgram:
 					// The first rung is also blocked when the second rung would become first while
 					// carrying a label or a For relation.
-					flag = DoesSecondRungDefineLabel(rungController);
+					secondRungBlocksDeletion = DoesSecondRungDefineLabel(rungController);
 					break;
 				}
 				switch (_pouType)
 				{
 				case PouType.Function:
-					flag2 = true;
+					isRungDeletable = true;
 					break;
 				case PouType.FunctionBlock:
-					flag2 = false;
+					isRungDeletable = false;
 					break;
 				case PouType.Program:
 				case PouType.ActionProgram:
 				case PouType.TransitionProgram:
-					flag2 = (Rungs.Count > 1);
+					isRungDeletable = (Rungs.Count > 1);
 					break;
 				}
 			}
-			if (Supports.SupportsAddDeleteRungOnline(CurrentProject.ManagementLevel) && flag2 && !flag && rungController.CanEditRung && string.IsNullOrEmpty(rungController.Label))
+			if (Supports.SupportsAddDeleteRungOnline(CurrentProject.ManagementLevel) && isRungDeletable && !secondRungBlocksDeletion && rungController.CanEditRung && string.IsNullOrEmpty(rungController.Label))
 			{
 				return rungController.IsLadderSelected;
 			}
@@ -246,14 +246,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
 		private bool DoesSecondRungDefineLabel(RungController rungController)
 		{
-			RungController rungController2 = Rungs.FirstOrDefault((RungController r) => r.Entity.RungIndex == 1);
-			if (rungController2 != null)
+			RungController secondRung = Rungs.FirstOrDefault((RungController r) => r.Entity.RungIndex == 1);
+			if (secondRung != null)
 			{
-				if (!string.IsNullOrEmpty(rungController2.Label))
+				if (!string.IsNullOrEmpty(secondRung.Label))
 				{
 					return true;
 				}
-				IEnumerable<IlLadderIndexRelations> relations = ServiceLocator.Current.GetInstance<ILoopsAndConditionsIndexService>().GetRelations(rungController2.Entity);
+				IEnumerable<IlLadderIndexRelations> relations = ServiceLocator.Current.GetInstance<ILoopsAndConditionsIndexService>().GetRelations(secondRung.Entity);
 				return relations.Any((IlLadderIndexRelations l) => l.InstructionType == InstructionType.For);
 			}
 			return false;
@@ -389,9 +389,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 			{
 				SelectRung(_rungControllers.FirstOrDefault((RungController r) => r.Entity.Id.Equals(rung.Id)), false, true);
 			}
-			foreach (RungController rungController2 in _rungControllers)
+			foreach (RungController controller in _rungControllers)
 			{
-				rungController2.UpdatePositionInPou();
+				controller.UpdatePositionInPou();
 			}
 			_programValidationService.ValidationProgram(ValidationTypes.LabelOrSubroutine | ValidationTypes.PouAndRung);
 		}
