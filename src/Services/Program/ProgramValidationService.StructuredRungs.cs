@@ -50,8 +50,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             // model counts as placed. These non-floating relations span all POUs and are used for
             // index uniqueness and for the label count.
             var loopsAndConditionsNotComments = loopsAndConditionsRelation.Where(relation => relation.LadderLoopOrConditionsViewModel == null || !relation.LadderLoopOrConditionsViewModel.IsFloating);
-            bool found;
-            IlLadderIndexRelations loopCondRelation, ifRelation, elseRelation, endifRelation, forRelation, endforRelation, firstCommonRelation, secondCommonRelation, thirdCommonRelation;
+            bool reported;
+            IlLadderIndexRelations loopCondRelation, ifRelation, endifRelation, forRelation, endforRelation, structureIf, structureThen, structureEndIf;
             string messageErrorText;
             foreach (IlLadderPouControllerIndexRelations pouRelation in pouRelations)
             {
@@ -66,8 +66,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 // These lists hold the indexes already reported in the per-element pass. The
                 // cross-rung order checks below skip them, so one broken structure is not reported
                 // twice.
-                var nonFloating = new List<int>();
-		        var forNonFloating = new List<int>();
+                var reportedIfIndexes = new List<int>();
+		        var reportedForIndexes = new List<int>();
                 foreach (var rungRelation in rungRelations)
                 {
                     var rungController = rungRelation.RungController;
@@ -96,14 +96,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     foreach (var loopCondRelationByRung in loopAndConditions)
                     {
                         loopCondRelation = loopCondRelationByRung;
-                        found = false;
+                        reported = false;
 
                         // Check unicity of index for all elements except "Then"
                         if (loopCondRelation.InstructionType != InstructionType.Then)
                         {
                             if (loopsAndConditionsNotComments.Any(rel => rel != loopCondRelation && rel.InstructionType == loopCondRelation.InstructionType && rel.Index == loopCondRelation.Index))
                             {
-                                found = AddLoopConditionMessage(loopCondRelation, rungController, LocalizationResources.LoopCondIndexUnicityError);
+                                reported = AddLoopConditionMessage(loopCondRelation, rungController, LocalizationResources.LoopCondIndexUnicityError);
                             }
                         }
 
@@ -113,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                 endifRelation = loopCondRelationsByPou.FirstOrDefault(rel => rel.InstructionType == InstructionType.EndIf && rel.Index == loopCondRelation.Index);
                                 if (endifRelation == null)
                                 {
-                                    found = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "ENDIF" + loopCondRelation.Index));
+                                    reported = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "ENDIF" + loopCondRelation.Index));
                                 }
                                 break;
                             case InstructionType.Else:
@@ -121,30 +121,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                 endifRelation = loopCondRelationsByPou.FirstOrDefault(rel => rel.InstructionType == InstructionType.EndIf && rel.Index == loopCondRelation.Index);
                                 if (ifRelation == null || endifRelation == null)
                                 {
-                                    found = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, String.Join(" and/or ", new[] { "IF" + loopCondRelation.Index, "ENDIF" + loopCondRelation.Index })));
+                                    reported = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, String.Join(" and/or ", new[] { "IF" + loopCondRelation.Index, "ENDIF" + loopCondRelation.Index })));
                                 }
                                 break;
                             case InstructionType.EndIf:
-                                // This looks up the IF with the same index even though the
-                                // variable is named elseRelation.
-                                elseRelation = loopCondRelationsByPou.FirstOrDefault(rel => rel.InstructionType == InstructionType.If && rel.Index == loopCondRelation.Index);
-                                if (elseRelation == null)
+                                ifRelation = loopCondRelationsByPou.FirstOrDefault(rel => rel.InstructionType == InstructionType.If && rel.Index == loopCondRelation.Index);
+                                if (ifRelation == null)
                                 {
-                                    found = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "IF" + loopCondRelation.Index));
+                                    reported = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "IF" + loopCondRelation.Index));
                                 }
                                 break;
                             case InstructionType.For:
                                 endforRelation = loopCondRelationsByPou.FirstOrDefault(rel => rel.InstructionType == InstructionType.EndFor && rel.Index == loopCondRelation.Index);
                                 if (endforRelation == null)
                                 {
-                                    found = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "ENDFOR" + loopCondRelation.Index));
+                                    reported = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "ENDFOR" + loopCondRelation.Index));
                                 }
                                 break;
                             case InstructionType.EndFor:
                                 forRelation = loopCondRelationsByPou.FirstOrDefault(rel => rel.InstructionType == InstructionType.For && rel.Index == loopCondRelation.Index);
                                 if (forRelation == null)
                                 {
-                                    found = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "FOR" + loopCondRelation.Index));
+                                    reported = AddLoopConditionMessage(loopCondRelation, rungController, string.Format(LocalizationResources.MissingLoopCondElement, "FOR" + loopCondRelation.Index));
                                 }
                                 break;
                         }
@@ -170,7 +168,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                     if (lastOpenIfOrFor.InstructionType == InstructionType.If && lastOpenIfOrFor.Index != loopCondRelation.Index)
                                     {
                                         messageErrorText = string.Format(LocalizationResources.InvalidNestedLoopCond, "ENDIF" + lastOpenIfOrFor.Index, "ELSE" + loopCondRelation.Index);
-                                        found = AddLoopConditionMessage(loopCondRelation, rungController, messageErrorText);
+                                        reported = AddLoopConditionMessage(loopCondRelation, rungController, messageErrorText);
                                     }
                                 }
                                 else if ((loopCondRelation.InstructionType == InstructionType.EndIf && lastOpenIfOrFor.InstructionType == InstructionType.If && lastOpenIfOrFor.Index == loopCondRelation.Index) ||
@@ -183,7 +181,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                     // Example: with IF1 then FOR2 open, ENDIF1 reports that
                                     // ENDFOR2 was expected before ENDIF1.
                                     messageErrorText = string.Format(LocalizationResources.InvalidNestedLoopCond, (lastOpenIfOrFor.InstructionType == InstructionType.If ? "ENDIF" : "ENDFOR") + lastOpenIfOrFor.Index, (loopCondRelation.InstructionType == InstructionType.EndIf ? "ENDIF" : "ENDFOR") + loopCondRelation.Index);
-                                    found = AddLoopConditionMessage(loopCondRelation, rungController, messageErrorText);
+                                    reported = AddLoopConditionMessage(loopCondRelation, rungController, messageErrorText);
                                 }
                             }
                         }
@@ -191,18 +189,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
                         // Any error on an element marks its whole index as already reported, with
                         // separate lists for IF-type and FOR-type structures.
-                        if (found)
+                        if (reported)
                         {
                             if (loopCondRelation.IsIfThenElseEndifStructure)
                             {
-                                if (!nonFloating.Contains(loopCondRelation.Index))
+                                if (!reportedIfIndexes.Contains(loopCondRelation.Index))
                                 {
-                                    nonFloating.Add(loopCondRelation.Index);
+                                    reportedIfIndexes.Add(loopCondRelation.Index);
                                 }
                             }
-                            else if (loopCondRelation.IsForEndforStructure && !forNonFloating.Contains(loopCondRelation.Index))
+                            else if (loopCondRelation.IsForEndforStructure && !reportedForIndexes.Contains(loopCondRelation.Index))
                             {
-                                forNonFloating.Add(loopCondRelation.Index);
+                                reportedForIndexes.Add(loopCondRelation.Index);
                             }
                         }
                     }
@@ -210,7 +208,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
                 // check for each if if structure is correct with different rungs
                 #region if then else endif structure path
-                var allIf = loopCondRelationsByPou.Where(l => l.IsIfThenElseEndifStructure).Select(l => l.Index).Except(nonFloating).OrderBy(i => i);
+                var allIf = loopCondRelationsByPou.Where(l => l.IsIfThenElseEndifStructure).Select(l => l.Index).Except(reportedIfIndexes).OrderBy(i => i);
                 foreach (var index in allIf)
                 {
                     var ifelem = loopCondRelationsByPou.Where(l => l.Index == index && l.InstructionType == InstructionType.If);
@@ -222,39 +220,39 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     // and at most one ELSE. Other counts get no order message here.
                     if (ifelem.Count() == 1 && thenelem.Count() == 1 && endifelem.Count() == 1 && elseelem.Count() <= 1) // check that we have one if, one then and one endif and zero or one else in the structure
                     {
-                        firstCommonRelation = ifelem.Single();
-                        secondCommonRelation = thenelem.Single();
-                        thirdCommonRelation = endifelem.Single();
-                        var fourthCommonRelation = elseelem.SingleOrDefault();
+                        structureIf = ifelem.Single();
+                        structureThen = thenelem.Single();
+                        structureEndIf = endifelem.Single();
+                        var structureElse = elseelem.SingleOrDefault();
                         // The > operator on relations gives the placement order used for these
                         // messages. The required order is IF, THEN, ELSE, ENDIF, or IF, THEN,
                         // ENDIF when there is no ELSE. Each pair that breaks it is reported on the
                         // later-required element's parent rung.
-                        if (firstCommonRelation > secondCommonRelation)
+                        if (structureIf > structureThen)
                         {
-                            loopCondRelation = secondCommonRelation;
-                            messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), firstCommonRelation.ToString());
+                            loopCondRelation = structureThen;
+                            messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), structureIf.ToString());
                             AddLoopConditionMessage(loopCondRelation, loopCondRelation.LadderIlViewModelBase.ParentRung, messageErrorText);
                         }
-                        if (fourthCommonRelation != null)
+                        if (structureElse != null)
                         {
-                            if (secondCommonRelation > fourthCommonRelation)
+                            if (structureThen > structureElse)
                             {
-                                loopCondRelation = fourthCommonRelation;
-                                messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), secondCommonRelation.ToString());
+                                loopCondRelation = structureElse;
+                                messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), structureThen.ToString());
                                 AddLoopConditionMessage(loopCondRelation, loopCondRelation.LadderIlViewModelBase.ParentRung, messageErrorText);
                             }
-                            if (fourthCommonRelation > thirdCommonRelation)
+                            if (structureElse > structureEndIf)
                             {
-                                loopCondRelation = thirdCommonRelation;
-                                messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), fourthCommonRelation.ToString());
+                                loopCondRelation = structureEndIf;
+                                messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), structureElse.ToString());
                                 AddLoopConditionMessage(loopCondRelation, loopCondRelation.LadderIlViewModelBase.ParentRung, messageErrorText);
                             }
                         }
-                        else if (secondCommonRelation > thirdCommonRelation)
+                        else if (structureThen > structureEndIf)
                         {
-                            loopCondRelation = thirdCommonRelation;
-                            messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), secondCommonRelation.ToString());
+                            loopCondRelation = structureEndIf;
+                            messageErrorText = string.Format("{0} must be placed after {1}", loopCondRelation.ToString(), structureThen.ToString());
                             AddLoopConditionMessage(loopCondRelation, loopCondRelation.LadderIlViewModelBase.ParentRung, messageErrorText);
                         }
                     }
@@ -263,12 +261,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
 
                 // check for each for if structure is correct with different rungs
                 #region for endfor structure path
-                var allFor = loopCondRelationsByPou.Where(l => l.IsForEndforStructure).Select(l => l.Index).Except(forNonFloating).OrderBy(i => i);
+                var allFor = loopCondRelationsByPou.Where(l => l.IsForEndforStructure).Select(l => l.Index).Except(reportedForIndexes).OrderBy(i => i);
                 foreach(var index in allFor)
                 {
                     // SingleOrDefault throws if this POU holds two FORs or two ENDFORs with one
                     // index. Such duplicates are already flagged in the per-element pass, which
-                    // puts the index in forNonFloating before this query runs.
+                    // puts the index in reportedForIndexes before this query runs.
                     forRelation = loopCondRelationsByPou.SingleOrDefault(l => l.Index == index && l.InstructionType == InstructionType.For);
                     endforRelation = loopCondRelationsByPou.SingleOrDefault(l => l.Index == index && l.InstructionType == InstructionType.EndFor);
                     if(forRelation != null && endforRelation != null && forRelation > endforRelation)
