@@ -395,7 +395,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 
                     // At most 11 MPS may be open at once. This check runs on every line while the
                     // depth is too high, so the rung message can appear more than once.
-                    if (stackCount > 11)
+                    if (stackCount > InstructionConstants.NestedStackLimitation)
                     {
                         debugMessages.Add(new DebugMessageViewModelBase(LocalizationResources.MaximumNestedStackCountExceeded, -1, MessageLevel.Error, MessageSource.InstructionsList, true, true, false));
                     }

@@ -8,10 +8,12 @@ using Microsoft.Practices.ServiceLocation;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.IL;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.Grafcet;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.ConversionResult;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation;
 using JaldeMex.Automation.SoMachineBasic.Business.Resources;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore;
 using JaldeMex.Automation.SoMachineBasic.Entities;
@@ -196,7 +198,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
             // The rung is first tried at a fixed width of 30 columns, then at the POU's own column
             // count. The second attempt runs only if the first succeeds or needs just an extra
             // column that the caller allows.
-            var firstLadderConversionResult = ProgramConverter.ConvertILToLadder(il, 30, false, rung);
+            var firstLadderConversionResult = ProgramConverter.ConvertILToLadder(il, LadderConstants.ColumnCountMax, false, rung);
 
             if (firstLadderConversionResult.Success || (canAddExtraColumn && firstLadderConversionResult.NeedExtraColumn))
             {
@@ -264,7 +266,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     }
 
                     // Errors from the 30-column attempt are reported to the user.
-                    var firstConversionResult = ProgramConverter.ConvertILToLadder(il, 30, false, rung);
+                    var firstConversionResult = ProgramConverter.ConvertILToLadder(il, LadderConstants.ColumnCountMax, false, rung);
                     if (!firstConversionResult.Success)
                     {
                         debugViewModelBaseList.AddRange(firstConversionResult.Errors);
@@ -367,7 +369,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                             nestedParentheses++;
                         }
 
-                        if (nestedParentheses > 32)
+                        if (nestedParentheses > InstructionConstants.NestedParenthesisLimitation)
                         {
                             debugViewModelBaseList.Add(new DebugMessageViewModelBase(LocalizationResources.MaximumNestedParenthesesCountExceeded, null, MessageLevel.Error, MessageSource.RungConsistency, true, true));
                             break;
