@@ -599,12 +599,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser
 								// string.
 								var rightInstructions = TreatResultingStrings(new List<ComposedOperand>(lastRightInstructions) { extractResultingAddress.RightOperand });
 								var leftInstructions = TreatResultingMemoryRangeStrings(extractResultingAddress.LeftOperand, new BinaryInstruction(_instructionValidatorManager, decomposedInstructions.First(), false).LeftOperand);
-								var str = string.Format(CultureInfo.CurrentCulture, instructionFormat, ":=", leftInstructions, rightInstructions);
+								var assignment = string.Format(CultureInfo.CurrentCulture, instructionFormat, ":=", leftInstructions, rightInstructions);
 								if (hasLeftFourColumn && !isForLadder)
 								{
-									return string.Format("{0} {1}", "OPER", str);
+									return string.Format("{0} {1}", "OPER", assignment);
 								}
-								return str;
+								return assignment;
 							}
 						}
 						// Every temporary address seen is recorded so callers can tell these

@@ -116,31 +116,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
 
             if (rungString.Contains("[") && rungString.Contains("]"))
             {
-                // Decimal constants are normalised before str is cut out, so the later Replace on
+                // Decimal constants are normalised before bracketedSpan is cut out, so the later Replace on
                 // rungString looks for the same text.
                 rungString = TreatIEEE(rungString);
-                var str = rungString;
+                var bracketedSpan = rungString;
 
-                // str is narrowed to the span from the first '[' to the last ']', including any
+                // bracketedSpan is narrowed to the span from the first '[' to the last ']', including any
                 // nested brackets.
-                var openSquareBracketsIndex = str.IndexOf("[", StringComparison.Ordinal);
+                var openSquareBracketsIndex = bracketedSpan.IndexOf("[", StringComparison.Ordinal);
                 if (openSquareBracketsIndex >= 0)
                 {
-                    str = str.Remove(0, openSquareBracketsIndex);
+                    bracketedSpan = bracketedSpan.Remove(0, openSquareBracketsIndex);
                 }
 
-                var closeSquareBracketsIndex = str.LastIndexOf("]", StringComparison.Ordinal);
-                if (closeSquareBracketsIndex >= 0 && closeSquareBracketsIndex + 1 < str.Length)
+                var closeSquareBracketsIndex = bracketedSpan.LastIndexOf("]", StringComparison.Ordinal);
+                if (closeSquareBracketsIndex >= 0 && closeSquareBracketsIndex + 1 < bracketedSpan.Length)
                 {
-                    str = str.Remove(closeSquareBracketsIndex + 1, str.Length - (closeSquareBracketsIndex + 1));
+                    bracketedSpan = bracketedSpan.Remove(closeSquareBracketsIndex + 1, bracketedSpan.Length - (closeSquareBracketsIndex + 1));
                 }
 
-                var instruction = ReplaceFirstOccurrence(str, "[", "");
+                var instruction = ReplaceFirstOccurrence(bracketedSpan, "[", "");
                 instruction = ReplaceLastOccurrence(instruction, "]", "");
                 instruction = instruction.Replace('!'.ToString(CultureInfo.InvariantCulture), String.Empty);
                 instruction = instruction.Trim();
 
-                // Parentheses and commas become spaces only for the symbol scan and the parse. str
+                // Parentheses and commas become spaces only for the symbol scan and the parse. bracketedSpan
                 // keeps the original span for the later Replace.
                 instruction = instruction.Replace('(', ' ').Replace(')', ' ').Replace(',', ' ');
                 instruction = Regex.Replace(instruction, @"\s+", " ");
@@ -156,7 +156,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 // Strings are restored before parsing so the instruction sees the real literals.
                 // The key map is reapplied at the end in case keys survive in the output.
                 instruction = ConvertBackTwoCharsIntoGuid(twoCharsRet.ConvertedExpression, instruction);
-                str = ConvertBackTwoCharsIntoGuid(twoCharsRet.ConvertedExpression, str);
+                bracketedSpan = ConvertBackTwoCharsIntoGuid(twoCharsRet.ConvertedExpression, bracketedSpan);
                 rungString = ConvertBackTwoCharsIntoGuid(twoCharsRet.ConvertedExpression, rungString);
 
                 var instructionTest = new BinaryInstruction(instruction, isVariables);
@@ -165,7 +165,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 // only its decimal constants normalised.
                 if (instructionTest.IsValidBinaryInstruction || instructionTest.IsValidComparison || instructionTest.IsValidUnaryInstruction)
                 {
-                    rungString = rungString.Replace(str, FormatInstruction("[ " + instructionTest.ToString(isVariables) + " ]"));
+                    rungString = rungString.Replace(bracketedSpan, FormatInstruction("[ " + instructionTest.ToString(isVariables) + " ]"));
                 }
             }
 

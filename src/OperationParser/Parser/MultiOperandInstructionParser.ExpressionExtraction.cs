@@ -156,9 +156,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
                 {
                     if (i.EndsWith("]"))
                     {
-                        var s = i.IndexOf('[') + 1;
-                        var e = i.LastIndexOf(']') - 1;
-                        var s1 = i.Substring(s, e - s + 1);
+                        var contentStart = i.IndexOf('[') + 1;
+                        var contentEnd = i.LastIndexOf(']') - 1;
+                        var bracketContent = i.Substring(contentStart, contentEnd - contentStart + 1);
 
                         var displaySymbol = false;
                         // Only an instruction line carries a symbol-display setting; the other
@@ -169,7 +169,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser
                             displaySymbol = _instructionLineViewModel.DisplaySymbols;
                         }
 
-                        var binaryInstruction = new ProgramValidation.Models.BinaryInstruction(s1, displaySymbol);
+                        var binaryInstruction = new ProgramValidation.Models.BinaryInstruction(bracketContent, displaySymbol);
 
                         if (binaryInstruction.BinaryInstructionOperator != BinaryInstructionOperator.Sets
                         && binaryInstruction.BinaryInstructionOperator != BinaryInstructionOperator.None)

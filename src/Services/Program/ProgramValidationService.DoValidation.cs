@@ -73,12 +73,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 }
                 // The CPU comes first, then its extensions, so the CPU's counters are checked
                 // before those of any extension.
-                List<DeviceObject> list = new List<DeviceObject>
+                List<DeviceObject> devices = new List<DeviceObject>
                 {
                     this._projectContext.CurrentProject.HardwareConfiguration.Plc.Cpu
                 };
-                list.AddRange(this._projectContext.CurrentProject.HardwareConfiguration.Plc.Extensions.ToList<ModuleExtensionObject>());
-                using (List<DeviceObject>.Enumerator deviceEnumerator = list.GetEnumerator())
+                devices.AddRange(this._projectContext.CurrentProject.HardwareConfiguration.Plc.Extensions.ToList<ModuleExtensionObject>());
+                using (List<DeviceObject>.Enumerator deviceEnumerator = devices.GetEnumerator())
                 {
                     while (deviceEnumerator.MoveNext())
                     {

@@ -162,7 +162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         {
             // Operand numbering must not collide with the names already used in the pattern, so
             // parameters are named Operand3, Operand4 and so on.
-            int num = 3;  // Operand1 and Operand2 are already used and start at number 3 for parameters.
+            int operandNumber = 3;  // Operand1 and Operand2 are already used and start at number 3 for parameters.
             // Params is re-enumerated on every iteration; with n parameters this walks the
             // sequence roughly n squared times, which is harmless for short lists.
             for (int i = 0; i < Params.Count(); i++)
@@ -179,8 +179,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
 
                 // Parameters are ReadWrite, so the call accepts both readable and writable objects
                 // as arguments.
-                AddPart(Operand + num, GetObjectTypeFormCompiledType(param), ObjectAccessType.ReadWrite);
-                num++;
+                AddPart(Operand + operandNumber, GetObjectTypeFormCompiledType(param), ObjectAccessType.ReadWrite);
+                operandNumber++;
             }
         }
 
