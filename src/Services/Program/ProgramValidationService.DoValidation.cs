@@ -92,8 +92,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                 // threshold index, for example counter "%HSC0" with threshold 1
                                 // gives "%HSC0.TH1". EventPou.LinkedEvent must match that text
                                 // exactly.
-                                bool hasThresholdEvent = threshold.ThresholdType != 0;
-                                if (hasThresholdEvent)
+                                if (threshold.ThresholdType != 0)
                                 {
                                     string eventAddress = string.Concat(new object[]
                                     {
@@ -102,8 +101,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                         "TH",
                                         threshold.Index
                                     });
-                                    bool isUnassigned = this._projectContext.CurrentProject.SoftwareConfiguration.EventPous.FirstOrDefault((EventPou s) => s.LinkedEvent == eventAddress) == null;
-                                    if (isUnassigned)
+                                    if (this._projectContext.CurrentProject.SoftwareConfiguration.EventPous.FirstOrDefault((EventPou s) => s.LinkedEvent == eventAddress) == null)
                                     {
                                         string messageText = string.Format(CultureInfo.CurrentCulture, LocalizationResources.UnassignedEvent, new object[]
                                         {
@@ -124,8 +122,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 this._debugMessageService.ClearMissingRungsMessages();
                 // An empty main task gets a single message under the main-task label, separate
                 // from the per-POU empty messages below.
-                bool hasNoMastPou = !this._projectContext.CurrentProject.SoftwareConfiguration.MastPous.Any<ProgramOrganizationUnits>();
-                if (hasNoMastPou)
+                if (!this._projectContext.CurrentProject.SoftwareConfiguration.MastPous.Any<ProgramOrganizationUnits>())
                 {
                     this._debugMessageService.AddMissingPouMessage(LocalizationResources.MastTask, LocalizationResources.EmptyMastError);
                 }
@@ -137,8 +134,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     while (pouEnumerator.MoveNext())
                     {
                         IlLadderPou pou = pouEnumerator.Current;
-                        bool hasNoRungs = !pou.RungEntities.Any<RungEntity>();
-                        if (hasNoRungs)
+                        if (!pou.RungEntities.Any<RungEntity>())
                         {
                             this._debugMessageService.AddMissingRungMessage(pou.Name, string.Format(LocalizationResources.EmptyPouError, pou.Name));
                         }
@@ -166,8 +162,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                         // whole: one initial step anywhere clears it.
                         hasGrafcet |= rung.IsGrafcet();
                         hasGrafcetInitStep |= rung.IsGrafcetInitStep();
-                        bool isLadderSelected = rung.IsLadderSelected;
-                        if (isLadderSelected)
+                        if (rung.IsLadderSelected)
                         {
                             rung.UpdateLadderElementsConfiguration();
                             bool shouldValidateLadder = (validationTypes & ValidationTypes.All) == ValidationTypes.All || (validationTypes & ValidationTypes.PouAndRung) == ValidationTypes.PouAndRung || (validationTypes & ValidationTypes.LabelOrSubroutine) == ValidationTypes.LabelOrSubroutine;
@@ -179,8 +174,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                 // operator, jump/call, contact/coil, function block, FOR and
                                 // loop/conditions element is valid. Jump and loop checks still run
                                 // on rungs that fail this test.
-                                bool canBeConverted = ProgramValidationService.CanLadderRungBeConverted(rung);
-                                if (canBeConverted)
+                                if (ProgramValidationService.CanLadderRungBeConverted(rung))
                                 {
                                     this.ValidateLadderRung(rung);
                                 }
@@ -210,15 +204,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                     // of the entity lines, and the loop rewrites lines through
                                     // ModifyModelInstruction.
                                     InstructionLineEntity instructionLineEntity = rung.Entity.InstructionLines.ToList<InstructionLineEntity>()[line];
-                                    bool hasInstruction = !string.IsNullOrEmpty(instructionLineEntity.InstructionLine);
-                                    if (hasInstruction)
+                                    if (!string.IsNullOrEmpty(instructionLineEntity.InstructionLine))
                                     {
                                         string convertedLine = IlHelper.ConvertToDescriptors(instructionLineEntity.InstructionLine, false);
                                         // Rewriting only when the descriptor conversion changes
                                         // the text means a line that is already converted is left
                                         // alone.
-                                        bool isChanged = !convertedLine.Equals(instructionLineEntity.InstructionLine);
-                                        if (isChanged)
+                                        if (!convertedLine.Equals(instructionLineEntity.InstructionLine))
                                         {
                                             // The entity's current text is passed to
                                             // ModifyModelInstruction, not convertedLine.
@@ -231,8 +223,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     }
                     this.ValidateUdfPouController(ilLadderController);
                 }
-                bool isInitStepMissing = hasGrafcet && !hasGrafcetInitStep;
-                if (isInitStepMissing)
+                if (hasGrafcet && !hasGrafcetInitStep)
                 {
                     // The message is raised at Warning level with "0" as its location.
                     this._debugMessageService.AddMessage(new DebugMessageViewModel(new DebugMessageViewModelBase(LocalizationResources.GrafcetListNoInitStepWarningMessage, "0", MessageLevel.Warning, MessageSource.GrafcetListConsistency, true)));
@@ -254,8 +245,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     {
                         // Only items that are currently invalid are revalidated. Items that are
                         // already valid are not checked again after a symbol or descriptor change.
-                        bool isInvalid = !watchListItemViewModel.IsValid;
-                        if (isInvalid)
+                        if (!watchListItemViewModel.IsValid)
                         {
                             watchListItemViewModel.Validate();
                         }
@@ -310,11 +300,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                 {
                     LadderElementViewModel element = enumerator.Current;
                     LadderComparatorViewModel ladderComparatorViewModel = element as LadderComparatorViewModel;
-                    bool isComparator = ladderComparatorViewModel != null;
-                    if (isComparator)
+                    if (ladderComparatorViewModel != null)
                     {
-                        bool isComparisonExpressionValid = ladderComparatorViewModel.IsComparisonExpressionValid;
-                        if (!isComparisonExpressionValid)
+                        if (!ladderComparatorViewModel.IsComparisonExpressionValid)
                         {
                             return false;
                         }
@@ -322,11 +310,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                     else
                     {
                         LadderOperatorViewModel ladderOperatorViewModel = element as LadderOperatorViewModel;
-                        bool isOperator = ladderOperatorViewModel != null;
-                        if (isOperator)
+                        if (ladderOperatorViewModel != null)
                         {
-                            bool isOperationExpressionValid = ladderOperatorViewModel.IsOperationExpressionValid;
-                            if (!isOperationExpressionValid)
+                            if (!ladderOperatorViewModel.IsOperationExpressionValid)
                             {
                                 return false;
                             }
@@ -334,11 +320,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                         else
                         {
                             LadderJumpOrCallViewModel ladderJumpOrCallViewModel = element as LadderJumpOrCallViewModel;
-                            bool isJumpOrCall = ladderJumpOrCallViewModel != null;
-                            if (isJumpOrCall)
+                            if (ladderJumpOrCallViewModel != null)
                             {
-                                bool isDescriptorValid = ladderJumpOrCallViewModel.IsDescriptorValid;
-                                if (!isDescriptorValid)
+                                if (!ladderJumpOrCallViewModel.IsDescriptorValid)
                                 {
                                     return false;
                                 }
@@ -346,11 +330,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                             else
                             {
                                 LadderContactOrCoilViewModel ladderContactOrCoilViewModel = element as LadderContactOrCoilViewModel;
-                                bool isContactOrCoil = ladderContactOrCoilViewModel != null;
-                                if (isContactOrCoil)
+                                if (ladderContactOrCoilViewModel != null)
                                 {
-                                    bool isContactOrCoilValid = ladderContactOrCoilViewModel.IsDescriptorValid;
-                                    if (!isContactOrCoilValid)
+                                    if (!ladderContactOrCoilViewModel.IsDescriptorValid)
                                     {
                                         return false;
                                     }
@@ -360,14 +342,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                     LadderFunctionBlockViewModel ladderFunctionBlockViewModel = element as LadderFunctionBlockViewModel;
                                     // A non-function-block element only passes here because the
                                     // null test short-circuits the descriptor check.
-                                    bool isInvalidFunctionBlock = ladderFunctionBlockViewModel != null && !ladderFunctionBlockViewModel.IsDescriptorValid;
-                                    if (isInvalidFunctionBlock)
+                                    if (ladderFunctionBlockViewModel != null && !ladderFunctionBlockViewModel.IsDescriptorValid)
                                     {
                                         return false;
                                     }
                                     LadderForViewModel ladderForViewModel = element as LadderForViewModel;
-                                    bool isFor = ladderForViewModel != null;
-                                    if (isFor)
+                                    if (ladderForViewModel != null)
                                     {
                                         if (!ladderForViewModel.IsDescriptorValid)
                                         {
