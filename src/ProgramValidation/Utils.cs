@@ -212,8 +212,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// </summary>
         public static decimal ConvertToIEEE(decimal value)
         {
-            decimal rockwellToIEEE;
-
             var bMatlabFloat = GetByteFromFloat(value);
 
             var wLowWord = BitConverter.ToInt16(bMatlabFloat, 0);
@@ -224,24 +222,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
             var bByte = BitConverter.GetBytes(dwMatlab);
 
 
-            rockwellToIEEE = GetFloatFromByte(bByte[3], bByte[2], bByte[1], bByte[0]);
-
-            return rockwellToIEEE;
+            return GetFloatFromByte(bByte[3], bByte[2], bByte[1], bByte[0]);
         }
 
         private static decimal GetFloatFromByte(byte data0, byte data1, byte data2, byte data3)
         {
             byte[] buff = { data3, data2, data1, data0 };
-            float data = BitConverter.ToSingle(buff, 0);
-            return (decimal)data;
+            return (decimal)BitConverter.ToSingle(buff, 0);
         }
 
         private static byte[] GetByteFromFloat(decimal fdata)
         {
-            byte[] data = new byte[4];
-            float test = (float)fdata;
-            data = BitConverter.GetBytes(test);
-            return data;
+            return BitConverter.GetBytes((float)fdata);
         }
 
         /// <summary>
