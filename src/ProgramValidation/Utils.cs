@@ -212,17 +212,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
         /// </summary>
         public static decimal ConvertToIEEE(decimal value)
         {
-            var bMatlabFloat = GetByteFromFloat(value);
+            var floatBytes = GetByteFromFloat(value);
 
-            var wLowWord = BitConverter.ToInt16(bMatlabFloat, 0);
-            var wHighWord = BitConverter.ToInt16(bMatlabFloat, 2);
+            var wLowWord = BitConverter.ToInt16(floatBytes, 0);
+            var wHighWord = BitConverter.ToInt16(floatBytes, 2);
 
             // The low word is cast to UInt16 so its sign bit does not spread into the high word.
-            var dwMatlab = ((UInt16)wLowWord) + (wHighWord << 16);
-            var bByte = BitConverter.GetBytes(dwMatlab);
+            var floatBits = ((UInt16)wLowWord) + (wHighWord << 16);
+            var floatBitsBytes = BitConverter.GetBytes(floatBits);
 
 
-            return GetFloatFromByte(bByte[3], bByte[2], bByte[1], bByte[0]);
+            return GetFloatFromByte(floatBitsBytes[3], floatBitsBytes[2], floatBitsBytes[1], floatBitsBytes[0]);
         }
 
         private static decimal GetFloatFromByte(byte data0, byte data1, byte data2, byte data3)
