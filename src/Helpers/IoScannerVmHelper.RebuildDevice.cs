@@ -39,7 +39,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             {
                 SerialLineIoScannerDeviceEntity deviceEntity = devices.ElementAt(i);
 
-                //FBI200613 remove existing init request of TM3BC
+                //remove existing init request of TM3BC
                 if ((IoScannerDeviceType)deviceEntity.DeviceGeneralType == IoScannerDeviceType.SerialLineNimBaseDevice)
                 {
                     // This is the view model at the same index as the device; its init requests
@@ -59,11 +59,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                         sFolderName = "TM3BCMDBTCP";
                     }
 
-                    //FBI200561 TM3BC Read only parameters in IO Scanner -> do not add init requests for TM3BC 
+                    //TM3BC Read only parameters in IO Scanner -> do not add init requests for TM3BC 
                     //always delete the existing init requests and add new ones in case of selecting a different TM3BC in GUI
                     string sDevDescPathTM3BC = Path.Combine(ApplicationPathHelper.GetCatalogRootPath(), "BusCoupler", sFolderName, "DeviceDescription", sFolderName + ".devdesc.xml");
 
-                    //FBI200576
                     dynamic oTM3BCCatalog = catalog.GetIoScannerDeviceFromDeviceTypeId(nTM3BCType);
                     // The Parse calls throw if a catalogue field is missing or not numeric, so
                     // every field read here must exist for the chosen device type.
@@ -105,7 +104,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
                     string sCataloguePath = Path.Combine(ApplicationPathHelper.GetCatalogRootPath(), "catalogue");
 
-                    //FBI200867 BC-IO Scan : Implementing "Optional" behavior at Offline Mode
+                    //BC-IO Scan : Implementing "Optional" behavior at Offline Mode
                     foreach (ModuleExtensionObject oModule in deviceEntity.ModulesExtensionObject)
                     {
                         var refModule = catalog.GetCatalogueItem(oModule.Reference);
@@ -114,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                         var sModuleDevDescPath = Path.Combine(sCataloguePath, oModule.Reference.Replace('/', '_')) + ".devdesc.xml";
 
                         TM23ModuleDevice oModuleDevice = null;
-                        //FBI200867 BC-IO Scan : Implementing "Optional" behavior at Offline Mode
+                        //BC-IO Scan : Implementing "Optional" behavior at Offline Mode
                         if (!oModule.IsExpander)
                         {
                             oModuleDevice = new TM23ModuleDevice(sModuleDevDescPath);
@@ -145,10 +144,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                                 oModuleDevice.AreStatusEnabled = false;
                             }
 
-                            //FBI200867 BC-IO Scan : Implementing "Optional" behavior at Offline Mode
+                            //BC-IO Scan : Implementing "Optional" behavior at Offline Mode
                             oModuleDevice.IsOptional = oModule.IsOptionnal;
 
-                            //FBI200828 module behind the expander first special handle
+                            //module behind the expander first special handle
                             oModuleDevice.IsFirstAfterExpander = false;
                             // Only the first module after an expander gets the flag, because it is
                             // cleared straight away.
@@ -158,7 +157,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                                 bAfterExpander = false;
                             }
 
-                            //FBI200626 new behavior - Fallback
+                            //Fallback
                             if (bMaintainOnFallback == false)
                             {
                                 // Digital outputs win over analog outputs when a module has both.
@@ -353,7 +352,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
                             int nFirmwareMinimalVersion = 0;
 
-                            //FBI200876
                             if (oModule.AnalogInputs.Any() || oModule.AnalogOutputs.Any())
                             {
                                 var oCatalogueService = ServiceLocator.Current.GetInstance<ICatalogueService>();
@@ -392,10 +390,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                             // An empty Guid is used for every module device built here.
                             oModuleDevice.Id = Guid.Empty;
 
-                            //FBI200626 new behavior - Expert config not available
+                            //Expert config not available
                             byte[] abConfigurationStripped = null;
 
-                            //FBI200676 Specific config problem because of old format of the buffer, force new format
+                            //Specific config problem because of old format of the buffer, force new format
                             byte[] abKPIDefinitionBytes = new byte[21];
                             byte bNbIDCodes = 0;
                             byte bIDCode1 = 0;
@@ -490,10 +488,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                             abKPIDefinitionBytes[16] = bStatusAddr;
                             abKPIDefinitionBytes[17] = bConfPageIndex;
 
-                            //FBI200743 IO scanner specific config parameters
+                            //IO scanner specific config parameters
                             if (oModule.DigitalInputs.Count > 0 || oModule.DigitalOutputs.Count > 0)
                             {
-                                //'FBI200559
                                 abKPIDefinitionBytes[18] = 0;
                                 // Modules with any digital I/O carry no special configuration, so
                                 // size and address are 0 and KPIConfigurationBytes is left unset.
@@ -518,7 +515,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
                             nPositionIndex++;
 
-                            //FBI200828
                         }
                         else
                         {
@@ -782,7 +778,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                         // write, and it is always triggered on change.
                         SerialLineIoScannerChannelEntity ioSlIoScannerChannelEntity3 = new SerialLineIoScannerChannelEntity
                         {
-                            //FBI 200447
                             Name = "io_tm3bc",
                             CanEditChannel = false,
                             ChannelId = iIoScannerExchanges++,

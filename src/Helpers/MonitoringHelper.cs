@@ -1019,7 +1019,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 }
                 else
                 {
-                    // BUG 25413-> forget the separator when accumulated value is constant
+                    // forget the separator when accumulated value is constant
                     if (monitoredObjects.Any() && !monitoredObjects.Last().IsConstant)
                     {
                         monitoredObjects.Add(new MonitoredObjectViewModel("/"));

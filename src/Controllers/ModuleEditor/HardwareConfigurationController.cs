@@ -992,7 +992,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 }
             }
 
-            // See DEF-18006. We must disable validation for this method because it perturbs user labels management.
+            // We must disable validation for this method because it perturbs user labels management.
             
             var isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
             ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;

@@ -444,7 +444,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
 			{
 				if (!string.IsNullOrEmpty(attribute))
 				{
-					// Twido symbol step key/values are composed of symbol + "_" letter + step number. We have no issue (TW 23788) to compose the symbol step address to build the key used in the catalog
+					// Twido symbol step key/values are composed of symbol + "_" letter + step number. We have no issue to compose the symbol step address to build the key used in the catalog
 					address += attribute;
 
 					// The first symbol seen for an address wins; later duplicates are silently
