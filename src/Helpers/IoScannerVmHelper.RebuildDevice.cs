@@ -40,7 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
                 SerialLineIoScannerDeviceEntity deviceEntity = devices.ElementAt(i);
 
                 //remove existing init request of TM3BC
-                if ((IoScannerDeviceType)deviceEntity.DeviceGeneralType == IoScannerDeviceType.SerialLineNimBaseDevice)
+                if (deviceEntity.DeviceGeneralType == IoScannerDeviceType.SerialLineNimBaseDevice)
                 {
                     // This is the view model at the same index as the device; its init requests
                     // and channels are rebuilt below.
