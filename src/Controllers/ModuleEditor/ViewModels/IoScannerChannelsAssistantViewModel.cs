@@ -510,10 +510,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 if (Clipboard.ContainsData("IoScannerChannelClipboard"))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(IoScannerChannelLightViewModel));
-                    string text = Clipboard.GetData("IoScannerChannelClipboard") as string;
-                    if (text != null)
+                    string clipboardText = Clipboard.GetData("IoScannerChannelClipboard") as string;
+                    if (clipboardText != null)
                     {
-                        using (StringReader stringReader = new StringReader(text))
+                        using (StringReader stringReader = new StringReader(clipboardText))
                         {
                             // CheckCharacters is off so that text containing characters that are
                             // invalid in XML does not stop deserialization.
@@ -800,8 +800,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             {
                 // int.Parse throws if a length is empty or not numeric, so the lengths are
                 // expected to be validated before this runs.
-                int num = int.Parse(scannerChannelViewModel.ChannelAdvancedAssistantViewModel.ReadLength);
-                int num2 = int.Parse(scannerChannelViewModel.ChannelAdvancedAssistantViewModel.WriteLength);
+                int readLength = int.Parse(scannerChannelViewModel.ChannelAdvancedAssistantViewModel.ReadLength);
+                int writeLength = int.Parse(scannerChannelViewModel.ChannelAdvancedAssistantViewModel.WriteLength);
                 IoScannerChannelAccessType accessType = scannerChannelViewModel.ChannelAdvancedAssistantViewModel.AccessType;
                 switch (accessType)
                 {
@@ -812,10 +812,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             // Growing therefore assumes the entries are numbered 0 to count-1 with
                             // no gaps. For example, 2 existing entries and a read length of 4 add
                             // ".2" and ".3".
-                            int num3 = this.DigitalInputsIoScanner.Count((KeyValuePair<DigitalIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
-                            if (num3 < num)
+                            int existingInputCount = this.DigitalInputsIoScanner.Count((KeyValuePair<DigitalIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
+                            if (existingInputCount < readLength)
                             {
-                                for (int i = num3; i < num; i++)
+                                for (int i = existingInputCount; i < readLength; i++)
                                 {
                                     DigitalIoScanner digitalIoScanner = new DigitalIoScanner
                                     {
@@ -827,7 +827,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             else
                             {
-                                if (num3 > num)
+                                if (existingInputCount > readLength)
                                 {
                                     // The list is copied with ToList so entries can be removed
                                     // from the dictionary while iterating over it.
@@ -840,12 +840,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                                         // Entries whose index is at or above the new length are
                                         // removed, so shrinking from 4 to 1 removes indices 1, 2
                                         // and 3.
-                                        string[] array = keyValuePair.Value.Split(new string[]
+                                        string[] addressParts = keyValuePair.Value.Split(new string[]
                                         {
                                             "." + scannerChannelViewModel.ChannelId + "."
                                         }, StringSplitOptions.None);
-                                        int num4;
-                                        if (array.Count<string>() > 1 && int.TryParse(array.Last<string>(), out num4) && num4 >= num)
+                                        int addressIndex;
+                                        if (addressParts.Count<string>() > 1 && int.TryParse(addressParts.Last<string>(), out addressIndex) && addressIndex >= readLength)
                                         {
                                             this.DigitalInputsIoScanner.Remove(keyValuePair.Key);
                                         }
@@ -879,10 +879,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                     case IoScannerChannelAccessType.StaticBit:
                         {
                             // The bit types are sized by the write length and use %QN addresses.
-                            int num5 = this.DigitalOutputsIoScanner.Count((KeyValuePair<DigitalIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
-                            if (num5 < num2)
+                            int existingOutputCount = this.DigitalOutputsIoScanner.Count((KeyValuePair<DigitalIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
+                            if (existingOutputCount < writeLength)
                             {
-                                for (int j = num5; j < num2; j++)
+                                for (int j = existingOutputCount; j < writeLength; j++)
                                 {
                                     DigitalIoScanner digitalIoScanner2 = new DigitalIoScanner
                                     {
@@ -894,18 +894,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             else
                             {
-                                if (num5 > num2)
+                                if (existingOutputCount > writeLength)
                                 {
                                     foreach (KeyValuePair<DigitalIoScanner, string> keyValuePair5 in (from d in this.DigitalOutputsIoScanner
                                                                                                       where d.Value.Contains("." + scannerChannelViewModel.ChannelId + ".")
                                                                                                       select d).ToList<KeyValuePair<DigitalIoScanner, string>>())
                                     {
-                                        string[] array2 = keyValuePair5.Value.Split(new string[]
+                                        string[] addressParts = keyValuePair5.Value.Split(new string[]
                                         {
                                             "." + scannerChannelViewModel.ChannelId + "."
                                         }, StringSplitOptions.None);
-                                        int num6;
-                                        if (array2.Count<string>() > 1 && int.TryParse(array2.Last<string>(), out num6) && num6 >= num2)
+                                        int addressIndex;
+                                        if (addressParts.Count<string>() > 1 && int.TryParse(addressParts.Last<string>(), out addressIndex) && addressIndex >= writeLength)
                                         {
                                             this.DigitalOutputsIoScanner.Remove(keyValuePair5.Key);
                                         }
@@ -937,10 +937,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         {
                             // The per-command and toggle types are sized by the read length and
                             // use %IWN addresses only.
-                            int num7 = this.RegisterInputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
-                            if (num7 < num)
+                            int existingInputCount = this.RegisterInputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
+                            if (existingInputCount < readLength)
                             {
-                                for (int k = num7; k < num; k++)
+                                for (int k = existingInputCount; k < readLength; k++)
                                 {
                                     RegisterIoScanner registerIoScanner = new RegisterIoScanner
                                     {
@@ -952,18 +952,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             else
                             {
-                                if (num7 > num)
+                                if (existingInputCount > readLength)
                                 {
                                     foreach (KeyValuePair<RegisterIoScanner, string> keyValuePair9 in (from d in this.RegisterInputsIoScanner
                                                                                                        where d.Value.Contains("." + scannerChannelViewModel.ChannelId + ".")
                                                                                                        select d).ToList<KeyValuePair<RegisterIoScanner, string>>())
                                     {
-                                        string[] array3 = keyValuePair9.Value.Split(new string[]
+                                        string[] addressParts = keyValuePair9.Value.Split(new string[]
                                         {
                                             "." + scannerChannelViewModel.ChannelId + "."
                                         }, StringSplitOptions.None);
-                                        int num8;
-                                        if (array3.Count<string>() > 1 && int.TryParse(array3.Last<string>(), out num8) && num8 >= num)
+                                        int addressIndex;
+                                        if (addressParts.Count<string>() > 1 && int.TryParse(addressParts.Last<string>(), out addressIndex) && addressIndex >= readLength)
                                         {
                                             this.RegisterInputsIoScanner.Remove(keyValuePair9.Key);
                                         }
@@ -995,10 +995,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                         {
                             // The static register types are sized by the write length and use %QWN
                             // addresses only.
-                            int num11 = this.RegisterOutputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
-                            if (num11 < num2)
+                            int existingOutputCount = this.RegisterOutputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
+                            if (existingOutputCount < writeLength)
                             {
-                                for (int m = num11; m < num2; m++)
+                                for (int m = existingOutputCount; m < writeLength; m++)
                                 {
                                     RegisterIoScanner registerIoScanner3 = new RegisterIoScanner
                                     {
@@ -1010,18 +1010,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             else
                             {
-                                if (num11 > num2)
+                                if (existingOutputCount > writeLength)
                                 {
                                     foreach (KeyValuePair<RegisterIoScanner, string> keyValuePair17 in (from d in this.RegisterOutputsIoScanner
                                                                                                         where d.Value.Contains("." + scannerChannelViewModel.ChannelId + ".")
                                                                                                         select d).ToList<KeyValuePair<RegisterIoScanner, string>>())
                                     {
-                                        string[] array5 = keyValuePair17.Value.Split(new string[]
+                                        string[] addressParts = keyValuePair17.Value.Split(new string[]
                                         {
                                             "." + scannerChannelViewModel.ChannelId + "."
                                         }, StringSplitOptions.None);
-                                        int num12;
-                                        if (array5.Count<string>() > 1 && int.TryParse(array5.Last<string>(), out num12) && num12 >= num2)
+                                        int addressIndex;
+                                        if (addressParts.Count<string>() > 1 && int.TryParse(addressParts.Last<string>(), out addressIndex) && addressIndex >= writeLength)
                                         {
                                             this.RegisterOutputsIoScanner.Remove(keyValuePair17.Key);
                                         }
@@ -1053,10 +1053,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                     // are cleared for this channel.
                     case IoScannerChannelAccessType.AutomaticDetection:
                         {
-                            int num13 = this.RegisterInputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
-                            if (num13 < num)
+                            int existingInputCount = this.RegisterInputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
+                            if (existingInputCount < readLength)
                             {
-                                for (int n = num13; n < num; n++)
+                                for (int n = existingInputCount; n < readLength; n++)
                                 {
                                     RegisterIoScanner registerIoScanner4 = new RegisterIoScanner
                                     {
@@ -1068,18 +1068,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             else
                             {
-                                if (num13 > num)
+                                if (existingInputCount > readLength)
                                 {
                                     foreach (KeyValuePair<RegisterIoScanner, string> keyValuePair21 in (from d in this.RegisterInputsIoScanner
                                                                                                         where d.Value.Contains("." + scannerChannelViewModel.ChannelId + ".")
                                                                                                         select d).ToList<KeyValuePair<RegisterIoScanner, string>>())
                                     {
-                                        string[] array6 = keyValuePair21.Value.Split(new string[]
+                                        string[] addressParts = keyValuePair21.Value.Split(new string[]
                                         {
                                             "." + scannerChannelViewModel.ChannelId + "."
                                         }, StringSplitOptions.None);
-                                        int num14;
-                                        if (array6.Count<string>() > 1 && int.TryParse(array6.Last<string>(), out num14) && num14 >= num)
+                                        int addressIndex;
+                                        if (addressParts.Count<string>() > 1 && int.TryParse(addressParts.Last<string>(), out addressIndex) && addressIndex >= readLength)
                                         {
                                             this.RegisterInputsIoScanner.Remove(keyValuePair21.Key);
                                         }
@@ -1088,14 +1088,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             // This is counted separately from the inputs above, so each side grows
                             // or shrinks on its own.
-                            int num15 = this.RegisterOutputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
-                            if (num15 < num2)
+                            int existingOutputCount = this.RegisterOutputsIoScanner.Count((KeyValuePair<RegisterIoScanner, string> d) => d.Value.Contains("." + scannerChannelViewModel.ChannelId + "."));
+                            if (existingOutputCount < writeLength)
                             {
-                                for (int num16 = num15; num16 < num2; num16++)
+                                for (int index = existingOutputCount; index < writeLength; index++)
                                 {
                                     RegisterIoScanner registerIoScanner5 = new RegisterIoScanner
                                     {
-                                        Address = string.Format("%QWN{0}.{1}.{2}", this._deviceIndex, scannerChannelViewModel.ChannelId, num16),
+                                        Address = string.Format("%QWN{0}.{1}.{2}", this._deviceIndex, scannerChannelViewModel.ChannelId, index),
                                         Channel = scannerChannelViewModel.ChannelAdvancedAssistantViewModel.Name
                                     };
                                     this.RegisterOutputsIoScanner.Add(registerIoScanner5, registerIoScanner5.Address);
@@ -1103,18 +1103,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                             }
                             else
                             {
-                                if (num15 > num2)
+                                if (existingOutputCount > writeLength)
                                 {
                                     foreach (KeyValuePair<RegisterIoScanner, string> keyValuePair22 in (from d in this.RegisterOutputsIoScanner
                                                                                                         where d.Value.Contains("." + scannerChannelViewModel.ChannelId + ".")
                                                                                                         select d).ToList<KeyValuePair<RegisterIoScanner, string>>())
                                     {
-                                        string[] array7 = keyValuePair22.Value.Split(new string[]
+                                        string[] addressParts = keyValuePair22.Value.Split(new string[]
                                         {
                                             "." + scannerChannelViewModel.ChannelId + "."
                                         }, StringSplitOptions.None);
-                                        int num17;
-                                        if (array7.Count<string>() > 1 && int.TryParse(array7.Last<string>(), out num17) && num17 >= num2)
+                                        int addressIndex;
+                                        if (addressParts.Count<string>() > 1 && int.TryParse(addressParts.Last<string>(), out addressIndex) && addressIndex >= writeLength)
                                         {
                                             this.RegisterOutputsIoScanner.Remove(keyValuePair22.Key);
                                         }
@@ -1162,8 +1162,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             }
             // int.Parse throws on a length that is not numeric. A length of 0 or less creates no
             // data addresses, but the status address is still created.
-            int num = int.Parse(channel.ChannelAdvancedAssistantViewModel.ReadLength);
-            int num2 = int.Parse(channel.ChannelAdvancedAssistantViewModel.WriteLength);
+            int readLength = int.Parse(channel.ChannelAdvancedAssistantViewModel.ReadLength);
+            int writeLength = int.Parse(channel.ChannelAdvancedAssistantViewModel.WriteLength);
             IoScannerChannelAccessType accessType = channel.ChannelAdvancedAssistantViewModel.AccessType;
             switch (accessType)
             {
@@ -1172,16 +1172,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 case IoScannerChannelAccessType.Default:
                 case IoScannerChannelAccessType.SendReceiveRegister:
                     {
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < readLength; i++)
                         {
-                            string text = string.Format("%IN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, i);
-                            if (!this.DigitalInputsIoScanner.ContainsValue(text))
+                            string address = string.Format("%IN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, i);
+                            if (!this.DigitalInputsIoScanner.ContainsValue(address))
                             {
                                 KeyValuePair<DigitalIoScanner, string> item2 = new KeyValuePair<DigitalIoScanner, string>(new DigitalIoScanner
                                 {
-                                    Address = text,
+                                    Address = address,
                                     Channel = channel.ChannelAdvancedAssistantViewModel.Name
-                                }, text);
+                                }, address);
                                 this.DigitalInputsIoScanner.Add(item2.Key, item2.Value);
                             }
                         }
@@ -1190,16 +1190,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 case IoScannerChannelAccessType.SendReceiveBit:
                 case IoScannerChannelAccessType.StaticBit:
                     {
-                        for (int j = 0; j < num2; j++)
+                        for (int j = 0; j < writeLength; j++)
                         {
-                            string text2 = string.Format("%QN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, j);
-                            if (!this.DigitalOutputsIoScanner.ContainsValue(text2))
+                            string address = string.Format("%QN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, j);
+                            if (!this.DigitalOutputsIoScanner.ContainsValue(address))
                             {
                                 KeyValuePair<DigitalIoScanner, string> item3 = new KeyValuePair<DigitalIoScanner, string>(new DigitalIoScanner
                                 {
-                                    Address = text2,
+                                    Address = address,
                                     Channel = channel.ChannelAdvancedAssistantViewModel.Name
-                                }, text2);
+                                }, address);
                                 this.DigitalOutputsIoScanner.Add(item3.Key, item3.Value);
                             }
                         }
@@ -1208,16 +1208,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 case IoScannerChannelAccessType.SendReceiveRegisterPerCommand:
                 case IoScannerChannelAccessType.SendReceiveRegisterToggle:
                     {
-                        for (int k = 0; k < num; k++)
+                        for (int k = 0; k < readLength; k++)
                         {
-                            string text3 = string.Format("%IWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, k);
-                            if (!this.RegisterInputsIoScanner.ContainsValue(text3))
+                            string address = string.Format("%IWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, k);
+                            if (!this.RegisterInputsIoScanner.ContainsValue(address))
                             {
                                 KeyValuePair<RegisterIoScanner, string> item4 = new KeyValuePair<RegisterIoScanner, string>(new RegisterIoScanner
                                 {
-                                    Address = text3,
+                                    Address = address,
                                     Channel = channel.ChannelAdvancedAssistantViewModel.Name
-                                }, text3);
+                                }, address);
                                 this.RegisterInputsIoScanner.Add(item4.Key, item4.Value);
                             }
                         }
@@ -1226,16 +1226,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 case IoScannerChannelAccessType.StaticRegisterPerCommand:
                 case IoScannerChannelAccessType.StaticRegisterToggle:
                     {
-                        for (int m = 0; m < num2; m++)
+                        for (int m = 0; m < writeLength; m++)
                         {
-                            string text5 = string.Format("%QWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, m);
-                            if (!this.RegisterOutputsIoScanner.ContainsValue(text5))
+                            string address = string.Format("%QWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, m);
+                            if (!this.RegisterOutputsIoScanner.ContainsValue(address))
                             {
                                 KeyValuePair<RegisterIoScanner, string> item6 = new KeyValuePair<RegisterIoScanner, string>(new RegisterIoScanner
                                 {
-                                    Address = text5,
+                                    Address = address,
                                     Channel = channel.ChannelAdvancedAssistantViewModel.Name
-                                }, text5);
+                                }, address);
                                 this.RegisterOutputsIoScanner.Add(item6.Key, item6.Value);
                             }
                         }
@@ -1245,29 +1245,29 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
                 // 0 on device 5 gets "%IWN5.0.0", "%QWN5.0.0" and "%IWNS5.0".
                 case IoScannerChannelAccessType.AutomaticDetection:
                     {
-                        for (int n = 0; n < num; n++)
+                        for (int n = 0; n < readLength; n++)
                         {
-                            string text6 = string.Format("%IWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, n);
-                            if (!this.RegisterInputsIoScanner.ContainsValue(text6))
+                            string address = string.Format("%IWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, n);
+                            if (!this.RegisterInputsIoScanner.ContainsValue(address))
                             {
                                 KeyValuePair<RegisterIoScanner, string> item7 = new KeyValuePair<RegisterIoScanner, string>(new RegisterIoScanner
                                 {
-                                    Address = text6,
+                                    Address = address,
                                     Channel = channel.ChannelAdvancedAssistantViewModel.Name
-                                }, text6);
+                                }, address);
                                 this.RegisterInputsIoScanner.Add(item7.Key, item7.Value);
                             }
                         }
-                        for (int num3 = 0; num3 < num2; num3++)
+                        for (int index = 0; index < writeLength; index++)
                         {
-                            string text7 = string.Format("%QWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, num3);
-                            if (!this.RegisterOutputsIoScanner.ContainsValue(text7))
+                            string address = string.Format("%QWN{0}.{1}.{2}", this._deviceIndex, channel.ChannelId, index);
+                            if (!this.RegisterOutputsIoScanner.ContainsValue(address))
                             {
                                 KeyValuePair<RegisterIoScanner, string> item8 = new KeyValuePair<RegisterIoScanner, string>(new RegisterIoScanner
                                 {
-                                    Address = text7,
+                                    Address = address,
                                     Channel = channel.ChannelAdvancedAssistantViewModel.Name
-                                }, text7);
+                                }, address);
                                 this.RegisterOutputsIoScanner.Add(item8.Key, item8.Value);
                             }
                         }
