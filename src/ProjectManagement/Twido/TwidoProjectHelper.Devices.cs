@@ -122,15 +122,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                     // 1-based position. A negative mask means there is nothing to apply.
                     if (_fromUpload && _fallBackMaskDictionnary.ContainsKey(index) && _fallBackMaskDictionnary[index] >= 0)
                     {
-                        for (var index1 = 0; index1 < projectDescriptor.HardwareConfiguration.Plc.Extensions[index - 1].DigitalOutputs.Count; index1++)
+                        for (var outputIndex = 0; outputIndex < projectDescriptor.HardwareConfiguration.Plc.Extensions[index - 1].DigitalOutputs.Count; outputIndex++)
                         {
                             // Bit n of the mask drives digital output n. For example, mask 5
                             // (binary 101) sets the fallback of outputs 0 and 2 to true. Clear
                             // bits leave the existing value untouched.
-                            var mask = _fallBackMaskDictionnary[index] >> index1 & 1;
+                            var mask = _fallBackMaskDictionnary[index] >> outputIndex & 1;
                             if (mask == 1)
                             {
-                                projectDescriptor.HardwareConfiguration.Plc.Extensions[index - 1].DigitalOutputs[index1].FallbackValue = true;
+                                projectDescriptor.HardwareConfiguration.Plc.Extensions[index - 1].DigitalOutputs[outputIndex].FallbackValue = true;
                             }
                         }
                     }

@@ -371,30 +371,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         // an integer that is not a defined member is still stored as is. Text that
                         // does not parse as an integer leaves the value unchanged.
                         Type type = functionBlockParameterElement.GetType().GetGenericArguments().ElementAtOrDefault(0);
-                        int num;
-                        if (int.TryParse(xmlElement2.InnerText, out num))
+                        int enumValue;
+                        if (int.TryParse(xmlElement2.InnerText, out enumValue))
                         {
-                            functionBlockParameterElement.Value = Enum.ToObject(type, num);
+                            functionBlockParameterElement.Value = Enum.ToObject(type, enumValue);
                         }
                     }
                     else if (LanguageModelManager.Instance.TypeInfo.IsNumber(functionBlockParameterElement.CompiledType))
                     {
-                        object obj;
+                        object parsedValue;
                         TypeClass typeClass;
                         // The parse width follows the runtime type of the current value, which
                         // therefore must not be null. short and ushort use the short converter;
                         // every other numeric type uses the integer one.
                         if (functionBlockParameterElement.Value.GetType() == typeof(short) || functionBlockParameterElement.Value.GetType() == typeof(ushort))
                         {
-                            LanguageModelManager.Instance.TypeConverter.GetShort(xmlElement2.InnerText, false, out obj, out typeClass);
+                            LanguageModelManager.Instance.TypeConverter.GetShort(xmlElement2.InnerText, false, out parsedValue, out typeClass);
                         }
                         else
                         {
-                            LanguageModelManager.Instance.TypeConverter.GetInteger(xmlElement2.InnerText, false, out obj, out typeClass);
+                            LanguageModelManager.Instance.TypeConverter.GetInteger(xmlElement2.InnerText, false, out parsedValue, out typeClass);
                         }
-                        // Whatever the converter produced in obj is assigned directly, with no
+                        // Whatever the converter produced in parsedValue is assigned directly, with no
                         // check on a success result.
-                        functionBlockParameterElement.Value = obj;
+                        functionBlockParameterElement.Value = parsedValue;
                     }
                 }
             }
