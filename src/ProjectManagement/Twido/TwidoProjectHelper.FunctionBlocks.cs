@@ -123,8 +123,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                         {
                             // int.Parse throws on a non-numeric value, unlike the TryParse calls
                             // used elsewhere in this method.
-                            var num = int.Parse(childNode.InnerText);
-                            switch (num)
+                            switch (int.Parse(childNode.InnerText))
                             {
                                 case 0:
                                     ethernetConf.IpAllocationMode = IpAllocationModes.Manual;
