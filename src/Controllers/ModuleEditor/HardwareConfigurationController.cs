@@ -299,7 +299,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             // DisableValidation is read before being forced to true so that the caller's setting
             // comes back afterwards; the removal, address update and reindexing below would
             // otherwise set off validation on a half-updated list.
-            var isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
+            var wasValidationDisabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
             ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
 
             Extensions.Remove(toRemove);
@@ -334,7 +334,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 }
             }
             
-            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = isProgramValidationEnabled;
+            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = wasValidationDisabled;
 
             // Main validation runs only after the previous DisableValidation value has been put
             // back.
@@ -494,7 +494,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     }
 
                     // we disable the validation management
-                    var isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
+                    var wasValidationDisabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
                     ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
 
                     // The new extension is placed in the list before the old one is disposed and
@@ -516,7 +516,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     PlcHelper.UpdateIoAddress(MainIndex, Extensions);
 
                     // we restore the validation management
-                    ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = isProgramValidationEnabled;
+                    ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = wasValidationDisabled;
                     ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
 
                 }
@@ -827,7 +827,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
         protected void RemoveDeviceCommandExecute()
         {
-            bool? isProgramValidationEnabled = null;
+            bool? wasValidationDisabled = null;
             
             if (SelectedIndex == 100 || SelectedIndex == 200)
             {
@@ -900,9 +900,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                         return;
                 }
 
-                // isProgramValidationEnabled stays null on the cartridge path, so the validation
+                // wasValidationDisabled stays null on the cartridge path, so the validation
                 // flag is restored only when it was actually changed.
-                isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
+                wasValidationDisabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
                 ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
 
                 Extensions.Remove(toRemove);
@@ -936,9 +936,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             PlcHelper.UpdateMessageBlocks(CurrentProject);
             PlcHelper.UpdateIoAddress(MainIndex, Extensions);
 
-            if (isProgramValidationEnabled != null)
+            if (wasValidationDisabled != null)
             {
-                ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = (bool)isProgramValidationEnabled;
+                ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = (bool)wasValidationDisabled;
             }
 
             ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
@@ -994,7 +994,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
 
             // We must disable validation for this method because it perturbs user labels management.
             
-            var isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
+            var wasValidationDisabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
             ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
 
             // The caller removes the replaced module after this move, which depends on this
@@ -1002,7 +1002,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             Extensions.Move(SelectedIndex, DragOverPosition+1);
             PlcHelper.UpdateDevicesIndexes(Extensions);
             PlcHelper.UpdateIoAddress(MainIndex, Extensions);
-            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = isProgramValidationEnabled;
+            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = wasValidationDisabled;
 
             ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
             return true;
@@ -1025,14 +1025,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     return;
                 }
 
-                var isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
+                var wasValidationDisabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
                 ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
 
                 Extensions.Move(SelectedIndex, DragOverPosition);
                 SelectedIndex = DragOverPosition;
                 PlcHelper.UpdateDevicesIndexes(Extensions);
                 PlcHelper.UpdateIoAddress(MainIndex, Extensions);
-                ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = isProgramValidationEnabled;
+                ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = wasValidationDisabled;
 
                 ServiceLocator.Current.GetInstance<IProgramValidationService>().RunMainValidation();
             }
@@ -1085,7 +1085,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                 _dirtyService.UnStackDeactivation(false);
             }
 
-            var isProgramValidationEnabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
+            var wasValidationDisabled = ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation;
             ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = true;
 
             PlcHelper.AddExpansion(moduleExtension, DragOverPosition, MainIndex, Extensions);
@@ -1093,7 +1093,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             // We select the newly created device
             SelectedIndex = DragOverPosition;
 
-            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = isProgramValidationEnabled;
+            ServiceLocator.Current.GetInstance<IProgramValidationService>().DisableValidation = wasValidationDisabled;
 
             if (runValidation)
             {
