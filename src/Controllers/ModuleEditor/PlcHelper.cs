@@ -390,19 +390,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                                                            // to be used; it keeps the %IWE address form with
                                                            // the index appended, for example index 3 gives
                                                            // %IWE3.
-                                                           var obj = new NetworkObject();
-                                                           obj.Address = "%IWE" + i;
-                                                           obj.Index = i;
-                                                           return obj;
+                                                           var networkObject = new NetworkObject();
+                                                           networkObject.Address = "%IWE" + i;
+                                                           networkObject.Index = i;
+                                                           return networkObject;
                                                        });
 
             // Output assemblies use the %QWE prefix, for example index 2 gives %QWE2.
             PlcObjects.UpdateCollection(0, cpu.OutputAssemblys, i =>
                                                         {
-                                                            var obj = new NetworkObject();
-                                                            obj.Address = "%QWE" + i;
-                                                            obj.Index = i;
-                                                            return obj;
+                                                            var networkObject = new NetworkObject();
+                                                            networkObject.Address = "%QWE" + i;
+                                                            networkObject.Index = i;
+                                                            return networkObject;
                                                         });
         }
 
@@ -427,20 +427,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
             // of 0 empties the collection.
             PlcObjects.UpdateCollection(0, cpu.HoldingRegisters, i =>
                                                          {
-                                                             var obj = new NetworkObject();
-                                                             obj.Address = "%IWM" + i;
-                                                             obj.Index = i;
-                                                             return obj;
+                                                             var networkObject = new NetworkObject();
+                                                             networkObject.Address = "%IWM" + i;
+                                                             networkObject.Index = i;
+                                                             return networkObject;
                                                          });
 
             // Input registers take the %QWM prefix, for example index 1 gives %QWM1; the count of
             // 0 empties the collection.
             PlcObjects.UpdateCollection(0, cpu.InputRegisters, i =>
                                                        {
-                                                           var obj = new NetworkObject();
-                                                           obj.Address = "%QWM" + i;
-                                                           obj.Index = i;
-                                                           return obj;
+                                                           var networkObject = new NetworkObject();
+                                                           networkObject.Address = "%QWM" + i;
+                                                           networkObject.Index = i;
+                                                           return networkObject;
                                                        });
         }
     }
