@@ -201,8 +201,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         /// </summary>
         public static T GetDataFromClipboard<T>() where T : class
         {
-            var data = ClipboardType == typeof(T) ? ClipboardContent as T : null;
-            return data;
+            return ClipboardType == typeof(T) ? ClipboardContent as T : null;
         }
 
         /// <summary>
@@ -222,8 +221,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
 
         public static T GetXmlDataFromClipboard<T>() where T : class, new()
         {
-            var data = ClipboardType == typeof(T) ? ClipboardContent as T : null;
-            return data;
+            return ClipboardType == typeof(T) ? ClipboardContent as T : null;
         }
 
         public static T GetCloneXmlDataFromClipboard<T>() where T : class, new()

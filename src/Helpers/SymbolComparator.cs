@@ -33,8 +33,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
             // RemoveEmptyEntries means ":ABC" yields "ABC" rather than an empty part.
             var yPart = (y.Contains(":")) ? y.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries)[0] : y;
             // Alphabetic compare fot special char
-            var resultat = string.CompareOrdinal(xPart, yPart);
-            return resultat;
+            return string.CompareOrdinal(xPart, yPart);
         }
     }
 }

@@ -758,8 +758,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Helpers
         private IList<BasePlcObject> GetPlcObjectAndBitExtractions(string monitoredAddress)
         {
             var selectedUfo = MonitoringHelper.GetMonitoredObject(monitoredAddress, false) as UserFunctionObject;
-            IList<BasePlcObject> objs = selectedUfo != null ? new List<BasePlcObject> { selectedUfo } : JaldeMex.Automation.SoMachineBasic.Entities.SoMachineBasicContext.Instance.PlcObjects.GetPlcObjectAndBitExtractions(monitoredAddress);
-            return objs;
+            return selectedUfo != null ? new List<BasePlcObject> { selectedUfo } : JaldeMex.Automation.SoMachineBasic.Entities.SoMachineBasicContext.Instance.PlcObjects.GetPlcObjectAndBitExtractions(monitoredAddress);
         }
 
         /// <summary>

@@ -105,8 +105,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor
                     // The catalogue stores the command wrapped in single quotes; trimming them
                     // gives the raw text compared in GetModemReference, so both methods must trim
                     // the same way to round-trip.
-                    string res = modem.Connectors[0].HostParameterSet.Parameters[0].Default.Text.Trim('\'');
-                    return res;
+                    return modem.Connectors[0].HostParameterSet.Parameters[0].Default.Text.Trim('\'');
                 }
             }
             //default if unknown modem reference
