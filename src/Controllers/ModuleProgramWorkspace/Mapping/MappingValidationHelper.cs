@@ -257,7 +257,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 ushort value;
                 if (!ushort.TryParse(ptoConfigurationViewModel.BacklashCompensation, out value))
                 {
-                    errors.Add(string.Format(LocalizationResources.IntegerRangeErrorMsg, (ushort)0, (ushort)65535));
+                    errors.Add(string.Format(LocalizationResources.IntegerRangeErrorMsg, 0, (ushort)65535));
                     return false;
                 }
             }
@@ -599,7 +599,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Timer presets are limited to 9999.
             if ((preset < 0) || (preset > 9999))
             {
-                validationResult = String.Format(CultureInfo.CurrentUICulture, LocalizationResources.InvalidPreset, (ushort)9999);
+                validationResult = String.Format(CultureInfo.CurrentUICulture, LocalizationResources.InvalidPreset, 9999);
 
             }
             return validationResult;

@@ -285,7 +285,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         // value is then checked by the helper.
                         if (string.IsNullOrEmpty(_preset))
                         {
-                            return string.Format(LocalizationResources.IntegerRangeErrorMsg, (ushort)0, (ushort)9999);
+                            return string.Format(LocalizationResources.IntegerRangeErrorMsg, 0, 9999);
                         }
 
                         ushort preset;
@@ -294,7 +294,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                             return MappingValidationHelper.IsValidTimer(preset);
                         }
 
-                        return string.Format(LocalizationResources.IntegerRangeErrorMsg, (ushort)0, (ushort)9999);
+                        return string.Format(LocalizationResources.IntegerRangeErrorMsg, 0, 9999);
 
                     case TimeBasePropertyName:
                         // A base removed from the list, such as millisecond on a high-index timer,

@@ -153,7 +153,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                                         while (index != -1)
                                         {
                                             // Search for Delimiter $
-                                            index = ((string)Content).IndexOf(DollarConst, index, System.StringComparison.Ordinal);
+                                            index = Content.IndexOf(DollarConst, index, System.StringComparison.Ordinal);
                                             if (index != -1)
                                             {
                                                 bool bKeywordFind = false;
