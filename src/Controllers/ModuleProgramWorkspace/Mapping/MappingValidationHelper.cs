@@ -257,7 +257,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 ushort value;
                 if (!ushort.TryParse(ptoConfigurationViewModel.BacklashCompensation, out value))
                 {
-                    errors.Add(string.Format(LocalizationResources.IntegerRangeErrorMsg, 0, (ushort)65535));
+                    errors.Add(string.Format(LocalizationResources.IntegerRangeErrorMsg, 0, ushort.MaxValue));
                     return false;
                 }
             }
