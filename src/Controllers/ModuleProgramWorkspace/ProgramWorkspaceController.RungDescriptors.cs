@@ -95,7 +95,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
                    && ilLadderController.SelectedRung != null
                    && ilLadderController.SelectedRung.RungStatus != MessageLevel.None
                    && _watchListController.SelectedWatchList != null
-                   && _watchListController.SelectedWatchList.WatchListItemsViewModel.Count < 64;
+                   && _watchListController.SelectedWatchList.WatchListItemsViewModel.Count < WatchListController.WatchListMaxSize;
         }
 
         public void AddRungObjectsToWatchListExecute()
@@ -110,7 +110,7 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
             // AddRungObjectsToWatchListCanExecute. Addresses already in the list, or ones the
             // watch list controller refuses, are skipped but still count toward the 64 taken, so
             // fewer may be added.
-            foreach (var descriptor in descriptors.Take(Math.Min(64, descriptors.Count())))
+            foreach (var descriptor in descriptors.Take(Math.Min(WatchListController.WatchListMaxSize, descriptors.Count())))
             {
                 if (!_watchListController.SelectedWatchList.WatchListItemsViewModel.Any(v => v.Expression == descriptor) && _watchListController.AddNewObjectToWatchListCommandCanExecute(descriptor))
                 {

@@ -93,9 +93,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         JaldeMex.CustomerSoftware.Pace.ShellToolkit.Controls.Input.SECursor.OverrideCursor = null;
                         // a watchlist cannot hold more than 64 objects: warn the user
-                        if (recordsOk.Count > 64)
+                        if (recordsOk.Count > WatchListController.WatchListMaxSize)
                         {
-                            wrongFileNames.Add(string.Format(LocalizationResources.WatchlistImportMaxObjectsError, 64, importData));
+                            wrongFileNames.Add(string.Format(LocalizationResources.WatchlistImportMaxObjectsError, WatchListController.WatchListMaxSize, importData));
                         }
 
                         var watchlist = new WatchListEntity();
