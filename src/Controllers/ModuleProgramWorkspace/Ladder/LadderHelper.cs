@@ -17,7 +17,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <param name="maxRow">Max number of rows.</param>
         /// <param name="columnCount">Column's count.</param>
         /// <returns>True if element can be moved.</returns>
-        public static bool IsMoveValid(LadderElementViewModel element, int deltaColumn = 0, int deltaRow = 0, int maxRow = 255, int columnCount = 11)
+        public static bool IsMoveValid(LadderElementViewModel element, int deltaColumn = 0, int deltaRow = 0, int maxRow = LadderConstants.MaxRowCount, int columnCount = 11)
         {
             // This is the column just past the element's right edge after the move; for example
             // column 3, width 2 and delta 1 give 6.

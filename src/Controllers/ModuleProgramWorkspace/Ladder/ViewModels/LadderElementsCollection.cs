@@ -126,7 +126,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns>
         ///   <c>true</c> if [is move valid] [the specified element]; otherwise, <c>false</c>.
         /// </returns>
-        public bool IsMoveValid(LadderElementViewModel element, int deltaColumn = 0, int deltaRow = 0, int maxRow = 255, int columnCount = 11)
+        public bool IsMoveValid(LadderElementViewModel element, int deltaColumn = 0, int deltaRow = 0, int maxRow = LadderConstants.MaxRowCount, int columnCount = 11)
         {
             if (element == null)
             {
@@ -613,7 +613,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
             // fix IR 9084 : The bug occurs only if the element has already been tested valid once. Otherwise it should not
             // be tested to be valid since there is a requirement that a new added element should not have same position.
-            if (this.IsMoveValid(element, 0, 0, 255, this.ColumnCount))
+            if (this.IsMoveValid(element, 0, 0, LadderConstants.MaxRowCount, this.ColumnCount))
             {
                 var neighbourhood = this.ConstructNeighbourhood(element);
 
