@@ -27,7 +27,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // infinity, e.g. Y = 550 gives 1 and Y = 100 gives -1.
             var deltaY = position.Y - 220d;
             // At exactly Y = 220 deltaY is zero and Floor gives row 0, the same as just above it.
-            return deltaY > 0 ? (int)Math.Truncate(deltaY / 220d) : (int)Math.Floor(deltaY / 220d);
+            return deltaY > 0 ? (int)Math.Truncate(deltaY / GrafcetConstants.CellHeight) : (int)Math.Floor(deltaY / GrafcetConstants.CellHeight);
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             // Same rule as rows on X: column 0 starts at X = 220 and each column is 220 wide, e.g.
             // X = 700 gives 2 and X = 0 gives -1.
             var deltaX = position.X - 220d;
-            return deltaX > 0 ? (int)Math.Truncate(deltaX / 220d) : (int)Math.Floor(deltaX / 220d);
+            return deltaX > 0 ? (int)Math.Truncate(deltaX / GrafcetConstants.CellWidth) : (int)Math.Floor(deltaX / GrafcetConstants.CellWidth);
         }
 
         /// <summary>
