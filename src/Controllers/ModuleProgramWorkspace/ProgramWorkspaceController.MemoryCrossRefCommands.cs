@@ -449,9 +449,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     // to build stays in IL.
                     if (_programValidationService.BuildLadderProgram(rungController, false, true))
                     {
-                        // Languages[0] is taken as the ladder language for the rung after
+                        // The ladder language is selected for the rung after
                         // conversion.
-                        rungController.UpdateSelectedLanguageAfterConversion(RungController.Languages[0], false);
+                        rungController.UpdateSelectedLanguageAfterConversion(RungController.Languages[RungController.LadderIndex], false);
 
                         //Conversion success
                         _programValidationService.ValidateLadderRung(rungController); // To be sure that all ladder's limitations are respected
