@@ -986,8 +986,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         usage = string.Empty;
                     }
-                    string errorMessage = string.Format(LocalizationResources.InvalidUsedInput, input, usage);
-                    return errorMessage;
+                    return string.Format(LocalizationResources.InvalidUsedInput, input, usage);
                 }
             }
 
@@ -1012,8 +1011,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                         {
                             usage = string.Empty;
                         }
-                        string errorMessage = string.Format(LocalizationResources.InvalidUsedInput, input, usage);
-                        return errorMessage;
+                        return string.Format(LocalizationResources.InvalidUsedInput, input, usage);
                     }
                 }
             }

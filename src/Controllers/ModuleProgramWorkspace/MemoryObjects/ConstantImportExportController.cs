@@ -101,8 +101,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         {
             get
             {
-                var e = string.Empty;
-                return e;
+                return string.Empty;
             }
         }
 

@@ -452,8 +452,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns>Decimal value</returns>
         private string GetDecimalValueFromBinaryValue(string binaryValue)
         {
-            string decimalValue;
-
             if (binaryValue.StartsWith(BinaryPrefix))
             {
                 string noPrefixBinaryValue = binaryValue.Substring(BinaryPrefix.Length).ToUpper(CultureInfo.InvariantCulture);
@@ -464,13 +462,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         // Convert.ToInt16 with base 2 reads a leading 1 as the sign. For example,
                         // 2#1111111111111111 gives -1.
-                        decimalValue = Convert.ToInt16(noPrefixBinaryValue, 2).ToString(CultureInfo.CurrentCulture);
-                        return decimalValue;
+                        return Convert.ToInt16(noPrefixBinaryValue, 2).ToString(CultureInfo.CurrentCulture);
                     }
                     if (MemoryTypeEnum == MemoryTypeEnum.ConstantDoubleWords && noPrefixBinaryValue.Length == 32)
                     {
-                        decimalValue = Convert.ToInt32(noPrefixBinaryValue, 2).ToString(CultureInfo.CurrentCulture);
-                        return decimalValue;
+                        return Convert.ToInt32(noPrefixBinaryValue, 2).ToString(CultureInfo.CurrentCulture);
                     }
                 }
                 catch (Exception)
@@ -489,7 +485,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// <returns>decimal value</returns>
         private string GetDecimalValueFromHexaValue(string hexaValue)
         {
-            string decimalValue;
             if (hexaValue.StartsWith(HexaPrefix))
             {
                 string noPrefixHexaValue = hexaValue.Substring(HexaPrefix.Length).ToUpper(CultureInfo.InvariantCulture);
@@ -498,13 +493,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 {
                     if (MemoryTypeEnum == MemoryTypeEnum.ConstantWords && noPrefixHexaValue.Length == 4 )
                     {
-                        decimalValue = Convert.ToInt16(noPrefixHexaValue, 16).ToString(CultureInfo.CurrentCulture);
-                        return decimalValue;
+                        return Convert.ToInt16(noPrefixHexaValue, 16).ToString(CultureInfo.CurrentCulture);
                     }
                     if (MemoryTypeEnum == MemoryTypeEnum.ConstantDoubleWords && noPrefixHexaValue.Length == 8 )
                     {
-                        decimalValue = Convert.ToInt32(noPrefixHexaValue, 16).ToString(CultureInfo.CurrentCulture);
-                        return decimalValue;
+                        return Convert.ToInt32(noPrefixHexaValue, 16).ToString(CultureInfo.CurrentCulture);
                     }
                 }
                 catch (Exception)

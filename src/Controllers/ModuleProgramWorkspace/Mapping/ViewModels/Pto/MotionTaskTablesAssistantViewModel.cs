@@ -1005,8 +1005,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             }
 
             // Here we calculate the number of programs that we will free
-            var delta = ptoIndex - Math.Max(maxPtoUsedInProgram, stepOtherFB);
-            return delta;
+            return ptoIndex - Math.Max(maxPtoUsedInProgram, stepOtherFB);
         }
 
         /// <summary>
