@@ -331,7 +331,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     else if (value.StartsWith("=*="))
                     {
                         selectAll = true;
-                        //selectAll on blank line to ensure new instruction typing replaced selection (to fix ACR, eg: type IF, not =*= IF; =*= IF replaced expected)
+                        //selectAll on blank line to ensure new instruction typing replaced selection (eg: type IF, not =*= IF; =*= IF replaced expected)
                         if (!value.StartsWith("=*= "))
                         {
                             value = value.Replace("=*=", "=*= ");
@@ -340,7 +340,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     else if (value.StartsWith("-*-"))
                     {
                         selectAll = true;
-                        //selectAll on blank line to ensure new instruction typing replaced selection (to fix ACR, eg: type IF, not =*= IF; =*= IF replaced expected)
+                        //selectAll on blank line to ensure new instruction typing replaced selection (eg: type IF, not =*= IF; =*= IF replaced expected)
                         if (!value.StartsWith("-*- "))
                         {
                             value = value.Replace("-*-", "-*- ");

@@ -382,7 +382,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     {
                         stackedItem.IsStacked = true;
 
-                        // IR 10973 Solved (Transfered from restore element) :
                         if (stackedItem.Connections != Connections.None && !item.IsVertical && !item.IsFinal)
                         {
                             // When the two cells share a right edge, the new item takes over the
@@ -424,7 +423,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
         /// </summary>
         private void RemoveFromNeighbourhood(LadderElementViewModel element)
         {
-            //IR : 7639 "Added connections form function block"
             if (element.IsEmpty)
             {
                 element.IsStacked = false;
@@ -611,7 +609,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                 return;
             }
 
-            // fix IR 9084 : The bug occurs only if the element has already been tested valid once. Otherwise it should not
+            // The check matters only if the element has already been tested valid once. Otherwise it should not
             // be tested to be valid since there is a requirement that a new added element should not have same position.
             if (this.IsMoveValid(element, 0, 0, LadderConstants.MaxRowCount, this.ColumnCount))
             {
