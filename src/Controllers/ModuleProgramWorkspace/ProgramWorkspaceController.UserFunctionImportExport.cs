@@ -400,7 +400,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().PlcObjects.InitializeDelayedUserFunctionBlockActions();
             // A null source pou makes AddUserFunctionBlockPou create a fresh pou in the given
             // language instead of copying one.
-            UserFunctionBlockPou newUserFunctionBlockPou = AddUserFunctionBlockPou((UserFunctionBlockPou)null, language, index);
+            UserFunctionBlockPou newUserFunctionBlockPou = AddUserFunctionBlockPou(null, language, index);
             ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().PlcObjects.ExecuteDelayedUserFunctionBlockActions();
 
             FinalizeUserFunctionBlockPouAdding(index, 1);
