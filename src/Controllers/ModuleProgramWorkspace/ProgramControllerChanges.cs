@@ -327,10 +327,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 
                 if (newPouColumnCount != -1 && newPouColumnCount != newSettingsColumnCount)
                 {
-                    var iLlController = ProgramController.GetPouController((Guid)selectedPouId) as IlLadderController;
+                    var ilLadderController = ProgramController.GetPouController((Guid)selectedPouId) as IlLadderController;
 
-                    if (iLlController != null)
-                        iLlController.UpdateColumnCount((newPouColumnCount - newSettingsColumnCount), false);
+                    if (ilLadderController != null)
+                        ilLadderController.UpdateColumnCount((newPouColumnCount - newSettingsColumnCount), false);
                 }
             }
         }

@@ -315,14 +315,14 @@ using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.UserFunction;
             // UserFunctionObject is removed after conversion to the internal format.
             if (!addNonMonitorableElement)
             {
-                var descriptors2 = new List<string>();
+                var monitorableDescriptors = new List<string>();
                 foreach (var d in convertedDescriptor)
                 {
                     var plcObject = ServiceLocator.Current.GetInstance<ISoMachineBasicContext>().PlcObjects.GetPlcObject(d, false, true);
                     if (!(plcObject is UserFunctionObject))
-                        descriptors2.Add(d);
+                        monitorableDescriptors.Add(d);
                 }
-                return descriptors2;
+                return monitorableDescriptors;
             }
             return convertedDescriptor;
         }
