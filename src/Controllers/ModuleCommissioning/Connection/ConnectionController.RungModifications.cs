@@ -28,8 +28,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 		{
 			// The same token object must be passed to both the deactivate and the reactivate call,
 			// so debug message ordering stays suspended for the whole restoration.
-			object a = new object();
-			this._debugMessageService.DeactivateDebugMessagesOrdering(a);
+			object orderingToken = new object();
+			this._debugMessageService.DeactivateDebugMessagesOrdering(orderingToken);
 			this.RestaureUploadedProject(this.tempFile, this.uploadTask, this._versioningController.LevelPlcApplication, false);
 			// The temporary file is deleted as soon as it has been restored, before any password
 			// or code work that could still fail.
@@ -97,7 +97,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 			// resumed.
 			this._indexService.ComputeAllInstanceFunctionBlockAddress(null);
 			this._indexService.CommitLastIndexes();
-			this._debugMessageService.ActivateDebugMessageOrdering(a);
+			this._debugMessageService.ActivateDebugMessageOrdering(orderingToken);
 			// The restored project is marked as not built and any pending compilation is
 			// cancelled, so the next build starts from the restored state.
 			this.CurrentProject.SetIsBuild(false);
