@@ -132,7 +132,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 					}
 					// Progress is taken before the increment, so it lags one change behind: with 4
 					// changes the reports are 0, 25, 50 and 75.
-					float percentProgress = 100f / (float)changes.Count * (float)(lastChangeIndex + 1);
+					float percentProgress = 100f / changes.Count * (lastChangeIndex + 1);
 					worker.ReportProgress((int)percentProgress);
 					lastChangeIndex++;
 				}
@@ -144,7 +144,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 					for (int index = lastChangeIndex; index >= 0; index--)
 					{
 						InstructionModification appliedModification = changes[index];
-						worker.ReportProgress((int)(100.0 - (double)index * 100.0 / (double)lastChangeIndex));
+						worker.ReportProgress((int)(100.0 - index * 100.0 / lastChangeIndex));
 						bool undone = this.UndoOnlineModification(appliedModification, rung, true);
 						if (!undone)
 						{
@@ -155,7 +155,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 			};
 			worker.ProgressChanged += delegate (object s, ProgressChangedEventArgs e)
 			{
-				this.RefreshUpload((float)((double)e.ProgressPercentage), false);
+				this.RefreshUpload(e.ProgressPercentage, false);
 			};
 			worker.RunWorkerCompleted += delegate (object s, RunWorkerCompletedEventArgs e)
 			{
@@ -224,7 +224,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 						errorAlreadyDisplayed = true;
 						break;
 					}
-					float percentProgress = 100f / (float)changes.Count * (float)(lastChangeIndex + 1);
+					float percentProgress = 100f / changes.Count * (lastChangeIndex + 1);
 					worker.ReportProgress((int)percentProgress);
 					lastChangeIndex++;
 				}
@@ -234,7 +234,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 					for (int index = lastChangeIndex; index >= 0; index--)
 					{
 						InstructionModification appliedModification = changes[index];
-						worker.ReportProgress((int)(100.0 - (double)index * 100.0 / (double)lastChangeIndex));
+						worker.ReportProgress((int)(100.0 - index * 100.0 / lastChangeIndex));
 						bool undone = this.UndoOnlineModification(appliedModification, rung, true);
 						if (!undone)
 						{
@@ -245,7 +245,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 			};
 			worker.ProgressChanged += delegate (object s, ProgressChangedEventArgs e)
 			{
-				this.RefreshUpload((float)((double)e.ProgressPercentage), false);
+				this.RefreshUpload(e.ProgressPercentage, false);
 			};
 			worker.RunWorkerCompleted += delegate (object s, RunWorkerCompletedEventArgs e)
 			{
