@@ -51,7 +51,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Compilation.Confi
                     if (property != null)
                     {
                         string key = format.Header;
-                        object value = property.GetGetMethod().Invoke((object)plcObject, null);
+                        object value = property.GetGetMethod().Invoke(plcObject, null);
                         if (value != null)
                         {
                             // The dispatch compares the declared property type exactly, not with
