@@ -77,7 +77,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
             // Dirty tracking is suspended because conversion can mark lines obsolete without any
             // real user edit. Each StackDeactivation must be paired with an UnStackDeactivation.
-            _dirtyService.StackDeactivation(); // #176093 Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status
+            _dirtyService.StackDeactivation(); // Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status
             debugMessageService.ClearConversionMessages();
             debugMessageService.ClearCompilationMessages();
 
@@ -85,7 +85,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
             hardwareErrorManagementService.CheckHardwareConfigurationOffline();
 
-            _dirtyService.UnStackDeactivation(); // #176093 Restore the normal behavior. 
+            _dirtyService.UnStackDeactivation(); // Restore the normal behavior. 
 
             // Compilation goes ahead only when there are no blocking debug messages and the
             // hardware status is not Error.
@@ -119,14 +119,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                                 {
                                     if (rungController.IsLadderSelected)
                                     {
-                                        _dirtyService.StackDeactivation(); // #176093 Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status
+                                        _dirtyService.StackDeactivation(); // Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status
 
                                         if (!programValidationService.BuildILProgram(rungController))
                                         {
                                             success = false;
                                         }
 
-                                        _dirtyService.UnStackDeactivation(); // #176093 Restore the normal behavior.
+                                        _dirtyService.UnStackDeactivation(); // Restore the normal behavior.
                                     }
                                 }
                             }
@@ -154,14 +154,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                         {
                             if (rungController.IsLadderSelected)
                             {
-                                _dirtyService.StackDeactivation(); // #176093 Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status  
+                                _dirtyService.StackDeactivation(); // Since the Ladder To IL conversion can mark some lines obsolete, we must not modify the project status  
 
                                 if (!programValidationService.BuildILProgram(rungController))
                                 {
                                     success = false;
                                 }
 
-                                _dirtyService.UnStackDeactivation(); // #176093 Restore the normal behavior.
+                                _dirtyService.UnStackDeactivation(); // Restore the normal behavior.
                             }
                         }
 
@@ -524,7 +524,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                         bool sent;
                         if (changesToApply.Any(x => x is UserFunctionDeleteOnlineChange))
                         {
-                            // #93446 VT2 - New BA for online modifications: Remove addresses used and not set - Keep usefull ones
+                            // Remove addresses used and not set - Keep usefull ones
                             // Case is handled above for instance UDFB and program UDFB
                             // Remaining case is when a calling UDFB (a program or a UDFB) have a non empty UDFB instance which is not used in ladder.
                             // In this case, it will be removed on plc and on controller side (even if not associated to any connector)
