@@ -608,8 +608,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         {
             if (this._simulatorProcess != null)
             {
-                // The value 2 is handed to the helper as the target window state for minimizing.
-                ProcessHelper.UpdateProcessWindowState(this._simulatorProcess, 2);
+                // The helper is handed the minimized target window state.
+                ProcessHelper.UpdateProcessWindowState(this._simulatorProcess, ProcessHelper.SW_SHOWMINIMIZED);
             }
         }
 
