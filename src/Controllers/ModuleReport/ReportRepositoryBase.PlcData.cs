@@ -504,8 +504,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
           SubReportConfiguration reportConfiguration = this.GetSubreportConfiguration(guid);
           // With no stored configuration for this sub report, only used data is printed by
           // default.
-          bool usedOnly = (reportConfiguration == null) ? true : reportConfiguration.PrintOnlyUsedData;
-          return usedOnly;
+          return (reportConfiguration == null) ? true : reportConfiguration.PrintOnlyUsedData;
       }
 
       /// <summary>

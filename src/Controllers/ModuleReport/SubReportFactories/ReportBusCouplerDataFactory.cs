@@ -76,8 +76,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                              KeepTogether = true
                          };
 
-            var subreport = new SombSubReport { ReportSource = report };
-            return subreport;
+            return new SombSubReport { ReportSource = report };
         }
 
         #endregion

@@ -29,8 +29,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 // Paper size and orientation come from the shared page setup, so this section
                 // prints on the same page format as the rest of the document.
                 var xrReport = new MsgsReport(realData, tocParent, width, level, out tocTitle) { PaperKind = pageSetup.PaperKind, Landscape = pageSetup.IsLandscape };
-                var subreport = new SombSubReport { ReportSource = xrReport };
-                return subreport;
+                return new SombSubReport { ReportSource = xrReport };
             }
 
         }

@@ -31,8 +31,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
         public SombSubReport Create(IReportRepository reportRepository, PageSetup pageSetup, string title, XRControl tocParent, float width, float height, int level, out XRControl tocTitle, bool addPageBreak = true)
         {
             var xrReport = new NotTitleCaseReport(title, width, tocParent, level, out tocTitle, addPageBreak, false) { PaperKind = pageSetup.PaperKind, Landscape = pageSetup.IsLandscape };
-            var subreport = new SombSubReport { ReportSource = xrReport };
-            return subreport;
+            return new SombSubReport { ReportSource = xrReport };
         }
 
         #region Nested type: Report

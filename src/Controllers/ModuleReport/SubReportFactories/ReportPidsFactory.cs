@@ -36,8 +36,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
             // The page size and orientation of the outer report are copied to the inner report so
             // that the sub-report prints on the same paper.
             PidsReport pidsReport = new PidsReport(reportRepository, subReport, tocParent, width, level, out tocTitle) { PaperKind = pageSetup.PaperKind, Landscape = pageSetup.IsLandscape };
-            SombSubReport report = new SombSubReport { ReportSource = pidsReport };
-            return report;
+            return new SombSubReport { ReportSource = pidsReport };
         }
 
         /// <summary>

@@ -622,8 +622,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                 }
 
                 var bsBuilder = new BitmapSourceBuilder(transformBitmapSource);
-                var crop = crops.Select(rect => new BitmapSourceCropDecorator(bsBuilder, rect)).Select(cropBitmapSource => cropBitmapSource.BitmapSource()).ToArray();
-                return crop;
+                return crops.Select(rect => new BitmapSourceCropDecorator(bsBuilder, rect)).Select(cropBitmapSource => cropBitmapSource.BitmapSource()).ToArray();
             }
 
             private SombDetailReportBand AddGrafcetSteps(GrafcetController controller, float width, float height, XRControl parentToc, int bandIndexOrder)
