@@ -598,8 +598,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Usages
             }
 
             // If  descriptor is constant (i.e it is undone) or it is a device id descriptor then PlcObject will be null, so these should not be checked against PlcObject addreses
-            var resultedPlcObjectDescriptors = convertedDescriptors.Select(d => SoMachineBasicContext.Instance.PlcObjects.GetPlcObject(d)).Where(plc => (plc != null)).Select(plc => plc.Address);
-            return resultedPlcObjectDescriptors;
+            return convertedDescriptors.Select(d => SoMachineBasicContext.Instance.PlcObjects.GetPlcObject(d)).Where(plc => (plc != null)).Select(plc => plc.Address);
         }
 
         #endregion Private methods

@@ -27,8 +27,7 @@ namespace JaldeMex.Platform.DigitalSignatures
     public IEnumerable<ComServerConfig> Scan()
     {
       var shellExtensionGuids = GetShellExtensionGuids();
-      var netBasedShellExtensions = GetNetBasedShellExtensionInProcComServers(shellExtensionGuids);
-      return netBasedShellExtensions;
+      return GetNetBasedShellExtensionInProcComServers(shellExtensionGuids);
     }
 
     private IEnumerable<ComServerConfig> GetNetBasedShellExtensionInProcComServers(IEnumerable<string> clsids)
