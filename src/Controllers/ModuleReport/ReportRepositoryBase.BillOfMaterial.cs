@@ -121,19 +121,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         reportData.Modules = new HashSet<ReportBillOfMaterialData.ModuleData>();
         foreach (var extension in Plc.Extensions)
         {
-          var m =
+          var moduleData =
             (ReportBillOfMaterialData.ModuleData)
               CreateDeviceData(extension);
           // CreateDeviceData never returns null for a module, so this check never skips an entry.
-          if (m != null)
+          if (moduleData != null)
           {
-            reportData.Modules.Add(m);
+            reportData.Modules.Add(moduleData);
           }
         }
       }
 
-      ReportBillOfMaterialData.BusCouplerData b;
-      ReportBillOfMaterialData.ModuleData m2;
+      ReportBillOfMaterialData.BusCouplerData serialBusCouplerData;
+      ReportBillOfMaterialData.ModuleData serialCouplerModuleData;
       // Serial line couplers are added before Ethernet ones. Each coupler's modules go into the
       // same Modules set as the local extensions, so the report does not group them by coupler.
       if (Plc.SerialLineConfiguration.IoScannerEntity.Devices.Any(
@@ -146,8 +146,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
 
         foreach (var device in Plc.SerialLineConfiguration.IoScannerEntity.Devices.Where(x => x.DeviceGeneralType == IoScannerDeviceType.BusCoupler))
         {
-          b = (ReportBillOfMaterialData.BusCouplerData)CreateBusCouplerData(device);
-          reportData.BusCouplers.Add(b);
+          serialBusCouplerData = (ReportBillOfMaterialData.BusCouplerData)CreateBusCouplerData(device);
+          reportData.BusCouplers.Add(serialBusCouplerData);
           if (device.ModulesExtensionObject != null && device.ModulesExtensionObject.Count > 0)
           {
             if (reportData.Modules == null)
@@ -157,19 +157,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
 
             foreach (var extension in device.ModulesExtensionObject)
             {
-              m2 =
+              serialCouplerModuleData =
                 (ReportBillOfMaterialData.ModuleData)
                   CreateDeviceData(extension);
               // Entries are added to a HashSet. Whether two identical references collapse into one
               // depends on the equality defined by ModuleData.
-              reportData.Modules.Add(m2);
+              reportData.Modules.Add(serialCouplerModuleData);
             }
           }
         }
       }
 
-      ReportBillOfMaterialData.BusCouplerData b3;
-      ReportBillOfMaterialData.ModuleData m4;
+      ReportBillOfMaterialData.BusCouplerData tcpBusCouplerData;
+      ReportBillOfMaterialData.ModuleData tcpCouplerModuleData;
       // Same handling as the serial line block, applied to couplers declared as Modbus TCP slaves.
       if (Plc.Cpu.EthernetConfiguration.ModbusTcpSlave.Devices.Any(
         x => x.DeviceGeneralType == IoScannerDeviceType.BusCoupler))
@@ -181,8 +181,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
 
         foreach (var device in Plc.Cpu.EthernetConfiguration.ModbusTcpSlave.Devices.Where(x => x.DeviceGeneralType == IoScannerDeviceType.BusCoupler))
         {
-          b3 = (ReportBillOfMaterialData.BusCouplerData)CreateBusCouplerData(device);
-          reportData.BusCouplers.Add(b3);
+          tcpBusCouplerData = (ReportBillOfMaterialData.BusCouplerData)CreateBusCouplerData(device);
+          reportData.BusCouplers.Add(tcpBusCouplerData);
           if (device.ModulesExtensionObject != null && device.ModulesExtensionObject.Count > 0)
           {
             if (reportData.Modules == null)
@@ -192,10 +192,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
 
             foreach (var extension in device.ModulesExtensionObject)
             {
-              m4 =
+              tcpCouplerModuleData =
                 (ReportBillOfMaterialData.ModuleData)
                   CreateDeviceData(extension);
-              reportData.Modules.Add(m4);
+              reportData.Modules.Add(tcpCouplerModuleData);
             }
           }
         }
