@@ -656,10 +656,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 						break;
 
 					case "ResponseTime":
-						int num;
+						int parsedTime;
 						// The response time must be an integer from 1 to 65535. Empty or
 						// non-numeric text gives the range message.
-						if (string.IsNullOrEmpty(_responseTime) || !int.TryParse(_responseTime, out num) || (num > MaxTimeOut) || (num < MinTimeOut))
+						if (string.IsNullOrEmpty(_responseTime) || !int.TryParse(_responseTime, out parsedTime) || (parsedTime > MaxTimeOut) || (parsedTime < MinTimeOut))
 						{
 							return string.Format(CultureInfo.CurrentCulture, Resources.LocalizationResources.IntegerRangeErrorMsg, MinTimeOut, MaxTimeOut);
 						}
@@ -668,7 +668,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
 
 					case "TimeBetweenFrames":
 						// The time between frames must be an integer from 1 to 10000.
-						if (string.IsNullOrEmpty(_timeBetweenFrames) || !int.TryParse(_timeBetweenFrames, out num) || (num > MaxBreakTimeOut) || (num < MinBreakTimeOut))
+						if (string.IsNullOrEmpty(_timeBetweenFrames) || !int.TryParse(_timeBetweenFrames, out parsedTime) || (parsedTime > MaxBreakTimeOut) || (parsedTime < MinBreakTimeOut))
 						{
 							return string.Format(CultureInfo.CurrentCulture, Resources.LocalizationResources.IntegerRangeErrorMsg, MinBreakTimeOut, MaxBreakTimeOut);
 						}
