@@ -208,19 +208,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
             }
 
             // Fallback when position and index differ; items without a matching index are ignored.
-            var obj = dest.FirstOrDefault(elem => elem.Index == item.Index);
-            if (obj != null)
+            var sameIndexObject = dest.FirstOrDefault(elem => elem.Index == item.Index);
+            if (sameIndexObject != null)
             {
                 // To insure compatibility with SM3 V14.1    
                 if (projectVersion < managementLevelService.GetProjectVersion(ManagementLevel.Level17))
                 {
-                    obj.RestoreFromMetadatas(item);
+                    sameIndexObject.RestoreFromMetadatas(item);
                 }
                 else
                 {
                     if (!item.IsConfigurationByDefault())
                     {
-                        obj.RestoreFromMetadatas(item);
+                        sameIndexObject.RestoreFromMetadatas(item);
                     }
                     else
                     {
@@ -228,7 +228,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
                         // the existing texts are kept.
                         if (!item.AreSymbolAndCommentByDefault())
                         {
-                            obj.LoadSymbolAndComment(item);
+                            sameIndexObject.LoadSymbolAndComment(item);
                         }
                     }
                 }
