@@ -103,7 +103,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                         { 
                            // The drum title sits one level below the section title and passes no
                            // contents parent, so drums may not appear as contents entries.
-                           var drumTitleOption = new TitleOptions(drum.Address, (int)level + 1 ,null, false, false) {WidthF = width};                            
+                           var drumTitleOption = new TitleOptions(drum.Address, level + 1 ,null, false, false) {WidthF = width};                            
                            var drumTitle = new TitleBandOptions(drumTitleOption, false);
                            XRControl titleControl;
                            Band titleBand = drumTitle.CreateBand(out titleControl);                           
