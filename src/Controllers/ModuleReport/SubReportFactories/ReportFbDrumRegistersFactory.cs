@@ -98,7 +98,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                         var drums = registers.Drums.Where(d => !d.IsEmpty).ToArray();
                         // Drum blocks take levels from 4 upward, one per drum, placing them after
                         // the allocation table at level 1 and the register table at level 2.
-                        var level1 = 3;
+                        var drumBandLevel = 3;
                         foreach (var drum in drums)
                         { 
                            // The drum title sits one level below the section title and passes no
@@ -113,7 +113,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.S
                             
                            // Title and step table go into one detail band so each drum's heading
                            // stays with its own data.
-                           var drumCollectionDetailReport = new SombDetailReportBand { Level = ++level1 };
+                           var drumCollectionDetailReport = new SombDetailReportBand { Level = ++drumBandLevel };
                            drumCollectionDetailReport.Bands.AddRange(new Band[] { titleBand, drumDataBand });
                            Bands.AddRange(new[] {drumCollectionDetailReport});
                         }
