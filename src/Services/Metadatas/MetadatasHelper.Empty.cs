@@ -1,6 +1,0 @@
-namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Metadatas
-{
-   public partial class MetadatasHelper 
-    {
-    }
-}
