@@ -55,9 +55,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         /// </summary>
         public void UpdateCommandExecute()
         {
-            // All three arguments are null, so the file chosen in FileLocation is not passed to
-            // the update.
-            var result = FirmwareUpdateHelper.Update(null, null, null);
+            // The file chosen in FileLocation is passed to the update; with none chosen the
+            // loader asks for it.
+            var result = FirmwareUpdateHelper.Update(string.IsNullOrEmpty(FileLocation) ? null : FileLocation, null, null);
             // A false result is reported to the user as no controller being found.
             if (!result)
             {
