@@ -901,11 +901,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
             switch (_actionType)
             {
                 case MemoryActionTypeEnum.Backup:
-                    // A backup does not stay on the Sdcard location. It is moved back to Image,
-                    // which re-enters the LocationFileType setter. The setter's equality guard
-                    // stops that setter from calling back here a second time once the value is
-                    // already set.
-                    if (_locationFileType == LocationFileTypeEnum.Sdcard)
+                    // A backup stays on the Sdcard location only while that destination is
+                    // enabled. Otherwise it is moved back to Image, which re-enters the
+                    // LocationFileType setter. The setter's equality guard stops that setter from
+                    // calling back here a second time once the value is already set.
+                    if (_locationFileType == LocationFileTypeEnum.Sdcard && !EnableDestinationSourcePathSd)
                         LocationFileType = LocationFileTypeEnum.Image;
                     // Without force, firmware is only re-checked if the user had it selected, so
                     // an option the user cleared stays cleared. With force, it is selected
