@@ -532,9 +532,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 }
             }
 
-            this.UpdateExposedName();
-            // The reference must exist before CheckConfiguration, which matches against it.
+            // The reference must exist before UpdateExposedName and CheckConfiguration, which
+            // use it.
             this.UpdateModemReference();
+            this.UpdateExposedName();
             this.CheckConfiguration();
         }
 
