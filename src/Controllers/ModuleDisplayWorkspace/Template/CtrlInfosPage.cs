@@ -136,11 +136,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
       this._events.Add(navigateRightAction);
 
-      // The Down key goes back through the navigation history, which matches the Back label on
+      // The F4 key goes back through the navigation history, which matches the Back label on
       // footer key R4.
       this._events.Add(new JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property.EventSelectorProperty(new JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.KP_Action()
       {
-        Event = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.EventType.DownAction,
+        Event = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.EventType.OnPressF4Key,
         DoAction = new JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.KP_Navigation()
         {
           History = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.NavigationHistoryType.Back
