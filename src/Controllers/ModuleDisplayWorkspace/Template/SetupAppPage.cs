@@ -105,11 +105,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
       this._scrollPanel.AddScrollPanelObject(new MenuItemTemplate(JaldeMex.Automation.SoMachineBasic.Business.Resources.Display.Label.Library.TransfertInformation, navigatePage8, this));
 
-      // The Down key steps back through the history, which matches the Back label on footer key
+      // The F4 key steps back through the history, which matches the Back label on footer key
       // R4.
       this._events.Add(new JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayWorkspace.Property.EventSelectorProperty(new JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.KP_Action()
       {
-        Event = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.EventType.DownAction,
+        Event = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.EventType.OnPressF4Key,
         DoAction = new JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.KP_Navigation()
         {
           History = JaldeMex.Automation.SoMachineBasic.Entities.Display.NavigationStuffActionFile.Enum.NavigationHistoryType.Back
