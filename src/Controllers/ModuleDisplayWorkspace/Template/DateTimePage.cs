@@ -570,22 +570,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             switch (dateFormat)
             {
                case DateFormat.DMY:
+                  tb_day.Left = firstPos;
+                  tb_month.Left = secondPos;
+                  tb_year.Left = thirdPos;
+                  break;
+
+               case DateFormat.MDY:
                   tb_day.Left = secondPos;
                   tb_month.Left = firstPos;
                   tb_year.Left = thirdPos;
                   break;
 
-               case DateFormat.MDY:
+               case DateFormat.YMD:
+               default:
                   tb_day.Left = thirdPos;
                   tb_month.Left = secondPos;
                   tb_year.Left = firstPos;
-                  break;
-
-               case DateFormat.YMD:
-               default:
-                  tb_day.Left = firstPos;
-                  tb_month.Left = secondPos;
-                  tb_year.Left = thirdPos;
                   break;
             }
          }
