@@ -42,6 +42,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
         }
 
         [Fact]
+        public void ARenamedTranslationDeletedBeforeSavingLeavesTheModel()
+        {
+            TestStart.Container.GetInstance<IEventAggregator>();
+            DisplayUserLabelsConfiguration configuration = NewConfiguration();
+            UserLabelManagerViewModel manager = UserLabelManagerViewModel.Instance;
+            manager.LoadModel(configuration);
+
+            TranslationItemViewModel stop = manager.FindTranslationItemFromKey("KS-0002");
+            stop.MnemonicValue = "KS-0009";
+            manager.TranslationsViewModel.SelectedItems = new System.Collections.ObjectModel.ObservableCollection<TranslationItemViewModel> { stop };
+            manager.MainConfiguration.RemoveSelectedTranslationsCommand.Execute(null);
+
+            Assert.Equal(new[] { "KS-0000" }, configuration.Mnemonics.Select(m => m.Value).ToArray());
+        }
+
+        [Fact]
         public void ActivatingALanguagePublishesItAndShowsIt()
         {
             var events = TestStart.Container.GetInstance<IEventAggregator>();

@@ -148,8 +148,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             if (Items.Contains(translation))
             {
                 var translationItemViewModelValueDeletedEventArgs = new TranslationItemViewModelValueDeletedEventArgs(translation.MnemonicValue);
-                // The deletion is published before the model entry is removed by its mnemonic.
+                // The deletion is published before the model entry is removed by its saved mnemonic:
+                // the row's unsaved edits are dropped first, so a renamed row removes its own entry.
                 ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<TranslationItemViewModelValueDeleted>().Publish(translationItemViewModelValueDeletedEventArgs);
+                translation.Clean();
                 _translationsModel.Remove(translation.MnemonicValue);
                 Items.Remove(translation);
             }
