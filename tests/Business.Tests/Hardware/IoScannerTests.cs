@@ -98,6 +98,33 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
         }
 
         [Fact]
+        public void ARenumberedDeviceKeepsItsChannelRegisters()
+        {
+            using (Hw.SuspendValidation())
+            {
+                var plc = TestProject.Open().HardwareConfiguration.Plc;
+                var controller = ScanSerialLine(plc);
+                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
+                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
+                scanner.SelectedOtherDevice = "Generic Device";
+                scanner.AddDeviceCommand.Execute(null);
+                scanner.AddDeviceCommand.Execute(null);
+                var second = scanner.Devices[1];
+                second.ChannelsAssistantViewModel.AddChannelCommand.Execute(null);
+                second.ChannelsAssistantViewModel.Channels[0].ChannelAdvancedAssistantViewModel.ReadLength = "102";
+                Hw.Run(controller, "ApplyCommandExecute");
+
+                scanner.SelectedDevice = scanner.Devices[0];
+                scanner.DeleteDeviceCommand.Execute(null);
+                Hw.Run(controller, "ApplyCommandExecute");
+
+                var registers = plc.SerialLineConfiguration.IoScannerEntity.RegisterInputsIoScanner.Select(r => r.Address).ToList();
+                Assert.Equal(102, registers.Distinct().Count());
+                Assert.Contains("%IWN100.0.101", registers);
+            }
+        }
+
+        [Fact]
         public void ModulesAreAddedBehindASerialBusCoupler()
         {
             using (Hw.SuspendValidation())

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml;
@@ -755,34 +756,36 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
 
         /// <summary>
         /// Rewrites the pending address strings for a new device index. The keys' Address is left
-        /// unchanged until SaveChannelAddresses copies the value over. The old index is replaced as
-        /// text everywhere in the string; for example, 3 to 4 turns "%IN3.0.0" into "%IN4.0.0".
+        /// unchanged until SaveChannelAddresses copies the value over. Only the device part, between
+        /// the prefix and the first dot, is replaced; for example, 3 to 4 turns "%IN3.3.3" into "%IN4.3.3".
         /// </summary>
         public void UpdateDeviceIndex(int oldIndex, int newIndex)
         {
             this._deviceIndex = newIndex;
+            Regex devicePart = new Regex("^(%[A-Z]+)" + oldIndex.ToString(CultureInfo.InvariantCulture) + @"\.");
+            string newDevicePart = "${1}" + newIndex.ToString(CultureInfo.InvariantCulture) + ".";
             for (int i = 0; i < this._digitalInputsIoScanner.Count; i++)
             {
                 // The key is read with ElementAt and its value is reassigned. Setting the value of
                 // an existing key does not change the dictionary's size, so the loop count stays
                 // fixed.
-                this._digitalInputsIoScanner[this._digitalInputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(i).Key] = this._digitalInputsIoScanner[this._digitalInputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(i).Key].Replace(oldIndex.ToString(CultureInfo.InvariantCulture), newIndex.ToString(CultureInfo.InvariantCulture));
+                this._digitalInputsIoScanner[this._digitalInputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(i).Key] = devicePart.Replace(this._digitalInputsIoScanner[this._digitalInputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(i).Key], newDevicePart);
             }
             for (int j = 0; j < this._digitalOutputsIoScanner.Count; j++)
             {
-                this._digitalOutputsIoScanner[this._digitalOutputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(j).Key] = this._digitalOutputsIoScanner[this._digitalOutputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(j).Key].Replace(oldIndex.ToString(CultureInfo.InvariantCulture), newIndex.ToString(CultureInfo.InvariantCulture));
+                this._digitalOutputsIoScanner[this._digitalOutputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(j).Key] = devicePart.Replace(this._digitalOutputsIoScanner[this._digitalOutputsIoScanner.ElementAt<KeyValuePair<DigitalIoScanner, string>>(j).Key], newDevicePart);
             }
             for (int k = 0; k < this._registerInputsIoScanner.Count; k++)
             {
-                this._registerInputsIoScanner[this._registerInputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(k).Key] = this._registerInputsIoScanner[this._registerInputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(k).Key].Replace(oldIndex.ToString(CultureInfo.InvariantCulture), newIndex.ToString(CultureInfo.InvariantCulture));
+                this._registerInputsIoScanner[this._registerInputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(k).Key] = devicePart.Replace(this._registerInputsIoScanner[this._registerInputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(k).Key], newDevicePart);
             }
             for (int l = 0; l < this._registerOutputsIoScanner.Count; l++)
             {
-                this._registerOutputsIoScanner[this._registerOutputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(l).Key] = this._registerOutputsIoScanner[this._registerOutputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(l).Key].Replace(oldIndex.ToString(CultureInfo.InvariantCulture), newIndex.ToString(CultureInfo.InvariantCulture));
+                this._registerOutputsIoScanner[this._registerOutputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(l).Key] = devicePart.Replace(this._registerOutputsIoScanner[this._registerOutputsIoScanner.ElementAt<KeyValuePair<RegisterIoScanner, string>>(l).Key], newDevicePart);
             }
             for (int m = 0; m < this._registerInputsStatusIoScanner.Count; m++)
             {
-                this._registerInputsStatusIoScanner[this._registerInputsStatusIoScanner.ElementAt<KeyValuePair<RegisterIoScannerStatus, string>>(m).Key] = this._registerInputsStatusIoScanner[this._registerInputsStatusIoScanner.ElementAt<KeyValuePair<RegisterIoScannerStatus, string>>(m).Key].Replace(oldIndex.ToString(CultureInfo.InvariantCulture), newIndex.ToString(CultureInfo.InvariantCulture));
+                this._registerInputsStatusIoScanner[this._registerInputsStatusIoScanner.ElementAt<KeyValuePair<RegisterIoScannerStatus, string>>(m).Key] = devicePart.Replace(this._registerInputsStatusIoScanner[this._registerInputsStatusIoScanner.ElementAt<KeyValuePair<RegisterIoScannerStatus, string>>(m).Key], newDevicePart);
             }
         }
 
