@@ -954,7 +954,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             else if (FirstReservedOutputAvailable.Count() == 1 || FirstReservedOutputAvailable.All(a => !a.IsAvailable))
             {
                 //Is mandatory use the unique output reserved or assigned
-                FirstReservedOutput = FirstReservedOutputAvailable.First();
+                FirstReservedOutput = FirstReservedOutputAvailable.FirstOrDefault();
             }
             else if (FirstReservedOutputAvailable.Any(a => a.IsDefault && a.IsAvailable))
             {
@@ -990,7 +990,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleEditor.V
             else if (SecondReservedOutputAvailable.Count() == 1 || SecondReservedOutputAvailable.All(a => !a.IsAvailable))
             {
                 //Is mandatory use the unique output reserved or assigned
-                SecondReservedOutput = SecondReservedOutputAvailable.First();
+                SecondReservedOutput = SecondReservedOutputAvailable.FirstOrDefault();
             }
             else if (SecondReservedOutputAvailable.Any(a => a.IsDefault && a.IsAvailable))
             {
