@@ -964,13 +964,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
         {
             this.LogInfo("MainController.SaveProjectFromExternalApplication for SMB {0}", smbId);
             // The dirty tracking is stacked off for the whole external save and unstacked at the
-            // end. The early Cancel and CannotSave returns skip the unstack, which leaves
-            // deactivation stacked.
+            // end, and before the early Cancel and CannotSave returns.
             DirtyService.StackDeactivation(false);
 
             if (ApplicationContext.OperationInProgress)
             {
                 this.LogWarn("MainController.SaveProjectFromExternalApplication for SMB {0}: Operation in progress, cannot save project", smbId);
+                DirtyService.UnStackDeactivation(false);
                 return SaveProjectResult.Cancel;
             }
 
@@ -986,6 +986,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             if (file.Exists && file.IsReadOnly)
             {
                 this.LogWarn("MainController.SaveProjectFromExternalApplication for SMB {0}: Cannot save, file is readonly={1}", smbId, file.FullName);
+                DirtyService.UnStackDeactivation(false);
                 return SaveProjectResult.CannotSave;
             }
 
@@ -1021,6 +1022,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             if (ApplicationContext.OperationInProgress)
             {
                 this.LogWarn("MainController.SaveProjectAsFromExternalApplication for SMB {0}: Cannot save, operation in progress", smbId);
+                DirtyService.UnStackDeactivation(false);
                 return SaveProjectResult.Cancel;
             }
 
@@ -1032,6 +1034,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             if (file.Exists && file.IsReadOnly)
             {
                 this.LogWarn("MainController.SaveProjectAsFromExternalApplication for SMB {0}: Cannot save, file is readonly={1}", smbId, file.DirectoryName);
+                DirtyService.UnStackDeactivation(false);
                 return SaveProjectResult.CannotSave;
             }
 

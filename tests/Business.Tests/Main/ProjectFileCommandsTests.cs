@@ -8,6 +8,7 @@ using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonUtility.Cryptography;
 using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
 using JaldeMex.Automation.SoMachineBasic.Entities.ProjectProperties;
 using JaldeMex.Automation.SoMachineBasic.PersistenceLayer;
 using Xunit;
@@ -52,6 +53,28 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
             {
                 File.Delete(example);
             }
+        }
+
+        [Fact]
+        public void ExternalSaveRefusedDuringAnOperationLeavesLaterEditsMarkingTheProjectDirty()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            project.SoftwareConfiguration.MemoryWords.Add(new MemoryWord { Address = "%MW5", Index = 5 });
+            project.SetDeepClean();
+            context.ApplicationContext.OperationInProgress = true;
+            try
+            {
+                Assert.Equal(SaveProjectResult.Cancel, new TestMainController(new TestMainView()).SaveProjectFromExternalApplication(Guid.NewGuid()));
+            }
+            finally
+            {
+                context.ApplicationContext.OperationInProgress = false;
+            }
+
+            project.SoftwareConfiguration.MemoryWords[0].Comment = "changed";
+
+            Assert.True(project.IsDeepDirty());
         }
 
         [Fact]
