@@ -236,13 +236,13 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 foreach (var fb in functionBlocks)
                 {
                     // This searches the whole program by address, so the result also includes
-                    // occurrences in the rung that is about to be deleted.
+                    // occurrences in the rung that is about to be deleted; those are skipped below.
                     var result = BusinessSearchAndReplaceTools.SearchInRungs(SearchOptions.Program, fb.Address, false, null);
 
                     ProgramElementTypes blockType = fb is IFunctionBlock ? ((IFunctionBlock)fb).ProgramElementType : ((IOtherFunctionBlock)fb).FunctionBlockType;
-                    // Only blocks with no remaining reference in any rung or keypad rung are
+                    // Only blocks with no remaining reference in any other rung or keypad rung are
                     // checked. A block still used elsewhere can be deleted freely.
-                    if (!result.Any(e => e.Rung != null))
+                    if (!result.Any(e => e.Rung != null && e.Rung != rung))
                     {
                         if (blockType == ProgramElementTypes.UserDefineFunctionBlock)
                         {
