@@ -3,6 +3,8 @@ using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissioning.Connection;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Debug;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Ladder.ViewModels;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion;
 using JaldeMex.Automation.SoMachineBasic.Business.Services.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
@@ -66,6 +68,30 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             ValidateWithMessages(TestStart.Container.GetInstance<IProgramValidationService>(), rung);
 
             Assert.Equal("[%MF0 := %MF1 1.5]", rung.Entity.InstructionLines[1].InstructionLine);
+        }
+
+        [Fact]
+        public void ConditionWithAMalformedIndexNamesItsDescriptor()
+        {
+            using var view = new Editors.EditorView();
+            RungController rung = ValidationRung.NewIlRung("IF0", "AND %M0", "THEN0");
+            rung.UpdateLadder(ProgramConverter.ConvertILToLadder(new[] { "IF0", "AND %M0", "THEN0" }, 11, false, rung).LadderEntities);
+            var condition = rung.LadderElements.OfType<LadderEndforOrConditionsViewModel>().First(e => e.IsIf);
+            var validation = TestStart.Container.GetInstance<IProgramValidationService>();
+            condition.Descriptor = "A";
+
+            validation.UserSuspendValidation = false;
+            try
+            {
+                validation.ValidateLadderLoopOrConditionsExpression(rung.Entity, condition);
+            }
+            finally
+            {
+                validation.UserSuspendValidation = true;
+            }
+
+            Assert.False(condition.IsDescriptorValid);
+            Assert.Equal("Invalid address: A", condition.DescriptorErrorMessage);
         }
 
         [Fact]

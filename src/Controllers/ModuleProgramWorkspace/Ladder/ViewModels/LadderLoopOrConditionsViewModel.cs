@@ -82,9 +82,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     // element.
                     default:
                         return base.DescriptorErrorMessage;
-                    // An invalid descriptor shares the out-of-bound message, which is formatted
-                    // with the label limitation constant.
+                    // An invalid descriptor names the descriptor; the out-of-bound message is
+                    // formatted with the label limitation constant.
                     case LoopsOrConditionsValidationState.InvalidDescriptor:
+                        return string.Format(CultureInfo.CurrentCulture, LocalizationResources.LadderInvalidDescriptor, Descriptor);
                     case LoopsOrConditionsValidationState.OutOfBoundIndexError:
                         return string.Format(CultureInfo.CurrentCulture, LocalizationResources.OutOfBoundIndexError, PlcObjectLimitationConstants.AllLabelsLimitation);
                     case LoopsOrConditionsValidationState.FunctionnalLevelError:
