@@ -29,5 +29,23 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Mapping
             workspace.ApplyAllCommandExecute(ProgramTreeItemType.DataLoggingBlock);
             Assert.Equal(200, block.MaxFileSize);
         }
+
+        [Fact]
+        public void SaveWithAnInvalidSymbolKeepsTheEditUnsaved()
+        {
+            var block = new DataLoggingBlock { Index = 0 };
+            TestProject.Open(prepare: p => p.SoftwareConfiguration.FunctionBlocks.Add(block));
+            var workspace = (ProgramWorkspaceController)TestStart.Container.GetInstance<IProgramWorkspaceController>();
+            workspace.SelectedMappingType = ProgramTreeItemType.DataLoggingBlock;
+            workspace.UpdateDataObjectsViewModel();
+            var dataLogging = workspace.AllDataObjectsVm.OfType<DataLoggingViewModel>().Single();
+
+            dataLogging.Symbol = "1LOG";
+            Assert.False(dataLogging.IsValid);
+            dataLogging.SaveCurrentViewModel();
+
+            Assert.True(dataLogging.DeepDirty);
+            Assert.Equal(string.Empty, block.Symbol);
+        }
     }
 }

@@ -157,10 +157,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
 					}
 					record.SetClean();
 				}
+				// Called only once written, so an invalid grid or file size stays dirty.
+				SetClean();
 			}
-			// Called even when invalid, which clears the dirty flag without writing anything to
-			// the block.
-			SetClean();
 		}
 
 		public void CleanCurrentViewModel()

@@ -111,9 +111,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
                     //final evaluation
                     EvaluateAssistantError();
                 }
+                // Marked clean only once saved, like the base save; invalid edits stay dirty.
+                SetClean();
             }
-            // Marked clean even when invalid and nothing was saved, unlike the base save.
-            SetClean();
         }
 
         public override void CleanCurrentViewModel()
