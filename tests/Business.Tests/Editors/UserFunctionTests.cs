@@ -91,6 +91,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Editors
         }
 
         [Fact]
+        public void BlockWordObjectsAreAddressedInTheirOwnGroup()
+        {
+            EditorPou.OpenOnce();
+            var pou = new UserFunctionBlockPou("Ufb", TestStart.Container.GetInstance<IManagementLevelService>().GetManagementLevelMax());
+            // As the paste options make the controller of a block (a static controller).
+            var block = new UserFunctionBlockPouController(pou, true);
+            try
+            {
+                Assert.Equal(new[] { "%UDF0.PARAMW0" }, block.InputUserFunctionObjectViewModels.Select(w => w.Address).ToArray());
+                Assert.StartsWith("%UDF0.RETURNW", block.OutputUserFunctionObjectViewModels.Single().Address);
+            }
+            finally
+            {
+                block.UnsubscribeEvent();
+            }
+        }
+
+        [Fact]
         public void BlockInputsAndOutputsAreApplied()
         {
             using var view = new EditorView();

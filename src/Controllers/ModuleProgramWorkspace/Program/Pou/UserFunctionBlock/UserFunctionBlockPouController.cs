@@ -74,14 +74,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramW
             int cpt = 0;
             foreach (UserFunctionWordObject obj in pou.InputObjects)
             {
-                this._outputUserFunctionObjectViewModels.Add(new UserFunctionObjectViewModel(this, obj, false));
+                this._inputUserFunctionObjectViewModels.Add(new UserFunctionObjectViewModel(this, obj, false));
                 cpt++;
             }
 
             int cpt2 = 0;
             foreach (UserFunctionWordObject obj in pou.OutputObjects)
             {
-                this._inputUserFunctionObjectViewModels.Add(new UserFunctionObjectViewModel(this, obj, false));
+                this._outputUserFunctionObjectViewModels.Add(new UserFunctionObjectViewModel(this, obj, false));
                 cpt2++;
             }
 
