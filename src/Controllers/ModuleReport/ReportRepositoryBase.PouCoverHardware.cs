@@ -32,7 +32,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         #region Private Methods
 
         /// <summary>
-        /// Adds one entry for every assigned pulse I/O to each pulse train output that differs from
+        /// Adds one entry for every pulse I/O assigned to each pulse train output that differs from
         /// its default configuration. Nothing is added when the outputs list is null, when no
         /// provider is registered for PulseTrainOutput, or when every output is at its default.
         /// </summary>
@@ -45,10 +45,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
                 {
                     foreach (var output in CurrentProject.HardwareConfiguration.Plc.Cpu.PulseTrainOutputs.Where(p => !p.IsConfigurationByDefault()))
                     {
-                        // The loop walks all I/Os assigned through the provider, not only those of
-                        // this output. With two non-default outputs, each assigned I/O is
-                        // therefore passed twice, once with each output's type in its description.
-                        foreach (var assignedIo in ioProvider.AllAssignedIos)
+                        // Only the I/Os assigned to this output are passed, each with this
+                        // output's type in its description.
+                        foreach (var assignedIo in ioProvider.AllAssignedIos.Where(io => io == ioProvider.GetAssignedIo(output, io.Id)))
                         {
                             string description = LocalizableResourcesHelper.PulseIoDescription(output.Type, assignedIo.Id);
                             this.AddCrossReferenceData(results, assignedIo.Address, description, assignedIo.UsageDescription, string.Empty, 0, false, string.Empty);
