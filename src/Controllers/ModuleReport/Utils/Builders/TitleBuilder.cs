@@ -77,9 +77,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.U
         }
 
         /// <summary>
-        /// Reads the created label, so this throws until Create has run; before that use the
-        /// builder's layout height.
+        /// Reads the created label once Create has run; before that the builder's layout height.
         /// </summary>
-        public override float Height => _label.Height;
+        public override float Height => _label != null ? _label.Height : HeightF;
     }
 }
