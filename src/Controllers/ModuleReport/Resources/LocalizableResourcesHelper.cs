@@ -240,10 +240,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport.R
                             LocalizationResources.lblDedicatedInputCwCcw2);
                     }
                     break;
-                // An unlisted counter type clears even a preset or catch name chosen above, so the
-                // result is empty.
+                // An unlisted counter type keeps the preset or catch name chosen above.
                 default:
-                    inputName = string.Empty;
                     break;
 
             }
