@@ -345,8 +345,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleReport
         /// </summary>
         public ReportFbGrafcetCollection GetFbGrafcet(Guid guid)
         {
-            // Memory allocation
-            var grafcetMemoryAllocation = CurrentProject.SoftwareConfiguration.TimersMemoryAllocation;
+            // Grafcet steps have no memory allocation of their own.
+            JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.DeviceEntities.MemoryAllocationEntity grafcetMemoryAllocation = null;
 
             var usedOnly = GetShowUsed();
 
