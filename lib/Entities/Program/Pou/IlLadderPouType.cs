@@ -43,8 +43,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou
         UserFunctionBlock = FunctionBlock,
         /// <summary>Sfc.</summary>
         Sfc = 8,
-        /// <summary>Module.</summary>
-        Module = 9,
+        /// <summary>Same as Fast: the fast task POUs (the temporary word ranges' name for them).</summary>
+        Module = Fast,
         /// <summary>RungInProgram.</summary>
         RungInProgram = 10,
         /// <summary>Other.</summary>
