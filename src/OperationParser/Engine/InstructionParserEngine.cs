@@ -615,14 +615,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
                 KeyValuePair<int, int> itemBounds = MultiOperandHelper.MultiOperandBounds[_projectDescriptor.ManagementLevel][IlLadderPouType.Function];
                 addressUpperLimit = itemBounds.Value + 1;
             }
-            else if (_multiOperandRanges.MultiOperandInMastAndFreePouRangeAllowedOnline == true)
-            {
-                KeyValuePair<int, int> itemBounds = MultiOperandHelper.MultiOperandBounds[_projectDescriptor.ManagementLevel][IlLadderPouType.Program];
-                addressUpperLimit = itemBounds.Value + 1;
-            }
             else if (_multiOperandRanges.MultiOperandInFastPouRangeAllowedOnline == true)
             {
                 KeyValuePair<int, int> itemBounds = MultiOperandHelper.MultiOperandBounds[_projectDescriptor.ManagementLevel][IlLadderPouType.MainTaskFastPou];
+                addressUpperLimit = itemBounds.Value + 1;
+            }
+            else if (_multiOperandRanges.MultiOperandInMastAndFreePouRangeAllowedOnline == true)
+            {
+                KeyValuePair<int, int> itemBounds = MultiOperandHelper.MultiOperandBounds[_projectDescriptor.ManagementLevel][IlLadderPouType.Program];
                 addressUpperLimit = itemBounds.Value + 1;
             }
             else if (_multiOperandRanges.MultiFbAllowedOnline == true)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace;
+using JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleProgramWorkspace.Program.Pou.IlLadder;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Parser;
 using JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Results;
@@ -9,6 +10,9 @@ using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Enums;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.IntelliSense;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.Rules;
+using JaldeMex.Automation.SoMachineBasic.Entities;
+using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.SimpleObjects;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using Xunit;
 
 namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
@@ -38,6 +42,32 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             Assert.DoesNotContain(temp, new[] { "%MW0", "%MW1", "%MW2" });
             Assert.Equal("[ " + temp + " := %MW2 * 3 ]", result.Instructions[1]);
             Assert.Equal("[ %MW0 := %MW1 + " + temp + " ]", result.Instructions[2]);
+        }
+
+        [Fact]
+        public void TempWordOfAFastPouReservesTheFastRangeOnline()
+        {
+            ValidationRung.NewIlRung("LD 1");
+            ValidationRung.Workspace.AddNewFastPou(LanguageType.Il);
+            var pou = (IlLadderController)ValidationRung.Workspace.SelectedPouController;
+            RungController rung = pou.Rungs.First();
+            rung.Entity.IsLadderSelected = false;
+            rung.UpdateInstructions(new[] { "LD 1", "[%MW0 := %MW1 + %MW2 * 3]" });
+            var engine = TestStart.Container.GetInstance<IInstructionParserEngine>();
+            var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
+            try
+            {
+                InstructionsParseResult result = engine.Run(rung.InstructionLines[1].InstructionLineEntity.Id);
+                int total = context.CurrentProject.SoftwareConfiguration.MemoryWordsMemoryAllocation.TotalObjectNumber;
+                var word = (MemoryObject)context.PlcObjects.GetPlcObject("%MW" + (total - 40), false, true);
+
+                Assert.True(result.Success);
+                Assert.False(engine.IsMemoryObjectAllowedOnline(word));
+            }
+            finally
+            {
+                ValidationRung.Workspace.DeleteFastPou((PeriodicPou)pou.Pou);
+            }
         }
 
         [Fact]
