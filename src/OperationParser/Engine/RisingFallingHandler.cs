@@ -370,21 +370,21 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Engine
       private void SaveNewIlValue(InstructionLineViewModel ilViewModel)
       {
 
-         // The line's entry is dropped first, so GetCurrentInstrFromViewModel below reads the
-         // state without it and the text is treated as new or reclassified.
+         // The line's current instruction is read before its entry is dropped, so the new text is
+         // compared with the rising or falling instruction the line held.
+         var currentInstr = GetCurrentInstrFromViewModel(ilViewModel);
          if (_risingIndexes.ContainsKey(ilViewModel.InstructionLineEntity.Id))
             _risingIndexes.Remove(ilViewModel.InstructionLineEntity.Id);
          else
             if (_fallingIndexes.ContainsKey(ilViewModel.InstructionLineEntity.Id))
                _fallingIndexes.Remove(ilViewModel.InstructionLineEntity.Id);
 
-         var currentInstr = GetCurrentInstrFromViewModel(ilViewModel);
          string newInstr = ilViewModel.InstText;
 
          var type = GetTypeFromInstruction(newInstr);
-         // Neither previously registered nor a rising or falling instruction, so there is nothing
-         // to track.
-         if (String.IsNullOrEmpty(currentInstr) && type == ProgramElementTypes.None)
+         // Not a rising or falling instruction (any entry the line held is dropped above), so
+         // there is nothing to track.
+         if (type == ProgramElementTypes.None)
             return;
 
          // During undo/redo, or when the text is unchanged, the index written in the text is kept
