@@ -242,12 +242,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             {
                                                 rungsToDelete.Add(i - 4); //useless AND [1]
                                             }
-                                            if (node.ChildNodes[i - 3].InnerText.Contains(InstructionConstants.CoilAssignmentInstruction))
+                                            if (node.ChildNodes[i - 3].InnerText.Contains(InstructionConstants.BinaryOperatorSets))
                                             {   //Search for loopCounter and start value
                                                 var loopCounterGroup = "loopCounter";
                                                 var startValueGroup = "startValue";
                                                 // ReSharper disable once UseStringInterpolation
-                                                var pattern = string.Format(@"\[\s*(?<{0}>(.*))\s*{1}\s*(?<{2}>(.*))\s*\]", loopCounterGroup, InstructionConstants.CoilAssignmentInstruction, startValueGroup);
+                                                var pattern = string.Format(@"\[\s*(?<{0}>(.*))\s*{1}\s*(?<{2}>(.*))\s*\]", loopCounterGroup, InstructionConstants.BinaryOperatorSets, startValueGroup);
                                                 var repeatRegex = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
                                                 var match = repeatRegex.Match(node.ChildNodes[i - 3].InnerText);
                                                 if (match.Success)
@@ -295,12 +295,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                             {
                                                 rungsToDelete.Add(i - 3); //useless AND [1]
                                             }
-                                            if (node.ChildNodes[i - 2].InnerText.Contains(InstructionConstants.CoilAssignmentInstruction))
+                                            if (node.ChildNodes[i - 2].InnerText.Contains(InstructionConstants.BinaryOperatorSets))
                                             {   //Search for incrementation parameters
                                                 var incrementationSignGroup = "incrementationSign";
                                                 var incrementationValueGroup = "incrementationValue";
                                                 // ReSharper disable once UseStringInterpolation
-                                                var pattern = string.Format(@"\[\s*" + forLoop.LoopCounter + @"\s*" + InstructionConstants.CoilAssignmentInstruction + @"\s*" + forLoop.LoopCounter + @"\s*(?<{0}>(\-|\+))\s*(?<{1}>(.*))\s*\]", incrementationSignGroup, incrementationValueGroup);
+                                                var pattern = string.Format(@"\[\s*" + forLoop.LoopCounter + @"\s*" + InstructionConstants.BinaryOperatorSets + @"\s*" + forLoop.LoopCounter + @"\s*(?<{0}>(\-|\+))\s*(?<{1}>(.*))\s*\]", incrementationSignGroup, incrementationValueGroup);
                                                 var repeatRegex = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
                                                 var match = repeatRegex.Match(node.ChildNodes[i - 2].InnerText);
                                                 if (match.Success)

@@ -10,6 +10,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.ManagementLevel;
 using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.UserNotification;
 using JaldeMex.Automation.SoMachineBasic.Entities;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
+using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
 
@@ -45,12 +46,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
             return new FileInfo(path);
         }
 
-        private static ProjectDescriptor Load(FileInfo file)
+        private static ProjectDescriptor Load(FileInfo file, params LoopCondLabelRelation[] relations)
         {
-            // The project the open path prepares before converting: the default controller from the catalogue.
+            // The project the open path prepares before converting: the default controller from the catalogue
+            // (and, on an upload, the loop labels its metadata gives).
             var project = new ProjectDescriptor(false);
             project.HardwareConfiguration.Plc.Cpu.Reference = TestProject.DefaultCpu;
             PlcHelper.CheckCpu(TestProject.DefaultCpu, project);
+            foreach (LoopCondLabelRelation relation in relations)
+            {
+                project.SoftwareConfiguration.LoopCondLabelRelations.Add(relation);
+            }
+
             bool valid;
             return TwidoProjectHelper.LoadProjectFromTwidoFile(file, out valid, project, true);
         }
@@ -153,6 +160,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
             Assert.Equal("Pump", rung.Name);
             Assert.Equal("Starts the pump", rung.MainComment);
             Assert.Equal(new[] { "%L1:", "LD %I0.1", "ST %Q0.1" }, rung.InstructionLines.Select(l => l.InstructionLine));
+        }
+
+        [Fact]
+        public void ForLoopOfTheControllerComesBackAsItsForAndEndforLines()
+        {
+            string lines = string.Concat(new[] { "LD 1", "MULTIOP", "AND 1", "[%MW0 := 10]", "MULTIOP", "JMP %L2", "%L1:", "LD 1", "ST %Q0.0", "MULTIOP", "AND 1", "[%MW0 := %MW0 - 2]", "MULTIOP", "%L2:", "LD [%MW0 > 0]", "JMPC %L1", "END" }
+                .Select(l => "<ListInstruction>" + l + "</ListInstruction>"));
+            FileInfo file = ProjectFile("<Project/>",
+                "<TwidoApplication><Resources><AppTable><HardwarePartNumber>TWDXXX99</HardwarePartNumber></AppTable></Resources>" +
+                "<Program><Section SType=\"0\" SectionNum=\"0\">" + lines + "</Section></Program></TwidoApplication>");
+
+            var pou = (IlLadderPou)Load(file, new ForLabelRelation { Type = ProgramElementTypes.For, Index = 1, Label = 1 }, new LoopCondLabelRelation(ProgramElementTypes.EndFor, 1) { Label = 2 }).SoftwareConfiguration.MastPous.Single();
+
+            Assert.Equal(new[] { "FOR1 (%MW0 ,10,>,0,-2)", "ST %Q0.0", "ENDFOR1" }, pou.RungEntities[0].InstructionLines.Select(l => l.InstructionLine));
         }
     }
 }
