@@ -309,15 +309,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProjectManagement.Twido
                                                     var value = match.Groups[incrementationValueGroup].Value;
                                                     int result;
                                                     // The step is stored signed. With "- 2" the step
-                                                    // becomes "-2"; with "+ 2", or a value that is not
-                                                    // an integer, the text is kept without its sign.
+                                                    // becomes "-2" and with "- %MW5" it becomes "-%MW5";
+                                                    // with "+ 2" the text is kept without its sign.
                                                     if (int.TryParse(value, out result) && sign.Equals(InstructionConstants.BinaryArithmeticMinus, StringComparison.InvariantCultureIgnoreCase))
                                                     {
                                                         forLoop.IncrementationStep = (result * -1).ToString();
                                                     }
                                                     else
                                                     {
-                                                        forLoop.IncrementationStep = value;
+                                                        forLoop.IncrementationStep = sign.Equals(InstructionConstants.BinaryArithmeticMinus, StringComparison.InvariantCultureIgnoreCase) ? sign + value : value;
                                                     }
                                                     rungsToDelete.Add(i - 2); //useless store instruction has been extracted      
                                                 }

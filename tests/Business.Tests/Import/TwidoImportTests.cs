@@ -165,7 +165,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
         [Fact]
         public void ForLoopOfTheControllerComesBackAsItsForAndEndforLines()
         {
-            string lines = string.Concat(new[] { "LD 1", "MULTIOP", "AND 1", "[%MW0 := 10]", "MULTIOP", "JMP %L2", "%L1:", "LD 1", "ST %Q0.0", "MULTIOP", "AND 1", "[%MW0 := %MW0 - 2]", "MULTIOP", "%L2:", "LD [%MW0 > 0]", "JMPC %L1", "END" }
+            string lines = string.Concat(new[] { "LD 1", "MULTIOP", "AND 1", "[%MW0 := 10]", "MULTIOP", "JMP %L2", "%L1:", "LD 1", "ST %Q0.0", "MULTIOP", "AND 1", "[%MW0 := %MW0 - %MW5]", "MULTIOP", "%L2:", "LD [%MW0 > 0]", "JMPC %L1", "END" }
                 .Select(l => "<ListInstruction>" + l + "</ListInstruction>"));
             FileInfo file = ProjectFile("<Project/>",
                 "<TwidoApplication><Resources><AppTable><HardwarePartNumber>TWDXXX99</HardwarePartNumber></AppTable></Resources>" +
@@ -173,7 +173,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Import
 
             var pou = (IlLadderPou)Load(file, new ForLabelRelation { Type = ProgramElementTypes.For, Index = 1, Label = 1 }, new LoopCondLabelRelation(ProgramElementTypes.EndFor, 1) { Label = 2 }).SoftwareConfiguration.MastPous.Single();
 
-            Assert.Equal(new[] { "FOR1 (%MW0 ,10,>,0,-2)", "ST %Q0.0", "ENDFOR1" }, pou.RungEntities[0].InstructionLines.Select(l => l.InstructionLine));
+            Assert.Equal(new[] { "FOR1 (%MW0 ,10,>,0,-%MW5)", "ST %Q0.0", "ENDFOR1" }, pou.RungEntities[0].InstructionLines.Select(l => l.InstructionLine));
         }
     }
 }
