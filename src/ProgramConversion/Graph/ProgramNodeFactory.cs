@@ -228,7 +228,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph
             switch (fbType)
             {
                 case ProgramElementTypes.PulseWidthModulationBlock:
-                    return PulseTrainOutput.PulseWidthModulationInputs;
+                    return PulseTrainOutput.PulseWidthModulationOutputs;
                 case ProgramElementTypes.TimerBlock:
                     return TimerTM.TimerOutputs;
                 case ProgramElementTypes.DrumBlock:

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph;
+using JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion.Graph.Node;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program;
 using JaldeMex.Automation.SoMachineBasic.Entities.Program.Pou.IlLadder;
 using Xunit;
@@ -38,6 +39,22 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.True(graph.IsEquivalentTo(new LadderGraphBuilder(redrawn).BuildGraph()));
             Assert.False(graph.IsEquivalentTo(new LadderGraphBuilder(other).BuildGraph()));
             Assert.False(graph.IsEquivalentTo(new LadderGraphBuilder(series).BuildGraph()));
+        }
+
+        [Fact]
+        public void APwmBlockHasNoOutputToFeedTheCoilBesideIt()
+        {
+            ConversionRung.OpenProject();
+            var drawn = new List<LadderEntity>
+            {
+                Cell(ProgramElementTypes.ContactNO, 0, 0, "%I0.0", Through),
+                new LadderEntity { ElementType = ProgramElementTypes.PulseWidthModulationBlock, Column = 1, Descriptor = "%PWM0", ElementName = "PWM", ChosenConnection = Through },
+                Cell(ProgramElementTypes.CoilNO, 0, 3, "%Q0.0", Through)
+            };
+
+            ProgramGraph graph = new LadderGraphBuilder(drawn).BuildGraph();
+
+            Assert.Empty(graph.Nodes.Single(n => n is FunctionBlockNode).Outputs);
         }
 
         private static LadderEntity Cell(ProgramElementTypes type, int row, int column, string descriptor, Connections connections)
