@@ -86,32 +86,31 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                                 // The key is the descriptor and output name, such as
                                 // "<descriptor>.<output>". It is per block entity id and must
                                 // match the key written in GetFunctionBlocksOutputItems.
-                                if (!_ladderTempAddress.ContainsKey(leftFunctionBlock.Entity.Id)
-                                    || !_ladderTempAddress[leftFunctionBlock.Entity.Id].ContainsKey(string.Format("{0}.{1}", leftFunctionBlock.Descriptor, outputName)))
+                                // while getting temp address we only want connected FBs; the walk
+                                // still goes on through the element's other links.
+                                if (_ladderTempAddress.ContainsKey(leftFunctionBlock.Entity.Id)
+                                    && _ladderTempAddress[leftFunctionBlock.Entity.Id].ContainsKey(string.Format("{0}.{1}", leftFunctionBlock.Descriptor, outputName)))
                                 {
-                                    // while getting temp address we only want connected FBs
-                                    return;
+                                    var tempAddress = _ladderTempAddress[leftFunctionBlock.Entity.Id][string.Format("{0}.{1}", leftFunctionBlock.Descriptor, outputName)];
+                                    // First throws if no temp coil with this descriptor was
+                                    // registered. Assignment of the output must have run first.
+                                    var tempCameEquivalent = _tempCoilEquivalent.First(t => t.Descriptor == tempAddress);
+
+                                    var tempCoil = new LadderEntity(
+                                        tempCameEquivalent,
+                                        tempCameEquivalent.Id)
+                                    {
+                                        Column = nextColumn,
+                                        Row = nextRow,
+                                        ChosenConnection = Connections.Left | Connections.Right,
+                                        ElementType = ProgramElementTypes.Contact,
+                                        ElementName = ProgramElementTypes.Contact.ToString().ToUpperInvariant()
+                                    };
+
+                                    // The temp contact is added without a duplicate check, so repeated
+                                    // walks over the same output add it again.
+                                    linkedItems.Add(new TempLadderContactOrCoilViewModel(tempCoil, null, false));
                                 }
-
-                                var tempAddress = _ladderTempAddress[leftFunctionBlock.Entity.Id][string.Format("{0}.{1}", leftFunctionBlock.Descriptor, outputName)];
-                                // First throws if no temp coil with this descriptor was
-                                // registered. Assignment of the output must have run first.
-                                var tempCameEquivalent = _tempCoilEquivalent.First(t => t.Descriptor == tempAddress);
-
-                                var tempCoil = new LadderEntity(
-                                    tempCameEquivalent,
-                                    tempCameEquivalent.Id)
-                                {
-                                    Column = nextColumn,
-                                    Row = nextRow,
-                                    ChosenConnection = Connections.Left | Connections.Right,
-                                    ElementType = ProgramElementTypes.Contact,
-                                    ElementName = ProgramElementTypes.Contact.ToString().ToUpperInvariant()
-                                };
-
-                                // The temp contact is added without a duplicate check, so repeated
-                                // walks over the same output add it again.
-                                linkedItems.Add(new TempLadderContactOrCoilViewModel(tempCoil, null, false));
                             }
                             else if (!linkedItems.Contains(leftFunctionBlock))
                             {
