@@ -83,6 +83,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             Assert.Equal(MessageLevel.Info, Validate(rung, "LD %MW0:X3").Level);
         }
 
+        [Fact]
+        public void BracketedLoadOfAnInputIsValid()
+        {
+            RungController rung = ValidationRung.NewIlRung("LD %I0.0");
+
+            Assert.Equal(MessageLevel.Info, Validate(rung, "LD( %I0.0").Level);
+            Assert.Equal(MessageLevel.Info, Validate(rung, "LD(N %I0.0").Level);
+        }
+
         [Theory]
         [InlineData("A closing parenthesis is missing.", "LD %I0.0", "AND( %I0.1", "ST %Q0.0")]
         [InlineData("Invalid closing parenthesis.", "LD %I0.0", ")", "ST %Q0.0")]

@@ -28,7 +28,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         protected override void BuildRegex()
         {
             // LD = %M[x]
-            this.AddPart(UnaryOperator, @"LD\s");
+            this.AddPart(UnaryOperator, @"(LD\s|LD\(\s)");
             //Check if operand is 0 or 1 
             this.AddPart(UnaryOperand, @"(0|1)");
             //Check if operand is %MXi 
@@ -42,7 +42,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
             this.MemorizeRegex();
 
             // LDN = %M[x]
-            this.AddPart(UnaryOperator, @"LDN\s");
+            this.AddPart(UnaryOperator, @"(LDN\s|LD\(N\s)");
             //Check if operand is %MXi 
             this.AddPart(UnaryOperand, @"%[X]\d+");
             //Check if operand contains word 
@@ -52,7 +52,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
             this.MemorizeRegex();
 
             // LDF = %M[x]
-            this.AddPart(UnaryOperator, @"LDF\s");
+            this.AddPart(UnaryOperator, @"(LDF\s|LD\(F\s)");
             //Check if operand contains word 
             this.AddPart(UnaryOperand, ObjectType.BitRisingFallingEdge, ObjectAccessType.ReadWrite);
 
@@ -60,7 +60,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
             this.MemorizeRegex();
 
             // LDR = %M[x]
-            this.AddPart(UnaryOperator, @"LDR\s");
+            this.AddPart(UnaryOperator, @"(LDR\s|LD\(R\s)");
             //Check if operand contains word 
             this.AddPart(UnaryOperand, ObjectType.BitRisingFallingEdge, ObjectAccessType.ReadWrite);
 
@@ -73,8 +73,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Instruct
         /// </summary>
         protected override void BuildOperatorEntities()
         {
-            // Bracketed LD forms are registered even though BuildRegex has no pattern for them,
-            // unlike AND and OR.
+            // Bracketed LD forms are registered beside the plain ones, as for AND and OR.
             this.OperatorEntities.Add(new BasicOperatorEntity("LD"));
             this.OperatorEntities.Add(new BasicOperatorEntity("LD("));
             this.OperatorEntities.Add(new BasicOperatorEntity("LDN"));
