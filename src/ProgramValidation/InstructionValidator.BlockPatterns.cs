@@ -223,7 +223,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                     m_SyntaxDictionary.Add(String.Format("{0}_IN", tmpFB.BaseAddress), tmpSyntaxArray);
                 }
 
-                if (tmpFB.Inputs.Count > 0)
+                if (tmpFB.Outputs.Count > 0)
                 {
                     tmpSyntax = new RegularExpressionSyntax();
                     tmpSyntaxArray = new List<RegularExpressionSyntax>();
