@@ -52,9 +52,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                 return null;
             }
 
-            var index = 0;
-            foreach (var item in text.Text)
+            for (var index = 0; index < text.Text.Count; index++)
             {
+                var item = text.Text[index];
                 var part = item.Value;
                 // A "PID" token is merged with the token after it into one operand, e.g. "PID" and
                 // "0" become "PID 0", and is then looked up as a single symbol.
@@ -103,7 +103,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation
                     }
                 }
 
-                index++;
                 // Skip the token already used by the PID operand so it is not converted a second
                 // time.
                 if (isPIDCompare)
