@@ -212,9 +212,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Services.Program
                                         // alone.
                                         if (!convertedLine.Equals(instructionLineEntity.InstructionLine))
                                         {
-                                            // The entity's current text is passed to
-                                            // ModifyModelInstruction, not convertedLine.
-                                            rung.ModifyModelInstruction(rung.InstructionLines.First((InstructionLineViewModel il) => il.SerialNumber == line), line, instructionLineEntity.InstructionLine);
+                                            rung.ModifyModelInstruction(rung.InstructionLines.First((InstructionLineViewModel il) => il.SerialNumber == line), line, convertedLine);
                                         }
                                     }
                                 }
