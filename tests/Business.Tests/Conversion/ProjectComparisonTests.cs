@@ -69,6 +69,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Empty(comparison.HardwareConfigurationDiffs.CpuConfiguration[ConfigurationViewType.HighSpeedCounter]);
         }
 
+        [Fact]
+        public void InputAssembliesAreComparedUnderTheirOwnEntry()
+        {
+            ConversionRung.OpenProject();
+            ProjectDescriptor pc = Project("TM221CE24T");
+            ProjectDescriptor plc = Project("TM221CE24T");
+            pc.HardwareConfiguration.Plc.Cpu.InputAssemblys[0].FallbackValue = 5;
+            var comparison = new ProjectComparisonManager(pc, plc);
+
+            comparison.ComputeSoftwareConfiguration();
+
+            Assert.Contains(comparison.SoftwareConfigurationDiffs[ProgramTreeItemType.InputAssembly], d => d.Status == DiffResultSpanStatus.Replace);
+        }
+
         private static ProjectDescriptor Project(string cpu, params string[] instructions)
         {
             var project = new ProjectDescriptor("Compared", false);

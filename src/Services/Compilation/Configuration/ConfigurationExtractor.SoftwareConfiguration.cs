@@ -24,6 +24,7 @@ BuildSoftwareTextConfiguration<Counter>(configuration, ProgramTreeItemType.Count
 BuildSoftwareTextConfiguration(configuration, ProgramTreeItemType.Drum,projectDescriptor.SoftwareConfiguration.Drums);
 BuildSoftwareTextConfiguration(configuration, ProgramTreeItemType.MemoryBit,projectDescriptor.SoftwareConfiguration.MemoryBitsMemoryAllocation);
 BuildSoftwareTextConfiguration(configuration, ProgramTreeItemType.MemoryWord,projectDescriptor.SoftwareConfiguration.MemoryWordsMemoryAllocation);
+BuildSoftwareTextConfiguration<NetworkObject>(configuration, ProgramTreeItemType.InputAssembly,projectDescriptor.HardwareConfiguration.Plc.Cpu.InputAssemblys);
 BuildSoftwareTextConfiguration<NetworkObject>(configuration, ProgramTreeItemType.OutputAssembly,projectDescriptor.HardwareConfiguration.Plc.Cpu.OutputAssemblys);
 BuildSoftwareTextConfiguration<NetworkObject>(configuration, ProgramTreeItemType.InputRegister,projectDescriptor.HardwareConfiguration.Plc.Cpu.InputRegisters);
 // IO scanner items come from one serial line only. The main serial line wins when it is a slave,
