@@ -352,9 +352,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                      motionTaskTable.MotionSteps[i].Delay = motionStep.Item1[i];
                      motionTaskTable.MotionSteps[i].Event = motionStep.Item2[i];
 
-                     // Every block in the collection is cast to IMotionTaskTable here, so a block
-                     // that does not implement it makes this throw.
-                     IFunctionBlock functionBlock = currentProject.SoftwareConfiguration.FunctionBlocks.FirstOrDefault(e => ((IMotionTaskTable)e).MotionTaskTableIndex == motionTaskTable.Index);
+                     // Blocks that do not implement IMotionTaskTable are skipped.
+                     IFunctionBlock functionBlock = currentProject.SoftwareConfiguration.FunctionBlocks.FirstOrDefault(e => e is IMotionTaskTable && ((IMotionTaskTable)e).MotionTaskTableIndex == motionTaskTable.Index);
                      if (functionBlock != null)
                      {
                         ((BasePlcObject)functionBlock).AddUsage(string.Format(JaldeMex.Automation.SoMachineBasic.Common.CommonResources.LocalizationResources.MotionTaskStepUsage, motionTaskTable.Index));
