@@ -137,21 +137,36 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
         {
             LoggerExtension.LogInfo(this, "UserAction: ApplyRtcTimeManagementCommandExecute");
 
-            // The operation lock stays held until the asynchronous callback releases it; if the
-            // callback never runs, other operations remain blocked.
+            // The operation lock stays held until the asynchronous callback releases it, or is
+            // released here when the write cannot start; if the callback never runs, other
+            // operations remain blocked.
             AsyncHelper.LockOperation();
-            _codeGenerator.BeginSetRtcTime(RetrieveSecondsInBcd(), RetrieveHoursMinutesInBcd(), RetrieveMonthDaysInBcd(), RetrieveCenturysYearsInBcd(), t =>
+            try
             {
-                var result = _codeGenerator.EndSetRtcTime(t);
-                AsyncHelper.TestActionResult(result, false);
-                // The dirty state is cleared only when the controller accepted the time, so a
-                // failed apply can be retried.
-                if (result.Success)
+                _codeGenerator.BeginSetRtcTime(RetrieveSecondsInBcd(), RetrieveHoursMinutesInBcd(), RetrieveMonthDaysInBcd(), RetrieveCenturysYearsInBcd(), t =>
                 {
-                    RtcTimeVm.SetClean();
-                }
+                    try
+                    {
+                        var result = _codeGenerator.EndSetRtcTime(t);
+                        AsyncHelper.TestActionResult(result, false);
+                        // The dirty state is cleared only when the controller accepted the time, so a
+                        // failed apply can be retried.
+                        if (result.Success)
+                        {
+                            RtcTimeVm.SetClean();
+                        }
+                    }
+                    finally
+                    {
+                        AsyncHelper.UnlockOperation();
+                    }
+                }, null);
+            }
+            catch (Exception)
+            {
                 AsyncHelper.UnlockOperation();
-            }, null);
+                throw;
+            }
         }
 
         /// <summary>
