@@ -79,6 +79,19 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
         }
 
         [Fact]
+        public void GraphCopiedOverAnotherTakesAValueOfAnotherKind()
+        {
+            TestProject.Open();
+            ContentBoxViewModel content = NewGraph();
+            var source = (ValueGraphViewModel)NewGraph().DataObject;
+            source.Value = new TemporaryVariableViewModel("speed");
+
+            content.OfType<ContentSelectorProperty>().Single(p => p.DataObject is ValueGraphViewModel).SetDataObject(source);
+
+            Assert.Equal("Temp_speed", Assert.IsType<TemporaryVariableViewModel>(((ValueGraphViewModel)content.DataObject).Value).DisplayedText);
+        }
+
+        [Fact]
         public void FontChosenAfterTheContentWasAnImageReachesThePageModel()
         {
             ContentBoxViewModel content = NewContentBox(ContentType.CustomString);

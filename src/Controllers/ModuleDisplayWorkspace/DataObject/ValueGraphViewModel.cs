@@ -155,12 +155,12 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             var varLink = value as ValueGraphViewModel;
             if (varLink != null)
             {
-                // Copies into the existing content objects instead of replacing them; Graph is not
-                // copied by this method.
-                this._value.DataObject.CopyValue(varLink.Value);
-                this._min.DataObject.CopyValue(varLink.Min);
-                this._max.DataObject.CopyValue(varLink.Max);
-                this._unit.DataObject.CopyValue(varLink.Unit);
+                // Copies into the existing content objects where the content type is the same and
+                // takes a copy of the source's content otherwise; Graph is not copied by this method.
+                this._value.SetDataObject(varLink.Value == null ? null : varLink.Value.GetCopy());
+                this._min.SetDataObject(varLink.Min == null ? null : varLink.Min.GetCopy());
+                this._max.SetDataObject(varLink.Max == null ? null : varLink.Max.GetCopy());
+                this._unit.SetDataObject(varLink.Unit == null ? null : varLink.Unit.GetCopy());
                 this.Edit = varLink.Edit;
             }
         }
