@@ -190,7 +190,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
         /// <summary>
         /// The checks run in a fixed order and the first match wins, so an id present in several
         /// sections resolves to the earliest one: Mast, then Fast, Event, Free, UserFunction,
-        /// UserFunctionBlock. Unknown is returned when none match.
+        /// UserFunctionBlock. Unknown is returned when none match. A free POU gets MastAndFree, as
+        /// its temporary words share the mast range.
         /// </summary>
         public static IlLadderPouType AssignPou(ProjectDescriptor projectDescriptor, Guid id)
         {
@@ -208,7 +209,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.OperationParser.Helpers
             }
             if (DoesRungEntityBelongToFreePou(projectDescriptor, id))
             {
-                return IlLadderPouType.Free;
+                return IlLadderPouType.MastAndFree;
             }
             if (DoesRungEntityBelongToUserFunctionPou(projectDescriptor, id))
             {

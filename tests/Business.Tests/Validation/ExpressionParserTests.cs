@@ -71,6 +71,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
         }
 
         [Fact]
+        public void MultiOperandOperationOfAFreePouDrawsOnTheMastRange()
+        {
+            ValidationRung.NewIlRung("LD 1");
+            ValidationRung.Workspace.AddNewFreePou(LanguageType.Il);
+            var pou = (IlLadderController)ValidationRung.Workspace.SelectedPouController;
+            RungController rung = pou.Rungs.First();
+            rung.Entity.IsLadderSelected = false;
+            rung.UpdateInstructions(new[] { "LD 1", "[%MW0 := %MW1 + %MW2 * 3]" });
+            var engine = TestStart.Container.GetInstance<IInstructionParserEngine>();
+            try
+            {
+                Assert.True(engine.Run(rung.InstructionLines[1].InstructionLineEntity.Id).Success);
+            }
+            finally
+            {
+                ValidationRung.Workspace.DeleteFreePou((FreePou)pou.Pou);
+            }
+        }
+
+        [Fact]
         public void SingleOperationPassesAndMixedTypesAreRefusedWithTheirMessage()
         {
             RungController rung = ValidationRung.NewIlRung("LD 1", "[%MW0 := %MW1 + 2]");
