@@ -12,7 +12,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportAnalogOutputData(object io)
             : base(io)
         {
-            AddValue("IsUsed", true.Equals(GetValue("Used")) ? "X" : string.Empty);
             AddValue("Range", string.Format("{0} - {1}", GetValue("Minimum"), GetValue("Maximum")));
         }
     }

@@ -12,7 +12,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportDigitalInputData(object io)
             : base(io)
         {
-            AddValue("IsUsed", true.Equals(GetValue("Used")) ? "X" : string.Empty);
         }
     }
 }

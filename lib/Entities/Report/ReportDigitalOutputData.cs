@@ -12,7 +12,6 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportDigitalOutputData(object io)
             : base(io)
         {
-            AddValue("IsUsed", true.Equals(GetValue("Used")) ? "X" : string.Empty);
             var plcObject = io as PLCObjects.BasePlcObject;
             AddValue("UsedBy", plcObject == null || plcObject.Usages == null ? string.Empty : string.Join(", ", plcObject.Usages));
         }

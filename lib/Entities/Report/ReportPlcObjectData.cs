@@ -8,7 +8,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
     /// <summary>
     /// A table row showing one PLC object: the table's columns are bound by name to the object's own
     /// properties (Used, Address, Symbol, Comment, and the properties of its kind), which the row exposes
-    /// as its properties, together with those given by <see cref="ReportPlcObjectData.AddValue"/>.
+    /// as its properties, together with IsUsed, EquUsed and those given by <see cref="ReportPlcObjectData.AddValue"/>.
     /// </summary>
     public class ReportPlcObjectData : TableListData, ICustomTypeDescriptor
     {
@@ -27,6 +27,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         public ReportPlcObjectData(object plcObject)
         {
             _plcObject = plcObject;
+            // The usage columns of the tables: "X" under IsUsed when the program uses the object, and
+            // EquUsed, the object's EqUsed.
+            AddValue("IsUsed", true.Equals(GetValue("Used")) ? "X" : string.Empty);
+            AddValue("EquUsed", GetValue("EqUsed"));
         }
 
         /// <summary>
@@ -62,15 +66,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.Report
         #region ICustomTypeDescriptor
 
         /// <summary>
-        /// The row's properties: the values given, then the PLC object's properties.
+        /// The row's properties: the values given, then the row's own properties, then the PLC object's properties.
         /// </summary>
         public PropertyDescriptorCollection GetProperties()
         {
             List<PropertyDescriptor> properties = _values.Keys.Select(k => (PropertyDescriptor)new ValueDescriptor(k)).ToList();
+            properties.AddRange(TypeDescriptor.GetProperties(this, true).Cast<PropertyDescriptor>()
+                .Where(p => !_values.ContainsKey(p.Name)));
             if (_plcObject != null)
             {
                 properties.AddRange(TypeDescriptor.GetProperties(_plcObject).Cast<PropertyDescriptor>()
-                    .Where(p => !_values.ContainsKey(p.Name))
+                    .Where(p => properties.All(q => q.Name != p.Name))
                     .Select(p => (PropertyDescriptor)new ValueDescriptor(p.Name)));
             }
             return new PropertyDescriptorCollection(properties.ToArray());

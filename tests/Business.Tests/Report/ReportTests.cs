@@ -66,6 +66,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
                 project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = Section(controller, wpfSection).Guid, IsSelected = false });
             }
             project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = Section(controller, "Symbols").Guid, PrintOnlyUsedData = false });
+            project.ReportConfiguration.SubReportConfigurations.Add(new SubReportConfiguration { Id = new Guid("7B55F90C-731B-4864-9070-5B98F205D99E"), PrintOnlyUsedData = false });
             string path = Path.GetTempFileName();
             try
             {
@@ -74,6 +75,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Report
                 string[] lines = File.ReadAllLines(path);
                 Assert.Contains(lines, l => l.Contains("%Q0.0") && l.Contains("Motor"));
                 Assert.Contains(lines, l => l.Contains("%I0.13"));
+                Assert.Contains(lines, l => l.Contains("%QWE0"));
                 Assert.Contains(lines, l => l.StartsWith("Start |"));
                 Assert.Contains(lines, l => l.StartsWith("Stop |"));
                 Assert.InRange(Array.IndexOf(lines, "Symbols"), 0, Array.IndexOf(lines, "SYMBOLS") - 1);
