@@ -44,15 +44,25 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
             Assert.Equal("[ %MW0 := %MW1 + " + temp + " ]", result.Instructions[2]);
         }
 
-        [Fact]
-        public void TempWordOfAFastPouReservesTheFastRangeOnline()
+        /// <summary>
+        /// Adds a POU with <paramref name="addPou"/> and writes a multi-operand operation in IL in its first rung.
+        /// </summary>
+        private static IlLadderController AddPouWithMultiOperandRung(Action addPou)
         {
             ValidationRung.NewIlRung("LD 1");
-            ValidationRung.Workspace.AddNewFastPou(LanguageType.Il);
+            addPou();
             var pou = (IlLadderController)ValidationRung.Workspace.SelectedPouController;
             RungController rung = pou.Rungs.First();
             rung.Entity.IsLadderSelected = false;
             rung.UpdateInstructions(new[] { "LD 1", "[%MW0 := %MW1 + %MW2 * 3]" });
+            return pou;
+        }
+
+        [Fact]
+        public void TempWordOfAFastPouReservesTheFastRangeOnline()
+        {
+            var pou = AddPouWithMultiOperandRung(() => ValidationRung.Workspace.AddNewFastPou(LanguageType.Il));
+            RungController rung = pou.Rungs.First();
             var engine = TestStart.Container.GetInstance<IInstructionParserEngine>();
             var context = TestStart.Container.GetInstance<ISoMachineBasicContext>();
             try
@@ -73,12 +83,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Validation
         [Fact]
         public void MultiOperandOperationOfAFreePouDrawsOnTheMastRange()
         {
-            ValidationRung.NewIlRung("LD 1");
-            ValidationRung.Workspace.AddNewFreePou(LanguageType.Il);
-            var pou = (IlLadderController)ValidationRung.Workspace.SelectedPouController;
+            var pou = AddPouWithMultiOperandRung(() => ValidationRung.Workspace.AddNewFreePou(LanguageType.Il));
             RungController rung = pou.Rungs.First();
-            rung.Entity.IsLadderSelected = false;
-            rung.UpdateInstructions(new[] { "LD 1", "[%MW0 := %MW1 + %MW2 * 3]" });
             var engine = TestStart.Container.GetInstance<IInstructionParserEngine>();
             try
             {
