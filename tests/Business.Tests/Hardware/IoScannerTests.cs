@@ -24,6 +24,17 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
             return new SerialLineController(false, plc, plc.Cpu, line, 1, Protocol.IoScanner) { AttachedView = new RecordingView() };
         }
 
+        /// <summary>
+        /// The IO scanner of <paramref name="controller"/>, set to add generic devices.
+        /// </summary>
+        private static SerialLineProtocolIoScannerViewModel GenericDeviceScanner(SerialLineController controller)
+        {
+            var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
+            scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
+            scanner.SelectedOtherDevice = "Generic Device";
+            return scanner;
+        }
+
         [Fact]
         public void SerialIoScannerAddsAGenericDeviceOnApply()
         {
@@ -31,10 +42,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
             {
                 var plc = TestProject.Open().HardwareConfiguration.Plc;
                 var controller = ScanSerialLine(plc);
-                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
+                var scanner = GenericDeviceScanner(controller);
 
-                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
-                scanner.SelectedOtherDevice = "Generic Device";
                 Assert.True(scanner.AddDeviceCommand.CanExecute(null));
                 scanner.AddDeviceCommand.Execute(null);
                 Hw.Run(controller, "ApplyCommandExecute");
@@ -52,9 +61,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
             {
                 var plc = TestProject.Open().HardwareConfiguration.Plc;
                 var controller = ScanSerialLine(plc);
-                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
-                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
-                scanner.SelectedOtherDevice = "Generic Device";
+                var scanner = GenericDeviceScanner(controller);
                 scanner.AddDeviceCommand.Execute(null);
                 scanner.AddDeviceCommand.Execute(null);
                 scanner.Devices[1].DeviceName = scanner.Devices[0].DeviceName;
@@ -76,9 +83,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
             {
                 var plc = TestProject.Open().HardwareConfiguration.Plc;
                 var controller = ScanSerialLine(plc);
-                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
-                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
-                scanner.SelectedOtherDevice = "Generic Device";
+                var scanner = GenericDeviceScanner(controller);
                 scanner.AddDeviceCommand.Execute(null);
                 var device = scanner.Devices.Single();
 
@@ -104,9 +109,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Hardware
             {
                 var plc = TestProject.Open().HardwareConfiguration.Plc;
                 var controller = ScanSerialLine(plc);
-                var scanner = (SerialLineProtocolIoScannerViewModel)controller.SerialLineConfiguration;
-                scanner.NewDeviceType = IoScannerDeviceType.OtherDeviceType;
-                scanner.SelectedOtherDevice = "Generic Device";
+                var scanner = GenericDeviceScanner(controller);
                 scanner.AddDeviceCommand.Execute(null);
                 scanner.AddDeviceCommand.Execute(null);
                 var second = scanner.Devices[1];
