@@ -57,9 +57,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
                     {
                         //remove layer
                         layersIndices.RemoveAt(index - 1);
-                        // The removal shifts the current layer down one slot. Decrementing here
-                        // keeps the index in step with that shift.
-                        index--;
+                        // The removal shifts the current layer down one slot, so the loop's own
+                        // decrement checks it next against its new previous layer.
                     }
                 }
                 //place each remaining layer to the right of the previous ones

@@ -41,6 +41,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
             Assert.Equal(new[] { "LD %M0", "OR %M2", "ST %M1" }, Convert(drawn));
         }
 
+        [Fact]
+        public void AnOrBranchWhoseVerticalRunCrossesThreeEmptyRowsConvertsThroughTheEditorsBarCells()
+        {
+            var drawn = Links(0, 1, 9);
+            drawn.Add(Cell(ProgramElementTypes.ContactNO, 0, 0, "%M0", Through | Connections.Down));
+            drawn.AddRange(Enumerable.Range(1, 3).Select(row => Cell(ProgramElementTypes.HorizontalConnector, row, 0, null, Connections.Up | Connections.Down)));
+            drawn.Add(Cell(ProgramElementTypes.ContactNO, 4, 0, "%M2", Connections.Left | Connections.Up));
+            drawn.Add(Cell(ProgramElementTypes.Coil, 0, 10, "%M1"));
+
+            Assert.Equal(new[] { "LD %M0", "OR %M2", "ST %M1" }, Convert(drawn));
+        }
+
         private static string[] Convert(List<LadderEntity> drawn)
         {
             RungController rung = ConversionRung.New();
