@@ -180,11 +180,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramConversion
             // Step 6
             var ladderEntities = _functionBlock != null ? TreatFunctionBlock(instructionTable) : TreatArrayOfStrings(instructionTable, commentInstructions, 0, 0, false, 0);
 
-            // Each FOR entity is given the expression of every FOR line in turn, so when there are
-            // several FOR lines every entity ends up with the last one.
+            // Each FOR entity is given the expression of the FOR line of its own loop index (the
+            // entity's Descriptor).
             foreach (var ladderEntity in ladderEntities.Where(i => i.ElementType == ProgramElementTypes.ForLoop))
             {
-                var forInstruction = correctedInstructionList.Where(ld => ld.StartsWith(InstructionConstants.ForInstruction));
+                var forInstruction = correctedInstructionList.Where(ld => ld.StartsWith(InstructionConstants.ForInstruction) && InstructionConstants.ForRegex.Match(ld).Groups[InstructionConstants.LoopOrConditionIndex].Value == ladderEntity.Descriptor);
                 foreach (var s in forInstruction)
                 {
                     string item;

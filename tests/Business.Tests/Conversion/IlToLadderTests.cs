@@ -50,6 +50,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Conversion
         }
 
         [Fact]
+        public void EachLoopOfAnIlRungWithTwoForLinesKeepsTheParametersOfItsOwnLine()
+        {
+            ConversionRung.OpenProject();
+
+            LadderConversionResult result = ProgramConverter.ConvertILToLadder(new[] { "FOR0 ( %MW0, 0, <, 10, 1 )", "FOR1 ( %MW2, 1, <, 5, 2 )", "ST %M2" }, 11, false, null);
+
+            Assert.True(result.Success);
+            Assert.Equal("%MW0, 0, <, 10, 1", result.LadderEntities.Single(e => e.ElementType == ProgramElementTypes.ForLoop && e.Descriptor == "0").ForExpression);
+            Assert.Equal("%MW2, 1, <, 5, 2", result.LadderEntities.Single(e => e.ElementType == ProgramElementTypes.ForLoop && e.Descriptor == "1").ForExpression);
+        }
+
+        [Fact]
         public void InstructionStringSplitsIntoOperatorsAndOperandsWithComparisonsKeptWhole()
         {
             ConversionRung.OpenProject();
