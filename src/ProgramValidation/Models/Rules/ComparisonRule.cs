@@ -135,16 +135,16 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
 					else
 						foreach (SimpleOperand operand in binaryInstruction.RightOperand.ArithmeticExpression.Operands) // Check each operand individually
 						{
-							// On the right side, function block operands inside an expression must
-							// be of word type; double word function blocks are reported here even
-							// though they are accepted on the left.
+							// As on the left, function block operands inside an expression may only
+							// be of word or double word type, never float.
 							if (operand.IsVariable &&
 								!WordsOperand2.Contains(operand.OperandType) &&
 								!DoubleWordsOperand2.Contains(operand.OperandType) &&
 								!FloatingPointWordsOperand2.Contains(operand.OperandType))
 								ResultsHelper.AddResult(LadderValidationStates.InvalidTypeRightOperand, operand.ToString(UseSymbols));
 							else if (operand.IsFunctionBlock &&
-									 !WordsOperand2.Contains(operand.OperandType))
+									 !WordsOperand2.Contains(operand.OperandType) &&
+									 !DoubleWordsOperand2.Contains(operand.OperandType))
 								ResultsHelper.AddResult(LadderValidationStates.InvalidTypeRightOperand, operand.ToString(UseSymbols));
 						}
 				}

@@ -544,7 +544,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.ProgramValidation.Models.R
                         }
                         else if (operand.IsFunctionBlock &&
                                  !WordOperand2.Contains(operand.OperandType) &&
-                                 !WordTableOperand2.Keys.Contains(operand.OperandType))
+                                 !WordTableOperand2.Keys.Contains(operand.OperandType) &&
+                                 !DoubleWordOperand2.Contains(operand.OperandType))
                         {
                             ResultsHelper.AddResult(LadderValidationStates.InvalidTypeRightOperand, operand.ToString(UseSymbols));
                         }
