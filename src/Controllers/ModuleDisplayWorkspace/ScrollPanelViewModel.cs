@@ -389,10 +389,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
 
                                 if (ScreenOrientation.Horizontal == screen.ScrollBars[0].Orientation)
                                 {
-                                    // For horizontal panels the second entry's horizontal offset
+                                    // For horizontal panels the second entry's vertical offset
                                     // is used as is, which matches what SaveToModel writes for
                                     // that orientation.
-                                    this.SecondElementPosition = zone.Attributes.Offsets[1].HorizontalOffset;
+                                    this.SecondElementPosition = zone.Attributes.Offsets[1].VerticalOffset;
                                 }
                                 else
                                 {
