@@ -247,9 +247,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                                 this.ThirdColumnFontSize = zone.Attributes.FontsSize[2].FontSize;
                             }
 
-                            // Offsets are only turned back into column positions for vertical
-                            // orientation. For horizontal panels the positions keep whatever value
-                            // they had before.
+                            // Offsets are turned back into column positions for vertical
+                            // orientation here. For horizontal panels the positions are read as is
+                            // from the vertical offsets that SaveToModel writes, below.
                             if (null != zone.Attributes.Offsets && 3 == zone.Attributes.Offsets.Count && Orientation.Horizontal != this.Orientation)
                             {
                                 // offsets
@@ -368,6 +368,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                                 // Max that is out of date.
                                 this.ThirdElementPosition = thirdElementOffset;
                                 this.SecondElementPosition = secondElementOffset;
+                            }
+                            else if (null != zone.Attributes.Offsets && 3 == zone.Attributes.Offsets.Count)
+                            {
+                                this.ThirdElementPosition = zone.Attributes.Offsets[2].VerticalOffset;
+                                this.SecondElementPosition = zone.Attributes.Offsets[1].VerticalOffset;
                             }
                         }
                     }
