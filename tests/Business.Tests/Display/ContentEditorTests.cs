@@ -108,6 +108,18 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
         }
 
         [Fact]
+        public void MemoryWordCopiedOverAConstantWordKeepsItsAddress()
+        {
+            TestProject.Open();
+            var box = new MemoryBoxViewModel { Memory = MemoryType.ConstantWord, Address = 10 };
+
+            box.OfType<ContentSelectorProperty>().Single(p => p.DataObject is MemoryVariableViewModel)
+                .SetDataObject(new MemoryVariableViewModel { Memory = MemoryType.MemoryWord, Address = 700 });
+
+            Assert.Equal("%MW700", box.DataObject.DisplayedText);
+        }
+
+        [Fact]
         public void StandardLabelContentKeepsItsKeyThroughTheModel()
         {
             TestStart.Container.GetInstance<IEventAggregator>();

@@ -216,9 +216,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             
             if (copiedValue != null)
             {
+                // The type goes first, so the address is held to the copied type's maximum.
+                this.Memory  = copiedValue.Memory;
                 this.Address = copiedValue.Address;
                 this.HexFlag = copiedValue.HexFlag;
-                this.Memory  = copiedValue.Memory;
                 this.IsBit   = copiedValue.IsBit;
                 this.BitIndex= copiedValue.BitIndex;
 
@@ -375,7 +376,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             this._memory.AddAvailableItem("%S", MemoryType.SYS_BITS);
 
             // The source type is taken as is, even if it is not one of the two bit types offered.
-            this._memory.Value = obj.Memory;
+            this.Memory = obj.Memory;
             this.Address = obj.Address;
             _hexFlag.IsVisible = false;
             _hexFlag.Value = false;
