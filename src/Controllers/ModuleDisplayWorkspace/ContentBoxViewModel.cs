@@ -283,9 +283,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
             ObjectZone objZone = new ObjectZone(){ Height=0, Width=0};
             KP_Zone kpZone = new KP_Zone();
             kpZone.Id = zone.ZoneId;
-            // This counts every box in the list, including hidden boxes and graphs, even though
-            // those are not written as objects in this zone.
-            kpZone.NbVisibleElements = contentBoxes.Count;
+            // Only the visible boxes that are not graphs are written as objects in this zone.
+            kpZone.NbVisibleElements = contentBoxes.Count(cb => cb.IsVisible && !cb.IsGraph);
             kpZone.Type = zoneType;
 
             List<Tuple<KP_AttributeTypeEnum, AttributeTypeEnum, AlignmentType, FontSize, int>> tuples =

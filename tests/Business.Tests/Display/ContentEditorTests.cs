@@ -79,6 +79,26 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
         }
 
         [Fact]
+        public void ZoneCountsAsVisibleOnlyTheBoxesItHolds()
+        {
+            TestProject.Open();
+            var boxes = new List<ContentBoxViewModel>
+            {
+                new TextBoxViewModel { Text = "Shown", Top = 30, Left = 10, Width = 60, Height = 20 },
+                new TextBoxViewModel { Text = "Hidden", Top = 50, Left = 10, Width = 60, Height = 20, IsVisible = false },
+                NewGraph(),
+            };
+            var kpPage = new KP_Page();
+            var screen = new ScreenSummary { Screen = new Screen() };
+
+            ContentBoxViewModel.SaveToModel(kpPage, screen, boxes, ScrollType.Zone1);
+
+            KP_Zone zone = Assert.Single(kpPage.Zones);
+            Assert.Single(zone.Objects);
+            Assert.Equal(1, zone.NbVisibleElements);
+        }
+
+        [Fact]
         public void GraphCopiedOverAnotherTakesAValueOfAnotherKind()
         {
             TestProject.Open();
