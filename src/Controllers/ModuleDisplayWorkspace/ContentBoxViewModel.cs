@@ -763,9 +763,9 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleDisplayW
                     this.zoneWidth = group.ContentBoxes[0].Width;
                 }
 
-                // This adds the full size of the group even when the object limit lets only part
-                // of it be placed. It is added before the boxes are taken out of the group.
-                this.KpZone.NbVisibleElements += group.NbElements;
+                // Counts the boxes the loop below places, at most what the object limit leaves. It
+                // is added before the boxes are taken out of the group.
+                this.KpZone.NbVisibleElements += Math.Min(group.NbElements, DisplaySettings.NbObjectsPerZone - this.NbContents);
 
                 AttributeTypeEnum type;
                 KP_AttributeTypeEnum KPType;

@@ -73,6 +73,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Display
             Assert.Equal(Enumerable.Range(0, screen.Screen.Zones.Count), screen.Screen.Zones.Select(zone => zone.ZoneId));
             Assert.Equal(screen.Screen.Zones.Select(zone => zone.ZoneId), kpPage.Zones.Select(zone => zone.Id));
             Assert.All(kpPage.Zones, zone => Assert.InRange(zone.Objects.Count, 1, DisplaySettings.NbObjectsPerZone));
+            Assert.All(kpPage.Zones.Where(zone => zone.Type == ScrollType.NoScroll), zone => Assert.Equal(zone.Objects.Count, zone.NbVisibleElements));
             List<ContentBoxViewModel> contents = loaded.Elements.OfType<ContentBoxViewModel>().ToList();
             Assert.Equal(2, contents.Count(content => content.IsGraph));
             Assert.Equal(texts.OrderBy(text => text), contents.Where(content => !content.IsGraph).Select(content => ((CustomTextViewModel)content.DataObject).Text).OrderBy(text => text));
