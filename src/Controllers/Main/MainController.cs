@@ -998,15 +998,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 
             // isSaveFromExternalApplication bypasses SaveCanExecute. That check always refuses
             // while the application is launched externally.
-            SaveExecute(file, false, true);
+            bool saved = SaveExecute(file, false, true);
             RaisePropertyChanged("ProjectNameWithDirty");
             AttachedView.Focus();
 
             DirtyService.UnStackDeactivation(false);
 
-            // Success is returned whatever SaveExecute reports. The host learns about a failed
-            // save only through the ProjectSaved event with Error.
-            return SaveProjectResult.Success;
+            // A save that failed or was refused is reported to the host as Error.
+            return saved ? SaveProjectResult.Success : SaveProjectResult.Error;
         }
 
         /// <summary>
@@ -1041,7 +1040,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
             CurrentProject.FullName = file.FullName;
             CurrentProject.Name = file.Name.Replace(file.Extension, string.Empty);
 
-            SaveExecute(file, false, true);
+            bool saved = SaveExecute(file, false, true);
 
             AttachedView.SetWindowTitle(CurrentProject.Name);
             RaisePropertyChanged("ProjectNameWithDirty");
@@ -1049,7 +1048,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.Main
 
             DirtyService.UnStackDeactivation(false);
 
-            return SaveProjectResult.Success;
+            return saved ? SaveProjectResult.Success : SaveProjectResult.Error;
         }
 
         private bool GlobalPropertiesStatusValid()

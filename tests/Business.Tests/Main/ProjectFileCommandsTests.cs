@@ -78,6 +78,24 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Tests.Main
         }
 
         [Fact]
+        public void ExternalSaveWhoseWriteFailsReportsAnError()
+        {
+            ProjectDescriptor project = TestProject.Open();
+            // A folder stands where the project file is to be written.
+            string path = TempFile(".smbp");
+            Directory.CreateDirectory(path);
+            project.FullName = path;
+            try
+            {
+                Assert.Equal(SaveProjectResult.Error, new TestMainController(new TestMainView()).SaveProjectFromExternalApplication(Guid.NewGuid()));
+            }
+            finally
+            {
+                Directory.Delete(path);
+            }
+        }
+
+        [Fact]
         public void OpeningAnUnreadableFileWarnsThatTheOpenFailed()
         {
             TestProject.Open();
