@@ -489,7 +489,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                 if (ApplicationContext.IsRunning && !responseIsReadyToRun)
                 {
                     SECursor.OverrideCursor = null;
-                    AsyncHelper.ExecuteActionInMainThread(() => modifiedRung.AttachedView.DisplayOnlineModificationErrors(new List<string> { LocalizationResources.OnlineChange_PlcNotReadyToRun }, !isUndoing));
+                    if (modifiedRung.AttachedView != null)
+                    {
+                        AsyncHelper.ExecuteActionInMainThread(() => modifiedRung.AttachedView.DisplayOnlineModificationErrors(new List<string> { LocalizationResources.OnlineChange_PlcNotReadyToRun }, !isUndoing));
+                    }
+
                     return false;
                 }
             }
@@ -639,7 +643,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Business.Controllers.ModuleCommissi
                         // the change counts as failed.
                         if (ApplicationContext.IsRunning)
                         {
-                            AsyncHelper.ExecuteActionInMainThread(() => modifiedRung.AttachedView.DisplayOnlineModificationErrors(new List<string> { LocalizationResources.OnlineChange_PlcNotReadyToRun }, !isUndoing));
+                            if (modifiedRung.AttachedView != null)
+                            {
+                                AsyncHelper.ExecuteActionInMainThread(() => modifiedRung.AttachedView.DisplayOnlineModificationErrors(new List<string> { LocalizationResources.OnlineChange_PlcNotReadyToRun }, !isUndoing));
+                            }
+
                             return false;
                         }
                         else
